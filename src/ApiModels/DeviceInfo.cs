@@ -1,0 +1,16 @@
+using System.Text.Json.Serialization;
+using 뙍;
+
+namespace ApiModels;
+
+/// <summary>
+/// Device reference as embedded in subscription data, serialized with camel-case names.
+/// </summary>
+public class DeviceInfo
+{
+    [JsonPropertyName("deviceId")]
+    public string DeviceId { get; set; }
+    
+    [JsonPropertyName("deviceType")]
+    public 뙫 DeviceType { get; set; }
+}

@@ -1,0 +1,9 @@
+namespace Renrozo.Desktop
+{
+    /// <summary>
+    /// Has no members.
+    /// </summary>
+    public class NotNullCollection
+    {
+    }
+}

@@ -1,0 +1,7 @@
+using Renrozo.Core.Media.Spotify;
+
+namespace Renrozo.Downloader;
+
+public partial class Downloader
+{
+}

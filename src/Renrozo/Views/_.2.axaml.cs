@@ -1,0 +1,83 @@
+using System;
+using System.Runtime.InteropServices;
+using Avalonia.Controls;
+using Avalonia.Interactivity;
+using ReactiveUI.Avalonia;
+using Renrozo.Helpers;
+using Renrozo.Models;
+using Renrozo.ViewModels;
+using Renrozo.Controllers;
+using Renrozo.Windows;
+using Renrozo.Controls;
+using Avalonia.Threading;
+
+namespace Renrozo.Views {
+    public partial class Info: ReactiveUserControl<InfoViewModel> {
+        InfoController? _infoController;
+        InfoViewModel? _dataContext => DataContext as InfoViewModel;
+
+        public Info() {
+            InitializeComponent();
+        }
+
+        protected override void OnInitialized() {
+            base.OnInitialized();
+            // Extra top margin on macOS only; the other platforms keep the margin from the markup.
+            if (RuntimeInformation.IsOSPlatform(OSPlatform.OSX)) MainGrid.Margin += new Avalonia.Thickness(0, 8, 0, 0);
+            _infoController = new InfoController();
+            // Assumes DataContext is already an InfoViewModel at initialization; otherwise the
+            // null-forgiving access throws.
+            _dataContext!.NavigatedFrom += Viewmodel_NavigatedFrom;
+        }
+
+        private void Viewmodel_NavigatedFrom(Object? sender, EventArgs e) {
+            // Detach from the view model so it does not keep this view alive after navigation.
+            _dataContext!.NavigatedFrom -= Viewmodel_NavigatedFrom;
+            _infoController = null;
+        }
+
+        private async void LogButton_Click(Object? sender, RoutedEventArgs e) {
+            Boolean abort = false;
+            String logComment = String.Empty;
+            ConfirmationWithEntryRow confirmationWithEntryRow = new();
+            void ConfirmationWithEntryRow_Closed(Object? sender, EventArgs e) {
+                abort = true;
+            }
+            confirmationWithEntryRow.Closed += ConfirmationWithEntryRow_Closed;
+            void ConfirmationWithEntryRow_Confirmed(Object? sender, String e) {
+                logComment = e;
+            }
+            confirmationWithEntryRow.Confirmed += ConfirmationWithEntryRow_Confirmed;
+            WindowsManager.Open(confirmationWithEntryRow, showOnTop: false);
+            await confirmationWithEntryRow.Wait();
+            // Unsubscribe after the dialog finishes so the local handlers stop capturing this
+            // call's abort and logComment.
+            confirmationWithEntryRow.Closed -= ConfirmationWithEntryRow_Closed;
+            confirmationWithEntryRow.Confirmed -= ConfirmationWithEntryRow_Confirmed;
+            // Closed without Confirmed means the user dismissed the dialog; nothing is logged or
+            // sent.
+            if (abort) return;
+            if (!await LogManager.ConfirmLogSending(true)) return;
+            // forceLog makes sure the user's comment is written into the log before SendLog
+            // uploads it.
+            LogManager.Log(new Exception(Resources.Resources.UserLog + logComment), forceLog: true);
+            // Null once NavigatedFrom has fired; a click after navigation away would throw here.
+            Boolean result = await _infoController!.SendLog(false);
+            // The toast is marshalled to the UI thread because the await above may resume
+            // elsewhere; on failure nothing is shown.
+            if (result) await Dispatcher.UIThread.InvokeAsync(static () => ToastManager.Show(new Toast(Resources.Resources.Warning, Resources.Resources.LogUploaded, notificationType: Avalonia.Controls.Notifications.NotificationType.Information)));
+        }
+
+        private void TACButton_Click(Object? sender, RoutedEventArgs e) => HelperFunctions.OpenLink(EulaType.TermsOfUse.GetUriString());
+
+        private void EULAButton_Click(Object? sender, RoutedEventArgs e) => HelperFunctions.OpenLink(EulaType.EULA.GetUriString());
+
+        private void RenrozoWebButton_Click(Object? sender, RoutedEventArgs e) => HelperFunctions.OpenLink(Constants.AuthenticatedContactUsLink);
+
+        private void FacebookButton_Click(Object? sender, RoutedEventArgs e) => HelperFunctions.OpenLink(Constants.FacebookLink);
+
+        private void InstagramButton_Click(Object? sender, RoutedEventArgs e) => HelperFunctions.OpenLink(Constants.InstagramLink);
+
+        private void YouTubeButton_Click(Object? sender, RoutedEventArgs e) => HelperFunctions.OpenLink(Constants.YouTubeLink);
+    }
+}

@@ -1,0 +1,37 @@
+using System;
+using System.Runtime.InteropServices;
+using Avalonia.Threading;
+using Renrozo.ViewModels;
+using ReactiveUI.Avalonia;
+
+namespace Renrozo.Views;
+
+public partial class MyBorderosView : ReactiveUserControl<MyBorderosViewModel>
+{
+    private MyBorderosViewModel _dataContext => DataContext as MyBorderosViewModel;
+
+    public MyBorderosView()
+    {
+        InitializeComponent();
+    }
+
+    protected override void OnInitialized()
+    {
+        base.OnInitialized();
+        // Deferred to the UI thread so the macOS margin is applied once the template's named parts
+        // exist; the offset is added to the existing margin, so running it twice would double it.
+        Dispatcher.UIThread.InvokeAsync(EnsureOnOSXPlatform);
+        _dataContext.NavigatedFrom += OnNavigatedFrom;
+    }
+
+    private void OnNavigatedFrom(object? sender, EventArgs e)
+    {
+        _dataContext.NavigatedFrom -= OnNavigatedFrom;
+    }
+
+    private void EnsureOnOSXPlatform()
+    {
+        // Example: margin 30,0,0,0 becomes 30,8,0,0 on macOS.
+        if (RuntimeInformation.IsOSPlatform(OSPlatform.OSX)) MainPanel.Margin += new Avalonia.Thickness(0, 8, 0, 0);
+    }
+}

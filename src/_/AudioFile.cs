@@ -1,0 +1,22 @@
+using System.Collections.Generic;
+
+namespace 뙍;
+
+/// <summary>
+/// An audio file to recognise, split into samples.
+/// </summary>
+public class AudioFile
+{
+  public string FilePath { get; set; }
+
+  /// <summary>
+  /// Derived from FilePath each time it is read.
+  /// </summary>
+  public string FileName => 뗼.뙉(this.FilePath);
+
+  public int Duration { get; set; }
+
+  public List<AudioSample> AudioSamples { get; set; }
+
+  public bool IsFromMix { get; set; }
+}

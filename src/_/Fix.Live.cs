@@ -1,0 +1,110 @@
+using a;
+using 똜;
+using 뙍;
+using 뙭;
+using System;
+using System.Threading.Tasks;
+using FixSettings = 뙍.뙑;
+
+namespace 뙉
+{
+    public class LiveFix : 똜.뙨
+    {
+        event EventHandler changed;
+
+        public event EventHandler Changed
+        {
+            add { changed += value; }
+            remove { changed -= value; }
+        }
+
+
+        public LiveFix() : base()
+        {
+            Subscribe();
+        }
+
+        private void Subscribe()
+        {
+            if (fiw != null)
+                fiw.뙙(new EventHandler(OnServiceChanged));
+        }
+
+        /// <summary>
+        /// Must be called to detach the handler that the constructor attached, otherwise the
+        /// service keeps a reference to this instance.
+        /// </summary>
+        public void Unsubscribe()
+        {
+            if (fiw != null)
+                fiw.똶(new EventHandler(OnServiceChanged));
+        }
+
+        /// <summary>
+        /// The password is stored only after the first reply has passed the failure check, and
+        /// registration runs only after both replies pass.
+        /// </summary>
+        public async Task<bool> LoginAsync(string email, string password)
+        {
+            string check = await fiw.똜(email, password);
+
+            if (string.Equals(check, a.xt.똲똗(), StringComparison.InvariantCultureIgnoreCase))
+                return false;
+
+            fix.뙝(password);
+
+            // A reply that does not pass this check stops the login even though the password is
+            // already stored.
+            if (!global::똜.뙨.똜(check))
+                return false;
+
+            check = await fiw.똜(((FixSettings)fix).뙇());
+
+            if (string.Equals(check, a.xt.똲똗(), StringComparison.InvariantCultureIgnoreCase))
+                return false;
+
+            if (!global::똜.뙨.뙠(check))
+                return false;
+
+            RegisterCore();
+
+            return true;
+        }
+
+        private void RegisterCore()
+        {
+            global::똜.뙉 core = new()
+            {
+                AppVersion = fix.똸(),
+            };
+
+            // Registration runs in the background without being awaited, so its result and any
+            // failure never reach LoginAsync.
+            Task.Run(async () =>
+            {
+                return await fiw.뙍(core, ((FixSettings)fix).뙇());
+            });
+        }
+
+        private void OnServiceChanged(object? _, EventArgs e)
+        {
+            changed?.Invoke(null, EventArgs.Empty);
+        }
+
+
+        public bool CheckPrimary()
+        {
+            return global::똜.똴.뙍(a.xt.뙉똔());
+        }
+
+        public bool CheckSecondary()
+        {
+            return global::똜.똴.뙍(a.xt.뙉똷());
+        }
+
+        public async Task RefreshAsync()
+        {
+            await global::똜.뙨.뙍(true);
+        }
+    }
+}

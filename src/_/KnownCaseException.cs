@@ -1,0 +1,17 @@
+using System.Collections.Generic;
+
+namespace 뙍
+{
+    /// <summary>
+    /// Wraps a list of recorded error messages. The list starts null until it is assigned.
+    /// </summary>
+    public class KnownCaseException
+    {
+        private List<ExceptionMessage> exceptionMessages;
+        public List<ExceptionMessage> ExceptionMessages
+        {
+            get { return this.exceptionMessages; }
+            set { this.exceptionMessages = value; }
+        }
+    }
+}

@@ -1,0 +1,264 @@
+using 뙉;
+using 뙊;
+using 뙍;
+using 뙌;
+using 똛;
+using 뙇;
+using 뙈;
+using 뙙;
+using 뙚;
+using 뙛;
+using 똜.똝.뗼.뙛;
+using 뙝;
+using 뙞;
+using ReactiveUI;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reactive.Disposables;
+using Avalonia;
+using Avalonia.Controls;
+using Avalonia.Controls.ApplicationLifetimes;
+using Avalonia.Interactivity;
+using Avalonia.Platform.Storage;
+using Avalonia.Threading;
+using Avalonia.Input;
+using ReactiveUI.Avalonia;
+using Renrozo.Resources;
+using Window = Avalonia.Controls.Window;
+using Task = System.Threading.Tasks.Task;
+using Avalonia.Controls.Primitives;
+using Avalonia.Media;
+using Avalonia.Media.Immutable;
+using 똞;
+using Avalonia.VisualTree;
+using Avalonia.Styling;
+
+namespace 똜;
+
+/// <summary>
+/// Interactive UI componente corresponding to the Main Page
+/// </summary>
+public partial class 뗼 : ReactiveUserControl<뙉.똀>
+{
+
+    #region Declarations
+
+    IDisposable _sizeChangedDisposable;
+
+    똦 _importFromBorderoContentDialog;
+
+    global::뙉.뙏 _finalReviewController;
+
+    bool _wasListeningBeforeAppModeChanged = false;
+
+    #endregion Declarations
+
+    #region Properties
+
+    global::뙉.똀 _dataContext => DataContext as global::뙉.똀;
+
+    public bool IsDetailedViewInFinalReviewEnabled { get => _finalReviewController.뙍(); }
+
+    #endregion Properties
+
+    #region Constructors
+
+    public 뗼()
+    {
+        InitializeComponent(true);
+    }
+
+    #endregion Constructors
+
+    #region Methods
+
+    private void ShowUploadConfirmation()
+    {
+        똈 confirmMessageBox = new(Resources.ConfirmSongListBeforeUploadToSiae, Resources.Continue, Resources.Cancel);
+        confirmMessageBox.뙍(뙉);
+        global::똜.똟.뙍(confirmMessageBox, false, null, false);
+    }
+
+    private void OnScrollViewerDisabled(object? sender, RoutedEventArgs e)
+    {
+        _isScrollViewerEnabled = false;
+        Dispatcher.UIThread.InvokeAsync(똸);
+    }
+
+    /// <summary>
+    /// async void is required to match the override signature, so any exception thrown after the
+    /// first await is not observed by the caller and surfaces on the UI thread's
+    /// unhandled-exception path.
+    /// </summary>
+    protected override async void OnInitialized()
+    {
+        base.OnInitialized();
+
+        // Only the first view to initialize, before any main window exists, runs the legacy-file
+        // check and opens the window, so the check happens once per application start.
+        if (MainWindow.Instance == null)
+        {
+            await Initializing.CheckingForElaborateLegacyFilesOfSiaeSocietiesAsync();
+            await Avalonia.Threading.Dispatcher.UIThread.InvokeAsync(new MainWindow().Show);
+        }
+    }
+
+    /// <summary>
+    /// The handler unsubscribes itself first, so a repeated navigation raises no second cleanup
+    /// pass against a controller that may already be null.
+    /// </summary>
+    private void OnNavigatingFrom(object sender, global::똜.똖 e)
+    {
+        _dataContext.NavigatingFrom -= OnNavigatingFrom;
+
+        if (_finalReviewController != null)
+        {
+            _finalReviewController.똜(new EventHandler<global::뙍.똇>(뙍));
+            _finalReviewController.똜(new EventHandler<global::뙇.뙍>(뙍));
+            _finalReviewController.똜(new EventHandler<bool>(뙍));
+        }
+
+        // The caller receives this task through the event args and can await it before leaving the
+        // page.
+        e.TaskToExecute = 뙇();
+    }
+
+    private void OnNavigatedFrom(object sender, EventArgs e)
+    {
+        _dataContext.NavigatedFrom -= OnNavigatedFrom;
+
+        global::똜.뙨.뙇(new EventHandler(뙝));
+
+        // A failed cast leaves null here and the unsubscribe would throw; the empty catch lets the
+        // remaining teardown still run.
+        try { (ListaCanzoni.ItemsSource as global::뙍.뙜<global::뙠.똋>).CollectionChanged -= 뙍; } catch { }
+
+        _finalReviewController.fbv -= 뙇;
+
+        global::똜.뙨.똜(new EventHandler<global::뙍.뗴>(뙍));
+        global::똜.뙨.똜(new EventHandler<global::뙍.뙱>(뙍));
+
+        _sizeChangedDisposable.Dispose();
+        _finalReviewController.뙝();
+        _finalReviewController.뙠();
+        // Cleared last, after the calls that still need the controller; a later OnNavigatingFrom
+        // sees null and skips its unsubscriptions.
+        _finalReviewController = null;
+    }
+
+    void OnFilesDropped(object? sender, DragEventArgs e)
+    {
+        e.Handled = true;
+        // Paths are read on the UI thread during the drop event, before the event data is no
+        // longer available.
+        var dragged = e.DataTransfer.TryGetFiles()?.Select(f => f.Path.ToString());
+
+        _ = Task.Run(async () =>
+        {
+            // Comparison ignores case, so ".CSV" and ".csv" are both accepted.
+            var validExtensions = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
+            {
+                ".m3u8", ".plf", ".csv", ".xml", ".xls", ".xlsx"
+            };
+
+            // All filtering and importing runs back on the UI thread, because it touches controls
+            // and the main window.
+            await Dispatcher.UIThread.InvokeAsync(async () =>
+            {
+                // With no files in the drop, dragged is null and this throws inside the dispatched
+                // call.
+                var playlistFiles = dragged.Where(file => validExtensions.Contains(Path.GetExtension(file))).ToList();
+                var hasPendingWork = playlistFiles.Any();
+
+                if (!hasPendingWork)
+                {
+                    // Dropping the Music folder, or any drop the check on the next line accepts,
+                    // opens the bordero import instead of reading files.
+                    if (dragged.Contains(Environment.GetFolderPath(Environment.SpecialFolder.MyMusic))
+                        || 똣.뙍(dragged))
+                    {
+                        ImportaDaBorderoButton_Click(this, default);
+                        return;
+                    }
+                    else if (dragged.Any(File.Exists))
+                    {
+                        // Only the first dragged path is handed on, even when several files exist.
+                        await MainWindow.Instance.뙀.뙍(FileSiaeHelpers.똜(dragged.First()));
+                        return;
+                    }
+                }
+
+                // In the detailed final-review view the user is asked first; a cancel stops the
+                // import entirely.
+                if (hasPendingWork && IsDetailedViewInFinalReviewEnabled)
+                {
+                    var importFilesCanceled = await 똜(dragged);
+
+                    if (importFilesCanceled) return;
+                }
+
+                // Receives every dragged path, not just the filtered playlist files.
+                await 뙍(dragged);
+            });
+        });
+    }
+
+    void EnableFilesDrop()
+    {
+        Avalonia.Input.DragDrop.SetAllowDrop(this, true);
+        AddHandler(Avalonia.Input.DragDrop.DropEvent, OnFilesDropped);
+        // Also handles DragOver, so the control can report whether it accepts the drop while the
+        // pointer moves over it.
+        AddHandler(Avalonia.Input.DragDrop.DragOverEvent, 뙍);
+    }
+
+    /// <summary>
+    /// Must mirror EnableFilesDrop, removing the same handlers, or a repeated enable adds duplicate
+    /// handlers.
+    /// </summary>
+    void DisableFilesDrop()
+    {
+        Avalonia.Input.DragDrop.SetAllowDrop(this, false);
+        RemoveHandler(Avalonia.Input.DragDrop.DropEvent, OnFilesDropped);
+        RemoveHandler(Avalonia.Input.DragDrop.DragOverEvent, 뙍);
+    }
+
+    private bool _isScrollViewerEnabled = true;
+
+    private void OnSongsDialogCreated(object? sender, 뙕 dialog)
+    {
+        dialog.ExportSongsRequested += 똜;
+        dialog.GoBackRequested += 똲;
+    }
+
+    private void AddLogoAnimationClass()
+    {
+        AnimazioneLogoEllipse.Classes.Add(a.xt.뙇똜());
+    }
+
+    private void RemoveLogoAnimationClass()
+    {
+        AnimazioneLogoEllipse.Classes.Remove(a.xt.뙇똜());
+    }
+
+    private void RemoveLogoHighlightClass()
+    {
+        AnimazioneLogoEllipse.Classes.Remove(a.xt.뙇뙍());
+    }
+
+    private void UpdateStepIndicators()
+    {
+        Freccia1Polygon.Classes.Clear();
+        Freccia1Polygon.Classes.Add(a.xt.뙇뙥());
+        AcquisizioneBraniText.Classes.Clear();
+        AcquisizioneBraniText.Classes.Add(a.xt.뙇똢());
+        Freccia2Polygon.Classes.Clear();
+        Freccia2Polygon.Classes.Add(a.xt.뙇똨());
+        RevisioneFinaleText.Classes.Clear();
+        RevisioneFinaleText.Classes.Add(a.xt.뙇똘());
+    }
+
+    #endregion Methods
+}

@@ -1,0 +1,12 @@
+namespace 뙠;
+
+/// <summary>
+/// Adds nothing to Plan; its constructor only forwards the product.
+/// </summary>
+public class PlanOffer : global::뙍.Plan
+{
+  public PlanOffer(global::똜.뙇 product)
+    : base(product)
+  {
+  }
+}

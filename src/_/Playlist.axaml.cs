@@ -1,0 +1,343 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics.CodeAnalysis;
+using System.IO;
+using System.Threading.Tasks;
+using 똜.뛭;
+using 똜.뜽.뛙;
+using 똜.뜽.뜲;
+using 똜.뜽.뤲;
+using 똜.뜽.뤳;
+using 뙂;
+using 뙔;
+using 뙍;
+using 뙉;
+using Avalonia.Controls;
+using Avalonia.Input;
+using Avalonia.Interactivity;
+using Avalonia.Platform.Storage;
+using Avalonia.Threading;
+using ReactiveUI;
+using ReactiveUI.Avalonia;
+using System.Reactive.Disposables;
+
+namespace 똜
+{
+    /// <summary>
+    /// A ReactiveUI UserControl for managing and displaying a playlist UI, including playlist selection, export functionality, and navigation events.
+    /// Handles subscription and disposal of events and updates UI headers based on selection.
+    /// </summary>
+    public partial class Playlist : ReactiveUserControl<PlaylistViewModel>
+    {
+        /// <summary>
+        /// Starts the flow for creating the upload playlist for the SIAE bordero.
+        /// </summary>
+        private async Task StartUploadPlaylistFlowForSiaeBordero(string borderoType, string pmPlaylistId = null)
+        {
+            // The name is read once here, before the UI-thread hop; the flow then receives both
+            // this earlier value and a fresh read taken inside the dispatched call.
+            bool delivered = false;
+            string borderoName = _uploadPlaylistController.똻();
+
+            // Update bordero info in the UI element of the upload playlist controller before showing the dialog
+            await Dispatcher.UIThread.InvokeAsync(async () =>
+            {
+                // The bordero info is pushed to the controller's UI element before the update flow
+                // starts, so the dialog opens with the current name and dashboard id.
+                _uploadPlaylistController.뙍(new ___(_uploadPlaylistController.똻(), _dataContext.Id));
+
+                // Start playlist update flow
+                await _uploadPlaylistController.뜉(_uploadPlaylistController.똻(), borderoName, borderoType, pmPlaylistId);
+            });
+        }
+
+        /// <summary>
+        /// Handles the delivery result of a playlist on the UI thread.
+        /// </summary>
+        private async void OnPlaylistDelivered(bool delivered, string pmId)
+        {
+            // The delivery state is always updated on the UI thread, whichever thread raised the
+            // callback.
+            await Dispatcher.UIThread.InvokeAsync(() => UpdatePlaylistDeliveryState(delivered, pmId));
+        }
+
+        /// <summary>
+        /// Handles the PointerPressed event for the save button.
+        /// </summary>
+        private async void 
+        OnClickSaveBtn(object? sender, PointerPressedEventArgs e)
+        {
+            await Dispatcher.UIThread.InvokeAsync(SaveCurrentPlaylist);
+            // The press is marked handled only after the save has finished, which stops it from
+            // routing to parent controls.
+            e.Handled = true;
+        }
+
+        /// <summary>
+        /// Handles the PointerPressed event for the "Save as" button, initiating the export of the playlist.
+        /// </summary>
+        private async void 
+        OnClickSaveAsBtn(object? sender, PointerPressedEventArgs e)
+        {
+            string destinationPath = null;
+            var borderoItem = _uploadPlaylistController.똊();
+
+            // Show directory-only picker when exporting data
+            await Dispatcher.UIThread.InvokeAsync(async () =>
+            {
+                // The folder picker is reached through the storage provider of the window that
+                // hosts this control.
+                Window microSoftWindow = TopLevel.GetTopLevel(this) as Window;
+
+                IReadOnlyList<IStorageFolder> folders = null;
+                // Any picker failure is swallowed, so folders stays null and the export is skipped
+                // as if the user had cancelled.
+                try
+                {
+                    folders = await microSoftWindow.StorageProvider
+                        .OpenFolderPickerAsync(new()
+                        {
+                            AllowMultiple = false,
+                        });
+                }
+                catch { }
+
+                // Export PLS data
+                if (folders is { Count: > 0 })
+                {
+                    // Only the first folder is used, since AllowMultiple is false. The export file
+                    // name from PlaylistUploadManager is appended to that folder's local path.
+                    destinationPath = Path.Combine(folders[0].Path.LocalPath, PlaylistUploadManager.똴똳());
+                }
+            });
+
+            // On cancel or picker failure the handler returns without exporting, showing progress
+            // or opening the success dialog.
+            if (string.IsNullOrEmpty(destinationPath))
+            {
+                return;
+            }
+
+            // Start export PLS data flow
+            _uploadPlaylistController?.뙍(new 또(Renrozo.Resources.Resources.DataExportInProgress, false));
+            // The progress message stays up for half a second before the export call is made.
+            await Task.Delay(500);
+            _uploadPlaylistController?.뙍(borderoItem, destinationPath);
+            _uploadPlaylistController?.뙗();
+            if (_uploadPlaylistController != null)
+            {
+                await _uploadPlaylistController.뙇();
+            }
+            _uploadPlaylistController?.뙗();
+
+            // Show success dialog
+            똈 successDialog = new(Renrozo.Resources.Resources.PlaylistExportSuccess, Renrozo.Resources.Resources.GoBackToHome);
+            // The success dialog is shown and then awaited, so navigation to the dashboard happens
+            // only after it is dismissed.
+            똟.뙍(successDialog, false, null, false);
+            await successDialog.뙍();
+
+            await Dispatcher.UIThread.InvokeAsync(() =>
+            {
+                // This returns to the dashboard with the current view model's Id.
+                視圖.뜴(this, new(뙂.뗴.뚬, DashboardId: _dataContext.Id));
+            });
+        }
+
+        #region Event Handlers
+
+        /// <summary>
+        /// Subscribes to playlist events, loads playlist content, and sets up event handlers for navigation.
+        /// </summary>
+        protected override async void OnLoaded([NotNull] RoutedEventArgs e)
+        {
+            _pointerControllerPMSelector.뙙();
+            // A new controller is created on every load. It must exist before the content
+            // subscription on the next lines.
+            _uploadPlaylistController = new();
+            뙨.뙍(OnAppModeChanged);
+
+            // Subscribe to upload playlist events
+            _uploadPlaylistController.뙠(OnUploadPlaylistLoadContent);
+
+            // All bordero items are loaded on the UI thread before the back handler is attached.
+            await Dispatcher.UIThread.InvokeAsync(LoadAllBorderoIdItems);
+            // Back navigation is hooked only after loading completes, so a navigation event raised
+            // earlier is not handled here.
+            _dataContext.NavigatedFrom += OnClickBack;
+        }
+
+        /// <summary>
+        /// Event handler for the application mode changed event.
+        /// </summary>
+        private async void OnAppModeChanged(object sender, global::뙍.뗴 appMode)
+        {
+            // The app mode is converted before it is passed to the async handler.
+            await HandleAppModeChanged(appMode.뙍());
+        }
+
+        /// <summary>
+        /// Asynchronously handles the upload playlist event and updates the playlist header text accordingly.
+        /// </summary>
+        private async void OnUploadPlaylistLoadContent(object? sender, EventArgs e)
+        {
+            // Hide confirmation dialog
+            await Dispatcher.UIThread.InvokeAsync(() => _confirmDialog?.뙗());
+
+            // The progress message covers the await for the current bordero name and is hidden
+            // afterwards.
+            _uploadPlaylistController?.뙍(new 또(Renrozo.Resources.Resources.SiaePlaylistUploadInProgress, false));
+
+            string currentborderoName = null;
+            if (_uploadPlaylistController != null)
+            {
+                // The name stays null when the controller has been cleared, and then neither
+                // header branch runs.
+                currentborderoName = await _uploadPlaylistController.뗻();
+            }
+
+            // Hide progress
+            _uploadPlaylistController?.뙗();
+
+            // Check and update header text visibility for the selected bordero
+            if (!string.IsNullOrEmpty(currentborderoName) && string.Equals(currentborderoName, Constants.SiaePlaylistName, StringComparison.InvariantCultureIgnoreCase))
+            {
+                // Update SIAE header text and visibility
+                await BringSiaeNameAndVisibility();
+            }
+            else if (!string.IsNullOrEmpty(currentborderoName))
+            {
+                // Update PM header text and visibility
+                await BringPMNameAndVisibility(_uploadPlaylistController?.똻(), true);
+            }
+        }
+
+        /// <summary>
+        /// Builds a numbered name from the current playlist name and updates the header with it.
+        /// </summary>
+        private async void CreateNumberedPlaylist()
+        {
+            // The counter is incremented even when the controller is null, so that number is
+            // consumed without building a name.
+            _nameCounter = _nameCounter + 1;
+            if (_uploadPlaylistController == null)
+            {
+                return;
+            }
+
+            // The name is built as the current name + prefix + counter + suffix. For example,
+            // "Mix", counter 3 and the constants produce "Mix" + prefix + "3" + suffix.
+            string name = _uploadPlaylistController.똻() + Constants.PlaylistNameCounterPrefix + _nameCounter.ToString() + Constants.PlaylistNameCounterSuffix;
+            await BringPMNameAndVisibility(name, true);
+        }
+
+        /// <summary>
+        /// Updates the header with the current playlist name.
+        /// </summary>
+        private async void RefreshCurrentPlaylistName()
+        {
+            if (_uploadPlaylistController == null)
+            {
+                return;
+            }
+
+            // Unlike the numbered name path, this passes false as the second argument.
+            await BringPMNameAndVisibility(_uploadPlaylistController.똻(), false);
+        }
+
+        /// <summary>
+        /// Asynchronously performs all necessary cleanup operations when a navigation event occurs (such as leaving the playlist page).
+        /// Unsubscribes from events, releases resources and resets playlist-related properties.
+        /// </summary>
+        /// <param name="sender">The source of the navigation event.</param>
+        /// <param name="e">Event arguments containing details about the navigation action.</param>
+        private async void OnNavigatedFrom(object? sender, EventArgs e)
+        {
+            // Unsubscribe from app mode layout events
+            뙨.똜(OnAppModeChanged);
+
+            // Unsubscribe from upload playlist events
+            _uploadPlaylistController.뙇(OnUploadPlaylistLoadContent);
+            // This detaches the send-upload handler using the controller before the controller is
+            // released below.
+            _uploadPlaylistController.똜(OnSendUploadPlaylist);
+
+            await Dispatcher.UIThread.InvokeAsync(() =>
+            {
+                // Apply background color
+                ApplyBackgroundColor();
+
+                // Dispose resources
+                _pointerControllerPMSelector.뙗();
+            });
+
+            // ------ Unsubscribe from playlist events
+            _sizeChangedDisposable.Dispose();
+            // The controller is released and nulled after all of its handlers are detached. The
+            // null-conditional uses elsewhere rely on this null.
+            _uploadPlaylistController.뙠();
+            _uploadPlaylistController = null;
+            // Detaching the back handler stops a later NavigatedFrom from navigating to the
+            // dashboard again.
+            _dataContext.NavigatedFrom -= OnClickBack;
+        }
+
+        /// <summary>
+        /// Asynchronously handles a request to refresh playlist content, processing playlist data and uploading changes as necessary.
+        /// </summary>
+        /// <param name="sender">The source of the refresh request.</param>
+        /// <param name="e">Event arguments associated with the refresh request.</param>
+        private async void OnSendUploadPlaylist(object? sender, EventArgs e)
+        {
+            await Dispatcher.UIThread.InvokeAsync(async () =>
+            {
+                // This runs first on the UI thread, before the upload starts.
+                _pointerControllerDynamicFeatures.뙗();
+
+                // Start upload current playlist flow
+                if (_uploadPlaylistController != null)
+                {
+                    // The upload runs only while the controller exists. The header refresh below
+                    // runs either way.
+                    await SendCurrentPlaylist(_uploadPlaylistController.똻());
+                }
+
+                // Start bring PM name and visibility
+                await BringPMNameAndVisibility();
+            });
+        }
+
+        /// <summary>
+        /// Updates the visibility of the playlist header and region based on the selected item and its type.
+        /// </summary>
+        private async void OnSelectionChanged(object? sender, SelectionChangedEventArgs e)
+        {
+            // Both values are null when nothing is selected or the item is not a BorderoIdItem,
+            // and they are passed on as null.
+            string name = (ListaPM.SelectedItem as BorderoIdItem)?.뙇();
+            string borderoType = (ListaPM.SelectedItem as BorderoIdItem)?.똊();
+
+            // Update PM name and visibility
+            await BringPMNameAndVisibility(name, borderoType);
+        }
+
+        /// <summary>
+        /// Handles the back navigation, stopping the player and navigating back to the dashboard.
+        /// </summary>
+        private async void OnClickBack(object? sender, EventArgs e)
+        {
+            // Update view state
+            await Dispatcher.UIThread.InvokeAsync(() =>
+            {
+                // The player may be absent. Stopping it and navigating both happen in the same
+                // UI-thread call.
+                _controllerPlayer?.똲();
+
+                // Navigate to dashboard view
+                視圖.뜴(this, new(뙂.뗴.뚬, DashboardId: _dataContext.Id));
+            });
+        }
+
+        #endregion
+    }
+}

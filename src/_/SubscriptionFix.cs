@@ -1,0 +1,232 @@
+using a;
+using 똜;
+using 뙍;
+using 뙠;
+using 뙭;
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO.Compression;
+using System.Threading.Tasks;
+using FixSettings = 뙍.뙑;
+using SubscriptionStatus = 뙍.똚;
+
+namespace 뙉
+{
+    /// <summary>
+    /// Shared subscription model: handles the rights-society login, expiry and recognition-time
+    /// notices, and the reset, load and save of recognition sessions.
+    /// </summary>
+    public class SubscriptionFix : 똜.뙨
+    {
+        event EventHandler<string> subscriptionNotice;
+        event EventHandler<string> loginError;
+
+        public event EventHandler<string> SubscriptionNotice
+        {
+            add { subscriptionNotice += value; }
+            remove { subscriptionNotice -= value; }
+        }
+
+        public event EventHandler<string> LoginError
+        {
+            add { loginError += value; }
+            remove { loginError -= value; }
+        }
+
+
+        public string AccountInfo => ((FixSettings)fix).뙉();
+
+        public bool IsAccountActive => ((FixSettings)fix).뙝();
+
+        public SubscriptionFix()
+        {
+            Task.Run(async () => await 뙣());
+            Task.Run(StartBackground);
+        }
+
+        /// <summary>
+        /// Async void: exceptions are not observed by callers.
+        /// </summary>
+        public async void UpdateSubscription()
+        {
+            ((FixSettings)fix).뙍(true);
+            await fiw.뙍(((FixSettings)fix).뙇());
+        }
+
+        /// <summary>
+        /// Login Siae
+        /// </summary>
+        /// <returns></returns>
+        public async Task<bool> LoginSiaeAsync()
+        {
+            // Returns false without raising an error when this check holds.
+            if (fiy.뙇())
+            {
+                return await Task.FromResult(false);
+            }
+
+            if (string.IsNullOrEmpty(fix.뙙()))
+            {
+                string msg = Renrozo.Resources.Resources.NotLoggedInSiae;
+                loginError?.Invoke(a.xt.똲뙀(), msg);
+                return await Task.FromResult(false);
+            }
+
+            string check = await fiy.뙍(fix.똁(), fix.뙙());
+
+            // Any reply other than the two known failure strings counts as a successful login and
+            // is stored.
+            if (!string.Equals(check, a.xt.똲똗(), StringComparison.InvariantCultureIgnoreCase)
+                && !string.Equals(check, a.xt.똲똟(), StringComparison.InvariantCultureIgnoreCase))
+            {
+                fix.뙍(check);
+
+                return await Task.FromResult(true);
+            }
+
+            // Only the second failure reply clears the stored value, so the next attempt starts
+            // without it.
+            if (string.Equals(check, a.xt.똲똟(), StringComparison.InvariantCultureIgnoreCase))
+                fix.뙇(string.Empty);
+
+            string msg2 = Renrozo.Resources.Resources.SiaeLoginProblem;
+            loginError?.Invoke(a.xt.똲뙀(), msg2);
+
+            return await Task.FromResult(false);
+        }
+
+        private void StartBackground()
+        {
+            뙮.똻();
+        }
+
+        public bool RunCheck()
+        {
+            return ((FixSettings)fix).뙋();
+        }
+
+        /// <summary>
+        /// Check Subscription status
+        /// </summary>
+        public void CheckSubscription()
+        {
+            SubscriptionStatus status = 똻();
+            DateTime? subAt = ((FixSettings)fix).뗻();
+            // With no date, or with the default status, only the "no active subscription" notice
+            // is raised and every other check is skipped.
+            if (!subAt.HasValue || status == default(SubscriptionStatus))
+            {
+                subscriptionNotice?.Invoke(null, Renrozo.Resources.Resources.NoActiveSubscription);
+                return;
+            }
+
+            if (!fix.뙣())
+            {
+                if (status == SubscriptionStatus.ProvaGratuita)
+                {
+                    subAt = ((FixSettings)fix).뗻();
+
+                    // Days left counts from today's date at midnight, so an expiry later today
+                    // still gives 0 and falls into the "ended" branch.
+                    int dayLeft = (subAt.Value - DateTime.Now.Date).Days;
+
+                    // Exactly 1 day left means "ends tomorrow"; 0 or a negative count means the
+                    // trial has ended.
+                    if (dayLeft < 2 && dayLeft > 0)
+                        subscriptionNotice?.Invoke(null, Renrozo.Resources.Resources.FreeTrialEndsTomorrow);
+                    else if (dayLeft < 1)
+                        subscriptionNotice?.Invoke(null, Renrozo.Resources.Resources.FreeTrialEnded);
+                }
+                else if (status == SubscriptionStatus.Plus || status == SubscriptionStatus.Advanced)
+                {
+                    subAt = ((FixSettings)fix).뗻();
+
+                    int dayLeft = (subAt.Value - DateTime.Now.Date).Days;
+
+                    // From 3 to 6 days left the notice shows the count. Exactly 2 days left
+                    // matches no branch, so no notice is raised.
+                    if (dayLeft < 7 && dayLeft > 2)
+                        subscriptionNotice?.Invoke(null, string.Format(Renrozo.Resources.Resources.SubscriptionExpiresInDays, dayLeft));
+                    else if (dayLeft < 2 && dayLeft > 0)
+                        subscriptionNotice?.Invoke(null, Renrozo.Resources.Resources.SubscriptionEndsTomorrow);
+                    else if (dayLeft < 1)
+                        subscriptionNotice?.Invoke(null, Renrozo.Resources.Resources.SubscriptionEndedRenewNow);
+                }
+            }
+
+            // The low-time warning fires at 15 minutes or less of remaining recognition time, and
+            // only for trial and Plus plans.
+            if ((status == SubscriptionStatus.ProvaGratuita || status == SubscriptionStatus.Plus) && ((FixSettings)fix).똁() <= TimeSpan.FromMinutes(15))
+            {
+                subAt = ((FixSettings)fix).뗻();
+                // Skipped when the plan ends within a day, so the expiry notice above is not
+                // doubled by this one.
+                if ((subAt.Value - DateTime.Now.Date).Days > 1)
+                    subscriptionNotice?.Invoke(null, Renrozo.Resources.Resources.RecognitionTimeEnding);
+            }
+            else if (status == SubscriptionStatus.AbbonamentoNoLive)
+            {
+                // Warns once the first value drops below a twentieth of the second. For example,
+                // with 100 the notice appears below 5. Both values must be non-null.
+                if (((FixSettings)fix).똶() != null && ((FixSettings)fix).뙙() != null && ((FixSettings)fix).똶() < (((FixSettings)fix).뙙() / 20))
+                    subscriptionNotice?.Invoke(null, string.Format(Renrozo.Resources.Resources.SubscriptionExpiringInDays, ((FixSettings)fix).똶().Value));
+            }
+        }
+
+
+        public 뙂 Load(List<global::뙠.똋> datas)
+        {
+            // Load always starts from a fresh session, so the data never mixes with an earlier
+            // one.
+            ResetCore();
+
+            fja.뙍(datas);
+
+            return fja;
+        }
+
+        /// <summary>
+        /// The old session's handler must be detached before disposal, otherwise the disposed
+        /// session keeps calling back.
+        /// </summary>
+        public void ResetCore()
+        {
+            if (fja.bkf != null)
+            {
+                fja.bkf -= new global::뙍.똟.cm(global::똜.뙨.뙍);
+                fja.뙬();
+            }
+
+            if (fja != null)
+                fja.Dispose();
+
+            // The new session name is a prefix followed by the current time, formatted with a
+            // fixed culture so names match across machine locales.
+            fja = new 뙂(a.xt.뙉뙚() + DateTime.Now.ToString(a.xt.뙝뙢(), new CultureInfo(a.xt.똶())), ((FixSettings)fix).뙇());
+
+            if (!fix.뙬())
+                fja.bkf += new global::뙍.똟.cm(global::똜.뙨.뙍);
+        }
+
+        public void Save(뙂 mb)
+        {
+            // Save errors are swallowed, so a failed save reports nothing to the caller.
+            try
+            {
+                뙮.똜(mb);
+            }
+            catch { }
+        }
+
+        public void Save(뙂 mb, string pathSave)
+        {
+            try
+            {
+                뙮.뙍(mb, pathSave);
+            }
+            catch { }
+        }
+    }
+}

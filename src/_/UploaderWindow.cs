@@ -1,0 +1,24 @@
+using System;
+using System.Reactive.Linq;
+using ReactiveUI;
+using ReactiveUI.Avalonia;
+
+namespace 뙉;
+
+/// <summary>
+/// Upload screen; its only move resets the stack to 뙈.
+/// </summary>
+public class 뙩 : 똜.똬
+{
+	public 뙩(IScreen screen)
+	{
+		HostScreen = screen;
+	}
+
+	public async void 뙍()
+	{
+		// Preparing first means 뙈 is ready before it is shown.
+		await 뙍(typeof(뙈));
+		await HostScreen.Router.NavigateAndReset.Execute(new 뙈(HostScreen));
+	}
+}

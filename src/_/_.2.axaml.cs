@@ -1,0 +1,193 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using Avalonia.Input;
+using ReactiveUI.Avalonia;
+using 뙉;
+
+namespace 똜
+{
+    public partial class 뗹 : ReactiveUserControl<뙉.뙌>
+    {
+        private global::뙉.똵? _newBorderoController;
+        private bool _wasListeningBeforeAppModeChanged;
+        private bool _csvLoadingInProgress;
+        private 뙌? _dataContext => DataContext as 뙉.뙌;
+        private SemaphoreSlim _recognitionTextSemaphore = new(1);
+        public 뗹()
+        {
+            InitializeComponent();
+        }
+
+        private void OnDrop(object e, DragEventArgs f) 
+        {
+            // Marking the drop handled first stops it bubbling to parent controls, even when the
+            // payload is then ignored.
+            f.Handled = true;
+            // Only file items are kept, as local paths; a drop with no files leaves this null and
+            // nothing further happens.
+            IEnumerable<string>? dragged = f.DataTransfer.TryGetFiles()?.Select(x => x.Path.LocalPath);
+            // The checks and the hand-off run off the UI thread, so the drop event returns at
+            // once; the task is not awaited and its failures go unobserved.
+            _ = Task.Run(async () => {
+                if (dragged is null) return;
+                // Only the first dropped path is tested with isFile, and nothing proceeds while no
+                // bordero controller is attached.
+                if (_newBorderoController == null || !_dataContext!.isFile(dragged.First())) return;
+                _ = this.뙍(dragged);
+            });
+        }
+
+        private void EnableDragDrop()
+        {
+            DragDrop.SetAllowDrop(this, true);
+            AddHandler(DragDrop.DropEvent, OnDrop);
+            AddHandler(DragDrop.DragOverEvent, new EventHandler<DragEventArgs>(this.뙍));
+        }
+
+        private void DisableDragDrop()
+        {
+            DragDrop.SetAllowDrop(this, false);
+            RemoveHandler(DragDrop.DropEvent, OnDrop);
+            // A new delegate is built here, but removal still matches the one added in
+            // EnableDragDrop because delegates to the same method and target compare equal.
+            RemoveHandler(DragDrop.DragOverEvent, new EventHandler<DragEventArgs>(this.뙍));
+        }
+
+        private void StartInserisciManualeAnimation()
+        {
+            AnimazioneInserisciManualeEllipse.Classes.Add(a.xt.뙇똜());
+        }
+
+        private void StopInserisciManualeAnimation()
+        {
+            AnimazioneInserisciManualeEllipse.Classes.Remove(a.xt.뙇똜());
+        }
+
+        private void ClearInserisciManualeHighlight()
+        {
+            AnimazioneInserisciManualeEllipse.Classes.Remove(a.xt.뙇뙍());
+        }
+
+        private void StartDownloadAnimation()
+        {
+            AnimazioneDownloadEllipse.Classes.Add(a.xt.뙇똜());
+        }
+
+        private void StopDownloadAnimation()
+        {
+            AnimazioneDownloadEllipse.Classes.Remove(a.xt.뙇똜());
+        }
+
+        private void ClearDownloadHighlight()
+        {
+            AnimazioneDownloadEllipse.Classes.Remove(a.xt.뙇뙍());
+        }
+
+        private void StartHintTextAnimation()
+        {
+            CliccaPerAnalizzareText.Classes.Add(a.xt.뙇뙛());
+            TrascinaOSelezionaText.Classes.Add(a.xt.뙇뙖());
+        }
+
+        private void StopHintTextAnimation()
+        {
+            CliccaPerAnalizzareText.Classes.Remove(a.xt.뙇뙛());
+            TrascinaOSelezionaText.Classes.Remove(a.xt.뙇뙖());
+        }
+
+        private void StopRenrozoListeningAnimation()
+        {
+            AnimazioneRenrozoEllipse.Classes.Remove(a.xt.뙇뙆());
+        }
+
+        private void StartRenrozoListeningAnimation()
+        {
+            AnimazioneRenrozoEllipse.Classes.Add(a.xt.뙇뙆());
+        }
+
+        private void ClearRenrozoSecondaryState()
+        {
+            AnimazioneRenrozoEllipse.Classes.Remove(a.xt.뙇똫());
+        }
+
+        private void StartScegliFileAnimation()
+        {
+            AnimazioneScegliFileEllipse.Classes.Add(a.xt.뙇똜());
+        }
+
+        private void ClearScegliFileHighlight()
+        {
+            AnimazioneScegliFileEllipse.Classes.Remove(a.xt.뙇뙍());
+        }
+
+        /// <summary>
+        /// Removing before adding keeps the highlight class present once.
+        /// </summary>
+        private void SetScegliFileHighlight()
+        {
+            this.ClearScegliFileHighlight();
+            AnimazioneScegliFileEllipse.Classes.Add(a.xt.뙇뙍());
+        }
+
+        private void StopScegliFileAnimation()
+        {
+            AnimazioneScegliFileEllipse.Classes.Remove(a.xt.뙇똜());
+        }
+
+        /// <summary>
+        /// Each step is independent; any exception is swallowed so a reset never fails the caller.
+        /// </summary>
+        private void ResetAnimations()
+        {
+            try
+            {
+                // The renrozo ellipse is passed to 똅.뙍 before its listening class is removed.
+                똅.뙍(AnimazioneRenrozoEllipse);
+                this.StopRenrozoListeningAnimation();
+                this.StopHintTextAnimation();
+                this.StopScegliFileAnimation();
+                this.StopInserisciManualeAnimation();
+                this.StopDownloadAnimation();
+            }
+            catch {}
+        }
+
+        /// <summary>
+        /// The data context is told 뙁.똜 before the handler is detached from the controller, and
+        /// errors are discarded.
+        /// </summary>
+        private void TeardownBorderoController()
+        {
+            try
+            {
+                _dataContext?.뙍(뙁.똜);
+                if (_newBorderoController != null)
+                {
+                    _newBorderoController.똜(new EventHandler<global::뙇.뙍>(this.뙍));
+                }
+            }
+            catch {}
+        }
+
+        private void CallBorderoControllerFlagged()
+        {
+            _newBorderoController?.뙠(true);
+        }
+
+        private void CallBorderoController()
+        {
+            _newBorderoController?.뙇();
+        }
+
+        /// <summary>
+        /// Calls the controller's event handler directly with null sender and null arguments.
+        /// </summary>
+        private void SimulateBorderoEvent()
+        {
+            this.뙍(null, (global::뙇.뙍?)null);
+        }
+    }
+}

@@ -1,0 +1,125 @@
+using Avalonia;
+using Avalonia.Controls;
+using Avalonia.Threading;
+using Renrozo.Resources;
+using ReactiveUI.Avalonia;
+using System;
+using System.Runtime.InteropServices;
+using System.Threading.Tasks;
+using 뙉;
+using 뙍;
+
+namespace 똜
+{
+    public partial class 뙣 : ReactiveUserControl<똆>
+    {
+        private async void OnNavigatedFrom(object? sender, EventArgs e)
+        {
+            // A navigation source carrying a 똩 context is handed to the controller; any other
+            // source takes the alternative call. Either way, a false result releases the
+            // controller.
+            if ((sender as 뙅)?.DataContext is 똩 sender1)
+            {
+                if (!_accountController.뙍(sender1))
+                {
+                    await Dispatcher.UIThread.InvokeAsync(DetachController);
+                }
+            }
+            else
+            {
+                if (!_accountController.똻())
+                {
+                    await Dispatcher.UIThread.InvokeAsync(DetachController);
+                }
+            }
+        }
+
+        private async Task RefreshAccountAsync()
+        {
+            await _accountController.뙑();
+        }
+
+        private async Task InitializeViewAsync()
+        {
+            if (RuntimeInformation.IsOSPlatform(OSPlatform.OSX))
+            {
+                // On macOS only, both panels get an extra 8 units of top margin. The margin is
+                // added to what is already there.
+                AbbonamentoStackPanel.Margin += new Thickness(0, 8, 0, 0);
+                MainGrid.Margin += new Thickness(0, 8, 0, 0);
+            }
+            _accountController.뙇();
+            await TryRefreshAsync();
+        }
+
+        private async Task TryRefreshAsync()
+        {
+            try
+            {
+                // Any failure during the first refresh is swallowed, so opening the view never
+                // throws.
+                await 뙝();
+            }
+            catch { }
+        }
+
+        #region event Control
+        private async void AttachController()
+        {
+            _accountController = new 똡();
+            await Dispatcher.UIThread.InvokeAsync(뙄);
+            똜();
+            _dataContext.NavigatedFrom += OnNavigatedFrom;
+            뙗();
+        }
+
+        public async void DetachController()
+        {
+            // Unsubscribes before releasing, so a late navigation event cannot reach a controller
+            // that has been set to null.
+            _dataContext.NavigatedFrom -= OnNavigatedFrom;
+            await Dispatcher.UIThread.InvokeAsync(뙋);
+            _accountController = null;
+        }
+
+        private async void ReloadAccounts()
+        {
+            ((뙨)_accountController)?.뙍((또)null);
+            // Gives the cleared selection a short pause before accounts are reloaded; the reload
+            // itself runs off the UI thread.
+            await Task.Delay(50);
+            await Task.Run(똻);
+            _accountController?.뙗();
+            await Dispatcher.UIThread.InvokeAsync(똊);
+        }
+
+        private async Task UpdateViewAsync()
+        {
+            await Dispatcher.UIThread.InvokeAsync(뙬);
+        }
+
+        private async Task UpdateStateAsync()
+        {
+            await Dispatcher.UIThread.InvokeAsync(뗾);
+        }
+
+        private async Task ShowExpirationAsync()
+        {
+            var expiration = ((뙑)((뙨)_accountController).뙉()).뗻();
+            await Dispatcher.UIThread.InvokeAsync(() =>
+            {
+                // A missing date counts the same as a past one: both show the "none" text. The
+                // comparison uses local time, so the expiry date is read as local time.
+                if (!expiration.HasValue || expiration < DateTime.Now)
+                {
+                    DataScadenzaAbbonamentoText.Text = Resources.NoneF;
+                }
+                else
+                {
+                    DataScadenzaAbbonamentoText.Text = expiration.Value.ToString(global::a.xt.똲똏(), new System.Globalization.CultureInfo(global::a.xt.똶()));
+                }
+            });
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,196 @@
+using Avalonia;
+using Avalonia.Controls;
+using Avalonia.Controls.Primitives;
+using Avalonia.Input;
+using Avalonia.Layout;
+using Avalonia.Media;
+using Avalonia.Media.Immutable;
+using AvaloniaProgressRing;
+using Renrozo.Resources;
+using ReactiveUI.Avalonia;
+using System.Collections.Generic;
+using System.Reactive;
+using System.Reactive.Linq;
+
+namespace 똜;
+
+public partial class 똎 : ReactiveUserControl<뙉.똙>
+{
+    private void BuildVisualTree()
+    {
+        List<string> runnnfDevices = _settingsController.똜();
+
+        var items = ((ItemsControl)DispositivoDiRegistrazioneComboBox).Items;
+        // The placeholder list from the markup is replaced only when devices were found; with
+        // none, NoDevices is appended to whatever items already exist.
+        if (runnnfDevices.Count > 0)
+        {
+            items.Clear();
+            runnnfDevices.ForEach(name => items.Add(name));
+        }
+        else
+            items.Add(NoDevices);
+    }
+
+    private void CaricaValoriIniziali()
+    {
+        PercorsoDiRegistrazioneField.Text = 똜(((뙨)_settingsController).뙉().똻());
+        // With no stored device name, the placeholder falls back to NoDevices rather than an empty
+        // string.
+        if (!string.IsNullOrEmpty(global::뙍.똴.똜()))
+        {
+            DispositivoDiRegistrazioneComboBox.PlaceholderText = 뙠(global::뙍.똴.똜());
+        }
+        else
+        {
+            DispositivoDiRegistrazioneComboBox.PlaceholderText = NoDevices;
+        }
+    }
+
+    private void MostraControlloAggiornamentiInCorso()
+    {
+        // The null-conditional call lets update-check status calls run before the controller is
+        // set, doing nothing then.
+        _settingsController?.뙍(new 또(Renrozo.Resources.Resources.CheckingForUpdateInProgress, false));
+    }
+
+    private void TerminaControlloAggiornamenti()
+    {
+        _settingsController?.뙗();
+    }
+
+    private void DispositivoDiRegistrazioneComboBox_SelectionChanged()
+    {
+        // Assumes a selected item; SelectedItem is null when the selection is cleared, and the
+        // null-forgiving operator only silences the warning.
+        _settingsController.뙠(((SelectingItemsControl)DispositivoDiRegistrazioneComboBox).SelectedItem!.ToString());
+    }
+
+    /// <summary>
+    /// The missing-metadata option only applies while tags are preferred, so its checkbox follows
+    /// that state.
+    /// </summary>
+    private void PreferisciTag_Checked()
+    {
+        ((InputElement)CercaMetadataMancantiCheckBox).IsEnabled = true;
+    }
+
+    private void PreferisciTag_Unchecked()
+    {
+        ((InputElement)CercaMetadataMancantiCheckBox).IsEnabled = false;
+    }
+
+    private void CercaMetadataMancantiCheckbox_Unchecked()
+    {
+        _settingsController.똜(false);
+    }
+
+    private void CercaMetadataMancantiCheckbox_Checked()
+    {
+        _settingsController.똜(true);
+    }
+
+    private void FiltrPerPercentualeCheckbox_Unchecked()
+    {
+        _settingsController.뙍(false);
+    }
+
+    private void FiltrPerPercentualeCheckbox_Checked()
+    {
+        _settingsController.뙍(true);
+    }
+
+    private void DisabilitaSiaeDataReqCheckBox_Checked()
+    {
+        _settingsController.뙠(true);
+    }
+
+    private void DisabilitaSiaeDataReqCheckBox_Unchecked()
+    {
+        _settingsController.뙠(false);
+    }
+
+    /// <summary>
+    /// Items are cleared along with hiding, so a later show starts from an empty channel list.
+    /// </summary>
+    private void NascondiCanaliAsio()
+    {
+        ((Visual)CanaliAsioStackPanel).IsVisible = false;
+        ((ItemsControl)CanaliAsioComboBox).Items.Clear();
+    }
+
+    /// <summary>
+    /// Hides and disables both the email field and the login button so no second login can start
+    /// while the progress ring is shown.
+    /// </summary>
+    private void MostraLoginInCorso()
+    {
+        ((Visual)EmailField).IsVisible = false;
+        ((InputElement)EmailField).IsEnabled = false;
+        ((Visual)PasswordField).IsVisible = false;
+        ((Visual)EmailBorder).IsVisible = false;
+        ((Visual)PasswordBorder).IsVisible = false;
+        ((InputElement)AccediButton).IsEnabled = false;
+        ((Visual)AccediButton).IsVisible = false;
+        ((Visual)SiaeProgressRing).IsVisible = true;
+        ((Visual)LoginInCorsoText).IsVisible = true;
+    }
+
+    /// <summary>
+    /// Login button is enabled only when the controller's check passes, but made visible in every
+    /// case; it is never disabled here, so a state set by MostraLoginInCorso carries over when the
+    /// check fails.
+    /// </summary>
+    private void MostraFormDiAccesso()
+    {
+        if (((뙨)_settingsController).뙍())
+        {
+            ((InputElement)AccediButton).IsEnabled = true;
+        }
+        ((Visual)AccediButton).IsVisible = true;
+        ((Visual)LogoutButton).IsVisible = false;
+        ((Visual)AccessoEseguitoText).IsVisible = false;
+        ((Visual)UsernameText).IsVisible = false;
+        ((Visual)LoginInCorsoText).IsVisible = false;
+        ((Visual)EmailField).IsVisible = true;
+        ((InputElement)EmailField).IsEnabled = string.IsNullOrEmpty(((뙨)_settingsController).뙉().똁());
+        ((Visual)PasswordField).IsVisible = true;
+        ((Visual)AccediButton).IsVisible = true;
+        ((Visual)EmailBorder).IsVisible = true;
+        ((Visual)PasswordBorder).IsVisible = true;
+    }
+
+    private List<global::뙍.똗> RicavaDispositivi()
+    {
+        return _settingsController.뙠();
+    }
+
+    /// <summary>
+    /// Despite the name, this removes then re-adds "error" on all four login fields, so they always
+    /// end up carrying the class; removing first keeps each class listed once.
+    /// </summary>
+    private void ClearTextFieldStatus()
+    {
+        ((StyledElement)EmailField).Classes.Remove("error");
+        ((StyledElement)PasswordField).Classes.Remove("error");
+        ((StyledElement)EmailBorder).Classes.Remove("error");
+        ((StyledElement)PasswordBorder).Classes.Remove("error");
+
+        ((StyledElement)EmailField).Classes.Add("error");
+        ((StyledElement)PasswordField).Classes.Add("error");
+        ((StyledElement)EmailBorder).Classes.Add("error");
+        ((StyledElement)PasswordBorder).Classes.Add("error");
+    }
+
+    private void DisableOpenPath()
+    {
+        ((InputElement)PercorsoDiRegistrazioneButton).IsEnabled = false;
+        ((InputElement)PercorsoDiRegistrazioneField).IsEnabled = false;
+    }
+
+    private void EnableOpenPath()
+    {
+        ((InputElement)PercorsoDiRegistrazioneButton).IsEnabled = true;
+        ((InputElement)PercorsoDiRegistrazioneField).IsEnabled = true;
+    }
+}

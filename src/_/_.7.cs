@@ -1,0 +1,301 @@
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using Avalonia.Controls;
+using Avalonia.Input;
+using Avalonia.Interactivity;
+using Avalonia.Platform.Storage;
+using Avalonia.Threading;
+using ReactiveUI.Avalonia;
+
+namespace 똜 {
+    /// <summary>
+    /// Represents the main application view handling compilation features and file operations upon user interactions.
+    /// </summary>
+    public partial class 뗹 : ReactiveUserControl<global::뙉.뙌>
+    {
+        /// <summary>
+        /// Opens the bordero dialog and wires its button and close handlers.
+        /// </summary>
+        async Task OpenBorderoDialogAsync() {
+            this.뙄();
+
+            await this.뙦();
+
+            var borderoDialog = new global::똜.뙰(this._newBorderoController.뙝());
+            똟.뙍(borderoDialog, false, null, false);
+            borderoDialog.PrimaryButtonClickEvent += new EventHandler<global::뙍.똿>(this.뙍);
+            borderoDialog.Closed += new EventHandler(this.뙍);
+        }
+
+        /// <summary>
+        /// Responds to RenrozoButton clicks, branching between stopping and starting listening.
+        /// </summary>
+        async Task ToggleListeningAsync() {
+            this.RenrozoButton.Click -= new EventHandler<RoutedEventArgs>(this.뙍);
+
+            // Swapping the handler out first means a second click during the awaited start or stop
+            // is ignored rather than re-entering this method. It is re-attached only after the
+            // await, so if 뙠 or 뙇 throws, the button stays without its handler.
+            if (this._newBorderoController.뗾()) {
+                await this.뙠();
+            } else {
+                await this.뙇();
+            }
+
+            this.RenrozoButton.Click += new EventHandler<RoutedEventArgs>(this.뙍);
+        }
+
+        /// <summary>
+        /// Prepares the view and switches the application mode.
+        /// </summary>
+        async Task ChangeAppModeAsync() {
+            this.똲();
+            await this.똳();
+            this._dataContext.뙍(뙁.뙇);
+        }
+
+        /// <summary>
+        /// Runs the reload step without resetting.
+        /// </summary>
+        async Task RefreshAsync() {
+            await this.뙍(false);
+        }
+
+        /// <summary>
+        /// Starts the listening reset without waiting for it.
+        /// </summary>
+        async Task StartResetListeningAsync() {
+            // Fire-and-forget: the returned task is not observed, so callers continue before the
+            // reset finishes and its exceptions are lost.
+            _ = this.ResetListeningAsync();
+        }
+
+        /// <summary>
+        /// Loads the files known to the bordero controller.
+        /// </summary>
+        async Task ReloadControllerFilesAsync() {
+            await this.뙍(this._newBorderoController.뗺());
+            this._newBorderoController.뙍(true);
+            this.뙝();
+        }
+
+        /// <summary>
+        /// Displays the main file opening dialog, filtering for supported audio file formats allowing multiple file queueing.
+        /// </summary>
+        async Task ChooseFilesAsync() {
+            this.뙑();
+            this.뙜();
+
+            try {
+                var files = await TopLevel.GetTopLevel(this)!.StorageProvider.OpenFilePickerAsync(new FilePickerOpenOptions {
+                    AllowMultiple = true,
+                    Title = Renrozo.Resources.Resources.SelectFile,
+                    FileTypeFilter = new FilePickerFileType[]
+                    {
+                        new(Renrozo.Resources.Resources.AudioFile) {
+                            Patterns = global::뙍.뙑.agu
+                        }
+                    }
+                });
+
+                var pathes = files?.Select(e => e.Path.LocalPath).ToList();
+
+                // The null-forgiving operator assumes the picker never returns null. If it did,
+                // Any would throw here, and the catch below would swallow it so that the UI
+                // restore steps still run.
+                if (pathes!.Any()) {
+                    await this.뙍(pathes);
+                }
+            }
+            catch {
+            }
+
+            // Live subscriptions get their listening controls restored after a file pick. Other
+            // subscription types skip this restore.
+            if (this._newBorderoController?.똻() == global::뙍.똚.AbbonamentoLive) {
+                this.뙫();
+                this.똁();
+                this.뗾();
+                this.뙬();
+            }
+
+            this.뙣();
+            this.뗻();
+            this.똲();
+            this.뙝();
+            this.뙄();
+            _ = this.ResetListeningAsync();
+        }
+
+        /// <summary>
+        /// Processes external drag and drop insertion onto the component UI loop.
+        /// </summary>
+        void OnDrop(object? sender, DragEventArgs e) {
+            // The drag effect is set synchronously on the UI thread so the source sees a copy
+            // operation.
+            Dispatcher.UIThread.Invoke(() => e.DragEffects = DragDropEffects.Copy);
+
+            var dragged = e.Data
+                .GetFiles()
+                .Select(file => file.Path.LocalPath)
+                .Where(p => string.Equals(System.IO.Path.GetExtension(p), a.xt.똏(), StringComparison.InvariantCultureIgnoreCase)
+                         || string.Equals(System.IO.Path.GetExtension(p), a.xt.똛(), StringComparison.InvariantCultureIgnoreCase));
+
+            // Loading is dispatched without awaiting, so the drop handler returns at once. The
+            // query above is lazy and is enumerated only when 뙍 consumes it, and exceptions from
+            // that load are discarded.
+            _ = Dispatcher.UIThread.InvokeAsync(async () => {
+                try {
+                    await this.뙍(dragged);
+                }
+                catch {
+                }
+            });
+        }
+
+        /// <summary>
+        /// Resets listening and reloads the current state.
+        /// </summary>
+        async Task ResetListeningAsync() {
+            this.뙫();
+            await this.똎();
+            await this.뙍(true);
+        }
+
+        /// <summary>
+        /// Stops the listening animation, reloads and restores the listening controls.
+        /// </summary>
+        async Task StopAndResetAsync() {
+            똅.뙍(this.AnimazioneRenrozoEllipse);
+            await this.뙍(false);
+            this.뙫();
+            this.뗾();
+            this.뙑();
+            this.똲();
+            this.뙬();
+            this.뗻();
+            this.뙝();
+            this.똁();
+            _ = this.ResetListeningAsync();
+            this.CliccaPerAnalizzareText.Text = Renrozo.Resources.Resources.StartListening;
+        }
+        
+        /// <summary>
+        /// Updates the billing progress animation on the UI thread.
+        /// </summary>
+        void OnUpdateBillingTime(object? sender, global::뙍.뙱 args) {
+            Dispatcher.UIThread.Invoke(() => {
+                // The ellipse can be null if billing ticks arrive before the control tree is
+                // loaded or after it is torn down.
+                if (this.AnimazioneRenrozoEllipse == null) {
+                    return;
+                }
+
+                // Animation errors are swallowed so that a failed frame does not propagate out of
+                // the billing-time event.
+                try {
+                    똅.뙍(this.AnimazioneRenrozoEllipse, args.똜(), 1.15);
+                }
+                catch {
+                }
+            });
+        }
+
+        /// <summary>
+        /// Updates controls and listening state when the application mode changes.
+        /// </summary>
+        async Task OnAppModeChangedAsync(global::뙍.똷 appMode) {
+            var subscriptionType = this._newBorderoController?.똻();
+            var isRecording = this._newBorderoController?.뗾() == true;
+            // The recording flag and subscription type are read once, before the UI-thread hop.
+            // Both branches below act on these snapshots, even if the controller changes state
+            // before the dispatched work runs.
+            var showDownloadButton = (isRecording || subscriptionType == global::뙍.똚.AbbonamentoLive);
+
+            await Dispatcher.UIThread.InvokeAsync(async () => {
+                if (appMode == global::뙍.똷.뙠) {
+                    // The controls are reset only when not recording, so an ongoing recording
+                    // keeps its current visual state.
+                    if (this._newBorderoController != null && !this._newBorderoController.뗾()) {
+                        this.뙫();
+                    }
+                    
+                    this.뗾();
+                    this.뙑();
+
+                    if (this._newBorderoController != null) {
+                        if (subscriptionType == global::뙍.똚.AbbonamentoLive) {
+                            this.뙬();
+                            this.RenrozoButton.IsEnabled = true;
+                            if (isRecording) { this.똁(); }
+                        } else {
+                            // Without a live subscription, listening is unavailable: the prompt
+                            // switches to drag-or-select and the listen button is disabled.
+                            this.CliccaPerAnalizzareText.IsVisible = false;
+                            this.TrascinaOSelezionaText.IsVisible = true;
+                            this.TrascinaOSelezionaText.Opacity = 1;
+                            this.RenrozoButton.IsEnabled = false;
+                        }
+
+                        // The cast cannot fail because showDownloadButton is built with ||, so it
+                        // is a plain bool even when the controller is null.
+                        if ((bool)showDownloadButton) {
+                            this.DownloadButtonGrid.IsVisible = true;
+                            this.DownloadButton.IsEnabled = true;
+                        } else {
+                            this.DownloadButtonGrid.IsVisible = false;
+                            this.DownloadButton.IsEnabled = false;
+                        }
+                    }
+
+                    this.ScegliFileButton.IsEnabled = true;
+                    this.AnimazioneRenrozoEllipse.IsVisible = true;
+                    this.AnimazioneScegliFileEllipse.IsVisible = true;
+
+                    this.뗻();
+                    _ = this.ResetListeningAsync();
+                    this.CliccaPerAnalizzareText.Text = Renrozo.Resources.Resources.StartListening;
+                    this.뙍();
+                    
+                    // Set only in the 뙃 branch below, where it records whether recording was
+                    // active when the view was disabled. Listening therefore resumes automatically
+                    // only if it was running before the mode switch.
+                    if (this._wasListeningBeforeAppModeChanged) {
+                        await this.뙇();
+                    }
+                    
+                    return;
+                }
+
+                if (appMode == global::뙍.똷.뙃) {
+                    this.RenrozoButton.IsEnabled = false;
+                    this.ScegliFileButton.IsEnabled = false;
+                    this.DownloadButtonGrid.IsVisible = false;
+                    this.AnimazioneRenrozoEllipse.IsVisible = false;
+                    this.AnimazioneScegliFileEllipse.IsVisible = false;
+
+                    if (isRecording) {
+                        this._wasListeningBeforeAppModeChanged = true;
+                        // Detaches the billing-time handler before recording is stopped, so no
+                        // more progress ticks reach the ellipse animation while the controls are
+                        // hidden.
+                        뙨.똜(new EventHandler<global::뙍.뙱>(this.OnUpdateBillingTime));
+                        // The controller is non-null here because isRecording can only be true
+                        // when it exists.
+                        this._newBorderoController!.뙠(false);
+                    } else {
+                        this._wasListeningBeforeAppModeChanged = false;
+                    }
+
+                    this.뙫();
+                    this.뗾();
+                    this.뙑();
+                    this.뙄();
+                    this.CliccaPerAnalizzareText.Text = Renrozo.Resources.Resources.StartSongsInsert;
+                    _ = this.RefreshAsync();
+                }
+            });
+        }
+    }
+}

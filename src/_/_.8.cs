@@ -1,0 +1,144 @@
+using System;
+using System.Collections.Generic;
+using Avalonia;
+using Avalonia.Controls;
+using Avalonia.Input;
+using Avalonia.Threading;
+
+namespace 똜 {
+    public partial class 뗼 : ReactiveUI.Avalonia.ReactiveUserControl<global::뙉.똀> {
+        private async void 뙍(object? sender, global::뙍.뗴 appMode) {
+            await 뙍(appMode.뙍());
+        }
+
+        private async void Refresh() {
+            await Dispatcher.UIThread.InvokeAsync(똚);
+        }
+
+        private async void 뙍(List<string> csvFiles) {
+            foreach (var csvFile in csvFiles) {
+                // Files are imported one after another on the UI thread, each with its own
+                // importer, and all share the same cancellation token.
+                await Dispatcher.UIThread.InvokeAsync(async () => {
+                    var songsImporter = new SongsImporter(_dataContext, _playerService!);
+                    await songsImporter.ImportFromCsvAsync(csvFile, _finalReviewController!, _ctsForExport!.Token);
+                });
+            }
+
+            if (_finalReviewController is { }) {
+                // The follow-up step runs only when all three controller checks come back false
+                // after every file has been imported.
+                if (_finalReviewController.똁() is false && _finalReviewController.뗾() is false && _finalReviewController.똻() is false) {
+                    await Dispatcher.UIThread.InvokeAsync(똻);
+                }
+            }
+        }
+
+        private async void 뙍(object? sender, global::뙍.똧 args) {
+            // Detach this handler from the importer that raised the event, so a later raise from
+            // the same importer does not run a second import.
+            if (sender is 뗷 importer) {
+                importer.똜(new EventHandler<global::뙍.똧>(뙍));
+            }
+
+            _finalReviewController?.뙍(new 또(string.Concat(Renrozo.Resources.Resources.SongsImportFromFile, a.xt.똄(), args.똲()), false));
+
+            try {
+                // The loop and everything in it sit inside a catch that swallows every exception,
+                // so a failing row or parse ends the import quietly and the list is still released
+                // below.
+                await foreach (var track in global::뙍.똲.뙍(args.뙝(), args.뙍(), args.똜(), args.뙠(), args.뙇())) {
+                    // Re-read on every track because the controller can be cleared while the
+                    // import is awaiting; once null, the rest of the tracks are dropped.
+                    if (_finalReviewController is null) {
+                        break;
+                    }
+
+                    // Only blank or whitespace composers are looked up; a composer already present
+                    // in the file is kept as is.
+                    if (string.IsNullOrWhiteSpace(track.TrackCompositor)) {
+                        track.TrackCompositor = await _finalReviewController.뙍(track.TrackArtist, track.TrackTitle, global::똜.똶.Brano);
+                    }
+
+                    await _finalReviewController.똜(track);
+                }
+            } catch {
+            }
+
+            ((global::똜.뙨)_finalReviewController)?.뙗();
+        }
+
+        private async void Initialize() {
+            뗸();
+            _finalReviewController = new global::뙉.뙏();
+            _finalReviewController.뙍(new EventHandler(뙠));
+            _finalReviewController.뙍(new EventHandler<global::뙍.똇>(뙍));
+            _finalReviewController.뙍(new EventHandler<bool>(뙍));
+            _finalReviewController.fbv += new EventHandler(뙇);
+            global::똜.뙨.뙠(new EventHandler(뙝));
+            global::똜.뙨.뙍(new EventHandler<global::뙍.뗴>(뙍));
+            _finalReviewController.뙇();
+            await Dispatcher.UIThread.InvokeAsync(뗹);
+
+            var navigationParameter = _dataContext.NavigationParameter;
+            // The subscription is kept in a field so it can be disposed later; each client size
+            // change calls the resize handler.
+            var clientSize = ((AvaloniaObject)global::뙍.뙠.뙍()).GetObservable(TopLevel.ClientSizeProperty);
+            _sizeChangedDisposable = clientSize.Subscribe(new Action<Size>(뙍));
+            await Dispatcher.UIThread.InvokeAsync(dtf);
+            await Dispatcher.UIThread.InvokeAsync(똯);
+
+            if (navigationParameter == global::똜.뙁.뙝) {
+                await Dispatcher.UIThread.InvokeAsync(뙅);
+            } else if (navigationParameter == global::똜.뙁.똲) {
+                var borderoItem = _dataContext.BorderoItem;
+                // When opened with this parameter the scroll viewer is turned off before the item
+                // is loaded.
+                _isScrollViewerEnabled = false;
+                _finalReviewController.뙠(new EventHandler(똜));
+                _finalReviewController.뙍(borderoItem);
+                await Dispatcher.UIThread.InvokeAsync(똻);
+            } else if (navigationParameter == global::똜.뙁.뙉) {
+                ((global::똜.뙨)_finalReviewController).뙍((또?)null);
+                var songs = _dataContext.Songs;
+                await _finalReviewController.뙍(songs, global::똜.똶.DownloadedFromDevice);
+                await Dispatcher.UIThread.InvokeAsync(똻);
+                ((global::똜.뙨)_finalReviewController).뙗();
+            } else if (navigationParameter == global::똜.뙁.똜) {
+                if (_finalReviewController.똁()) {
+                    await Dispatcher.UIThread.InvokeAsync(뙉);
+                }
+
+                if (_finalReviewController.뗾()) {
+                    _finalReviewController.뙍(new EventHandler<global::뙇.뙍>(뙍));
+                    await Dispatcher.UIThread.InvokeAsync(뙃);
+                }
+
+                // The last step runs only when all three checks are false and the list returned by
+                // the controller holds at least one entry.
+                if (_finalReviewController.똁() is false && _finalReviewController.뗾() is false && _finalReviewController.똻() is false && _finalReviewController.뙉().Count > 0) {
+                    await Dispatcher.UIThread.InvokeAsync(뙘);
+                }
+            } else if (navigationParameter == global::똜.뙁.뙇) {
+                await Dispatcher.UIThread.InvokeAsync(똝);
+            }
+
+            await Dispatcher.UIThread.InvokeAsync(똄);
+            await Dispatcher.UIThread.InvokeAsync(또);
+            // Navigation handlers are attached last, after every setup step has finished.
+            _dataContext.NavigatingFrom += 뙍;
+            _dataContext.NavigatedFrom += 뙍;
+        }
+
+        private async void OnElementTapped(object? sender, TappedEventArgs e) {
+            var tapHandler = new mk { dvm = this, e = e };
+            await Dispatcher.UIThread.InvokeAsync(tapHandler.뙍);
+        }
+
+        private async void OnActionTapped(object? sender, TappedEventArgs e) {
+            await Dispatcher.UIThread.InvokeAsync(뙰);
+            // Marking the tap handled keeps it from bubbling up to parent elements.
+            e.Handled = true;
+        }
+    }
+}

@@ -1,0 +1,124 @@
+using Avalonia.Controls;
+using Avalonia.Interactivity;
+using ReactiveUI.Avalonia;
+
+using 똡 = global::뙉.똡;
+using 똆 = global::뙉.똆;
+
+namespace 똜
+{
+    public partial class 뙣 : ReactiveUserControl<똆>
+    {
+        private 똡 _accountController;
+
+        /// <summary>
+        /// This is null whenever DataContext is not a 똆.
+        /// </summary>
+        private 똆? _dataContext => DataContext as 똆;
+
+        public 뙣()
+        {
+            InitializeComponent();
+        }
+
+        private void AccountButton_Click(object? sender, RoutedEventArgs e)
+        {
+            _accountController.뙠();
+        }
+
+        /// <summary>
+        /// Whichever button carries the 똜뙮 class has its grid shown; that button is switched to 똜똵
+        /// and the other button to 똜뙮. Each call therefore swaps the two buttons' classes.
+        /// </summary>
+        private void TogglePlansView()
+        {
+            if (AbbonamentiLiveButton.Classes.Contains(a.xt.똜뙮()))
+            {
+                AbbonamentiLiveGridView.IsVisible = true;
+                AbbonamentiNoLiveGridView.IsVisible = false;
+                AbbonamentiLiveButton.Classes.Clear();
+                AbbonamentiLiveButton.Classes.Add(a.xt.똜똵());
+                AbbonamentiNoLiveButton.Classes.Clear();
+                AbbonamentiNoLiveButton.Classes.Add(a.xt.똜뙮());
+                // This return is needed. Without it, the second check would now find 똜뙮 on the
+                // no-live button and immediately undo the swap.
+                return;
+            }
+            if (AbbonamentiNoLiveButton.Classes.Contains(a.xt.똜뙮()))
+            {
+                AbbonamentiNoLiveGridView.IsVisible = true;
+                AbbonamentiLiveGridView.IsVisible = false;
+                AbbonamentiLiveButton.Classes.Clear();
+                AbbonamentiLiveButton.Classes.Add(a.xt.똜뙮());
+                AbbonamentiNoLiveButton.Classes.Clear();
+                AbbonamentiNoLiveButton.Classes.Add(a.xt.똜똵());
+            }
+        }
+
+        private void ShowCantOpenBrowser()
+        {
+            var dialog = new 똈(Renrozo.Resources.Resources.CantOpenBrowser, Renrozo.Resources.Resources.Ok);
+            // 뙗 runs before the dialog is shown and is skipped when there is no controller.
+            _accountController?.뙗();
+            똟.뙍(dialog, false, null, false);
+        }
+
+        private void RefreshViewModel()
+        {
+            _dataContext.뙍();
+        }
+
+        /// <summary>
+        /// The two class sets depend on 뙝(). The other branch's classes are removed before its own
+        /// are added, so a panel never holds classes from both sets after a switch.
+        /// </summary>
+        private void ApplyCounterClasses()
+        {
+            if (_accountController.뙝())
+            {
+                AbbonamentoHoursStackPanel.Classes.Remove(a.xt.똜뙐());
+                AbbonamentoSongsStackPanel.Classes
+                    .Remove(a.xt.똜똹());
+                AbbonamentoLiveHoursStackPanel.Classes
+                .Add(a.xt.똜뙭());
+                AbbonamentoHoursStackPanel.Classes.Add(
+                    a.xt.똜똓());
+                AbbonamentoSongsStackPanel.Classes
+                .Add(a.xt.똜뙥());
+                return;
+            }
+            AbbonamentoLiveHoursStackPanel.Classes
+                .Remove(a.xt.똜뙭());
+            AbbonamentoHoursStackPanel.Classes
+                .Remove(a.xt.똜똓());
+            AbbonamentoSongsStackPanel.Classes
+                .Remove(a.xt.똜뙥());
+            AbbonamentoHoursStackPanel.Classes.Add(
+                a.xt.똜뙐());
+            AbbonamentoSongsStackPanel.Classes
+            .Add(a.xt.똜똹());
+        }
+
+        /// <summary>
+        /// Only the set for the current 뙝() result is removed. If 뙝() changed since
+        /// ApplyCounterClasses ran, the previously added classes stay.
+        /// </summary>
+        private void ClearCounterClasses()
+        {
+            if (_accountController.뙝())
+            {
+                AbbonamentoLiveHoursStackPanel.Classes
+                    .Remove(a.xt.똜뙭());
+                AbbonamentoHoursStackPanel.Classes
+                    .Remove(a.xt.똜똓());
+                AbbonamentoSongsStackPanel.Classes
+                    .Remove(a.xt.똜뙥());
+                return;
+            }
+            AbbonamentoHoursStackPanel.Classes.Remove(
+                a.xt.똜뙐());
+            AbbonamentoSongsStackPanel.Classes
+                .Remove(a.xt.똜똹());
+        }
+    }
+}

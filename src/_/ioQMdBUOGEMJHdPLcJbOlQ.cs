@@ -1,0 +1,221 @@
+using Avalonia.Controls.ApplicationLifetimes;
+using Avalonia;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Threading.Tasks;
+using Avalonia.Markup.Xaml;
+using ekk0KC1HY0GtmRZDb1pu0g;
+using Mi9NdRZuGYkmZIpyKU8_pw;
+using Microsoft.Extensions.DependencyInjection;
+using ReactiveUI;
+using ReactiveUI.Avalonia;
+using 똙;
+using 똝;
+using 똚;
+using 똦;
+using WkA0CYCPgkCtXJErCn9cZw;
+using 뙉;
+using 뙊;
+using 뙋;
+using 뙌;
+using 뙍;
+using 뙎;
+using 뙇;
+using 뙰;
+using 뙱;
+using 똣;
+using 똬;
+using Avalonia.Controls;
+using Avalonia.Interactivity;
+using Avalonia.Threading;
+using sPzFfmXCH0iV_XRh8Ic4Hg;
+using System.Text.Json;
+using 뙳;
+using Refit;
+using 뙪;
+using Microsoft.EntityFrameworkCore;
+using System.Net.Http;
+using 똥;
+using System.Security.Cryptography;
+using Avalonia.Platform.Storage;
+using 뙆;
+
+namespace 똜;
+
+public partial class 뗹 : ReactiveUserControl<뙉.뙌>
+{
+	private async void OnClosed(EventArgs e)
+	{
+		_newBorderoController.똜(new EventHandler<global::뙇.뙍>(뙍));
+		_dataContext.NavigatedFrom -= 똜;
+		뙨.뙇(new EventHandler(뙇));
+		뙨.똜(new EventHandler<global::뙍.뙱>(뙍));
+		뙨.똜(new EventHandler<global::뙍.뗴>(뙍));
+		_newBorderoController.fie -= 뙠;
+		// Handlers are detached before the final UI cleanup and before the controller is released
+		// and set to null, so no event reaches a half-torn-down view.
+		await Dispatcher.UIThread.InvokeAsync(뗼);
+
+		_newBorderoController.똜();
+		_newBorderoController = null;
+
+		_recognitionTextSemaphore?.Dispose();
+	}
+
+	private async void 뙰()
+	{
+		await 뙍(false);
+	}
+
+	private async void 뗷()
+	{
+		await Dispatcher.UIThread.InvokeAsync(뙃);
+	}
+
+	private async Task 뙕()
+	{
+		// When the controller reports 뗾 as true, 뙠 is awaited before the view is refreshed, so the
+		// refresh sees its result.
+		if (_newBorderoController != null && _newBorderoController.뗾())
+		{
+			await 뙠();
+		}
+
+		await Dispatcher.UIThread.InvokeAsync(똝);
+
+		_newBorderoController?.뙍(true);
+
+		// The 뙱 handler is attached only in this branch, and 똄 runs off the UI thread without
+		// being awaited.
+		if (_newBorderoController != null && _newBorderoController.뙋())
+		{
+			뙨.뙍(new EventHandler<global::뙍.뙱>(뙍));
+			_ = Task.Run(똄);
+		}
+	}
+
+	private async void 똦()
+	{
+		// Detaching the four handlers first keeps clicks that arrive during the UI-thread update
+		// from running; re-adding them afterwards leaves exactly one subscription per button even
+		// if this runs more than once.
+		RenrozoButton.Click -= 뙍;
+		InserisciManualeButton.Click -= 뙠;
+		ScegliFileButton.Click -= 똜;
+		DownloadButton.Click -= 뙇;
+
+		await Dispatcher.UIThread.InvokeAsync(똸);
+
+		ScegliFileButton.Click += 똜;
+		RenrozoButton.Click += 뙍;
+		InserisciManualeButton.Click += 뙠;
+		DownloadButton.Click += 뙇;
+	}
+
+	private async Task 똈(bool show)
+	{
+		// The wait is not awaited, so the visibility change below can proceed before the semaphore
+		// is actually held.
+		_recognitionTextSemaphore?.WaitAsync();
+
+		await Dispatcher.UIThread.InvokeAsync(() =>
+		{
+			_recognitionText.IsVisible = show;
+			if (!show)
+			{
+				_recognitionText.Text = string.Empty;
+			}
+		});
+
+		_recognitionTextSemaphore?.Release();
+	}
+
+	private async Task 똚(global::뙍.똷 appMode)
+	{
+		var subscriptionType = _newBorderoController.똻();
+		var showDownloadButton = subscriptionType == global::뙍.똚.AbbonamentoLocale && _newBorderoController.똲();
+		// Recording is taken as "controller present and 뗾 false"; the device pickers are enabled
+		// only while not recording.
+		var isRecording = _newBorderoController != null && !_newBorderoController.뗾();
+
+		await Dispatcher.UIThread.InvokeAsync(async () =>
+		{
+			В_ЗДешь.IsEnabled = appMode != global::뙍.똷.ExtraPor;
+			DownloadButton!.IsEnabled = appMode != global::뙍.똷.CIO;
+			DownloadButton!.ShowButton = showDownloadButton;
+			_optionsStackPanel.IsVisible = appMode != global::뙍.똷.ExtraPor;
+			_renrozoButtonsStackPanel.IsVisible = appMode == global::뙍.똷.Начинально;
+			// The Excel button depends on término's visibility as it was before the mode switch
+			// below, which may hide both again.
+			ExcelButton.IsVisible = término.IsVisible || _inputToggleSwitch.IsChecked == true;
+			_inputDeviceDescriptionDocument.IsEnabled = !isRecording;
+			InputDeviceDescription.IsEnabled = isRecording;
+			InputDevice.IsEnabled = !isRecording && appMode != global::뙍.똷.ExtraPor;
+
+			switch (appMode)
+			{
+				case global::뙍.똷.Начинально:
+					DownloadButton!.ButtonContent = this.FindResource("Scarica")?.ToString();
+					break;
+				case global::뙍.똷.ExtraPor:
+					término.IsVisible = false;
+					ExcelButton.IsVisible = false;
+					break;
+				case global::뙍.똷.локальΓACIОHilolKалJahAJAHнюн:
+					término.IsVisible = false;
+					ExcelButton.IsVisible = false;
+					DownloadButton!.ButtonContent = this.FindResource("Cumpara")?.ToString();
+					break;
+				case global::뙍.똷.localAbbonamento:
+					término.IsVisible = false;
+					ExcelButton.IsVisible = false;
+					DownloadButton!.ButtonContent = this.FindResource("AbbonamentoLocale")?.ToString();
+					break;
+				case global::뙍.똷.CIO:
+					término.IsVisible = true;
+					DownloadButton!.ButtonContent = this.FindResource("Check_in")?.ToString();
+					break;
+			}
+		});
+	}
+
+	private async Task 똩()
+	{
+		// The 뙱 handler is detached before 뙓 runs in the background, so that work raises no
+		// updates into this view.
+		뙨.똜(new EventHandler<global::뙍.뙱>(뙍));
+		await Task.Run(뙓);
+		await Dispatcher.UIThread.InvokeAsync(뙘);
+	}
+
+	private async Task 똍(IEnumerable<string> files)
+	{
+		if (_newBorderoController == null)
+		{
+			return;
+		}
+
+		// Missing paths go to a separate list instead of being dropped, and order is kept; an
+		// empty input yields two empty lists.
+		var (fileList, fileNotFoundList) = await Task.Run(() =>
+		{
+			var fileList = new List<string>();
+			var fileNotFoundList = new List<string>();
+			foreach (var file in files)
+			{
+				if (!File.Exists(file))
+				{
+					fileNotFoundList.Add(file);
+					continue;
+				}
+				fileList.Add(file);
+			}
+			return (fileList, fileNotFoundList);
+		});
+		await Dispatcher.UIThread.InvokeAsync(async () =>
+		{
+			await 됪(true, fileList, fileNotFoundList);
+		});
+	}
+}
