@@ -1,26 +1,9 @@
 using Avalonia.Markup.Xaml;
-using Renrozo.Common.Services;
-using Renrozo.Models;
 using Renrozo.Resources;
-using Renrozo.Services;
-using Renrozo.Services.Interfaces;
 using Renrozo.ViewModels;
-using Renrozo.ViewModels.Components.Forms;
-using Renrozo.ViewModels.Components.Upload;
-using Renrozo.ViewModels.Pages;
-using Renrozo.ViewModels.Search;
-using Renrozo.ViewModels.Search.Events;
-using Renrozo.ViewModels.Search.Events.Upcoming;
-using Renrozo.ViewModels.Search.Setlists;
-using Renrozo.ViewModels.Sessions;
+using Renrozo.UI.ViewModels;
+using ViewLocator = Renrozo.Controllers.ViewLocator;
 using Renrozo.Views;
-using Renrozo.Views.Components.Forms;
-using Renrozo.Views.Components.Upload;
-using Renrozo.Views.Pages;
-using Renrozo.Views.Search;
-using Renrozo.Views.Search.Events;
-using Renrozo.Views.Search.Events.Upcoming;
-using Renrozo.Views.Search.Setlists;
 using ReactiveUI;
 using Splat;
 using Splat.Microsoft.Extensions.DependencyInjection;
@@ -34,12 +17,6 @@ using Avalonia.Controls;
 using Avalonia.Controls.ApplicationLifetimes;
 using Avalonia.Threading;
 using Renrozo.Common.Utils.DataAccess;
-using Renrozo.Common.Utils.Exceptions;
-using Renrozo.Extensions;
-using Renrozo.ViewModels.Dialogs;
-using Renrozo.ViewModels.QR;
-using Renrozo.Views.Dialogs;
-using Renrozo.Views.QR;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
@@ -78,7 +55,7 @@ public class App : Application
         AppDomain.CurrentDomain.FirstChanceException += OnFirstChanceException;
         Dispatcher.UnhandledException += OnUnhandledException;
 
-        SplashWindow? splashWindow = null;
+        MainNight? splashWindow = null;
 
         if (ApplicationLifetime is IClassicDesktopStyleApplicationLifetime desktop)
         {
@@ -87,10 +64,10 @@ public class App : Application
             // Culture is set on the UI thread so resources and formatting in views use it.
             await Dispatcher.UIThread.InvokeAsync(() =>
             {
-                Thread.CurrentThread.CurrentUICulture = CultureInfo.GetCultureInfo("CULTURE_NAME");
-                Thread.CurrentThread.CurrentCulture = CultureInfo.GetCultureInfo("CULTURE_NAME");
+                Thread.CurrentThread.CurrentUICulture = CultureInfo.GetCultureInfo(StaticValues.cultureInfo);
+                Thread.CurrentThread.CurrentCulture = CultureInfo.GetCultureInfo(StaticValues.cultureInfo);
             });
-            splashWindow = new SplashWindow();
+            splashWindow = new MainNight();
             splashWindow.Show();
             splashWindow.Activate();
         }
@@ -176,17 +153,7 @@ public class App : Application
         // Splat - Servizi - Pagine - Controllo Utente
         Locator.CurrentMutable.Register<IViewFor<MainWindowViewModel>>(() => new MainWindow());
         // Each view model maps to the view that the view locator will create for it.
-        Locator.CurrentMutable.Register<IViewFor<HomePageViewModel>>(() => new HomeView());
-        Locator.CurrentMutable.Register<IViewFor<SettingsPageViewModel>>(() => new SettingsView());
-        Locator.CurrentMutable.Register<IViewFor<QRCodeGenerateViewModel>>(() => new QRCodeGenerateView());
-        Locator.CurrentMutable.Register<IViewFor<QRCodeScanningViewModel>>(() => new QRCodeScanningView());
-        Locator.CurrentMutable.Register<IViewFor<AttendenceEventViewModel>>(() => new AttendenceEventView());
-        Locator.CurrentMutable.Register<IViewFor<EventDetailsViewModel>>(() => new EventDetailsView());
-        Locator.CurrentMutable.Register<IViewFor<SetlistDetailsViewModel>>(() => new SetlistDetailsView());
-        Locator.CurrentMutable.Register<IViewFor<ManageUploadViewModel>>(() => new ManageUploadView());
-        Locator.CurrentMutable.Register<IViewFor<FetchDataOptionsViewModel>>(() => new FetchDataOptionsView());
-        Locator.CurrentMutable.Register<IViewFor<UpcomingEventsContainerViewModel>>(() => new UpcomingEventsContainerView());
-        Locator.CurrentMutable.Register<IViewFor<SmartSearchViewModel>>(() => new SmartSearchView());
+        Locator.CurrentMutable.Register<IViewFor<뙉.똾>>(() => new MyBorderosView());
 
         // Splat - DI
         Locator.CurrentMutable.Register<IServiceProvider>(() => Services);

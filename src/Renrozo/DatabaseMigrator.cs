@@ -15,7 +15,7 @@ public class DatabaseMigrator
     {
         // With no service provider available, the method returns without migrating, so startup
         // carries on against the existing schema.
-        using var scope = AppServices.GetProvider()?.CreateScope();
+        using var scope = RpcHelper.GetServiceProvider()?.CreateScope();
         if (scope == null)
             return;
         await using var context = scope.ServiceProvider.GetRequiredService<DatabaseContext>();

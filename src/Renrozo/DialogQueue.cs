@@ -28,7 +28,7 @@ static DialogQueue() => queue.CollectionChanged += async (sender, args) => {
 public static void Enqueue(this Window window, bool first = false, Window owner = null, bool unique = false) {
 	// Uniqueness only applies to message boxes; their main text is compared ignoring case, and the
 	// dialog already showing counts too.
-	if (unique && window is MessageBoxWindow vy && queue.Any(x => string.Equals(x.Key is MessageBoxWindow vx ? vx.MainText.Text : null, vy.MainText.Text, System.StringComparison.InvariantCultureIgnoreCase))) {
+	if (unique && window is MessageWindow vy && queue.Any(x => string.Equals(x.Key is MessageWindow vx ? vx.MainText.Text : null, vy.MainText.Text, System.StringComparison.InvariantCultureIgnoreCase))) {
 		return;
 	}
 	var entry = new System.Collections.Generic.KeyValuePair<Window, Window>(window, owner);

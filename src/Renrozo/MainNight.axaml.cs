@@ -21,7 +21,7 @@ public partial class MainNight : Window
     /// Stops the splash progress ring on the UI thread and then waits briefly.
     /// </summary>
     /// <returns>A task that represents the asynchronous operation.</returns>
-    public async Task ShowSplashAsync()
+    public async Task CloseAsync()
     {
         // The ring belongs to the UI thread, so stopping it from a startup task must go through
         // the dispatcher.

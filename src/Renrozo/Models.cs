@@ -1,5 +1,8 @@
 using System.Collections.Generic;
 using System.Text.Json.Serialization;
+using 뗿 = Renrozo.Models.MusicProgram;
+using 뙮 = Renrozo.Models.RecognizedTrack;
+using 똵 = Renrozo.Models.SiaeTrack;
 
 namespace Renrozo;
 

@@ -116,6 +116,11 @@ namespace Renrozo
         }
 
         /// <summary>
+        /// Trims the text and folds every run of white space into one space.
+        /// </summary>
+        public static string NormalizeText(this string str) => string.Join(' ', str.Split((char[])null, StringSplitOptions.RemoveEmptyEntries));
+
+        /// <summary>
         /// 문자열에서 앞 지정된 개수의 문자만을 추출합니다.
         /// </summary>
         /// <param name="str">문자열</param>

@@ -17,7 +17,7 @@ public class 똆 : 똜.똬
 	public async void 뙍()
 	{
 		// The prepare step must finish before the startup routine runs.
-		await 뙍(typeof(똜.똷));
+		await 뙍(typeof(global::뙍.똷));
 		await global::뙍.뙠.뙍().뙉();
 	}
 }

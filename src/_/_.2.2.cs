@@ -7,6 +7,7 @@ namespace 똜 {
         // routing 정의
         public string UrlPathSegment { get; set; } = System.Guid.NewGuid().ToString().Substring(0, 5);
         public ReactiveUI.IScreen HostScreen { get; set; }
+        public Task 뙍(Type destinationPageViewModelType) => TaskToExecute(destinationPageViewModelType);
         // 이전 화면의 VM을 가져옵니다.
         protected async Task TaskToExecute(Type destinationPageViewModelType) {
             // Handlers on the current screen may set CancelNavigation or attach a task, which is

@@ -10,6 +10,18 @@ using Renrozo.Utils;
 using Refit;
 using System.Text;
 using System.Text.Json;
+using TELREZO.Managers;
+using Brano = 뙍.TrackInfo;
+using CanzoneDb = Renrozo.Models.RecognizedTrack;
+using ProgrammaMusicale = Renrozo.Models.MusicProgram;
+using ProgramStates = Renrozo.Models.MusicProgramStatus;
+using EventInfo = ApiModels.EventReportInfo;
+using DettagliUtenteApiModel = Renrozo.Models.HerpProfile;
+using SetlistBadAgenziaRequest = Renrozo.SetlistCanzoniRequest;
+using SiaeAddTrackRequest = Renrozo.Models.SiaeTrack;
+using CreateSetlistRequest = Renrozo.CreaSetlistRequest;
+using AssegnaPmRequest = Renrozo.ProgramIdsRequest;
+using SearchRequest = Renrozo.SetlistQuery;
 
 namespace Renrozo.Api;
 
@@ -215,7 +227,7 @@ public class AppConnector : IDisposable
             if (!string.IsNullOrEmpty(jwt))
             {
                 SiaeJwt = jwt;
-                _SiaeJwtExpiryTime = SiaeHelpers.GetTokenExpiration(SiaeJwt);
+                _SiaeJwtExpiryTime = TokenUtility.GetExpiration(SiaeJwt);
 
                 var anagrafica = await SiaeApiClient.GetDettagliUtente(jwt);
                 // This holds the display name, "first surname", not a token. With no details it
@@ -231,7 +243,7 @@ public class AppConnector : IDisposable
                     // 60 minutes gives a first tick after 3300 s, then one every 60 s. An
                     // already-close expiry gives zero or a negative delay.
                     var timeDiff = tokenData.Subtract(DateTime.Now.AddMinutes(5));
-                    await TimerHelpers.StartPeriodicTimer((int)timeDiff.TotalSeconds, 60,
+                    await Scheduler.Start((int)timeDiff.TotalSeconds, 60,
                         () => DoSiaeLogin(username, password), AppConstants.TokenExpiry);
                 }
             }
@@ -314,7 +326,7 @@ public class AppConnector : IDisposable
 
     public async Task StopTokenRefresh()
     {
-        await TimerHelpers.StopPeriodicTimer(AppConstants.TokenExpiry);
+        await Scheduler.Stop(AppConstants.TokenExpiry);
     }
 
     /// <summary>
@@ -340,7 +352,7 @@ public class AppConnector : IDisposable
         }
 
         SiaeJwt = data.Jwt;
-        _SiaeJwtExpiryTime = SiaeHelpers.GetTokenExpiration(SiaeJwt);
+        _SiaeJwtExpiryTime = TokenUtility.GetExpiration(SiaeJwt);
 
         // Returns true only if a renewal timer was rescheduled. A token without a readable expiry
         // counts as a failure and leads to more attempts.
@@ -348,7 +360,7 @@ public class AppConnector : IDisposable
         {
             var tokenData = _SiaeJwtExpiryTime.Value;
             var timeDiff = tokenData.Subtract(DateTime.Now.AddMinutes(5));
-            await TimerHelpers.StartPeriodicTimer((int)timeDiff.TotalSeconds, 60,
+            await Scheduler.Start((int)timeDiff.TotalSeconds, 60,
                 () => DoSiaeLogin(username, password), AppConstants.TokenExpiry);
             return true;
         }
@@ -707,7 +719,7 @@ public class AppConnector : IDisposable
                 }
                 catch
                 {
-                    Observables.LogException(new Exception(AppConstants.JsonError + song.SiaeTrackString), true);
+                    LoggingManager.WriteErrorToFile(new Exception(AppConstants.JsonError + song.SiaeTrackString), true);
 
                     var anotherCanzone = new SiaeAddTrackRequest(song.TrackArtist?.ToUpperInvariant(), song.TrackTitle?.ToUpperInvariant(), song.TrackCompositor?.ToUpperInvariant());
 

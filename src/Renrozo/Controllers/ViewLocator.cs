@@ -11,18 +11,20 @@ namespace Renrozo.Controllers
     /// </summary>
     public class ViewLocator : IViewLocator, Splat.IEnableLogger
     {
-        public IViewFor<T> ResolveView<T>(string? pretty = null)
+        public IViewFor? ResolveView<T>(T viewModel, string? pretty = null)
             where T : class
         {
             return Locator.Current.GetService(typeof(IViewFor<T>), pretty) as IViewFor<T>;
         }
 
-        public ReactiveUI.IViewFor ResolveView(object viewModel, string pretty = null)
+        public IViewFor? ResolveViewUnsafe(object? viewModel, string? pretty = null) => ResolveView(viewModel, pretty);
+
+        public IViewFor? ResolveView(object? viewModel, string? pretty = null)
         {
             // Builds IViewFor<T> from the runtime type of the view model, so the registration must
             // use the concrete view model type.
             Type type = typeof(IViewFor<>).MakeGenericType(new Type[] { viewModel.GetType() });
-            return Locator.Current.GetService(type, pretty) as ReactiveUI.IViewFor;
+            return Locator.Current.GetService(type, pretty) as IViewFor;
         }
     }
 }

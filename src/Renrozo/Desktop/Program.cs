@@ -88,7 +88,7 @@ namespace Renrozo.Desktop
         /// <summary>
         /// Avalonia konfigurieren (nicht auf Avalonia Designer entfernen)
         /// </summary>
-        private static AppBuilder BuildAvaloniaApp()
+        public static AppBuilder BuildAvaloniaApp()
         {
             // Both the default and the current thread culture are set so threads created later
             // also use the fixed culture.
@@ -105,7 +105,7 @@ namespace Renrozo.Desktop
                 {
                     builder.WithAvalonia();
                     builder.WithViewsFromAssembly(typeof(App).Assembly);
-                    builder.WithExceptionHandler(new ReactiveUIExceptionCallbackObserver());
+                    builder.WithExceptionHandler(new GlobalExceptionObserver());
                 })
                 .RegisterReactiveUIViewsFromEntryAssembly();
         }

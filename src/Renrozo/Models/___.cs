@@ -1,4 +1,6 @@
 using System;
+using Renrozo.Desktop.Functions;
+using 뙍;
 
 namespace Renrozo.Models
 {

@@ -6,9 +6,9 @@ using ReactiveUI.Avalonia;
 
 namespace Renrozo.Views;
 
-public partial class MyBorderosView : ReactiveUserControl<MyBorderosViewModel>
+public partial class MyBorderosView : ReactiveUserControl<뙉.똾>
 {
-    private MyBorderosViewModel _dataContext => DataContext as MyBorderosViewModel;
+    private 뙉.똾 _dataContext => DataContext as 뙉.똾;
 
     public MyBorderosView()
     {

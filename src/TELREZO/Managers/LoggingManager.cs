@@ -1,7 +1,7 @@
 using System.Text;
 using System.Text.Json;
 using TELREZO.Classes;
-using TELREZO.Classes.Queue;
+using 뙍;
 
 namespace TELREZO.Managers;
 
@@ -85,8 +85,9 @@ public class LoggingManager
                 WriteIndented = true
             });
 
-            // Each entry is appended as an indented object followed by a newline.
-            await File.AppendAllTextAsync(LogFile, logEntry + Environment.NewLine, Encoding.UTF8);
+            // Each entry is appended as an indented object followed by a comma and a newline, so the
+            // readers can wrap the entries in brackets as one array.
+            await File.AppendAllTextAsync(LogFile, logEntry + "," + Environment.NewLine, Encoding.UTF8);
         }
         catch
         {
@@ -119,7 +120,7 @@ public class LoggingManager
                 WriteIndented = true
             });
 
-            File.AppendAllText(LogFile, logEntry + Environment.NewLine, Encoding.UTF8);
+            File.AppendAllText(LogFile, logEntry + "," + Environment.NewLine, Encoding.UTF8);
         }
         catch
         {

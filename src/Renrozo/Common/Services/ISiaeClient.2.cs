@@ -4,6 +4,21 @@ using System.Net.Http.Headers;
 using System.Threading.Tasks;
 using System.Web;
 using Refit;
+using LoginData = Renrozo.LoginResponse;
+using DetailsData = Renrozo.Models.HerpProfile;
+using SetlistsData = Renrozo.SetlistPagedResponse;
+using Setlist = Renrozo.SetlistDettaglio;
+using CreateSetlistResponse = Renrozo.SetlistDettaglio;
+using CreateSetlistRequest = Renrozo.CreaSetlistRequest;
+using SongsData = Renrozo.PagedEntriesResponse;
+using AddSongsResponse = Renrozo.Models.SiaeTrack;
+using AddSongsRequest = Renrozo.SetlistCanzoniRequest;
+using PerformancesData = Renrozo.PagedItemsResponse;
+using GetPerformancesRequest = Renrozo.SetlistQuery;
+using DeleteSetlistRequest = Renrozo.Common.Models.Siae.EmptyRequest;
+using RenameSetlistRequest = Renrozo.RinominaSetlistRequest;
+using AssegnaPmResponse = Renrozo.Models.UploadResult;
+using AssegnaPmRequest = Renrozo.ProgramIdsRequest;
 
 namespace Renrozo.Common.Services;
 
@@ -11,7 +26,7 @@ namespace Renrozo.Common.Services;
 /// Refit client for the society's portal API. Every call returns IApiResponse so callers check
 /// status and errors instead of catching exceptions for non-success codes.
 /// </summary>
-public interface ISiaeClient
+public partial interface ISiaeClient
 {
 
     /// <summary>

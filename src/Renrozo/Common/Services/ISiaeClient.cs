@@ -1,6 +1,9 @@
 using Renrozo.Common.Models;
 using Renrozo.Common.Models.Siae;
 using Refit;
+using Canzone = Renrozo.Models.SiaeTrack;
+using SiaeAddTrackRequest = Renrozo.Models.SiaeTrack;
+using SetlistDetails = Renrozo.SetlistDettaglio;
 
 namespace Renrozo.Common.Services;
 
@@ -11,19 +14,7 @@ public partial interface ISiaeClient
 {
     #region Programmi musicali
 
-    /// <summary>
-    /// IMPORTANTE! la chiamata funziona usando il crmId dove viene chiamato il metodo /api/login per il login utente.
-    /// </summary>
-    [Post("/api/bad/lst/programmi/getListaProgrammi/{crmId}")]
-    Task<IApiResponse<ProgrammiMusicaliResponseApiModel>> GetListaProgrammi(
-        [Authorize(scheme: "Bearer")] string jwt, string crmId, [Body] SearchRequest searchRequest);
 
-    ///  <summary>
-    ///  IMPORTANTE! la chiamata funziona usando il crmId dove viene chiamato il metodo /api/login per il login utente.
-    /// </summary>
-    [Get("/api/bad/setlist/getDettagliSetlist/{idProgramma}/{crmId}")]
-    Task<IApiResponse<SetlistDetails>> GetSetlistDetails(
-        [Authorize(scheme: "Bearer")] string jwt, string crmId, long idProgramma);
 
     ///  <summary>
     ///  IMPORTANTE! la chiamata funziona usando il crmId dove viene chiamato il metodo /api/login per il login utente.
@@ -32,21 +23,8 @@ public partial interface ISiaeClient
     Task<IApiResponse<Canzone>> UpdateCanzone(
         [Authorize(scheme: "Bearer")] string jwt, string crmId, long idProgramma, long localId, [Body] SiaeAddTrackRequest request);
 
-    /// <summary>
-    /// IMPORTANTE! la chiamata funziona usando il crmId dove viene chiamato il metodo /api/login per il login utente.
-    /// </summary>
-    [Post("/api/bad/setlist/createSetlist/{crmId}")]
-    Task<IApiResponse<ShowCreateResponseApiModel>> CreateSetlist(
-        [Authorize(scheme: "Bearer")] string jwt, string crmId, [Body] CreateSetlistRequest addTrackRequest);
 
 
-    /// <summary>
-    /// POST /api/bad/setlist/addCanzoniToSetlist/{crm_id}/{id_programma}
-    /// </summary>
-    [Post("/api/bad/setlist/addCanzoniToSetlist/{crm_id}/{id_programma}")]
-    Task<IApiResponse<List<SiaeAddTrackRequest>>> AddCanzoniToSetlist(
-        [Authorize(scheme: "Bearer")] string jwt, [AliasAs("crm_id")] string crmId, [AliasAs("id_programma")] long idProgramma,
-        [Body] SetlistBadAgenziaRequest request);
 
     #endregion // Programmi musicali
 
@@ -61,27 +39,9 @@ public partial interface ISiaeClient
 
     #endregion // Set Sea Team
 
-    #region Rinomina setlist
-
-    /// <summary>
-    /// Rinomina un setlist.
-    /// </summary>
-    [Post("/api/bad/setlist/renameSetlist/{crm_id}/{id_setlist}")]
-    Task<IApiResponse<SetlistDetails>> RenameSetlist(
-        [Authorize(scheme: "Bearer")] string jwt, [AliasAs("crm_id")] string crmId, [AliasAs("id_setlist")] long idSetlist,
-        [Body] SiaeRenameSetlistRequest request);
-
-    #endregion Rinomina setlist
 
     #region Assegna pm
 
-    /// <summary>
-    /// Assegna un programma musicale.
-    /// </summary>
-    [Post("/api/bad/programmi/assegna_pm/{crm_id}/{idClasse}")]
-    Task<IApiResponse<AssegnaPmResponse>> AssegnaPm(
-        [Authorize(scheme: "Bearer")] string jwt, [AliasAs("crm_id")] string crmId, [AliasAs("idClasse")] long idClasse,
-        [Body] AssegnaPmRequest request);
 
     /// <summary>
     /// Declared but not used by SpostaProgrammi, which returns the bare result list.
@@ -122,17 +82,6 @@ public partial interface ISiaeClient
 
     #endregion Cancella programma
 
-    #region Login
-
-    /// <summary>
-    /// Entry-point tramite cui potrete avviare la procedura di autenticazione (login).
-    /// Tramite guid di autenticazione acquisito verranno restituiti
-    /// il jwtToken per le chiamate, il nome e l'idCrmCliente dell'operatore che ha effettuato la login
-    /// </summary>
-    [Post("/api/login")]
-    Task<IApiResponse<LoginResponse>> Login([Header("Authorization")] string authorization);
-
-    #endregion Login
 
     #region getEventCustomers 
 
@@ -145,16 +94,6 @@ public partial interface ISiaeClient
 
     #endregion getEventCustomers
 
-    #region Dettagli utente
-
-    /// <summary>
-    /// Restituisce il json con l’anagrafica dell’utente.
-    /// </summary>
-    [Get("/api/bad/programmi/getDettagliUtente")]
-    Task<IApiResponse<DettagliUtenteApiModel>>
-        GetDettagliUtente([Authorize(scheme: "Bearer")] string jwt);
-
-    #endregion Dettagli utente
 
     #region Dettagli Soci Per Anno
 

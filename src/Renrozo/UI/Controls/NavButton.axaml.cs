@@ -16,6 +16,7 @@ public partial class NavButton : ReactiveUserControl<NavButtonView>
 	public NavButton()
 	{
 		InitializeComponent();
+		IconHost.Content = StateIconTemplate.Build(new NameScope());
 	}
 
 	private class StateIconTemplate

@@ -43,7 +43,8 @@ namespace Renrozo.Common.Utils.DataAccess
         {
             // Swaps in MyHistoryRepository for the migrations history table, so migration tracking
             // follows that class rather than the default one.
-            optionsBuilder.ReplaceService<IHistoryRepository, MyHistoryRepository>();
+            optionsBuilder.ReplaceService<IHistoryRepository, Renrozo.Data.Migrations.DateTimeOffsetSqliteMigrationHistoryRepository>();
+            optionsBuilder.ReplaceService<IMigrationsSqlGenerator, ClrTypedMigrationsSqlGenerator>();
             base.OnConfiguring(optionsBuilder);
         }
 
@@ -58,6 +59,34 @@ namespace Renrozo.Common.Utils.DataAccess
 
             modelBuilder.Entity<PropertyEntity>().ToTable(Constants.UniverseDefyingConstants);
 
+            // Columns are named as the migrations name them.
+            modelBuilder.Entity<BorderoEntity>(e =>
+            {
+                e.Property(b => b.Id).HasColumnName(a.xt.똲뙲());
+                e.Property(b => b.BorderoUser).HasColumnName(a.xt.똲똇());
+                e.Property(b => b.IsUploaded).HasColumnName(a.xt.똲똞());
+                e.Property(b => b.LastModified).HasColumnName(a.xt.똲뙧());
+                e.Property(b => b.Name).HasColumnName(a.xt.똲뙱());
+                e.Property(b => b.SongsCount).HasColumnName(a.xt.똲뗶());
+            });
+            modelBuilder.Entity<PropertyEntity>(e =>
+            {
+                e.Property(p => p.Id).HasColumnName(a.xt.똲뙲());
+                e.Property(p => p.Key).IsRequired().HasColumnName(a.xt.똜똏());
+                e.Property(p => p.Value).HasColumnName(a.xt.똲똉());
+            });
+            modelBuilder.Entity<SongEntity>(e =>
+            {
+                e.Property(s => s.Id).HasColumnName(a.xt.똲뙲());
+                e.Property(s => s.BorderoEntityId).HasColumnName(a.xt.똜똷());
+                e.Property(s => s.FileName).HasColumnName(a.xt.똜똟());
+                e.Property(s => s.SiaeTrackString).HasColumnName(a.xt.똲똼());
+                e.Property(s => s.SongInsertType).HasColumnName(a.xt.똜똴());
+                e.Property(s => s.TrackArtist).HasColumnName(a.xt.똲똪());
+                e.Property(s => s.TrackCompositor).HasColumnName(a.xt.똲똿());
+                e.Property(s => s.TrackTitle).IsRequired().HasColumnName(a.xt.똜뙁());
+            });
+
             // Link us up
             modelBuilder.Entity<BorderoEntity>().HasMany(sc => sc.SongList).WithOne().HasForeignKey(sc => (object)sc.BorderoEntityId).OnDelete(DeleteBehavior.Cascade);
         }
@@ -65,7 +94,7 @@ namespace Renrozo.Common.Utils.DataAccess
 
         public static async Task VacuumDatabase()
         {
-            IServiceProvider joServiceProvider = ServiceLocator.GetServiceProvider();
+            IServiceProvider joServiceProvider = RpcHelper.GetServiceProvider();
             // Without a registered service provider there is no context to resolve, so the vacuum
             // is skipped silently.
             if (joServiceProvider == null)

@@ -1,3 +1,4 @@
+using System;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Infrastructure;
 using Microsoft.EntityFrameworkCore.Migrations;
@@ -15,96 +16,58 @@ partial class DatabaseContextModelSnapshot : ModelSnapshot
     /// </summary>
     protected override void BuildModel(ModelBuilder modelBuilder)
     {
-        modelBuilder.HasAnnotation("ProductVersion", "9.0.12");
+        modelBuilder.HasAnnotation("ProductVersion", "10.0.15");
 
-        // UserModel is configured before LobbySongModel because songs reference users through a
-        // required foreign key.
-        modelBuilder.Entity("Renrozo.Common.Models.EntityModels.UserModel", e =>
+        modelBuilder.Entity("Renrozo.Common.Utils.DataAccess.Models.BorderoEntity", e =>
         {
-            // Integer keys with ValueGeneratedOnAdd become SQLite autoincrementing row ids despite
-            // the Guid name.
-            e.Property<int>("Guid").ValueGeneratedOnAdd().HasColumnType("INTEGER");
-
-            e.Property<string>("EmailAddress").HasColumnType("TEXT");
-
-            // Booleans map to SQLite INTEGER as 0 or 1.
-            e.Property<bool>("IsAdmin").HasColumnType("INTEGER");
-
-            // SQLite has no native date type, so the expiry is stored as text; its offset is kept
-            // separately in TokenExpiryUtcOffset.
-            e.Property<DateTime>("TokenExpiry").HasColumnType("TEXT");
-
-            e.Property<string>("TokenExpiryUtcOffset").HasColumnType("TEXT");
-
-            e.Property<int>("UserGroup").HasColumnType("INTEGER");
-
-            e.HasKey("Guid");
-
-            e.ToTable("User", (string)null);
+            e.Property<int>("Id").ValueGeneratedOnAdd().HasColumnName(a.xt.똲뙲());
+            e.Property<string>("BorderoUser").HasColumnName(a.xt.똲똇());
+            e.Property<bool>("IsUploaded").HasColumnName(a.xt.똲똞());
+            e.Property<DateTime>("LastModified").HasColumnName(a.xt.똲뙧());
+            e.Property<string>("Name").HasColumnName(a.xt.똲뙱());
+            e.Property<int>("SongsCount").HasColumnName(a.xt.똲뗶());
+            e.HasKey("Id");
+            e.ToTable(a.xt.똜뙑());
         });
 
-        modelBuilder.Entity("Renrozo.Common.Models.EntityModels.LobbyCategoryModel", e =>
+        modelBuilder.Entity("Renrozo.Common.Utils.DataAccess.Models.PropertyEntity", e =>
         {
-            e.Property<int>("Guid").ValueGeneratedOnAdd().HasColumnType("INTEGER");
-
-            e.Property<string>("CategoryLabel").HasColumnType("TEXT");
-
-            e.Property<string>("MimeType").HasColumnType("TEXT");
-
-            e.HasKey("Guid");
-
-            e.ToTable("LobbyCategory", (string)null);
+            e.Property<int>("Id").ValueGeneratedOnAdd().HasColumnName(a.xt.똲뙲());
+            e.Property<string>("Key").IsRequired().HasColumnName(a.xt.똜똏());
+            e.Property<string>("Value").HasColumnName(a.xt.똲똉());
+            e.HasKey("Id");
+            e.ToTable(a.xt.똜똳());
         });
 
-        modelBuilder.Entity("Renrozo.Common.Models.EntityModels.LobbySongModel", e =>
+        modelBuilder.Entity("Renrozo.Common.Utils.DataAccess.Models.SongEntity", e =>
         {
-            e.Property<int>("Guid").ValueGeneratedOnAdd().HasColumnType("INTEGER");
-
-            e.Property<string>("Artist").HasColumnType("TEXT");
-
-            // Indexed below so that looking up and cascading deletes by uploader avoids a full
-            // scan.
-            e.Property<int>("UploadedByUserGuid").HasColumnType("INTEGER");
-
-            e.Property<string>("PasswordedArchive").HasColumnType("TEXT");
-
-            e.Property<string>("ServerFileChecksum").HasColumnType("TEXT");
-
-            e.Property<string>("ServerFileName").HasColumnType("TEXT");
-
-            // No relationship is configured for this column, so the database does not enforce that
-            // the category exists.
-            e.Property<int>("LobbyCategoryGuid").HasColumnType("INTEGER");
-
-            e.Property<string>("ServerFilePath").HasColumnType("TEXT");
-
-            e.Property<string>("Title").HasColumnType("TEXT");
-
-            e.Property<string>("ZipCryptoPassword").HasColumnType("TEXT");
-
-            e.HasKey("Guid");
-
-            e.HasIndex("UploadedByUserGuid");
-
-            e.ToTable("LobbySong", (string)null);
+            e.Property<int>("Id").ValueGeneratedOnAdd().HasColumnName(a.xt.똲뙲());
+            e.Property<string>("AppleMusicUrl");
+            e.Property<int>("BorderoEntityId").HasColumnName(a.xt.똜똷());
+            e.Property<string>("CoverImage");
+            e.Property<string>("FileName").HasColumnName(a.xt.똜똟());
+            e.Property<string>("SiaeTrackString").HasColumnName(a.xt.똲똼());
+            e.Property<int>("SongInsertType").HasColumnName(a.xt.똜똴());
+            e.Property<string>("TrackArtist").HasColumnName(a.xt.똲똪());
+            e.Property<string>("TrackCompositor").HasColumnName(a.xt.똲똿());
+            e.Property<string>("TrackTitle").IsRequired().HasColumnName(a.xt.똜뙁());
+            e.HasKey("Id");
+            e.HasIndex("BorderoEntityId");
+            e.ToTable(a.xt.똜똎());
         });
 
-        modelBuilder.Entity("Renrozo.Common.Models.EntityModels.LobbySongModel", e =>
+        modelBuilder.Entity("Renrozo.Common.Utils.DataAccess.Models.SongEntity", e =>
         {
-            // Deleting a user cascades and removes every song that user uploaded; a song cannot
-            // exist without an uploader.
-            e.HasOne("Renrozo.Common.Models.EntityModels.UserModel", null)
-                .WithMany("UploadedLobbySongs")
-                .HasForeignKey("UploadedByUserGuid")
+            e.HasOne("Renrozo.Common.Utils.DataAccess.Models.BorderoEntity", null)
+                .WithMany("SongList")
+                .HasForeignKey("BorderoEntityId")
                 .OnDelete(DeleteBehavior.Cascade)
                 .IsRequired();
         });
 
-        // Navigation settings run after both entities are declared, letting UploadedLobbySongs
-        // bind to the relationship above.
-        modelBuilder.Entity("Renrozo.Common.Models.EntityModels.UserModel", e =>
+        modelBuilder.Entity("Renrozo.Common.Utils.DataAccess.Models.BorderoEntity", e =>
         {
-            e.Navigation("UploadedLobbySongs");
+            e.Navigation("SongList");
         });
     }
 }

@@ -1,0 +1,48 @@
+using Avalonia.Controls;
+using Avalonia.Controls.ApplicationLifetimes;
+using ReactiveUI.Avalonia;
+using Renrozo.UI.Controls;
+using Renrozo.UI.ViewModels;
+using Renrozo.ViewModels;
+
+namespace Renrozo
+{
+    /// <summary>
+    /// The one main window: the navigation buttons beside MainView and the overlay shown under
+    /// dialogs. Closing it ends the program.
+    /// </summary>
+    public partial class MainWindow : ReactiveWindow<MainWindowViewModel>
+    {
+        public static MainWindow? Instance { get; private set; }
+
+        public static MainWindow? Current => Instance;
+
+        public MainWindow()
+        {
+            InitializeComponent();
+            Instance = this;
+            MyBorderosButton.ViewModel = new NavButtonView(Renrozo.Resources.Resources.MyBorderos, MainView.ShowFirstPage);
+            NewBorderoButton.ViewModel = new NavButtonView(Renrozo.Resources.Resources.SongsAcquisition, MainView.ShowSecondPage);
+            AccountButton.ViewModel = new NavButtonView(Renrozo.Resources.Resources.Subscription, MainView.ShowThirdPage);
+            SettingsButton.ViewModel = new NavButtonView(Renrozo.Resources.Resources.Settings, MainView.ShowFourthPage);
+            InfoButton.ViewModel = new NavButtonView(Renrozo.Resources.Resources.Info, MainView.ShowFifthPage);
+            Closed += (_, _) => (global::Avalonia.Application.Current?.ApplicationLifetime as IClassicDesktopStyleApplicationLifetime)?.Shutdown();
+        }
+
+        /// <summary>
+        /// Opens the account page anew, so it shows the account as it is now.
+        /// </summary>
+        public Task 뙉() => MainView.ShowThirdPage();
+    }
+}
+
+namespace 뙍
+{
+    /// <summary>
+    /// Gives the main window to the pages.
+    /// </summary>
+    public static class 뙠
+    {
+        public static Renrozo.MainWindow 뙍() => Renrozo.MainWindow.Instance!;
+    }
+}

@@ -1,0 +1,14 @@
+namespace Renrozo;
+
+/// <summary>
+/// Fixed values of the local database: its key, its tables (named as the migrations name them) and
+/// the statement that compacts it.
+/// </summary>
+public static class Constants
+{
+    public const string TheMightyKey = "Renrozo.LocalStore";
+    public static readonly string TheBigPicture = a.xt.똜뙑();
+    public static readonly string MightyLittleVariables = a.xt.똜똎();
+    public static readonly string UniverseDefyingConstants = a.xt.똜똳();
+    public const string WipingCleaner = "VACUUM;";
+}

@@ -1,0 +1,39 @@
+using System.Reactive.Linq;
+using ReactiveUI;
+
+namespace 똜;
+
+/// <summary>
+/// The router of MainView: it opens the first page and moves to the page of a given type, letting
+/// the current page prepare or cancel first.
+/// </summary>
+public class 똔 : ReactiveObject, IScreen
+{
+    public RoutingState Router { get; } = new();
+
+    public void 뙍()
+    {
+        Router.NavigateAndReset.Execute(new 뙉.똾(this)).Subscribe();
+    }
+
+    public async Task 뙍(Type page)
+    {
+        if (Router.GetCurrentViewModel()?.GetType() == page)
+            return;
+        if (Router.GetCurrentViewModel() is 똬 current)
+            await current.뙍(page);
+        await Router.NavigateAndReset.Execute((IRoutableViewModel)Activator.CreateInstance(page, this)!);
+    }
+}
+
+/// <summary>
+/// How the final review page is opened.
+/// </summary>
+public enum 뙁
+{
+    뙝,
+    똲,
+    뙉,
+    똜,
+    뙇,
+}

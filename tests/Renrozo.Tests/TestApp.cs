@@ -1,0 +1,31 @@
+using Avalonia;
+using Avalonia.Headless;
+using Renrozo.Desktop;
+
+[assembly: AvaloniaTestApplication(typeof(Renrozo.Tests.TestApp))]
+
+namespace Renrozo.Tests;
+
+/// <summary>
+/// Starts the program's own App headless, its data in a folder of its own.
+/// </summary>
+public static class TestApp
+{
+    public static readonly string DataFolder = Path.Combine(Path.GetTempPath(), "renrozo-tests-" + Guid.NewGuid().ToString("N"));
+
+    public static AppBuilder BuildAvaloniaApp()
+    {
+        Environment.SetEnvironmentVariable("RENROZO_DATA_DIR", DataFolder);
+        return Program.BuildAvaloniaApp().UseHeadless(new AvaloniaHeadlessPlatformOptions());
+    }
+
+    /// <summary>
+    /// Waits until App has built its services and migrated the database.
+    /// </summary>
+    public static async Task<IServiceProvider> ServicesAsync()
+    {
+        for (var i = 0; i < 200 && (RpcHelper.GetServiceProvider() == null || !AppState.IsInitialized); i++)
+            await Task.Delay(50);
+        return RpcHelper.GetServiceProvider() ?? throw new TimeoutException("App did not start");
+    }
+}
