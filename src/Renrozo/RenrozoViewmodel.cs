@@ -6,7 +6,7 @@ using ReactiveUI;
 
 namespace Renrozo;
 
-public class RenrozoViewModel : ViewModelBase
+public class RenrozoViewModel : 똜.뙨
 {
     /// <summary>
     /// Built under the user's Documents folder; LoadAsync falls back to this value when a stored
@@ -28,7 +28,7 @@ public class RenrozoViewModel : ViewModelBase
         {
             // Storage has to be ready before LoadAsync reads settings. Any failure here or in
             // loading is swallowed, so startup continues with the field defaults.
-            await AppStorage.InitializeAsync().ConfigureAwait(false);
+            await DatabaseMigrator.MigrateAsync().ConfigureAwait(false);
 
             await LoadAsync();
         }

@@ -15,6 +15,30 @@ namespace Renrozo
         private static Dictionary<string, Timer> Timers = new Dictionary<string, Timer>();
 
         /// <summary>
+        /// The work of each timer started through Schedule, so Trigger can run it out of turn.
+        /// </summary>
+        private static readonly Dictionary<string, Action> Actions = new(StringComparer.InvariantCultureIgnoreCase);
+
+        /// <summary>
+        /// Starts a timer as Start does and keeps its work under the key.
+        /// </summary>
+        public static Task Schedule(double delay, double interval, Action action, string key)
+        {
+            lock (Actions) Actions[key] = action;
+            return Start(delay, interval, action, key);
+        }
+
+        /// <summary>
+        /// Runs the work scheduled under the key now, on the thread pool; an unknown key does nothing.
+        /// </summary>
+        public static Task Trigger(string key)
+        {
+            Action action;
+            lock (Actions) Actions.TryGetValue(key, out action);
+            return action == null ? Task.CompletedTask : Task.Run(action);
+        }
+
+        /// <summary>
         /// 시간 스케줄러를 가동합니다.
         /// </summary>
         /// <param name="delay">딜레이</param>

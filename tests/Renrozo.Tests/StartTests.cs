@@ -23,7 +23,7 @@ public class StartTests
         Assert.Single(window.GetVisualDescendants().OfType<MyBorderosView>());
         Assert.False(window.FindControl<Border>("Overlay")!.IsVisible);
 
-        await window.FindControl<똜.MainView>("MainView")!.ShowFourthPage();
+        window.FindControl<Renrozo.UI.Controls.NavButton>("SettingsButton")!.ViewModel!.Command.Execute(null);
         Dispatcher.UIThread.RunJobs();
         var router = ((똜.똔)window.FindControl<똜.MainView>("MainView")!.DataContext!).Router;
         Assert.IsType<뙉.똙>(router.GetCurrentViewModel());

@@ -3,6 +3,7 @@ using Avalonia.Headless;
 using Renrozo.Desktop;
 
 [assembly: AvaloniaTestApplication(typeof(Renrozo.Tests.TestApp))]
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Renrozo.Tests;
 

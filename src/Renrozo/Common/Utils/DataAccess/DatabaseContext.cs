@@ -141,6 +141,8 @@ namespace Renrozo.Common.Utils.DataAccess
         {
             try
             {
+                // Idle pooled connections still hold the database open; the restore replaces it.
+                SqliteConnection.ClearAllPools();
                 SqliteConnection joSource = InitializeSQLiteConnection();
                 SqliteConnection joTarget = InitializeBackupSQLiteConnection();
 

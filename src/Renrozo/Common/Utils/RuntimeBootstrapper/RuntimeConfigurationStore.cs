@@ -20,7 +20,7 @@ public class RuntimeConfigurationStore
     {
         // With no provider returned the call does nothing, and the lookups return null instead of
         // throwing.
-        IServiceProvider? serviceProvider = 뙦.뙍();
+        IServiceProvider? serviceProvider = RpcHelper.GetServiceProvider();
         if (serviceProvider == null)
             return;
         using IServiceScope serviceScope = serviceProvider.CreateScope();
@@ -34,7 +34,7 @@ public class RuntimeConfigurationStore
     
     public static async Task SetPropertyAsync(string key, string value)
     {
-        IServiceProvider? serviceProvider = 뙦.뙍();
+        IServiceProvider? serviceProvider = RpcHelper.GetServiceProvider();
         if (serviceProvider == null)
             return;
         using IServiceScope serviceScope = serviceProvider.CreateScope();
@@ -74,7 +74,7 @@ public class RuntimeConfigurationStore
     
     public static async Task ReplacePropertiesAsync(Dictionary<string, string> configurations)
     {
-        IServiceProvider? serviceProvider = 뙦.뙍();
+        IServiceProvider? serviceProvider = RpcHelper.GetServiceProvider();
         if (serviceProvider == null)
             return;
         using IServiceScope serviceScope = serviceProvider.CreateScope();
@@ -104,7 +104,7 @@ public class RuntimeConfigurationStore
         // Local variable to store and return result
         Dictionary<string, string> returnDictionary = new Dictionary<string, string>();
 
-        IServiceProvider? serviceProvider = 뙦.뙍();
+        IServiceProvider? serviceProvider = RpcHelper.GetServiceProvider();
         // Returns null only when there is no provider. A failed read below still returns a
         // dictionary, possibly empty.
         if (serviceProvider == null)
@@ -131,7 +131,7 @@ public class RuntimeConfigurationStore
     
     public static async Task<PropertyEntity?> GetPropertyAsync(string key)
     {
-        IServiceProvider? serviceProvider = 뙦.뙍();
+        IServiceProvider? serviceProvider = RpcHelper.GetServiceProvider();
         if (serviceProvider == null)
             return null;
         using IServiceScope serviceScope = serviceProvider.CreateScope();
