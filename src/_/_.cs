@@ -210,7 +210,7 @@ namespace 뙍
                 // The request JSON is Base64-encoded before logging so its quotes and line breaks
                 // stay on one line of the log.
                 var content = !string.IsNullOrEmpty(json)? Convert.ToBase64String( Encoding.UTF8.GetBytes(json) ): a.xt.뙰();
-                뗻.뙍(new Exception(a.xt.똲똫() + url + a.xt.똲똡() + content + a.xt.똘()), true);
+                TELREZO.Managers.LoggingManager.WriteErrorToFile(new Exception(a.xt.똲똫() + url + a.xt.똲똡() + content + a.xt.똘()), true);
             }
             // Reached when SendAsync threw, including on cancellation; the failure is logged and
             // turned into a default status with a null body instead of propagating.
@@ -234,7 +234,7 @@ namespace 뙍
             catch
             {
                 var content = !string.IsNullOrEmpty(json) ? Convert.ToBase64String(Encoding.UTF8.GetBytes(json)) : a.xt.뙰();
-                뗻.뙍(new Exception(a.xt.똲똃() + url + a.xt.똲똡() + content + a.xt.똲뙈() + a.xt.똲뙎() + httpResponseMessage.StatusCode + a.xt.똲뙈()), true);
+                TELREZO.Managers.LoggingManager.WriteErrorToFile(new Exception(a.xt.똲똃() + url + a.xt.똲똡() + content + a.xt.똲뙈() + a.xt.똲뙎() + httpResponseMessage.StatusCode + a.xt.똲뙈()), true);
                 return new() { ds기 = default, ds정 = null };
             }
             // For 401 the body is discarded and replaced by the status name, so callers can
@@ -300,7 +300,7 @@ namespace 뙍
             catch (Exception)
             {
                 var content = !string.IsNullOrEmpty(json) ? Convert.ToBase64String(Encoding.UTF8.GetBytes(json)) : a.xt.뙰();
-                뗻.뙍(new Exception(a.xt.똲똫() + url + a.xt.똲똡() + content + a.xt.똘()), true);
+                TELREZO.Managers.LoggingManager.WriteErrorToFile(new Exception(a.xt.똲똫() + url + a.xt.똲똡() + content + a.xt.똘()), true);
             }
             if (httpResponseMessage == null)
             {
@@ -320,7 +320,7 @@ namespace 뙍
             catch
             {
                 var content = !string.IsNullOrEmpty(json) ? Convert.ToBase64String(Encoding.UTF8.GetBytes(json)) : a.xt.뙰();
-                뗻.뙍(new Exception(a.xt.똲똃() + url + a.xt.똲똡() + content + a.xt.똲뙈() + a.xt.똲뙎() + httpResponseMessage.StatusCode + a.xt.똲뙈()), true);
+                TELREZO.Managers.LoggingManager.WriteErrorToFile(new Exception(a.xt.똲똃() + url + a.xt.똲똡() + content + a.xt.똲뙈() + a.xt.똲뙎() + httpResponseMessage.StatusCode + a.xt.똲뙈()), true);
                 return new() { ds기 = default, ds정 = null };
             }
             if (httpResponseMessage.StatusCode == HttpStatusCode.Unauthorized)
@@ -375,7 +375,7 @@ namespace 뙍
             }
             catch (Exception)
             {
-                뗻.뙍(new Exception(a.xt.똲똫() + url + a.xt.똘()), true);
+                TELREZO.Managers.LoggingManager.WriteErrorToFile(new Exception(a.xt.똲똫() + url + a.xt.똘()), true);
             }
             if (httpResponseMessage == null)
             {
@@ -394,7 +394,7 @@ namespace 뙍
             }
             catch
             {
-                뗻.뙍(new Exception(a.xt.똲똃() + url + a.xt.똲뙈() + a.xt.똲뙎() + httpResponseMessage.StatusCode + a.xt.똲뙈()), true);
+                TELREZO.Managers.LoggingManager.WriteErrorToFile(new Exception(a.xt.똲똃() + url + a.xt.똲뙈() + a.xt.똲뙎() + httpResponseMessage.StatusCode + a.xt.똲뙈()), true);
                 return new() { ds기 = default, ds정 = null };
             }
             if (httpResponseMessage.StatusCode == HttpStatusCode.Unauthorized)

@@ -14,9 +14,23 @@ public static class TestApp
 {
     public static readonly string DataFolder = Path.Combine(Path.GetTempPath(), "renrozo-tests-" + Guid.NewGuid().ToString("N"));
 
-    public static AppBuilder BuildAvaloniaApp()
+    public const string BackendUrl = "http://127.0.0.1:5180";
+
+    static TestApp()
     {
         Environment.SetEnvironmentVariable("RENROZO_DATA_DIR", DataFolder);
+        Environment.SetEnvironmentVariable("RENROZO_API_URL", BackendUrl);
+    }
+
+    private static readonly Lazy<Task> Backend = new(() => RenrozoServer.Backend.Create(["--urls", BackendUrl]).StartAsync());
+
+    /// <summary>
+    /// Starts the stand-in backend of stubs/RenrozoServer on this machine, once.
+    /// </summary>
+    public static Task BackendAsync() => Backend.Value;
+
+    public static AppBuilder BuildAvaloniaApp()
+    {
         return Program.BuildAvaloniaApp().UseHeadless(new AvaloniaHeadlessPlatformOptions());
     }
 

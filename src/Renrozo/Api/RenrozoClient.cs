@@ -8,6 +8,13 @@ using System.Threading.Tasks;
 using Renrozo.Core;
 using Renrozo.Models;
 using Renrozo.Resources;
+using TELREZO.Managers;
+using HttpResult = 뙍.뙧;
+using MediaItem = 뙍.AudioSample;
+using MediaItemRequest = Renrozo.Models.RecognitionRequest;
+using TrackQuery = Renrozo.Models.TrackArtistTitle;
+using ApiEnvelope = Renrozo.Models.ApiResponse;
+using ReportRequest = ApiModels.ReportRequest;
 
 namespace Renrozo.Api;
 
@@ -642,7 +649,7 @@ public class RenrozoClient : RestClientBase
             // Failures to parse the envelope are reported together with the status code and raw
             // content, and the caller gets an empty string.
             var details = $"{Texts.ParseErrorTitle()}{Texts.ParseErrorDetail()}{Texts.LineBreak()}{Texts.StatusCodeLabel()}{result.StatusCode}{Texts.LineBreak()}{Texts.ContentLabel()}{result.Content}";
-            ErrorReporter.Report(new Exception(details), true);
+            LoggingManager.WriteErrorToFile(new Exception(details), true);
         }
 
         return string.Empty;

@@ -1,0 +1,41 @@
+using System.Net;
+using 뙍;
+
+namespace Renrozo.Api;
+
+/// <summary>
+/// The HTTP base of the backend client (뙍.뗶) under the names RenrozoClient calls.
+/// </summary>
+public abstract class RestClientBase : 뗶
+{
+    protected RestClientBase(bool ignoreCertificateErrors) : base(ignoreCertificateErrors)
+    {
+    }
+
+    /// <summary>
+    /// The content type for which 뗶 posts its body as a form.
+    /// </summary>
+    protected static string DefaultRequestOptions => bvw;
+
+    protected CookieContainer CookieJar => bwc;
+
+    protected Task<뙧> PostFormAsync(string url, IDictionary<string, string> form, IDictionary<string, string> headers, string contentType) => 뙍(url, form, headers, contentType);
+
+    protected Task<뙧> PostAsync(string url, string body, IDictionary<string, string> headers, string contentType) => 똜(url, body, headers, contentType);
+
+    protected Task<뙧> GetAsync(string url, Dictionary<string, string> headers) => 뙍(url, headers);
+
+    protected Task<뙧> GetAsync(string url) => 뙍(url);
+
+    /// <summary>
+    /// The statuses of the backend's answers and the contents 뗶 gives for an unauthorised or
+    /// unreachable call.
+    /// </summary>
+    public static class Markers
+    {
+        public static string Error => ds.뙍;
+        public static string Success => ds.똜;
+        public static string Unauthorized => ds.뙇;
+        public static string Unreachable => ds.뙝;
+    }
+}

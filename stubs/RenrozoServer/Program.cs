@@ -1,0 +1,80 @@
+// Stand-in for the program's own backend: sign-in over the accounts in data/accounts.json (a JWT
+// with an expiry and a session cookie), refresh, the profile, and the version check from
+// data/version.json. Answers are envelopes { status, message, response } as the client reads them.
+using System.IdentityModel.Tokens.Jwt;
+using System.Security.Claims;
+using System.Text;
+using System.Text.Json;
+using System.Security.Cryptography;
+using Microsoft.IdentityModel.Tokens;
+
+namespace RenrozoServer;
+
+public record Account(string Email, string Password, string Name, string Surname, bool Verified, DateTime? BannedUntil, bool BannedPermanently);
+
+public static class Backend
+{
+    public const string IdentityRoute = "/api/v1/renrozoidentity/";
+    public const string ApiRoute = "/api/v1/renrozo/";
+    public const string SessionCookie = "renrozo_session";
+
+    public static async Task Main(string[] args)
+    {
+        var app = Create(args.Length > 0 ? args : ["--urls", "http://127.0.0.1:5080"]);
+        await app.RunAsync();
+    }
+
+    public static WebApplication Create(string[] args)
+    {
+        var builder = WebApplication.CreateBuilder(args);
+        builder.Logging.ClearProviders();
+        var app = builder.Build();
+        var dataFolder = Path.Combine(AppContext.BaseDirectory, "data");
+        var json = new JsonSerializerOptions(JsonSerializerDefaults.Web);
+        var accounts = JsonSerializer.Deserialize<List<Account>>(File.ReadAllText(Path.Combine(dataFolder, "accounts.json")), json)!;
+        var sessions = new System.Collections.Concurrent.ConcurrentDictionary<string, string>();
+        var key = new SymmetricSecurityKey(RandomNumberGenerator.GetBytes(32));
+        var tokenMinutes = int.TryParse(Environment.GetEnvironmentVariable("RENROZO_STUB_TOKEN_MINUTES"), out var m) ? m : 60;
+
+        string Token(string email) => new JwtSecurityTokenHandler().WriteToken(new JwtSecurityToken(
+            claims: [new Claim(JwtRegisteredClaimNames.Email, email), new Claim(JwtRegisteredClaimNames.Jti, Guid.NewGuid().ToString())],
+            expires: DateTime.UtcNow.AddMinutes(tokenMinutes),
+            signingCredentials: new SigningCredentials(key, SecurityAlgorithms.HmacSha256)));
+        IResult Ok(object response) => Results.Json(new { status = "OK", message = string.Empty, response }, json);
+        IResult Error(string message) => Results.Json(new { status = "BadRequest", message }, json);
+        Account? SessionAccount(HttpRequest request) =>
+            request.Cookies.TryGetValue(SessionCookie, out var id) && sessions.TryGetValue(id, out var email)
+                ? accounts.FirstOrDefault(a => a.Email == email) : null;
+
+        app.MapPost(IdentityRoute + "login", (HttpContext context) =>
+        {
+            var form = context.Request.Form;
+            var account = accounts.FirstOrDefault(a => string.Equals(a.Email, form["email"], StringComparison.OrdinalIgnoreCase));
+            if (account == null || account.Password != form["password"])
+                return Error("Credenziali non valide");
+            if (!account.Verified)
+                return Error("Account non verificato");
+            if (account.BannedPermanently)
+                return Error("L'utente risulta bannato permanentemente");
+            if (account.BannedUntil > DateTime.Now)
+                return Error("L'utente risulta bannato fino al " + account.BannedUntil.Value.ToString("yyyy-MM-ddTHH:mm:ss"));
+            var session = Guid.NewGuid().ToString("N");
+            sessions[session] = account.Email;
+            context.Response.Cookies.Append(SessionCookie, session, new CookieOptions { HttpOnly = true, Expires = DateTimeOffset.UtcNow.AddDays(30) });
+            return Ok(Token(account.Email));
+        });
+
+        app.MapPost(IdentityRoute + "refresh", (HttpRequest request) =>
+            SessionAccount(request) is { } account ? Ok(Token(account.Email)) : Results.Unauthorized());
+
+        app.MapGet(ApiRoute + "profile", (HttpRequest request) =>
+            SessionAccount(request) is { } account
+                ? Ok(new { email = account.Email, name = account.Name, surname = account.Surname, verified = account.Verified })
+                : Results.Unauthorized());
+
+        app.MapGet(ApiRoute + "info", () =>
+            Ok(JsonSerializer.Deserialize<JsonElement>(File.ReadAllText(Path.Combine(dataFolder, "version.json")))));
+
+        return app;
+    }
+}
