@@ -32,7 +32,7 @@ public class Subscription
     public string TransactionId { get; set; }
 
     [JsonPropertyName("subscriptionType")]
-    public 똚 SubscriptionType { get; set; }
+    public Renrozo.SubscriptionType SubscriptionType { get; set; }
 
     /// <summary>
     /// Holds the auto-renewal state; read it together with SubscriptionType rather than assuming it

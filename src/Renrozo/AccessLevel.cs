@@ -28,3 +28,18 @@ public enum PlanType
 public class ConversionItem
 {
 }
+
+/// <summary>
+/// The plan of a subscription (also named 뙍.똚): the kinds of TipoAbbonamento, in the same order,
+/// then the paid tiers.
+/// </summary>
+public enum SubscriptionType
+{
+    None,
+    ProvaGratuita,
+    AbbonamentoLive,
+    AbbonamentoNoLive,
+    AbbonamentoLocale,
+    Plus,
+    Advanced,
+}

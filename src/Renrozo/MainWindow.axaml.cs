@@ -26,6 +26,8 @@ namespace Renrozo
             AccountButton.ViewModel = new NavButtonView(Renrozo.Resources.Resources.Subscription, MainView.ShowThirdPage);
             SettingsButton.ViewModel = new NavButtonView(Renrozo.Resources.Resources.Settings, MainView.ShowFourthPage);
             InfoButton.ViewModel = new NavButtonView(Renrozo.Resources.Resources.Info, MainView.ShowFifthPage);
+            // The navigation buttons are hidden while the sign-in page is shown.
+            ((똜.똔)MainView.DataContext!).Router.CurrentViewModel.Subscribe(page => NavigationPanel.IsVisible = page is not Renrozo.Common.Utils.Lib.ViewModels.LoginViewModel);
             Closed += (_, _) => (global::Avalonia.Application.Current?.ApplicationLifetime as IClassicDesktopStyleApplicationLifetime)?.Shutdown();
         }
 

@@ -28,3 +28,13 @@ namespace 뙍
         локальΓACIОHilolKалJahAJAHнюн,
     }
 }
+
+namespace 뙍
+{
+    /// <summary>
+    /// The kind of a device, as the backend numbers it.
+    /// </summary>
+    public enum 뙫
+    {
+    }
+}

@@ -11,9 +11,15 @@ public class 똔 : ReactiveObject, IScreen
 {
     public RoutingState Router { get; } = new();
 
+    /// <summary>
+    /// Opens the sign-in page while nobody is signed in, else the first page.
+    /// </summary>
     public void 뙍()
     {
-        Router.NavigateAndReset.Execute(new 뙉.똾(this)).Subscribe();
+        IRoutableViewModel first = string.IsNullOrEmpty(Renrozo.Common.Utils.Lib.API.BaseController.CurrentLoginRequest.Token)
+            ? new Renrozo.Common.Utils.Lib.ViewModels.LoginViewModel(this)
+            : new 뙉.똾(this);
+        Router.NavigateAndReset.Execute(first).Subscribe();
     }
 
     public async Task 뙍(Type page)

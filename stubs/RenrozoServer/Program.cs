@@ -1,6 +1,6 @@
 // Stand-in for the program's own backend: sign-in over the accounts in data/accounts.json (a JWT
 // with an expiry and a session cookie), refresh, the profile, and the version check from
-// data/version.json. Answers are envelopes { status, message, response } as the client reads them.
+// data/version.json (RENROZO_STUB_VERSION announces another version). Answers are envelopes { status, message, response } as the client reads them.
 using System.IdentityModel.Tokens.Jwt;
 using System.Security.Claims;
 using System.Text;
@@ -34,11 +34,11 @@ public static class Backend
         var accounts = JsonSerializer.Deserialize<List<Account>>(File.ReadAllText(Path.Combine(dataFolder, "accounts.json")), json)!;
         var sessions = new System.Collections.Concurrent.ConcurrentDictionary<string, string>();
         var key = new SymmetricSecurityKey(RandomNumberGenerator.GetBytes(32));
-        var tokenMinutes = int.TryParse(Environment.GetEnvironmentVariable("RENROZO_STUB_TOKEN_MINUTES"), out var m) ? m : 60;
+        var tokenSeconds = int.TryParse(Environment.GetEnvironmentVariable("RENROZO_STUB_TOKEN_SECONDS"), out var seconds) ? seconds : 3600;
 
         string Token(string email) => new JwtSecurityTokenHandler().WriteToken(new JwtSecurityToken(
             claims: [new Claim(JwtRegisteredClaimNames.Email, email), new Claim(JwtRegisteredClaimNames.Jti, Guid.NewGuid().ToString())],
-            expires: DateTime.UtcNow.AddMinutes(tokenMinutes),
+            expires: DateTime.UtcNow.AddSeconds(tokenSeconds),
             signingCredentials: new SigningCredentials(key, SecurityAlgorithms.HmacSha256)));
         IResult Ok(object response) => Results.Json(new { status = "OK", message = string.Empty, response }, json);
         IResult Error(string message) => Results.Json(new { status = "BadRequest", message }, json);
@@ -69,11 +69,16 @@ public static class Backend
 
         app.MapGet(ApiRoute + "profile", (HttpRequest request) =>
             SessionAccount(request) is { } account
-                ? Ok(new { email = account.Email, name = account.Name, surname = account.Surname, verified = account.Verified })
+                ? Ok(new { id = "u" + (accounts.IndexOf(account) + 1), email = account.Email, name = account.Name, surname = account.Surname, verified = account.Verified })
                 : Results.Unauthorized());
 
         app.MapGet(ApiRoute + "info", () =>
-            Ok(JsonSerializer.Deserialize<JsonElement>(File.ReadAllText(Path.Combine(dataFolder, "version.json")))));
+        {
+            var info = JsonSerializer.Deserialize<Dictionary<string, JsonElement>>(File.ReadAllText(Path.Combine(dataFolder, "version.json")))!;
+            if (Environment.GetEnvironmentVariable("RENROZO_STUB_VERSION") is { Length: > 0 } announced)
+                info["version"] = JsonSerializer.SerializeToElement(announced);
+            return Ok(info);
+        });
 
         return app;
     }

@@ -1,4 +1,12 @@
+using Avalonia.Controls;
+using Avalonia.Headless.XUnit;
+using Avalonia.Interactivity;
+using Avalonia.Threading;
+using Avalonia.VisualTree;
+using ReactiveUI;
 using Renrozo.Api;
+using Renrozo.AuthenticationViews;
+using Renrozo.Common.Utils.Lib.API;
 using Xunit;
 
 namespace Renrozo.Tests;
@@ -13,42 +21,121 @@ public class SignInTests
         return new RenrozoClient();
     }
 
-    [Fact]
-    public async Task SignInGivesATokenAndASessionThatRefreshesIt()
+    private static async Task<LoginController> ControllerAsync()
     {
-        var client = await ClientAsync();
-        var token = await client.LoginAsync("dj@renrozo.test", Password);
-        Assert.True(TokenUtility.IsValid(token, out var expiry));
-
-        var refreshed = await client.RefreshSessionAsync();
-        Assert.True(TokenUtility.IsValid(refreshed, out var refreshedExpiry));
-        Assert.NotEqual(token, refreshed);
-        Assert.True(refreshedExpiry >= expiry);
-        Assert.Contains("dj@renrozo.test", await client.GetProfileAsync());
+        await TestApp.BackendAsync();
+        await TestApp.ServicesAsync();
+        return new LoginController();
     }
 
     [Fact]
-    public async Task RefusedSignInsReturnTheServersMessage()
+    public async Task RefusedSignInsReturnTheServersMessageAndBansTheirEnd()
     {
         var client = await ClientAsync();
         Assert.Equal("Credenziali non valide", await client.LoginAsync("dj@renrozo.test", "sbagliata"));
-        Assert.Equal(RenrozoClient.Messages.AccountNotVerified, await client.LoginAsync("nuovo@renrozo.test", Password));
 
         var unauthorized = false;
         client.Unauthorized += (_, _) => unauthorized = true;
         Assert.Equal(string.Empty, await client.RefreshSessionAsync());
         Assert.True(unauthorized);
-    }
 
-    [Fact]
-    public async Task BansAreReportedWithTheirEnd()
-    {
-        var client = await ClientAsync();
         var bans = new List<BanEventArgs>();
         client.Banned += (_, e) => bans.Add(e);
-
         Assert.Equal(RenrozoClient.Messages.UserBannedUntil + "31/01/2030 00:00", await client.LoginAsync("sospeso@renrozo.test", Password));
         Assert.Equal(RenrozoClient.Messages.UserBannedPermanently, await client.LoginAsync("escluso@renrozo.test", Password));
         Assert.Equal([new DateTime(2030, 1, 31), DateTime.MaxValue], bans.Select(b => b.Until));
+    }
+
+    [AvaloniaFact]
+    public async Task SignInKeepsTheTokenFreshAndLogoutEndsIt()
+    {
+        var controller = await ControllerAsync();
+        var refreshed = new TaskCompletionSource();
+        LoginController.TokenRefreshed += (_, _) => refreshed.TrySetResult();
+
+        Assert.True(await controller.LoginUserAsync("dj@renrozo.test", Password));
+        var first = BaseController.CurrentLoginRequest.Token;
+        Assert.Equal("u1", BaseController.CurrentLoginRequest.UserId);
+
+        // Tokens of the test server live six seconds: the refresh comes before they expire.
+        await refreshed.Task.WaitAsync(TimeSpan.FromSeconds(10));
+        Assert.NotEqual(first, BaseController.CurrentLoginRequest.Token);
+        Assert.True(TokenUtility.IsValid(BaseController.CurrentLoginRequest.Token!, out _));
+
+        await LoginController.LogoutAsync();
+        Assert.Null(BaseController.CurrentLoginRequest.Token);
+        Assert.Equal(Renrozo.Resources.Resources.JustLoggedOut, controller.GetJustLogOut());
+        Assert.Null(controller.GetJustLogOut());
+    }
+
+    [AvaloniaFact]
+    public async Task UnverifiedAccountsAreToldAndANewerVersionIsAnnounced()
+    {
+        var controller = await ControllerAsync();
+        var notVerified = false;
+        controller.AccountNotVerifiedEvent += (_, _) => notVerified = true;
+        Assert.False(await controller.LoginUserAsync("nuovo@renrozo.test", Password));
+        Assert.True(notVerified);
+
+        var announced = new List<string>();
+        controller.NewVersionAvailableEvent += v => { announced.Add(v.Version); return Task.CompletedTask; };
+        await controller.GetAppVersion();
+        Environment.SetEnvironmentVariable("RENROZO_STUB_VERSION", "9.1.0");
+        try
+        {
+            await controller.GetAppVersion();
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("RENROZO_STUB_VERSION", null);
+        }
+        Assert.Equal(["9.1.0"], announced);
+    }
+
+    [AvaloniaFact]
+    public async Task TheSignInPageSignsInAndRemembersTheUserForTheNextStart()
+    {
+        await TestApp.BackendAsync();
+        await TestApp.ServicesAsync();
+        BaseController.CurrentLoginRequest.Token = null;
+        var window = new MainWindow();
+        window.Show();
+        Dispatcher.UIThread.RunJobs();
+        var view = window.GetVisualDescendants().OfType<LoginView>().Single();
+        var router = ((똜.똔)window.FindControl<똜.MainView>("MainView")!.DataContext!).Router;
+        var email = view.FindControl<TextBox>("EmailField")!;
+        var password = view.FindControl<TextBox>("PasswordField")!;
+        var signIn = view.FindControl<Button>("AccediButton")!;
+
+        // An empty email never reaches the server.
+        password.Text = Password;
+        signIn.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
+        Dispatcher.UIThread.RunJobs();
+        Assert.IsType<Renrozo.Common.Utils.Lib.ViewModels.LoginViewModel>(router.GetCurrentViewModel());
+        Assert.True(signIn.IsEnabled);
+
+        email.Text = "dj@renrozo.test";
+        password.Text = "sbagliata";
+        signIn.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
+        await TestApp.UntilAsync(() => signIn.IsEnabled && password.Classes.Contains("shake"));
+        Assert.IsType<Renrozo.Common.Utils.Lib.ViewModels.LoginViewModel>(router.GetCurrentViewModel());
+
+        password.Text = Password;
+        view.FindControl<CheckBox>("RicordamiCheck")!.IsChecked = true;
+        signIn.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
+        await TestApp.UntilAsync(() => router.GetCurrentViewModel() is 뙉.뙊);
+        Assert.True(window.FindControl<StackPanel>("NavigationPanel")!.IsVisible);
+        var stored = await SettingsStore.LoadAsync();
+        Assert.Equal("dj@renrozo.test", stored["LoginEmail"]);
+        window.Close();
+
+        // The next start finds the remembered user and signs in by itself.
+        BaseController.CurrentLoginRequest.Token = null;
+        var next = new MainWindow();
+        next.Show();
+        var nextRouter = ((똜.똔)next.FindControl<똜.MainView>("MainView")!.DataContext!).Router;
+        await TestApp.UntilAsync(() => nextRouter.GetCurrentViewModel() is 뙉.뙊);
+        next.Close();
+        await LoginController.LogoutAsync();
     }
 }

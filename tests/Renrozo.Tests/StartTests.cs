@@ -2,8 +2,9 @@ using Avalonia.Controls;
 using Avalonia.Headless.XUnit;
 using Avalonia.Threading;
 using Avalonia.VisualTree;
-using Renrozo.Views;
 using ReactiveUI;
+using Renrozo.AuthenticationViews;
+using Renrozo.Common.Utils.Lib.API;
 using Xunit;
 
 namespace Renrozo.Tests;
@@ -11,17 +12,24 @@ namespace Renrozo.Tests;
 public class StartTests
 {
     [AvaloniaFact]
-    public async Task MainWindowOpensOnMyBorderosAndNavigates()
+    public async Task MainWindowOpensOnSignInAndNavigatesFromItsButtons()
     {
         await TestApp.ServicesAsync();
+        BaseController.CurrentLoginRequest.Token = null;
+        BaseController.CurrentLoginRequest.StoreUser = false;
         var window = new MainWindow();
         window.Show();
         Dispatcher.UIThread.RunJobs();
 
         Assert.Same(window, MainWindow.Instance);
         Assert.Same(window, 뙍.뙠.뙍());
-        Assert.Single(window.GetVisualDescendants().OfType<MyBorderosView>());
+        Assert.Single(window.GetVisualDescendants().OfType<LoginView>());
+        Assert.False(window.FindControl<StackPanel>("NavigationPanel")!.IsVisible);
         Assert.False(window.FindControl<Border>("Overlay")!.IsVisible);
+
+        window.FindControl<Renrozo.UI.Controls.NavButton>("MyBorderosButton")!.ViewModel!.Command.Execute(null);
+        await TestApp.UntilAsync(() => window.GetVisualDescendants().OfType<Renrozo.Views.MyBorderosView>().Any());
+        Assert.True(window.FindControl<StackPanel>("NavigationPanel")!.IsVisible);
 
         window.FindControl<Renrozo.UI.Controls.NavButton>("SettingsButton")!.ViewModel!.Command.Execute(null);
         Dispatcher.UIThread.RunJobs();

@@ -1,6 +1,7 @@
 using Avalonia;
 using Avalonia.Headless;
 using Renrozo.Desktop;
+using Xunit;
 
 [assembly: AvaloniaTestApplication(typeof(Renrozo.Tests.TestApp))]
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
@@ -20,6 +21,7 @@ public static class TestApp
     {
         Environment.SetEnvironmentVariable("RENROZO_DATA_DIR", DataFolder);
         Environment.SetEnvironmentVariable("RENROZO_API_URL", BackendUrl);
+        Environment.SetEnvironmentVariable("RENROZO_STUB_TOKEN_SECONDS", "6");
     }
 
     private static readonly Lazy<Task> Backend = new(() => RenrozoServer.Backend.Create(["--urls", BackendUrl]).StartAsync());
@@ -32,6 +34,19 @@ public static class TestApp
     public static AppBuilder BuildAvaloniaApp()
     {
         return Program.BuildAvaloniaApp().UseHeadless(new AvaloniaHeadlessPlatformOptions());
+    }
+
+    /// <summary>
+    /// Runs the UI's jobs until the condition holds (at most ten seconds).
+    /// </summary>
+    public static async Task UntilAsync(Func<bool> condition)
+    {
+        for (var i = 0; i < 200 && !condition(); i++)
+        {
+            Avalonia.Threading.Dispatcher.UIThread.RunJobs();
+            await Task.Delay(50);
+        }
+        Assert.True(condition());
     }
 
     /// <summary>

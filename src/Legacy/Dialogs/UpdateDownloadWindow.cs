@@ -13,7 +13,7 @@ namespace Legacy.Dialogs
 {
     public partial class UpdateDownloadWindow : Window
     {
-        public string TitleText { get; set; } = Resources.Warning;
+        public string TitleText { get; set; } = Renrozo.Resources.Resources.Warning;
 
         public EventHandler CloseButtonClickEvent;
 

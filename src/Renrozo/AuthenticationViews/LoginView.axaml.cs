@@ -17,7 +17,9 @@ using Microsoft.Extensions.DependencyInjection;
 using ReactiveUI;
 using ReactiveUI.Avalonia;
 using System.Runtime.InteropServices;
-using Renrozo.Common.Utils.Lib.API.Entities.ApplicationVersions;
+using AppVersionModel = Renrozo.Models.Api.AppVersionInfo;
+using Toast = Renrozo.MessageWindow;
+using UpdateDialog = Renrozo.Views.UpdateAvailableWindow;
 using AppResources = Renrozo.Resources.Resources;
 
 namespace Renrozo.AuthenticationViews;
@@ -88,6 +90,7 @@ public partial class LoginView : ReactiveUserControl<LoginViewModel>
         BaseController.NetworkStatusChanged += NetworkMonitor_StatusChanged;
 
         _loginController.AccountNotVerifiedEvent += LoginController_AccountNotVerifiedEvent;
+        _loginController.NewVersionAvailableEvent += LoginController_NewVersionAvailableEvent;
         await _loginController.GetAppVersion();
 
         // Setting the flag here lets the later "back online" event show its toast and retry
@@ -130,7 +133,7 @@ public partial class LoginView : ReactiveUserControl<LoginViewModel>
     /// still pending.</param>
     private Task ShowToastAsync(string message, bool dontShowIfAlreadyEnqueued = false) =>
         Dispatcher.UIThread.InvokeAsync(() =>
-            MsBox.Show(new Toast(message), false, null, dontShowIfAlreadyEnqueued)
+            DialogQueue.Enqueue(new Toast(message), false, null, dontShowIfAlreadyEnqueued)
         ).GetTask();
 
     /// <summary>
@@ -141,7 +144,7 @@ public partial class LoginView : ReactiveUserControl<LoginViewModel>
     private void LoginController_AccountNotVerifiedEvent(object? sender, EventArgs e)
     {
         Dispatcher.UIThread.InvokeAsync(() =>
-            MsBox.Show(new Toast(AppResources.AccountNotVerified, AppResources.Ok), false, null, false));
+            DialogQueue.Enqueue(new Toast(AppResources.AccountNotVerified, AppResources.Ok), false, null, false));
     }
 
     /// <summary>
@@ -160,7 +163,7 @@ public partial class LoginView : ReactiveUserControl<LoginViewModel>
             {
                 UpdateDialog updateDialog = new UpdateDialog(version, downloadLink,
                     content.ParsedChangelog, isMandatory);
-                MsBox.Show(updateDialog, isMandatory, null, false);
+                DialogQueue.Enqueue(updateDialog, isMandatory, null, false);
 
                 // A mandatory update blocks here until the dialog closes; an optional one returns
                 // straight away.
@@ -254,7 +257,7 @@ public partial class LoginView : ReactiveUserControl<LoginViewModel>
 
     private async Task UpdateBorTokens()
     {
-        using IServiceScope? asyncScope = Resolver.GetServiceProvider()?.CreateScope();
+        using IServiceScope? asyncScope = RpcHelper.GetServiceProvider()?.CreateScope();
         if (asyncScope == null)
         {
             return;

@@ -4,6 +4,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Avalonia.Controls;
 using Avalonia.Threading;
+using Legacy.Dialogs;
 
 namespace Renrozo.Views;
 
@@ -63,7 +64,7 @@ public partial class UpdateAvailableWindow : Window
         await Dispatcher.UIThread.InvokeAsync(() =>
         {
             var windowToShow = new UpdateDownloadWindow(version, downloadLink, _isMandatory);
-            windowToShow.ShowOrBringToFront(true, null, false);
+            windowToShow.Enqueue(true, null, false);
         });
     }
 

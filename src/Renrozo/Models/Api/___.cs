@@ -1,5 +1,9 @@
 using System;
 using System.Collections.Generic;
+using Subscription = ApiModels.Subscription;
+using Device = ApiModels.DeviceInfo;
+using OsInfo = TELREZO.Classes.SystemInformation;
+using ExceptionMessage = 뙍.ExceptionMessage;
 
 namespace Renrozo.Models.Api
 {

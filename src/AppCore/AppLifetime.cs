@@ -1,0 +1,41 @@
+using Avalonia;
+using Avalonia.Controls.ApplicationLifetimes;
+
+namespace AppCore;
+
+/// <summary>
+/// The desktop lifetime of the running program.
+/// </summary>
+public static class AppLifetime
+{
+    public static IClassicDesktopStyleApplicationLifetime? Current() => Application.Current?.ApplicationLifetime as IClassicDesktopStyleApplicationLifetime;
+}
+
+/// <summary>
+/// What a download is for.
+/// </summary>
+public enum DownloadTarget
+{
+    Installer,
+}
+
+/// <summary>
+/// Downloads the installer of a new version into the program's data folder (on the HTTP base 뗶,
+/// which reports progress and completion).
+/// </summary>
+public class UpdateDownloader : 뙍.뗶
+{
+    public static UpdateDownloader Instance { get; } = new();
+
+    private UpdateDownloader() : base(false)
+    {
+    }
+
+    public Task DownloadAsync(string link, DownloadTarget target) => 뙍(link, Path.GetFileName(new Uri(link).LocalPath), Renrozo.PathUtils.DataFolder);
+
+    public void SubscribeDownloadCompleted(EventHandler<string> handler) => 뙍(handler);
+    public void UnsubscribeDownloadCompleted(EventHandler<string> handler) => 똜(handler);
+    public void SubscribeProgressChanged(EventHandler<int> handler) => 뙍(handler);
+    public void UnsubscribeProgressChanged(EventHandler<int> handler) => 똜(handler);
+    public void CancelDownload() => 똜();
+}

@@ -1,0 +1,170 @@
+using System.Runtime.InteropServices;
+using System.Text.Json;
+using Avalonia.Threading;
+using Renrozo.Api;
+using Renrozo.Controllers;
+using Renrozo.Common.Utils.RuntimeBootstrapper;
+using AppVersionModel = Renrozo.Models.Api.AppVersionInfo;
+
+namespace Renrozo.Common.Utils.Lib.API;
+
+/// <summary>
+/// Sign-in against the program's backend: remember-me through the settings store, the token kept
+/// fresh before it expires, logout, the links of the sign-in page and the version check.
+/// </summary>
+public class LoginController : BaseController, IDisposable
+{
+    private const string RememberedEmailKey = "LoginEmail";
+    private const string RememberedPasswordKey = "LoginPassword";
+    private const string RememberLoginKey = "LoginRemember";
+    private const string RefreshTimerKey = "LoginTokenRefresh";
+
+    private static string? justLogOut;
+    private static bool rememberedLoaded;
+    private AppVersionModel? newAppVersion;
+
+    public event EventHandler? AccountNotVerifiedEvent;
+
+    public event Func<AppVersionModel, Task>? NewVersionAvailableEvent;
+
+    public static event EventHandler? TokenRefreshed;
+
+    public LoginController()
+    {
+        if (!rememberedLoaded)
+        {
+            rememberedLoaded = true;
+            var settings = Task.Run(SettingsStore.LoadAsync).GetAwaiter().GetResult();
+            CurrentLoginRequest.StoreUser = settings.TryGetValue(RememberLoginKey, out var store) && bool.TryParse(store, out var remember) && remember;
+            CurrentLoginRequest.Email = settings.GetValueOrDefault(RememberedEmailKey);
+            CurrentLoginRequest.Password = settings.GetValueOrDefault(RememberedPasswordKey);
+        }
+    }
+
+    public void PasswordDimenticata() => ProcessLauncher.Open(뙍.WebLinks.ForgotPassword);
+
+    public void OpenRegisterView() => ProcessLauncher.Open(뙍.WebLinks.Register);
+
+    /// <summary>
+    /// Puts an internet shortcut to the program on the Windows desktop, replacing a broken one.
+    /// </summary>
+    public void CreateOrRepairShortcut(bool onDesktop)
+    {
+        if (!RuntimeInformation.IsOSPlatform(OSPlatform.Windows) || !onDesktop || Environment.ProcessPath == null)
+            return;
+        var shortcut = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory), StaticValues.assemblyProductName + ".url");
+        var content = "[InternetShortcut]\r\nURL=file:///" + Environment.ProcessPath.Replace('\\', '/') + "\r\n";
+        if (!File.Exists(shortcut) || File.ReadAllText(shortcut) != content)
+            File.WriteAllText(shortcut, content);
+    }
+
+    /// <summary>
+    /// Asks the backend for the latest version; a newer one than this program is handed to
+    /// NewVersionAvailableEvent.
+    /// </summary>
+    public async Task GetAppVersion()
+    {
+        var info = await Client.GetPublicInfoAsync();
+        if (string.IsNullOrEmpty(info))
+            return;
+        var latest = JsonSerializer.Deserialize<AppVersionModel>(info, new JsonSerializerOptions { PropertyNameCaseInsensitive = true });
+        var current = typeof(LoginController).Assembly.GetName().Version;
+        if (latest?.Version != null && Version.TryParse(latest.Version, out var version) && current != null && version > current)
+        {
+            SetNewAppVersion(latest);
+            if (NewVersionAvailableEvent != null)
+                await NewVersionAvailableEvent(latest);
+        }
+    }
+
+    public void SetNewAppVersion(AppVersionModel? version) => newAppVersion = version;
+
+    /// <summary>
+    /// The message of a logout that happened since the page last asked, once.
+    /// </summary>
+    public string? GetJustLogOut() => Interlocked.Exchange(ref justLogOut, null);
+
+    public LoginRequest GetLoginRequest() => CurrentLoginRequest;
+
+    public async Task<bool> LoginUserAsync(string email, string password)
+    {
+        var reply = await Client.LoginAsync(email, password);
+        if (!IsToken(reply))
+        {
+            if (reply == RenrozoClient.Messages.AccountNotVerified)
+                AccountNotVerifiedEvent?.Invoke(this, EventArgs.Empty);
+            else if (!string.IsNullOrEmpty(reply))
+                Dispatcher.UIThread.Post(() => new MessageWindow(reply).Enqueue(unique: true));
+            return false;
+        }
+
+        var request = CurrentLoginRequest;
+        request.Email = email;
+        request.Password = password;
+        request.Token = reply;
+        request.Profile = await Client.GetProfileAsync();
+        request.UserId = string.IsNullOrEmpty(request.Profile) ? null : JsonDocument.Parse(request.Profile).RootElement.GetProperty("id").GetString();
+        await SettingsStore.SaveAsync(new Dictionary<string, string>
+        {
+            [RememberLoginKey] = request.StoreUser.ToString(),
+            [RememberedEmailKey] = request.StoreUser ? email : string.Empty,
+            [RememberedPasswordKey] = request.StoreUser ? password : string.Empty,
+        });
+        await ScheduleRefreshAsync(reply);
+        return true;
+    }
+
+    /// <summary>
+    /// Ends the session: the token and the remembered password are dropped, so the sign-in page
+    /// that opens does not sign in again by itself.
+    /// </summary>
+    public static async Task LogoutAsync()
+    {
+        await Scheduler.Stop(RefreshTimerKey);
+        CurrentLoginRequest.Token = null;
+        CurrentLoginRequest.Profile = null;
+        CurrentLoginRequest.UserId = null;
+        CurrentLoginRequest.Password = null;
+        await RuntimeConfigurationStore.SetPropertyAsync(RememberedPasswordKey, string.Empty);
+        justLogOut = Renrozo.Resources.Resources.JustLoggedOut;
+    }
+
+    /// <summary>
+    /// The token is renewed five minutes before it expires, or halfway when it lives less than ten.
+    /// </summary>
+    private static Task ScheduleRefreshAsync(string token)
+    {
+        var lifetime = TokenUtility.GetExpiration(token) - DateTime.Now;
+        var delay = lifetime > TimeSpan.FromMinutes(10) ? lifetime - TimeSpan.FromMinutes(5) : lifetime / 2;
+        var seconds = Math.Max(1, delay.TotalSeconds);
+        return Scheduler.Schedule(seconds, seconds, RefreshToken, RefreshTimerKey);
+    }
+
+    private static async void RefreshToken()
+    {
+        var reply = await Client.RefreshSessionAsync();
+        if (!IsToken(reply))
+            return;
+        CurrentLoginRequest.Token = reply;
+        await ScheduleRefreshAsync(reply);
+        TokenRefreshed?.Invoke(null, EventArgs.Empty);
+    }
+
+    private static bool IsToken(string reply)
+    {
+        try
+        {
+            return !string.IsNullOrEmpty(reply) && TokenUtility.IsValid(reply, out _);
+        }
+        catch (ArgumentException)
+        {
+            return false;
+        }
+    }
+
+    public void Dispose()
+    {
+        AccountNotVerifiedEvent = null;
+        NewVersionAvailableEvent = null;
+    }
+}

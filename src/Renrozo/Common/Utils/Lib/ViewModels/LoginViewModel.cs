@@ -1,0 +1,22 @@
+using System.Reactive.Linq;
+using ReactiveUI;
+
+namespace Renrozo.Common.Utils.Lib.ViewModels;
+
+/// <summary>
+/// The sign-in page of MainView, shown while nobody is signed in; a successful sign-in goes on to
+/// the home page.
+/// </summary>
+public class LoginViewModel : 똜.똬
+{
+    public LoginViewModel(IScreen screen)
+    {
+        HostScreen = screen;
+    }
+
+    public async void GoToMainView()
+    {
+        await 뙍(typeof(뙉.뙊));
+        await HostScreen.Router.NavigateAndReset.Execute(new 뙉.뙊(HostScreen));
+    }
+}
