@@ -135,7 +135,11 @@ public class SignInTests
         next.Show();
         var nextRouter = ((똜.똔)next.FindControl<똜.MainView>("MainView")!.DataContext!).Router;
         await TestApp.UntilAsync(() => nextRouter.GetCurrentViewModel() is 뙉.뙊);
-        next.Close();
+
+        // Logout returns to the sign-in page.
         await LoginController.LogoutAsync();
+        await TestApp.UntilAsync(() => nextRouter.GetCurrentViewModel() is Renrozo.Common.Utils.Lib.ViewModels.LoginViewModel);
+        Assert.False(next.FindControl<StackPanel>("NavigationPanel")!.IsVisible);
+        next.Close();
     }
 }

@@ -115,8 +115,8 @@ public class LoginController : BaseController, IDisposable
     }
 
     /// <summary>
-    /// Ends the session: the token and the remembered password are dropped, so the sign-in page
-    /// that opens does not sign in again by itself.
+    /// Ends the session and returns the main window to the sign-in page: the token and the
+    /// remembered password are dropped, so that page does not sign in again by itself.
     /// </summary>
     public static async Task LogoutAsync()
     {
@@ -127,6 +127,8 @@ public class LoginController : BaseController, IDisposable
         CurrentLoginRequest.Password = null;
         await RuntimeConfigurationStore.SetPropertyAsync(RememberedPasswordKey, string.Empty);
         justLogOut = Renrozo.Resources.Resources.JustLoggedOut;
+        if (MainWindow.Instance?.MainView.DataContext is 똜.똔 screen)
+            await Dispatcher.UIThread.InvokeAsync(screen.뙍);
     }
 
     /// <summary>
