@@ -1,4 +1,8 @@
+using System.Reflection;
+using System.Text.Json;
 using Renrozo;
+using Renrozo.Api;
+using Renrozo.Common.Utils.Lib.API;
 using Renrozo.Common.Utils.RuntimeBootstrapper;
 using Renrozo.Core;
 
@@ -6,10 +10,25 @@ namespace 똜;
 
 /// <summary>
 /// The base of the controllers and view models (also named ControllerBase, AppController and
-/// ViewModelBase): the account and plan they show, the engine settings, and the settings store.
+/// ViewModelBase): the backend client (fiw) and the signed-in user's settings (fix) they share,
+/// the checks of the backend's replies, the account and plan they show, the engine settings, and
+/// the settings store.
 /// </summary>
 public class 뙨
 {
+    protected static readonly RenrozoClient fiw = new();
+    protected static readonly 뙍.뙑 fix = new();
+
+    /// <summary>
+    /// The last sign-in reply that was not a token: the server's reason.
+    /// </summary>
+    public static event EventHandler<string>? LoginRefused;
+
+    /// <summary>
+    /// The token was renewed.
+    /// </summary>
+    public static event EventHandler? TokenRefreshed;
+
     protected bool isNew = true;
     protected string accountName = string.Empty;
     protected string accountCode = string.Empty;
@@ -18,6 +37,68 @@ public class 뙨
     protected int licenseQuantity;
 
     protected static string DataFolder => PathUtils.DataFolder;
+
+    /// <summary>
+    /// Checks a sign-in reply: a token is kept for the session; anything else is the server's
+    /// reason for refusing, which LoginRefused tells.
+    /// </summary>
+    public static bool 똜(string reply)
+    {
+        if (!IsToken(reply))
+        {
+            LoginRefused?.Invoke(null, reply);
+            return false;
+        }
+        BaseController.CurrentLoginRequest.Token = reply;
+        return true;
+    }
+
+    /// <summary>
+    /// Checks the profile the backend gives for the session and keeps it with the user's id.
+    /// </summary>
+    public static bool 뙠(string profile)
+    {
+        try
+        {
+            var id = JsonDocument.Parse(profile).RootElement.GetProperty("id").GetString();
+            if (string.IsNullOrEmpty(id))
+                return false;
+            BaseController.CurrentLoginRequest.Profile = profile;
+            BaseController.CurrentLoginRequest.UserId = id;
+            return true;
+        }
+        catch (Exception e) when (e is JsonException or KeyNotFoundException or InvalidOperationException or ArgumentException)
+        {
+            return false;
+        }
+    }
+
+    /// <summary>
+    /// Renews the token through the session; with force it does so even while the token is valid.
+    /// </summary>
+    public static async Task 뙍(bool force)
+    {
+        var token = BaseController.CurrentLoginRequest.Token;
+        if (!force && IsToken(token))
+            return;
+        var reply = await fiw.RefreshSessionAsync();
+        if (!IsToken(reply))
+            return;
+        BaseController.CurrentLoginRequest.Token = reply;
+        TokenRefreshed?.Invoke(null, EventArgs.Empty);
+    }
+
+    protected static bool IsToken(string? reply)
+    {
+        try
+        {
+            return !string.IsNullOrEmpty(reply) && TokenUtility.IsValid(reply, out _);
+        }
+        catch (ArgumentException)
+        {
+            return false;
+        }
+    }
 
     public bool GetIsNew() => isNew;
     public string GetAccountName() => accountName;
@@ -62,4 +143,43 @@ public class 뙨
         expirationDate = null;
         licenseQuantity = 0;
     }
+}
+
+/// <summary>
+/// What the program tells the backend of itself when a user signs in.
+/// </summary>
+public class 뙉
+{
+    public string? AppVersion { get; set; }
+}
+
+/// <summary>
+/// The backend client under the names the controllers call.
+/// </summary>
+public static class BackendCalls
+{
+    public static Task<string> 똜(this RenrozoClient client, string email, string password) => client.LoginAsync(email, password);
+
+    /// <summary>
+    /// The profile of the signed-in session.
+    /// </summary>
+    public static Task<string> 똜(this RenrozoClient client, string token) => client.GetProfileAsync();
+
+    /// <summary>
+    /// Tells the backend which version of the program signed in.
+    /// </summary>
+    public static Task<string> 뙍(this RenrozoClient client, 뙉 core, string token) => client.SubmitAsync(JsonSerializer.Serialize(core));
+
+    public static void 뙙(this RenrozoClient client, EventHandler handler) => client.Unauthorized += handler;
+
+    public static void 똶(this RenrozoClient client, EventHandler handler) => client.Unauthorized -= handler;
+}
+
+/// <summary>
+/// The switches of the program kept in the settings store.
+/// </summary>
+public static class 똴
+{
+    public static bool 뙍(string key) =>
+        bool.TryParse(Task.Run(SettingsStore.LoadAsync).GetAwaiter().GetResult().GetValueOrDefault(key), out var on) && on;
 }

@@ -40,23 +40,23 @@ namespace 똜
         }
         public async Task ShowFirstPage()
         {
-            await Dispatcher.UIThread.InvokeAsync(async () => await _dataContext!.뙍(typeof(뙉.똾)));
+            await Dispatcher.UIThread.InvokeAsync(async () => await _dataContext!.뙍(typeof(global::뙉.똾)));
         }
         public async Task ShowSecondPage()
         {
-            await Dispatcher.UIThread.InvokeAsync(async () => await _dataContext!.뙍(typeof(뙉.뙊)));
+            await Dispatcher.UIThread.InvokeAsync(async () => await _dataContext!.뙍(typeof(global::뙉.뙊)));
         }
         public async Task ShowThirdPage()
         {
-            await Dispatcher.UIThread.InvokeAsync(async () => await _dataContext!.뙍(typeof(뙉.똆)));
+            await Dispatcher.UIThread.InvokeAsync(async () => await _dataContext!.뙍(typeof(global::뙉.똆)));
         }
         public async Task ShowFourthPage()
         {
-            await Dispatcher.UIThread.InvokeAsync(async () => await _dataContext!.뙍(typeof(뙉.똙)));
+            await Dispatcher.UIThread.InvokeAsync(async () => await _dataContext!.뙍(typeof(global::뙉.똙)));
         }
         public async Task ShowFifthPage()
         {
-            await Dispatcher.UIThread.InvokeAsync(async () => await _dataContext!.뙍(typeof(뙉.똣)));
+            await Dispatcher.UIThread.InvokeAsync(async () => await _dataContext!.뙍(typeof(global::뙉.똣)));
         }
     }
 }

@@ -38,3 +38,25 @@ namespace 뙍
     {
     }
 }
+
+namespace 뙍
+{
+    /// <summary>
+    /// The signed-in user's settings as the controllers use them (FixSettings).
+    /// </summary>
+    public class 뙑
+    {
+        /// <summary>Keeps the password of the user signing in.</summary>
+        public void 뙝(string password) => Renrozo.Common.Utils.Lib.API.BaseController.CurrentLoginRequest.Password = password;
+
+        /// <summary>The session token.</summary>
+        public string? 뙇() => Renrozo.Common.Utils.Lib.API.BaseController.CurrentLoginRequest.Token;
+
+        /// <summary>The version of the program.</summary>
+        public string? 똸() => typeof(뙑).Assembly.GetName().Version?.ToString();
+    }
+}
+
+namespace 뙭
+{
+}

@@ -18,7 +18,7 @@ public class 똔 : ReactiveObject, IScreen
     {
         IRoutableViewModel first = string.IsNullOrEmpty(Renrozo.Common.Utils.Lib.API.BaseController.CurrentLoginRequest.Token)
             ? new Renrozo.Common.Utils.Lib.ViewModels.LoginViewModel(this)
-            : new 뙉.똾(this);
+            : new global::뙉.똾(this);
         Router.NavigateAndReset.Execute(first).Subscribe();
     }
 

@@ -4,9 +4,10 @@ using Renrozo.Api;
 namespace Renrozo.Common.Utils.Lib.API;
 
 /// <summary>
-/// What the controllers share: the backend client, the signed-in user and the network's state.
+/// What the controllers share beyond the controller base: the backend client, the signed-in user
+/// and the network's state.
 /// </summary>
-public class BaseController
+public class BaseController : 똜.뙨
 {
     public static event EventHandler<bool>? NetworkStatusChanged;
 
@@ -15,7 +16,7 @@ public class BaseController
         NetworkChange.NetworkAvailabilityChanged += (_, e) => NetworkStatusChanged?.Invoke(null, e.IsAvailable);
     }
 
-    protected static RenrozoClient Client { get; } = new();
+    protected static RenrozoClient Client => fiw;
 
     public static LoginRequest CurrentLoginRequest { get; protected set; } = new();
 

@@ -27,8 +27,6 @@ public class LoginController : BaseController, IDisposable
 
     public event Func<AppVersionModel, Task>? NewVersionAvailableEvent;
 
-    public static event EventHandler? TokenRefreshed;
-
     public LoginController()
     {
         if (!rememberedLoaded)
@@ -41,9 +39,9 @@ public class LoginController : BaseController, IDisposable
         }
     }
 
-    public void PasswordDimenticata() => ProcessLauncher.Open(뙍.WebLinks.ForgotPassword);
+    public void PasswordDimenticata() => ProcessLauncher.Open(global::뙍.WebLinks.ForgotPassword);
 
-    public void OpenRegisterView() => ProcessLauncher.Open(뙍.WebLinks.Register);
+    public void OpenRegisterView() => ProcessLauncher.Open(global::뙍.WebLinks.Register);
 
     /// <summary>
     /// Puts an internet shortcut to the program on the Windows desktop, replacing a broken one.
@@ -86,31 +84,45 @@ public class LoginController : BaseController, IDisposable
 
     public LoginRequest GetLoginRequest() => CurrentLoginRequest;
 
+    /// <summary>
+    /// Signs in through LiveFix, which checks the reply, keeps the token and the profile; a refusal
+    /// is told to the page (not verified) or shown with the server's reason.
+    /// </summary>
     public async Task<bool> LoginUserAsync(string email, string password)
     {
-        var reply = await Client.LoginAsync(email, password);
-        if (!IsToken(reply))
+        string? refusal = null;
+        void OnRefused(object? sender, string reply) => refusal = reply;
+        LoginRefused += OnRefused;
+        var live = new 뙉.LiveFix();
+        bool signedIn;
+        try
         {
-            if (reply == RenrozoClient.Messages.AccountNotVerified)
+            signedIn = await live.LoginAsync(email, password);
+        }
+        finally
+        {
+            LoginRefused -= OnRefused;
+            live.Unsubscribe();
+        }
+
+        if (!signedIn)
+        {
+            if (refusal == RenrozoClient.Messages.AccountNotVerified)
                 AccountNotVerifiedEvent?.Invoke(this, EventArgs.Empty);
-            else if (!string.IsNullOrEmpty(reply))
-                Dispatcher.UIThread.Post(() => new MessageWindow(reply).Enqueue(unique: true));
+            else if (!string.IsNullOrEmpty(refusal))
+                Dispatcher.UIThread.Post(() => new MessageWindow(refusal).Enqueue(unique: true));
             return false;
         }
 
         var request = CurrentLoginRequest;
         request.Email = email;
-        request.Password = password;
-        request.Token = reply;
-        request.Profile = await Client.GetProfileAsync();
-        request.UserId = string.IsNullOrEmpty(request.Profile) ? null : JsonDocument.Parse(request.Profile).RootElement.GetProperty("id").GetString();
         await SettingsStore.SaveAsync(new Dictionary<string, string>
         {
             [RememberLoginKey] = request.StoreUser.ToString(),
             [RememberedEmailKey] = request.StoreUser ? email : string.Empty,
             [RememberedPasswordKey] = request.StoreUser ? password : string.Empty,
         });
-        await ScheduleRefreshAsync(reply);
+        await ScheduleRefreshAsync(request.Token!);
         return true;
     }
 
@@ -144,24 +156,10 @@ public class LoginController : BaseController, IDisposable
 
     private static async void RefreshToken()
     {
-        var reply = await Client.RefreshSessionAsync();
-        if (!IsToken(reply))
-            return;
-        CurrentLoginRequest.Token = reply;
-        await ScheduleRefreshAsync(reply);
-        TokenRefreshed?.Invoke(null, EventArgs.Empty);
-    }
-
-    private static bool IsToken(string reply)
-    {
-        try
-        {
-            return !string.IsNullOrEmpty(reply) && TokenUtility.IsValid(reply, out _);
-        }
-        catch (ArgumentException)
-        {
-            return false;
-        }
+        var before = CurrentLoginRequest.Token;
+        await 뙍(true);
+        if (CurrentLoginRequest.Token is { } token && token != before)
+            await ScheduleRefreshAsync(token);
     }
 
     public void Dispose()
