@@ -116,6 +116,7 @@ public class SignInTests
 
         email.Text = "dj@renrozo.test";
         password.Text = "sbagliata";
+        password.Classes.Remove("shake");
         signIn.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
         await TestApp.UntilAsync(() => signIn.IsEnabled && password.Classes.Contains("shake"));
         Assert.IsType<Renrozo.Common.Utils.Lib.ViewModels.LoginViewModel>(router.GetCurrentViewModel());

@@ -20,5 +20,8 @@ public class BaseController : 똜.뙨
 
     public static LoginRequest CurrentLoginRequest { get; protected set; } = new();
 
-    public bool NetworkIsAvailable() => NetworkInterface.GetIsNetworkAvailable();
+    /// <summary>
+    /// A network is there, or the backend is on this machine and needs none.
+    /// </summary>
+    public bool NetworkIsAvailable() => NetworkInterface.GetIsNetworkAvailable() || new Uri(Texts.PrimaryServer()).IsLoopback;
 }
