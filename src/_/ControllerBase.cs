@@ -14,7 +14,7 @@ namespace 똜;
 /// the checks of the backend's replies, the account and plan they show, the engine settings, and
 /// the settings store.
 /// </summary>
-public class 뙨
+public partial class 뙨
 {
     protected static readonly RenrozoClient fiw = new();
     protected static readonly 뙍.뙑 fix = new();

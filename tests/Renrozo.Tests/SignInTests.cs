@@ -143,4 +143,20 @@ public class SignInTests
         Assert.False(next.FindControl<StackPanel>("NavigationPanel")!.IsVisible);
         next.Close();
     }
+
+    [AvaloniaFact]
+    public async Task TheRememberedUserSignsInThroughTheViewModelsWhileTheLicenceIsRefused()
+    {
+        await ControllerAsync();
+        BaseController.CurrentLoginRequest.Email = "dj@renrozo.test";
+        BaseController.CurrentLoginRequest.Password = "sbagliata";
+        var login = new Renrozo.ViewModels.LoginViewModel();
+        Assert.False(login.Login());
+
+        BaseController.CurrentLoginRequest.Password = Password;
+        Assert.True(login.Login());
+        Assert.Equal("u1", BaseController.CurrentLoginRequest.UserId);
+        Assert.False(await login.CheckLicenseAsync());
+        await LoginController.LogoutAsync();
+    }
 }

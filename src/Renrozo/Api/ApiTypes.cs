@@ -36,4 +36,8 @@ public class ItemChanges { }
 public class ItemContent { }
 public class ItemCheck { }
 public class MessageRequest { }
-public class AccountRequest { }
+public class AccountRequest
+{
+    public string? Email { get; set; }
+    public string? Password { get; set; }
+}

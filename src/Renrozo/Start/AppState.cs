@@ -6,7 +6,7 @@ namespace Renrozo;
 /// </summary>
 public static class AppState
 {
-    public static RenrozoViewModel Settings { get; } = new();
+    public static AppSettings Settings { get; } = new();
 
     public static bool IsInitialized { get; private set; }
 
