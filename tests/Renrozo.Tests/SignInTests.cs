@@ -124,7 +124,7 @@ public class SignInTests
         password.Text = Password;
         view.FindControl<CheckBox>("RicordamiCheck")!.IsChecked = true;
         signIn.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
-        await TestApp.UntilAsync(() => router.GetCurrentViewModel() is 뙉.뙊);
+        await TestApp.UntilAsync(() => router.GetCurrentViewModel() is 뙉.똾);
         Assert.True(window.FindControl<StackPanel>("NavigationPanel")!.IsVisible);
         var stored = await SettingsStore.LoadAsync();
         Assert.Equal("dj@renrozo.test", stored["LoginEmail"]);
@@ -135,7 +135,7 @@ public class SignInTests
         var next = new MainWindow();
         next.Show();
         var nextRouter = ((똜.똔)next.FindControl<똜.MainView>("MainView")!.DataContext!).Router;
-        await TestApp.UntilAsync(() => nextRouter.GetCurrentViewModel() is 뙉.뙊);
+        await TestApp.UntilAsync(() => nextRouter.GetCurrentViewModel() is 뙉.똾);
 
         // Logout returns to the sign-in page.
         await LoginController.LogoutAsync();

@@ -178,7 +178,7 @@ namespace 똜
         internal static void Open(ViewKind view)
         {
             if (view == ViewKind.Main)
-                Dispatcher.UIThread.Post(async () => await (global::Renrozo.MainWindow.Instance?.MainView.ShowSecondPage() ?? Task.CompletedTask));
+                Dispatcher.UIThread.Post(async () => await (global::Renrozo.MainWindow.Instance?.MainView.ShowFirstPage() ?? Task.CompletedTask));
         }
 
         /// <summary>

@@ -5,7 +5,7 @@ namespace Renrozo.Common.Utils.Lib.ViewModels;
 
 /// <summary>
 /// The sign-in page of MainView, shown while nobody is signed in; a successful sign-in goes on to
-/// the home page.
+/// the first page, the one MainView opens for a signed-in user.
 /// </summary>
 public class LoginViewModel : 똜.똬
 {
@@ -16,7 +16,7 @@ public class LoginViewModel : 똜.똬
 
     public async void GoToMainView()
     {
-        await 뙍(typeof(뙉.뙊));
-        await HostScreen.Router.NavigateAndReset.Execute(new 뙉.뙊(HostScreen));
+        await 뙍(typeof(뙉.똾));
+        await HostScreen.Router.NavigateAndReset.Execute(new 뙉.똾(HostScreen));
     }
 }
