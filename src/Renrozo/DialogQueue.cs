@@ -46,7 +46,7 @@ private static async void ShowNext() {
 private static async Task ShowAsync(Window dialog, Window owner) {
 	await Dispatcher.UIThread.InvokeAsync(async () => {
 												var lifetime = Application.Current?.ApplicationLifetime as IClassicDesktopStyleApplicationLifetime;
-												var host = owner ?? lifetime?.MainWindow;
+												var host = owner ?? lifetime?.MainWindow ?? MainWindow.Instance;
 												if (host == null) { return; }
 												MainWindow mainWindow = host as MainWindow;
 												if (mainWindow != null) { mainWindow.Overlay.IsVisible = true; }

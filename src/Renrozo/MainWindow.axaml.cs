@@ -1,5 +1,6 @@
 using Avalonia.Controls;
 using Avalonia.Controls.ApplicationLifetimes;
+using Avalonia.Controls.Notifications;
 using ReactiveUI.Avalonia;
 using Renrozo.UI.Controls;
 using Renrozo.UI.ViewModels;
@@ -17,10 +18,16 @@ namespace Renrozo
 
         public static MainWindow? Current => Instance;
 
+        /// <summary>
+        /// Shows the program's notifications over the window.
+        /// </summary>
+        public WindowNotificationManager NotificationManager { get; }
+
         public MainWindow()
         {
             InitializeComponent();
             Instance = this;
+            NotificationManager = new WindowNotificationManager(this) { Position = NotificationPosition.BottomRight, MaxItems = 3 };
             MyBorderosButton.ViewModel = new NavButtonView(Renrozo.Resources.Resources.MyBorderos, MainView.ShowFirstPage);
             NewBorderoButton.ViewModel = new NavButtonView(Renrozo.Resources.Resources.SongsAcquisition, MainView.ShowSecondPage);
             AccountButton.ViewModel = new NavButtonView(Renrozo.Resources.Resources.Subscription, MainView.ShowThirdPage);

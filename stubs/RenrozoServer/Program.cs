@@ -1,6 +1,7 @@
 // Stand-in for the program's own backend: sign-in over the accounts in data/accounts.json (a JWT
 // with an expiry and a session cookie), refresh, the profile, and the version check from
-// data/version.json (RENROZO_STUB_VERSION announces another version). Answers are envelopes { status, message, response } as the client reads them.
+// data/version.json (RENROZO_STUB_VERSION announces another version), and the log uploads of a
+// signed-in session, kept in ReceivedLogs and printed. Answers are envelopes { status, message, response } as the client reads them.
 using System.IdentityModel.Tokens.Jwt;
 using System.Security.Claims;
 using System.Text;
@@ -17,6 +18,11 @@ public static class Backend
     public const string IdentityRoute = "/api/v1/renrozoidentity/";
     public const string ApiRoute = "/api/v1/renrozo/";
     public const string SessionCookie = "renrozo_session";
+
+    /// <summary>
+    /// The log packages the program sent, oldest first.
+    /// </summary>
+    public static System.Collections.Concurrent.ConcurrentQueue<string> ReceivedLogs { get; } = new();
 
     public static async Task Main(string[] args)
     {
@@ -78,6 +84,15 @@ public static class Backend
             if (Environment.GetEnvironmentVariable("RENROZO_STUB_VERSION") is { Length: > 0 } announced)
                 info["version"] = JsonSerializer.SerializeToElement(announced);
             return Ok(info);
+        });
+
+        app.MapPost(ApiRoute + "log", (HttpRequest request) =>
+        {
+            if (SessionAccount(request) is not { } account)
+                return Results.Unauthorized();
+            ReceivedLogs.Enqueue(request.Form["log"].ToString());
+            Console.WriteLine("log from " + account.Email + ":\n" + request.Form["log"]);
+            return Ok(true);
         });
 
         return app;

@@ -120,6 +120,10 @@ public class SignInTests
         signIn.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
         await TestApp.UntilAsync(() => signIn.IsEnabled && password.Classes.Contains("shake"));
         Assert.IsType<Renrozo.Common.Utils.Lib.ViewModels.LoginViewModel>(router.GetCurrentViewModel());
+        await TestApp.UntilAsync(() => window.OwnedWindows.OfType<MessageWindow>().Any());
+        var refusal = window.OwnedWindows.OfType<MessageWindow>().Single();
+        Assert.Equal("Credenziali non valide", refusal.MainText.Text);
+        refusal.FindControl<Button>("CloseButton")!.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
 
         password.Text = Password;
         view.FindControl<CheckBox>("RicordamiCheck")!.IsChecked = true;
@@ -141,6 +145,7 @@ public class SignInTests
         await LoginController.LogoutAsync();
         await TestApp.UntilAsync(() => nextRouter.GetCurrentViewModel() is Renrozo.Common.Utils.Lib.ViewModels.LoginViewModel);
         Assert.False(next.FindControl<StackPanel>("NavigationPanel")!.IsVisible);
+        await TestApp.UntilAsync(() => next.OwnedWindows.OfType<MessageWindow>().Any(m => m.MainText.Text == Renrozo.Resources.Resources.JustLoggedOut));
         next.Close();
     }
 
@@ -152,11 +157,12 @@ public class SignInTests
         BaseController.CurrentLoginRequest.Password = "sbagliata";
         var login = new Renrozo.ViewModels.LoginViewModel();
         Assert.False(login.Login());
+        Dispatcher.UIThread.RunJobs();
 
         BaseController.CurrentLoginRequest.Password = Password;
         Assert.True(login.Login());
         Assert.Equal("u1", BaseController.CurrentLoginRequest.UserId);
         Assert.False(await login.CheckLicenseAsync());
-        await LoginController.LogoutAsync();
+        await TestApp.SignOutAsync();
     }
 }

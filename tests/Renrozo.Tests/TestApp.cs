@@ -58,4 +58,15 @@ public static class TestApp
             await Task.Delay(50);
         return RpcHelper.GetServiceProvider() ?? throw new TimeoutException("App did not start");
     }
+
+    /// <summary>
+    /// Signs out after a test's windows are closed, and takes the "just logged out" message that
+    /// the next sign-in page would otherwise show over another test's window.
+    /// </summary>
+    public static async Task SignOutAsync()
+    {
+        await Renrozo.Common.Utils.Lib.API.LoginController.LogoutAsync();
+        new Renrozo.Common.Utils.Lib.API.LoginController().GetJustLogOut();
+        Avalonia.Threading.Dispatcher.UIThread.RunJobs();
+    }
 }

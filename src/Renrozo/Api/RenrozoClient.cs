@@ -515,6 +515,24 @@ public class RenrozoClient : RestClientBase
         return response;
     }
 
+    /// <summary>
+    /// Uploads the log package of the program, as a form field; true when the backend took it.
+    /// </summary>
+    public async Task<bool> SendLogAsync(string log, string token)
+    {
+        var url = ApiBaseUrl + Texts.LogRoute();
+        var form = new Dictionary<string, string> { [Texts.LogField()] = log };
+        var headers = new Dictionary<string, string> { [Texts.TokenHeader()] = token };
+        var result = await PostFormAsync(url, form, headers, DefaultRequestOptions);
+        if (string.IsNullOrEmpty(result.Content))
+        {
+            return false;
+        }
+
+        bool.TryParse(ParseResponse(result), out var accepted);
+        return accepted;
+    }
+
     public async Task<string> SubmitAsync(string payload)
     {
         var url = ApiBaseUrl + Texts.SubmitRoute();

@@ -30,6 +30,8 @@ internal static class Texts
     public static string MessageRoute() => "message";
     public static string SubmitRoute() => "submit";
     public static string AccountRequestRoute() => "account";
+    public static string LogRoute() => "log";
+    public static string LogField() => "log";
     public static string EmailField() => "email";
     public static string PasswordField() => "password";
     public static string ValueField() => "value";

@@ -7,7 +7,11 @@ namespace Renrozo;
 /// </summary>
 public static class SE
 {
-    public static void LogException(Exception exception, bool isFirstChance) => LoggingManager.WriteErrorToFile(exception, isFirstChance);
+    /// <summary>
+    /// Writes on the thread pool: on the UI thread the writer's continuations would wait for that
+    /// thread, while a synchronous write there waits for the writer.
+    /// </summary>
+    public static void LogException(Exception exception, bool isFirstChance) => Task.Run(() => LoggingManager.WriteErrorToFile(exception, isFirstChance));
 
     /// <summary>
     /// Writes synchronously, because the process may be ending.

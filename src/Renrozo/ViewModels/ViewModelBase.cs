@@ -175,6 +175,13 @@ namespace 똜
         /// </summary>
         protected void ShowView(ViewKind view) => Open(view);
 
+        /// <summary>
+        /// Shows a notification over the main window.
+        /// </summary>
+        public static void ShowNotification(global::Renrozo.NotificationMessage message) =>
+            global::Renrozo.MainWindow.Instance?.NotificationManager.Show(new global::Avalonia.Controls.Notifications.Notification(
+                message.Title, message.Message, message.Type, message.Duration, message.OnClick, message.OnClose));
+
         internal static void Open(ViewKind view)
         {
             if (view == ViewKind.Main)

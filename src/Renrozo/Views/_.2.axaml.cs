@@ -7,14 +7,13 @@ using Renrozo.Helpers;
 using Renrozo.Models;
 using Renrozo.ViewModels;
 using Renrozo.Controllers;
-using Renrozo.Windows;
-using Renrozo.Controls;
+using TELREZO.Managers;
 using Avalonia.Threading;
 
 namespace Renrozo.Views {
-    public partial class Info: ReactiveUserControl<InfoViewModel> {
+    public partial class Info: ReactiveUserControl<뙉.똣> {
         InfoController? _infoController;
-        InfoViewModel? _dataContext => DataContext as InfoViewModel;
+        뙉.똣? _dataContext => DataContext as 뙉.똣;
 
         public Info() {
             InitializeComponent();
@@ -39,45 +38,45 @@ namespace Renrozo.Views {
         private async void LogButton_Click(Object? sender, RoutedEventArgs e) {
             Boolean abort = false;
             String logComment = String.Empty;
-            ConfirmationWithEntryRow confirmationWithEntryRow = new();
+            SendLogDialog confirmationWithEntryRow = new();
             void ConfirmationWithEntryRow_Closed(Object? sender, EventArgs e) {
                 abort = true;
             }
-            confirmationWithEntryRow.Closed += ConfirmationWithEntryRow_Closed;
+            confirmationWithEntryRow.CloseButtonClicked += ConfirmationWithEntryRow_Closed;
             void ConfirmationWithEntryRow_Confirmed(Object? sender, String e) {
                 logComment = e;
             }
-            confirmationWithEntryRow.Confirmed += ConfirmationWithEntryRow_Confirmed;
-            WindowsManager.Open(confirmationWithEntryRow, showOnTop: false);
-            await confirmationWithEntryRow.Wait();
+            confirmationWithEntryRow.PrimaryButtonClicked += ConfirmationWithEntryRow_Confirmed;
+            confirmationWithEntryRow.Enqueue(first: false);
+            await confirmationWithEntryRow.DialogShowAsyncModal();
             // Unsubscribe after the dialog finishes so the local handlers stop capturing this
             // call's abort and logComment.
-            confirmationWithEntryRow.Closed -= ConfirmationWithEntryRow_Closed;
-            confirmationWithEntryRow.Confirmed -= ConfirmationWithEntryRow_Confirmed;
+            confirmationWithEntryRow.CloseButtonClicked -= ConfirmationWithEntryRow_Closed;
+            confirmationWithEntryRow.PrimaryButtonClicked -= ConfirmationWithEntryRow_Confirmed;
             // Closed without Confirmed means the user dismissed the dialog; nothing is logged or
             // sent.
             if (abort) return;
-            if (!await LogManager.ConfirmLogSending(true)) return;
+            if (!await LoggingManager.ConfirmLogSending(true)) return;
             // forceLog makes sure the user's comment is written into the log before SendLog
             // uploads it.
-            LogManager.Log(new Exception(Resources.Resources.UserLog + logComment), forceLog: true);
+            LoggingManager.WriteErrorToFileSync(new Exception(Renrozo.Resources.Resources.UserLog + logComment));
             // Null once NavigatedFrom has fired; a click after navigation away would throw here.
             Boolean result = await _infoController!.SendLog(false);
             // The toast is marshalled to the UI thread because the await above may resume
             // elsewhere; on failure nothing is shown.
-            if (result) await Dispatcher.UIThread.InvokeAsync(static () => ToastManager.Show(new Toast(Resources.Resources.Warning, Resources.Resources.LogUploaded, notificationType: Avalonia.Controls.Notifications.NotificationType.Information)));
+            if (result) await Dispatcher.UIThread.InvokeAsync(static () => 똜.뙨.ShowNotification(new NotificationMessage(Renrozo.Resources.Resources.Warning, Renrozo.Resources.Resources.LogUploaded, type: Avalonia.Controls.Notifications.NotificationType.Information)));
         }
 
-        private void TACButton_Click(Object? sender, RoutedEventArgs e) => HelperFunctions.OpenLink(EulaType.TermsOfUse.GetUriString());
+        private void TACButton_Click(Object? sender, RoutedEventArgs e) => ProcessLauncher.Open(global::뙍.WebLinks.Terms);
 
-        private void EULAButton_Click(Object? sender, RoutedEventArgs e) => HelperFunctions.OpenLink(EulaType.EULA.GetUriString());
+        private void EULAButton_Click(Object? sender, RoutedEventArgs e) => ProcessLauncher.Open(global::뙍.WebLinks.Eula);
 
-        private void RenrozoWebButton_Click(Object? sender, RoutedEventArgs e) => HelperFunctions.OpenLink(Constants.AuthenticatedContactUsLink);
+        private void RenrozoWebButton_Click(Object? sender, RoutedEventArgs e) => ProcessLauncher.Open(global::뙍.WebLinks.Support);
 
-        private void FacebookButton_Click(Object? sender, RoutedEventArgs e) => HelperFunctions.OpenLink(Constants.FacebookLink);
+        private void FacebookButton_Click(Object? sender, RoutedEventArgs e) => ProcessLauncher.Open(global::뙍.WebLinks.Facebook);
 
-        private void InstagramButton_Click(Object? sender, RoutedEventArgs e) => HelperFunctions.OpenLink(Constants.InstagramLink);
+        private void InstagramButton_Click(Object? sender, RoutedEventArgs e) => ProcessLauncher.Open(global::뙍.WebLinks.Instagram);
 
-        private void YouTubeButton_Click(Object? sender, RoutedEventArgs e) => HelperFunctions.OpenLink(Constants.YouTubeLink);
+        private void YouTubeButton_Click(Object? sender, RoutedEventArgs e) => ProcessLauncher.Open(global::뙍.WebLinks.YouTube);
     }
 }

@@ -230,6 +230,19 @@ public class LoggingManager
     }
 
     /// <summary>
+    /// Whether there is a log to send; with create, a missing log file is created first.
+    /// </summary>
+    public static async Task<bool> ConfirmLogSending(bool create)
+    {
+        if (!File.Exists(LogFile) && create)
+        {
+            await CreateErrorLogFileAsync();
+        }
+
+        return File.Exists(LogFile);
+    }
+
+    /// <summary>
     /// Recreate the log file when it holds no unhandled exceptions.
     /// </summary>
     /// <returns>True when the log file was recreated.</returns>

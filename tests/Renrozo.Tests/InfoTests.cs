@@ -1,0 +1,49 @@
+using Avalonia.Controls;
+using Avalonia.Headless.XUnit;
+using Avalonia.Interactivity;
+using Avalonia.Threading;
+using Avalonia.VisualTree;
+using Renrozo.Common.Utils.Lib.API;
+using Renrozo.UI.Controls;
+using Renrozo.Views;
+using Xunit;
+
+namespace Renrozo.Tests;
+
+public class InfoTests
+{
+    [AvaloniaFact]
+    public async Task TheInfoPageSendsTheLogWithTheUsersComment()
+    {
+        await TestApp.BackendAsync();
+        await TestApp.ServicesAsync();
+        Assert.True(await new LoginController().LoginUserAsync("dj@renrozo.test", "Password1!"));
+        var window = new MainWindow();
+        window.Show();
+        Dispatcher.UIThread.RunJobs();
+        window.FindControl<NavButton>("InfoButton")!.ViewModel!.Command.Execute(null);
+        await TestApp.UntilAsync(() => window.GetVisualDescendants().OfType<Info>().Any());
+        var info = window.GetVisualDescendants().OfType<Info>().Single();
+
+        // Cancelling the dialog sends nothing.
+        var sent = RenrozoServer.Backend.ReceivedLogs.Count;
+        info.FindControl<Button>("InviaLogButton")!.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
+        await TestApp.UntilAsync(() => window.OwnedWindows.OfType<SendLogDialog>().Any());
+        var dialog = window.OwnedWindows.OfType<SendLogDialog>().Single();
+        dialog.FindControl<Button>("CloseButton")!.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
+        await TestApp.UntilAsync(() => !window.OwnedWindows.Any());
+
+        info.FindControl<Button>("InviaLogButton")!.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
+        await TestApp.UntilAsync(() => window.OwnedWindows.OfType<SendLogDialog>().Any());
+        dialog = window.OwnedWindows.OfType<SendLogDialog>().Single();
+        dialog.FindControl<TextBox>("LogCommentText")!.Text = "la lista non si apre";
+        dialog.FindControl<Button>("PrimaryButton")!.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
+        await TestApp.UntilAsync(() => RenrozoServer.Backend.ReceivedLogs.Count > sent);
+        Assert.Equal(sent + 1, RenrozoServer.Backend.ReceivedLogs.Count);
+        var log = RenrozoServer.Backend.ReceivedLogs.Last();
+        Assert.Contains("la lista non si apre", log);
+        Assert.Contains("dj@renrozo.test", log);
+        window.Close();
+        await TestApp.SignOutAsync();
+    }
+}
