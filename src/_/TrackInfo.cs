@@ -32,6 +32,17 @@ public class TrackInfo
 
   private string siaeTrackString = string.Empty;
 
+  public TrackInfo()
+  {
+  }
+
+  public TrackInfo(string trackTitle, string trackArtist, string trackCompositor)
+  {
+    this.trackTitle = trackTitle;
+    this.trackArtist = trackArtist;
+    this.trackCompositor = trackCompositor;
+  }
+
   public string TrackArtist
   {
     get

@@ -9,14 +9,14 @@ namespace Renrozo.Tests;
 
 public class DatabaseTests
 {
-    private static async Task<T> WithContext<T>(Func<DatabaseContext, Task<T>> work)
+    internal static async Task<T> WithContext<T>(Func<DatabaseContext, Task<T>> work)
     {
         using var scope = (await TestApp.ServicesAsync()).CreateScope();
         await using var context = scope.ServiceProvider.GetRequiredService<DatabaseContext>();
         return await work(context);
     }
 
-    private static Task<int> AddBordero(string name) => WithContext(async c =>
+    internal static Task<int> AddBordero(string name) => WithContext(async c =>
     {
         var bordero = new BorderoEntity
         {

@@ -11,6 +11,7 @@ public enum SongInsertType
     File,
     Device,
     Search,
+    Anziche,
     뙍 = Manual,
     똜 = Listening,
     뙠 = File,

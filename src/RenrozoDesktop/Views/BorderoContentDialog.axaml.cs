@@ -17,6 +17,8 @@ using Avalonia.Media.Immutable;
 using Avalonia.Threading;
 using System.Runtime.InteropServices;
 using System.Collections.Specialized;
+using Song = 뙍.TrackInfo;
+using SongInsertionTypeEnum = Renrozo.SongInsertType;
 
 
 namespace RenrozoDesktop.Views;
