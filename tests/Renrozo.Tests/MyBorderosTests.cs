@@ -47,6 +47,11 @@ public class MyBorderosTests
         await TestApp.UntilAsync(() => Named(name).Result.Count == 1);
         Assert.Equal(new DateTime(2026, 12, 13, 22, 30, 0), Named(name).Result[0].LastModified);
 
+        // The export writes the songs in the SIAE columns.
+        var file = await MyBorderosUserControl.ExportAsync((await RenrozoDesktop.Models.Bordero.LoadAsync(id))!, TestApp.DataFolder);
+        Assert.Equal(name + ".csv", Path.GetFileName(file));
+        Assert.Equal(["Titolo,Autore,Compositore,Performer,Durata", "007,,,Artista,", "Brano due,,,,"], File.ReadAllLines(file));
+
         // Its copy has the same songs and is listed.
         Click(dialog, "SecondaryButton");
         await TestApp.UntilAsync(() => Named(name).Result.Count == 2);
