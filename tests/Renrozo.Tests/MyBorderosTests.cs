@@ -67,4 +67,42 @@ public class MyBorderosTests
         window.Close();
         await TestApp.SignOutAsync();
     }
+
+    [AvaloniaFact]
+    public async Task RenamingABorderoSentToSiaeAsksToTakeTodaysDate()
+    {
+        await TestApp.BackendAsync();
+        var id = await DatabaseTests.AddBordero("Inviata " + Guid.NewGuid().ToString("N")[..6]);
+        await DatabaseTests.WithContext(c => c.Borderos.Where(b => b.Id == id).ExecuteUpdateAsync(b => b.SetProperty(x => x.IsUploaded, true)));
+        Assert.True(await new LoginController().LoginUserAsync("dj@renrozo.test", "Password1!"));
+        var window = new MainWindow();
+        window.Show();
+        await TestApp.UntilAsync(() => window.GetVisualDescendants().OfType<MyBorderosUserControl>().Any());
+        await window.GetVisualDescendants().OfType<MyBorderosUserControl>().Single().OpenBorderoAsync(id);
+        await TestApp.UntilAsync(() => window.OwnedWindows.OfType<BorderoContentDialog>().Any());
+        var dialog = window.OwnedWindows.OfType<BorderoContentDialog>().Single();
+        var title = dialog.FindControl<TextBox>("NomeBorderoText")!;
+        var original = title.Text;
+        Task<BorderoEntity> Read() => DatabaseTests.WithContext(c => c.Borderos.SingleAsync(b => b.Id == id));
+
+        async Task Rename(string name, string answer)
+        {
+            title.Text = name;
+            title.RaiseEvent(new RoutedEventArgs(InputElement.LostFocusEvent));
+            await TestApp.UntilAsync(() => dialog.OwnedWindows.OfType<MessageWindow>().Any());
+            dialog.OwnedWindows.OfType<MessageWindow>().Single().FindControl<Button>(answer)!.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
+        }
+
+        // Refused: the name and the date stay.
+        await Rename("Rifiutata", "CloseButton");
+        await TestApp.UntilAsync(() => title.Text == original);
+        Assert.Equal(original, Read().Result.Name);
+
+        // Confirmed: the new name with today's date.
+        await Rename("Accettata " + id, "PrimaryButton");
+        await TestApp.UntilAsync(() => Read().Result.Name == "Accettata " + id);
+        Assert.Equal(DateTime.Today, Read().Result.LastModified.Date);
+        window.Close();
+        await TestApp.SignOutAsync();
+    }
 }

@@ -72,6 +72,8 @@ namespace RenrozoDesktop.MyClasses
     /// </summary>
     public class ContentDialogController
     {
+        private static Avalonia.Controls.Window MainWindow => GlobalData.MainWindow;
+
         private WaitingDialog? waitingDialog;
 
         /// <summary>
@@ -82,8 +84,8 @@ namespace RenrozoDesktop.MyClasses
             var confirmed = false;
             var dialog = new MessageWindow(string.Format(Renrozo.Resources.Resources.AssignNewDate, name, date), Renrozo.Resources.Resources.Yes, Renrozo.Resources.Resources.No);
             dialog.PrimaryButtonClickEvent += (_, _) => confirmed = true;
-            dialog.Enqueue();
-            await dialog.ShowUntilClosedAsync();
+            // Over the bordero dialog that asks, which holds the head of the dialog queue.
+            await dialog.ShowDialog(MainWindow.OwnedWindows.LastOrDefault() ?? MainWindow);
             return confirmed;
         }
 
