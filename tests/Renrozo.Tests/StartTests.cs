@@ -27,7 +27,13 @@ public class StartTests
         Assert.False(window.FindControl<StackPanel>("NavigationPanel")!.IsVisible);
         Assert.False(window.FindControl<Border>("Overlay")!.IsVisible);
 
-        window.FindControl<Renrozo.UI.Controls.NavButton>("MyBorderosButton")!.ViewModel!.Command.Execute(null);
+        window.Close();
+
+        // A signed-in start opens the first page, and the buttons move between the pages.
+        await TestApp.BackendAsync();
+        Assert.True(await new LoginController().LoginUserAsync("dj@renrozo.test", "Password1!"));
+        window = new MainWindow();
+        window.Show();
         await TestApp.UntilAsync(() => window.GetVisualDescendants().OfType<Renrozo.Views.MyBorderosView>().Any());
         Assert.True(window.FindControl<StackPanel>("NavigationPanel")!.IsVisible);
 
@@ -36,5 +42,6 @@ public class StartTests
         var router = ((똜.똔)window.FindControl<똜.MainView>("MainView")!.DataContext!).Router;
         Assert.IsType<뙉.똙>(router.GetCurrentViewModel());
         window.Close();
+        await TestApp.SignOutAsync();
     }
 }
