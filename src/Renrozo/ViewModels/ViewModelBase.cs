@@ -144,7 +144,7 @@ namespace Renrozo
             }
             Directory.CreateDirectory(folder);
             File.WriteAllText(entry, windows
-                ? "[InternetShortcut]\r\nURL=file:///" + Environment.ProcessPath.Replace('\\', '/') + "\r\n"
+                ? LoginController.InternetShortcutTo(Environment.ProcessPath)
                 : "[Desktop Entry]\nType=Application\nName=" + StaticValues.assemblyProductName + "\nExec=\"" + Environment.ProcessPath + "\"\n");
         }
     }

@@ -72,8 +72,6 @@ namespace RenrozoDesktop.MyClasses
     /// </summary>
     public class ContentDialogController
     {
-        private static Avalonia.Controls.Window MainWindow => GlobalData.MainWindow;
-
         private WaitingDialog? waitingDialog;
 
         /// <summary>
@@ -85,7 +83,7 @@ namespace RenrozoDesktop.MyClasses
             var dialog = new MessageWindow(string.Format(Renrozo.Resources.Resources.AssignNewDate, name, date), Renrozo.Resources.Resources.Yes, Renrozo.Resources.Resources.No);
             dialog.PrimaryButtonClickEvent += (_, _) => confirmed = true;
             // Over the bordero dialog that asks, which holds the head of the dialog queue.
-            await dialog.ShowDialog(MainWindow.OwnedWindows.LastOrDefault() ?? MainWindow);
+            await dialog.ShowDialog(GlobalData.MainWindow.OwnedWindows.LastOrDefault() ?? GlobalData.MainWindow);
             return confirmed;
         }
 

@@ -51,10 +51,15 @@ public class LoginController : BaseController, IDisposable
         if (!RuntimeInformation.IsOSPlatform(OSPlatform.Windows) || !onDesktop || Environment.ProcessPath == null)
             return;
         var shortcut = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory), StaticValues.assemblyProductName + ".url");
-        var content = "[InternetShortcut]\r\nURL=file:///" + Environment.ProcessPath.Replace('\\', '/') + "\r\n";
+        var content = InternetShortcutTo(Environment.ProcessPath);
         if (!File.Exists(shortcut) || File.ReadAllText(shortcut) != content)
             File.WriteAllText(shortcut, content);
     }
+
+    /// <summary>
+    /// The content of a Windows internet shortcut (.url) that opens the given program.
+    /// </summary>
+    internal static string InternetShortcutTo(string program) => "[InternetShortcut]\r\nURL=file:///" + program.Replace('\\', '/') + "\r\n";
 
     /// <summary>
     /// Asks the backend for the latest version; a newer one than this program is handed to
