@@ -3,7 +3,6 @@ using Avalonia.Headless.XUnit;
 using Avalonia.Interactivity;
 using Avalonia.Threading;
 using Avalonia.VisualTree;
-using Renrozo.Common.Utils.Lib.API;
 using Renrozo.UI.Controls;
 using Renrozo.Views;
 using Xunit;
@@ -15,11 +14,7 @@ public class InfoTests
     [AvaloniaFact]
     public async Task TheInfoPageSendsTheLogWithTheUsersComment()
     {
-        await TestApp.BackendAsync();
-        await TestApp.ServicesAsync();
-        Assert.True(await new LoginController().LoginUserAsync("dj@renrozo.test", "Password1!"));
-        var window = new MainWindow();
-        window.Show();
+        var window = await TestApp.SignedInWindowAsync();
         Dispatcher.UIThread.RunJobs();
         window.FindControl<NavButton>("InfoButton")!.ViewModel!.Command.Execute(null);
         await TestApp.UntilAsync(() => window.GetVisualDescendants().OfType<Info>().Any());

@@ -6,7 +6,6 @@ using Avalonia.Threading;
 using Avalonia.VisualTree;
 using Microsoft.EntityFrameworkCore;
 using Renrozo.Common.Utils.DataAccess.Models;
-using Renrozo.Common.Utils.Lib.API;
 using RenrozoDesktop.Views;
 using Xunit;
 
@@ -17,11 +16,8 @@ public class MyBorderosTests
     [AvaloniaFact]
     public async Task ASavedBorderoOpensWithItsSongsAndIsRenamedCopiedAndDeleted()
     {
-        await TestApp.BackendAsync();
         var id = await DatabaseTests.AddBordero("Serata " + Guid.NewGuid().ToString("N")[..6]);
-        Assert.True(await new LoginController().LoginUserAsync("dj@renrozo.test", "Password1!"));
-        var window = new MainWindow();
-        window.Show();
+        var window = await TestApp.SignedInWindowAsync();
         await TestApp.UntilAsync(() => window.GetVisualDescendants().OfType<MyBorderosUserControl>().Any());
         var list = window.GetVisualDescendants().OfType<MyBorderosUserControl>().Single();
         var grid = list.FindControl<DataGrid>("BorderosGrid")!;
@@ -71,12 +67,9 @@ public class MyBorderosTests
     [AvaloniaFact]
     public async Task RenamingABorderoSentToSiaeAsksToTakeTodaysDate()
     {
-        await TestApp.BackendAsync();
         var id = await DatabaseTests.AddBordero("Inviata " + Guid.NewGuid().ToString("N")[..6]);
         await DatabaseTests.WithContext(c => c.Borderos.Where(b => b.Id == id).ExecuteUpdateAsync(b => b.SetProperty(x => x.IsUploaded, true)));
-        Assert.True(await new LoginController().LoginUserAsync("dj@renrozo.test", "Password1!"));
-        var window = new MainWindow();
-        window.Show();
+        var window = await TestApp.SignedInWindowAsync();
         await TestApp.UntilAsync(() => window.GetVisualDescendants().OfType<MyBorderosUserControl>().Any());
         await window.GetVisualDescendants().OfType<MyBorderosUserControl>().Single().OpenBorderoAsync(id);
         await TestApp.UntilAsync(() => window.OwnedWindows.OfType<BorderoContentDialog>().Any());

@@ -30,10 +30,7 @@ public class StartTests
         window.Close();
 
         // A signed-in start opens the first page, and the buttons move between the pages.
-        await TestApp.BackendAsync();
-        Assert.True(await new LoginController().LoginUserAsync("dj@renrozo.test", "Password1!"));
-        window = new MainWindow();
-        window.Show();
+        window = await TestApp.SignedInWindowAsync();
         await TestApp.UntilAsync(() => window.GetVisualDescendants().OfType<Renrozo.Views.MyBorderosView>().Any());
         Assert.True(window.FindControl<StackPanel>("NavigationPanel")!.IsVisible);
 

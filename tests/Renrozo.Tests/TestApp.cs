@@ -69,4 +69,17 @@ public static class TestApp
         new Renrozo.Common.Utils.Lib.API.LoginController().GetJustLogOut();
         Avalonia.Threading.Dispatcher.UIThread.RunJobs();
     }
+
+    /// <summary>
+    /// Signs in the verified account of the stand-in backend and opens the main window on it.
+    /// </summary>
+    public static async Task<MainWindow> SignedInWindowAsync()
+    {
+        await BackendAsync();
+        await ServicesAsync();
+        Assert.True(await new Renrozo.Common.Utils.Lib.API.LoginController().LoginUserAsync("dj@renrozo.test", "Password1!"));
+        var window = new MainWindow();
+        window.Show();
+        return window;
+    }
 }
