@@ -3,6 +3,7 @@ using System.Runtime.InteropServices;
 using Avalonia.Threading;
 using Renrozo.Api;
 using Renrozo.Common.Utils.Lib.API;
+using Renrozo.Common.Utils.RuntimeBootstrapper;
 using Renrozo.Services;
 using Renrozo.ViewModels;
 
@@ -122,7 +123,7 @@ namespace Renrozo
 
         public string? GetPassword() => BaseController.CurrentLoginRequest.Password;
 
-        public string GetLicenseKey() => Task.Run(SettingsStore.LoadAsync).GetAwaiter().GetResult().GetValueOrDefault(LicenseKeyKey) ?? string.Empty;
+        public string GetLicenseKey() => Task.Run(() => RuntimeConfigurationStore.GetPropertyAsync(LicenseKeyKey)).GetAwaiter().GetResult()?.Value ?? string.Empty;
 
         public string GetMachineId() => Environment.MachineName;
 
