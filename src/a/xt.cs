@@ -1,5 +1,6 @@
 // Stand-in for the program's hidden-string class. Every method returns a fixed opaque token made
 // from its own name ("xt" and the hex code of each character); it holds none of the hidden text.
+// The two whose value the program uses as an HTTP content type give it as "xt/" and the same hex.
 namespace a;
 
 public static class xt
@@ -23,7 +24,7 @@ public static class xt
     public static string 똜똎() => Token(nameof(똜똎));
     public static string 똜똏() => Token(nameof(똜똏));
     public static string 똜또() => Token(nameof(똜또));
-    public static string 똜똑() => Token(nameof(똜똑));
+    public static string 똜똑() => MediaType(nameof(똜똑));
     public static string 똜똓() => Token(nameof(똜똓));
     public static string 똜똖() => Token(nameof(똜똖));
     public static string 똜똗() => Token(nameof(똜똗));
@@ -33,7 +34,7 @@ public static class xt
     public static string 똜똦() => Token(nameof(똜똦));
     public static string 똜똧() => Token(nameof(똜똧));
     public static string 똜똨() => Token(nameof(똜똨));
-    public static string 똜똪() => Token(nameof(똜똪));
+    public static string 똜똪() => MediaType(nameof(똜똪));
     public static string 똜똬() => Token(nameof(똜똬));
     public static string 똜똳() => Token(nameof(똜똳));
     public static string 똜똴() => Token(nameof(똜똴));
@@ -131,5 +132,10 @@ public static class xt
     public static string 뙰() => Token(nameof(뙰));
     public static string 뙲() => Token(nameof(뙲));
 
-    private static string Token(string name) => "xt" + string.Concat(name.Select(c => ((int)c).ToString("X4")));
+    private static string Token(string name) => "xt" + Hex(name);
+
+    // The two values the program sends as HTTP content types: the same token in media-type form.
+    private static string MediaType(string name) => "xt/" + Hex(name);
+
+    private static string Hex(string name) => string.Concat(name.Select(c => ((int)c).ToString("X4")));
 }

@@ -52,11 +52,11 @@ public static class Backend
             request.Cookies.TryGetValue(SessionCookie, out var id) && sessions.TryGetValue(id, out var email)
                 ? accounts.FirstOrDefault(a => a.Email == email) : null;
 
-        app.MapPost(IdentityRoute + "login", (HttpContext context) =>
+        app.MapPost(IdentityRoute + "login", async (HttpContext context) =>
         {
-            var form = context.Request.Form;
-            var account = accounts.FirstOrDefault(a => string.Equals(a.Email, form["email"], StringComparison.OrdinalIgnoreCase));
-            if (account == null || account.Password != form["password"])
+            var form = await Fields(context.Request);
+            var account = accounts.FirstOrDefault(a => string.Equals(a.Email, form.GetValueOrDefault("email"), StringComparison.OrdinalIgnoreCase));
+            if (account == null || account.Password != form.GetValueOrDefault("password"))
                 return Error("Credenziali non valide");
             if (!account.Verified)
                 return Error("Account non verificato");
@@ -86,15 +86,28 @@ public static class Backend
             return Ok(info);
         });
 
-        app.MapPost(ApiRoute + "log", (HttpRequest request) =>
+        app.MapPost(ApiRoute + "log", async (HttpRequest request) =>
         {
             if (SessionAccount(request) is not { } account)
                 return Results.Unauthorized();
-            ReceivedLogs.Enqueue(request.Form["log"].ToString());
-            Console.WriteLine("log from " + account.Email + ":\n" + request.Form["log"]);
+            var log = (await Fields(request)).GetValueOrDefault("log") ?? string.Empty;
+            ReceivedLogs.Enqueue(log);
+            Console.WriteLine("log from " + account.Email + ":\n" + log);
             return Ok(true);
         });
 
         return app;
+    }
+
+    /// <summary>
+    /// The fields of a posted form, or of a JSON object whatever content type it comes with.
+    /// </summary>
+    public static async Task<Dictionary<string, string?>> Fields(HttpRequest request)
+    {
+        if (request.HasFormContentType)
+            return (await request.ReadFormAsync()).ToDictionary(f => f.Key, f => (string?)f.Value.ToString());
+        var body = await new StreamReader(request.Body).ReadToEndAsync();
+        return JsonSerializer.Deserialize<Dictionary<string, JsonElement>>(body)!
+            .ToDictionary(f => f.Key, f => f.Value.ValueKind == JsonValueKind.String ? f.Value.GetString() : f.Value.GetRawText());
     }
 }

@@ -13,9 +13,9 @@ public abstract class RestClientBase : 뗶
     }
 
     /// <summary>
-    /// The content type for which 뗶 posts its body as a form.
+    /// The content type for which 뗶 posts JSON: a JSON body as it is, a form as a JSON object.
     /// </summary>
-    protected static string DefaultRequestOptions => bvw;
+    protected static string DefaultRequestOptions => bvx;
 
     protected CookieContainer CookieJar => bwc;
 
