@@ -327,5 +327,40 @@ namespace Renrozo
             // distance.
             return array[num2, target.Length];
         }
+
+        /// <summary>
+        /// True when the text holds no replacement character and no unpaired surrogate.
+        /// </summary>
+        public static bool IsValidUnicode(this string str)
+        {
+            for (var i = 0; i < str.Length; i++)
+            {
+                if (str[i] == '\uFFFD')
+                    return false;
+                if (char.IsHighSurrogate(str[i]) && (i + 1 >= str.Length || !char.IsLowSurrogate(str[++i])))
+                    return false;
+                if (char.IsLowSurrogate(str[i]) && (i == 0 || !char.IsHighSurrogate(str[i - 1])))
+                    return false;
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Drops replacement characters and unpaired surrogates.
+        /// </summary>
+        public static string CleanUnicode(this string str) =>
+            new(str.Where((c, i) => c != '\uFFFD'
+                && (!char.IsHighSurrogate(c) || i + 1 < str.Length && char.IsLowSurrogate(str[i + 1]))
+                && (!char.IsLowSurrogate(c) || i > 0 && char.IsHighSurrogate(str[i - 1]))).ToArray());
+
+        /// <summary>
+        /// The text in composed form, cut to at most maxLength characters.
+        /// </summary>
+        public static string FormatUnicode(this string str, int maxLength) => str.Normalize(NormalizationForm.FormC).Left(maxLength);
+
+        /// <summary>
+        /// True for a word made only of letters, in any script.
+        /// </summary>
+        public static bool IsEthnicString(this string str) => str.Length > 0 && str.All(char.IsLetter);
     }
 }

@@ -1,7 +1,8 @@
 // Stand-in for the program's own backend: sign-in over the accounts in data/accounts.json (a JWT
 // with an expiry and a session cookie), refresh, the profile, and the version check from
 // data/version.json (RENROZO_STUB_VERSION announces another version), and the log uploads of a
-// signed-in session, kept in ReceivedLogs and printed. Answers are envelopes { status, message, response } as the client reads them.
+// signed-in session, kept in ReceivedLogs and printed; recognition of the audio a signed-in session
+// sends, against the catalogue (Catalogue.cs). Answers are envelopes { status, message, response } as the client reads them.
 using System.IdentityModel.Tokens.Jwt;
 using System.Security.Claims;
 using System.Text;
@@ -40,11 +41,11 @@ public static class Backend
         var accounts = JsonSerializer.Deserialize<List<Account>>(File.ReadAllText(Path.Combine(dataFolder, "accounts.json")), json)!;
         var sessions = new System.Collections.Concurrent.ConcurrentDictionary<string, string>();
         var key = new SymmetricSecurityKey(RandomNumberGenerator.GetBytes(32));
-        var tokenSeconds = int.TryParse(Environment.GetEnvironmentVariable("RENROZO_STUB_TOKEN_SECONDS"), out var seconds) ? seconds : 3600;
+        int TokenSeconds() => int.TryParse(Environment.GetEnvironmentVariable("RENROZO_STUB_TOKEN_SECONDS"), out var seconds) ? seconds : 3600;
 
         string Token(string email) => new JwtSecurityTokenHandler().WriteToken(new JwtSecurityToken(
             claims: [new Claim(JwtRegisteredClaimNames.Email, email), new Claim(JwtRegisteredClaimNames.Jti, Guid.NewGuid().ToString())],
-            expires: DateTime.UtcNow.AddSeconds(tokenSeconds),
+            expires: DateTime.UtcNow.AddSeconds(TokenSeconds()),
             signingCredentials: new SigningCredentials(key, SecurityAlgorithms.HmacSha256)));
         IResult Ok(object response) => Results.Json(new { status = "OK", message = string.Empty, response }, json);
         IResult Error(string message) => Results.Json(new { status = "BadRequest", message }, json);
@@ -94,6 +95,20 @@ public static class Backend
             ReceivedLogs.Enqueue(log);
             Console.WriteLine("log from " + account.Email + ":\n" + log);
             return Ok(true);
+        });
+
+        var catalogue = new Catalogue(Environment.GetEnvironmentVariable("RENROZO_STUB_CATALOGUE") is { Length: > 0 } folder
+            ? folder : Path.Combine(dataFolder, "catalogue"));
+        app.MapPost(ApiRoute + "recognize", async (HttpRequest request) =>
+        {
+            if (SessionAccount(request) is null)
+                return Results.Unauthorized();
+            var body = JsonSerializer.Deserialize<JsonElement>(await new StreamReader(request.Body).ReadToEndAsync());
+            var sample = body.GetProperty("AudioSample");
+            var audio = sample.TryGetProperty("Audio", out var data) && data.ValueKind == JsonValueKind.String ? data.GetBytesFromBase64() : [];
+            return Ok(catalogue.Recognize(audio) is { } track
+                ? [new { track.TrackTitle, track.TrackArtist, track.TrackCompositor }]
+                : Array.Empty<object>());
         });
 
         return app;

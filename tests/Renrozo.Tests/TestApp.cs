@@ -17,11 +17,17 @@ public static class TestApp
 
     public const string BackendUrl = "http://127.0.0.1:5180";
 
+    /// <summary>
+    /// The stand-in backend's catalogue of reference audio, which tests fill.
+    /// </summary>
+    public static readonly string CatalogueFolder = Path.Combine(DataFolder, "catalogue");
+
     static TestApp()
     {
         Environment.SetEnvironmentVariable("RENROZO_DATA_DIR", DataFolder);
         Environment.SetEnvironmentVariable("RENROZO_API_URL", BackendUrl);
         Environment.SetEnvironmentVariable("RENROZO_STUB_TOKEN_SECONDS", "6");
+        Environment.SetEnvironmentVariable("RENROZO_STUB_CATALOGUE", CatalogueFolder);
     }
 
     private static readonly Lazy<Task> Backend = new(() => RenrozoServer.Backend.Create(["--urls", BackendUrl]).StartAsync());

@@ -82,7 +82,7 @@ public class RenrozoClient : RestClientBase
         set => currentServer = value;
     }
 
-    private static string ApiBaseUrl => CurrentServer.Url + Texts.ApiRoute();
+    protected static string ApiBaseUrl => CurrentServer.Url + Texts.ApiRoute();
 
     private static string IdentityBaseUrl => CurrentServer.Url + Texts.IdentityRoute();
 
@@ -591,7 +591,7 @@ public class RenrozoClient : RestClientBase
     /// unreachable, the session was unauthorized, the envelope was null or unreadable, or its
     /// status was neither success nor error.
     /// </summary>
-    private string ParseResponse(HttpResult result)
+    protected string ParseResponse(HttpResult result)
     {
         // A zero status code or the unreachable marker switches to the other server for the next
         // call. The current call is not retried and returns empty.

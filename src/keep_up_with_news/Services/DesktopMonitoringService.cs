@@ -8,6 +8,17 @@ using System.Threading;
 using System.Threading.Tasks;
 using Renrozo.Models;
 using keep_up_with_news.DataShare;
+using AudioHistoryRequest = ApiModels.ReportRequest;
+using AudioMetadataReader = Renrozo.Helpers.LocalTagReader;
+using AudioQueueItem = 뙍.AudioFile;
+using AudioSample = 뙍.AudioSample;
+using AudioSampleReader = Renrozo.Core.Mashing.AudioSampler;
+using JwtHelper = Renrozo.TokenUtility;
+using RecognitionType = Renrozo.Api.ContentKind;
+using RecognizedTrack = 뙍.TrackInfo;
+using ScheduledTimer = Renrozo.Scheduler;
+using TrackCorrectionRequest = ApiModels.TrackCorrection;
+using ServerMessageResponse = ApiModels.MessageResponse;
 
 namespace keep_up_with_news.Services;
 
@@ -265,13 +276,13 @@ public class DesktopMonitoringService : IDisposable
                 {
                     return;
                 }
-                int sampleLength = AudioSampleReader.GetSampleLength(filePath);
+                int sampleLength = AudioSampleReader.GetDuration(filePath);
                 if (sampleLength != -1 && sampleLength >= AudioSettings.MinimumSampleLength)
                 {
                     try
                     {
                         AudioSampleReader reader = new AudioSampleReader();
-                        await foreach (List<AudioQueueItem> batch in reader.ReadSamplesAsync(filePath, sampleLength).WithCancellation(token))
+                        await foreach (List<AudioQueueItem> batch in reader.GetSamplesAsync(filePath, sampleLength).WithCancellation(token))
                         {
                             try
                             {
@@ -309,7 +320,7 @@ public class DesktopMonitoringService : IDisposable
 
     public async Task<string> RecognizeLiveAudio(byte[] audio)
     {
-        int sampleLength = AudioSampleReader.GetSampleLength(audio);
+        int sampleLength = AudioSampleReader.GetDuration(audio);
         // Audio shorter than the minimum, audio whose length cannot be read (-1) and silent audio
         // are rejected before any backend call.
         if (sampleLength == -1 || sampleLength < AudioSettings.MinimumSampleLength || AudioSampleReader.IsSilent(audio))
@@ -947,7 +958,7 @@ public class DesktopMonitoringService : IDisposable
     private async Task<bool> ScheduleTokenRefresh(string username, string password, string token)
     {
         idString = token;
-        tokenExpiration = JwtHelper.GetExpirationDate(idString);
+        tokenExpiration = JwtHelper.GetExpiration(idString);
         if (string.IsNullOrEmpty(idString) || tokenExpiration == DateTime.MinValue)
         {
             return false;

@@ -11,6 +11,8 @@ namespace Renrozo.Core.Mashing {
     using Un4seen.Bass.AddOn.EncMp3;
     using Un4seen.Bass.AddOn.Mix;
     using Un4seen.Bass;
+    using AudioSample = 뙍.AudioSample;
+    using AudioTrack = 뙍.AudioFile;
 
 public class AudioSampler {
         public const string LameStereoCbr128 = "lame -m s -a --alt-preset cbr 128";
@@ -365,5 +367,14 @@ public static int GetDuration(string path) {
                 }
             }
         }
+    }
+
+    /// <summary>
+    /// The encoder preset of the samples: LAME's stereo constant 128 kbit/s.
+    /// </summary>
+    public static class EncoderSettings {
+        public static string Preset { get; set; } = AudioSampler.LameStereoCbr128;
+
+        public static string ToCommandLine(this string preset) => preset;
     }
 }

@@ -1,0 +1,17 @@
+using Renrozo.Helpers;
+
+namespace 뙍;
+
+/// <summary>
+/// The tag reader (LocalTagReader) under the names the track classes call, with the file-name getter.
+/// </summary>
+public static class 뗼
+{
+    public static string 뙉(string path) => System.IO.Path.GetFileName(path);
+
+    public static string 똜(string path, bool useFilename) => LocalTagReader.GetArtist(path, useFilename);
+
+    public static string 뙍(string path, bool useFilename) => LocalTagReader.GetTitle(path, useFilename);
+
+    public static string 뙍(string path) => LocalTagReader.GetComposer(path);
+}

@@ -1,0 +1,84 @@
+using keep_up_with_news.DataShare;
+using keep_up_with_news.Services;
+using Renrozo.Integration;
+using Xunit;
+
+namespace Renrozo.Tests;
+
+public class LiveRecognitionTests
+{
+    private static readonly int[] SongA = [440, 660, 880, 550, 330];
+    private static readonly int[] SongB = [1200, 300, 1500, 700, 900];
+
+    /// <summary>
+    /// A WAV of the tones, half a second each, the sequence played from the given tone on.
+    /// </summary>
+    public static byte[] Tones(int[] tones, int count, int from = 0)
+    {
+        const int rate = 44100;
+        var pcm = new List<short>();
+        for (var t = from; t < from + count; t++)
+            for (var i = 0; i < rate / 2; i++)
+                pcm.Add((short)(12000 * Math.Sin(2 * Math.PI * tones[t % tones.Length] * i / rate)));
+        var stream = new MemoryStream();
+        var w = new BinaryWriter(stream);
+        w.Write("RIFF"u8); w.Write(36 + pcm.Count * 2); w.Write("WAVE"u8);
+        w.Write("fmt "u8); w.Write(16); w.Write((short)1); w.Write((short)1); w.Write(rate); w.Write(rate * 2); w.Write((short)2); w.Write((short)16);
+        w.Write("data"u8); w.Write(pcm.Count * 2);
+        pcm.ForEach(w.Write);
+        return stream.ToArray();
+    }
+
+    /// <summary>
+    /// Puts a tagged reference file in the stand-in's catalogue.
+    /// </summary>
+    public static void AddToCatalogue(string name, byte[] wav, string title, string artist, string composer)
+    {
+        Directory.CreateDirectory(TestApp.CatalogueFolder);
+        var path = Path.Combine(TestApp.CatalogueFolder, name + ".wav");
+        File.WriteAllBytes(path, wav);
+        using var file = TagLib.File.Create(path);
+        file.Tag.Title = title;
+        file.Tag.Performers = [artist];
+        file.Tag.Composers = [composer];
+        file.Save();
+    }
+
+    [Fact]
+    public async Task ASnippetCapturedFromTheDeviceIsRecognisedByTheBackend()
+    {
+        await TestApp.BackendAsync();
+        AddToCatalogue("a", Tones(SongA, 20), "Onde Lunghe", "Gli Oscillatori", "Mario Seno");
+        AddToCatalogue("b", Tones(SongB, 20), "Altra Storia", "I Battimenti", "Luisa Coseno");
+        var device = Path.Combine(TestApp.DataFolder, "device.wav");
+        File.WriteAllBytes(device, Tones(SongA, 20, from: 3));
+        Environment.SetEnvironmentVariable("RENROZO_RECORD_WAV", device);
+
+        // The engine captures the device and hands on a snippet of the length it was given.
+        var engine = new AudioEngine();
+        var snippet = new TaskCompletionSource<byte[]>();
+        engine.LiveInfoEvent += (_, e) => snippet.TrySetResult(e.Audio);
+        Assert.True(engine.BreakConnection(TestApp.DataFolder, 6, false));
+        engine.StartLiveRecord();
+        var audio = await snippet.Task.WaitAsync(TimeSpan.FromSeconds(30));
+        engine.StopRecord();
+        Environment.SetEnvironmentVariable("RENROZO_RECORD_WAV", null);
+
+        // The service schedules its refresh five minutes before the token expires.
+        var service = new DesktopMonitoringService();
+        Environment.SetEnvironmentVariable("RENROZO_STUB_TOKEN_SECONDS", "3600");
+        Assert.NotEqual(DesktopMonitoringService.NoResult, await service.Login("dj@renrozo.test", "Password1!"));
+        Environment.SetEnvironmentVariable("RENROZO_STUB_TOKEN_SECONDS", "6");
+        SongRecognizedEventArgs? recognised = null;
+        service.OnMobileSongSeenRecognized += (_, e) => recognised = e;
+        Assert.NotEqual(DesktopMonitoringService.NoResult, await service.RecognizeLiveAudio(audio));
+        Assert.Equal(("Onde Lunghe", "Gli Oscillatori", "Mario Seno"), (recognised!.Title, recognised.Artist, recognised.Composer));
+        Assert.Equal(RecognitionSource.Live, recognised.Source);
+
+        // Music that the catalogue does not hold, and silence, are not recognised.
+        recognised = null;
+        Assert.Equal(DesktopMonitoringService.NoResult, await service.RecognizeLiveAudio(Tones([2000, 2500, 180, 3000, 4000], 12)));
+        Assert.Equal(DesktopMonitoringService.NoResult, await service.RecognizeLiveAudio(Tones([0], 12)));
+        Assert.Null(recognised);
+    }
+}
