@@ -1,6 +1,7 @@
 using keep_up_with_news.DataShare;
 using keep_up_with_news.Services;
 using Renrozo.Integration;
+using Avalonia.Headless.XUnit;
 using Xunit;
 
 namespace Renrozo.Tests;
@@ -11,15 +12,16 @@ public class LiveRecognitionTests
     private static readonly int[] SongB = [1200, 300, 1500, 700, 900];
 
     /// <summary>
-    /// A WAV of the tones, half a second each, the sequence played from the given tone on.
+    /// A WAV of the tones, half a second each, the sequence played from the given tone on, at a
+    /// level within the range the volume warning accepts.
     /// </summary>
-    public static byte[] Tones(int[] tones, int count, int from = 0)
+    internal static byte[] Tones(int[] tones, int count, int from = 0)
     {
         const int rate = 44100;
         var pcm = new List<short>();
         for (var t = from; t < from + count; t++)
             for (var i = 0; i < rate / 2; i++)
-                pcm.Add((short)(12000 * Math.Sin(2 * Math.PI * tones[t % tones.Length] * i / rate)));
+                pcm.Add((short)(2000 * Math.Sin(2 * Math.PI * tones[t % tones.Length] * i / rate)));
         var stream = new MemoryStream();
         var w = new BinaryWriter(stream);
         w.Write("RIFF"u8); w.Write(36 + pcm.Count * 2); w.Write("WAVE"u8);
@@ -32,7 +34,7 @@ public class LiveRecognitionTests
     /// <summary>
     /// Puts a tagged reference file in the stand-in's catalogue.
     /// </summary>
-    public static void AddToCatalogue(string name, byte[] wav, string title, string artist, string composer)
+    internal static void AddToCatalogue(string name, byte[] wav, string title, string artist, string composer)
     {
         Directory.CreateDirectory(TestApp.CatalogueFolder);
         var path = Path.Combine(TestApp.CatalogueFolder, name + ".wav");
@@ -80,5 +82,51 @@ public class LiveRecognitionTests
         Assert.Equal(DesktopMonitoringService.NoResult, await service.RecognizeLiveAudio(Tones([2000, 2500, 180, 3000, 4000], 12)));
         Assert.Equal(DesktopMonitoringService.NoResult, await service.RecognizeLiveAudio(Tones([0], 12)));
         Assert.Null(recognised);
+    }
+
+    [AvaloniaFact]
+    public async Task ListeningKeepsEachRecognisedSongOnceAndWarnsOfSilence()
+    {
+        var window = await TestApp.SignedInWindowAsync();
+        AddToCatalogue("a", Tones(SongA, 20), "Onde Lunghe", "Gli Oscillatori", "Mario Seno");
+        var device = Path.Combine(TestApp.DataFolder, "device.wav");
+        File.WriteAllBytes(device, Tones(SongA, 20, from: 7));
+        Environment.SetEnvironmentVariable("RENROZO_RECORD_WAV", device);
+        Environment.SetEnvironmentVariable("RENROZO_STUB_TOKEN_SECONDS", "3600");
+        var controller = new 뙉.똵();
+        var warnings = 0;
+        controller.VolumeWarning += (_, _) => warnings++;
+        try
+        {
+            Assert.True(await controller.뙇());
+            Assert.True(controller.뗾());
+            // Two snippets of the same song give one row, marked as recognised by listening.
+            for (var i = 0; i < 300 && controller.Songs.Count == 0; i++)
+                await Task.Delay(100);
+            await Task.Delay(TimeSpan.FromSeconds(12));
+            controller.뙠(true);
+            Assert.False(controller.뗾());
+            var song = Assert.Single(controller.Songs);
+            Assert.Equal(("Onde Lunghe", SongInsertType.Listening), (song.TrackTitle, song.SongInsertType));
+            Assert.Equal(0, warnings);
+
+            // A silent device adds nothing and, after five seconds, raises the volume warning once.
+            controller.똜();
+            Environment.SetEnvironmentVariable("RENROZO_RECORD_WAV", null);
+            controller = new 뙉.똵();
+            controller.VolumeWarning += (_, _) => warnings++;
+            Assert.True(await controller.뙇());
+            await Task.Delay(TimeSpan.FromSeconds(12));
+            Assert.Equal(1, warnings);
+            Assert.Empty(controller.Songs);
+        }
+        finally
+        {
+            controller.똜();
+            Environment.SetEnvironmentVariable("RENROZO_RECORD_WAV", null);
+            Environment.SetEnvironmentVariable("RENROZO_STUB_TOKEN_SECONDS", "6");
+            window.Close();
+            await TestApp.SignOutAsync();
+        }
     }
 }
