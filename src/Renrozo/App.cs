@@ -155,6 +155,7 @@ public class App : Application
         // Each view model maps to the view that the view locator will create for it.
         Locator.CurrentMutable.Register<IViewFor<뙉.똾>>(() => new MyBorderosView());
         Locator.CurrentMutable.Register<IViewFor<뙉.똣>>(() => new Info());
+        Locator.CurrentMutable.Register<IViewFor<global::뙉.뙌>>(() => new 똜.뗹());
         Locator.CurrentMutable.Register<IViewFor<Renrozo.Common.Utils.Lib.ViewModels.LoginViewModel>>(() => new Renrozo.AuthenticationViews.LoginView());
 
         // Splat - DI

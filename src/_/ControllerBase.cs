@@ -65,6 +65,7 @@ public partial class 뙨
                 return false;
             BaseController.CurrentLoginRequest.Profile = profile;
             BaseController.CurrentLoginRequest.UserId = id;
+            profileChanged?.Invoke(null, EventArgs.Empty);
             return true;
         }
         catch (Exception e) when (e is JsonException or KeyNotFoundException or InvalidOperationException or ArgumentException)

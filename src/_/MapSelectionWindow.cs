@@ -16,6 +16,9 @@ public class 뙊 : 똜.똬
 	public 뙊(IScreen screen)
 	{
 		HostScreen = screen;
+		// The hub has no view of its own: once shown, it opens the song acquisition page (after the
+		// navigation that showed it has ended).
+		screen.Router.CurrentViewModel.Where(page => page == this).Take(1).Subscribe(_ => Avalonia.Threading.Dispatcher.UIThread.Post(뙍));
 	}
 
 	public async void 뙍()

@@ -1,134 +1,67 @@
-using keep_up_with_news.DataShare;
-using keep_up_with_news.Services;
+using Contracts.Dtos;
 using Renrozo;
-using Renrozo.Audio;
-using Renrozo.Common.Utils.Lib.API;
-using Renrozo.Integration;
-
-namespace 뙇
-{
-    /// <summary>
-    /// A song recognised while listening, and the rows the bordero holds after it.
-    /// </summary>
-    public class 뙍 : EventArgs
-    {
-        public global::뙍.TrackInfo Song { get; init; }
-        public IReadOnlyList<global::뙍.TrackInfo> Songs { get; init; }
-    }
-}
 
 namespace 뙉
 {
     /// <summary>
-    /// The controller of the song acquisition page: live listening through the capture engine, each
-    /// snippet sent to the recognition service, the songs it recognises kept as the bordero's rows
-    /// (once each), and the level watched for the volume warning.
+    /// The controller of the song acquisition page: starts and stops listening, sends chosen files
+    /// for recognition, and tells the plan, the devices and the capture failures the page shows.
     /// </summary>
     public class 똵 : 똜.뙨
     {
-        /// <summary>Seconds of audio in each snippet sent for recognition.</summary>
-        public const int SnippetSeconds = 10;
+        private List<string> files = new();
 
-        /// <summary>Seconds the level must stay out of range before the warning.</summary>
-        public const double WarningSeconds = 5;
-
-        private readonly AudioEngine engine = new();
-        private readonly DesktopMonitoringService service = new();
-        private readonly List<global::뙍.TrackInfo> songs = new();
-        private EventHandler<global::뙇.뙍>? songRecognised;
-        private DateTime? outOfRangeSince;
-
-        /// <summary>The level stayed out of range while listening: its average, in dBV.</summary>
-        public event EventHandler<double>? VolumeWarning;
+        /// <summary>The capture device failed while listening.</summary>
+        public event EventHandler? fie;
 
         public 똵()
         {
-            engine.LiveInfoEvent += OnSnippet;
-            engine.LevelUpdateEvent += OnLevel;
-            engine.LevelUpdateEvent += VolumeMonitor.Report;
-            service.OnMobileSongSeenRecognized += OnRecognised;
+            CaptureFailed += OnCaptureFailed;
         }
 
-        public IReadOnlyList<global::뙍.TrackInfo> Songs => songs;
-
-        public void 뙍(EventHandler<global::뙇.뙍> handler) => songRecognised += handler;
-
-        public void 똜(EventHandler<global::뙇.뙍> handler) => songRecognised -= handler;
-
-        /// <summary>True while listening.</summary>
-        public bool 뗾() => engine.GetFFTLevel();
-
-        /// <summary>
-        /// Starts listening: the recognition service signs in with the user's credentials, then the
-        /// engine captures snippets and measures the level. False when the service can't sign in.
-        /// </summary>
+        /// <summary>Starts listening on a new bordero, unless one is being listened to.</summary>
         public async Task<bool> 뙇()
         {
-            var login = BaseController.CurrentLoginRequest;
-            if (await service.Login(login.Email ?? string.Empty, login.Password ?? string.Empty) == DesktopMonitoringService.NoResult)
-                return false;
-            var recordings = Path.Combine(DataFolder, "Recordings");
-            Directory.CreateDirectory(recordings);
-            if (!engine.BreakConnection(recordings, SnippetSeconds, false))
-                return false;
-            outOfRangeSince = null;
-            engine.StartLiveRecord();
-            engine.MonitorLevels();
-            return true;
+            if (뗾())
+                return true;
+            ClearSongs();
+            return await StartListeningAsync();
         }
 
-        /// <summary>
-        /// Stops listening; the songs recognised so far stay.
-        /// </summary>
-        public void 뙠(bool stopCapture)
+        /// <summary>Stops listening; with stopCapture the device is released too.</summary>
+        public void 뙠(bool stopCapture) => StopListening(stopCapture);
+
+        /// <summary>Whether the recognition service takes the captured audio.</summary>
+        public void 뙍(bool process) => recognition.SetProcessAudioBuffers(process);
+
+        /// <summary>The files last sent for recognition.</summary>
+        public List<string> 뗺() => files;
+
+        /// <summary>Sends the files for recognition.</summary>
+        public Task 뙍(List<string> paths)
         {
-            engine.StopRecord(stopCapture);
+            files = paths;
+            return RecognizeFilesAsync(paths);
         }
+
+        /// <summary>The user's recording devices, as the profile lists them.</summary>
+        public List<DeviceInfoDto> 뙝() =>
+            (Profile()?.Devices ?? new()).Select(d => new DeviceInfoDto { Id = d.DeviceId, Name = d.DeviceId, DeviceType = d.DeviceType }).ToList();
+
+        /// <summary>True when the user has a recording device whose history can be downloaded.</summary>
+        public bool 똲() => 뙝().Count > 0;
+
+        /// <summary>True while listening on a live plan, whose listening time is counted.</summary>
+        public bool 뙋() => 뗾() && 똻() == SubscriptionType.AbbonamentoLive;
+
+        /// <summary>Counts the listening time until listening stops.</summary>
+        public Task 똄() => CountListeningAsync();
 
         public void 똜()
         {
-            engine.StopRecord();
-            engine.LiveInfoEvent -= OnSnippet;
-            engine.LevelUpdateEvent -= OnLevel;
-            engine.LevelUpdateEvent -= VolumeMonitor.Report;
-            // Not disposed: every recognition service shares one backend client.
-            service.OnMobileSongSeenRecognized -= OnRecognised;
+            CaptureFailed -= OnCaptureFailed;
         }
 
-        private void OnSnippet(object? sender, LiveInfoEventArgs e) => _ = service.RecognizeLiveAudio(e.Audio);
-
-        private void OnRecognised(object? sender, SongRecognizedEventArgs e)
-        {
-            global::뙍.TrackInfo song;
-            lock (songs)
-            {
-                if (songs.Any(s => string.Equals(s.TrackTitle, e.Title, StringComparison.InvariantCultureIgnoreCase)
-                                   && string.Equals(s.TrackArtist, e.Artist, StringComparison.InvariantCultureIgnoreCase)))
-                    return;
-                song = new global::뙍.TrackInfo(e.Title, e.Artist, e.Composer) { SongInsertType = SongInsertType.Listening };
-                songs.Add(song);
-            }
-            songRecognised?.Invoke(this, new global::뙇.뙍 { Song = song, Songs = songs.ToList() });
-        }
-
-        /// <summary>
-        /// Levels from -60 to -18 dBV are in range (as the warning window counts them); out of range
-        /// for WarningSeconds in a row, the warning is raised once, until the level comes back.
-        /// </summary>
-        private void OnLevel(object? sender, LevelUpdateEventArgs e)
-        {
-            if (e.Average >= -60 && e.Average <= -18)
-            {
-                outOfRangeSince = null;
-                return;
-            }
-            var now = DateTime.UtcNow;
-            outOfRangeSince ??= now;
-            if (outOfRangeSince != DateTime.MaxValue && (now - outOfRangeSince.Value).TotalSeconds >= WarningSeconds)
-            {
-                outOfRangeSince = DateTime.MaxValue;
-                VolumeWarning?.Invoke(this, e.Average);
-            }
-        }
+        private void OnCaptureFailed(object? sender, EventArgs e) => fie?.Invoke(this, e);
     }
 }

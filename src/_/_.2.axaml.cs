@@ -9,12 +9,12 @@ using 뙉;
 
 namespace 똜
 {
-    public partial class 뗹 : ReactiveUserControl<뙉.뙌>
+    public partial class 뗹 : ReactiveUserControl<global::뙉.뙌>
     {
         private global::뙉.똵? _newBorderoController;
         private bool _wasListeningBeforeAppModeChanged;
         private bool _csvLoadingInProgress;
-        private 뙌? _dataContext => DataContext as 뙉.뙌;
+        private global::뙉.뙌? _dataContext => DataContext as global::뙉.뙌;
         private SemaphoreSlim _recognitionTextSemaphore = new(1);
         public 뗹()
         {

@@ -113,7 +113,7 @@ namespace 똜 {
 
             // Live subscriptions get their listening controls restored after a file pick. Other
             // subscription types skip this restore.
-            if (this._newBorderoController?.똻() == global::뙍.똚.AbbonamentoLive) {
+            if (this._newBorderoController?.똻() == global::Renrozo.SubscriptionType.AbbonamentoLive) {
                 this.뙫();
                 this.똁();
                 this.뗾();
@@ -131,13 +131,13 @@ namespace 똜 {
         /// <summary>
         /// Processes external drag and drop insertion onto the component UI loop.
         /// </summary>
-        void OnDrop(object? sender, DragEventArgs e) {
+        void OnPlaylistDrop(object? sender, DragEventArgs e) {
             // The drag effect is set synchronously on the UI thread so the source sees a copy
             // operation.
             Dispatcher.UIThread.Invoke(() => e.DragEffects = DragDropEffects.Copy);
 
-            var dragged = e.Data
-                .GetFiles()
+            var dragged = e.DataTransfer
+                .TryGetFiles()!
                 .Select(file => file.Path.LocalPath)
                 .Where(p => string.Equals(System.IO.Path.GetExtension(p), a.xt.똏(), StringComparison.InvariantCultureIgnoreCase)
                          || string.Equals(System.IO.Path.GetExtension(p), a.xt.똛(), StringComparison.InvariantCultureIgnoreCase));
@@ -211,7 +211,7 @@ namespace 똜 {
             // The recording flag and subscription type are read once, before the UI-thread hop.
             // Both branches below act on these snapshots, even if the controller changes state
             // before the dispatched work runs.
-            var showDownloadButton = (isRecording || subscriptionType == global::뙍.똚.AbbonamentoLive);
+            var showDownloadButton = (isRecording || subscriptionType == global::Renrozo.SubscriptionType.AbbonamentoLive);
 
             await Dispatcher.UIThread.InvokeAsync(async () => {
                 if (appMode == global::뙍.똷.뙠) {
@@ -225,7 +225,7 @@ namespace 똜 {
                     this.뙑();
 
                     if (this._newBorderoController != null) {
-                        if (subscriptionType == global::뙍.똚.AbbonamentoLive) {
+                        if (subscriptionType == global::Renrozo.SubscriptionType.AbbonamentoLive) {
                             this.뙬();
                             this.RenrozoButton.IsEnabled = true;
                             if (isRecording) { this.똁(); }

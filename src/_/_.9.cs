@@ -13,6 +13,11 @@ public class 뙌 : 똬 {
         HostScreen = screen;
     }
 
+    /// <summary>
+    /// True for a path that names a file, not a folder.
+    /// </summary>
+    public bool isFile(string path) => System.IO.File.Exists(path);
+
     public async void 뙍(똜.뙁 navigateParameter) {
         await TaskToExecute(typeof(똀));
         // NavigateAndReset clears the back stack, and the current screen's navigation handlers run

@@ -25,7 +25,6 @@ using 뙇;
 using 뙰;
 using 뙱;
 using 똣;
-using 똬;
 using Avalonia.Controls;
 using Avalonia.Interactivity;
 using Avalonia.Threading;
@@ -43,7 +42,7 @@ using 뙆;
 
 namespace 똜;
 
-public partial class 뗹 : ReactiveUserControl<뙉.뙌>
+public partial class 뗹 : ReactiveUserControl<global::뙉.뙌>
 {
 	private async void OnClosed(EventArgs e)
 	{
@@ -134,7 +133,7 @@ public partial class 뗹 : ReactiveUserControl<뙉.뙌>
 	private async Task 똚(global::뙍.똷 appMode)
 	{
 		var subscriptionType = _newBorderoController.똻();
-		var showDownloadButton = subscriptionType == global::뙍.똚.AbbonamentoLocale && _newBorderoController.똲();
+		var showDownloadButton = subscriptionType == global::Renrozo.SubscriptionType.AbbonamentoLocale && _newBorderoController.똲();
 		// Recording is taken as "controller present and 뗾 false"; the device pickers are enabled
 		// only while not recording.
 		var isRecording = _newBorderoController != null && !_newBorderoController.뗾();

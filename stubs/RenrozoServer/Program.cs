@@ -25,6 +25,12 @@ public static class Backend
     /// </summary>
     public static System.Collections.Concurrent.ConcurrentQueue<string> ReceivedLogs { get; } = new();
 
+    /// <summary>
+    /// The plan of each account (the program's SubscriptionType numbers). Nobody pays here: an
+    /// account has no plan unless a test sets one.
+    /// </summary>
+    public static System.Collections.Concurrent.ConcurrentDictionary<string, int> Plans { get; } = new(StringComparer.OrdinalIgnoreCase);
+
     public static async Task Main(string[] args)
     {
         var app = Create(args.Length > 0 ? args : ["--urls", "http://127.0.0.1:5080"]);
@@ -76,7 +82,8 @@ public static class Backend
 
         app.MapGet(ApiRoute + "profile", (HttpRequest request) =>
             SessionAccount(request) is { } account
-                ? Ok(new { id = "u" + (accounts.IndexOf(account) + 1), email = account.Email, name = account.Name, surname = account.Surname, verified = account.Verified })
+                ? Ok(new { id = "u" + (accounts.IndexOf(account) + 1), email = account.Email, name = account.Name, surname = account.Surname, verified = account.Verified,
+                    subscriptionType = Plans.GetValueOrDefault(account.Email) })
                 : Results.Unauthorized());
 
         app.MapGet(ApiRoute + "info", () =>

@@ -1,7 +1,13 @@
 using keep_up_with_news.DataShare;
 using keep_up_with_news.Services;
 using Renrozo.Integration;
+using Avalonia.Controls;
+using ReactiveUI;
 using Avalonia.Headless.XUnit;
+using Avalonia.Interactivity;
+using Avalonia.Threading;
+using Avalonia.VisualTree;
+using Renrozo.UI.Controls;
 using Xunit;
 
 namespace Renrozo.Tests;
@@ -95,34 +101,95 @@ public class LiveRecognitionTests
         Environment.SetEnvironmentVariable("RENROZO_STUB_TOKEN_SECONDS", "3600");
         var controller = new 뙉.똵();
         var warnings = 0;
-        controller.VolumeWarning += (_, _) => warnings++;
+        EventHandler<double> warned = (_, _) => warnings++;
+        똜.뙨.VolumeWarning += warned;
         try
         {
             Assert.True(await controller.뙇());
             Assert.True(controller.뗾());
             // Two snippets of the same song give one row, marked as recognised by listening.
-            for (var i = 0; i < 300 && controller.Songs.Count == 0; i++)
+            for (var i = 0; i < 300 && controller.뙉().Count == 0; i++)
                 await Task.Delay(100);
             await Task.Delay(TimeSpan.FromSeconds(12));
             controller.뙠(true);
             Assert.False(controller.뗾());
-            var song = Assert.Single(controller.Songs);
+            var song = Assert.Single(controller.뙉());
             Assert.Equal(("Onde Lunghe", SongInsertType.Listening), (song.TrackTitle, song.SongInsertType));
             Assert.Equal(0, warnings);
 
             // A silent device adds nothing and, after five seconds, raises the volume warning once.
-            controller.똜();
             Environment.SetEnvironmentVariable("RENROZO_RECORD_WAV", null);
-            controller = new 뙉.똵();
-            controller.VolumeWarning += (_, _) => warnings++;
             Assert.True(await controller.뙇());
             await Task.Delay(TimeSpan.FromSeconds(12));
+            controller.뙠(true);
             Assert.Equal(1, warnings);
-            Assert.Empty(controller.Songs);
+            Assert.Empty(controller.뙉());
         }
         finally
         {
-            controller.똜();
+            똜.뙨.VolumeWarning -= warned;
+            controller.뙠(true);
+            Environment.SetEnvironmentVariable("RENROZO_RECORD_WAV", null);
+            Environment.SetEnvironmentVariable("RENROZO_STUB_TOKEN_SECONDS", "6");
+            window.Close();
+            await TestApp.SignOutAsync();
+        }
+    }
+
+    /// <summary>
+    /// Opens the acquisition page from the main window's second button.
+    /// </summary>
+    private static async Task<똜.뗹> AcquisitionPageAsync(MainWindow window)
+    {
+        Dispatcher.UIThread.RunJobs();
+        window.FindControl<NavButton>("NewBorderoButton")!.ViewModel!.Command.Execute(null);
+        await TestApp.UntilAsync(() => window.GetVisualDescendants().OfType<똜.뗹>().Any());
+        return window.GetVisualDescendants().OfType<똜.뗹>().Single();
+    }
+
+    [AvaloniaFact]
+    public async Task TheListenButtonNeedsALivePlanAndGoesOnToTheFinalReviewWithTheSongs()
+    {
+        // Without a plan listening is not offered.
+        var window = await TestApp.SignedInWindowAsync();
+        var page = await AcquisitionPageAsync(window);
+        await TestApp.UntilAsync(() => page.FindControl<TextBlock>("TrascinaOSelezionaText")!.IsVisible);
+        Assert.False(page.FindControl<Button>("RenrozoButton")!.IsEnabled);
+        window.Close();
+        await TestApp.SignOutAsync();
+
+        AddToCatalogue("a", Tones(SongA, 20), "Onde Lunghe", "Gli Oscillatori", "Mario Seno");
+        var device = Path.Combine(TestApp.DataFolder, "device.wav");
+        File.WriteAllBytes(device, Tones(SongA, 20, from: 2));
+        Environment.SetEnvironmentVariable("RENROZO_RECORD_WAV", device);
+        Environment.SetEnvironmentVariable("RENROZO_STUB_TOKEN_SECONDS", "3600");
+        RenrozoServer.Backend.Plans["dj@renrozo.test"] = (int)SubscriptionType.AbbonamentoLive;
+        window = await TestApp.SignedInWindowAsync();
+        try
+        {
+            page = await AcquisitionPageAsync(window);
+            var listen = page.FindControl<Button>("RenrozoButton")!;
+            await TestApp.UntilAsync(() => listen.IsEnabled);
+            listen.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
+            var recognition = page.FindControl<TextBlock>("_recognitionText")!;
+            for (var i = 0; i < 300 && !(recognition.Text ?? "").Contains("Onde Lunghe"); i++)
+            {
+                Dispatcher.UIThread.RunJobs();
+                await Task.Delay(100);
+            }
+            Assert.Contains("Onde Lunghe", recognition.Text);
+
+            // Stopping goes on to the final review page, which holds the song.
+            listen.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
+            var router = window.MainView.ViewModel!.Router;
+            await TestApp.UntilAsync(() => router.GetCurrentViewModel() is 뙉.똀);
+            var review = (뙉.똀)router.GetCurrentViewModel()!;
+            Assert.Equal(똜.뙁.똜, review.NavigationParameter);
+            Assert.Equal("Onde Lunghe", Assert.Single(new 뙉.똵().뙉()).TrackTitle);
+        }
+        finally
+        {
+            RenrozoServer.Backend.Plans.TryRemove("dj@renrozo.test", out _);
             Environment.SetEnvironmentVariable("RENROZO_RECORD_WAV", null);
             Environment.SetEnvironmentVariable("RENROZO_STUB_TOKEN_SECONDS", "6");
             window.Close();

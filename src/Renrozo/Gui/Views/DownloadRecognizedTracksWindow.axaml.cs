@@ -1,3 +1,4 @@
+using Avalonia;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using Avalonia.Controls;

@@ -1,0 +1,201 @@
+using System.Text.Json;
+using keep_up_with_news.DataShare;
+using keep_up_with_news.Services;
+using Renrozo;
+using Renrozo.Audio;
+using Renrozo.Common.Utils.Lib.API;
+using Renrozo.Integration;
+using UserProfile = Renrozo.Models.Api.UserProfile;
+
+namespace 뙇
+{
+    /// <summary>
+    /// A song recognised for the bordero, and the rows the bordero holds after it.
+    /// </summary>
+    public class 뙍 : EventArgs
+    {
+        public global::뙍.TrackInfo Song { get; init; }
+        public IReadOnlyList<global::뙍.TrackInfo> Songs { get; init; }
+    }
+}
+
+namespace 똜
+{
+    /// <summary>
+    /// The bordero being acquired, shared by the acquisition and final review controllers: live
+    /// listening through the capture engine, each snippet (and each chosen file) sent to the
+    /// recognition service, the songs it recognises kept once each, the listening time counted
+    /// while the plan is live, and the level watched for the volume warning.
+    /// </summary>
+    public partial class 뙨
+    {
+        /// <summary>Seconds of audio in each snippet sent for recognition.</summary>
+        public const int SnippetSeconds = 10;
+
+        /// <summary>Seconds the level must stay out of range before the volume warning.</summary>
+        public const double WarningSeconds = 5;
+
+        private static readonly AudioEngine engine = new();
+        protected static readonly DesktopMonitoringService recognition = new();
+        private static readonly List<global::뙍.TrackInfo> songs = new();
+        private static EventHandler<global::뙇.뙍>? songRecognised;
+        private static EventHandler<global::뙍.뙱>? listeningTick;
+        private static EventHandler<global::뙍.뗴>? pageModeChanged;
+        private static EventHandler? profileChanged;
+        private static DateTime? outOfRangeSince;
+
+        /// <summary>The level stayed out of range while listening: its average, in dBV.</summary>
+        public static event EventHandler<double>? VolumeWarning;
+
+        /// <summary>The capture device failed while listening.</summary>
+        public static event EventHandler? CaptureFailed;
+
+        /// <summary>Seconds listened while the plan is live, since the program started.</summary>
+        public static int ListenedSeconds { get; private set; }
+
+        static 뙨()
+        {
+            engine.LiveInfoEvent += (_, e) => _ = recognition.RecognizeLiveAudio(e.Audio);
+            engine.LevelUpdateEvent += OnLevel;
+            engine.LevelUpdateEvent += VolumeMonitor.Report;
+            engine.ConnectionFailedEvent += (s, e) => CaptureFailed?.Invoke(s, e);
+            recognition.OnMobileSongSeenRecognized += OnRecognised;
+        }
+
+        public void 뙍(EventHandler<global::뙇.뙍> handler) => songRecognised += handler;
+
+        public void 똜(EventHandler<global::뙇.뙍> handler) => songRecognised -= handler;
+
+        public static void 뙍(EventHandler<global::뙍.뙱> handler) => listeningTick += handler;
+
+        public static void 똜(EventHandler<global::뙍.뙱> handler) => listeningTick -= handler;
+
+        public static void 뙍(EventHandler<global::뙍.뗴> handler) => pageModeChanged += handler;
+
+        public static void 똜(EventHandler<global::뙍.뗴> handler) => pageModeChanged -= handler;
+
+        public static void 뙠(EventHandler handler) => profileChanged += handler;
+
+        public static void 뙇(EventHandler handler) => profileChanged -= handler;
+
+        /// <summary>Enables (똷.뙠) or disables (똷.뙃) the acquisition page's controls.</summary>
+        public static void 뙍(global::뙍.똷 mode) => pageModeChanged?.Invoke(null, new global::뙍.뗴(mode));
+
+        /// <summary>True while listening.</summary>
+        public bool 뗾() => engine.GetFFTLevel();
+
+        /// <summary>The bordero's rows so far.</summary>
+        public List<global::뙍.TrackInfo> 뙉()
+        {
+            lock (songs)
+                return songs.ToList();
+        }
+
+        /// <summary>The signed-in user's profile, as the backend gave it.</summary>
+        protected static UserProfile? Profile()
+        {
+            try
+            {
+                return JsonSerializer.Deserialize<UserProfile>(BaseController.CurrentLoginRequest.Profile ?? string.Empty, new JsonSerializerOptions { PropertyNameCaseInsensitive = true });
+            }
+            catch (JsonException)
+            {
+                return null;
+            }
+        }
+
+        /// <summary>The plan of the signed-in user.</summary>
+        public SubscriptionType 똻() => Profile()?.SubscriptionType ?? SubscriptionType.None;
+
+        /// <summary>
+        /// Starts listening: the recognition service signs in with the user's credentials, then the
+        /// engine captures snippets and measures the level. False when the service can't sign in.
+        /// </summary>
+        protected static async Task<bool> StartListeningAsync()
+        {
+            var login = BaseController.CurrentLoginRequest;
+            if (await recognition.Login(login.Email ?? string.Empty, login.Password ?? string.Empty) == DesktopMonitoringService.NoResult)
+                return false;
+            var recordings = Path.Combine(DataFolder, "Recordings");
+            Directory.CreateDirectory(recordings);
+            if (!engine.BreakConnection(recordings, SnippetSeconds, false))
+                return false;
+            outOfRangeSince = null;
+            engine.StartLiveRecord();
+            engine.MonitorLevels();
+            return true;
+        }
+
+        protected static void StopListening(bool stopCapture) => engine.StopRecord(stopCapture);
+
+        /// <summary>Sends audio files to the recognition service; their songs join the rows.</summary>
+        protected static async Task RecognizeFilesAsync(List<string> files)
+        {
+            var login = BaseController.CurrentLoginRequest;
+            if (string.IsNullOrEmpty(recognition.IdString))
+                await recognition.Login(login.Email ?? string.Empty, login.Password ?? string.Empty);
+            recognition.RecognizeFiles(files, true, false, false);
+        }
+
+        /// <summary>A new bordero: no rows yet.</summary>
+        protected static void ClearSongs()
+        {
+            lock (songs)
+                songs.Clear();
+        }
+
+        /// <summary>
+        /// Counts the listening time while listening goes on, each second telling the share of
+        /// the current minute gone.
+        /// </summary>
+        protected static async Task CountListeningAsync()
+        {
+            while (engine.GetFFTLevel())
+            {
+                await Task.Delay(1000);
+                ListenedSeconds++;
+                listeningTick?.Invoke(null, new global::뙍.뙱(ListenedSeconds % 60 / 60.0));
+            }
+        }
+
+        private static void OnRecognised(object? sender, SongRecognizedEventArgs e)
+        {
+            global::뙍.TrackInfo song;
+            List<global::뙍.TrackInfo> rows;
+            lock (songs)
+            {
+                if (songs.Any(s => string.Equals(s.TrackTitle, e.Title, StringComparison.InvariantCultureIgnoreCase)
+                                   && string.Equals(s.TrackArtist, e.Artist, StringComparison.InvariantCultureIgnoreCase)))
+                    return;
+                song = new global::뙍.TrackInfo(e.Title, e.Artist, e.Composer)
+                {
+                    SongInsertType = e.Source == RecognitionSource.File ? SongInsertType.File : SongInsertType.Listening,
+                    FileName = e.FileName,
+                };
+                songs.Add(song);
+                rows = songs.ToList();
+            }
+            songRecognised?.Invoke(null, new global::뙇.뙍 { Song = song, Songs = rows });
+        }
+
+        /// <summary>
+        /// Levels from -60 to -18 dBV are in range (as the warning window counts them); out of range
+        /// for WarningSeconds in a row, the warning is raised once, until the level comes back.
+        /// </summary>
+        private static void OnLevel(object? sender, LevelUpdateEventArgs e)
+        {
+            if (e.Average >= -60 && e.Average <= -18)
+            {
+                outOfRangeSince = null;
+                return;
+            }
+            var now = DateTime.UtcNow;
+            outOfRangeSince ??= now;
+            if (outOfRangeSince != DateTime.MaxValue && (now - outOfRangeSince.Value).TotalSeconds >= WarningSeconds)
+            {
+                outOfRangeSince = DateTime.MaxValue;
+                VolumeWarning?.Invoke(null, e.Average);
+            }
+        }
+    }
+}

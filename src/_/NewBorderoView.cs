@@ -1,0 +1,216 @@
+using Avalonia.Input;
+using Avalonia.Interactivity;
+using Avalonia.Threading;
+using Renrozo;
+using Renrozo.Views;
+using ReactiveUI.Avalonia;
+
+namespace 똜;
+
+/// <summary>
+/// The song acquisition page: the listen button starts and stops listening, the recognised songs
+/// show as they come, and when listening stops the page goes on to the final review with them;
+/// files can be chosen or dropped, and a bordero can be begun by hand.
+/// </summary>
+public partial class 뗹 : ReactiveUserControl<global::뙉.뙌>
+{
+    private VolumeWarningWindow? _volumeWarning;
+
+    protected override void OnInitialized()
+    {
+        base.OnInitialized();
+        _newBorderoController = new global::뙉.똵();
+        _newBorderoController.뙍(new EventHandler<global::뙇.뙍>(뙍));
+        _newBorderoController.fie += 뙠;
+        뙨.뙍(new EventHandler<global::뙍.뗴>(뙍));
+        뙨.뙠(new EventHandler(뙇));
+        뙨.VolumeWarning += OnVolumeWarning;
+        DataContextChanged += (_, _) =>
+        {
+            if (_dataContext != null)
+                _dataContext.NavigatedFrom += 똜;
+        };
+        EnableDragDrop();
+        // The buttons' handlers are attached there, once.
+        _ = OnAppModeChangedAsync(global::뙍.똷.뙠);
+    }
+
+    // Click handlers of the page's buttons.
+    private async void 뙍(object? sender, RoutedEventArgs e) => await ToggleListeningAsync();
+
+    private async void 똜(object? sender, RoutedEventArgs e) => await ChooseFilesAsync();
+
+    private async void 뙠(object? sender, RoutedEventArgs e) => await ChangeAppModeAsync();
+
+    private async void 뙇(object? sender, RoutedEventArgs e) => await OpenBorderoDialogAsync();
+
+    /// <summary>The page is left: its handlers go and the controller is released.</summary>
+    private void 똜(object? sender, EventArgs e)
+    {
+        뙨.VolumeWarning -= OnVolumeWarning;
+        OnClosed(e);
+    }
+
+    /// <summary>The signed-in user's profile changed: the controls follow the plan.</summary>
+    private async void 뙇(object? sender, EventArgs e) => await OnAppModeChangedAsync(global::뙍.똷.뙠);
+
+    /// <summary>The capture device failed: listening stops.</summary>
+    private async void 뙠(object? sender, EventArgs e) => await Dispatcher.UIThread.InvokeAsync(StopAndResetAsync);
+
+    /// <summary>The device-history window was closed.</summary>
+    private void 뙍(object? sender, EventArgs e) => 똲();
+
+    /// <summary>A device and a period were chosen in the device-history window.</summary>
+    private void 뙍(object? sender, global::뙍.똿 period)
+    {
+    }
+
+    private void 뙍(object? sender, global::뙍.뙱 tick) => OnUpdateBillingTime(sender, tick);
+
+    private async void 뙍(object? sender, global::뙍.뗴 mode) => await OnAppModeChangedAsync(mode.뙍());
+
+    private void 뙍(object? sender, DragEventArgs e)
+    {
+        e.DragEffects = e.DataTransfer.TryGetFiles() is { Length: > 0 } ? DragDropEffects.Copy : DragDropEffects.None;
+    }
+
+    /// <summary>A song was recognised: the page tells the last one and how many there are.</summary>
+    private async void 뙍(object? sender, global::뙇.뙍? song)
+    {
+        if (song == null)
+            return;
+        await 똈(true);
+        await Dispatcher.UIThread.InvokeAsync(() =>
+            _recognitionText.Text = $"{Renrozo.Resources.Resources.RecognitionInProgress} {song.Songs.Count}: {song.Song.TrackTitle} - {song.Song.TrackArtist}");
+    }
+
+    private void OnVolumeWarning(object? sender, double average) => Dispatcher.UIThread.Post(() =>
+    {
+        if (_volumeWarning != null || _newBorderoController?.뗾() != true)
+            return;
+        _volumeWarning = new VolumeWarningWindow(average);
+        _volumeWarning.Closed += (_, _) => _volumeWarning = null;
+        똟.뙍(_volumeWarning);
+    });
+
+    /// <summary>Starts listening; the button and its ring show it.</summary>
+    private async Task 뙇()
+    {
+        if (_newBorderoController == null || !await _newBorderoController.뙇())
+            return;
+        StartRenrozoListeningAnimation();
+        CliccaPerAnalizzareText.Text = Renrozo.Resources.Resources.StopListening;
+        _ = 뙕Counting();
+    }
+
+    /// <summary>Stops listening and goes on to the final review with the songs recognised.</summary>
+    private async Task 뙠()
+    {
+        if (_newBorderoController == null)
+            return;
+        _newBorderoController.뙠(true);
+        await Dispatcher.UIThread.InvokeAsync(똝);
+        if (_newBorderoController.뙉().Count > 0)
+            _dataContext?.뙍(뙁.똜);
+    }
+
+    private async Task 뙕Counting()
+    {
+        if (_newBorderoController?.뙋() != true)
+            return;
+        뙨.뙍(new EventHandler<global::뙍.뙱>(뙍));
+        await Task.Run(똄);
+        뙨.똜(new EventHandler<global::뙍.뙱>(뙍));
+    }
+
+    /// <summary>Reads the chosen or dropped files and sends them for recognition.</summary>
+    private Task 뙍(IEnumerable<string> files) => 똍(files.ToList());
+
+    private async Task 됪(bool recognise, List<string> files, List<string> notFound)
+    {
+        if (recognise && files.Count > 0 && _newBorderoController != null)
+        {
+            await 똈(true);
+            _recognitionText.Text = Renrozo.Resources.Resources.RecognitionInProgress;
+            await _newBorderoController.뙍(files);
+        }
+    }
+
+    /// <summary>Shows the prompt that fits the plan and the listening state.</summary>
+    private async Task 뙍(bool reset)
+    {
+        await Dispatcher.UIThread.InvokeAsync(() =>
+        {
+            var listening = _newBorderoController?.뗾() == true;
+            CliccaPerAnalizzareText.Text = listening ? Renrozo.Resources.Resources.StopListening : Renrozo.Resources.Resources.StartListening;
+            if (reset)
+                StopHintTextAnimation();
+        });
+    }
+
+    /// <summary>Attaches the buttons' handlers once.</summary>
+    private void 뙍() => 똦();
+
+    /// <summary>Stops listening first when a dialog is to open over the page.</summary>
+    private async Task 뙦()
+    {
+        if (_newBorderoController?.뗾() == true)
+            await 뙠();
+    }
+
+    private Task 똳()
+    {
+        StartInserisciManualeAnimation();
+        return Task.CompletedTask;
+    }
+
+    private Task 똎() => 똈(false);
+
+    private void 뙄() => ClearDownloadHighlight();
+
+    private void 뙑() => StopHintTextAnimation();
+
+    private void 뙜() => StartScegliFileAnimation();
+
+    private void 뙫() => StopRenrozoListeningAnimation();
+
+    private void 똁() => ClearRenrozoSecondaryState();
+
+    private void 뗾() => StopScegliFileAnimation();
+
+    private void 뙬() => StartHintTextAnimation();
+
+    private void 뙣() => ClearScegliFileHighlight();
+
+    private void 뗻()
+    {
+        StopInserisciManualeAnimation();
+        StopDownloadAnimation();
+    }
+
+    private void 똲() => EnableDragDrop();
+
+    private void 뙝() => ClearInserisciManualeHighlight();
+
+    private void 뙃() => StartDownloadAnimation();
+
+    private void 똝()
+    {
+        StopRenrozoListeningAnimation();
+        CliccaPerAnalizzareText.Text = Renrozo.Resources.Resources.StartListening;
+    }
+
+    private void 똸() => CliccaPerAnalizzareText.Text = Renrozo.Resources.Resources.StartListening;
+
+    private void 뗼()
+    {
+        ResetAnimations();
+        DisableDragDrop();
+    }
+
+    private Task 똄() => _newBorderoController?.똄() ?? Task.CompletedTask;
+
+    private void 뙓() => _newBorderoController?.뙠(true);
+
+    private void 뙘() => 똝();
+}
