@@ -1,5 +1,6 @@
 // Stand-in for the program's own backend: sign-in over the accounts in data/accounts.json (a JWT
-// with an expiry and a session cookie), refresh, the profile, and the version check from
+// with an expiry and a session cookie), refresh, the profile (with the account's plan: none unless a
+// test sets one in Plans), and the version check from
 // data/version.json (RENROZO_STUB_VERSION announces another version), and the log uploads of a
 // signed-in session, kept in ReceivedLogs and printed; recognition of the audio a signed-in session
 // sends, against the catalogue (Catalogue.cs). Answers are envelopes { status, message, response } as the client reads them.

@@ -91,7 +91,7 @@ public class LiveRecognitionTests
     }
 
     [AvaloniaFact]
-    public async Task ListeningKeepsEachRecognisedSongOnceAndWarnsOfSilence()
+    public async Task ListeningKeepsEachRecognisedSongOnce()
     {
         var window = await TestApp.SignedInWindowAsync();
         AddToCatalogue("a", Tones(SongA, 20), "Onde Lunghe", "Gli Oscillatori", "Mario Seno");
@@ -116,14 +116,6 @@ public class LiveRecognitionTests
             var song = Assert.Single(controller.뙉());
             Assert.Equal(("Onde Lunghe", SongInsertType.Listening), (song.TrackTitle, song.SongInsertType));
             Assert.Equal(0, warnings);
-
-            // A silent device adds nothing and, after five seconds, raises the volume warning once.
-            Environment.SetEnvironmentVariable("RENROZO_RECORD_WAV", null);
-            Assert.True(await controller.뙇());
-            await Task.Delay(TimeSpan.FromSeconds(12));
-            controller.뙠(true);
-            Assert.Equal(1, warnings);
-            Assert.Empty(controller.뙉());
         }
         finally
         {
@@ -170,6 +162,23 @@ public class LiveRecognitionTests
             page = await AcquisitionPageAsync(window);
             var listen = page.FindControl<Button>("RenrozoButton")!;
             await TestApp.UntilAsync(() => listen.IsEnabled);
+
+            // A silent device brings the volume warning; stopping without songs stays on the page.
+            Environment.SetEnvironmentVariable("RENROZO_RECORD_WAV", null);
+            listen.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
+            for (var i = 0; i < 150 && !window.OwnedWindows.OfType<Renrozo.Views.VolumeWarningWindow>().Any(); i++)
+            {
+                Dispatcher.UIThread.RunJobs();
+                await Task.Delay(100);
+            }
+            window.OwnedWindows.OfType<Renrozo.Views.VolumeWarningWindow>().Single().Close();
+            listen.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
+            await TestApp.UntilAsync(() => !new 뙉.똵().뗾());
+            Assert.IsType<뙉.뙌>(window.MainView.ViewModel!.Router.GetCurrentViewModel());
+            // The engine's snippet loop ends a second after it is stopped.
+            await Task.Delay(2000);
+
+            Environment.SetEnvironmentVariable("RENROZO_RECORD_WAV", device);
             listen.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
             var recognition = page.FindControl<TextBlock>("_recognitionText")!;
             for (var i = 0; i < 300 && !(recognition.Text ?? "").Contains("Onde Lunghe"); i++)
