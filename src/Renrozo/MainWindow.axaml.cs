@@ -19,6 +19,11 @@ namespace Renrozo
         public static MainWindow? Current => Instance;
 
         /// <summary>
+        /// Recognises audio files dropped on a page.
+        /// </summary>
+        public 똜.뙀 뙀 { get; } = new();
+
+        /// <summary>
         /// Shows the program's notifications over the window.
         /// </summary>
         public WindowNotificationManager NotificationManager { get; }

@@ -10,12 +10,10 @@ using UserProfile = Renrozo.Models.Api.UserProfile;
 namespace 뙇
 {
     /// <summary>
-    /// A song recognised for the bordero, and the rows the bordero holds after it.
+    /// A song recognised for the bordero, as a song of a saved bordero holds it.
     /// </summary>
-    public class 뙍 : EventArgs
+    public class 뙍 : Renrozo.Common.Utils.DataAccess.Models.SongEntity
     {
-        public global::뙍.TrackInfo Song { get; init; }
-        public IReadOnlyList<global::뙍.TrackInfo> Songs { get; init; }
     }
 }
 
@@ -104,9 +102,6 @@ namespace 똜
             }
         }
 
-        /// <summary>The plan of the signed-in user.</summary>
-        public SubscriptionType 똻() => Profile()?.SubscriptionType ?? SubscriptionType.None;
-
         /// <summary>
         /// Starts listening: the recognition service signs in with the user's credentials, then the
         /// engine captures snippets and measures the level. False when the service can't sign in.
@@ -161,7 +156,6 @@ namespace 똜
         private static void OnRecognised(object? sender, SongRecognizedEventArgs e)
         {
             global::뙍.TrackInfo song;
-            List<global::뙍.TrackInfo> rows;
             lock (songs)
             {
                 if (songs.Any(s => string.Equals(s.TrackTitle, e.Title, StringComparison.InvariantCultureIgnoreCase)
@@ -173,9 +167,12 @@ namespace 똜
                     FileName = e.FileName,
                 };
                 songs.Add(song);
-                rows = songs.ToList();
             }
-            songRecognised?.Invoke(null, new global::뙇.뙍 { Song = song, Songs = rows });
+            songRecognised?.Invoke(null, new global::뙇.뙍
+            {
+                TrackTitle = song.TrackTitle, TrackArtist = song.TrackArtist, TrackCompositor = song.TrackCompositor,
+                SongInsertType = song.SongInsertType, FileName = song.FileName,
+            });
         }
 
         /// <summary>
@@ -197,5 +194,22 @@ namespace 똜
                 VolumeWarning?.Invoke(null, e.Average);
             }
         }
+    }
+}
+
+namespace 똜
+{
+    public partial class 뙨
+    {
+        /// <summary>Work begins, with its notice shown when there is one.</summary>
+        public void 뙍(또? notice)
+        {
+            SetBusy(true);
+            if (notice != null)
+                ShowNotification(new NotificationMessage(notice.IsError ? Renrozo.Resources.Resources.Warning : Renrozo.Resources.Resources.Info, notice.Text));
+        }
+
+        /// <summary>The work is done.</summary>
+        public void 뙗() => SetBusy(false);
     }
 }

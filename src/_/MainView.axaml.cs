@@ -34,13 +34,14 @@ using Avalonia.Media.Immutable;
 using 똞;
 using Avalonia.VisualTree;
 using Avalonia.Styling;
+using MainWindow = Renrozo.MainWindow;
 
 namespace 똜;
 
 /// <summary>
 /// Interactive UI componente corresponding to the Main Page
 /// </summary>
-public partial class 뗼 : ReactiveUserControl<뙉.똀>
+public partial class 뗼 : ReactiveUserControl<global::뙉.똀>
 {
 
     #region Declarations
@@ -76,7 +77,7 @@ public partial class 뗼 : ReactiveUserControl<뙉.똀>
 
     private void ShowUploadConfirmation()
     {
-        똈 confirmMessageBox = new(Resources.ConfirmSongListBeforeUploadToSiae, Resources.Continue, Resources.Cancel);
+        똈 confirmMessageBox = new(Renrozo.Resources.Resources.ConfirmSongListBeforeUploadToSiae, Renrozo.Resources.Resources.Continue, Renrozo.Resources.Resources.Cancel);
         confirmMessageBox.뙍(뙉);
         global::똜.똟.뙍(confirmMessageBox, false, null, false);
     }

@@ -81,7 +81,7 @@ public partial class 뗹 : ReactiveUserControl<global::뙉.뙌>
             return;
         await 똈(true);
         await Dispatcher.UIThread.InvokeAsync(() =>
-            _recognitionText.Text = $"{Renrozo.Resources.Resources.RecognitionInProgress} {song.Songs.Count}: {song.Song.TrackTitle} - {song.Song.TrackArtist}");
+            _recognitionText.Text = $"{Renrozo.Resources.Resources.RecognitionInProgress} {_newBorderoController?.뙉().Count}: {song.TrackTitle} - {song.TrackArtist}");
     }
 
     private void OnVolumeWarning(object? sender, double average) => Dispatcher.UIThread.Post(() =>

@@ -1,10 +1,20 @@
 namespace 뙉
 {
     /// <summary>
-    /// A bordero being compiled: the item the final review page opens.
+    /// A bordero being compiled: the item the final review page opens. Id is 0 until it is saved.
     /// </summary>
     public class 뙂
     {
+        public int Id { get; set; }
+        public string Name { get; set; } = string.Empty;
+        public DateTime Date { get; set; } = DateTime.Now;
+        public bool IsUploaded { get; set; }
+        public List<global::뙍.TrackInfo> Songs { get; set; } = new();
+
+        /// <summary>
+        /// A bordero's generated name: "Borderò" and the date and time it was begun.
+        /// </summary>
+        public static string GenerateName(DateTime date) => "Borderò " + date.ToString("dd/MM/yyyy HH:mm", System.Globalization.CultureInfo.GetCultureInfo("it-IT"));
     }
 }
 
@@ -13,7 +23,7 @@ namespace 뙍
     /// <summary>
     /// A track downloaded from the recording device's history.
     /// </summary>
-    public class 뙰
+    public class 뙰 : TrackInfo
     {
     }
 
@@ -84,3 +94,12 @@ namespace 뙳 { }
 namespace 뙪 { }
 namespace 똥 { }
 namespace 뙆 { }
+namespace 뙛 { }
+namespace 뙝 { }
+namespace 뙞 { }
+namespace 똛 { }
+namespace 뙈 { }
+namespace 뙙 { }
+namespace 뙚 { }
+namespace 똞 { }
+namespace 똜.똝.뗼.뙛 { }

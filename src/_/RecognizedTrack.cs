@@ -47,13 +47,13 @@ public class RecognizedTrack : global::뙍.TrackInfo, INotifyPropertyChanged
   /// The four Is... flags are mutually exclusive, since each compares the single SongInsertType
   /// value.
   /// </summary>
-  public bool IsManuallyInserted => base.SongInsertType == global::뙍.뗷.뙍;
+  public bool IsManuallyInserted => base.SongInsertType == Renrozo.SongInsertType.뙍;
 
-  public bool IsRecognizedByListening => base.SongInsertType == global::뙍.뗷.똜;
+  public bool IsRecognizedByListening => base.SongInsertType == Renrozo.SongInsertType.똜;
 
-  public bool IsRecognizedByFile => base.SongInsertType == global::뙍.뗷.뙠;
+  public bool IsRecognizedByFile => base.SongInsertType == Renrozo.SongInsertType.뙠;
 
-  public bool IsRecognizedByDevice => base.SongInsertType == global::뙍.뗷.뙇;
+  public bool IsRecognizedByDevice => base.SongInsertType == Renrozo.SongInsertType.뙇;
 
   /// <summary>
   /// Only file recognition appends the file name; any insert type not listed falls back to the
@@ -65,9 +65,9 @@ public class RecognizedTrack : global::뙍.TrackInfo, INotifyPropertyChanged
     {
       return base.SongInsertType switch
       {
-        global::뙍.뗷.뙠 => Resources.RecognizedByFile + xt.뙝똊() + base.FileName, 
-        global::뙍.뗷.똜 => Resources.RecognizedByListening, 
-        global::뙍.뗷.뙇 => Resources.RecognizedByDevice, 
+        Renrozo.SongInsertType.뙠 => Resources.RecognizedByFile + xt.뙝똊() + base.FileName, 
+        Renrozo.SongInsertType.똜 => Resources.RecognizedByListening, 
+        Renrozo.SongInsertType.뙇 => Resources.RecognizedByDevice, 
         _ => Resources.ManuallyInserted, 
       };
     }
@@ -83,7 +83,7 @@ public class RecognizedTrack : global::뙍.TrackInfo, INotifyPropertyChanged
     base.TrackCompositor = compositor;
   }
 
-  public RecognizedTrack(string title, string artist, string compositor, string fileName, global::뙍.뗷 insertType)
+  public RecognizedTrack(string title, string artist, string compositor, string fileName, Renrozo.SongInsertType insertType)
   {
     base.TrackTitle = title;
     base.TrackArtist = artist;

@@ -1,0 +1,201 @@
+using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.DependencyInjection;
+using Renrozo;
+using Renrozo.Api;
+using Renrozo.Common.Utils.DataAccess;
+using Renrozo.Common.Utils.DataAccess.Models;
+using Renrozo.Common.Utils.Lib.API;
+
+namespace 뙉
+{
+    /// <summary>
+    /// The controller of the final review: the bordero's rows (each song once, the more complete
+    /// of two copies kept), its name, the composer lookup, and saving it with its rows in the local
+    /// database under the signed-in user.
+    /// </summary>
+    public class 뙏 : 똜.뙨
+    {
+        private EventHandler<global::뙍.똇>? rowChanged;
+        private EventHandler<bool>? busyChanged;
+        private EventHandler? changed;
+        private EventHandler? borderoLoaded;
+        private bool saving;
+
+        /// <summary>The rows changed.</summary>
+        public event EventHandler? fbv;
+
+        public global::뙍.뙜<global::뙠.똋> Rows { get; } = new();
+
+        public global::뙉.뙂 Bordero { get; private set; } = new();
+
+        public void 뙍(EventHandler<global::뙍.똇> handler) => rowChanged += handler;
+
+        public void 똜(EventHandler<global::뙍.똇> handler) => rowChanged -= handler;
+
+        public void 뙍(EventHandler<bool> handler) => busyChanged += handler;
+
+        public void 똜(EventHandler<bool> handler) => busyChanged -= handler;
+
+        public void 뙍(EventHandler handler) => changed += handler;
+
+        public void 뙠(EventHandler handler) => borderoLoaded += handler;
+
+        /// <summary>The detailed view (source files shown) is off: the rows show their songs.</summary>
+        public bool 뙍() => false;
+
+        /// <summary>A new bordero with its generated name.</summary>
+        public void 뙇()
+        {
+            Bordero = new global::뙉.뙂();
+            Bordero.Name = global::뙉.뙂.GenerateName(Bordero.Date);
+        }
+
+        /// <summary>Files are being recognised.</summary>
+        public bool 똁() => recognition.IsProcessing;
+
+        /// <summary>The bordero is being saved.</summary>
+        public bool 똻() => saving;
+
+        /// <summary>The page is left: no more row events.</summary>
+        public void 뙝()
+        {
+            rowChanged = null;
+            busyChanged = null;
+            changed = null;
+            borderoLoaded = null;
+        }
+
+        /// <summary>Listening, if it goes on, stops with the page.</summary>
+        public void 뙠() => StopListening(true);
+
+        /// <summary>Opens a saved bordero with its rows.</summary>
+        public void 뙍(global::뙉.뙂 bordero)
+        {
+            Bordero = bordero;
+            Rows.Clear();
+            foreach (var song in bordero.Songs)
+                Rows.Add(new global::뙠.똋(song));
+            borderoLoaded?.Invoke(this, EventArgs.Empty);
+            fbv?.Invoke(this, EventArgs.Empty);
+        }
+
+        /// <summary>Adds songs downloaded from a recording device.</summary>
+        public async Task 뙍(List<global::뙍.뙰> songs, global::똜.똶 source)
+        {
+            foreach (var song in songs ?? new())
+            {
+                if (source == global::똜.똶.DownloadedFromDevice)
+                    song.SongInsertType = SongInsertType.Device;
+                await 똜(song);
+            }
+        }
+
+        /// <summary>The composer of a song, as the backend's catalogue gives it; empty when unknown.</summary>
+        public async Task<string> 뙍(string artist, string title, global::똜.똶 kind)
+        {
+            var login = BaseController.CurrentLoginRequest;
+            if (string.IsNullOrEmpty(recognition.IdString))
+                await recognition.Login(login.Email ?? string.Empty, login.Password ?? string.Empty);
+            return await recognition.AddNew(artist, title, ContentKind.Brano);
+        }
+
+        /// <summary>
+        /// Adds a row; a song already there (same title and artist) is not added again, but its row
+        /// takes what the new copy has and it lacks.
+        /// </summary>
+        public Task 똜(global::뙍.TrackInfo track)
+        {
+            var row = new global::뙠.똋(track);
+            var twin = Rows.FirstOrDefault(r => !string.IsNullOrWhiteSpace(r.TrackTitle)
+                && string.Equals(r.TrackTitle?.Trim(), track.TrackTitle?.Trim(), StringComparison.InvariantCultureIgnoreCase)
+                && string.Equals(r.TrackArtist?.Trim(), track.TrackArtist?.Trim(), StringComparison.InvariantCultureIgnoreCase));
+            if (twin == null)
+                Rows.Add(row);
+            else if (row.IsMoreCompleteThan(twin))
+            {
+                twin.TrackTitle = string.IsNullOrWhiteSpace(twin.TrackTitle) ? row.TrackTitle : twin.TrackTitle;
+                twin.TrackArtist = string.IsNullOrWhiteSpace(twin.TrackArtist) ? row.TrackArtist : twin.TrackArtist;
+                twin.TrackCompositor = string.IsNullOrWhiteSpace(twin.TrackCompositor) ? row.TrackCompositor : twin.TrackCompositor;
+                rowChanged?.Invoke(this, new global::뙍.똇(twin));
+            }
+            fbv?.Invoke(this, EventArgs.Empty);
+            return Task.CompletedTask;
+        }
+
+        /// <summary>An empty row inserted by hand.</summary>
+        public global::뙠.똋 AddManualRow()
+        {
+            var row = new global::뙠.똋(new global::뙍.TrackInfo(string.Empty, string.Empty, string.Empty) { SongInsertType = SongInsertType.Manual });
+            Rows.Add(row);
+            fbv?.Invoke(this, EventArgs.Empty);
+            return row;
+        }
+
+        public void Remove(global::뙠.똋 row)
+        {
+            Rows.Remove(row);
+            fbv?.Invoke(this, EventArgs.Empty);
+        }
+
+        /// <summary>The rows that lack a title, or both artist and composer.</summary>
+        public List<global::뙠.똋> IncompleteRows() => Rows.Where(r => !r.IsValid).ToList();
+
+        /// <summary>
+        /// Saves the bordero with its rows under the signed-in user: a new one is added, a saved one
+        /// takes the rows as they are now. False when a row is incomplete or the bordero is empty.
+        /// </summary>
+        public async Task<bool> SaveAsync()
+        {
+            if (Rows.Count == 0 || IncompleteRows().Count > 0)
+                return false;
+            saving = true;
+            busyChanged?.Invoke(this, true);
+            try
+            {
+                using var scope = RpcHelper.GetServiceProvider()!.CreateScope();
+                await using var context = scope.ServiceProvider.GetRequiredService<DatabaseContext>();
+                var entity = Bordero.Id == 0 ? null : await context.Borderos.Include(b => b.SongList).FirstOrDefaultAsync(b => b.Id == Bordero.Id);
+                if (entity == null)
+                {
+                    entity = new BorderoEntity { BorderoUser = BaseController.CurrentLoginRequest.UserId };
+                    context.Borderos.Add(entity);
+                }
+                entity.Name = string.IsNullOrWhiteSpace(Bordero.Name) ? global::뙉.뙂.GenerateName(Bordero.Date) : Bordero.Name.Trim();
+                entity.LastModified = DateTime.Now;
+                entity.SongsCount = Rows.Count;
+                entity.SongList = Rows.Select(r => new SongEntity
+                {
+                    TrackTitle = r.TrackTitle, TrackArtist = r.TrackArtist, TrackCompositor = r.TrackCompositor,
+                    FileName = r.FileName, SongInsertType = r.SongInsertType, SiaeTrackString = r.SiaeTrackString,
+                }).ToList();
+                await context.SaveChangesAsync();
+                Bordero.Id = entity.Id;
+                Bordero.Name = entity.Name;
+                Bordero.Songs = Rows.Cast<global::뙍.TrackInfo>().ToList();
+                changed?.Invoke(this, EventArgs.Empty);
+                return true;
+            }
+            finally
+            {
+                saving = false;
+                busyChanged?.Invoke(this, false);
+            }
+        }
+
+        /// <summary>Reads a saved bordero.</summary>
+        public static async Task<global::뙉.뙂?> LoadAsync(int id)
+        {
+            using var scope = RpcHelper.GetServiceProvider()!.CreateScope();
+            await using var context = scope.ServiceProvider.GetRequiredService<DatabaseContext>();
+            var entity = await context.Borderos.AsNoTracking().Include(b => b.SongList).FirstOrDefaultAsync(b => b.Id == id);
+            return entity == null ? null : new global::뙉.뙂
+            {
+                Id = entity.Id, Name = entity.Name ?? string.Empty, Date = entity.LastModified, IsUploaded = entity.IsUploaded,
+                Songs = (entity.SongList ?? new()).OrderBy(s => s.Id).Select(s => new global::뙍.TrackInfo(s.TrackTitle, s.TrackArtist, s.TrackCompositor)
+                {
+                    SongInsertType = s.SongInsertType, FileName = s.FileName, SiaeTrackString = s.SiaeTrackString,
+                }).ToList(),
+            };
+        }
+    }
+}

@@ -1,0 +1,223 @@
+using System.Runtime.CompilerServices;
+using Avalonia.Input;
+
+namespace 똜
+{
+    /// <summary>
+    /// The "import from bordero" window (MyBorderoContentDialogWindow) as the final review opens it.
+    /// </summary>
+    public class 똦 : global::Renrozo.MyBorderoContentDialogWindow
+    {
+        protected override Type StyleKeyOverride => typeof(global::Avalonia.Controls.Window);
+    }
+
+    /// <summary>
+    /// A bordero's songs dialog (BorderoContentDialog) opened from the import window.
+    /// </summary>
+    public class 뙕 : global::RenrozoDesktop.Views.BorderoContentDialog
+    {
+        public 뙕(global::RenrozoDesktop.Models.Bordero bordero, string source, global::RenrozoDesktop.MyClasses.ContentDialogAction action)
+            : base(bordero, source, action)
+        {
+        }
+
+        protected override Type StyleKeyOverride => typeof(global::Avalonia.Controls.Window);
+    }
+
+    /// <summary>
+    /// The message window (MessageWindow) under the name the pages use; 뙍 runs an action on its
+    /// primary button.
+    /// </summary>
+    public class 똈 : global::Renrozo.MessageWindow
+    {
+        public 똈(string text) : base(text) { }
+
+        public 똈(string text, string ok) : base(text, ok) { }
+
+        public 똈(string text, string primary, string close) : base(text, primary, close) { }
+
+        protected override Type StyleKeyOverride => typeof(global::Avalonia.Controls.Window);
+
+        public void 뙍(Action action) => PrimaryButtonClickEvent += (_, _) => action();
+    }
+
+    /// <summary>
+    /// A notice of the final review: its text, and whether it is an error.
+    /// </summary>
+    public class 또(string text, bool isError)
+    {
+        public string Text { get; } = text;
+        public bool IsError { get; } = isError;
+    }
+
+    /// <summary>
+    /// How songs are added to the final review.
+    /// </summary>
+    public enum 똶
+    {
+        Brano,
+        DownloadedFromDevice,
+    }
+
+    /// <summary>
+    /// Whether a drop onto the final review is a folder, which opens the import from a bordero.
+    /// </summary>
+    public static class 똣
+    {
+        public static bool 뙍(IEnumerable<string> paths) => paths.Any(Directory.Exists);
+    }
+
+    /// <summary>
+    /// A playlist file being imported; it tells its file and the header fields once they are mapped.
+    /// </summary>
+    public class 뗷
+    {
+        private EventHandler<global::뙍.똧>? mapped;
+
+        public void 뙍(EventHandler<global::뙍.똧> handler) => mapped += handler;
+
+        public void 똜(EventHandler<global::뙍.똧> handler) => mapped -= handler;
+
+        public void Map(global::뙍.똧 fields) => mapped?.Invoke(this, fields);
+    }
+
+    /// <summary>
+    /// A tap on a row of the final review: the row becomes the selected one.
+    /// </summary>
+    internal class mk
+    {
+        public 뗼 dvm;
+        public TappedEventArgs e;
+
+        public void 뙍()
+        {
+            if ((e.Source as global::Avalonia.StyledElement)?.DataContext is global::뙠.똋 row)
+                dvm.ListaCanzoni.SelectedItem = row;
+        }
+    }
+
+    /// <summary>
+    /// The program's legacy files: nothing of an earlier version is kept beside the database.
+    /// </summary>
+    internal static class Initializing
+    {
+        public static Task CheckingForElaborateLegacyFilesOfSiaeSocietiesAsync()
+        {
+            Directory.CreateDirectory(global::Renrozo.PathUtils.DataFolder);
+            return Task.CompletedTask;
+        }
+    }
+}
+
+namespace 뙠
+{
+    /// <summary>
+    /// A row of the final review.
+    /// </summary>
+    public class 똋 : RecognizedTrack
+    {
+        public 똋(global::뙍.TrackInfo track)
+            : base(track.TrackTitle, track.TrackArtist, track.TrackCompositor ?? string.Empty, track.FileName, track.SongInsertType)
+        {
+        }
+    }
+}
+
+namespace 뙍
+{
+    /// <summary>
+    /// The fuzzy match of two names (StringExtensions.IsSimilarTo).
+    /// </summary>
+    public static class 똰
+    {
+        public static bool 뙍(string source, string target, int threshold) => global::Renrozo.StringExtensions.IsSimilarTo(source, target, threshold);
+    }
+
+    /// <summary>
+    /// The rows of the final review (ObservableRangeCollection).
+    /// </summary>
+    public class 뙜<T> : global::MyClasses.ObservableRangeCollection<T>
+    {
+    }
+
+    /// <summary>
+    /// Something of a row changed: the row.
+    /// </summary>
+    public class 똇(TrackInfo row) : EventArgs
+    {
+        public TrackInfo Row { get; } = row;
+    }
+
+    /// <summary>
+    /// A playlist file to import, with the fields of its header that hold the title, the artist,
+    /// the composers and the file.
+    /// </summary>
+    public class 똧(string path, string title, string artist, string composers, string file) : EventArgs
+    {
+        public string 똲() => System.IO.Path.GetFileName(path);
+        public string 뙝() => path;
+        public string 뙍() => title;
+        public string 똜() => artist;
+        public string 뙠() => composers;
+        public string 뙇() => file;
+    }
+
+    /// <summary>
+    /// Reads the rows of a CSV playlist whose header names the title, artist, composers and file
+    /// columns.
+    /// </summary>
+    public static class 똲
+    {
+        public static async IAsyncEnumerable<TrackInfo> 뙍(string path, string title, string artist, string composers, string file)
+        {
+            using var reader = new StreamReader(path);
+            var header = (await reader.ReadLineAsync())?.Split(';', ',') ?? [];
+            int Column(string name) => Array.FindIndex(header, h => string.Equals(h.Trim(), name, StringComparison.InvariantCultureIgnoreCase));
+            int t = Column(title), a = Column(artist), c = Column(composers), f = Column(file);
+            string? line;
+            while ((line = await reader.ReadLineAsync()) != null)
+            {
+                var cells = line.Split(';', ',');
+                string Cell(int i) => i >= 0 && i < cells.Length ? cells[i].Trim() : string.Empty;
+                if (string.IsNullOrWhiteSpace(Cell(t)))
+                    continue;
+                yield return new TrackInfo(Cell(t), Cell(a), Cell(c)) { FileName = Cell(f), SongInsertType = Renrozo.SongInsertType.File };
+            }
+        }
+    }
+}
+
+namespace Renrozo.Base.Element { }
+
+namespace Renrozo.Base.Layout
+{
+    /// <summary>
+    /// The window the bordero dialogs size themselves against: the main window.
+    /// </summary>
+    public static class MyBorderoContentDialogManager
+    {
+        public static global::Avalonia.Controls.Window Window => global::Renrozo.MainWindow.Instance!;
+    }
+}
+
+namespace Renrozo.Backend.Functions
+{
+    public static class WindowPlacerService
+    {
+        /// <summary>
+        /// Gives the focus back to the main window once a dialog over it has closed.
+        /// </summary>
+        public static void MinimizeWindows(global::Avalonia.Controls.Window closed) => global::Renrozo.MainWindow.Instance?.Activate();
+    }
+}
+
+namespace Renrozo.Base.ViewModels
+{
+    /// <summary>
+    /// A bordero's songs dialog opened, or closed, from the bordero list.
+    /// </summary>
+    public class MyBorderoContentDialogEventArgs(global::똜.뙕? dialog) : EventArgs
+    {
+        public global::똜.뙕? Dialog { get; } = dialog;
+    }
+}

@@ -1,0 +1,248 @@
+using System.Collections.Specialized;
+using Avalonia;
+using Avalonia.Controls;
+using Avalonia.Input;
+using Avalonia.Interactivity;
+using Avalonia.Threading;
+using ReactiveUI;
+using ReactiveUI.Avalonia;
+using Song = 뙍.TrackInfo;
+
+namespace 똜;
+
+/// <summary>
+/// The final review page: the bordero's rows, edited in place, deleted with their icon or the
+/// Delete key, completed by the composer lookup; the bordero's name; saving it, and going on to
+/// sending or back home.
+/// </summary>
+public partial class 뗼 : ReactiveUserControl<global::뙉.똀>
+{
+    private object? _playerService;
+    private CancellationTokenSource? _ctsForExport = new();
+
+    protected override void OnDataContextChanged(EventArgs e)
+    {
+        base.OnDataContextChanged(e);
+        if (_dataContext != null && _finalReviewController == null)
+            Initialize();
+    }
+
+    /// <summary>The rows of the bordero (for the list and the tests).</summary>
+    public global::뙍.뙜<global::뙠.똋>? Rows => _finalReviewController?.Rows;
+
+    public global::뙉.뙏? Controller => _finalReviewController;
+
+    // Handlers of the controller's events.
+    private void 뙍(object? sender, global::뙍.똇 e) => 똻();
+
+    private async void 뙍(object? sender, global::뙇.뙍 song)
+    {
+        if (_finalReviewController != null)
+            await Dispatcher.UIThread.InvokeAsync(() => _finalReviewController.똜(new global::뙍.TrackInfo(song.TrackTitle, song.TrackArtist, song.TrackCompositor)
+            {
+                SongInsertType = song.SongInsertType, FileName = song.FileName,
+            }));
+    }
+
+    private void 뙍(object? sender, bool busy) => Dispatcher.UIThread.Post(() => IsEnabled = !busy);
+
+    private void 뙍(object? sender, NotifyCollectionChangedEventArgs e) => 똻();
+
+    private void 뙇(object? sender, EventArgs e) => Dispatcher.UIThread.Post(똻);
+
+    private void 뙝(object? sender, EventArgs e) => Dispatcher.UIThread.Post(똻);
+
+    private void 뙠(object? sender, EventArgs e) => Dispatcher.UIThread.Post(() => NomeBorderoTextBox.Text = _finalReviewController?.Bordero.Name);
+
+    private void 똜(object? sender, EventArgs e) => Dispatcher.UIThread.Post(() => NomeBorderoTextBox.Text = _finalReviewController?.Bordero.Name);
+
+    private void 뙍(object? sender, EventArgs e) => OnNavigatedFrom(sender!, e);
+
+    private void 뙍(object? sender, 똖 e) => OnNavigatingFrom(sender!, e);
+
+    private void 뙍(object? sender, DragEventArgs e) =>
+        e.DragEffects = e.DataTransfer.TryGetFiles() is { Length: > 0 } ? DragDropEffects.Copy : DragDropEffects.None;
+
+    private void 뙍(Size size) => ListaCanzoni.MaxHeight = Math.Max(200, size.Height - 320);
+
+    /// <summary>Songs chosen in another bordero join the rows.</summary>
+    private async void 똜(object? sender, List<Song> songs)
+    {
+        foreach (var song in songs ?? new())
+            await _finalReviewController!.똜(song);
+    }
+
+    private void 똲(object? sender, EventArgs e) => ImportaDaBorderoButton_Click(this, new RoutedEventArgs());
+
+    /// <summary>Whether a drop of playlists goes on; the rows are shown as songs, so it does.</summary>
+    private Task<bool> 똜(IEnumerable<string> files) => Task.FromResult(false);
+
+    /// <summary>Dropped audio files are recognised, and their songs join the rows.</summary>
+    private async Task 뙍(IEnumerable<string> files)
+    {
+        var audio = files.Select(f => Uri.TryCreate(f, UriKind.Absolute, out var uri) && uri.IsFile ? uri.LocalPath : f).Where(File.Exists).ToList();
+        if (audio.Count > 0)
+            await new 뙀().뙍(audio);
+    }
+
+    private async Task 뙍(global::뙍.똷 mode) => await Dispatcher.UIThread.InvokeAsync(() => IsEnabled = mode != global::뙍.똷.뙃);
+
+    /// <summary>Saves before the page is left; an incomplete bordero is not saved.</summary>
+    private async Task 뙇()
+    {
+        if (_finalReviewController != null && _finalReviewController.Rows.Count > 0 && _finalReviewController.IncompleteRows().Count == 0)
+            await _finalReviewController.SaveAsync();
+    }
+
+    /// <summary>The upload was confirmed: the bordero is saved and the page goes on to sending.</summary>
+    private async void 뙉()
+    {
+        // While files are still being recognised the bordero waits for their songs.
+        if (_finalReviewController!.똁())
+            return;
+        if (await SaveWithChecksAsync())
+            _dataContext.똜();
+    }
+
+    private async Task<bool> SaveWithChecksAsync()
+    {
+        _finalReviewController!.Bordero.Name = NomeBorderoTextBox.Text ?? string.Empty;
+        if (_finalReviewController.Rows.Count == 0 || _finalReviewController.IncompleteRows().Count > 0)
+        {
+            똟.뙍(new 똈(Renrozo.Resources.Resources.BorderoSongIncomplete, Renrozo.Resources.Resources.Ok));
+            return false;
+        }
+        return await _finalReviewController.SaveAsync();
+    }
+
+    private void ImportaDaBorderoButton_Click(object? sender, RoutedEventArgs e)
+    {
+        _importFromBorderoContentDialog = new 똦();
+        _importFromBorderoContentDialog.MyBorderoContentDialogShowed += (dialog, args) => OnSongsDialogCreated(dialog, args.Dialog!);
+        똟.뙍(_importFromBorderoContentDialog);
+    }
+
+    private async void SalvaButton_Click(object? sender, RoutedEventArgs e)
+    {
+        if (await SaveWithChecksAsync())
+            ShowNotification(Renrozo.Resources.Resources.BorderoSaved);
+    }
+
+    private void ProseguiButton_Click(object? sender, RoutedEventArgs e) => ShowUploadConfirmation();
+
+    private void HomeButton_Click(object? sender, RoutedEventArgs e) =>
+        _dataContext.HostScreen.Router.NavigateAndReset.Execute(new global::뙉.뙊(_dataContext.HostScreen)).Subscribe();
+
+    private void InserisciButton_Click(object? sender, RoutedEventArgs e)
+    {
+        var row = _finalReviewController!.AddManualRow();
+        ListaCanzoni.SelectedItem = row;
+        ListaCanzoni.ScrollIntoView(row);
+    }
+
+    private void EliminaButton_Click(object? sender, RoutedEventArgs e)
+    {
+        if ((sender as Control)?.DataContext is global::뙠.똋 row)
+            _finalReviewController!.Remove(row);
+    }
+
+    private async void CompositoreButton_Click(object? sender, RoutedEventArgs e)
+    {
+        if ((sender as Control)?.DataContext is not global::뙠.똋 row || _finalReviewController == null)
+            return;
+        var composer = await _finalReviewController.뙍(row.TrackArtist, row.TrackTitle, 똶.Brano);
+        if (!string.IsNullOrWhiteSpace(composer))
+        {
+            row.TrackCompositor = composer;
+            ListaCanzoni.ItemsSource = null;
+            ListaCanzoni.ItemsSource = _finalReviewController.Rows;
+        }
+    }
+
+    private void ListaCanzoni_KeyDown(object? sender, KeyEventArgs e)
+    {
+        if (e.Key == Key.Delete && e.Source is not TextBox && ListaCanzoni.SelectedItem is global::뙠.똋 row)
+            _finalReviewController!.Remove(row);
+    }
+
+    private static void ShowNotification(string text) => 뙨.ShowNotification(new global::Renrozo.NotificationMessage(Renrozo.Resources.Resources.Info, text));
+
+    /// <summary>The song counter, marked when the bordero holds no song.</summary>
+    private void 똻()
+    {
+        var count = _finalReviewController?.Rows.Count ?? 0;
+        ContatoreText.Text = count.ToString();
+        ContatoreText.Classes.Set("empty", count == 0);
+        ProseguiButton.IsEnabled = count > 0;
+    }
+
+    private void 똚() => 똻();
+
+    private void 똸() => 똻();
+
+    private void 뗸() => UpdateStepIndicators();
+
+    private void 뗹()
+    {
+        ListaCanzoni.ItemsSource = _finalReviewController!.Rows;
+        _finalReviewController.Rows.CollectionChanged += 뙍;
+        NomeBorderoTextBox.Text = _finalReviewController.Bordero.Name;
+    }
+
+    private void dtf() => EnableFilesDrop();
+
+    private void 똯() => AddLogoAnimationClass();
+
+    /// <summary>Back from sending: the bordero as it was.</summary>
+    private void 뙅() => 똻();
+
+    /// <summary>Listening goes on on this page.</summary>
+    private void 뙃() => RemoveLogoHighlightClass();
+
+    /// <summary>The songs recognised by listening become the rows.</summary>
+    private async void 뙘()
+    {
+        foreach (var song in _finalReviewController!.뙉())
+            await _finalReviewController.똜(song);
+    }
+
+    /// <summary>A bordero begun by hand: one empty row to fill in.</summary>
+    private void 똝() => InserisciButton_Click(this, new RoutedEventArgs());
+
+    private void 똄() => 똻();
+
+    private void 또() => RemoveLogoAnimationClass();
+
+    private void 뙰() => 똻();
+}
+
+/// <summary>
+/// Recognises audio files dropped on a page; their songs join the bordero.
+/// </summary>
+public class 뙀 : 뙨
+{
+    public Task 뙍(List<string> files) => RecognizeFilesAsync(files);
+}
+
+/// <summary>
+/// The files of a drop that are handed on for recognition.
+/// </summary>
+public static class FileSiaeHelpers
+{
+    public static List<string> 똜(string path) => [Uri.TryCreate(path, UriKind.Absolute, out var uri) && uri.IsFile ? uri.LocalPath : path];
+}
+
+/// <summary>
+/// Imports the rows of a CSV playlist into the final review once its header fields are mapped.
+/// </summary>
+public class SongsImporter(global::뙉.똀 page, object playerService)
+{
+    public async Task ImportFromCsvAsync(string path, global::뙉.뙏 controller, CancellationToken token)
+    {
+        using var reader = new StreamReader(path);
+        var header = (await reader.ReadLineAsync(token))?.Split(';', ',') ?? [];
+        string Field(int i) => i < header.Length ? header[i].Trim() : string.Empty;
+        await foreach (var track in global::뙍.똲.뙍(path, Field(0), Field(1), Field(2), Field(3)).WithCancellation(token))
+            await controller.똜(track);
+    }
+}

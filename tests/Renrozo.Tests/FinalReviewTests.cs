@@ -1,0 +1,84 @@
+using Avalonia.Controls;
+using Avalonia.Headless.XUnit;
+using Avalonia.Interactivity;
+using Avalonia.Threading;
+using Avalonia.VisualTree;
+using Microsoft.EntityFrameworkCore;
+using ReactiveUI;
+using RenrozoDesktop.Views;
+using Xunit;
+
+namespace Renrozo.Tests;
+
+public class FinalReviewTests
+{
+    private static void Click(Control owner, string button) =>
+        owner.FindControl<Button>(button)!.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
+
+    private static async Task<똜.뗼> ReviewAsync(MainWindow window)
+    {
+        await TestApp.UntilAsync(() => window.GetVisualDescendants().OfType<똜.뗼>().Any(p => p.Rows != null));
+        return window.GetVisualDescendants().OfType<똜.뗼>().Single();
+    }
+
+    [AvaloniaFact]
+    public async Task ABorderoBegunByHandIsSavedWithItsRowsAndResumedFromMyBorderos()
+    {
+        var window = await TestApp.SignedInWindowAsync();
+        try
+        {
+            Dispatcher.UIThread.RunJobs();
+            var screen = window.MainView.ViewModel!;
+            screen.Router.NavigateAndReset.Execute(new 뙉.똀(screen, 똜.뙁.뙇)).Subscribe();
+
+            // By hand: one empty manual row to fill in, and a generated name.
+            var page = await ReviewAsync(window);
+            await TestApp.UntilAsync(() => page.Rows!.Count == 1);
+            var manual = page.Rows![0];
+            Assert.Equal(SongInsertType.Manual, manual.SongInsertType);
+            Assert.StartsWith("Borderò ", page.FindControl<TextBox>("NomeBorderoTextBox")!.Text);
+
+            // An incomplete row stops the save with the page's message.
+            Click(page, "SalvaButton");
+            await TestApp.UntilAsync(() => window.OwnedWindows.OfType<MessageWindow>().Any());
+            window.OwnedWindows.OfType<MessageWindow>().Single().Close();
+            Dispatcher.UIThread.RunJobs();
+
+            manual.TrackTitle = "Notturno";
+            manual.TrackArtist = "Quartetto Sera";
+            // The same song again only completes its row; another song is a second row.
+            await page.Controller!.똜(new 뙍.TrackInfo("notturno", "QUARTETTO SERA", "Ada Luna") { SongInsertType = SongInsertType.File });
+            await page.Controller.똜(new 뙍.TrackInfo("Alba", "", "Ugo Sole") { SongInsertType = SongInsertType.Listening });
+            Assert.Equal(["Notturno|Quartetto Sera|Ada Luna|Manual", "Alba||Ugo Sole|Listening"],
+                page.Rows.Select(r => $"{r.TrackTitle}|{r.TrackArtist}|{r.TrackCompositor}|{r.SongInsertType}"));
+            await TestApp.UntilAsync(() => page.FindControl<TextBlock>("ContatoreText")!.Text == "2");
+
+            var name = "Serata a mano " + Guid.NewGuid().ToString("N")[..6];
+            page.FindControl<TextBox>("NomeBorderoTextBox")!.Text = name;
+            Click(page, "SalvaButton");
+            await TestApp.UntilAsync(() => page.Controller.Bordero.Id != 0);
+            var saved = await DatabaseTests.WithContext(c => c.Borderos.Include(b => b.SongList).SingleAsync(b => b.Name == name));
+            Assert.Equal(2, saved.SongsCount);
+            Assert.Equal(Renrozo.Common.Utils.Lib.API.BaseController.CurrentLoginRequest.UserId, saved.BorderoUser);
+
+            // "I miei borderò" lists it; "Riprendi borderò" opens it again on the final review.
+            window.MainView.ShowFirstPage().Wait(0);
+            await TestApp.UntilAsync(() => window.GetVisualDescendants().OfType<MyBorderosUserControl>().Any());
+            var list = window.GetVisualDescendants().OfType<MyBorderosUserControl>().Single();
+            await list.OpenBorderoAsync(saved.Id);
+            await TestApp.UntilAsync(() => window.OwnedWindows.OfType<BorderoContentDialog>().Any(d => d.SongsCollection.Count == 2));
+            Click(window.OwnedWindows.OfType<BorderoContentDialog>().Single(), "PrimaryButton");
+            await TestApp.UntilAsync(() => screen.Router.GetCurrentViewModel() is 뙉.똀 { NavigationParameter: 똜.뙁.똲 });
+            page = await ReviewAsync(window);
+            await TestApp.UntilAsync(() => page.Rows!.Count == 2);
+            Assert.Equal(["Notturno|Quartetto Sera|Ada Luna|Manual", "Alba||Ugo Sole|Listening"],
+                page.Rows!.Select(r => $"{r.TrackTitle}|{r.TrackArtist}|{r.TrackCompositor}|{r.SongInsertType}"));
+            Assert.Equal(name, page.FindControl<TextBox>("NomeBorderoTextBox")!.Text);
+        }
+        finally
+        {
+            window.Close();
+            await TestApp.SignOutAsync();
+        }
+    }
+}
