@@ -205,9 +205,9 @@ namespace Renrozo.Backend.Functions
     public static class WindowPlacerService
     {
         /// <summary>
-        /// Gives the focus back to the main window once a dialog over it has closed.
+        /// Takes a closed dialog off the screen at once, leaving the dialog queued after it on top.
         /// </summary>
-        public static void MinimizeWindows(global::Avalonia.Controls.Window closed) => global::Renrozo.MainWindow.Instance?.Activate();
+        public static void MinimizeWindows(global::Avalonia.Controls.Window closed) => closed.WindowState = global::Avalonia.Controls.WindowState.Minimized;
     }
 }
 

@@ -74,6 +74,20 @@ public class FinalReviewTests
             Assert.Equal(["Notturno|Quartetto Sera|Ada Luna|Manual", "Alba||Ugo Sole|Listening"],
                 page.Rows!.Select(r => $"{r.TrackTitle}|{r.TrackArtist}|{r.TrackCompositor}|{r.SongInsertType}"));
             Assert.Equal(name, page.FindControl<TextBox>("NomeBorderoTextBox")!.Text);
+
+            // "Importa da borderò": the songs selected in another bordero join the rows.
+            var other = await DatabaseTests.AddBordero("Altra serata " + Guid.NewGuid().ToString("N")[..6]);
+            Click(page, "ImportaDaBorderoButton");
+            await TestApp.UntilAsync(() => window.OwnedWindows.OfType<똜.똦>().Any());
+            var import = window.OwnedWindows.OfType<똜.똦>().Single();
+            await import.GetVisualDescendants().OfType<MyBorderosUserControl>().Single().OpenBorderoAsync(other);
+            await TestApp.UntilAsync(() => window.OwnedWindows.OfType<똜.뙕>().Any(d => d.SongsCollection.Count == 2));
+            var songs = window.OwnedWindows.OfType<똜.뙕>().Single();
+            var grid = songs.FindControl<DataGrid>("ListaCanzoni")!;
+            grid.SelectedItems.Add(songs.SongsCollection.Single(s => s.TrackTitle == "Brano due"));
+            Click(songs, "SecondaryButton");
+            await TestApp.UntilAsync(() => page.Rows!.Count == 3);
+            Assert.Equal(("Brano due", SongInsertType.Anziche), (page.Rows![2].TrackTitle, page.Rows[2].SongInsertType));
         }
         finally
         {
