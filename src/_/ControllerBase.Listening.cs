@@ -126,10 +126,16 @@ namespace 똜
         /// <summary>Sends audio files to the recognition service; their songs join the rows.</summary>
         protected static async Task RecognizeFilesAsync(List<string> files)
         {
+            await SignInRecognitionAsync();
+            recognition.RecognizeFiles(files, true, false, false);
+        }
+
+        /// <summary>The recognition service signs in with the user's credentials, once.</summary>
+        protected static async Task SignInRecognitionAsync()
+        {
             var login = BaseController.CurrentLoginRequest;
             if (string.IsNullOrEmpty(recognition.IdString))
                 await recognition.Login(login.Email ?? string.Empty, login.Password ?? string.Empty);
-            recognition.RecognizeFiles(files, true, false, false);
         }
 
         /// <summary>A new bordero: no rows yet.</summary>

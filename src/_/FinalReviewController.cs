@@ -93,10 +93,15 @@ namespace 뙉
         /// <summary>The composer of a song, as the backend's catalogue gives it; empty when unknown.</summary>
         public async Task<string> 뙍(string artist, string title, global::똜.똶 kind)
         {
-            var login = BaseController.CurrentLoginRequest;
-            if (string.IsNullOrEmpty(recognition.IdString))
-                await recognition.Login(login.Email ?? string.Empty, login.Password ?? string.Empty);
+            await SignInRecognitionAsync();
             return await recognition.AddNew(artist, title, ContentKind.Brano);
+        }
+
+        /// <summary>Reports to the backend what was really played instead of a recognised row.</summary>
+        public async Task<bool> ReportAsync(global::뙍.TrackInfo row, string title, string artist, string composer)
+        {
+            await SignInRecognitionAsync();
+            return await recognition.ReportTrackCorrection(row.TrackArtist, row.TrackTitle, row.TrackCompositor, artist, title, composer);
         }
 
         /// <summary>

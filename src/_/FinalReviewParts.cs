@@ -221,3 +221,22 @@ namespace Renrozo.Base.ViewModels
         public global::똜.뙕? Dialog { get; } = dialog;
     }
 }
+
+namespace Renrozo.Extensions { }
+
+namespace Renrozo.Controls { }
+
+namespace Renrozo.Enums { }
+
+namespace Renrozo.Dialogs
+{
+    /// <summary>
+    /// What the user says was really played: title, artist and composers.
+    /// </summary>
+    public class ClickArgs : EventArgs
+    {
+        public string? ReportTitleData { get; set; }
+        public string? ReportArtistData { get; set; }
+        public string? ReportComposersData { get; set; }
+    }
+}

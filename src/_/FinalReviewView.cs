@@ -81,8 +81,12 @@ public partial class 뗼 : ReactiveUserControl<global::뙉.똀>
     private async Task 뙍(IEnumerable<string> files)
     {
         var audio = files.Select(f => Uri.TryCreate(f, UriKind.Absolute, out var uri) && uri.IsFile ? uri.LocalPath : f).Where(File.Exists).ToList();
-        if (audio.Count > 0)
-            await new 뙀().뙍(audio);
+        if (audio.Count == 0 || _finalReviewController == null)
+            return;
+        // The songs recognised in them join the rows as they come.
+        _finalReviewController.똜(new EventHandler<global::뙇.뙍>(뙍));
+        _finalReviewController.뙍(new EventHandler<global::뙇.뙍>(뙍));
+        await new 뙀().뙍(audio);
     }
 
     private async Task 뙍(global::뙍.똷 mode) => await Dispatcher.UIThread.InvokeAsync(() => IsEnabled = mode != global::뙍.똷.뙃);
@@ -157,6 +161,23 @@ public partial class 뗼 : ReactiveUserControl<global::뙉.똀>
             ListaCanzoni.ItemsSource = null;
             ListaCanzoni.ItemsSource = _finalReviewController.Rows;
         }
+    }
+
+    /// <summary>"Report": what was really played goes to the backend as a correction.</summary>
+    private void SegnalaButton_Click(object? sender, RoutedEventArgs e)
+    {
+        if ((sender as Control)?.DataContext is not global::뙠.똋 row || _finalReviewController == null)
+            return;
+        var dialog = new global::Renrozo.Dialogs.ReportDialog();
+        dialog.FindControl<TextBox>("ReportTitleTextBlock")!.Text = row.TrackTitle;
+        dialog.FindControl<TextBox>("ReportArtistTextBlock")!.Text = row.TrackArtist;
+        dialog.FindControl<TextBox>("ReportComposersTextBlock")!.Text = row.TrackCompositor;
+        dialog.PrimaryButtonClick += async (_, report) =>
+        {
+            if (await _finalReviewController.ReportAsync(row, report.ReportTitleData ?? string.Empty, report.ReportArtistData ?? string.Empty, report.ReportComposersData ?? string.Empty))
+                ShowNotification(Renrozo.Resources.Resources.ReportTrack);
+        };
+        똟.뙍(dialog);
     }
 
     private void ListaCanzoni_KeyDown(object? sender, KeyEventArgs e)

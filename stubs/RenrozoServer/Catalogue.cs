@@ -3,7 +3,7 @@
 // artist and composer come from their tags. Both sides are decoded and brought to 11025 Hz mono
 // through the BASS stand-in; each frame is reduced to its loudest frequency band, and a snippet is
 // recognised when, at its best offset in a reference (read in a loop), most of its sounding frames
-// agree.
+// agree. The composer search looks a title and an artist up in the same tags.
 using System.Numerics;
 using System.Runtime.InteropServices;
 using Un4seen.Bass;
@@ -32,6 +32,13 @@ public class Catalogue
             .Select(f => (file: f, tags: BassTags.BASS_TAG_GetFromFile(f), bands: Bands(File.ReadAllBytes(f))))
             .Where(t => t.tags != null && t.bands != null)
             .Select(t => new CatalogueTrack(t.tags.title, t.tags.artist, t.tags.composer, t.bands!)).ToList();
+
+    /// <summary>The composer of the catalogue's song with this title and artist; empty when none.</summary>
+    public string Composer(string? title, string? artist) =>
+        (!Directory.Exists(folder) ? [] : Directory.EnumerateFiles(folder))
+            .Select(BassTags.BASS_TAG_GetFromFile).Where(t => t != null)
+            .FirstOrDefault(t => string.Equals(t.title, title?.Trim(), StringComparison.OrdinalIgnoreCase)
+                                 && string.Equals(t.artist, artist?.Trim(), StringComparison.OrdinalIgnoreCase))?.composer ?? string.Empty;
 
     public CatalogueTrack? Recognize(byte[] audio)
     {

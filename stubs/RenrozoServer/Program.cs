@@ -3,7 +3,8 @@
 // test sets one in Plans), and the version check from
 // data/version.json (RENROZO_STUB_VERSION announces another version), and the log uploads of a
 // signed-in session, kept in ReceivedLogs and printed; recognition of the audio a signed-in session
-// sends, against the catalogue (Catalogue.cs). Answers are envelopes { status, message, response } as the client reads them.
+// sends, against the catalogue (Catalogue.cs), the composer search in its tags, and the corrections
+// reported, kept in ReceivedCorrections and printed. Answers are envelopes { status, message, response } as the client reads them.
 using System.IdentityModel.Tokens.Jwt;
 using System.Security.Claims;
 using System.Text;
@@ -25,6 +26,11 @@ public static class Backend
     /// The log packages the program sent, oldest first.
     /// </summary>
     public static System.Collections.Concurrent.ConcurrentQueue<string> ReceivedLogs { get; } = new();
+
+    /// <summary>
+    /// The corrections of wrongly recognised songs the program reported, as JSON, oldest first.
+    /// </summary>
+    public static System.Collections.Concurrent.ConcurrentQueue<string> ReceivedCorrections { get; } = new();
 
     /// <summary>
     /// The plan of each account (the program's SubscriptionType numbers). Nobody pays here: an
@@ -117,6 +123,24 @@ public static class Backend
             return Ok(catalogue.Recognize(audio) is { } track
                 ? [new { track.TrackTitle, track.TrackArtist, track.TrackCompositor }]
                 : Array.Empty<object>());
+        });
+
+        app.MapPost(ApiRoute + "search", async (HttpRequest request) =>
+        {
+            if (SessionAccount(request) is null)
+                return Results.Unauthorized();
+            var query = await Fields(request);
+            return Ok(catalogue.Composer(query.GetValueOrDefault("TrackTitle"), query.GetValueOrDefault("TrackArtist")));
+        });
+
+        app.MapPost(ApiRoute + "correction", async (HttpRequest request) =>
+        {
+            if (SessionAccount(request) is null)
+                return Results.Unauthorized();
+            var correction = await new StreamReader(request.Body).ReadToEndAsync();
+            ReceivedCorrections.Enqueue(correction);
+            Console.WriteLine("correction: " + correction);
+            return Ok(new { result = true });
         });
 
         return app;

@@ -95,4 +95,43 @@ public class FinalReviewTests
             await TestApp.SignOutAsync();
         }
     }
+
+    [AvaloniaFact]
+    public async Task ARowsComposerIsLookedUpAndAWrongSongIsReportedToTheBackend()
+    {
+        LiveRecognitionTests.AddToCatalogue("c", LiveRecognitionTests.Tones([500, 700], 4), "Cielo Chiaro", "I Sereni", "Nina Vento");
+        var window = await TestApp.SignedInWindowAsync();
+        try
+        {
+            Dispatcher.UIThread.RunJobs();
+            var screen = window.MainView.ViewModel!;
+            screen.Router.NavigateAndReset.Execute(new 뙉.똀(screen, 똜.뙁.뙇)).Subscribe();
+            var page = await ReviewAsync(window);
+            await TestApp.UntilAsync(() => page.Rows!.Count == 1);
+            var row = page.Rows![0];
+            row.TrackTitle = "cielo chiaro";
+            row.TrackArtist = "I Sereni";
+            Dispatcher.UIThread.RunJobs();
+
+            Button RowButton(string name) => page.ListaCanzoni.GetVisualDescendants().OfType<Button>().First(b => b.Name == name);
+            RowButton("CompositoreButton").RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
+            await TestApp.UntilAsync(() => row.TrackCompositor == "Nina Vento");
+
+            var reported = RenrozoServer.Backend.ReceivedCorrections.Count;
+            RowButton("SegnalaButton").RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
+            await TestApp.UntilAsync(() => window.OwnedWindows.OfType<Renrozo.Dialogs.ReportDialog>().Any());
+            var dialog = window.OwnedWindows.OfType<Renrozo.Dialogs.ReportDialog>().Single();
+            dialog.FindControl<TextBox>("ReportTitleTextBlock")!.Text = "Cielo Scuro";
+            Click(dialog, "SendButton");
+            await TestApp.UntilAsync(() => RenrozoServer.Backend.ReceivedCorrections.Count > reported);
+            var correction = RenrozoServer.Backend.ReceivedCorrections.Last();
+            Assert.Contains("\"recognizedTrackTitle\":\"cielo chiaro\"", correction);
+            Assert.Contains("\"reportedTrackTitle\":\"Cielo Scuro\"", correction);
+        }
+        finally
+        {
+            window.Close();
+            await TestApp.SignOutAsync();
+        }
+    }
 }

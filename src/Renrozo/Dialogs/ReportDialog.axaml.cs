@@ -30,7 +30,7 @@ public partial class ReportDialog : Window
 		InitializeComponent(true);
 	}
 
-	public string TitleText { get; set; } = Resources.Resources.ReportTrack;
+	public string TitleText { get; set; } = global::Renrozo.Resources.Resources.ReportTrack;
 	private void Window_OnOpened(object? sender, EventArgs e)
 	{
 
