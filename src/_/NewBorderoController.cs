@@ -48,6 +48,20 @@ namespace 뙉
         public List<DeviceInfoDto> 뙝() =>
             (Profile()?.Devices ?? new()).Select(d => new DeviceInfoDto { Id = d.DeviceId, Name = d.DeviceId, DeviceType = d.DeviceType }).ToList();
 
+        /// <summary>
+        /// The songs a recording device recognised in a period, marked as downloaded from it.
+        /// </summary>
+        public async Task<List<global::뙍.뙰>> DownloadAsync(global::뙍.똿 period)
+        {
+            await SignInRecognitionAsync();
+            var tracks = await recognition.GetAudioOfCurrentHour(period.DeviceId, period.StartDate, period.EndDate, period.ExcludeShortTracks);
+            return tracks.Select(t => new global::뙍.뙰
+            {
+                TrackTitle = t.TrackTitle, TrackArtist = t.TrackArtist, TrackCompositor = t.TrackCompositor,
+                SongInsertType = SongInsertType.Device,
+            }).ToList();
+        }
+
         /// <summary>True when the user has a recording device whose history can be downloaded.</summary>
         public bool 똲() => 뙝().Count > 0;
 

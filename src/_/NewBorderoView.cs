@@ -60,9 +60,17 @@ public partial class 뗹 : ReactiveUserControl<global::뙉.뙌>
     /// <summary>The device-history window was closed.</summary>
     private void 뙍(object? sender, EventArgs e) => 똲();
 
-    /// <summary>A device and a period were chosen in the device-history window.</summary>
-    private void 뙍(object? sender, global::뙍.똿 period)
+    /// <summary>
+    /// A device and a period were chosen in the device-history window: the songs it recognised
+    /// then go on to the final review, or the page tells that there were none.
+    /// </summary>
+    private async void 뙍(object? sender, global::뙍.똿 period)
     {
+        var songs = await _newBorderoController!.DownloadAsync(period);
+        if (songs.Count == 0)
+            똟.뙍(new 똈(Renrozo.Resources.Resources.NoTracksForPeriod, Renrozo.Resources.Resources.Ok));
+        else
+            _dataContext?.뙍(songs);
     }
 
     private void 뙍(object? sender, global::뙍.뙱 tick) => OnUpdateBillingTime(sender, tick);

@@ -3,7 +3,8 @@
 // test sets one in Plans), and the version check from
 // data/version.json (RENROZO_STUB_VERSION announces another version), and the log uploads of a
 // signed-in session, kept in ReceivedLogs and printed; recognition of the audio a signed-in session
-// sends, against the catalogue (Catalogue.cs), the composer search in its tags, and the corrections
+// sends, against the catalogue (Catalogue.cs), kept by device and time for an account with a
+// recording device, whose history the "report" route gives for a period; the composer search in its tags, and the corrections
 // reported, kept in ReceivedCorrections and printed. Answers are envelopes { status, message, response } as the client reads them.
 using System.IdentityModel.Tokens.Jwt;
 using System.Security.Claims;
@@ -14,7 +15,9 @@ using Microsoft.IdentityModel.Tokens;
 
 namespace RenrozoServer;
 
-public record Account(string Email, string Password, string Name, string Surname, bool Verified, DateTime? BannedUntil, bool BannedPermanently);
+public record Account(string Email, string Password, string Name, string Surname, bool Verified, DateTime? BannedUntil, bool BannedPermanently, string? Device);
+
+public record Heard(string Device, DateTime Time, string TrackTitle, string TrackArtist, string TrackCompositor);
 
 public static class Backend
 {
@@ -31,6 +34,12 @@ public static class Backend
     /// The corrections of wrongly recognised songs the program reported, as JSON, oldest first.
     /// </summary>
     public static System.Collections.Concurrent.ConcurrentQueue<string> ReceivedCorrections { get; } = new();
+
+    /// <summary>
+    /// What was recognised for an account with a recording device, by device and time: the
+    /// device's history.
+    /// </summary>
+    public static System.Collections.Concurrent.ConcurrentQueue<Heard> History { get; } = new();
 
     /// <summary>
     /// The plan of each account (the program's SubscriptionType numbers). Nobody pays here: an
@@ -90,7 +99,8 @@ public static class Backend
         app.MapGet(ApiRoute + "profile", (HttpRequest request) =>
             SessionAccount(request) is { } account
                 ? Ok(new { id = "u" + (accounts.IndexOf(account) + 1), email = account.Email, name = account.Name, surname = account.Surname, verified = account.Verified,
-                    subscriptionType = Plans.GetValueOrDefault(account.Email) })
+                    subscriptionType = Plans.GetValueOrDefault(account.Email),
+                    devices = account.Device is { } device ? new[] { new { deviceId = device, deviceType = 0 } } : [] })
                 : Results.Unauthorized());
 
         app.MapGet(ApiRoute + "info", () =>
@@ -115,14 +125,16 @@ public static class Backend
             ? folder : Path.Combine(dataFolder, "catalogue"));
         app.MapPost(ApiRoute + "recognize", async (HttpRequest request) =>
         {
-            if (SessionAccount(request) is null)
+            if (SessionAccount(request) is not { } account)
                 return Results.Unauthorized();
             var body = JsonSerializer.Deserialize<JsonElement>(await new StreamReader(request.Body).ReadToEndAsync());
             var sample = body.GetProperty("AudioSample");
             var audio = sample.TryGetProperty("Audio", out var data) && data.ValueKind == JsonValueKind.String ? data.GetBytesFromBase64() : [];
-            return Ok(catalogue.Recognize(audio) is { } track
-                ? [new { track.TrackTitle, track.TrackArtist, track.TrackCompositor }]
-                : Array.Empty<object>());
+            if (catalogue.Recognize(audio) is not { } track)
+                return Ok(Array.Empty<object>());
+            if (account.Device is { } device)
+                History.Enqueue(new Heard(device, DateTime.Now, track.TrackTitle, track.TrackArtist, track.TrackCompositor));
+            return Ok(new[] { new { track.TrackTitle, track.TrackArtist, track.TrackCompositor } });
         });
 
         app.MapPost(ApiRoute + "search", async (HttpRequest request) =>
@@ -131,6 +143,17 @@ public static class Backend
                 return Results.Unauthorized();
             var query = await Fields(request);
             return Ok(catalogue.Composer(query.GetValueOrDefault("TrackTitle"), query.GetValueOrDefault("TrackArtist")));
+        });
+
+        app.MapPost(ApiRoute + "report", async (HttpRequest request) =>
+        {
+            if (SessionAccount(request) is not { } account)
+                return Results.Unauthorized();
+            var period = JsonSerializer.Deserialize<JsonElement>(await new StreamReader(request.Body).ReadToEndAsync());
+            var device = period.GetProperty("deviceId").GetString();
+            DateTime start = period.GetProperty("startDate").GetDateTime(), end = period.GetProperty("endDate").GetDateTime();
+            return Ok(History.Where(h => h.Device == device && device == account.Device && h.Time >= start && h.Time <= end)
+                .Select(h => new { h.TrackTitle, h.TrackArtist, h.TrackCompositor }).ToList());
         });
 
         app.MapPost(ApiRoute + "correction", async (HttpRequest request) =>
