@@ -134,8 +134,28 @@ public partial class 뗹 : ReactiveUserControl<global::뙉.뙌>
     /// <summary>Reads the chosen or dropped files and sends them for recognition.</summary>
     private Task 뙍(IEnumerable<string> files) => 똍(files.ToList());
 
+    /// <summary>
+    /// Playlists (.m3u, .m3u8, .iss, .xspf) become the audio files they name; files that are not on
+    /// the disk are shown in the missing-files window, where they can be found or left out, and a
+    /// cancel there stops the whole choice. The rest goes to recognition.
+    /// </summary>
     private async Task 됪(bool recognise, List<string> files, List<string> notFound)
     {
+        files = Renrozo.Desktop.M3uPlaylistReader.ResolvePlaylistFiles(files, Globals.AudioExtensions, out var notInM3u);
+        files = Renrozo.Desktop.XmlPlaylistReader.ResolvePlaylistFiles(files, Globals.AudioExtensions, out var notInXml);
+        var missing = notFound.Concat(notInM3u).Concat(notInXml).Distinct().ToList();
+        if (missing.Count > 0)
+        {
+            var cancelled = false;
+            var window = new MissingFilesWindow(missing);
+            window.CancelButtonClickEvent += (_, _) => cancelled = true;
+            window.ClosedEvent += (_, found) => files.AddRange(found);
+            var closed = window.WaitForCloseAsync();
+            똟.뙍(window);
+            await closed;
+            if (cancelled)
+                return;
+        }
         if (recognise && files.Count > 0 && _newBorderoController != null)
         {
             await 똈(true);

@@ -29,13 +29,15 @@ namespace 똜
             // Only file items are kept, as local paths; a drop with no files leaves this null and
             // nothing further happens.
             IEnumerable<string>? dragged = f.DataTransfer.TryGetFiles()?.Select(x => x.Path.LocalPath);
+            // The data context is read here: off the UI thread the control can't be asked for it.
+            var dataContext = _dataContext;
             // The checks and the hand-off run off the UI thread, so the drop event returns at
             // once; the task is not awaited and its failures go unobserved.
             _ = Task.Run(async () => {
                 if (dragged is null) return;
                 // Only the first dropped path is tested with isFile, and nothing proceeds while no
                 // bordero controller is attached.
-                if (_newBorderoController == null || !_dataContext!.isFile(dragged.First())) return;
+                if (_newBorderoController == null || !dataContext!.isFile(dragged.First())) return;
                 _ = this.뙍(dragged);
             });
         }

@@ -1,4 +1,9 @@
+using Avalonia.Controls;
 using Avalonia.Headless.XUnit;
+using Avalonia.Interactivity;
+using Avalonia.Threading;
+using Avalonia.VisualTree;
+using Renrozo.UI.Controls;
 using Xunit;
 
 namespace Renrozo.Tests;
@@ -40,6 +45,46 @@ public class FileRecognitionTests
                 await Task.Delay(100);
             Assert.Equal(["Primo Brano|File", "Secondo Brano|File", "Terzo Tempo|File"],
                 controller.뙉().Select(s => $"{s.TrackTitle}|{s.SongInsertType}").Order());
+        }
+        finally
+        {
+            window.Close();
+            await TestApp.SignOutAsync();
+        }
+    }
+
+    [AvaloniaFact]
+    public async Task ADroppedPlaylistNamingAMissingFileOpensTheMissingFilesWindowAndGoesOnWithTheRest()
+    {
+        var window = await TestApp.SignedInWindowAsync();
+        try
+        {
+            var folder = Path.Combine(TestApp.DataFolder, "playlist");
+            Directory.CreateDirectory(folder);
+            Tagged(Path.Combine("playlist", "quattro"), LiveRecognitionTests.Tones([700], 40), "Quarto Brano", "Quattro", "Compositore Quattro");
+            var playlist = Path.Combine(folder, "serata.m3u");
+            File.WriteAllLines(playlist, ["#EXTM3U", "quattro.wav", "perso.wav", "copertina.jpg"]);
+
+            Dispatcher.UIThread.RunJobs();
+            window.FindControl<NavButton>("NewBorderoButton")!.ViewModel!.Command.Execute(null);
+            await TestApp.UntilAsync(() => window.GetVisualDescendants().OfType<똜.뗹>().Any());
+            var page = window.GetVisualDescendants().OfType<똜.뗹>().Single();
+            await Drop.FilesAsync(page, playlist);
+
+            await TestApp.UntilAsync(() => window.OwnedWindows.OfType<Renrozo.Views.MissingFilesWindow>().Any());
+            await TestApp.UntilAsync(() => window.OwnedWindows.OfType<Renrozo.Views.MissingFilesWindow>().Any(w => w.MissingFiles?.Count == 1));
+            var missing = window.OwnedWindows.OfType<Renrozo.Views.MissingFilesWindow>().Single();
+            Assert.Equal(Path.Combine(folder, "perso.wav"), missing.MissingFiles.Single().Path);
+            await TestApp.UntilAsync(() => missing.FindControl<Button>("ContinueAnywayButton")!.IsEnabled);
+            missing.FindControl<Button>("ContinueAnywayButton")!.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
+
+            var controller = new 뙉.똵();
+            for (var i = 0; i < 200 && controller.뙉().All(s => s.TrackTitle != "Quarto Brano"); i++)
+            {
+                Dispatcher.UIThread.RunJobs();
+                await Task.Delay(100);
+            }
+            Assert.Contains(controller.뙉(), s => s.TrackTitle == "Quarto Brano" && s.SongInsertType == SongInsertType.File);
         }
         finally
         {

@@ -19,7 +19,8 @@ namespace Renrozo.Desktop
                 string file = filelist[i];
                 if (file.EndsWith(StaticValues.m3uFileExtension, StringComparison.InvariantCultureIgnoreCase) || file.EndsWith(StaticValues.m3u8FileExtension, StringComparison.InvariantCultureIgnoreCase))
                 {
-                    foreach (string listfile in ReadPlaylistFile(file, playlistextensions, out List<string> playlistnotfoundlist))
+                    List<string> playlistfiles = ReadPlaylistFile(file, playlistextensions, out List<string> playlistnotfoundlist);
+                    foreach (string listfile in playlistfiles)
                     {
                         // Appended entries are checked again later in the loop, so nested
                         // playlists are expanded too.

@@ -106,7 +106,7 @@ namespace Renrozo.Views
         private async void MissingFiles_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
             int count = (sender as ObservableList<MissingFile>).Count;
-            await Dispatcher.UIThread.InvokeAsync(() => ItemsCountText.Text = Resources.File + ": " + count.ToString());
+            await Dispatcher.UIThread.InvokeAsync(() => ItemsCountText.Text = Renrozo.Resources.Resources.File + ": " + count.ToString());
             // Once the last missing file is resolved the dialog closes by itself, and
             // Window_Closed then reports the found files.
             if (count < 1)
@@ -148,8 +148,8 @@ namespace Renrozo.Views
             FilePickerOpenOptions opts = new FilePickerOpenOptions
             {
                 AllowMultiple = false,
-                Title = Resources.SelectFile,
-                FileTypeFilter = new[] { new FilePickerFileType(Resources.AudioFile) { Patterns = Globals.AudioFilePatterns } }
+                Title = Renrozo.Resources.Resources.SelectFile,
+                FileTypeFilter = new[] { new FilePickerFileType(Renrozo.Resources.Resources.AudioFile) { Patterns = Globals.AudioFilePatterns } }
             };
             var res = await TopLevel.GetTopLevel(this).StorageProvider.OpenFilePickerAsync(opts);
             string path = res?.FirstOrDefault()?.Path.LocalPath;
