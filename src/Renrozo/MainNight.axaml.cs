@@ -1,9 +1,9 @@
 namespace Renrozo;
 
-using Avalonia;
-using Avalonia.Controls;
-using Avalonia.Markup.Xaml;
-using Avalonia.Threading;
+using global::Avalonia;
+using global::Avalonia.Controls;
+using global::Avalonia.Markup.Xaml;
+using global::Avalonia.Threading;
 using System;
 using System.Threading.Tasks;
 

@@ -92,7 +92,7 @@ namespace Renrozo
 
         }
     
-        private void CloseButton_Click(object? sender, Avalonia.Interactivity.RoutedEventArgs e)
+        private void CloseButton_Click(object? sender, global::Avalonia.Interactivity.RoutedEventArgs e)
         {
             CloseButtonClickEvent?.Invoke(sender, e);
             // Release before Dispose so ShowUntilClosedAsync resumes; this button always closes,
@@ -103,7 +103,7 @@ namespace Renrozo
 
         }
 
-        private void PrimaryButton_Click(object? sender, Avalonia.Interactivity.RoutedEventArgs e)
+        private void PrimaryButton_Click(object? sender, global::Avalonia.Interactivity.RoutedEventArgs e)
         {
 
             PrimaryButtonClickEvent?.Invoke(sender, e);

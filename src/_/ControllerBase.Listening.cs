@@ -48,6 +48,9 @@ namespace 똜
         /// <summary>The capture device failed while listening.</summary>
         public static event EventHandler? CaptureFailed;
 
+        /// <summary>Files sent for recognition that nothing was recognised in.</summary>
+        public static event EventHandler<List<string>>? FilesUnrecognised;
+
         /// <summary>Seconds listened while the plan is live, since the program started.</summary>
         public static int ListenedSeconds { get; private set; }
 
@@ -58,6 +61,11 @@ namespace 똜
             engine.LevelUpdateEvent += VolumeMonitor.Report;
             engine.ConnectionFailedEvent += (s, e) => CaptureFailed?.Invoke(s, e);
             recognition.OnMobileSongSeenRecognized += OnRecognised;
+            recognition.OnRecognitionProgress += (s, e) =>
+            {
+                if (e.UnrecognizedFiles?.Count > 0)
+                    FilesUnrecognised?.Invoke(s, e.UnrecognizedFiles);
+            };
         }
 
         public void 뙍(EventHandler<global::뙇.뙍> handler) => songRecognised += handler;
@@ -159,19 +167,21 @@ namespace 똜
             }
         }
 
-        private static void OnRecognised(object? sender, SongRecognizedEventArgs e)
+        private static void OnRecognised(object? sender, SongRecognizedEventArgs e) =>
+            AddSong(new global::뙍.TrackInfo(e.Title, e.Artist, e.Composer)
+            {
+                SongInsertType = e.Source == RecognitionSource.File ? SongInsertType.File : SongInsertType.Listening,
+                FileName = e.FileName,
+            });
+
+        /// <summary>A song joins the bordero's rows, unless it is there already.</summary>
+        public static void AddSong(global::뙍.TrackInfo song)
         {
-            global::뙍.TrackInfo song;
             lock (songs)
             {
-                if (songs.Any(s => string.Equals(s.TrackTitle, e.Title, StringComparison.InvariantCultureIgnoreCase)
-                                   && string.Equals(s.TrackArtist, e.Artist, StringComparison.InvariantCultureIgnoreCase)))
+                if (songs.Any(s => string.Equals(s.TrackTitle, song.TrackTitle, StringComparison.InvariantCultureIgnoreCase)
+                                   && string.Equals(s.TrackArtist, song.TrackArtist, StringComparison.InvariantCultureIgnoreCase)))
                     return;
-                song = new global::뙍.TrackInfo(e.Title, e.Artist, e.Composer)
-                {
-                    SongInsertType = e.Source == RecognitionSource.File ? SongInsertType.File : SongInsertType.Listening,
-                    FileName = e.FileName,
-                };
                 songs.Add(song);
             }
             songRecognised?.Invoke(null, new global::뙇.뙍

@@ -16,14 +16,15 @@ namespace Renrozo
     }
 
     /// <summary>
-    /// Lets go of what a closed window held: a list is emptied, anything disposable disposed.
+    /// Lets go of what a closed window held: its data context. A list is left as it is, since the
+    /// window still reads it afterwards.
     /// </summary>
     public static class CleanupHelper
     {
         public static void Release(object? item)
         {
-            if (item is IDisposable disposable and not global::Avalonia.Controls.Window)
-                disposable.Dispose();
+            if (item is global::Avalonia.StyledElement element)
+                element.DataContext = null;
         }
     }
 
@@ -50,5 +51,64 @@ namespace Renrozo.Views
         public string Path { get; } = path;
 
         public string GetFileName() => FileName;
+    }
+}
+
+namespace Renrozo
+{
+    /// <summary>
+    /// The bordero list under the name the unrecognised-songs window uses.
+    /// </summary>
+    public class ObservableRangeCollection<T> : global::MyClasses.ObservableRangeCollection<T>
+    {
+    }
+
+    /// <summary>
+    /// Lets go of what a closed window held (CleanupHelper).
+    /// </summary>
+    public static class ObjectReleaser
+    {
+        public static void Release(object? item) => CleanupHelper.Release(item);
+    }
+}
+
+namespace Renrozo.Models.Views
+{
+    /// <summary>
+    /// A song of a bordero.
+    /// </summary>
+    public class BorderoSong : global::뙍.TrackInfo
+    {
+    }
+
+    /// <summary>
+    /// A row of the unrecognised-songs window: a file, with what its tags or its name ("Artist -
+    /// Title") tell of the song, to be completed by hand.
+    /// </summary>
+    public class BorderoTableRowModel : BorderoSong
+    {
+        public BorderoTableRowModel(string file)
+        {
+            FileName = System.IO.Path.GetFileName(file);
+            TrackTitle = global::뙍.뗼.뙍(file, true);
+            TrackArtist = global::뙍.뗼.똜(file, true) ?? string.Empty;
+            TrackCompositor = global::뙍.뗼.뙍(file) ?? string.Empty;
+            SongInsertType = SongInsertType.File;
+        }
+    }
+}
+
+namespace Renrozo.ViewModels
+{
+    /// <summary>
+    /// The composer lookup of the unrecognised-songs window: the backend's catalogue is asked.
+    /// </summary>
+    public class NotRecognizedSongsContentDialogController : 똜.뙨
+    {
+        public async Task<string?> ShowDialog(string artist, string title)
+        {
+            await SignInRecognitionAsync();
+            return await recognition.AddNew(artist, title, Renrozo.Api.ContentKind.Brano);
+        }
     }
 }

@@ -28,6 +28,13 @@ namespace 뙉
             return await StartListeningAsync();
         }
 
+        /// <summary>The acquisition page opens: a new bordero begins, unless listening goes on.</summary>
+        public void NewBordero()
+        {
+            if (!뗾())
+                ClearSongs();
+        }
+
         /// <summary>Stops listening; with stopCapture the device is released too.</summary>
         public void 뙠(bool stopCapture) => StopListening(stopCapture);
 

@@ -20,11 +20,11 @@ public partial class 뗹 : ReactiveUserControl<global::뙉.뙌>
     {
         base.OnInitialized();
         _newBorderoController = new global::뙉.똵();
+        _newBorderoController.NewBordero();
         _newBorderoController.뙍(new EventHandler<global::뙇.뙍>(뙍));
         _newBorderoController.fie += 뙠;
         뙨.뙍(new EventHandler<global::뙍.뗴>(뙍));
         뙨.뙠(new EventHandler(뙇));
-        뙨.VolumeWarning += OnVolumeWarning;
         DataContextChanged += (_, _) =>
         {
             if (_dataContext != null)
@@ -45,10 +45,21 @@ public partial class 뗹 : ReactiveUserControl<global::뙉.뙌>
     private async void 뙇(object? sender, RoutedEventArgs e) => await OpenBorderoDialogAsync();
 
     /// <summary>The page is left: its handlers go and the controller is released.</summary>
-    private void 똜(object? sender, EventArgs e)
+    private void 똜(object? sender, EventArgs e) => OnClosed(e);
+
+    // The volume warning and the unrecognised files are shown only by a page on the screen.
+    protected override void OnAttachedToVisualTree(global::Avalonia.VisualTreeAttachmentEventArgs e)
     {
+        base.OnAttachedToVisualTree(e);
+        뙨.VolumeWarning += OnVolumeWarning;
+        뙨.FilesUnrecognised += OnFilesUnrecognised;
+    }
+
+    protected override void OnDetachedFromVisualTree(global::Avalonia.VisualTreeAttachmentEventArgs e)
+    {
+        base.OnDetachedFromVisualTree(e);
         뙨.VolumeWarning -= OnVolumeWarning;
-        OnClosed(e);
+        뙨.FilesUnrecognised -= OnFilesUnrecognised;
     }
 
     /// <summary>The signed-in user's profile changed: the controls follow the plan.</summary>
@@ -99,6 +110,21 @@ public partial class 뗹 : ReactiveUserControl<global::뙉.뙌>
         _volumeWarning = new VolumeWarningWindow(average);
         _volumeWarning.Closed += (_, _) => _volumeWarning = null;
         똟.뙍(_volumeWarning);
+    });
+
+    /// <summary>
+    /// Files nothing was recognised in open the unrecognised-songs window, where their songs are
+    /// completed (the composer looked up in the backend) and added to the bordero, or discarded.
+    /// </summary>
+    private void OnFilesUnrecognised(object? sender, List<string> files) => Dispatcher.UIThread.Post(() =>
+    {
+        var window = new NotRecognizedSongsWindow(files);
+        window.ClosedEvent += (_, songs) =>
+        {
+            foreach (var song in songs)
+                뙨.AddSong(song);
+        };
+        똟.뙍(window);
     });
 
     /// <summary>Starts listening; the button and its ring show it.</summary>

@@ -313,15 +313,13 @@ namespace Un4seen.Bass.AddOn.Tags
 
     public static class BassTags
     {
-        /// <summary>Null when the file can't be read or holds no tags.</summary>
+        /// <summary>Null when the file can't be read; empty fields where it has no tags.</summary>
         public static TAG_INFO BASS_TAG_GetFromFile(string file)
         {
             try
             {
                 using var media = TagLib.File.Create(file);
                 var tag = media.Tag;
-                if (tag.IsEmpty)
-                    return null;
                 return new TAG_INFO
                 {
                     title = tag.Title ?? string.Empty,

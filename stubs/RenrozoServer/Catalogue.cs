@@ -25,13 +25,24 @@ public class Catalogue
 
     public Catalogue(string folder) => this.folder = folder;
 
-    /// <summary>The catalogue's tracks, read anew each time so that files added later count.</summary>
+    private readonly System.Collections.Concurrent.ConcurrentDictionary<string, (DateTime Written, CatalogueTrack? Track)> read = new();
+
+    /// <summary>
+    /// The catalogue's tracks; the folder is looked at each time so that files added later count,
+    /// and a file is read again only when it changed.
+    /// </summary>
     public List<CatalogueTrack> Tracks() =>
         !Directory.Exists(folder) ? new() : Directory.EnumerateFiles(folder)
             .Where(f => f.EndsWith(".wav", StringComparison.OrdinalIgnoreCase) || f.EndsWith(".mp3", StringComparison.OrdinalIgnoreCase))
-            .Select(f => (file: f, tags: BassTags.BASS_TAG_GetFromFile(f), bands: Bands(File.ReadAllBytes(f))))
-            .Where(t => t.tags != null && t.bands != null)
-            .Select(t => new CatalogueTrack(t.tags.title, t.tags.artist, t.tags.composer, t.bands!)).ToList();
+            .Select(f => read.TryGetValue(f, out var known) && known.Written == File.GetLastWriteTimeUtc(f)
+                ? known.Track
+                : (read[f] = (File.GetLastWriteTimeUtc(f), Read(f))).Track)
+            .OfType<CatalogueTrack>().ToList();
+
+    private static CatalogueTrack? Read(string file) =>
+        BassTags.BASS_TAG_GetFromFile(file) is { } tags && Bands(File.ReadAllBytes(file)) is { } bands
+            ? new CatalogueTrack(tags.title, tags.artist, tags.composer, bands)
+            : null;
 
     /// <summary>The composer of the catalogue's song with this title and artist; empty when none.</summary>
     public string Composer(string? title, string? artist) =>

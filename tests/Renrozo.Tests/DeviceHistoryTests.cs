@@ -25,6 +25,8 @@ public class DeviceHistoryTests
         Assert.NotEqual(DesktopMonitoringService.NoResult, await service.RecognizeLiveAudio(LiveRecognitionTests.Tones([300, 900, 600], 12, from: 1)));
         Assert.NotEqual(DesktopMonitoringService.NoResult, await service.RecognizeLiveAudio(LiveRecognitionTests.Tones([1600, 250, 1100, 450], 12, from: 2)));
 
+        // The window's period ends at the second it opens: the songs are heard a second before.
+        await Task.Delay(1100);
         RenrozoServer.Backend.Plans["dj@renrozo.test"] = (int)SubscriptionType.AbbonamentoLive;
         var window = await TestApp.SignedInWindowAsync();
         try

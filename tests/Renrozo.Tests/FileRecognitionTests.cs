@@ -39,6 +39,10 @@ public class FileRecognitionTests
                 Tagged("due", LiveRecognitionTests.Tones([600], 40), "Secondo Brano", "Due", "Compositore Due"),
                 Tagged("tre", LiveRecognitionTests.Tones([820, 410, 1230], 60, from: 1), null, null, null),
             };
+            await TestApp.UntilAsync(() => !new 뙉.뙏().똁());
+            Dispatcher.UIThread.RunJobs();
+            window.FindControl<NavButton>("NewBorderoButton")!.ViewModel!.Command.Execute(null);
+            await TestApp.UntilAsync(() => window.GetVisualDescendants().OfType<똜.뗹>().Any());
             var controller = new 뙉.똵();
             await controller.뙍(files);
             for (var i = 0; i < 300 && controller.뙉().Count < 3; i++)
@@ -65,6 +69,7 @@ public class FileRecognitionTests
             var playlist = Path.Combine(folder, "serata.m3u");
             File.WriteAllLines(playlist, ["#EXTM3U", "quattro.wav", "perso.wav", "copertina.jpg"]);
 
+            await TestApp.UntilAsync(() => !new 뙉.뙏().똁());
             Dispatcher.UIThread.RunJobs();
             window.FindControl<NavButton>("NewBorderoButton")!.ViewModel!.Command.Execute(null);
             await TestApp.UntilAsync(() => window.GetVisualDescendants().OfType<똜.뗹>().Any());
@@ -85,6 +90,43 @@ public class FileRecognitionTests
                 await Task.Delay(100);
             }
             Assert.Contains(controller.뙉(), s => s.TrackTitle == "Quarto Brano" && s.SongInsertType == SongInsertType.File);
+        }
+        finally
+        {
+            window.Close();
+            await TestApp.SignOutAsync();
+        }
+    }
+
+    [AvaloniaFact]
+    public async Task AnUnknownFileOpensTheUnrecognisedSongsWindowWhoseComposerLookupAsksTheBackend()
+    {
+        var window = await TestApp.SignedInWindowAsync();
+        try
+        {
+            LiveRecognitionTests.AddToCatalogue("g", LiveRecognitionTests.Tones([260, 520], 30), "Notturno", "Ignoti", "Eva Nota");
+            var unknown = Tagged("Ignoti - Notturno", LiveRecognitionTests.Tones([3100, 150, 2700], 40), null, null, null);
+
+            // The service takes new files once an earlier recognition has ended.
+            await TestApp.UntilAsync(() => !new 뙉.뙏().똁());
+            Dispatcher.UIThread.RunJobs();
+            window.FindControl<NavButton>("NewBorderoButton")!.ViewModel!.Command.Execute(null);
+            await TestApp.UntilAsync(() => window.GetVisualDescendants().OfType<똜.뗹>().Any());
+            await Drop.FilesAsync(window.GetVisualDescendants().OfType<똜.뗹>().Single(), unknown);
+
+            Renrozo.Views.NotRecognizedSongsWindow? unrecognised = null;
+            for (var i = 0; i < 200 && unrecognised?.NotFoundSongsCollection?.Count != 1; i++)
+            {
+                Dispatcher.UIThread.RunJobs();
+                await Task.Delay(100);
+                unrecognised = window.OwnedWindows.OfType<Renrozo.Views.NotRecognizedSongsWindow>().SingleOrDefault();
+            }
+            var row = Assert.Single(unrecognised!.NotFoundSongsCollection);
+            Assert.Equal(("Notturno", "Ignoti", "Eva Nota"), (row.TrackTitle, row.TrackArtist, row.TrackCompositor));
+
+            await TestApp.UntilAsync(() => unrecognised.FindControl<Button>("AddToBorderoButton")!.IsEnabled);
+            unrecognised.FindControl<Button>("AddToBorderoButton")!.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
+            await TestApp.UntilAsync(() => new 뙉.똵().뙉().Any(s => s.TrackTitle == "Notturno" && s.TrackCompositor == "Eva Nota"));
         }
         finally
         {

@@ -115,19 +115,19 @@ namespace Renrozo.Views
             }
         }
 
-        private void CancelButton_Click(object sender, Avalonia.Interactivity.RoutedEventArgs e)
+        private void CancelButton_Click(object sender, global::Avalonia.Interactivity.RoutedEventArgs e)
         {
             CancelButtonClickEvent?.Invoke(this, e);
             Close();
         }
 
-        private void ContinueAnywayButton_Click(object sender, Avalonia.Interactivity.RoutedEventArgs e)
+        private void ContinueAnywayButton_Click(object sender, global::Avalonia.Interactivity.RoutedEventArgs e)
         {
             ContinueAnywayButtonClickEvent?.Invoke(this, e);
             Close();
         }
 
-        private async void FindFileButton_Click(object sender, Avalonia.Interactivity.RoutedEventArgs e)
+        private async void FindFileButton_Click(object sender, global::Avalonia.Interactivity.RoutedEventArgs e)
         {
             try
             {
@@ -246,7 +246,7 @@ namespace Renrozo.Views
             if (System.Runtime.InteropServices.RuntimeInformation.IsOSPlatform(OSPlatform.OSX))
             {
                 // Adds 2 px to the count label's top margin on macOS only.
-                ItemsCountText.Margin += new Avalonia.Thickness(0, 2, 0, 0);
+                ItemsCountText.Margin += new global::Avalonia.Thickness(0, 2, 0, 0);
             }
 
             // Both buttons stay disabled until every row is loaded. The selection handler is only

@@ -1,6 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
-using Avalonia.Controls;
+using global::Avalonia.Controls;
 using Avalonia.Interactivity;
 using ReactiveUI.Avalonia;
 using Renrozo.Helpers;
@@ -8,7 +8,7 @@ using Renrozo.Models;
 using Renrozo.ViewModels;
 using Renrozo.Controllers;
 using TELREZO.Managers;
-using Avalonia.Threading;
+using global::Avalonia.Threading;
 
 namespace Renrozo.Views {
     public partial class Info: ReactiveUserControl<뙉.똣> {
@@ -22,7 +22,7 @@ namespace Renrozo.Views {
         protected override void OnInitialized() {
             base.OnInitialized();
             // Extra top margin on macOS only; the other platforms keep the margin from the markup.
-            if (RuntimeInformation.IsOSPlatform(OSPlatform.OSX)) MainGrid.Margin += new Avalonia.Thickness(0, 8, 0, 0);
+            if (RuntimeInformation.IsOSPlatform(OSPlatform.OSX)) MainGrid.Margin += new global::Avalonia.Thickness(0, 8, 0, 0);
             _infoController = new InfoController();
             // Assumes DataContext is already an InfoViewModel at initialization; otherwise the
             // null-forgiving access throws.
@@ -64,7 +64,7 @@ namespace Renrozo.Views {
             Boolean result = await _infoController!.SendLog(false);
             // The toast is marshalled to the UI thread because the await above may resume
             // elsewhere; on failure nothing is shown.
-            if (result) await Dispatcher.UIThread.InvokeAsync(static () => 똜.뙨.ShowNotification(new NotificationMessage(Renrozo.Resources.Resources.Warning, Renrozo.Resources.Resources.LogUploaded, type: Avalonia.Controls.Notifications.NotificationType.Information)));
+            if (result) await Dispatcher.UIThread.InvokeAsync(static () => 똜.뙨.ShowNotification(new NotificationMessage(Renrozo.Resources.Resources.Warning, Renrozo.Resources.Resources.LogUploaded, type: global::Avalonia.Controls.Notifications.NotificationType.Information)));
         }
 
         private void TACButton_Click(Object? sender, RoutedEventArgs e) => ProcessLauncher.Open(global::뙍.WebLinks.Terms);

@@ -48,7 +48,7 @@ public partial class UpdateAvailableWindow : Window
         }
     }
 
-    private async void PrimaryButton_OnClick(object? sender, Avalonia.Interactivity.RoutedEventArgs e)
+    private async void PrimaryButton_OnClick(object? sender, global::Avalonia.Interactivity.RoutedEventArgs e)
     {
         PrimaryButtonClickEvent?.Invoke(null, EventArgs.Empty);
         await ShowDownloadWindowAsync(_version, _downloadLink);
@@ -68,7 +68,7 @@ public partial class UpdateAvailableWindow : Window
         });
     }
 
-    private void CloseButton_OnClick(object? sender, Avalonia.Interactivity.RoutedEventArgs e)
+    private void CloseButton_OnClick(object? sender, global::Avalonia.Interactivity.RoutedEventArgs e)
     {
         _waitForCloseSemaphore?.Release();
         _waitForCloseSemaphore?.Dispose();

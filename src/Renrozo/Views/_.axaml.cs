@@ -1,6 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
-using Avalonia.Threading;
+using global::Avalonia.Threading;
 using Renrozo.ViewModels;
 using ReactiveUI.Avalonia;
 
@@ -32,6 +32,6 @@ public partial class MyBorderosView : ReactiveUserControl<뙉.똾>
     private void EnsureOnOSXPlatform()
     {
         // Example: margin 30,0,0,0 becomes 30,8,0,0 on macOS.
-        if (RuntimeInformation.IsOSPlatform(OSPlatform.OSX)) MainPanel.Margin += new Avalonia.Thickness(0, 8, 0, 0);
+        if (RuntimeInformation.IsOSPlatform(OSPlatform.OSX)) MainPanel.Margin += new global::Avalonia.Thickness(0, 8, 0, 0);
     }
 }

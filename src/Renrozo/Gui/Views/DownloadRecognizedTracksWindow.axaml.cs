@@ -1,7 +1,7 @@
 using Avalonia;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
-using Avalonia.Controls;
+using global::Avalonia.Controls;
 using Avalonia.Input;
 using Avalonia.Interactivity;
 using Renrozo.Resources;
@@ -64,7 +64,7 @@ public partial class DownloadRecognizedTracksWindow : Window
         // caller waiting, the semaphore is null and nothing happens.
         _waitForCloseSemaphore?.Release();
         _waitForCloseSemaphore?.Dispose();
-        await Avalonia.Threading.Dispatcher.UIThread.InvokeAsync(Close);
+        await global::Avalonia.Threading.Dispatcher.UIThread.InvokeAsync(Close);
     }
 
     private void Close_OnClick(object? sender, RoutedEventArgs e)
@@ -86,7 +86,7 @@ public partial class DownloadRecognizedTracksWindow : Window
     {
         try
         {
-            await Avalonia.Threading.Dispatcher.UIThread.InvokeAsync(() =>
+            await global::Avalonia.Threading.Dispatcher.UIThread.InvokeAsync(() =>
             {
                 var items = DevicesComboBox.Items;
                 if (_devices.Count > 0)
@@ -129,7 +129,7 @@ public partial class DownloadRecognizedTracksWindow : Window
     {
         if (isOpen == false && DevicesComboBox.SelectedItem != null)
         {
-            await Avalonia.Threading.Dispatcher.UIThread.InvokeAsync(async () =>
+            await global::Avalonia.Threading.Dispatcher.UIThread.InvokeAsync(async () =>
             {
                 // Moving the pick into the placeholder and clearing SelectedItem lets the same
                 // device be picked again and still raise a change.
