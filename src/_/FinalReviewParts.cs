@@ -150,40 +150,34 @@ namespace 뙍
 
     /// <summary>
     /// A playlist file to import, with the fields of its header that hold the title, the artist,
-    /// the composers and the file.
+    /// the composers and the file (the field-mapping window's choice).
     /// </summary>
-    public class 똧(string path, string title, string artist, string composers, string file) : EventArgs
+    public class 똧 : EventArgs
     {
-        public string 똲() => System.IO.Path.GetFileName(path);
-        public string 뙝() => path;
-        public string 뙍() => title;
-        public string 똜() => artist;
-        public string 뙠() => composers;
-        public string 뙇() => file;
+        public string Title { get; set; } = string.Empty;
+        public string FilePath { get; set; } = string.Empty;
+        public string? TrackTitleField { get; set; }
+        public string? TrackArtistField { get; set; }
+        public string? TrackCompositorField { get; set; }
+        public string? TrackFileField { get; set; }
+
+        public string 똲() => Title;
+        public string 뙝() => FilePath;
+        public string? 뙍() => TrackTitleField;
+        public string? 똜() => TrackArtistField;
+        public string? 뙠() => TrackCompositorField;
+        public string? 뙇() => TrackFileField;
     }
 
     /// <summary>
-    /// Reads the rows of a CSV playlist whose header names the title, artist, composers and file
-    /// columns.
+    /// The CSV playlist reader (Renrozo.Desktop.CsvFileReader) under the names the pages call.
     /// </summary>
     public static class 똲
     {
-        public static async IAsyncEnumerable<TrackInfo> 뙍(string path, string title, string artist, string composers, string file)
-        {
-            using var reader = new StreamReader(path);
-            var header = (await reader.ReadLineAsync())?.Split(';', ',') ?? [];
-            int Column(string name) => Array.FindIndex(header, h => string.Equals(h.Trim(), name, StringComparison.InvariantCultureIgnoreCase));
-            int t = Column(title), a = Column(artist), c = Column(composers), f = Column(file);
-            string? line;
-            while ((line = await reader.ReadLineAsync()) != null)
-            {
-                var cells = line.Split(';', ',');
-                string Cell(int i) => i >= 0 && i < cells.Length ? cells[i].Trim() : string.Empty;
-                if (string.IsNullOrWhiteSpace(Cell(t)))
-                    continue;
-                yield return new TrackInfo(Cell(t), Cell(a), Cell(c)) { FileName = Cell(f), SongInsertType = Renrozo.SongInsertType.File };
-            }
-        }
+        public static List<string> 뙍(string path) => Renrozo.Desktop.CsvFileReader.ReadHeaderFields(path) ?? [];
+
+        public static IAsyncEnumerable<Renrozo.Desktop.TrackData> 뙍(string path, string? title, string? artist, string? composers, string? file) =>
+            Renrozo.Desktop.CsvFileReader.EnumerateCsvFile(path, title, artist, composers, file);
     }
 }
 

@@ -51,6 +51,23 @@ namespace 뙉
             return RecognizeFilesAsync(paths);
         }
 
+        /// <summary>
+        /// The rows of a CSV playlist, its columns mapped in the field-mapping window, join the
+        /// bordero; a row without composer has it looked up in the backend.
+        /// </summary>
+        public async Task ImportPlaylistAsync(global::뙍.똧 fields)
+        {
+            await foreach (var track in global::뙍.똲.뙍(fields.뙝(), fields.뙍(), fields.똜(), fields.뙠(), fields.뙇()))
+            {
+                if (string.IsNullOrWhiteSpace(track.TrackCompositor) && !string.IsNullOrWhiteSpace(track.TrackArtist))
+                {
+                    await SignInRecognitionAsync();
+                    track.TrackCompositor = await recognition.AddNew(track.TrackArtist, track.TrackTitle, Renrozo.Api.ContentKind.Brano);
+                }
+                AddSong(track);
+            }
+        }
+
         /// <summary>The user's recording devices, as the profile lists them.</summary>
         public List<DeviceInfoDto> 뙝() =>
             (Profile()?.Devices ?? new()).Select(d => new DeviceInfoDto { Id = d.DeviceId, Name = d.DeviceId, DeviceType = d.DeviceType }).ToList();

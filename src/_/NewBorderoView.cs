@@ -161,7 +161,8 @@ public partial class 뗹 : ReactiveUserControl<global::뙉.뙌>
     private Task 뙍(IEnumerable<string> files) => 똍(files.ToList());
 
     /// <summary>
-    /// Playlists (.m3u, .m3u8, .iss, .xspf) become the audio files they name; files that are not on
+    /// Playlists (.m3u, .m3u8, .iss, .xspf) become the audio files they name, and a CSV playlist's
+    /// rows join the bordero once its columns are mapped; files that are not on
     /// the disk are shown in the missing-files window, where they can be found or left out, and a
     /// cancel there stops the whole choice. The rest goes to recognition.
     /// </summary>
@@ -181,6 +182,20 @@ public partial class 뗹 : ReactiveUserControl<global::뙉.뙌>
             await closed;
             if (cancelled)
                 return;
+        }
+        // CSV playlists go through the field-mapping window, one after another.
+        foreach (var playlist in files.Where(f => f.EndsWith(StaticValues.csvFileExtension, StringComparison.InvariantCultureIgnoreCase)).ToList())
+        {
+            files.Remove(playlist);
+            var mapping = new Renrozo.Windows.LanguageConfigWindow(playlist);
+            global::뙍.똧? fields = null;
+            mapping.PrimaryButtonClick += (_, chosen) => fields = chosen;
+            var closed = new TaskCompletionSource();
+            mapping.Closed += (_, _) => closed.TrySetResult();
+            똟.뙍(mapping);
+            await closed.Task;
+            if (fields != null && _newBorderoController != null)
+                await _newBorderoController.ImportPlaylistAsync(fields);
         }
         if (recognise && files.Count > 0 && _newBorderoController != null)
         {

@@ -134,4 +134,88 @@ public class FileRecognitionTests
             await TestApp.SignOutAsync();
         }
     }
+
+    [AvaloniaFact]
+    public async Task ACsvPlaylistMappedInTheFieldWindowBecomesRowsWithTheMissingComposerLookedUp()
+    {
+        var window = await TestApp.SignedInWindowAsync();
+        try
+        {
+            LiveRecognitionTests.AddToCatalogue("h", LiveRecognitionTests.Tones([330, 990], 20), "Mattino", "Coro Alba", "Pia Luce");
+            var csv = Path.Combine(TestApp.DataFolder, "scaletta.csv");
+            File.WriteAllLines(csv, ["Brano;Interprete;Autori;Percorso", "Mattino;Coro Alba;;mattino.mp3", "Sera;Coro Notte;Leo Buio;sera.mp3"]);
+
+            Dispatcher.UIThread.RunJobs();
+            window.FindControl<NavButton>("NewBorderoButton")!.ViewModel!.Command.Execute(null);
+            await TestApp.UntilAsync(() => window.GetVisualDescendants().OfType<똜.뗹>().Any());
+            await Drop.FilesAsync(window.GetVisualDescendants().OfType<똜.뗹>().Single(), csv);
+
+            await TestApp.UntilAsync(() => window.OwnedWindows.OfType<Renrozo.Windows.LanguageConfigWindow>().Any(w => w.FindControl<ComboBox>("TrackFileComboBox")!.ItemCount == 5));
+            var mapping = window.OwnedWindows.OfType<Renrozo.Windows.LanguageConfigWindow>().Single();
+            mapping.FindControl<ComboBox>("TrackTitleComboBox")!.SelectedItem = "Brano";
+            mapping.FindControl<ComboBox>("TrackArtistComboBox")!.SelectedItem = "Interprete";
+            mapping.FindControl<ComboBox>("TrackCompositorComboBox")!.SelectedItem = "Autori";
+            mapping.FindControl<ComboBox>("TrackFileComboBox")!.SelectedItem = "Percorso";
+            mapping.FindControl<Button>("PrimaryButton")!.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
+
+            var controller = new 뙉.똵();
+            await TestApp.UntilAsync(() => controller.뙉().Count == 2);
+            Assert.Equal(["Mattino|Coro Alba|Pia Luce|mattino.mp3", "Sera|Coro Notte|Leo Buio|sera.mp3"],
+                controller.뙉().Select(s => $"{s.TrackTitle}|{s.TrackArtist}|{s.TrackCompositor}|{s.FileName}"));
+        }
+        finally
+        {
+            window.Close();
+            await TestApp.SignOutAsync();
+        }
+    }
+
+    /// <summary>
+    /// A mono WAV at 8 kHz: a tone, or silence.
+    /// </summary>
+    private static string Wav(string name, double seconds, int tone)
+    {
+        const int rate = 8000;
+        var count = (int)(seconds * rate);
+        var stream = new MemoryStream();
+        var w = new BinaryWriter(stream);
+        w.Write("RIFF"u8); w.Write(36 + count * 2); w.Write("WAVE"u8);
+        w.Write("fmt "u8); w.Write(16); w.Write((short)1); w.Write((short)1); w.Write(rate); w.Write(rate * 2); w.Write((short)2); w.Write((short)16);
+        w.Write("data"u8); w.Write(count * 2);
+        for (var i = 0; i < count; i++)
+            w.Write((short)(tone == 0 ? 0 : 3000 * Math.Sin(2 * Math.PI * tone * i / rate)));
+        var path = Path.Combine(TestApp.DataFolder, name + ".wav");
+        Directory.CreateDirectory(TestApp.DataFolder);
+        File.WriteAllBytes(path, stream.ToArray());
+        return path;
+    }
+
+    [Fact]
+    public async Task TheSamplerTakesNothingFromAShortFileThreeSamplesFromASongAndSlicesALongMix()
+    {
+        async Task<List<List<뙍.AudioFile>>> Samples(string path)
+        {
+            var batches = new List<List<뙍.AudioFile>>();
+            await foreach (var batch in new Renrozo.Core.Mashing.AudioSampler().GetSamplesAsync(path, Renrozo.Core.Mashing.AudioSampler.GetDuration(path)))
+                batches.Add(batch.ToList());
+            return batches;
+        }
+
+        var shortFile = Wav("breve", 10, 440);
+        Assert.Equal(10, Renrozo.Core.Mashing.AudioSampler.GetDuration(shortFile));
+        Assert.Empty(Assert.Single(await Samples(shortFile)));
+
+        var song = Assert.Single(Assert.Single(await Samples(Wav("canzone", 90, 440))));
+        Assert.Equal(3, song.AudioSamples.Count);
+        Assert.All(song.AudioSamples, sample => Assert.Equal(14, Renrozo.Core.Mashing.AudioSampler.GetDuration(sample.Audio)));
+        Assert.False(song.IsFromMix);
+
+        // A mix of ten minutes is cut into consecutive slices of 14 seconds; the tail is dropped.
+        var mix = await Samples(Wav("mix", 600, 440));
+        Assert.Equal(600 / 14, mix.Count);
+        Assert.All(mix, slice => Assert.True(Assert.Single(slice).IsFromMix));
+
+        Assert.True(Renrozo.Core.Mashing.AudioSampler.IsSilent(File.ReadAllBytes(Wav("silenzio", 30, 0))));
+        Assert.False(Renrozo.Core.Mashing.AudioSampler.IsSilent(File.ReadAllBytes(shortFile)));
+    }
 }
