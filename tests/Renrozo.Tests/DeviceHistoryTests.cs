@@ -31,10 +31,7 @@ public class DeviceHistoryTests
         var window = await TestApp.SignedInWindowAsync();
         try
         {
-            Dispatcher.UIThread.RunJobs();
-            window.FindControl<NavButton>("NewBorderoButton")!.ViewModel!.Command.Execute(null);
-            await TestApp.UntilAsync(() => window.GetVisualDescendants().OfType<똜.뗹>().Any());
-            var page = window.GetVisualDescendants().OfType<똜.뗹>().Single();
+            var page = await TestApp.AcquisitionPageAsync(window);
             var download = page.FindControl<Button>("DownloadButton")!;
             await TestApp.UntilAsync(() => download.IsEffectivelyVisible && download.IsEnabled);
 

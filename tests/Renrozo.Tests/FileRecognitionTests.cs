@@ -40,9 +40,7 @@ public class FileRecognitionTests
                 Tagged("tre", LiveRecognitionTests.Tones([820, 410, 1230], 60, from: 1), null, null, null),
             };
             await TestApp.UntilAsync(() => !new 뙉.뙏().똁());
-            Dispatcher.UIThread.RunJobs();
-            window.FindControl<NavButton>("NewBorderoButton")!.ViewModel!.Command.Execute(null);
-            await TestApp.UntilAsync(() => window.GetVisualDescendants().OfType<똜.뗹>().Any());
+            var page = await TestApp.AcquisitionPageAsync(window);
             var controller = new 뙉.똵();
             await controller.뙍(files);
             for (var i = 0; i < 300 && controller.뙉().Count < 3; i++)
@@ -70,10 +68,7 @@ public class FileRecognitionTests
             File.WriteAllLines(playlist, ["#EXTM3U", "quattro.wav", "perso.wav", "copertina.jpg"]);
 
             await TestApp.UntilAsync(() => !new 뙉.뙏().똁());
-            Dispatcher.UIThread.RunJobs();
-            window.FindControl<NavButton>("NewBorderoButton")!.ViewModel!.Command.Execute(null);
-            await TestApp.UntilAsync(() => window.GetVisualDescendants().OfType<똜.뗹>().Any());
-            var page = window.GetVisualDescendants().OfType<똜.뗹>().Single();
+            var page = await TestApp.AcquisitionPageAsync(window);
             await Drop.FilesAsync(page, playlist);
 
             await TestApp.UntilAsync(() => window.OwnedWindows.OfType<Renrozo.Views.MissingFilesWindow>().Any());
@@ -109,10 +104,8 @@ public class FileRecognitionTests
 
             // The service takes new files once an earlier recognition has ended.
             await TestApp.UntilAsync(() => !new 뙉.뙏().똁());
-            Dispatcher.UIThread.RunJobs();
-            window.FindControl<NavButton>("NewBorderoButton")!.ViewModel!.Command.Execute(null);
-            await TestApp.UntilAsync(() => window.GetVisualDescendants().OfType<똜.뗹>().Any());
-            await Drop.FilesAsync(window.GetVisualDescendants().OfType<똜.뗹>().Single(), unknown);
+            var page = await TestApp.AcquisitionPageAsync(window);
+            await Drop.FilesAsync(page, unknown);
 
             Renrozo.Views.NotRecognizedSongsWindow? unrecognised = null;
             for (var i = 0; i < 200 && unrecognised?.NotFoundSongsCollection?.Count != 1; i++)
@@ -145,10 +138,8 @@ public class FileRecognitionTests
             var csv = Path.Combine(TestApp.DataFolder, "scaletta.csv");
             File.WriteAllLines(csv, ["Brano;Interprete;Autori;Percorso", "Mattino;Coro Alba;;mattino.mp3", "Sera;Coro Notte;Leo Buio;sera.mp3"]);
 
-            Dispatcher.UIThread.RunJobs();
-            window.FindControl<NavButton>("NewBorderoButton")!.ViewModel!.Command.Execute(null);
-            await TestApp.UntilAsync(() => window.GetVisualDescendants().OfType<똜.뗹>().Any());
-            await Drop.FilesAsync(window.GetVisualDescendants().OfType<똜.뗹>().Single(), csv);
+            var page = await TestApp.AcquisitionPageAsync(window);
+            await Drop.FilesAsync(page, csv);
 
             await TestApp.UntilAsync(() => window.OwnedWindows.OfType<Renrozo.Windows.LanguageConfigWindow>().Any(w => w.FindControl<ComboBox>("TrackFileComboBox")!.ItemCount == 5));
             var mapping = window.OwnedWindows.OfType<Renrozo.Windows.LanguageConfigWindow>().Single();

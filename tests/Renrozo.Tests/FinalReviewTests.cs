@@ -21,15 +21,24 @@ public class FinalReviewTests
         return window.GetVisualDescendants().OfType<똜.뗼>().Single();
     }
 
+    /// <summary>
+    /// Opens the final review of a bordero begun by hand.
+    /// </summary>
+    private static ReactiveUI.IScreen ManualReview(MainWindow window)
+    {
+        Dispatcher.UIThread.RunJobs();
+        var screen = window.MainView.ViewModel!;
+        screen.Router.NavigateAndReset.Execute(new 뙉.똀(screen, 똜.뙁.뙇)).Subscribe();
+        return screen;
+    }
+
     [AvaloniaFact]
     public async Task ABorderoBegunByHandIsSavedWithItsRowsAndResumedFromMyBorderos()
     {
         var window = await TestApp.SignedInWindowAsync();
         try
         {
-            Dispatcher.UIThread.RunJobs();
-            var screen = window.MainView.ViewModel!;
-            screen.Router.NavigateAndReset.Execute(new 뙉.똀(screen, 똜.뙁.뙇)).Subscribe();
+            var screen = ManualReview(window);
 
             // By hand: one empty manual row to fill in, and a generated name.
             var page = await ReviewAsync(window);
@@ -103,9 +112,7 @@ public class FinalReviewTests
         var window = await TestApp.SignedInWindowAsync();
         try
         {
-            Dispatcher.UIThread.RunJobs();
-            var screen = window.MainView.ViewModel!;
-            screen.Router.NavigateAndReset.Execute(new 뙉.똀(screen, 똜.뙁.뙇)).Subscribe();
+            var screen = ManualReview(window);
             var page = await ReviewAsync(window);
             await TestApp.UntilAsync(() => page.Rows!.Count == 1);
             var row = page.Rows![0];

@@ -128,23 +128,12 @@ public class LiveRecognitionTests
         }
     }
 
-    /// <summary>
-    /// Opens the acquisition page from the main window's second button.
-    /// </summary>
-    private static async Task<똜.뗹> AcquisitionPageAsync(MainWindow window)
-    {
-        Dispatcher.UIThread.RunJobs();
-        window.FindControl<NavButton>("NewBorderoButton")!.ViewModel!.Command.Execute(null);
-        await TestApp.UntilAsync(() => window.GetVisualDescendants().OfType<똜.뗹>().Any());
-        return window.GetVisualDescendants().OfType<똜.뗹>().Single();
-    }
-
     [AvaloniaFact]
     public async Task TheListenButtonNeedsALivePlanAndGoesOnToTheFinalReviewWithTheSongs()
     {
         // Without a plan listening is not offered.
         var window = await TestApp.SignedInWindowAsync();
-        var page = await AcquisitionPageAsync(window);
+        var page = await TestApp.AcquisitionPageAsync(window);
         await TestApp.UntilAsync(() => page.FindControl<TextBlock>("TrascinaOSelezionaText")!.IsVisible);
         Assert.False(page.FindControl<Button>("RenrozoButton")!.IsEnabled);
         window.Close();
@@ -159,7 +148,7 @@ public class LiveRecognitionTests
         window = await TestApp.SignedInWindowAsync();
         try
         {
-            page = await AcquisitionPageAsync(window);
+            page = await TestApp.AcquisitionPageAsync(window);
             var listen = page.FindControl<Button>("RenrozoButton")!;
             await TestApp.UntilAsync(() => listen.IsEnabled);
 

@@ -1,4 +1,5 @@
 using Avalonia;
+using Avalonia.Controls;
 using Avalonia.Headless;
 using Renrozo.Desktop;
 using Xunit;
@@ -87,5 +88,16 @@ public static class TestApp
         var window = new MainWindow();
         window.Show();
         return window;
+    }
+
+    /// <summary>
+    /// Opens the acquisition page from the main window's second button.
+    /// </summary>
+    public static async Task<똜.뗹> AcquisitionPageAsync(MainWindow window)
+    {
+        Avalonia.Threading.Dispatcher.UIThread.RunJobs();
+        window.FindControl<Renrozo.UI.Controls.NavButton>("NewBorderoButton")!.ViewModel!.Command.Execute(null);
+        await TestApp.UntilAsync(() => Avalonia.VisualTree.VisualExtensions.GetVisualDescendants(window).OfType<똜.뗹>().Any());
+        return Avalonia.VisualTree.VisualExtensions.GetVisualDescendants(window).OfType<똜.뗹>().Single();
     }
 }
