@@ -1,20 +1,11 @@
-using Renrozo.Integration;
-
 namespace Renrozo.Interfaces
 {
     /// <summary>
-    /// The capture engine: live snippets for recognition, the recording to file and the level meter.
+    /// The capture engine (AudioEngine): live snippets for recognition, the recording to file and
+    /// the level meter. The program uses the engine itself.
     /// </summary>
     public interface IAudioEngine
     {
-        event EventHandler<LiveInfoEventArgs> LiveInfoEvent;
-        event EventHandler ConnectionFailedEvent;
-        event EventHandler<LevelUpdateEventArgs> LevelUpdateEvent;
-        bool BreakConnection(string url, int timeOut, bool isWindows);
-        void StartLiveRecord();
-        void StopRecord(bool nofread = true);
-        void MonitorLevels();
-        bool GetFFTLevel();
     }
 }
 
@@ -76,7 +67,7 @@ namespace Renrozo.Audio
     {
         public static event EventHandler<VolumeEventArgs>? VolumeChanged;
 
-        public static void Report(object? sender, LevelUpdateEventArgs e) => VolumeChanged?.Invoke(sender, new VolumeEventArgs(e.Average));
+        public static void Report(object? sender, Renrozo.Integration.LevelUpdateEventArgs e) => VolumeChanged?.Invoke(sender, new VolumeEventArgs(e.Average));
     }
 }
 

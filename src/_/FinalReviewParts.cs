@@ -68,17 +68,14 @@ namespace 똜
     }
 
     /// <summary>
-    /// A playlist file being imported; it tells its file and the header fields once they are mapped.
+    /// A playlist file being imported, whose listener the final review detaches once its fields
+    /// are mapped.
     /// </summary>
     public class 뗷
     {
         private EventHandler<global::뙍.똧>? mapped;
 
-        public void 뙍(EventHandler<global::뙍.똧> handler) => mapped += handler;
-
         public void 똜(EventHandler<global::뙍.똧> handler) => mapped -= handler;
-
-        public void Map(global::뙍.똧 fields) => mapped?.Invoke(this, fields);
     }
 
     /// <summary>

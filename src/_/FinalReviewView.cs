@@ -77,10 +77,16 @@ public partial class 뗼 : ReactiveUserControl<global::뙉.똀>
     /// <summary>Whether a drop of playlists goes on; the rows are shown as songs, so it does.</summary>
     private Task<bool> 똜(IEnumerable<string> files) => Task.FromResult(false);
 
-    /// <summary>Dropped audio files are recognised, and their songs join the rows.</summary>
+    /// <summary>
+    /// Dropped audio files, and those the dropped playlists name, are recognised, and their songs
+    /// join the rows.
+    /// </summary>
     private async Task 뙍(IEnumerable<string> files)
     {
-        var audio = files.Select(f => Uri.TryCreate(f, UriKind.Absolute, out var uri) && uri.IsFile ? uri.LocalPath : f).Where(File.Exists).ToList();
+        var paths = files.Select(f => Uri.TryCreate(f, UriKind.Absolute, out var uri) && uri.IsFile ? uri.LocalPath : f).ToList();
+        paths = global::Renrozo.Desktop.M3uPlaylistReader.ResolvePlaylistFiles(paths, global::Renrozo.Globals.AudioExtensions, out _);
+        paths = global::Renrozo.Desktop.XmlPlaylistReader.ResolvePlaylistFiles(paths, global::Renrozo.Globals.AudioExtensions, out _);
+        var audio = paths.Where(p => global::Renrozo.Globals.AudioExtensions.Contains(Path.GetExtension(p).ToLowerInvariant()) && File.Exists(p)).ToList();
         if (audio.Count == 0 || _finalReviewController == null)
             return;
         // The songs recognised in them join the rows as they come.

@@ -41,19 +41,15 @@ public class RecognitionProgressEventArgs : EventArgs
 
 public class ActionLogEventArgs : EventArgs
 {
-    public string Message { get; set; } = string.Empty;
 }
 
 public class VersionInfo
 {
     public string Version { get; set; } = string.Empty;
-    public string Url { get; set; } = string.Empty;
 }
 
 public class VersionNote
 {
-    public string Version { get; set; } = string.Empty;
-    public string Description { get; set; } = string.Empty;
 }
 
 public class VersionNotesResponse
@@ -63,8 +59,6 @@ public class VersionNotesResponse
 
 public class MobileNotAssociatedInfo
 {
-    public string Number { get; set; } = string.Empty;
-    public string DeviceId { get; set; } = string.Empty;
 }
 
 public class MobileNotAssociatedRequest(MobileNotAssociatedInfo info)
@@ -74,13 +68,10 @@ public class MobileNotAssociatedRequest(MobileNotAssociatedInfo info)
 
 public class PollingMobileNumbersRequest
 {
-    public List<string> Numbers { get; set; } = new();
 }
 
 public class LoginCredentials
 {
-    public string Email { get; set; } = string.Empty;
-    public string Password { get; set; } = string.Empty;
 }
 
 public class ComposerResponse
