@@ -48,8 +48,8 @@ namespace 똜
         /// <summary>The capture device failed while listening.</summary>
         public static event EventHandler? CaptureFailed;
 
-        /// <summary>Files sent for recognition that nothing was recognised in.</summary>
-        public static event EventHandler<List<string>>? FilesUnrecognised;
+        /// <summary>A recognition of files has ended: the files nothing was recognised in.</summary>
+        public static event EventHandler<List<string>>? FilesRecognised;
 
         /// <summary>Seconds listened while the plan is live, since the program started.</summary>
         public static int ListenedSeconds { get; private set; }
@@ -61,11 +61,7 @@ namespace 똜
             engine.LevelUpdateEvent += VolumeMonitor.Report;
             engine.ConnectionFailedEvent += (s, e) => CaptureFailed?.Invoke(s, e);
             recognition.OnMobileSongSeenRecognized += OnRecognised;
-            recognition.OnRecognitionProgress += (s, e) =>
-            {
-                if (e.UnrecognizedFiles?.Count > 0)
-                    FilesUnrecognised?.Invoke(s, e.UnrecognizedFiles);
-            };
+            recognition.OnRecognitionProgress += (s, e) => FilesRecognised?.Invoke(s, e.UnrecognizedFiles ?? new());
         }
 
         public void 뙍(EventHandler<global::뙇.뙍> handler) => songRecognised += handler;

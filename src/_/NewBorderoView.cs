@@ -52,14 +52,14 @@ public partial class 뗹 : ReactiveUserControl<global::뙉.뙌>
     {
         base.OnAttachedToVisualTree(e);
         뙨.VolumeWarning += OnVolumeWarning;
-        뙨.FilesUnrecognised += OnFilesUnrecognised;
+        뙨.FilesRecognised += OnFilesRecognised;
     }
 
     protected override void OnDetachedFromVisualTree(global::Avalonia.VisualTreeAttachmentEventArgs e)
     {
         base.OnDetachedFromVisualTree(e);
         뙨.VolumeWarning -= OnVolumeWarning;
-        뙨.FilesUnrecognised -= OnFilesUnrecognised;
+        뙨.FilesRecognised -= OnFilesRecognised;
     }
 
     /// <summary>The signed-in user's profile changed: the controls follow the plan.</summary>
@@ -113,19 +113,33 @@ public partial class 뗹 : ReactiveUserControl<global::뙉.뙌>
     });
 
     /// <summary>
-    /// Files nothing was recognised in open the unrecognised-songs window, where their songs are
-    /// completed (the composer looked up in the backend) and added to the bordero, or discarded.
+    /// The chosen files have been recognised: those nothing was recognised in open the
+    /// unrecognised-songs window, where their songs are completed (the composer looked up in the
+    /// backend) and added to the bordero, or discarded; then the page goes on to the final review.
     /// </summary>
-    private void OnFilesUnrecognised(object? sender, List<string> files) => Dispatcher.UIThread.Post(() =>
+    private void OnFilesRecognised(object? sender, List<string> unrecognised) => Dispatcher.UIThread.Post(() =>
     {
-        var window = new NotRecognizedSongsWindow(files);
+        if (unrecognised.Count == 0)
+        {
+            GoOnToFinalReview();
+            return;
+        }
+        var window = new NotRecognizedSongsWindow(unrecognised);
         window.ClosedEvent += (_, songs) =>
         {
             foreach (var song in songs)
                 뙨.AddSong(song);
+            Dispatcher.UIThread.Post(GoOnToFinalReview);
         };
         똟.뙍(window);
     });
+
+    /// <summary>Songs taken from files go on to the final review, unless listening goes on.</summary>
+    private void GoOnToFinalReview()
+    {
+        if (_newBorderoController is { } controller && !controller.뗾() && controller.뙉().Count > 0)
+            _dataContext?.뙍(뙁.똜);
+    }
 
     /// <summary>Starts listening; the button and its ring show it.</summary>
     private async Task 뙇()
@@ -197,6 +211,8 @@ public partial class 뗹 : ReactiveUserControl<global::뙉.뙌>
             if (fields != null && _newBorderoController != null)
                 await _newBorderoController.ImportPlaylistAsync(fields);
         }
+        if (files.Count == 0)
+            GoOnToFinalReview();
         if (recognise && files.Count > 0 && _newBorderoController != null)
         {
             await 똈(true);

@@ -47,6 +47,9 @@ public class FileRecognitionTests
                 await Task.Delay(100);
             Assert.Equal(["Primo Brano|File", "Secondo Brano|File", "Terzo Tempo|File"],
                 controller.뙉().Select(s => $"{s.TrackTitle}|{s.SongInsertType}").Order());
+
+            // Once the files are recognised the page goes on to the final review with the rows.
+            await TestApp.UntilAsync(() => window.GetVisualDescendants().OfType<똜.뗼>().Any(p => p.Rows?.Count == 3));
         }
         finally
         {
