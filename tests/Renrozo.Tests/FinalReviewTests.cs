@@ -120,12 +120,13 @@ public class FinalReviewTests
             row.TrackArtist = "I Sereni";
             Dispatcher.UIThread.RunJobs();
 
-            Button RowButton(string name) => page.ListaCanzoni.GetVisualDescendants().OfType<Button>().First(b => b.Name == name);
-            RowButton("CompositoreButton").RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
+            Button? RowButton(string name) => page.ListaCanzoni.GetVisualDescendants().OfType<Button>().FirstOrDefault(b => b.Name == name);
+            await TestApp.UntilAsync(() => RowButton("CompositoreButton") != null);
+            RowButton("CompositoreButton")!.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
             await TestApp.UntilAsync(() => row.TrackCompositor == "Nina Vento");
 
             var reported = RenrozoServer.Backend.ReceivedCorrections.Count;
-            RowButton("SegnalaButton").RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
+            RowButton("SegnalaButton")!.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
             await TestApp.UntilAsync(() => window.OwnedWindows.OfType<Renrozo.Dialogs.ReportDialog>().Any());
             var dialog = window.OwnedWindows.OfType<Renrozo.Dialogs.ReportDialog>().Single();
             dialog.FindControl<TextBox>("ReportTitleTextBlock")!.Text = "Cielo Scuro";
