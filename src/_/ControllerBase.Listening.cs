@@ -112,8 +112,7 @@ namespace 똜
         /// </summary>
         protected static async Task<bool> StartListeningAsync()
         {
-            var login = BaseController.CurrentLoginRequest;
-            if (await recognition.Login(login.Email ?? string.Empty, login.Password ?? string.Empty) == DesktopMonitoringService.NoResult)
+            if (await LoginRecognitionAsync() == DesktopMonitoringService.NoResult)
                 return false;
             var recordings = Path.Combine(DataFolder, "Recordings");
             Directory.CreateDirectory(recordings);
@@ -137,9 +136,14 @@ namespace 똜
         /// <summary>The recognition service signs in with the user's credentials, once.</summary>
         protected static async Task SignInRecognitionAsync()
         {
-            var login = BaseController.CurrentLoginRequest;
             if (string.IsNullOrEmpty(recognition.IdString))
-                await recognition.Login(login.Email ?? string.Empty, login.Password ?? string.Empty);
+                await LoginRecognitionAsync();
+        }
+
+        private static Task<string> LoginRecognitionAsync()
+        {
+            var login = BaseController.CurrentLoginRequest;
+            return recognition.Login(login.Email ?? string.Empty, login.Password ?? string.Empty);
         }
 
         /// <summary>A new bordero: no rows yet.</summary>
