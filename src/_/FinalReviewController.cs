@@ -186,21 +186,5 @@ namespace 뙉
                 busyChanged?.Invoke(this, false);
             }
         }
-
-        /// <summary>Reads a saved bordero.</summary>
-        public static async Task<global::뙉.뙂?> LoadAsync(int id)
-        {
-            using var scope = RpcHelper.GetServiceProvider()!.CreateScope();
-            await using var context = scope.ServiceProvider.GetRequiredService<DatabaseContext>();
-            var entity = await context.Borderos.AsNoTracking().Include(b => b.SongList).FirstOrDefaultAsync(b => b.Id == id);
-            return entity == null ? null : new global::뙉.뙂
-            {
-                Id = entity.Id, Name = entity.Name ?? string.Empty, Date = entity.LastModified, IsUploaded = entity.IsUploaded,
-                Songs = (entity.SongList ?? new()).OrderBy(s => s.Id).Select(s => new global::뙍.TrackInfo(s.TrackTitle, s.TrackArtist, s.TrackCompositor)
-                {
-                    SongInsertType = s.SongInsertType, FileName = s.FileName, SiaeTrackString = s.SiaeTrackString,
-                }).ToList(),
-            };
-        }
     }
 }
