@@ -266,9 +266,8 @@ public class SongsImporter(global::뙉.똀 page, object playerService)
 {
     public async Task ImportFromCsvAsync(string path, global::뙉.뙏 controller, CancellationToken token)
     {
-        using var reader = new StreamReader(path);
-        var header = (await reader.ReadLineAsync(token))?.Split(';', ',') ?? [];
-        string Field(int i) => i < header.Length ? header[i].Trim() : string.Empty;
+        var header = global::뙍.똲.뙍(path);
+        string Field(int i) => i < header.Count ? header[i] : string.Empty;
         await foreach (var track in global::뙍.똲.뙍(path, Field(0), Field(1), Field(2), Field(3)).WithCancellation(token))
             await controller.똜(track);
     }
