@@ -170,17 +170,11 @@ public class FileRecognitionTests
     private static string Wav(string name, double seconds, int tone)
     {
         const int rate = 8000;
-        var count = (int)(seconds * rate);
-        var stream = new MemoryStream();
-        var w = new BinaryWriter(stream);
-        w.Write("RIFF"u8); w.Write(36 + count * 2); w.Write("WAVE"u8);
-        w.Write("fmt "u8); w.Write(16); w.Write((short)1); w.Write((short)1); w.Write(rate); w.Write(rate * 2); w.Write((short)2); w.Write((short)16);
-        w.Write("data"u8); w.Write(count * 2);
-        for (var i = 0; i < count; i++)
-            w.Write((short)(tone == 0 ? 0 : 3000 * Math.Sin(2 * Math.PI * tone * i / rate)));
+        var pcm = Enumerable.Range(0, (int)(seconds * rate))
+            .Select(i => (short)(tone == 0 ? 0 : 3000 * Math.Sin(2 * Math.PI * tone * i / rate))).ToList();
         var path = Path.Combine(TestApp.DataFolder, name + ".wav");
         Directory.CreateDirectory(TestApp.DataFolder);
-        File.WriteAllBytes(path, stream.ToArray());
+        File.WriteAllBytes(path, LiveRecognitionTests.Wav(pcm, rate));
         return path;
     }
 

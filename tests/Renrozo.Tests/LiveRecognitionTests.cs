@@ -28,12 +28,21 @@ public class LiveRecognitionTests
         for (var t = from; t < from + count; t++)
             for (var i = 0; i < rate / 2; i++)
                 pcm.Add((short)(2000 * Math.Sin(2 * Math.PI * tones[t % tones.Length] * i / rate)));
+        return Wav(pcm, rate);
+    }
+
+    /// <summary>
+    /// A mono 16-bit WAV of the samples.
+    /// </summary>
+    internal static byte[] Wav(IReadOnlyCollection<short> pcm, int rate)
+    {
         var stream = new MemoryStream();
         var w = new BinaryWriter(stream);
         w.Write("RIFF"u8); w.Write(36 + pcm.Count * 2); w.Write("WAVE"u8);
         w.Write("fmt "u8); w.Write(16); w.Write((short)1); w.Write((short)1); w.Write(rate); w.Write(rate * 2); w.Write((short)2); w.Write((short)16);
         w.Write("data"u8); w.Write(pcm.Count * 2);
-        pcm.ForEach(w.Write);
+        foreach (var sample in pcm)
+            w.Write(sample);
         return stream.ToArray();
     }
 
