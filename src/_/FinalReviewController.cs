@@ -172,6 +172,7 @@ namespace 뙉
                 {
                     TrackTitle = r.TrackTitle, TrackArtist = r.TrackArtist, TrackCompositor = r.TrackCompositor,
                     FileName = r.FileName, SongInsertType = r.SongInsertType, SiaeTrackString = r.SiaeTrackString,
+                    CoverImage = r.CoverImage, AppleMusicUrl = r.AppleMusicUrl,
                 }).ToList();
                 await context.SaveChangesAsync();
                 Bordero.Id = entity.Id;

@@ -116,6 +116,9 @@ namespace 뙠
         public 똋(global::뙍.TrackInfo track)
             : base(track.TrackTitle, track.TrackArtist, track.TrackCompositor ?? string.Empty, track.FileName, track.SongInsertType)
         {
+            SiaeTrackString = track.SiaeTrackString;
+            CoverImage = track.CoverImage;
+            AppleMusicUrl = track.AppleMusicUrl;
         }
     }
 }
