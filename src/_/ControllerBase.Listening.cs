@@ -86,8 +86,11 @@ namespace 똜
         /// <summary>True while listening.</summary>
         public bool 뗾() => engine.GetFFTLevel();
 
+        /// <summary>The settings the controllers share.</summary>
+        public global::뙍.UserSettings 뙉() => fix;
+
         /// <summary>The bordero's rows so far.</summary>
-        public List<global::뙍.TrackInfo> 뙉()
+        protected static List<global::뙍.TrackInfo> AcquiredSongs()
         {
             lock (songs)
                 return songs.ToList();

@@ -17,7 +17,11 @@ namespace 똜;
 public partial class 뙨
 {
     protected static readonly RenrozoClient fiw = new();
-    protected static readonly 뙍.뙑 fix = new();
+    protected static readonly 뙍.UserSettings fix = new 뙍.뙑();
+    /// <summary>The bordero last saved by the final review: the one the sending page sends.</summary>
+    public static global::뙉.뙂? CurrentBordero { get; protected set; }
+
+    protected static AppConnector fiy => Renrozo.UI.ViewModels.MainWindowViewModel.Soldaro ??= new AppConnector();
 
     /// <summary>
     /// The last sign-in reply that was not a token: the server's reason.

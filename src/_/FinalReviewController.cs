@@ -50,6 +50,9 @@ namespace 뙉
             Bordero.Name = global::뙉.뙂.GenerateName(Bordero.Date);
         }
 
+        /// <summary>The songs acquired so far.</summary>
+        public new List<global::뙍.TrackInfo> 뙉() => AcquiredSongs();
+
         /// <summary>Files are being recognised.</summary>
         public bool 똁() => recognition.IsProcessing;
 
@@ -178,6 +181,7 @@ namespace 뙉
                 Bordero.Id = entity.Id;
                 Bordero.Name = entity.Name;
                 Bordero.Songs = Rows.Cast<global::뙍.TrackInfo>().ToList();
+                CurrentBordero = Bordero;
                 changed?.Invoke(this, EventArgs.Empty);
                 return true;
             }

@@ -39,6 +39,10 @@ namespace 똜
         protected override Type StyleKeyOverride => typeof(global::Avalonia.Controls.Window);
 
         public void 뙍(Action action) => PrimaryButtonClickEvent += (_, _) => action();
+
+        public void 뙝(Action action) => CloseButtonClickEvent += (_, _) => action();
+
+        public Task 뙍() => ShowUntilClosedAsync();
     }
 
     /// <summary>

@@ -220,8 +220,13 @@ public partial class 뗼 : ReactiveUserControl<global::뙉.똀>
 
     private void 똯() => AddLogoAnimationClass();
 
-    /// <summary>Back from sending: the bordero as it was.</summary>
-    private void 뙅() => 똻();
+    /// <summary>Back from the sending page: the bordero being sent opens again.</summary>
+    private void 뙅()
+    {
+        if (뙨.CurrentBordero is { } bordero)
+            _finalReviewController!.뙍(bordero);
+        똻();
+    }
 
     /// <summary>Listening goes on on this page.</summary>
     private void 뙃() => RemoveLogoHighlightClass();

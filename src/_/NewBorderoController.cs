@@ -9,6 +9,9 @@ namespace 뙉
     /// </summary>
     public class 똵 : 똜.뙨
     {
+        /// <summary>The songs acquired so far.</summary>
+        public new List<global::뙍.TrackInfo> 뙉() => AcquiredSongs();
+
         private List<string> files = new();
 
         /// <summary>The capture device failed while listening.</summary>

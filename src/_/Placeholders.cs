@@ -55,21 +55,16 @@ namespace 뙍
 namespace 뙍
 {
     /// <summary>
-    /// The signed-in user's settings as the controllers use them (FixSettings).
+    /// The signed-in user's session values as the controllers use them (FixSettings), over the
+    /// settings they share.
     /// </summary>
-    public class 뙑
+    public class 뙑 : UserSettings
     {
         /// <summary>The audio files and playlists that can be chosen for recognition.</summary>
         public static readonly List<string> agu = ["*.mp3", "*.wav", "*.flac", "*.m4a", "*.aac", "*.ogg", "*.m3u", "*.m3u8", "*.csv", "*.xml"];
 
-        /// <summary>Keeps the password of the user signing in.</summary>
-        public void 뙝(string password) => Renrozo.Common.Utils.Lib.API.BaseController.CurrentLoginRequest.Password = password;
-
         /// <summary>The session token.</summary>
         public string? 뙇() => Renrozo.Common.Utils.Lib.API.BaseController.CurrentLoginRequest.Token;
-
-        /// <summary>The version of the program.</summary>
-        public string? 똸() => typeof(뙑).Assembly.GetName().Version?.ToString();
     }
 }
 

@@ -3,7 +3,7 @@ using System.Threading.Tasks;
 using ReactiveUI;
 
 namespace 똜 {
-    public class 똬 : ReactiveUI.ReactiveObject, ReactiveUI.IRoutableViewModel, Splat.IEnableLogger {
+    public partial class 똬 : ReactiveUI.ReactiveObject, ReactiveUI.IRoutableViewModel, Splat.IEnableLogger {
         // routing 정의
         public string UrlPathSegment { get; set; } = System.Guid.NewGuid().ToString().Substring(0, 5);
         public ReactiveUI.IScreen HostScreen { get; set; }

@@ -12,7 +12,7 @@ namespace 똜;
 public partial class 뙦 : ReactiveUserControl<global::뙉.똋> {
 
     private async Task UploadPlaylistAsync(string playlistName, bool createPlaylist) {
-        _uploadPlaylistController?.뙍(new 또(Resources.SiaePlaylistUploadInProgress, false));
+        _uploadPlaylistController?.뙍(new 또(Renrozo.Resources.Resources.SiaePlaylistUploadInProgress, false));
 
         // Task.Run keeps the upload work off the UI thread. The await resumes on the caller's
         // context, so the dialog code below runs where it started.
@@ -25,14 +25,14 @@ public partial class 뙦 : ReactiveUserControl<global::뙉.똋> {
 
         // Results are compared case-insensitively, so "OK" and "ok" both count as success.
         if (string.Equals(risultatoCaricamento, Stringhe.playlist_ok, StringComparison.InvariantCultureIgnoreCase)) {
-            dialogo = new 똈(Resources.PlaylistUploadSuccess, Resources.GoBackToHome);
+            dialogo = new 똈(Renrozo.Resources.Resources.PlaylistUploadSuccess, Renrozo.Resources.Resources.GoBackToHome);
         } else if (string.Equals(risultatoCaricamento, Stringhe.playlist_esiste,
             StringComparison.InvariantCultureIgnoreCase)) {
-            dialogo = new 똈(Resources.PlaylistAlreadyExists, Resources.OnExistingPlaylist, Resources.OnNewPlaylist);
+            dialogo = new 똈(Renrozo.Resources.Resources.PlaylistAlreadyExists, Renrozo.Resources.Resources.OnExistingPlaylist, Renrozo.Resources.Resources.OnNewPlaylist);
             dialogo.뙝(OnNewPlaylist_OnClick);
             dialogo.뙍(OnExistingPlaylist_OnClick);
         } else {
-            dialogo = new 똈(Resources.PlaylistUploadError);
+            dialogo = new 똈(Renrozo.Resources.Resources.PlaylistUploadError);
         }
 
         똟.뙍(dialogo, false, null, false);

@@ -5,7 +5,8 @@
 // signed-in session, kept in ReceivedLogs and printed; recognition of the audio a signed-in session
 // sends, against the catalogue (Catalogue.cs), kept by device and time for an account with a
 // recording device, whose history the "report" route gives for a period; the composer search in its tags, and the corrections
-// reported, kept in ReceivedCorrections and printed. Answers are envelopes { status, message, response } as the client reads them.
+// reported, kept in ReceivedCorrections and printed. The SIAE portal's stand-in (SiaePortal.cs) is
+// served by the same app; by default this backend listens on 5080 and the portal on 5081. Answers are envelopes { status, message, response } as the client reads them.
 using System.IdentityModel.Tokens.Jwt;
 using System.Security.Claims;
 using System.Text;
@@ -49,7 +50,7 @@ public static class Backend
 
     public static async Task Main(string[] args)
     {
-        var app = Create(args.Length > 0 ? args : ["--urls", "http://127.0.0.1:5080"]);
+        var app = Create(args.Length > 0 ? args : ["--urls", "http://127.0.0.1:5080;http://127.0.0.1:5081"]);
         await app.RunAsync();
     }
 
@@ -166,6 +167,7 @@ public static class Backend
             return Ok(new { result = true });
         });
 
+        SiaePortal.Map(app, dataFolder);
         return app;
     }
 

@@ -18,6 +18,8 @@ public static class TestApp
 
     public const string BackendUrl = "http://127.0.0.1:5180";
 
+    public const string SiaeUrl = "http://127.0.0.1:5181";
+
     /// <summary>
     /// The stand-in backend's catalogue of reference audio, which tests fill.
     /// </summary>
@@ -27,11 +29,12 @@ public static class TestApp
     {
         Environment.SetEnvironmentVariable("RENROZO_DATA_DIR", DataFolder);
         Environment.SetEnvironmentVariable("RENROZO_API_URL", BackendUrl);
+        Environment.SetEnvironmentVariable("RENROZO_SIAE_URL", SiaeUrl);
         Environment.SetEnvironmentVariable("RENROZO_STUB_TOKEN_SECONDS", "6");
         Environment.SetEnvironmentVariable("RENROZO_STUB_CATALOGUE", CatalogueFolder);
     }
 
-    private static readonly Lazy<Task> Backend = new(() => RenrozoServer.Backend.Create(["--urls", BackendUrl]).StartAsync());
+    private static readonly Lazy<Task> Backend = new(() => RenrozoServer.Backend.Create(["--urls", BackendUrl + ";" + SiaeUrl]).StartAsync());
 
     /// <summary>
     /// Starts the stand-in backend of stubs/RenrozoServer on this machine, once.

@@ -222,7 +222,7 @@ public class AppConnector : IDisposable
             // A non-empty JWT replaces the session before the user details are fetched, so the
             // details call already uses the new token.
             var jwt = loginTask.Result.Content?.Jwt;
-            var newSiaeJwt = string.Empty;
+            var newSiaeJwt = AppConstants.NoLoggedUser;
 
             if (!string.IsNullOrEmpty(jwt))
             {
@@ -248,8 +248,7 @@ public class AppConnector : IDisposable
                 }
             }
 
-            // newSiaeJwt stays empty when no JWT arrived, so this branch only runs if the joined
-            // name text happens to equal NoLoggedUser.
+            // newSiaeJwt stays NoLoggedUser when no JWT arrived (refused credentials).
             if (string.Equals(newSiaeJwt, AppConstants.NoLoggedUser, StringComparison.InvariantCultureIgnoreCase))
             {
                 if (attempts < maxAttempts)

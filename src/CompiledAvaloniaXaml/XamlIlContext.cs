@@ -1,0 +1,61 @@
+using Avalonia.Controls;
+using Avalonia.Markup.Xaml;
+using Avalonia.Markup.Xaml.XamlIl.Runtime;
+
+namespace CompiledAvaloniaXaml;
+
+/// <summary>
+/// The context that views built by hand in the compiled-XAML form (뙦) create: it hands the root
+/// object, the name scope, the parents stack and the shared services to the deferred templates.
+/// </summary>
+public static class XamlIlContext
+{
+    public class Context<TTarget> : IServiceProvider, IAvaloniaXamlIlEagerParentStackProvider, IRootObjectProvider, IUriContext
+    {
+        private readonly IServiceProvider? parentServices;
+        private readonly object[] staticProviders;
+        private readonly List<object> parents = new();
+
+        public Context(IServiceProvider? parentServices, object[] staticProviders, string baseUri)
+        {
+            this.parentServices = parentServices;
+            this.staticProviders = staticProviders;
+            BaseUri = new Uri(baseUri, UriKind.RelativeOrAbsolute);
+        }
+
+        public TTarget RootObject { get; set; }
+        public object IntermediateRoot { get; set; }
+        public INameScope AvaloniaNameScope { get; } = new NameScope();
+        public Uri BaseUri { get; set; }
+
+        object IRootObjectProvider.RootObject => RootObject!;
+        object IRootObjectProvider.IntermediateRootObject => IntermediateRoot;
+        public IEnumerable<object> Parents => Enumerable.Reverse(parents);
+        public IReadOnlyList<object> DirectParentsStack => parents;
+        public IAvaloniaXamlIlEagerParentStackProvider? ParentProvider => parentServices?.GetService(typeof(IAvaloniaXamlIlParentStackProvider)) as IAvaloniaXamlIlEagerParentStackProvider;
+
+        public void PushParent(object parent) => parents.Add(parent);
+
+        public void PopParent() => parents.RemoveAt(parents.Count - 1);
+
+        public object? GetService(Type serviceType)
+        {
+            if (serviceType == typeof(INameScope))
+                return AvaloniaNameScope;
+            if (serviceType.IsInstanceOfType(this))
+                return this;
+            return staticProviders.FirstOrDefault(serviceType.IsInstanceOfType) ?? parentServices?.GetService(serviceType);
+        }
+    }
+}
+
+public partial class vp
+{
+    /// <summary>The services shared by the hand-built views: no XML namespaces of their own.</summary>
+    public class xf : IAvaloniaXamlIlXmlNamespaceInfoProvider
+    {
+        public static readonly xf Singleton = new();
+
+        public IReadOnlyDictionary<string, IReadOnlyList<AvaloniaXamlIlXmlNamespaceInfo>> XmlNamespaces { get; } = new Dictionary<string, IReadOnlyList<AvaloniaXamlIlXmlNamespaceInfo>>();
+    }
+}

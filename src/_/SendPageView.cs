@@ -1,0 +1,302 @@
+using Avalonia;
+using Avalonia.Controls;
+using Avalonia.Controls.Shapes;
+using Avalonia.Input;
+using Avalonia.Interactivity;
+using Avalonia.Layout;
+using Avalonia.Media;
+using Avalonia.Platform.Storage;
+using Avalonia.Threading;
+using ReactiveUI;
+using ReactiveUI.Avalonia;
+using 뙉;
+
+namespace 똜
+{
+    /// <summary>
+    /// The values of the sending page's hand-built tree (_.4.cs): its document, the names of its
+    /// controls (the fields of 뙦), style classes, resource keys and the animation and layout values.
+    /// </summary>
+    public partial class 똬
+    {
+        public const string 뙇똎 = "avares://Renrozo/_/_.4.axaml";
+        public const string 똜똇 = "MainGrid";
+        public const string 뙇뙝 = "StepsGrid";
+        public const string 뙇똲 = "FirstStepShape";
+        public const string 뙇뙉 = "FirstStepText";
+        public const string 뙇똻 = "SecondStepShape";
+        public const string 뙇똊 = "SecondStepText";
+        public const string 뙇뙄 = "ThirdStepShape";
+        public const string 뙇뙗 = "ThirdStepText";
+        public const string 뙇뙋 = "DataBorderoStackPanel";
+        public const string 뙇뙬 = "NomeBorderoText";
+        public const string 뙇뗾 = "NomeBorderoUnderline";
+        public const string 뙇뙫 = "RicaricaGrid";
+        public const string 뙇똁 = "AnimazioneLogoEllipse";
+        public const string 뙇뙙 = "RicaricaButton";
+        public const string 뙇똶 = "ListaPM";
+        public const string 뙇뗻 = "IndietroButton";
+        public const string 뙇뙣 = "CaricaPlaylistButton";
+        public const string 뙇뙜 = "EsportaPlaylistButton";
+        public const string 뙇뙑 = "CompilaBorderoButton";
+        public const string 뙠똥 = "NomeBorderoTextBox";
+        public const string 뙇똸 = "ProgramsGrid";
+        public const string 뙄 = "DialogCornerRadius";
+        public const string 뙇뙦 = "WindowBackgroundBrush";
+        public const string 뙠똶 = "Blue";
+        public const string 똜똨 = "PrimaryTextBrush";
+        public const string 뙠뙠 = "Infinite";
+        public const string 뙠뙇 = "0%";
+        public const string 뙇똳 = "50%";
+        public const string 뙠똻 = "100%";
+        public const string 뙇똰 = "0 2 8 0 #33000000";
+        public const string 뙇똭 = "*";
+        public const string 뙇뗺 = "40";
+        public static readonly string 뙇뙠 = a.xt.뙇뙠();
+        public static readonly string 뙇뙇 = a.xt.뙇뙇();
+        public static readonly string 똜똵 = a.xt.똜똵();
+        public static readonly string 뙰 = a.xt.뙰();
+    }
+
+    /// <summary>The deferred templates of the sending page: the refresh button and a programme's arrow.</summary>
+    public static class 뙘
+    {
+        public static object 뙍(IServiceProvider services) => new TextBlock
+        {
+            Text = "⟳", FontSize = 22, Foreground = Brushes.White, Background = Brushes.Transparent,
+            HorizontalAlignment = HorizontalAlignment.Center, VerticalAlignment = VerticalAlignment.Center,
+        };
+
+        public static object 뙠(IServiceProvider services) => new TextBlock
+        {
+            Text = "›", FontSize = 18, HorizontalAlignment = HorizontalAlignment.Center, VerticalAlignment = VerticalAlignment.Center,
+        };
+    }
+
+    /// <summary>The main window, as the sending page's code reaches it.</summary>
+    public static class MainViewHelper
+    {
+        public static TopLevel GetMainView() => Renrozo.MainWindow.Instance!;
+    }
+
+    /// <summary>Shows a message window through the dialog queue.</summary>
+    public static class HelperControl
+    {
+        public static void ShowMessageBox(Window window) => 똟.뙍(window, false, null, false);
+    }
+
+    /// <summary>A progress notice of the sending page.</summary>
+    public class ProgressBarHelper(string text, bool isError) : 또(text, isError);
+
+    /// <summary>
+    /// The programme types a bordero can't be compiled onto, and the answer of a destination the
+    /// user backed out of.
+    /// </summary>
+    public static class Calmevo
+    {
+        public static string GetSemCartãoType() => "107C";
+        public static string GetSelecaoDuploType() => "107C/D";
+        public static string GetCancel() => nameof(GetCancel);
+    }
+
+    /// <summary>
+    /// The sending page (뙉.똋): the music programmes still to fill in, compile a bordero onto one,
+    /// upload it as a playlist only, or export it.
+    /// </summary>
+    public partial class 뙦 : ReactiveUserControl<똋>
+    {
+        private readonly Grid MainGrid;
+        private readonly StackPanel DataBorderoStackPanel;
+        private readonly TextBox NomeBorderoText;
+        private readonly DataGrid ListaPM;
+        private readonly Button CompilaBorderoButton;
+        private readonly Button CaricaPlaylistButton;
+        private readonly Button IndietroButton;
+        private readonly Button EsportaPlaylistButton;
+        private readonly Button RicaricaButton;
+        private readonly Ellipse AnimazioneLogoEllipse;
+        private readonly SearchArea TrovaPlaylistTextBox = new();
+        private UploadPlaylistController? _uploadPlaylistController;
+        private IDisposable? _sizeChangedDisposable;
+        private int _nameCounter = 1;
+
+        private 똋 _dataContext => (똋)DataContext!;
+
+        /// <summary>The room the playlist search has.</summary>
+        private class SearchArea
+        {
+            public double 뙝 { get; set; }
+            public double 뙜 { get; set; }
+        }
+
+        /// <summary>The message window as this page's code names it: OK and Cancel, waited on.</summary>
+        private class MainWindow : 똈
+        {
+            public MainWindow(string text, string ok) : base(text, ok) { }
+
+            public MainWindow(string text, string ok, string cancel) : base(text, ok, cancel)
+            {
+                CloseButtonClickEvent += (s, e) => CancelClick?.Invoke(s, e);
+            }
+
+            public event EventHandler? OkClick
+            {
+                add => PrimaryButtonClickEvent += value;
+                remove => PrimaryButtonClickEvent -= value;
+            }
+
+            public event EventHandler? CancelClick;
+
+            public Task OkContinue() => ShowUntilClosedAsync();
+        }
+
+        public 뙦()
+        {
+            뙍(null!, this);
+            var names = NameScope.GetNameScope(this)!;
+            MainGrid = names.Find<Grid>(똬.똜똇)!;
+            DataBorderoStackPanel = names.Find<StackPanel>(똬.뙇뙋)!;
+            NomeBorderoText = names.Find<TextBox>(똬.뙇뙬)!;
+            ListaPM = names.Find<DataGrid>(똬.뙇똶)!;
+            CompilaBorderoButton = names.Find<Button>(똬.뙇뙑)!;
+            CaricaPlaylistButton = names.Find<Button>(똬.뙇뙣)!;
+            IndietroButton = names.Find<Button>(똬.뙇뗻)!;
+            EsportaPlaylistButton = names.Find<Button>(똬.뙇뙜)!;
+            RicaricaButton = names.Find<Button>(똬.뙇뙙)!;
+            AnimazioneLogoEllipse = names.Find<Ellipse>(똬.뙇똁)!;
+        }
+
+        protected override void OnAttachedToVisualTree(VisualTreeAttachmentEventArgs e)
+        {
+            base.OnAttachedToVisualTree(e);
+            _uploadPlaylistController = new UploadPlaylistController();
+            _uploadPlaylistController.LoginProblem += OnLoginProblem;
+            _ = UserControl_Loaded(this, new RoutedEventArgs());
+        }
+
+        protected override void OnDetachedFromVisualTree(VisualTreeAttachmentEventArgs e)
+        {
+            base.OnDetachedFromVisualTree(e);
+            _sizeChangedDisposable?.Dispose();
+            if (_uploadPlaylistController != null)
+                _uploadPlaylistController.LoginProblem -= OnLoginProblem;
+            _uploadPlaylistController = null;
+        }
+
+        /// <summary>A press outside the programmes' rows clears the choice.</summary>
+        private void 뙍(object? sender, PointerPressedEventArgs e)
+        {
+            if (!e.Handled && ReferenceEquals(sender, e.Source))
+                ListaPM.SelectedItem = null;
+        }
+
+        private void 뙍(object? sender, SelectionChangedEventArgs e)
+        {
+            if (_uploadPlaylistController != null)
+                _uploadPlaylistController.SelectedProgram = ListaPM.SelectedItem as Renrozo.Models.ProgramView;
+            ListaPM_OnSelectionChanged(sender!, e);
+        }
+
+        /// <summary>Back to the final review.</summary>
+        private void 뙍(object? sender, RoutedEventArgs e) => _dataContext.뙠();
+
+        private async void 똲(object? sender, RoutedEventArgs e) => await NomeBorderoText_LostFocus(sender, e);
+
+        private async void 뙝(object? sender, RoutedEventArgs e) => await CaricaProgrammiAsync();
+
+        private void 뙠(object? sender, RoutedEventArgs e) => CompilaBordero_Click(sender, e);
+
+        /// <summary>Upload only: the bordero goes to the portal as a playlist under its name.</summary>
+        private async void 똜(object? sender, RoutedEventArgs e)
+        {
+            CaricaPlaylistButton.IsEnabled = false;
+            IndietroButton.IsEnabled = false;
+            await UploadPlaylistAsync(NomeBorderoText.Text ?? string.Empty, true);
+        }
+
+        /// <summary>Export: the bordero's songs as a playlist CSV in a chosen folder.</summary>
+        private async void 뙇(object? sender, RoutedEventArgs e)
+        {
+            var folders = await TopLevel.GetTopLevel(this)!.StorageProvider.OpenFolderPickerAsync(new FolderPickerOpenOptions { AllowMultiple = false });
+            if (folders.Count == 0 || _uploadPlaylistController == null)
+                return;
+            _uploadPlaylistController.ShowProgressBar(new ProgressBarHelper(Renrozo.Resources.Resources.DataExportInProgress, false));
+            await _uploadPlaylistController.ExportAsync(folders[0].Path.LocalPath);
+            _uploadPlaylistController.HideProgressBar();
+            HelperControl.ShowMessageBox(new 똈(Renrozo.Resources.Resources.PlaylistExportSuccess, Renrozo.Resources.Resources.Ok));
+        }
+
+        /// <summary>The same bordero goes onto the existing playlist of its name.</summary>
+        private async void OnExistingPlaylist_OnClick() => await UploadPlaylistAsync(NomeBorderoText.Text ?? string.Empty, false);
+
+        /// <summary>The bordero goes to a new playlist, numbered after the existing one.</summary>
+        private async void OnNewPlaylist_OnClick()
+        {
+            _nameCounter++;
+            await UploadPlaylistAsync($"{NomeBorderoText.Text} ({_nameCounter})", true);
+        }
+
+        private void OnSizeChanged(Size size) => MainAndroid_OnSizeChanged(this, null);
+
+        private void AggiornaScrollViewer()
+        {
+            if (ListaPM.SelectedItem is { } selected)
+                ListaPM.ScrollIntoView(selected, null);
+        }
+
+        /// <summary>The portal's programmes still to fill in, for the bordero being sent.</summary>
+        private async Task InizializzaBordero(뙂? bordero)
+        {
+            if (bordero != null && bordero.Songs.Count > 0)
+                await CaricaProgrammiAsync();
+        }
+
+        private async Task CaricaProgrammiAsync()
+        {
+            if (_uploadPlaylistController is not { } controller)
+                return;
+            RicaricaButton.Classes.Add(똬.뙇뙇);
+            AnimazioneLogoEllipse.Classes.Add(똬.뙇뙠);
+            await controller.LoadProgramsAsync();
+            RicaricaButton.Classes.Remove(똬.뙇뙇);
+            AnimazioneLogoEllipse.Classes.Remove(똬.뙇뙠);
+        }
+
+        private void OnLoginProblem(object? sender, EventArgs e) => Dispatcher.UIThread.Post(() =>
+        {
+            var popup = new 똈(Renrozo.Resources.Resources.SiaeLoginProblemBackToSettings, Renrozo.Resources.Resources.GoToSettings, Renrozo.Resources.Resources.Ok);
+            popup.뙍(() => _dataContext.뙍());
+            HelperControl.ShowMessageBox(popup);
+        });
+
+        /// <summary>An empty bordero isn't sent: it is deleted and the page goes back to the hub.</summary>
+        private async Task EliminaBordero()
+        {
+            if (_uploadPlaylistController != null)
+                await _uploadPlaylistController.DeleteBorderoAsync();
+            _dataContext.똜();
+        }
+
+        private Task SelezionaBordEro()
+        {
+            ListaPM.SelectedItem = null;
+            CompilaBorderoButton.IsEnabled = false;
+            return Task.CompletedTask;
+        }
+
+        private async Task<bool> DeliverBorderoAsync(long setlistId) =>
+            _uploadPlaylistController != null && await _uploadPlaylistController.AssignAsync(setlistId);
+
+        /// <summary>The outcome of compiling: sent, back to the hub; else the error, to try again.</summary>
+        private async void PassaProssimoProceso(bool delivered, string pmId)
+        {
+            var message = delivered ? new 똈(Renrozo.Resources.Resources.SentToBind, Renrozo.Resources.Resources.GoBackToHome) : new 똈(Renrozo.Resources.Resources.PlaylistUploadError);
+            HelperControl.ShowMessageBox(message);
+            await message.ShowUntilClosedAsync();
+            if (delivered)
+                _dataContext.똜();
+            else
+                await CaricaProgrammiAsync();
+        }
+    }
+}

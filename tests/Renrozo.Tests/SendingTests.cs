@@ -1,0 +1,148 @@
+using Avalonia.Controls;
+using Avalonia.Headless.XUnit;
+using Avalonia.Interactivity;
+using Avalonia.Threading;
+using Avalonia.VisualTree;
+using Microsoft.EntityFrameworkCore;
+using Renrozo.Api;
+using RenrozoServer;
+using Xunit;
+
+namespace Renrozo.Tests;
+
+public class SendingTests
+{
+    private static void Click(Control owner, string button) =>
+        owner.FindControl<Button>(button)!.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
+
+    private static Task SiaeCredentialsAsync(string password) => SettingsStore.SaveAsync(new()
+    {
+        [뙍.UserSettings.SiaeEmailKey] = "dj@renrozo.test",
+        [뙍.UserSettings.SiaePasswordKey] = password,
+    });
+
+    private static async Task<MessageWindow> MessageAsync(MainWindow window, string text)
+    {
+        await TestApp.UntilAsync(() => window.OwnedWindows.OfType<MessageWindow>().Any(m => m.FindControl<TextBlock>("MainText")!.Text == text));
+        return window.OwnedWindows.OfType<MessageWindow>().Single(m => m.FindControl<TextBlock>("MainText")!.Text == text);
+    }
+
+    /// <summary>
+    /// A saved bordero of three songs, from the final review's "Continua" to the sending page.
+    /// </summary>
+    private static async Task<(뙉.똀, 똜.뙦)> SendingPageAsync(MainWindow window, string name)
+    {
+        Dispatcher.UIThread.RunJobs();
+        var screen = window.MainView.ViewModel!;
+        screen.Router.NavigateAndReset.Execute(new 뙉.똀(screen, 똜.뙁.뙇)).Subscribe();
+        await TestApp.UntilAsync(() => window.GetVisualDescendants().OfType<똜.뗼>().Any(p => p.Rows?.Count == 1));
+        var review = window.GetVisualDescendants().OfType<똜.뗼>().Single();
+        review.Controller!.Remove(review.Rows![0]);
+        foreach (var (title, artist) in new[] { ("Notte di luna", "I Notturni"), ("Estate al mare", "Le Onde"), ("Alba", "Ugo Sole") })
+            await review.Controller.똜(new 뙍.TrackInfo(title, artist, "Autore") { SongInsertType = SongInsertType.Manual });
+        review.FindControl<TextBox>("NomeBorderoTextBox")!.Text = name;
+        Click(review, "ProseguiButton");
+        Click(await MessageAsync(window, Renrozo.Resources.Resources.ConfirmSongListBeforeUploadToSiae), "PrimaryButton");
+        await TestApp.UntilAsync(() => window.GetVisualDescendants().OfType<똜.뙦>().Any());
+        return ((뙉.똀)review.DataContext!, window.GetVisualDescendants().OfType<똜.뙦>().Single());
+    }
+
+    [AvaloniaFact]
+    public async Task TheConnectorSignsInListsProgrammesAndKeepsASetlistOnThePortal()
+    {
+        await TestApp.BackendAsync();
+        var portal = new AppConnector();
+        Assert.Equal(Renrozo.Utils.AppConstants.NoLoggedUser, await portal.GetLoggedUser("dj@renrozo.test", "wrong"));
+        Assert.Equal("Mario Rossi", await portal.GetLoggedUser("dj@renrozo.test", "siae-pass"));
+
+        var programmes = new List<Renrozo.Api.MusicProgram>();
+        await foreach (var programme in portal.GetMusicPrograms())
+            programmes.Add(programme);
+        Assert.Equal(["5002", "5001"], programmes.Select(p => p.Id));
+
+        var name = "Connettore " + Guid.NewGuid().ToString("N")[..6];
+        var (complete, id) = await portal.SaveCanzoniBrani(name, [new 뙍.TrackInfo("Uno", "A", "X"), new 뙍.TrackInfo("Due", "B", "Y")]);
+        Assert.True(complete);
+        Assert.Equal(["UNO", "DUE"], SiaePortal.Setlists[id].Canzoni.Select(c => (string)c["titolo"]!));
+        Assert.Equal(id.ToString(), await portal.GetPlaylistIdByName(name));
+        Assert.Equal((false, 0), await portal.SaveCanzoniBrani(name, [new 뙍.TrackInfo("Tre", "C", "Z")]));
+
+        Assert.True(await portal.RenameActPerformance(id.ToString(), name + " bis"));
+        Assert.Equal(id.ToString(), await portal.GetPlaylistIdByName(name + " bis"));
+        Assert.True(await portal.DeleteShow(id.ToString()));
+        Assert.False(SiaePortal.Setlists.ContainsKey(id));
+    }
+
+    [AvaloniaFact]
+    public async Task ABorderoIsCompiledOntoAProgrammeMarkedUploadedExportedAndItsSetlistDeletedWithIt()
+    {
+        await SiaeCredentialsAsync("siae-pass");
+        var window = await TestApp.SignedInWindowAsync();
+        try
+        {
+            var name = "Serata SIAE " + Guid.NewGuid().ToString("N")[..6];
+            var (_, page) = await SendingPageAsync(window, name);
+            var programmes = 똻.뙙.뙍();
+            await TestApp.UntilAsync(() => programmes.Count == 2);
+            var nameBox = page.FindControl<TextBox>("NomeBorderoText")!;
+            Assert.Equal(name, nameBox.Text);
+
+            // An emptied name comes back.
+            nameBox.Focus();
+            nameBox.Text = string.Empty;
+            page.FindControl<DataGrid>("ListaPM")!.Focus();
+            await TestApp.UntilAsync(() => nameBox.Text == name);
+
+            var grid = page.FindControl<DataGrid>("ListaPM")!;
+            grid.SelectedItem = programmes.Single(p => p.Id == "5001");
+            await TestApp.UntilAsync(() => page.FindControl<Button>("CompilaBorderoButton")!.IsEnabled);
+            Click(page, "CompilaBorderoButton");
+            Click(await MessageAsync(window, Renrozo.Resources.Resources.ConfirmAutomaticBorderoDelivery), "PrimaryButton");
+            Click(await MessageAsync(window, Renrozo.Resources.Resources.SentToBind), "PrimaryButton");
+
+            var setlist = SiaePortal.Setlists.Values.Single(s => s.NomeSetlist == name);
+            Assert.Equal(3, setlist.Canzoni.Count);
+            Assert.Equal(setlist.Id, SiaePortal.Programmes.Single(p => p.IdProgrammaMusicale == 5001).IdSetlist);
+            var saved = await DatabaseTests.WithContext(c => c.Borderos.SingleAsync(b => b.Name == name));
+            Assert.True(saved.IsUploaded);
+            await TestApp.UntilAsync(() => window.GetVisualDescendants().OfType<똜.뗹>().Any());
+
+            // Export writes the bordero's three songs.
+            var folder = Directory.CreateTempSubdirectory().FullName;
+            var csv = await new 뙉.UploadPlaylistController().ExportAsync(folder);
+            Assert.Equal(4, File.ReadAllLines(csv!).Length);
+
+            // Deleting the uploaded bordero deletes its setlist on the portal.
+            window.MainView.ShowFirstPage().Wait(0);
+            await TestApp.UntilAsync(() => window.GetVisualDescendants().OfType<MyBorderosUserControl>().Any());
+            await window.GetVisualDescendants().OfType<MyBorderosUserControl>().Single().OpenBorderoAsync(saved.Id);
+            await TestApp.UntilAsync(() => window.OwnedWindows.OfType<RenrozoDesktop.Views.BorderoContentDialog>().Any());
+            Click(window.OwnedWindows.OfType<RenrozoDesktop.Views.BorderoContentDialog>().Single(), "DeleteButton");
+            await TestApp.UntilAsync(() => !SiaePortal.Setlists.ContainsKey(setlist.Id));
+        }
+        finally
+        {
+            window.Close();
+            await TestApp.SignOutAsync();
+        }
+    }
+
+    [AvaloniaFact]
+    public async Task WrongPortalCredentialsShowThePagesSiaeLoginMessage()
+    {
+        await SiaeCredentialsAsync("wrong");
+        await (Renrozo.UI.ViewModels.MainWindowViewModel.Soldaro?.LogoutAsync() ?? Task.CompletedTask);
+        var window = await TestApp.SignedInWindowAsync();
+        try
+        {
+            await SendingPageAsync(window, "Serata rifiutata " + Guid.NewGuid().ToString("N")[..6]);
+            await MessageAsync(window, Renrozo.Resources.Resources.SiaeLoginProblemBackToSettings);
+            Assert.Empty(똻.뙙.뙍());
+        }
+        finally
+        {
+            window.Close();
+            await TestApp.SignOutAsync();
+        }
+    }
+}
