@@ -49,6 +49,10 @@ namespace Renrozo.Audio
     /// </summary>
     public class AsioChannelSelection
     {
+        public bool IsInput() => ISINPUTCHANNEL;
+        public int FirstChannel() => CHANNELNUM;
+        public int SecondChannel() => CHANNELNUM2;
+
         public bool ISINPUTCHANNEL { get; set; }
         public int CHANNELNUM { get; set; }
         public int CHANNELNUM2 { get; set; } = -1;

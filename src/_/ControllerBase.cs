@@ -93,6 +93,16 @@ public partial class 뙨
         TokenRefreshed?.Invoke(null, EventArgs.Empty);
     }
 
+    /// <summary>A sign-in to the SIAE portal can start: none is under way.</summary>
+    public bool 뙍() => !fiy.IsLoggingIn;
+
+    /// <summary>Renews the session and reloads the user's profile from the backend.</summary>
+    public static async Task 뙣()
+    {
+        await 뙍(true);
+        뙠(await fiw.GetProfileAsync());
+    }
+
     protected static bool IsToken(string? reply)
     {
         try

@@ -36,11 +36,17 @@ namespace 똜
 
         public 똈(string text, string primary, string close) : base(text, primary, close) { }
 
+        public 똈(string text, string primary, string secondary, string close) : base(text, primary, secondary, close) { }
+
         protected override Type StyleKeyOverride => typeof(global::Avalonia.Controls.Window);
 
         public void 뙍(Action action) => PrimaryButtonClickEvent += (_, _) => action();
 
         public void 뙝(Action action) => CloseButtonClickEvent += (_, _) => action();
+
+        public void 뙍(EventHandler handler) => PrimaryButtonClickEvent += handler;
+
+        public void 뙠(EventHandler handler) => SecondaryButtonClickEvent += handler;
 
         public Task 뙍() => ShowUntilClosedAsync();
     }

@@ -4,18 +4,40 @@ namespace 뙍;
 
 /// <summary>
 /// The settings the controllers read and write (뙨.뙉()), kept in the settings store: the SIAE
-/// portal's credentials and the user shown for them.
+/// portal's credentials and the user shown for them, the recording and recognition options and the
+/// other switches of the settings page. Restore brings the defaults back.
 /// </summary>
 public class UserSettings
 {
     public const string SiaeEmailKey = "SiaeEmail";
     public const string SiaePasswordKey = "SiaePassword";
     public const string SiaeUserKey = "SiaeUser";
+    public const string RecordingPathKey = "RecordingPath";
+    public const string RecordingDeviceKey = "RecordingDevice";
+    public const string RecordEventKey = "RecordEvent";
+    public const string PreferTagsKey = "PreferTags";
+    public const string SkipMissingTagsKey = "SkipMissingTags";
+    public const string DetailedViewKey = "DetailedView";
+    public const string ExcludeShortTracksKey = "ExcludeShortTracks";
+    public const string DisableSiaeDataRequestKey = "DisableSiaeDataRequest";
+    public const string PercentageFilterKey = "PercentageFilter";
+    public const string LastUpdateCheckKey = "LastUpdateCheck";
+
+    /// <summary>The keys the settings page writes, which restore clears.</summary>
+    public static readonly string[] PageKeys = [SiaeEmailKey, SiaePasswordKey, SiaeUserKey, RecordingPathKey, RecordingDeviceKey, RecordEventKey,
+        PreferTagsKey, SkipMissingTagsKey, DetailedViewKey, ExcludeShortTracksKey, DisableSiaeDataRequestKey, PercentageFilterKey];
+
+    public static readonly string DefaultRecordingPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyMusic) is { Length: > 0 } music
+        ? music : Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "Music"), "Renrozo");
+
+    protected static bool Flag(string key) => bool.TryParse(Get(key), out var on) && on;
+
+    public void Set(string key, bool on) => Set(key, on.ToString());
 
     protected static string Get(string key) =>
         Task.Run(SettingsStore.LoadAsync).GetAwaiter().GetResult().GetValueOrDefault(key) ?? string.Empty;
 
-    protected static void Set(string key, string value) =>
+    public static void Set(string key, string value) =>
         Task.Run(() => SettingsStore.SaveAsync(new Dictionary<string, string> { [key] = value })).GetAwaiter().GetResult();
 
     /// <summary>Keeps the password of the user signing in.</summary>
@@ -35,4 +57,45 @@ public class UserSettings
 
     /// <summary>Keeps the name of the user signed in to the SIAE portal.</summary>
     public void 뙍(string user) => Set(SiaeUserKey, user);
+
+    public void SetSiaeEmail(string email) => Set(SiaeEmailKey, email);
+
+    /// <summary>The name of the user signed in to the SIAE portal, empty when signed out.</summary>
+    public string SiaeUser() => Get(SiaeUserKey);
+
+    /// <summary>The folder of the event recordings.</summary>
+    public string 똻() => Get(RecordingPathKey) is { Length: > 0 } path ? path : DefaultRecordingPath;
+
+    public void SetRecordingPath(string path) => Set(RecordingPathKey, path);
+
+    /// <summary>The recording device chosen, empty for the default one.</summary>
+    public string RecordingDevice() => Get(RecordingDeviceKey);
+
+    /// <summary>When the updates were last looked for.</summary>
+    public string 똭() => Get(LastUpdateCheckKey) is { Length: > 0 } date ? date : "-";
+
+    /// <summary>Event recordings are saved.</summary>
+    public bool 똊() => Flag(RecordEventKey);
+
+    /// <summary>A file's tags are preferred to recognition.</summary>
+    public bool 뙄() => Flag(PreferTagsKey);
+
+    /// <summary>Missing tags are not looked for.</summary>
+    public bool 뙗() => Flag(SkipMissingTagsKey);
+
+    /// <summary>The final review shows the detailed view.</summary>
+    public bool 뙋() => Flag(DetailedViewKey);
+
+    /// <summary>Short songs are left out of live recognition.</summary>
+    public bool 뗾() => Flag(ExcludeShortTracksKey);
+
+    /// <summary>The SIAE catalogue is not asked for the songs' data.</summary>
+    public bool 뙬() => Flag(DisableSiaeDataRequestKey);
+
+    /// <summary>Restores the factory settings of the settings page.</summary>
+    public static void Restore()
+    {
+        foreach (var key in PageKeys)
+            Task.Run(() => Renrozo.Common.Utils.RuntimeBootstrapper.RuntimeConfigurationStore.RemovePropertyAsync(key)).GetAwaiter().GetResult();
+    }
 }

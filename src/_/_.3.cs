@@ -14,7 +14,7 @@ using System.Reactive.Linq;
 
 namespace 똜;
 
-public partial class 똎 : ReactiveUserControl<뙉.똙>
+public partial class 똎 : ReactiveUserControl<global::뙉.똙>
 {
     private void BuildVisualTree()
     {

@@ -30,6 +30,25 @@ namespace Un4seen.Bass
         public static int LowWord32(int dword) => dword & 0xFFFF;
     }
 
+    /// <summary>A recording device: its name and driver, enabled and default.</summary>
+    public class BASS_DEVICEINFO
+    {
+        public string name = string.Empty;
+        public string driver = string.Empty;
+        public BASSDeviceInfo flags;
+        public bool IsEnabled => flags.HasFlag(BASSDeviceInfo.BASS_DEVICE_ENABLED);
+        public bool IsDefault => flags.HasFlag(BASSDeviceInfo.BASS_DEVICE_DEFAULT);
+        public override string ToString() => name;
+    }
+
+    [Flags]
+    public enum BASSDeviceInfo
+    {
+        BASS_DEVICE_NONE = 0,
+        BASS_DEVICE_ENABLED = 1,
+        BASS_DEVICE_DEFAULT = 2,
+    }
+
     public static class Bass
     {
         private static int recordDevice = -1;
@@ -82,6 +101,10 @@ namespace Un4seen.Bass
             recordDevice = device;
             return true;
         }
+
+        /// <summary>The recording devices: the one input this stand-in has (RENROZO_RECORD_WAV, else silence).</summary>
+        public static BASS_DEVICEINFO[] BASS_RecordGetDeviceInfos() =>
+            [new BASS_DEVICEINFO { name = "Renrozo stand-in input", driver = "stand-in", flags = BASSDeviceInfo.BASS_DEVICE_ENABLED | BASSDeviceInfo.BASS_DEVICE_DEFAULT }];
 
         public static bool BASS_RecordFree()
         {

@@ -14,6 +14,7 @@ using AvaloniaProgressRing;
 using Renrozo.ViewModels;
 using ReactiveUI.Avalonia;
 using AppResources = Renrozo.Resources.Resources;
+using SettingsViewModel = Renrozo.RenrozoViewModel;
 
 namespace Renrozo.Views
 {

@@ -1,0 +1,436 @@
+using Avalonia.Controls;
+using Avalonia.Input;
+using Avalonia.Interactivity;
+using Avalonia.Threading;
+using Avalonia.VisualTree;
+using AvaloniaProgressRing;
+using Renrozo;
+using Renrozo.Common.Utils.DataAccess;
+using Renrozo.Utils;
+using Un4seen.Bass;
+
+namespace Renrozo.Views
+{
+    /// <summary>
+    /// The settings page's controls, built in code; what they do is the page's (똎, which hosts
+    /// them and finds them by their names).
+    /// </summary>
+    public partial class Settings
+    {
+        public Settings() => InitializeComponent();
+
+        private 똜.똎? Page => this.FindAncestorOfType<똜.똎>();
+
+        private static bool On(object? sender) => (sender as CheckBox)?.IsChecked == true;
+
+        private void Settings_KeyDown(object? sender, KeyEventArgs e)
+        {
+            if (e.Key == Key.Enter && e.Source is TextBox)
+                Page?.LoginAsync();
+        }
+
+        private void RecordingDevices_Tapped(object? sender, TappedEventArgs e) => Page?.RefreshDevices();
+
+        private void SaveEventRecording_IsCheckedChanged(object? sender, RoutedEventArgs e) => Page?.RecordEventChanged(On(sender));
+
+        private async void ChooseRecordingPath_Click(object? sender, RoutedEventArgs e) => await (Page?.ChooseRecordingPathAsync(sender, e) ?? Task.CompletedTask);
+
+        private void PreferTags_IsCheckedChanged(object? sender, RoutedEventArgs e) => Page?.PreferTagsChanged(On(sender));
+
+        private void SearchMissingTags_IsCheckedChanged(object? sender, RoutedEventArgs e) => Page?.SearchMissingTagsChanged(On(sender));
+
+        private void Login_Click(object? sender, RoutedEventArgs e) => Page?.LoginAsync();
+
+        private async void Logout_Click(object? sender, RoutedEventArgs e) => await (Page?.LogoutAsync(sender, e) ?? Task.CompletedTask);
+
+        private void DetailedViewInFinalReview_IsCheckedChanged(object? sender, RoutedEventArgs e) => Page?.SetFlag(뙍.UserSettings.DetailedViewKey, On(sender));
+
+        private void DisableSiaeDataRequest_IsCheckedChanged(object? sender, RoutedEventArgs e) => Page?.DisableSiaeDataRequestChanged(On(sender));
+
+        private void ExcludeShortTracks_IsCheckedChanged(object? sender, RoutedEventArgs e) => Page?.SetFlag(뙍.UserSettings.ExcludeShortTracksKey, On(sender));
+
+        private void Restore_Click(object? sender, RoutedEventArgs e) => Page?.RestoreAsync();
+
+        private async void Import_Click(object? sender, RoutedEventArgs e) => await (Page?.ImportAsync(sender, e) ?? Task.CompletedTask);
+
+        private async void Export_Click(object? sender, RoutedEventArgs e) => await (Page?.ExportAsync(sender, e) ?? Task.CompletedTask);
+
+        private void CheckForUpdates_Click(object? sender, RoutedEventArgs e) => Page?.CheckForUpdatesAsync();
+    }
+
+    /// <summary>The ASIO channels list's context; the stand-in has no ASIO channels.</summary>
+    public class ChannelsViewModel
+    {
+    }
+}
+
+namespace 똜
+{
+    /// <summary>An ASIO channel selection as the settings page lists it (WrappedAsioChannel).</summary>
+    public class 뙃 : Renrozo.Controls.AsioChannelItem
+    {
+        public 뙃(Renrozo.Audio.AsioChannelSelection data) : base(data) { }
+    }
+
+    /// <summary>Goes back to the default recording device.</summary>
+    public static class 伸
+    {
+        public static void 伿() => Renrozo.Integration.RealTime.TargetDeviceIndex = 0;
+    }
+
+    /// <summary>
+    /// The settings page (뙉.똙): its controls come from the page built in code (Settings), found
+    /// by the names ViewStrings gives them.
+    /// </summary>
+    public partial class 똎 : ReactiveUI.Avalonia.ReactiveUserControl<global::뙉.똙>
+    {
+        private readonly global::뙉.SettingsController _settingsController = new();
+        private readonly Grid MainGrid;
+        private readonly CheckBox RegistraEventoCheckBox;
+        private readonly TextBlock PercorsoDiRegistrazioneField;
+        private readonly Button PercorsoDiRegistrazioneButton;
+        private readonly ComboBox DispositivoDiRegistrazioneComboBox;
+        private readonly StackPanel CanaliAsioStackPanel;
+        private readonly ComboBox CanaliAsioComboBox;
+        private readonly CheckBox PreferisciTagCheckBox;
+        private readonly CheckBox CercaMetadataMancantiCheckBox;
+        private readonly TextBox EmailField;
+        private readonly TextBox PasswordField;
+        private readonly Border EmailBorder;
+        private readonly Border PasswordBorder;
+        private readonly TextBlock LoginInCorsoText;
+        private readonly TextBlock AccessoEseguitoText;
+        private readonly TextBlock UsernameText;
+        private readonly Button AccediButton;
+        private readonly ProgressRing SiaeProgressRing;
+        private readonly Button LogoutButton;
+        private readonly CheckBox AbilitaVisualizzazioneDettagliataInRevisioneFinaleCheckBox;
+        private readonly CheckBox DisabilitaSiaeDataRequestCheckBox;
+        private readonly CheckBox EscludiBraniCortiDaRiconoscimentoLiveCheckBox;
+        private readonly Button ImportaButton;
+        private readonly Button EsportaButton;
+        private readonly TextBlock VersioneText;
+        private readonly TextBlock DataUltimoAggiornamentoText;
+
+        private static string NoDevices => Renrozo.Resources.Resources.NoDevices;
+
+        public 똎()
+        {
+            var view = new Renrozo.Views.Settings();
+            Content = view;
+            var names = NameScope.GetNameScope(view)!;
+            T Find<T>(string name) where T : class => names.Find<T>(name)!;
+            MainGrid = Find<Grid>(Renrozo.Views.ViewStrings.LayoutGridName());
+            RegistraEventoCheckBox = Find<CheckBox>(Renrozo.Views.ViewStrings.SaveEventRecordingName());
+            PercorsoDiRegistrazioneField = Find<TextBlock>(Renrozo.Views.ViewStrings.RecordingPathName());
+            PercorsoDiRegistrazioneButton = Find<Button>(Renrozo.Views.ViewStrings.ChooseRecordingPathName());
+            DispositivoDiRegistrazioneComboBox = Find<ComboBox>(Renrozo.Views.ViewStrings.RecordingDevicesName());
+            CanaliAsioStackPanel = Find<StackPanel>(Renrozo.Views.ViewStrings.ChannelsPanelName());
+            CanaliAsioComboBox = Find<ComboBox>(Renrozo.Views.ViewStrings.ChannelsName());
+            PreferisciTagCheckBox = Find<CheckBox>(Renrozo.Views.ViewStrings.PreferTagsName());
+            CercaMetadataMancantiCheckBox = Find<CheckBox>(Renrozo.Views.ViewStrings.SearchMissingTagsName());
+            EmailField = Find<TextBox>(Renrozo.Views.ViewStrings.EmailName());
+            PasswordField = Find<TextBox>(Renrozo.Views.ViewStrings.PasswordName());
+            EmailBorder = Find<Border>(Renrozo.Views.ViewStrings.EmailUnderlineName());
+            PasswordBorder = Find<Border>(Renrozo.Views.ViewStrings.PasswordUnderlineName());
+            LoginInCorsoText = Find<TextBlock>(Renrozo.Views.ViewStrings.LoginInProgressName());
+            AccessoEseguitoText = Find<TextBlock>(Renrozo.Views.ViewStrings.LoggedInName());
+            UsernameText = Find<TextBlock>(Renrozo.Views.ViewStrings.UsernameName());
+            AccediButton = Find<Button>(Renrozo.Views.ViewStrings.LoginName());
+            SiaeProgressRing = Find<ProgressRing>(Renrozo.Views.ViewStrings.LoginProgressName());
+            LogoutButton = Find<Button>(Renrozo.Views.ViewStrings.LogoutName());
+            AbilitaVisualizzazioneDettagliataInRevisioneFinaleCheckBox = Find<CheckBox>(Renrozo.Views.ViewStrings.DetailedViewName());
+            DisabilitaSiaeDataRequestCheckBox = Find<CheckBox>(Renrozo.Views.ViewStrings.DisableSiaeDataRequestName());
+            EscludiBraniCortiDaRiconoscimentoLiveCheckBox = Find<CheckBox>(Renrozo.Views.ViewStrings.ExcludeShortTracksName());
+            ImportaButton = Find<Button>(Renrozo.Views.ViewStrings.ImportName());
+            EsportaButton = Find<Button>(Renrozo.Views.ViewStrings.ExportName());
+            VersioneText = Find<TextBlock>(Renrozo.Views.ViewStrings.VersionName());
+            DataUltimoAggiornamentoText = Find<TextBlock>(Renrozo.Views.ViewStrings.UpdateDateName());
+            DispositivoDiRegistrazioneComboBox.SelectionChanged += (_, _) =>
+            {
+                if (DispositivoDiRegistrazioneComboBox.SelectedItem is { } device && device.ToString() != NoDevices)
+                    DispositivoDiRegistrazioneComboBox_SelectionChanged();
+            };
+            Loaded += async (s, e) => await LoadPageAsync(s, e);
+        }
+
+        /// <summary>The page shows the settings as they are kept, and the portal's user if signed in.</summary>
+        private async Task LoadPageAsync(object? sender, RoutedEventArgs e)
+        {
+            BuildVisualTree();
+            await UserControl_Loaded(sender!, e);
+            if (((뙨)_settingsController).뙉().SiaeUser() is { Length: > 0 } user)
+                ShowSignedIn(user);
+            else
+                MostraFormDiAccesso();
+        }
+
+        internal void RefreshDevices() => BuildVisualTree();
+
+        internal void RecordEventChanged(bool on)
+        {
+            SetFlag(뙍.UserSettings.RecordEventKey, on);
+            if (on)
+                똊();
+            else
+                똻();
+        }
+
+        internal void PreferTagsChanged(bool on)
+        {
+            SetFlag(뙍.UserSettings.PreferTagsKey, on);
+            if (on)
+                PreferisciTag_Checked();
+            else
+                PreferisciTag_Unchecked();
+        }
+
+        internal void SearchMissingTagsChanged(bool on)
+        {
+            if (on)
+                CercaMetadataMancantiCheckbox_Checked();
+            else
+                CercaMetadataMancantiCheckbox_Unchecked();
+        }
+
+        internal void DisableSiaeDataRequestChanged(bool on)
+        {
+            if (on)
+                DisabilitaSiaeDataReqCheckBox_Checked();
+            else
+                DisabilitaSiaeDataReqCheckBox_Unchecked();
+        }
+
+        internal void SetFlag(string key, bool on) => ((뙨)_settingsController).뙉().Set(key, on);
+
+        internal Task ChooseRecordingPathAsync(object? sender, RoutedEventArgs e) => PercorsoDiRegistrazioneButton_Click(sender, e);
+
+        internal Task LogoutAsync(object? sender, RoutedEventArgs e) => LogoutButton_Click(sender!, e);
+
+        internal Task ImportAsync(object? sender, RoutedEventArgs e) => ImportaButton_Click(sender!, e);
+
+        internal Task ExportAsync(object? sender, RoutedEventArgs e) => EsportaButton_Click(sender!, e);
+
+        /// <summary>Signs in to the SIAE portal with the email and password typed.</summary>
+        internal async void LoginAsync()
+        {
+            var email = EmailField.Text ?? string.Empty;
+            var password = PasswordField.Text ?? string.Empty;
+            if (string.IsNullOrWhiteSpace(email) || string.IsNullOrEmpty(password))
+            {
+                ClearTextFieldStatus();
+                return;
+            }
+            MostraLoginInCorso();
+            var user = await _settingsController.LoginSiaeAsync(email.Trim(), password);
+            if (user != null)
+            {
+                ShowSignedIn(user);
+                return;
+            }
+            MostraFormDiAccesso();
+            ClearTextFieldStatus();
+            똟.뙍(new 똈(Renrozo.Resources.Resources.SiaeLoginProblem, Renrozo.Resources.Resources.Ok), false, null, false);
+        }
+
+        private void ShowSignedIn(string user)
+        {
+            EmailField.IsVisible = PasswordField.IsVisible = EmailBorder.IsVisible = PasswordBorder.IsVisible = false;
+            AccediButton.IsVisible = SiaeProgressRing.IsVisible = LoginInCorsoText.IsVisible = false;
+            AccessoEseguitoText.IsVisible = UsernameText.IsVisible = LogoutButton.IsVisible = true;
+            UsernameText.Text = user;
+        }
+
+        /// <summary>Signs out of the portal: its credentials are forgotten.</summary>
+        private async Task 뙇()
+        {
+            await _settingsController.LogoutSiaeAsync();
+            EmailField.Text = string.Empty;
+            MostraFormDiAccesso();
+        }
+
+        internal async void RestoreAsync()
+        {
+            await _settingsController.RestoreAsync();
+            await LoadPageAsync(this, new RoutedEventArgs());
+        }
+
+        internal async void CheckForUpdatesAsync()
+        {
+            MostraControlloAggiornamentiInCorso();
+            await _settingsController.뙉();
+            TerminaControlloAggiornamenti();
+            DataUltimoAggiornamentoText.Text = ((뙨)_settingsController).뙉().똭();
+        }
+
+        /// <summary>Stops the capture before the recording device changes.</summary>
+        private void 뗹() => _settingsController.뙠(string.Empty);
+
+        /// <summary>An ASIO device: its channels are offered (the stand-in has none, so they stay hidden).</summary>
+        private Task 똜()
+        {
+            CanaliAsioComboBox.Items.Clear();
+            foreach (var channel in _settingsController.AsioChannels())
+                CanaliAsioComboBox.Items.Add(new 뙃(channel));
+            CanaliAsioStackPanel.IsVisible = CanaliAsioComboBox.Items.Count > 0;
+            return Task.CompletedTask;
+        }
+
+        /// <summary>Not an ASIO device: no channels.</summary>
+        private Task 뙠()
+        {
+            NascondiCanaliAsio();
+            return Task.CompletedTask;
+        }
+
+        private string 뙠(string? device) => string.IsNullOrEmpty(device) ? NoDevices : device;
+
+        private static string 똜(string path) => path;
+
+        private void 똊() => EnableOpenPath();
+
+        private void 똻() => DisableOpenPath();
+    }
+}
+
+namespace 뙍
+{
+    /// <summary>The recording device in use.</summary>
+    public static class 똴
+    {
+        /// <summary>Its name: the one chosen, else the default device's.</summary>
+        public static string 똜() => new UserSettings().RecordingDevice() is { Length: > 0 } device ? device
+            : Bass.BASS_RecordGetDeviceInfos().FirstOrDefault(d => d.IsDefault)?.name ?? string.Empty;
+
+        /// <summary>Clears the ASIO channels chosen.</summary>
+        public static void 뙇() => Renrozo.Integration.RealTime.TargetChannel = null;
+    }
+
+    /// <summary>A recording device: its index and name.</summary>
+    public record 똗(int Index, string Name);
+}
+
+namespace Renrozo.Controllers
+{
+    public static class AsioController
+    {
+        /// <summary>Drops an ASIO channel selection: the one in use is forgotten.</summary>
+        public static bool 똜빿뗣(Renrozo.Audio.AsioChannelSelection channels)
+        {
+            if (Renrozo.Integration.RealTime.TargetChannel != channels)
+                return false;
+            Renrozo.Integration.RealTime.TargetChannel = null;
+            return true;
+        }
+    }
+}
+
+namespace 뙉
+{
+    /// <summary>
+    /// The settings page's controller: the recording devices (BASS), the recording folder, the
+    /// switches, the SIAE portal's sign-in, restore, export and import of the data, the update check.
+    /// </summary>
+    public class SettingsController : 똜.뙨
+    {
+        public List<string> 똜() => 뙠().Select(d => d.Name).ToList();
+
+        public List<global::뙍.똗> 뙠() =>
+            Bass.BASS_RecordGetDeviceInfos().Select((d, i) => (d, i)).Where(x => x.d.IsEnabled).Select(x => new global::뙍.똗(x.i, x.d.name)).ToList();
+
+        /// <summary>Chooses the recording device by its name (empty: the default one).</summary>
+        public void 뙠(string device)
+        {
+            global::뙍.UserSettings.Set(global::뙍.UserSettings.RecordingDeviceKey, device);
+            Renrozo.Integration.RealTime.TargetDeviceIndex = 뙠().FirstOrDefault(d => d.Name == device)?.Index ?? 0;
+        }
+
+        public List<Renrozo.Audio.AsioChannelSelection> AsioChannels() => new();
+
+        public void 뙍(bool on) => fix.Set(global::뙍.UserSettings.PercentageFilterKey, on);
+
+        public void 똜(bool searchMissingTags) => fix.Set(global::뙍.UserSettings.SkipMissingTagsKey, !searchMissingTags);
+
+        public void 뙠(bool on) => fix.Set(global::뙍.UserSettings.DisableSiaeDataRequestKey, on);
+
+        /// <summary>Keeps the recording folder if it can be written to.</summary>
+        public bool 뙍(string path)
+        {
+            try
+            {
+                Directory.CreateDirectory(path);
+                var probe = Path.Combine(path, ".renrozo-" + Guid.NewGuid().ToString("N"));
+                File.WriteAllText(probe, string.Empty);
+                File.Delete(probe);
+            }
+            catch (Exception e) when (e is IOException or UnauthorizedAccessException or ArgumentException or NotSupportedException)
+            {
+                return false;
+            }
+            fix.SetRecordingPath(path);
+            return true;
+        }
+
+        /// <summary>Signs in to the SIAE portal; the user's name, or null when refused.</summary>
+        public async Task<string?> LoginSiaeAsync(string email, string password)
+        {
+            await fiy.LogoutAsync();
+            var user = await fiy.Login(email, password);
+            if (user is AppConstants.ConnectionError or AppConstants.NoLoggedUser || string.IsNullOrWhiteSpace(user))
+                return null;
+            fix.SetSiaeEmail(email);
+            fix.뙇(password);
+            fix.뙍(user);
+            fiy.IsLoggedIn = true;
+            return user;
+        }
+
+        public async Task LogoutSiaeAsync()
+        {
+            await fiy.LogoutAsync();
+            fix.SetSiaeEmail(string.Empty);
+            fix.뙇(string.Empty);
+            fix.뙍(string.Empty);
+        }
+
+        public async Task RestoreAsync()
+        {
+            await fiy.LogoutAsync();
+            global::뙍.UserSettings.Restore();
+            Renrozo.Integration.RealTime.TargetDeviceIndex = 0;
+        }
+
+        /// <summary>Writes a copy of the local database in the folder.</summary>
+        public async Task<string?> 뙇(string folder)
+        {
+            if (!await DatabaseContext.BackupDatabase())
+                return null;
+            var file = Path.Combine(folder, "renrozo-" + DateTime.Now.ToString("yyyyMMdd-HHmmss") + ".db");
+            File.Copy(PathUtils.DatabaseFileBackupPath, file, true);
+            return file;
+        }
+
+        /// <summary>Replaces the local database with an exported copy.</summary>
+        public async Task<bool> 遼遹迾Async(string file)
+        {
+            File.Copy(file, PathUtils.DatabaseFileBackupPath, true);
+            return await DatabaseContext.RestoreBackup();
+        }
+
+        /// <summary>Asks the backend for a newer version: its dialog, else the page's "no updates".</summary>
+        public new async Task 뙉()
+        {
+            var login = new Renrozo.Common.Utils.Lib.API.LoginController();
+            var found = false;
+            login.NewVersionAvailableEvent += version =>
+            {
+                found = true;
+                return Dispatcher.UIThread.InvokeAsync(() => DialogQueue.Enqueue(new Renrozo.Views.UpdateAvailableWindow(version.Version, version.DownloadLink, version.ParsedChangelog, version.IsMandatory), version.IsMandatory, null, false)).GetTask();
+            };
+            await login.GetAppVersion();
+            global::뙍.UserSettings.Set(global::뙍.UserSettings.LastUpdateCheckKey, DateTime.Now.ToString("dd/MM/yyyy HH:mm"));
+            if (!found)
+                await Dispatcher.UIThread.InvokeAsync(() => global::똜.똟.뙍(new global::똜.똈(Renrozo.Resources.Resources.NoUpdatesWarning, Renrozo.Resources.Resources.Ok), false, null, false));
+        }
+    }
+}

@@ -1,0 +1,112 @@
+using Avalonia.Controls;
+using Avalonia.Headless.XUnit;
+using Avalonia.Interactivity;
+using Avalonia.VisualTree;
+using Microsoft.EntityFrameworkCore;
+using Xunit;
+
+namespace Renrozo.Tests;
+
+public class SettingsTests
+{
+    private static async Task<똜.똎> SettingsPageAsync(MainWindow window)
+    {
+        Avalonia.Threading.Dispatcher.UIThread.RunJobs();
+        window.FindControl<Renrozo.UI.Controls.NavButton>("SettingsButton")!.ViewModel!.Command.Execute(null);
+        await TestApp.UntilAsync(() => window.GetVisualDescendants().OfType<똜.똎>().Any(p => p.IsLoaded));
+        return window.GetVisualDescendants().OfType<똜.똎>().Single();
+    }
+
+    /// <summary>A control of the page, by name (the controls are those of the page built in code).</summary>
+    private static T Find<T>(똜.똎 page, string name) where T : Control => ((Control)page.Content!).FindControl<T>(name)!;
+
+    private static CheckBox Check(똜.똎 page, string name) => Find<CheckBox>(page, name);
+
+    [AvaloniaFact]
+    public async Task TheSwitchesAndTheRecordingFolderAreKeptAndRestoreBringsTheDefaultsBack()
+    {
+        var window = await TestApp.SignedInWindowAsync();
+        try
+        {
+            var page = await SettingsPageAsync(window);
+            string[] switches = ["RegistraEventoCheckBox", "PreferisciTagCheckBox", "AbilitaVisualizzazioneDettagliataInRevisioneFinaleCheckBox",
+                "EscludiBraniCortiDaRiconoscimentoLiveCheckBox", "DisabilitaSiaeDataRequestCheckBox"];
+            Assert.All(switches, name => Assert.False(Check(page, name).IsChecked));
+            Assert.Equal(["Renrozo stand-in input"], Find<ComboBox>(page, "DispositivoDiRegistrazioneComboBox")!.Items.Cast<string>());
+            Assert.False(Find<StackPanel>(page, "CanaliAsioStackPanel")!.IsVisible);
+            foreach (var name in switches)
+                Check(page, name).IsChecked = true;
+            Check(page, "CercaMetadataMancantiCheckBox").IsChecked = false;
+
+            // A folder that can't be written to is refused; one that can is kept.
+            var controller = new 뙉.SettingsController();
+            var file = Path.GetTempFileName();
+            Assert.False(controller.뙍(Path.Combine(file, "sub")));
+            var folder = Directory.CreateTempSubdirectory().FullName;
+            Assert.True(controller.뙍(folder));
+
+            // The page opened again shows what was kept.
+            window.MainView.ShowFirstPage().Wait(0);
+            page = await SettingsPageAsync(window);
+            Assert.All(switches, name => Assert.True(Check(page, name).IsChecked));
+            Assert.False(Check(page, "CercaMetadataMancantiCheckBox").IsChecked);
+            Assert.Equal(folder, Find<TextBlock>(page, "PercorsoDiRegistrazioneField")!.Text);
+
+            Find<Button>(page, "RipristinaButton")!.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
+            await TestApp.UntilAsync(() => Check(page, "RegistraEventoCheckBox").IsChecked == false);
+            Assert.All(switches, name => Assert.False(Check(page, name).IsChecked));
+            Assert.True(Check(page, "CercaMetadataMancantiCheckBox").IsChecked);
+            Assert.Equal(뙍.UserSettings.DefaultRecordingPath, Find<TextBlock>(page, "PercorsoDiRegistrazioneField")!.Text);
+        }
+        finally
+        {
+            window.Close();
+            await TestApp.SignOutAsync();
+        }
+    }
+
+    [AvaloniaFact]
+    public async Task ThePortalSignInShowsTheUserOrTheErrorAndLogoutClearsIt()
+    {
+        var window = await TestApp.SignedInWindowAsync();
+        try
+        {
+            var page = await SettingsPageAsync(window);
+            Find<TextBox>(page, "EmailField")!.Text = "dj@renrozo.test";
+            Find<TextBox>(page, "PasswordField")!.Text = "sbagliata";
+            Find<Button>(page, "AccediButton")!.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
+            await TestApp.UntilAsync(() => window.OwnedWindows.OfType<MessageWindow>().Any(m => m.FindControl<TextBlock>("MainText")!.Text == Renrozo.Resources.Resources.SiaeLoginProblem));
+            window.OwnedWindows.OfType<MessageWindow>().Single().Close();
+            Assert.False(Find<TextBlock>(page, "UsernameText")!.IsVisible);
+
+            Find<TextBox>(page, "PasswordField")!.Text = "siae-pass";
+            Find<Button>(page, "AccediButton")!.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
+            await TestApp.UntilAsync(() => Find<TextBlock>(page, "UsernameText")!.IsVisible);
+            Assert.Equal("Mario Rossi", Find<TextBlock>(page, "UsernameText")!.Text);
+            Assert.Equal("siae-pass", new 뙍.UserSettings().뙙());
+
+            Find<Button>(page, "LogoutButton")!.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
+            await TestApp.UntilAsync(() => Find<TextBox>(page, "EmailField")!.IsVisible);
+            Assert.Equal(string.Empty, new 뙍.UserSettings().SiaeUser());
+            Assert.Equal(string.Empty, new 뙍.UserSettings().뙙());
+        }
+        finally
+        {
+            window.Close();
+            await TestApp.SignOutAsync();
+        }
+    }
+
+    [AvaloniaFact]
+    public async Task ExportedDataImportedBackRestoresASavedBordero()
+    {
+        await TestApp.ServicesAsync();
+        var name = "Da esportare " + Guid.NewGuid().ToString("N")[..6];
+        var id = await DatabaseTests.AddBordero(name);
+        var controller = new 뙉.SettingsController();
+        var file = await controller.뙇(Directory.CreateTempSubdirectory().FullName);
+        await DatabaseTests.WithContext(c => c.Borderos.Where(b => b.Id == id).ExecuteDeleteAsync());
+        Assert.True(await controller.遼遹迾Async(file!));
+        Assert.Equal(name, (await DatabaseTests.WithContext(c => c.Borderos.SingleAsync(b => b.Id == id))).Name);
+    }
+}
