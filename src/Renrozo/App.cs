@@ -159,6 +159,7 @@ public class App : Application
         Locator.CurrentMutable.Register<IViewFor<global::뙉.똀>>(() => new 똜.뗼());
         Locator.CurrentMutable.Register<IViewFor<global::뙉.똋>>(() => new 똜.뙦());
         Locator.CurrentMutable.Register<IViewFor<global::뙉.똙>>(() => new 똜.똎());
+        Locator.CurrentMutable.Register<IViewFor<global::뙉.똆>>(() => new 똜.뙣());
         Locator.CurrentMutable.Register<IViewFor<Renrozo.Common.Utils.Lib.ViewModels.LoginViewModel>>(() => new Renrozo.AuthenticationViews.LoginView());
 
         // Splat - DI

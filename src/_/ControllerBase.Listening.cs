@@ -96,6 +96,9 @@ namespace 똜
                 return songs.ToList();
         }
 
+        /// <summary>The signed-in user's plan.</summary>
+        public SubscriptionType 똻() => Profile()?.SubscriptionType ?? SubscriptionType.None;
+
         /// <summary>The signed-in user's profile, as the backend gave it.</summary>
         protected static UserProfile? Profile()
         {

@@ -21,6 +21,9 @@ public partial class 뙨
     /// <summary>The bordero last saved by the final review: the one the sending page sends.</summary>
     public static global::뙉.뙂? CurrentBordero { get; protected set; }
 
+    /// <summary>The recognition session of the controllers that save one (SubscriptionFix).</summary>
+    protected static global::뙉.뙂 fja = new();
+
     protected static AppConnector fiy => Renrozo.UI.ViewModels.MainWindowViewModel.Soldaro ??= new AppConnector();
 
     /// <summary>
@@ -173,6 +176,15 @@ public class 뙉
 /// </summary>
 public static class BackendCalls
 {
+    /// <summary>Reloads the signed-in user's profile (and with it the subscription).</summary>
+    public static async Task 뙍(this RenrozoClient client, string? token) => 뙨.뙠(await client.GetProfileAsync());
+
+    /// <summary>The SIAE portal's sign-in is under way.</summary>
+    public static bool 뙇(this AppConnector portal) => portal.IsLoggingIn;
+
+    /// <summary>Signs in to the SIAE portal: the user's name, or the portal client's failure reply.</summary>
+    public static Task<string> 뙍(this AppConnector portal, string user, string password) => portal.GetLoggedUser(user, password);
+
     public static Task<string> 똜(this RenrozoClient client, string email, string password) => client.LoginAsync(email, password);
 
     /// <summary>

@@ -92,9 +92,6 @@ namespace 뙉
         /// <summary>True when the user has a recording device whose history can be downloaded.</summary>
         public bool 똲() => 뙝().Count > 0;
 
-        /// <summary>The plan of the signed-in user.</summary>
-        public SubscriptionType 똻() => Profile()?.SubscriptionType ?? SubscriptionType.None;
-
         /// <summary>True while listening on a live plan, whose listening time is counted.</summary>
         public bool 뙋() => 뗾() && 똻() == SubscriptionType.AbbonamentoLive;
 

@@ -3,7 +3,7 @@ namespace 뙉
     /// <summary>
     /// A bordero being compiled: the item the final review page opens. Id is 0 until it is saved.
     /// </summary>
-    public class 뙂
+    public partial class 뙂
     {
         public int Id { get; set; }
         public string Name { get; set; } = string.Empty;
@@ -65,6 +65,46 @@ namespace 뙍
 
         /// <summary>The session token.</summary>
         public string? 뙇() => Renrozo.Common.Utils.Lib.API.BaseController.CurrentLoginRequest.Token;
+
+        private static bool checkPending;
+
+        /// <summary>The signed-in user: name, surname and email.</summary>
+        public string 뙉() => string.IsNullOrEmpty(Field("email")) ? string.Empty : $"{Field("name")} {Field("surname")} ({Field("email")})";
+
+        /// <summary>A text field of the profile the backend gave.</summary>
+        public static string Field(string name)
+        {
+            try
+            {
+                return System.Text.Json.JsonDocument.Parse(Renrozo.Common.Utils.Lib.API.BaseController.CurrentLoginRequest.Profile ?? "{}").RootElement
+                    .TryGetProperty(name, out var value) && value.ValueKind == System.Text.Json.JsonValueKind.String ? value.GetString() ?? string.Empty : string.Empty;
+            }
+            catch (System.Text.Json.JsonException)
+            {
+                return string.Empty;
+            }
+        }
+
+        /// <summary>The plan is active: there is one, and it has not ended.</summary>
+        public bool 뙝() => Profile() is { } p && p.SubscriptionType != Renrozo.SubscriptionType.None && (p.EndSubscription == null || p.EndSubscription >= DateTime.Now);
+
+        /// <summary>Asks for the subscription to be checked again once it is reloaded.</summary>
+        public void 뙍(bool pending) => checkPending = pending;
+
+        /// <summary>A subscription check is pending.</summary>
+        public new bool 뙋() => checkPending;
+
+        /// <summary>When the plan ends.</summary>
+        public DateTime? 뗻() => Profile()?.EndSubscription;
+
+        /// <summary>The recognition time left: one snippet per recognition left.</summary>
+        public new TimeSpan 똁() => TimeSpan.FromSeconds((똶() ?? 0) * 10);
+
+        /// <summary>The recognitions left.</summary>
+        public int? 똶() => Profile()?.TotalRemainingRecognitionCount;
+
+        /// <summary>The recognitions the plan began with.</summary>
+        public new int? 뙙() => Profile()?.TotalInitialRecognitionCount;
     }
 }
 

@@ -40,7 +40,7 @@ public class Plan : INotifyPropertyChanged
 
   private string stripePlanId;
 
-  private 똚 subscriptionType;
+  private Renrozo.SubscriptionType subscriptionType;
 
   public string Price => this.price;
 
@@ -136,7 +136,7 @@ public class Plan : INotifyPropertyChanged
     }
   }
 
-  public 똚 SubscriptionType
+  public Renrozo.SubscriptionType SubscriptionType
   {
     get
     {
@@ -150,7 +150,7 @@ public class Plan : INotifyPropertyChanged
 
   public event PropertyChangedEventHandler PropertyChanged;
 
-  public Plan(global::똜.뙇 product)
+  public Plan(Renrozo.Models.Api.Plan product)
   {
     this.price = product.Price;
     this.parsedPrice = product.ParsedPrice;

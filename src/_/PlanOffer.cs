@@ -5,7 +5,7 @@ namespace 뙠;
 /// </summary>
 public class PlanOffer : global::뙍.Plan
 {
-  public PlanOffer(global::똜.뙇 product)
+  public PlanOffer(Renrozo.Models.Api.Plan product)
     : base(product)
   {
   }

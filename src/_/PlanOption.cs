@@ -5,7 +5,7 @@ namespace 뙠;
 /// </summary>
 public class PlanOption : global::뙍.Plan
 {
-  public PlanOption(global::똜.뙇 product)
+  public PlanOption(Renrozo.Models.Api.Plan product)
     : base(product)
   {
   }

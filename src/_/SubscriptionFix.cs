@@ -10,7 +10,7 @@ using System.Globalization;
 using System.IO.Compression;
 using System.Threading.Tasks;
 using FixSettings = 뙍.뙑;
-using SubscriptionStatus = 뙍.똚;
+using SubscriptionStatus = Renrozo.SubscriptionType;
 
 namespace 뙉
 {
@@ -145,9 +145,8 @@ namespace 뙉
 
                     int dayLeft = (subAt.Value - DateTime.Now.Date).Days;
 
-                    // From 3 to 6 days left the notice shows the count. Exactly 2 days left
-                    // matches no branch, so no notice is raised.
-                    if (dayLeft < 7 && dayLeft > 2)
+                    // From 2 to 6 days left the notice shows the count.
+                    if (dayLeft < 7 && dayLeft > 1)
                         subscriptionNotice?.Invoke(null, string.Format(Renrozo.Resources.Resources.SubscriptionExpiresInDays, dayLeft));
                     else if (dayLeft < 2 && dayLeft > 0)
                         subscriptionNotice?.Invoke(null, Renrozo.Resources.Resources.SubscriptionEndsTomorrow);

@@ -30,6 +30,20 @@ public class UserSettings
     public static readonly string DefaultRecordingPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyMusic) is { Length: > 0 } music
         ? music : Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "Music"), "Renrozo");
 
+    /// <summary>The signed-in user's profile, as the backend gave it.</summary>
+    protected static Renrozo.Models.Api.UserProfile? Profile()
+    {
+        try
+        {
+            return System.Text.Json.JsonSerializer.Deserialize<Renrozo.Models.Api.UserProfile>(Renrozo.Common.Utils.Lib.API.BaseController.CurrentLoginRequest.Profile ?? string.Empty,
+                new System.Text.Json.JsonSerializerOptions { PropertyNameCaseInsensitive = true });
+        }
+        catch (System.Text.Json.JsonException)
+        {
+            return null;
+        }
+    }
+
     protected static bool Flag(string key) => bool.TryParse(Get(key), out var on) && on;
 
     public void Set(string key, bool on) => Set(key, on.ToString());
@@ -91,6 +105,9 @@ public class UserSettings
 
     /// <summary>The SIAE catalogue is not asked for the songs' data.</summary>
     public bool 뙬() => Flag(DisableSiaeDataRequestKey);
+
+    /// <summary>The plan renews itself: an automatic renewal neither cancelled nor suspended.</summary>
+    public bool 뙣() => Profile()?.Subscriptions?.Any(s => s.RecurringSubscriptionDetails is { IsAutoRenewalSubscriptionCancelled: false, IsAutoRenewalSubscriptionSuspended: false }) == true;
 
     /// <summary>Restores the factory settings of the settings page.</summary>
     public static void Restore()

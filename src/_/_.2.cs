@@ -112,7 +112,7 @@ namespace 똜
                 // comparison uses local time, so the expiry date is read as local time.
                 if (!expiration.HasValue || expiration < DateTime.Now)
                 {
-                    DataScadenzaAbbonamentoText.Text = Resources.NoneF;
+                    DataScadenzaAbbonamentoText.Text = Renrozo.Resources.Resources.NoneF;
                 }
                 else
                 {

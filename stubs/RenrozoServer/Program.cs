@@ -1,6 +1,7 @@
 // Stand-in for the program's own backend: sign-in over the accounts in data/accounts.json (a JWT
 // with an expiry and a session cookie), refresh, the profile (with the account's plan: none unless a
-// test sets one in Plans), and the version check from
+// test sets one in Plans, with its end and counts in PlanDetails), the plans on offer
+// (data/plans.json), and the version check from
 // data/version.json (RENROZO_STUB_VERSION announces another version), and the log uploads of a
 // signed-in session, kept in ReceivedLogs and printed; recognition of the audio a signed-in session
 // sends, against the catalogue (Catalogue.cs), kept by device and time for an account with a
@@ -47,6 +48,12 @@ public static class Backend
     /// account has no plan unless a test sets one.
     /// </summary>
     public static System.Collections.Concurrent.ConcurrentDictionary<string, int> Plans { get; } = new(StringComparer.OrdinalIgnoreCase);
+
+    /// <summary>
+    /// The end and the recognition counts (initial, remaining) of an account's plan, which a test
+    /// sets with the plan.
+    /// </summary>
+    public static System.Collections.Concurrent.ConcurrentDictionary<string, (DateTime End, int Initial, int Remaining)> PlanDetails { get; } = new(StringComparer.OrdinalIgnoreCase);
 
     public static async Task Main(string[] args)
     {
@@ -101,8 +108,15 @@ public static class Backend
             SessionAccount(request) is { } account
                 ? Ok(new { id = "u" + (accounts.IndexOf(account) + 1), email = account.Email, name = account.Name, surname = account.Surname, verified = account.Verified,
                     subscriptionType = Plans.GetValueOrDefault(account.Email),
+                    endSubscription = PlanDetails.TryGetValue(account.Email, out var plan) ? plan.End : (DateTime?)null,
+                    totalInitialRecognitionCount = PlanDetails.ContainsKey(account.Email) ? plan.Initial : (int?)null,
+                    totalRemainingRecognitionCount = PlanDetails.ContainsKey(account.Email) ? plan.Remaining : (int?)null,
                     devices = account.Device is { } device ? new[] { new { deviceId = device, deviceType = 0 } } : [] })
                 : Results.Unauthorized());
+
+        // The plans on offer, from data/plans.json (prices without VAT, features as a JSON array).
+        app.MapGet(ApiRoute + "plans", (HttpRequest request) => SessionAccount(request) is null ? Results.Unauthorized()
+            : Ok(new { plans = JsonSerializer.Deserialize<JsonElement>(File.ReadAllText(Path.Combine(dataFolder, "plans.json"))) }));
 
         app.MapGet(ApiRoute + "info", () =>
         {

@@ -14,7 +14,7 @@ public class DialogTests
         await TestApp.ServicesAsync();
         var window = new MainWindow();
         window.Show();
-        var overlay = window.FindControl<Avalonia.Controls.Border>("Overlay")!;
+        var overlay = window.FindControl<global::Avalonia.Controls.Border>("Overlay")!;
         var first = new MessageWindow("Primo");
         var second = new MessageWindow("Secondo");
         var repeated = new MessageWindow("PRIMO");

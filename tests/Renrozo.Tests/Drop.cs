@@ -10,9 +10,9 @@ namespace Renrozo.Tests;
 /// </summary>
 internal static class Drop
 {
-    public static async Task FilesAsync(Avalonia.Controls.Control target, params string[] paths)
+    public static async Task FilesAsync(global::Avalonia.Controls.Control target, params string[] paths)
     {
-        var storage = Avalonia.Controls.TopLevel.GetTopLevel(target)!.StorageProvider;
+        var storage = global::Avalonia.Controls.TopLevel.GetTopLevel(target)!.StorageProvider;
         var data = new DataTransfer();
         foreach (var path in paths)
         {

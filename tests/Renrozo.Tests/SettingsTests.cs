@@ -11,7 +11,7 @@ public class SettingsTests
 {
     private static async Task<똜.똎> SettingsPageAsync(MainWindow window)
     {
-        Avalonia.Threading.Dispatcher.UIThread.RunJobs();
+        global::Avalonia.Threading.Dispatcher.UIThread.RunJobs();
         window.FindControl<Renrozo.UI.Controls.NavButton>("SettingsButton")!.ViewModel!.Command.Execute(null);
         await TestApp.UntilAsync(() => window.GetVisualDescendants().OfType<똜.똎>().Any(p => p.IsLoaded));
         return window.GetVisualDescendants().OfType<똜.똎>().Single();

@@ -53,7 +53,7 @@ public static class TestApp
     {
         for (var i = 0; i < 200 && !condition(); i++)
         {
-            Avalonia.Threading.Dispatcher.UIThread.RunJobs();
+            global::Avalonia.Threading.Dispatcher.UIThread.RunJobs();
             await Task.Delay(50);
         }
         Assert.True(condition());
@@ -77,7 +77,7 @@ public static class TestApp
     {
         await Renrozo.Common.Utils.Lib.API.LoginController.LogoutAsync();
         new Renrozo.Common.Utils.Lib.API.LoginController().GetJustLogOut();
-        Avalonia.Threading.Dispatcher.UIThread.RunJobs();
+        global::Avalonia.Threading.Dispatcher.UIThread.RunJobs();
     }
 
     /// <summary>
@@ -98,9 +98,9 @@ public static class TestApp
     /// </summary>
     public static async Task<똜.뗹> AcquisitionPageAsync(MainWindow window)
     {
-        Avalonia.Threading.Dispatcher.UIThread.RunJobs();
+        global::Avalonia.Threading.Dispatcher.UIThread.RunJobs();
         window.FindControl<Renrozo.UI.Controls.NavButton>("NewBorderoButton")!.ViewModel!.Command.Execute(null);
-        await TestApp.UntilAsync(() => Avalonia.VisualTree.VisualExtensions.GetVisualDescendants(window).OfType<똜.뗹>().Any());
-        return Avalonia.VisualTree.VisualExtensions.GetVisualDescendants(window).OfType<똜.뗹>().Single();
+        await TestApp.UntilAsync(() => global::Avalonia.VisualTree.VisualExtensions.GetVisualDescendants(window).OfType<똜.뗹>().Any());
+        return global::Avalonia.VisualTree.VisualExtensions.GetVisualDescendants(window).OfType<똜.뗹>().Single();
     }
 }

@@ -407,6 +407,13 @@ public class RenrozoClient : RestClientBase
         return response;
     }
 
+    /// <summary>The plans on offer (PlansResponse).</summary>
+    public async Task<string> GetPlansAsync()
+    {
+        var result = await GetAsync(ApiBaseUrl + Texts.PlansRoute(), new Dictionary<string, string>());
+        return string.IsNullOrEmpty(result.Content) ? string.Empty : ParseResponse(result);
+    }
+
     public async Task<string> GetPublicInfoAsync()
     {
         var url = ApiBaseUrl + Texts.PublicInfoRoute();

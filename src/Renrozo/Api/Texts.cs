@@ -14,6 +14,7 @@ internal static class Texts
     public static string LoginRoute() => "login";
     public static string RefreshRoute() => "refresh";
     public static string ProfileRoute() => "profile";
+    public static string PlansRoute() => "plans";
     public static string PublicInfoRoute() => "info";
     public static string ServiceInfoRoute() => "service";
     public static string ItemRoute() => "items/";

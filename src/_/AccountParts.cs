@@ -1,0 +1,364 @@
+using System.Collections.ObjectModel;
+using System.Globalization;
+using System.Security.Cryptography;
+using System.Text;
+using System.Text.Json;
+using Avalonia.Controls;
+using Avalonia.Controls.Templates;
+using Avalonia.Input;
+using Avalonia.Interactivity;
+using Avalonia.Threading;
+using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.DependencyInjection;
+using Renrozo;
+using Renrozo.Common.Utils.DataAccess;
+using Renrozo.Common.Utils.DataAccess.Models;
+using Renrozo.Common.Utils.Lib.API;
+
+namespace Renrozo
+{
+    /// <summary>
+    /// Encrypts the checkout data the checkout page is opened with: AES with the key that
+    /// RENROZO_CHECKOUT_KEY names, the IV first, in URL-safe base64.
+    /// </summary>
+    public static class Encryption
+    {
+        public static string Encrypt(string text)
+        {
+            using var aes = Aes.Create();
+            aes.Key = SHA256.HashData(Encoding.UTF8.GetBytes(Environment.GetEnvironmentVariable("RENROZO_CHECKOUT_KEY") ?? string.Empty));
+            var cipher = aes.EncryptCbc(Encoding.UTF8.GetBytes(text), aes.IV);
+            return Convert.ToBase64String([.. aes.IV, .. cipher]).TrimEnd('=').Replace('+', '-').Replace('/', '_');
+        }
+    }
+}
+
+namespace Renrozo.Entities
+{
+    /// <summary>A feature line of a plan card: its text and whether the plan includes it.</summary>
+    public class Description : 뙍.PlanDescription
+    {
+        public Description(뙍.PlanDescription line)
+        {
+            Text = line.Text;
+            Available = line.Available;
+        }
+
+        public bool IsIncluded => Available;
+    }
+}
+
+namespace Renrozo.Avalonia.Lib
+{
+}
+
+namespace 뙍
+{
+    /// <summary>The recognition session's notices to the acquisition page.</summary>
+    public static class 똟
+    {
+        public delegate void cm(똷 mode);
+    }
+
+    /// <summary>A plan as its card shows it: price with VAT, name, features, hours or songs, discount.</summary>
+    public class 똩(Plan plan)
+    {
+        public Plan Plan { get; } = plan;
+        public string PrezzoText => Plan.ParsedPrice;
+        public string NomeText => Plan.Name;
+        public List<Renrozo.Entities.Description> Descriptions => Plan.Descriptions.Select(d => new Renrozo.Entities.Description(d)).ToList();
+        public string QuantitaText => (Plan.RecognitionHours ?? Plan.RecognitionCount)?.ToString() ?? string.Empty;
+        public string DiscountDescriptionText => Plan.DiscountDescription;
+        public string OriginalPriceText => Plan.OriginalPrice;
+    }
+}
+
+namespace 뙭
+{
+    /// <summary>Keeps recognition sessions: in the local database, or as a CSV file.</summary>
+    public static class 뙮
+    {
+        /// <summary>The recording folder is made ready for the sessions.</summary>
+        public static void 똻() => Directory.CreateDirectory(new 뙍.UserSettings().똻());
+
+        /// <summary>Saves the session as a bordero of the signed-in user.</summary>
+        public static void 똜(global::뙉.뙂 session) => Task.Run(async () =>
+        {
+            using var scope = RpcHelper.GetServiceProvider()!.CreateScope();
+            await using var context = scope.ServiceProvider.GetRequiredService<DatabaseContext>();
+            context.Borderos.Add(new BorderoEntity
+            {
+                BorderoUser = BaseController.CurrentLoginRequest.UserId, Name = session.Name, LastModified = DateTime.Now, SongsCount = session.Songs.Count,
+                SongList = session.Songs.Select(s => new SongEntity { TrackTitle = s.TrackTitle, TrackArtist = s.TrackArtist, TrackCompositor = s.TrackCompositor, SongInsertType = s.SongInsertType }).ToList(),
+            });
+            await context.SaveChangesAsync();
+        }).GetAwaiter().GetResult();
+
+        /// <summary>Writes the session's songs as a CSV file.</summary>
+        public static void 뙍(global::뙉.뙂 session, string path) => Task.Run(() => MyBorderosUserControl.WriteCsvAsync(session.Songs, path)).GetAwaiter().GetResult();
+    }
+}
+
+namespace 뙉
+{
+    /// <summary>A bordero as a recognition session: its name, its owner's token, its songs.</summary>
+    public partial class 뙂 : IDisposable
+    {
+        public 뙂()
+        {
+        }
+
+        public 뙂(string name, string? token)
+        {
+            Name = name;
+            Token = token;
+        }
+
+        public string? Token { get; }
+
+        /// <summary>Tells the acquisition page when the session's songs can be worked on.</summary>
+        public global::뙍.똟.cm? bkf;
+
+        /// <summary>The session takes these songs.</summary>
+        public void 뙍(List<global::뙠.똋> songs)
+        {
+            Songs = songs.Cast<global::뙍.TrackInfo>().ToList();
+            bkf?.Invoke(global::뙍.똷.뙠);
+        }
+
+        /// <summary>The session ends: its songs are dropped.</summary>
+        public void 뙬() => Songs.Clear();
+
+        public void Dispose() => bkf = null;
+    }
+
+    /// <summary>
+    /// The account page's controller: the signed-in user's profile and plan (SubscriptionFix
+    /// decides its notices), the plans on offer for the live and no-live tabs, the checkout and the
+    /// customer page.
+    /// </summary>
+    public class 똡 : SubscriptionFix
+    {
+        private bool checkoutOpened;
+
+        /// <summary>No browser could be opened.</summary>
+        public event EventHandler? BrowserNotOpened;
+
+        public ObservableCollection<global::뙍.똩> LivePlans { get; } = new();
+
+        public ObservableCollection<global::뙍.똩> NoLivePlans { get; } = new();
+
+        /// <summary>The page opens: no plans until they are loaded.</summary>
+        public void 뙇()
+        {
+            LivePlans.Clear();
+            NoLivePlans.Clear();
+        }
+
+        /// <summary>Reloads the profile and the plans on offer.</summary>
+        public async Task 뙑()
+        {
+            await 뙣();
+            var reply = await fiw.GetPlansAsync();
+            List<Renrozo.Models.Api.Plan> plans;
+            try
+            {
+                plans = JsonSerializer.Deserialize<Renrozo.Models.Api.PlansResponse>(reply, new JsonSerializerOptions { PropertyNameCaseInsensitive = true })?.Plans ?? new();
+            }
+            catch (JsonException)
+            {
+                plans = new();
+            }
+            await Dispatcher.UIThread.InvokeAsync(() =>
+            {
+                뙇();
+                foreach (var plan in plans.Where(p => p.SubscriptionType == SubscriptionType.AbbonamentoLive))
+                    LivePlans.Add(new global::뙍.똩(new global::뙠.PlanOffer(plan)));
+                foreach (var plan in plans.Where(p => p.SubscriptionType == SubscriptionType.AbbonamentoNoLive))
+                    NoLivePlans.Add(new global::뙍.똩(new global::뙠.PlanOption(plan)));
+            });
+        }
+
+        /// <summary>The plan listens live: its live hours are counted.</summary>
+        public bool 뙝() => base.똻() is SubscriptionType.AbbonamentoLive or SubscriptionType.ProvaGratuita or SubscriptionType.Plus or SubscriptionType.Advanced;
+
+        /// <summary>The user's name and email, from the profile.</summary>
+        public string Name() => (global::뙍.뙑.Field("name") + " " + global::뙍.뙑.Field("surname")).Trim();
+
+        public string Email() => global::뙍.뙑.Field("email");
+
+        public int? RemainingRecognitions() => ((global::뙍.뙑)fix).똶();
+
+        public TimeSpan RemainingTime() => ((global::뙍.뙑)fix).똁();
+
+        /// <summary>Opens the customer page ("manage account").</summary>
+        public bool 뙠()
+        {
+            if (OpenLink(global::뙍.WebLinks.CustomerArea))
+                return true;
+            BrowserNotOpened?.Invoke(this, EventArgs.Empty);
+            return false;
+        }
+
+        /// <summary>Opens the checkout page of the plan, with the checkout data encrypted.</summary>
+        public bool 뙍(global::뙍.똩 card)
+        {
+            var userId = BaseController.CurrentLoginRequest.UserId;
+            var request = new global::뙍.CheckoutRequest
+            {
+                ClientName = "Renrozo",
+                CheckoutData = new global::뙍.CheckoutData
+                {
+                    UserId = userId, BuyerId = userId, FirstName = global::뙍.뙑.Field("name"), LastName = global::뙍.뙑.Field("surname"),
+                    JwtToken = BaseController.CurrentLoginRequest.Token, ItemSku = card.Plan.PlanSku, ItemName = card.Plan.Name,
+                    ItemPrice = float.Parse(card.Plan.ParsedPrice, CultureInfo.InvariantCulture),
+                },
+            };
+            var json = JsonSerializer.Serialize(request, new JsonSerializerOptions { PropertyNamingPolicy = JsonNamingPolicy.CamelCase });
+            checkoutOpened = OpenLink(global::뙍.WebLinks.Checkout + "?data=" + Renrozo.Encryption.Encrypt(json));
+            return checkoutOpened;
+        }
+
+        /// <summary>A checkout was opened from the page.</summary>
+        public new bool 똻() => checkoutOpened;
+
+        private static bool OpenLink(string url)
+        {
+            try
+            {
+                return Renrozo.Controllers.ProcessLauncher.Open(url);
+            }
+            catch (System.ComponentModel.Win32Exception)
+            {
+                return false;
+            }
+        }
+    }
+}
+
+namespace 똜
+{
+    /// <summary>A plan card (LibraryAlbumView) as the account page lists it.</summary>
+    public class 뙅 : Renrozo.Avalonia.UI.Controllers.LibraryElements.LibraryAlbumView
+    {
+        protected override Type StyleKeyOverride => typeof(UserControl);
+    }
+
+    public partial class 뙣
+    {
+        protected override void OnAttachedToVisualTree(global::Avalonia.VisualTreeAttachmentEventArgs e)
+        {
+            base.OnAttachedToVisualTree(e);
+            AttachController();
+        }
+
+        protected override void OnDetachedFromVisualTree(global::Avalonia.VisualTreeAttachmentEventArgs e)
+        {
+            base.OnDetachedFromVisualTree(e);
+            if (_accountController != null)
+                DetachController();
+        }
+
+        private Task 뙄() => InitializeViewAsync();
+
+        /// <summary>The page follows the controller's notices and its own buttons.</summary>
+        private void 똜()
+        {
+            _accountController.SubscriptionNotice += OnSubscriptionNotice;
+            _accountController.BrowserNotOpened += OnBrowserNotOpened;
+            AbbonamentiLiveButton.Click += OnPlansTab;
+            AbbonamentiNoLiveButton.Click += OnPlansTab;
+            AggiornaButton.Click += OnRefresh;
+            LogoutButton.Click += OnLogout;
+            var cards = new CompiledAvaloniaXaml.XamlIlContext.Context<뙣>(null, [], "avares://Renrozo/_/Account.axaml") { RootObject = this };
+            AbbonamentiLiveGridView.ItemTemplate = AbbonamentiNoLiveGridView.ItemTemplate = new FuncDataTemplate<object>((_, _) => (Control)뙫.뙝(cards));
+            AbbonamentiLiveGridView.ItemsSource = _accountController.LivePlans;
+            AbbonamentiNoLiveGridView.ItemsSource = _accountController.NoLivePlans;
+        }
+
+        /// <summary>The subscription's notices, as SubscriptionFix decides them.</summary>
+        private void 뙗() => _accountController?.CheckSubscription();
+
+        private void 뙋()
+        {
+            if (_accountController == null)
+                return;
+            ClearCounterClasses();
+            _accountController.SubscriptionNotice -= OnSubscriptionNotice;
+            _accountController.BrowserNotOpened -= OnBrowserNotOpened;
+            AbbonamentiLiveButton.Click -= OnPlansTab;
+            AbbonamentiNoLiveButton.Click -= OnPlansTab;
+            AggiornaButton.Click -= OnRefresh;
+            LogoutButton.Click -= OnLogout;
+        }
+
+        private async Task 뙝()
+        {
+            await RefreshAccountAsync();
+            await UpdateViewAsync();
+            await UpdateStateAsync();
+            await ShowExpirationAsync();
+        }
+
+        private void 똻() => _accountController?.뙑().GetAwaiter().GetResult();
+
+        private async void 똊()
+        {
+            await UpdateViewAsync();
+            await UpdateStateAsync();
+            await ShowExpirationAsync();
+        }
+
+        /// <summary>The user, the plan and the counters.</summary>
+        private void 뙬()
+        {
+            if (_accountController == null)
+                return;
+            NomeText.Text = _accountController.Name();
+            EmailText.Text = _accountController.Email();
+            var plan = ((뙨)_accountController).똻();
+            PianoText.Text = plan == Renrozo.SubscriptionType.None ? Renrozo.Resources.Resources.NoActiveSubscription : plan.ToString();
+            var time = _accountController.RemainingTime();
+            OreLiveText.Text = OreRimanentiText.Text = $"{(int)time.TotalHours}:{time.Minutes:00}";
+            BraniRimanentiText.Text = _accountController.RemainingRecognitions()?.ToString() ?? "-";
+            ApplyCounterClasses();
+            AbbonamentoLiveHoursStackPanel.IsVisible = _accountController.뙝();
+            AbbonamentoHoursStackPanel.IsVisible = !_accountController.뙝();
+        }
+
+        /// <summary>The tab of the plans shown follows the buttons' classes.</summary>
+        private void 뗾()
+        {
+            // The live plans first.
+            if (!AbbonamentiLiveButton.Classes.Contains(a.xt.똜똵()) && !AbbonamentiLiveButton.Classes.Contains(a.xt.똜뙮()))
+            {
+                AbbonamentiLiveButton.Classes.Add(a.xt.똜똵());
+                AbbonamentiNoLiveButton.Classes.Add(a.xt.똜뙮());
+            }
+            AbbonamentiLiveGridView.IsVisible = AbbonamentiLiveButton.Classes.Contains(a.xt.똜똵());
+            AbbonamentiNoLiveGridView.IsVisible = !AbbonamentiLiveGridView.IsVisible;
+        }
+
+        /// <summary>A plan card was tapped: its checkout opens in the browser.</summary>
+        private void 뙍(object? sender, TappedEventArgs e)
+        {
+            if (sender is 뙅 { DataContext: global::뙍.똩 card } && _accountController != null && !_accountController.뙍(card))
+                ShowCantOpenBrowser();
+        }
+
+        private void OnPlansTab(object? sender, RoutedEventArgs e)
+        {
+            if (sender is Button button && button.Classes.Contains(a.xt.똜뙮()))
+                TogglePlansView();
+        }
+
+        private void OnRefresh(object? sender, RoutedEventArgs e) => ReloadAccounts();
+
+        private async void OnLogout(object? sender, RoutedEventArgs e) => await LoginController.LogoutAsync();
+
+        private void OnBrowserNotOpened(object? sender, EventArgs e) => ShowCantOpenBrowser();
+
+        private void OnSubscriptionNotice(object? sender, string notice) =>
+            뙨.ShowNotification(new NotificationMessage(Renrozo.Resources.Resources.Subscription, notice));
+    }
+}
