@@ -64,7 +64,7 @@ public class UserProfile
     /// Builds the profile from a registry record; any missing level yields null fields rather than
     /// an exception.
     /// </summary>
-    public UserProfile(뙍.똆 e)
+    public UserProfile(Renrozo.Models.HerpProfile e)
     {
         FirstName = e.Customer?.Anagrafica?.Nome;
         LastName = e.Customer?.Anagrafica?.CognomeDenominazione;

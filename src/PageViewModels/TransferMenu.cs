@@ -1,6 +1,7 @@
 using System;
 using System.Reactive.Linq;
 using ReactiveUI;
+using BorderoItem = 뙉.뙂;
 
 namespace PageViewModels
 {

@@ -1,6 +1,7 @@
 using ReactiveUI;
 using System;
 using System.Reactive;
+using Unit = ReactiveUI.Primitives.RxVoid;
 using System.Threading.Tasks;
 using System.Linq;
 using PageViewModels;

@@ -362,3 +362,74 @@ namespace 똜
             뙨.ShowNotification(new NotificationMessage(Renrozo.Resources.Resources.Subscription, notice));
     }
 }
+
+namespace Renrozo.Core
+{
+    /// <summary>Opens a folder in the file browser (ProcessLauncher.Open).</summary>
+    public static class FileSystem
+    {
+        public static bool ToFileBrowser(string path) => Renrozo.Controllers.ProcessLauncher.Open(path);
+    }
+}
+
+namespace ViewModels
+{
+    /// <summary>The page base (똬) under the name these page view models use.</summary>
+    public class PageViewModelBase : 똜.똬
+    {
+        /// <summary>The page is about to be left for the destination: its answer (cancel, or work first).</summary>
+        public 똜.똖? OnLeaving(Type destination) => 똜(destination);
+
+        /// <summary>The page has been left.</summary>
+        public void OnLeft() => 뙍();
+
+        protected Task LeaveTo(Type destination) => TaskToExecute(destination);
+    }
+
+    /// <summary>What a transfer page sends.</summary>
+    public enum TransferMode
+    {
+        Bordero,
+    }
+
+    /// <summary>The program's state as the shell reaches it: the main window's router.</summary>
+    public class AppState
+    {
+        private static readonly AppState instance = new();
+
+        public static AppState GetInstance() => instance;
+
+        public ReactiveUI.IScreen? MainRouter => Renrozo.MainWindow.Instance?.MainView.ViewModel;
+    }
+}
+
+namespace PageViewModels
+{
+    /// <summary>Pages of the router twins (MainViewModel, ShellViewModel): none of them has a view here.</summary>
+    public class Authentication(ReactiveUI.IScreen screen) : ViewModels.PageViewModelBase
+    {
+        public ReactiveUI.IScreen Screen { get; } = screen;
+    }
+
+    public class Credentials(ReactiveUI.IScreen screen) : Authentication(screen);
+
+    public class ConnectWifi(ReactiveUI.IScreen screen) : Authentication(screen);
+
+    public class MarkPhotos(ReactiveUI.IScreen screen) : Authentication(screen);
+
+    public class SignalMap(ReactiveUI.IScreen screen) : Authentication(screen);
+
+    public class FileTransfer(ReactiveUI.IScreen screen) : Authentication(screen);
+
+    public class BorderoTransfer(ReactiveUI.IScreen screen, ViewModels.TransferMode mode, 뙉.뙂 bordero) : Authentication(screen)
+    {
+        public ViewModels.TransferMode Mode { get; } = mode;
+        public 뙉.뙂 Bordero { get; } = bordero;
+    }
+}
+
+namespace 뙉
+{
+    /// <summary>The hub (뙊) as the upload screen (뙩) returns to it.</summary>
+    public class 뙈(ReactiveUI.IScreen screen) : 뙊(screen);
+}

@@ -138,3 +138,5 @@ namespace 뙙 { }
 namespace 뙚 { }
 namespace 똞 { }
 namespace 똜.똝.뗼.뙛 { }
+namespace Renrozo.Common.Logging { }
+namespace Services { }

@@ -22,6 +22,9 @@ using SongInsertionTypeEnum = Renrozo.SongInsertType;
 
 
 namespace RenrozoDesktop.Views;
+
+using Common = RenrozoDesktop.MyClasses.Common;
+
 public partial class BorderoContentDialog : Window
 {
 	public System.EventHandler? PrimaryButtonClickEvent;

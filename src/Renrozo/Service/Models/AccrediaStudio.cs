@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using System.Text.Json.Serialization;
+using DatiPagamento = Renrozo.DatiPagamentoProventi;
+using TipoIndirizzo = Renrozo.Models.HerpTipoIndirizzo;
 
 namespace Renrozo.Service.Models;
 

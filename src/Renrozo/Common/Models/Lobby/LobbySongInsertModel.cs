@@ -1,4 +1,5 @@
 using Renrozo.Common.Models.EntityModels;
+using TrackModelBase = 뙍.TrackInfo;
 
 namespace Renrozo.Common.Models.Lobby;
 
