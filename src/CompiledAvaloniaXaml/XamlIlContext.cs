@@ -10,7 +10,7 @@ namespace CompiledAvaloniaXaml;
 /// </summary>
 public static class XamlIlContext
 {
-    public class Context<TTarget> : IServiceProvider, IAvaloniaXamlIlEagerParentStackProvider, IRootObjectProvider, IUriContext
+    public class Context<TTarget> : IServiceProvider, IAvaloniaXamlIlEagerParentStackProvider, IRootObjectProvider, IUriContext, IProvideValueTarget
     {
         private readonly IServiceProvider? parentServices;
         private readonly object[] staticProviders;
@@ -34,6 +34,12 @@ public static class XamlIlContext
         public IReadOnlyList<object> DirectParentsStack => parents;
         public IAvaloniaXamlIlEagerParentStackProvider? ParentProvider => parentServices?.GetService(typeof(IAvaloniaXamlIlParentStackProvider)) as IAvaloniaXamlIlEagerParentStackProvider;
 
+        /// <summary>The property a markup extension provides a value for (a setter's value).</summary>
+        public object? ProvideTargetProperty { get; set; }
+
+        object IProvideValueTarget.TargetObject => parents.LastOrDefault()!;
+        object IProvideValueTarget.TargetProperty => ProvideTargetProperty!;
+
         public void PushParent(object parent) => parents.Add(parent);
 
         public void PopParent() => parents.RemoveAt(parents.Count - 1);
@@ -46,6 +52,32 @@ public static class XamlIlContext
                 return this;
             return staticProviders.FirstOrDefault(serviceType.IsInstanceOfType) ?? parentServices?.GetService(serviceType);
         }
+    }
+}
+
+/// <summary>The services shared by the compiled styles (vp.xf).</summary>
+public static class SharedServices
+{
+    public static readonly vp.xf Singleton = vp.xf.Singleton;
+}
+
+/// <summary>The properties the compiled styles set through markup extensions.</summary>
+public static class XamlIlHelpers
+{
+    /// <summary>A setter's value.</summary>
+    public static object ftc() => typeof(Avalonia.Styling.Setter).GetProperty(nameof(Avalonia.Styling.Setter.Value))!;
+}
+
+public partial class DataGridStyles
+{
+    /// <summary>The template of a cell still loading: a turning ring.</summary>
+    private static class XamlClosure_4
+    {
+        public static object Build_1(IServiceProvider services) => new AvaloniaProgressRing.ProgressRing
+        {
+            IsActive = true, Width = 20, Height = 20,
+            HorizontalAlignment = Avalonia.Layout.HorizontalAlignment.Center, VerticalAlignment = Avalonia.Layout.VerticalAlignment.Center,
+        };
     }
 }
 

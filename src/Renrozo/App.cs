@@ -42,6 +42,10 @@ public class App : Application
     public override void Initialize()
     {
         AvaloniaXamlLoader.Load(this);
+        // The program's DataGrid styles (Themes/DataGrid.xaml, in its compiled form).
+        var dataGridStyles = new global::Avalonia.Styling.Styles();
+        CompiledAvaloniaXaml.DataGridStyles.PopulateStyles(null!, dataGridStyles);
+        Styles.Add(dataGridStyles);
     }
 
     /// <summary>

@@ -40,7 +40,7 @@ namespace 똜
         public const string 뙇뙜 = "EsportaPlaylistButton";
         public const string 뙇뙑 = "CompilaBorderoButton";
         public const string 뙠똥 = "NomeBorderoTextBox";
-        public const string 뙇똸 = "ProgramsGrid";
+        public const string 뙇똸 = "CustomDataGrid";
         public const string 뙄 = "DialogCornerRadius";
         public const string 뙇뙦 = "WindowBackgroundBrush";
         public const string 뙠똶 = "Blue";
