@@ -1,5 +1,4 @@
 using System.Collections.ObjectModel;
-using System.Globalization;
 using System.Security.Cryptography;
 using System.Text;
 using System.Text.Json;
@@ -194,7 +193,7 @@ namespace 뙉
         /// <summary>Opens the customer page ("manage account").</summary>
         public bool 뙠()
         {
-            if (OpenLink(global::뙍.WebLinks.CustomerArea))
+            if (new Renrozo_Desktop.Views.AbbonamentiPageModel().OpenCustomerInfoPage())
                 return true;
             BrowserNotOpened?.Invoke(this, EventArgs.Empty);
             return false;
@@ -203,36 +202,12 @@ namespace 뙉
         /// <summary>Opens the checkout page of the plan, with the checkout data encrypted.</summary>
         public bool 뙍(global::뙍.똩 card)
         {
-            var userId = BaseController.CurrentLoginRequest.UserId;
-            var request = new global::뙍.CheckoutRequest
-            {
-                ClientName = "Renrozo",
-                CheckoutData = new global::뙍.CheckoutData
-                {
-                    UserId = userId, BuyerId = userId, FirstName = global::뙍.뙑.Field("name"), LastName = global::뙍.뙑.Field("surname"),
-                    JwtToken = BaseController.CurrentLoginRequest.Token, ItemSku = card.Plan.PlanSku, ItemName = card.Plan.Name,
-                    ItemPrice = float.Parse(card.Plan.ParsedPrice, CultureInfo.InvariantCulture),
-                },
-            };
-            var json = JsonSerializer.Serialize(request, new JsonSerializerOptions { PropertyNamingPolicy = JsonNamingPolicy.CamelCase });
-            checkoutOpened = OpenLink(global::뙍.WebLinks.Checkout + "?data=" + Renrozo.Encryption.Encrypt(json));
+            checkoutOpened = new Renrozo_Desktop.Views.AbbonamentiPageModel().OpenCheckoutLink(card.Plan);
             return checkoutOpened;
         }
 
         /// <summary>A checkout was opened from the page.</summary>
         public new bool 똻() => checkoutOpened;
-
-        private static bool OpenLink(string url)
-        {
-            try
-            {
-                return Renrozo.Controllers.ProcessLauncher.Open(url);
-            }
-            catch (System.ComponentModel.Win32Exception)
-            {
-                return false;
-            }
-        }
     }
 }
 

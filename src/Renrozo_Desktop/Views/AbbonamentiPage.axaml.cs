@@ -4,6 +4,11 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Text.Json;
+using SubscriptionData = ApiModels.Subscription;
+using Enums = Renrozo;
+using CheckoutData = 뙍.CheckoutData;
+using CheckoutDataAPI = 뙍.CheckoutRequest;
+using MyPlanDto = 뙍.Plan;
 
 namespace Renrozo_Desktop.Views
 {

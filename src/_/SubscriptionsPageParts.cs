@@ -1,0 +1,97 @@
+using Renrozo.Common.Utils.Lib.API;
+
+namespace Renrozo_Desktop
+{
+    /// <summary>The base of the page models: the controllers' base (뙨).</summary>
+    public class PageModelBase : 똜.뙨
+    {
+    }
+
+    /// <summary>The signed-in user, as the backend's profile gives it.</summary>
+    public static class UserData
+    {
+        private static Renrozo.Models.Api.UserProfile? Profile()
+        {
+            try
+            {
+                return System.Text.Json.JsonSerializer.Deserialize<Renrozo.Models.Api.UserProfile>(BaseController.CurrentLoginRequest.Profile ?? string.Empty,
+                    new System.Text.Json.JsonSerializerOptions { PropertyNameCaseInsensitive = true });
+            }
+            catch (System.Text.Json.JsonException)
+            {
+                return null;
+            }
+        }
+
+        public static List<ApiModels.Subscription> GetSubscriptions() => Profile()?.Subscriptions ?? new();
+
+        public static string? Sub() => BaseController.CurrentLoginRequest.UserId;
+
+        public static string FirstName() => 뙍.뙑.Field("name");
+
+        public static string LastName() => 뙍.뙑.Field("surname");
+
+        /// <summary>The profile holds no invoicing data: the checkout page asks for it.</summary>
+        public static 뙍.InvoicingData? GetInvoicingData() => null;
+    }
+
+    /// <summary>The backend, as the subscriptions page calls it.</summary>
+    public static class Api
+    {
+        public static async Task<List<ApiModels.Subscription>?> GetSubscriptionsAsync()
+        {
+            await 똜.뙨.뙣();
+            return UserData.GetSubscriptions();
+        }
+
+        public static string? GetJwtToken() => BaseController.CurrentLoginRequest.Token;
+    }
+
+    /// <summary>The vendor's pages (WebLinks) and the checkout's client and number format.</summary>
+    public static class WAS
+    {
+        public static string GetSubscriptionsUrl() => 뙍.WebLinks.Purchase;
+        public static string GetCustomerInfoUrl() => 뙍.WebLinks.CustomerArea;
+        public static string GetCheckoutUrl() => 뙍.WebLinks.Checkout + "?data=";
+        public static string GetClientName() => "Renrozo";
+        public static string GetDecimalSeparator() => ".";
+    }
+
+    /// <summary>Opens a link in the browser (ProcessLauncher).</summary>
+    public static class Utils
+    {
+        public static bool OpenUrl(string url) => Renrozo.Controllers.ProcessLauncher.Open(url);
+    }
+
+    /// <summary>Recognitions as time: so many seconds each.</summary>
+    public static class TimeConverter
+    {
+        public static TimeSpan? ToTimeSpan(int? count, int unitSeconds) => count is { } n ? TimeSpan.FromSeconds(n * unitSeconds) : null;
+    }
+
+    /// <summary>What one recognition counts for: a ten-second snippet.</summary>
+    public static class UserProfile
+    {
+        public const int RecognitionUnit = 10;
+    }
+}
+
+namespace Renrozo_Desktop.Client.Classes
+{
+    /// <summary>A live subscription as the subscriptions page lists it.</summary>
+    public class SubscriptionData : ApiModels.Subscription
+    {
+        public SubscriptionData(ApiModels.Subscription subscription)
+        {
+            SubscriptionName = subscription.SubscriptionName;
+            SubscriptionType = subscription.SubscriptionType;
+            InitialRecognitionCount = subscription.InitialRecognitionCount;
+            RemainingRecognitionCount = subscription.RemainingRecognitionCount;
+            StartSubscription = subscription.StartSubscription;
+            EndSubscription = subscription.EndSubscription;
+        }
+    }
+
+    /// <summary>A no-live subscription as the subscriptions page lists it.</summary>
+    public class AbbonamentoNoLive(ApiModels.Subscription subscription) : SubscriptionData(subscription);
+}
