@@ -100,17 +100,7 @@ namespace 똜
         public SubscriptionType 똻() => Profile()?.SubscriptionType ?? SubscriptionType.None;
 
         /// <summary>The signed-in user's profile, as the backend gave it.</summary>
-        protected static UserProfile? Profile()
-        {
-            try
-            {
-                return JsonSerializer.Deserialize<UserProfile>(BaseController.CurrentLoginRequest.Profile ?? string.Empty, new JsonSerializerOptions { PropertyNameCaseInsensitive = true });
-            }
-            catch (JsonException)
-            {
-                return null;
-            }
-        }
+        protected static UserProfile? Profile() => global::뙍.UserSettings.Profile();
 
         /// <summary>
         /// Starts listening: the recognition service signs in with the user's credentials, then the

@@ -207,6 +207,5 @@ public static class BackendCalls
 /// </summary>
 public static class 똴
 {
-    public static bool 뙍(string key) =>
-        bool.TryParse(Task.Run(SettingsStore.LoadAsync).GetAwaiter().GetResult().GetValueOrDefault(key), out var on) && on;
+    public static bool 뙍(string key) => global::뙍.UserSettings.Flag(key);
 }

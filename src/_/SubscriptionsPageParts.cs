@@ -10,20 +10,7 @@ namespace Renrozo_Desktop
     /// <summary>The signed-in user, as the backend's profile gives it.</summary>
     public static class UserData
     {
-        private static Renrozo.Models.Api.UserProfile? Profile()
-        {
-            try
-            {
-                return System.Text.Json.JsonSerializer.Deserialize<Renrozo.Models.Api.UserProfile>(BaseController.CurrentLoginRequest.Profile ?? string.Empty,
-                    new System.Text.Json.JsonSerializerOptions { PropertyNameCaseInsensitive = true });
-            }
-            catch (System.Text.Json.JsonException)
-            {
-                return null;
-            }
-        }
-
-        public static List<ApiModels.Subscription> GetSubscriptions() => Profile()?.Subscriptions ?? new();
+        public static List<ApiModels.Subscription> GetSubscriptions() => 뙍.UserSettings.Profile()?.Subscriptions ?? new();
 
         public static string? Sub() => BaseController.CurrentLoginRequest.UserId;
 

@@ -75,8 +75,7 @@ namespace 뙉
         /// <summary>Signs in to the portal; the user's name, or empty when it refuses (LoginProblem).</summary>
         public async Task<string> GetDestinationPathAsync()
         {
-            var user = await fiy.GetLoggedUser(fix.똁(), fix.뙙());
-            if (user is AppConstants.ConnectionError or AppConstants.NoLoggedUser)
+            if (await PortalUserAsync() is not { } user)
             {
                 LoginProblem?.Invoke(this, EventArgs.Empty);
                 return string.Empty;
@@ -84,6 +83,10 @@ namespace 뙉
             fix.뙍(user);
             return user;
         }
+
+        /// <summary>The portal's user signed in with the settings' credentials, or null when refused.</summary>
+        private static async Task<string?> PortalUserAsync() =>
+            await fiy.GetLoggedUser(fix.똁(), fix.뙙()) is var user && user is AppConstants.ConnectionError or AppConstants.NoLoggedUser ? null : user;
 
         /// <summary>Lists the programmes still to fill in; false when the portal refuses the sign-in.</summary>
         public async Task<bool> LoadProgramsAsync()
@@ -148,7 +151,7 @@ namespace 뙉
         /// <summary>Deletes the portal's setlist of an uploaded bordero, found by its name.</summary>
         public static async Task<bool> DeleteSetlistAsync(string name)
         {
-            if (await fiy.GetLoggedUser(fix.똁(), fix.뙙()) is AppConstants.ConnectionError or AppConstants.NoLoggedUser)
+            if (await PortalUserAsync() is null)
                 return false;
             var id = await fiy.GetPlaylistIdByName(name);
             return long.TryParse(id, out _) && await fiy.DeleteShow(id);

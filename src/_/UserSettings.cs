@@ -31,7 +31,7 @@ public class UserSettings
         ? music : Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "Music"), "Renrozo");
 
     /// <summary>The signed-in user's profile, as the backend gave it.</summary>
-    protected static Renrozo.Models.Api.UserProfile? Profile()
+    public static Renrozo.Models.Api.UserProfile? Profile()
     {
         try
         {
@@ -44,7 +44,7 @@ public class UserSettings
         }
     }
 
-    protected static bool Flag(string key) => bool.TryParse(Get(key), out var on) && on;
+    public static bool Flag(string key) => bool.TryParse(Get(key), out var on) && on;
 
     public void Set(string key, bool on) => Set(key, on.ToString());
 
