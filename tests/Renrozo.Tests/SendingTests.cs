@@ -58,7 +58,10 @@ public class SendingTests
         var programmes = new List<Renrozo.Api.MusicProgram>();
         await foreach (var programme in portal.GetMusicPrograms())
             programmes.Add(programme);
-        Assert.Equal(["5002", "5001"], programmes.Select(p => p.Id));
+        // Newest first, without the ones a setlist already fills (the page's test may have filled 5001).
+        var open = SiaePortal.Programmes.Where(p => p.Stato != SiaePortal.FilledProgramme).OrderByDescending(p => p.DataOraInizio);
+        Assert.Contains("5002", programmes.Select(p => p.Id));
+        Assert.Equal(open.Select(p => p.IdProgrammaMusicale.ToString()), programmes.Select(p => p.Id));
 
         var name = "Connettore " + Guid.NewGuid().ToString("N")[..6];
         var (complete, id) = await portal.SaveCanzoniBrani(name, [new 뙍.TrackInfo("Uno", "A", "X"), new 뙍.TrackInfo("Due", "B", "Y")]);
