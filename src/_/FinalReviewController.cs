@@ -13,7 +13,7 @@ namespace 뙉
     /// of two copies kept), its name, the composer lookup, and saving it with its rows in the local
     /// database under the signed-in user.
     /// </summary>
-    public class 뙏 : 똜.뙨
+    public partial class 뙏 : 똜.뙨
     {
         private EventHandler<global::뙍.똇>? rowChanged;
         private EventHandler<bool>? busyChanged;

@@ -84,7 +84,7 @@ namespace 똜
     /// </summary>
     public partial class 똎 : ReactiveUI.Avalonia.ReactiveUserControl<global::뙉.똙>
     {
-        private readonly global::뙉.SettingsController _settingsController = new();
+        private global::뙉.SettingsController _settingsController = new();
         private readonly Grid MainGrid;
         private readonly CheckBox RegistraEventoCheckBox;
         private readonly TextBlock PercorsoDiRegistrazioneField;
@@ -331,7 +331,7 @@ namespace 뙉
     /// The settings page's controller: the recording devices (BASS), the recording folder, the
     /// switches, the SIAE portal's sign-in, restore, export and import of the data, the update check.
     /// </summary>
-    public class SettingsController : 똜.뙨
+    public partial class SettingsController : 똜.뙨
     {
         public List<string> 똜() => 뙠().Select(d => d.Name).ToList();
 

@@ -48,7 +48,7 @@ public class UserSettings
 
     public void Set(string key, bool on) => Set(key, on.ToString());
 
-    protected static string Get(string key) =>
+    protected internal static string Get(string key) =>
         Task.Run(SettingsStore.LoadAsync).GetAwaiter().GetResult().GetValueOrDefault(key) ?? string.Empty;
 
     public static void Set(string key, string value) =>

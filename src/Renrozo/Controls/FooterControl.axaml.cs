@@ -19,7 +19,7 @@ public partial class FooterControl : ReactiveUserControl<FooterViewModel>
                 return;
 
             if (!string.IsNullOrWhiteSpace(ViewModel!.Artist)
-            && ViewModel.Artist != Resources.Resources.AllArtistsWithNumberOfCuts && !ViewModel!.FoundAlbums)
+            && ViewModel.Artist != global::Renrozo.Resources.Resources.AllArtistsWithNumberOfCuts && !ViewModel!.FoundAlbums)
             {
                 // The search task is not awaited, so FoundAlbums is set before it completes; this
                 // flag is what blocks a second search for the same artist.
@@ -65,7 +65,7 @@ public partial class FooterControl : ReactiveUserControl<FooterViewModel>
     public async void FinishBordero()
     {
         // The validation countdown is shown before validation starts.
-        _finalReviewController?.CountDownValidation(new CountdownEventArgs(Resources.Resources.BorderoValidationInProgress, false));
+        _finalReviewController?.CountDownValidation(new CountdownEventArgs(global::Renrozo.Resources.Resources.BorderoValidationInProgress, false));
 
         if (_finalReviewController is not null)
         {
@@ -77,7 +77,7 @@ public partial class FooterControl : ReactiveUserControl<FooterViewModel>
             }
             else if (result == FinishValidationResult.FoundCorrectableError)
             {
-                BorderWindow borderWindow = new(Resources.Resources.BorderoSongIncomplete, Resources.Resources.CorrectManually, Resources.Resources.RemoveAutomatically);
+                BorderWindow borderWindow = new(global::Renrozo.Resources.Resources.BorderoSongIncomplete, global::Renrozo.Resources.Resources.CorrectManually, global::Renrozo.Resources.Resources.RemoveAutomatically);
                 borderWindow.ClosedWithCommand += OnClosedWithCommand;
                 ((BorderoReviewController?)_finalReviewController)?.SaveExit();
                 BorderWindow.ShowOverAllWindows(borderWindow);

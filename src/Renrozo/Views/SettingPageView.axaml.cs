@@ -10,9 +10,9 @@ using System.Threading.Tasks;
 using Renrozo.ViewModels;
 using Renrozo.Services;
 
-namespace Renrozo.Views;
+namespace 똜;
 
-public partial class SettingPageView : ReactiveUI.Avalonia.ReactiveUserControl<SettingPageViewModel>
+public partial class 똎
 {
     private async void PrimaryCheckBox_CheckedChanged(object? sender, RoutedEventArgs e)
     {

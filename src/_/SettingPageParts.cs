@@ -1,0 +1,130 @@
+// The rest of 똜.똎 that Views/SettingPageView.axaml.cs holds (the settings page under another
+// name): its options are flags of the settings store, its controls Settings' (see SettingsPage.cs);
+// the primary option is the event recording, the secondary the tags preference.
+global using ControllerBase = 똜.뙨;
+using Avalonia;
+using Avalonia.Controls;
+
+namespace 뙉
+{
+    /// <summary>Options kept in the settings store, each raising its event when it changes.</summary>
+    public class StoredOptions
+    {
+        public event EventHandler? ToogleApiIsAllowedChanged;
+        public event EventHandler? ToogleAutoMove1WithLtsChanged;
+        public event EventHandler? CambiarYTResaltarReproduccion;
+
+        public const string ApiIsAllowedKey = "ApiIsAllowed", AutoMoveKey = "AutoMove1WithLts", HighlightPlaybackKey = "HighlightPlayback",
+            ButtonDefaultColorKey = "ButtonDefaultColor";
+
+        public bool ToogleApiIsAllowed() => global::뙍.UserSettings.Flag(ApiIsAllowedKey);
+
+        public bool ToogleAutoMove1WithLts() => global::뙍.UserSettings.Flag(AutoMoveKey);
+
+        public string ButtonDefaultColor() => global::뙍.UserSettings.Get(ButtonDefaultColorKey);
+
+        public void Set(string key, bool on)
+        {
+            global::뙍.UserSettings.Set(key, on.ToString());
+            (key switch { ApiIsAllowedKey => ToogleApiIsAllowedChanged, AutoMoveKey => ToogleAutoMove1WithLtsChanged, HighlightPlaybackKey => CambiarYTResaltarReproduccion, _ => null })
+                ?.Invoke(this, EventArgs.Empty);
+        }
+    }
+
+    public partial class SettingsController
+    {
+        internal static readonly StoredOptions options = new();
+
+        public StoredOptions Button() => options;
+
+        public StoredOptions Media() => options;
+
+        /// <summary>The settings are read from the store at each use: nothing to reload but the profile.</summary>
+        public Task Refresh() => Task.Run(Profile);
+
+        public void RestoreDefaults() => global::뙍.UserSettings.Restore();
+    }
+}
+
+namespace 똜
+{
+    public partial class 뙨
+    {
+        /// <summary>Raised once the main window has been drawn.</summary>
+        public static event EventHandler? WindowRendered;
+
+        public global::뙉.StoredOptions Appearance() => global::뙉.SettingsController.options;
+    }
+
+    public partial class 똎
+    {
+        private IDisposable? _isDispositivoDiRegistrazioneComboBoxOpenDisposable, _isCanaliAsioComboBoxOpenDisposable, _sizeChangedDisposable;
+        private readonly SemaphoreSlim? _initializeSemaphore = new(0);
+        private bool _initializeSemaphoreDisposed;
+        private global::뙉.똙 _dataContext => ViewModel!;
+
+        private void InitializeComponent() => BuildVisualTree();
+
+        private void EnablePrimaryOption() => _settingsController.Button().Set(global::뙍.UserSettings.RecordEventKey, true);
+        private void DisablePrimaryOption() => _settingsController.Button().Set(global::뙍.UserSettings.RecordEventKey, false);
+        private void EnableSecondaryOption() => _settingsController.Button().Set(global::뙍.UserSettings.PreferTagsKey, true);
+        private void DisableSecondaryOption() => _settingsController.Button().Set(global::뙍.UserSettings.PreferTagsKey, false);
+        private void ShowPrimaryOptionEnabled() => RegistraEventoCheckBox.IsChecked = true;
+        private void ShowPrimaryOptionDisabled() => RegistraEventoCheckBox.IsChecked = false;
+        private void ShowSecondaryOptionEnabled() => PreferisciTagCheckBox.IsChecked = true;
+        private void ShowSecondaryOptionDisabled() => PreferisciTagCheckBox.IsChecked = false;
+
+        private void WindowRendered(object? sender, EventArgs e) => UpdateControls();
+        private void ToogleApiIsAllowedChanged(object? sender, EventArgs e) => UpdateControls();
+        private void ToogleAutoMove1WithLtsChanged(object? sender, EventArgs e) => UpdateControls();
+        private void CambiarYTResaltarReproduccion(object? sender, EventArgs e) => UpdateControls();
+
+        /// <summary>Both options off: their defaults are kept.</summary>
+        private Task InitializeWhenSettingsAreInitialized_InvokeSaveDefaultMiddlewareServiceConfigurationRequest() => Task.Run(() =>
+        {
+            _settingsController.Button().Set(global::뙉.StoredOptions.ApiIsAllowedKey, false);
+            _settingsController.Button().Set(global::뙉.StoredOptions.AutoMoveKey, false);
+        });
+
+        private Task InitializeWhenSettingsAreInitialized_SetAccent(string color)
+        {
+            if (Avalonia.Media.Color.TryParse(color, out var accent))
+                Application.Current!.Resources["SystemAccentColor"] = accent;
+            return Task.CompletedTask;
+        }
+
+        private void OnDispositivoDiRegistrazioneComboBoxOpenChanged(bool open)
+        {
+            if (open)
+                ReloadDevices();
+        }
+
+        private void OnCanaliAsioComboBoxOpenChanged(bool open)
+        {
+            if (open)
+                _ = 똜();
+        }
+
+        private void ToogleControls(object? sender, EventArgs e)
+        {
+            _isDispositivoDiRegistrazioneComboBoxOpenDisposable?.Dispose();
+            _isCanaliAsioComboBoxOpenDisposable?.Dispose();
+            _sizeChangedDisposable?.Dispose();
+        }
+
+        private void UpdateControls() => RefreshDevices();
+        private void ResetView() => MainGrid.IsEnabled = true;
+        private void ApplyClientSize(Size size) => MainGrid.MaxWidth = size.Width;
+        private async Task ReloadControls() => await LoadPageAsync(this, new Avalonia.Interactivity.RoutedEventArgs());
+        private Task ReloadDevicesAsync()
+        {
+            BuildVisualTree();
+            return Task.CompletedTask;
+        }
+    }
+
+    public static class MainWindowLocator
+    {
+        public static Window GetMainWindow() => Renrozo.MainWindow.Instance!;
+    }
+}
