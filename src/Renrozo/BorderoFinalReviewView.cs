@@ -8,14 +8,15 @@ using Avalonia.Controls;
 using Avalonia.Controls.Notifications;
 using Avalonia.Interactivity;
 using ReactiveUI.Avalonia;
+using Renrozo;
 using Renrozo.Common;
 using Renrozo.Models;
 using Renrozo.ViewModels;
 
-namespace Renrozo 
+namespace 똜
 {
 
-    public partial class BorderoFinalReviewView : ReactiveUserControl<BorderoFinalReviewViewModel>
+    public partial class 뗼
     {
         private void HighlightFinalReviewStep()
         {
@@ -105,7 +106,7 @@ namespace Renrozo
                 // Selecting and scrolling to the new row puts the blank entry in view for editing
                 // straight away.
                 ListaCanzoni.SelectedItem = song;
-                ListaCanzoni.ScrollIntoView(song, null);
+                ListaCanzoni.ScrollIntoView(song);
             }
         }
 
@@ -267,7 +268,7 @@ namespace Renrozo
             SetProseguiEnabled(false);
         }
 
-        private bool IsControllerBusy() => ((ControllerBase)_finalReviewController).IsBusy();
+        private bool IsControllerBusy() => ((ControllerBase)_finalReviewController).IsBusy;
 
         private void TryProcessSongs()
         {

@@ -7,12 +7,19 @@ namespace Renrozo
     {
     }
 
+    /// <summary>The final review's rows (뙍.뙜) under the name its twin view uses.</summary>
+    public class BindableCollection<T> : global::MyClasses.ObservableRangeCollection<T>
+    {
+    }
+
     /// <summary>
     /// The main window, for the windows that size themselves against it.
     /// </summary>
     public static class WindowHelper
     {
         public static MainWindow GetMainWindow() => MainWindow.Instance!;
+
+        public static void ShowWindow(global::Avalonia.Controls.Window window, bool first, global::Avalonia.Controls.Window? owner, bool unique) => window.Enqueue(first, owner!, unique);
     }
 
     /// <summary>

@@ -6,7 +6,7 @@ namespace 똜
     /// <summary>
     /// The "import from bordero" window (MyBorderoContentDialogWindow) as the final review opens it.
     /// </summary>
-    public class 똦 : global::Renrozo.MyBorderoContentDialogWindow
+    public partial class 똦 : global::Renrozo.MyBorderoContentDialogWindow
     {
         protected override Type StyleKeyOverride => typeof(global::Avalonia.Controls.Window);
     }
@@ -130,6 +130,8 @@ namespace 뙠
             CoverImage = track.CoverImage;
             AppleMusicUrl = track.AppleMusicUrl;
         }
+
+        public 똋(string title, string artist, string compositor) : base(title, artist, compositor) { }
     }
 }
 
@@ -146,7 +148,7 @@ namespace 뙍
     /// <summary>
     /// The rows of the final review (ObservableRangeCollection).
     /// </summary>
-    public class 뙜<T> : global::MyClasses.ObservableRangeCollection<T>
+    public class 뙜<T> : global::Renrozo.BindableCollection<T>
     {
     }
 

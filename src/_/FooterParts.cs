@@ -77,14 +77,16 @@ namespace 뙉
             StopListening(true);
         }
 
-        public bool IsListening { get; private set; }
+        private bool listening;
+
+        public bool IsListening() => listening;
 
         /// <summary>Starts listening, or stops it.</summary>
         public async Task ToggleListeningAsync(bool stop)
         {
-            if (IsListening || stop)
+            if (listening || stop)
                 StopListening(true);
-            IsListening = !IsListening && !stop && await StartListeningAsync();
+            listening = !listening && !stop && await StartListeningAsync();
         }
     }
 }
@@ -122,7 +124,7 @@ namespace Renrozo.Controls
         private Task ToggleRecording(bool stopContinuouslyRecording) => _finalReviewController!.ToggleListeningAsync(stopContinuouslyRecording);
 
         private void UpdateRecordingButtons(bool stopContinuouslyRecording) =>
-            recordButton.Content = _finalReviewController?.IsListening == true ? Renrozo.Resources.Resources.StopListening : Renrozo.Resources.Resources.StartListening;
+            recordButton.Content = _finalReviewController?.IsListening() == true ? Renrozo.Resources.Resources.StopListening : Renrozo.Resources.Resources.StartListening;
 
         /// <summary>The artist's songs in the SIAE catalogue (searched by name, titles left open).</summary>
         private async Task SearchAlbumsAsync() =>

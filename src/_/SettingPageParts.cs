@@ -2,6 +2,7 @@
 // name): its options are flags of the settings store, its controls Settings' (see SettingsPage.cs);
 // the primary option is the event recording, the secondary the tags preference.
 global using ControllerBase = 똜.뙨;
+global using MainWindowLocator = Renrozo.WindowHelper;
 using Avalonia;
 using Avalonia.Controls;
 
@@ -121,10 +122,5 @@ namespace 똜
             BuildVisualTree();
             return Task.CompletedTask;
         }
-    }
-
-    public static class MainWindowLocator
-    {
-        public static Window GetMainWindow() => Renrozo.MainWindow.Instance!;
     }
 }
