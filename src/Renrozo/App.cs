@@ -144,6 +144,8 @@ public class App : Application
             cfg.UseSqlite(DatabaseContext.InitializeSQLiteConnection());
         });
 
+        services.AddSingleton<a.뗺.PlaylistManager>();
+
         new DbContextOptionsBuilder<DatabaseContext>()
             .UseSqlite(DatabaseContext.InitializeSQLiteConnection());
 

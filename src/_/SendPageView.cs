@@ -105,22 +105,17 @@ namespace 똜
     /// </summary>
     public partial class 뙦 : ReactiveUserControl<똋>
     {
-        private readonly Grid MainGrid;
-        private readonly StackPanel DataBorderoStackPanel;
-        private readonly TextBox NomeBorderoText;
-        private readonly DataGrid ListaPM;
-        private readonly Button CompilaBorderoButton;
-        private readonly Button CaricaPlaylistButton;
-        private readonly Button IndietroButton;
-        private readonly Button EsportaPlaylistButton;
-        private readonly Button RicaricaButton;
-        private readonly Ellipse AnimazioneLogoEllipse;
+        private Grid MainGrid = null!;
+        private StackPanel DataBorderoStackPanel = null!;
+        private TextBox NomeBorderoText = null!;
+        private DataGrid ListaPM = null!;
+        private Button CompilaBorderoButton = null!;
+        private Button CaricaPlaylistButton = null!;
+        private Button IndietroButton = null!;
+        private Button EsportaPlaylistButton = null!;
+        private Button RicaricaButton = null!;
+        private Ellipse AnimazioneLogoEllipse = null!;
         private readonly SearchArea TrovaPlaylistTextBox = new();
-        private UploadPlaylistController? _uploadPlaylistController;
-        private IDisposable? _sizeChangedDisposable;
-        private int _nameCounter = 1;
-
-        private 똋 _dataContext => (똋)DataContext!;
 
         /// <summary>The room the playlist search has.</summary>
         private class SearchArea
@@ -150,7 +145,8 @@ namespace 똜
             public Task OkContinue() => ShowUntilClosedAsync();
         }
 
-        public 뙦()
+        /// <summary>The page's tree (_.4.cs) and its named controls.</summary>
+        private void InitializeComponent()
         {
             뙍(null!, this);
             var names = NameScope.GetNameScope(this)!;
@@ -255,19 +251,18 @@ namespace 똜
         {
             if (_uploadPlaylistController is not { } controller)
                 return;
-            RicaricaButton.Classes.Add(똬.뙇뙇);
-            AnimazioneLogoEllipse.Classes.Add(똬.뙇뙠);
+            AddReloadButtonLoadingClass();
+            AddLogoLoadingClass();
             await controller.LoadProgramsAsync();
-            RicaricaButton.Classes.Remove(똬.뙇뙇);
-            AnimazioneLogoEllipse.Classes.Remove(똬.뙇뙠);
+            RemoveReloadButtonLoadingClass();
+            RemoveLogoLoadingClass();
         }
 
-        private void OnLoginProblem(object? sender, EventArgs e) => Dispatcher.UIThread.Post(() =>
-        {
-            var popup = new 똈(Renrozo.Resources.Resources.SiaeLoginProblemBackToSettings, Renrozo.Resources.Resources.GoToSettings, Renrozo.Resources.Resources.Ok);
-            popup.뙍(() => _dataContext.뙍());
-            HelperControl.ShowMessageBox(popup);
-        });
+        private void OnLoginProblem(object? sender, EventArgs e) => Dispatcher.UIThread.Post(ShowLoginProblemPopup);
+
+        private void OnGoToSettingsClick() => _dataContext.뙍();
+
+        private async void OnReloadClick(object? sender, RoutedEventArgs e) => await CaricaProgrammiAsync();
 
         /// <summary>An empty bordero isn't sent: it is deleted and the page goes back to the hub.</summary>
         private async Task EliminaBordero()
@@ -279,8 +274,7 @@ namespace 똜
 
         private Task SelezionaBordEro()
         {
-            ListaPM.SelectedItem = null;
-            CompilaBorderoButton.IsEnabled = false;
+            DisableCompileButton();
             return Task.CompletedTask;
         }
 

@@ -4,7 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using 뙉;
+using global::뙉;
 using 뙍;
 using 뙌;
 using 뙎;
@@ -24,7 +24,7 @@ using ReactiveUI.Avalonia;
 /// <summary>
 /// Pagina di compilazione del borderò
 /// </summary>
-public partial class UnchainePage : ReactiveUserControl<UnchaineMainModel>
+public partial class 뙦
 {
 
     private IDisposable _sizeChangedDisposable;
@@ -33,7 +33,7 @@ public partial class UnchainePage : ReactiveUserControl<UnchaineMainModel>
 
     private int _nameCounter;
 
-    public UnchainePage()
+    public 뙦()
     {
         this.InitializeComponent();
     }

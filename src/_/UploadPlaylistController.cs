@@ -163,7 +163,15 @@ namespace 뙉
                 return;
             bordero.IsUploaded = true;
             await ChangeBorderoAsync(entity => entity.IsUploaded = true);
+            uploadFinished?.Invoke(this, EventArgs.Empty);
         }
+
+        private EventHandler? uploadFinished;
+
+        /// <summary>Follows the end of an upload: the bordero marked uploaded.</summary>
+        public void 뙍(EventHandler handler) => uploadFinished += handler;
+
+        public void 똜(EventHandler handler) => uploadFinished -= handler;
 
         private Task ChangeBorderoAsync(Action<Renrozo.Common.Utils.DataAccess.Models.BorderoEntity> change) =>
             WithContextAsync(async context =>
