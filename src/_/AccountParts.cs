@@ -158,25 +158,34 @@ namespace 뙉
         public async Task 뙑()
         {
             await 뙣();
-            var reply = await fiw.GetPlansAsync();
-            List<Renrozo.Models.Api.Plan> plans;
-            try
-            {
-                plans = JsonSerializer.Deserialize<Renrozo.Models.Api.PlansResponse>(reply, new JsonSerializerOptions { PropertyNameCaseInsensitive = true })?.Plans ?? new();
-            }
-            catch (JsonException)
-            {
-                plans = new();
-            }
+            var plans = await PlansAsync();
             await Dispatcher.UIThread.InvokeAsync(() =>
             {
                 뙇();
                 foreach (var plan in plans.Where(p => p.SubscriptionType == SubscriptionType.AbbonamentoLive))
-                    LivePlans.Add(new global::뙍.똩(new global::뙠.PlanOffer(plan)));
+                    LivePlans.Add(Card(plan));
                 foreach (var plan in plans.Where(p => p.SubscriptionType == SubscriptionType.AbbonamentoNoLive))
-                    NoLivePlans.Add(new global::뙍.똩(new global::뙠.PlanOption(plan)));
+                    NoLivePlans.Add(Card(plan));
             });
         }
+
+        /// <summary>The plans on offer, as the backend lists them.</summary>
+        public static async Task<List<Renrozo.Models.Api.Plan>> PlansAsync()
+        {
+            var reply = await fiw.GetPlansAsync();
+            try
+            {
+                return JsonSerializer.Deserialize<Renrozo.Models.Api.PlansResponse>(reply, new JsonSerializerOptions { PropertyNameCaseInsensitive = true })?.Plans ?? new();
+            }
+            catch (JsonException)
+            {
+                return new();
+            }
+        }
+
+        /// <summary>A plan's card: a live plan is an offer, the others options.</summary>
+        public static global::뙍.똩 Card(Renrozo.Models.Api.Plan plan) => plan.SubscriptionType == SubscriptionType.AbbonamentoLive
+            ? new(new global::뙠.PlanOffer(plan)) : new(new global::뙠.PlanOption(plan));
 
         /// <summary>The plan listens live: its live hours are counted.</summary>
         public bool 뙝() => base.똻() is SubscriptionType.AbbonamentoLive or SubscriptionType.ProvaGratuita or SubscriptionType.Plus or SubscriptionType.Advanced;
