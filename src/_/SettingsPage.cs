@@ -151,6 +151,7 @@ namespace 똜
                 if (DispositivoDiRegistrazioneComboBox.SelectedItem is { } device && device.ToString() != NoDevices)
                     DispositivoDiRegistrazioneComboBox_SelectionChanged();
             };
+            _settingsController.SetUpdateCheckedHandler(OnUpdateChecked);
             Loaded += async (s, e) => await LoadPageAsync(s, e);
         }
 
@@ -417,20 +418,7 @@ namespace 뙉
             return await DatabaseContext.RestoreBackup();
         }
 
-        /// <summary>Asks the backend for a newer version: its dialog, else the page's "no updates".</summary>
-        public new async Task 뙉()
-        {
-            var login = new Renrozo.Common.Utils.Lib.API.LoginController();
-            var found = false;
-            login.NewVersionAvailableEvent += version =>
-            {
-                found = true;
-                return Dispatcher.UIThread.InvokeAsync(() => DialogQueue.Enqueue(new Renrozo.Views.UpdateAvailableWindow(version.Version, version.DownloadLink, version.ParsedChangelog, version.IsMandatory), version.IsMandatory, null, false)).GetTask();
-            };
-            await login.GetAppVersion();
-            global::뙍.UserSettings.Set(global::뙍.UserSettings.LastUpdateCheckKey, DateTime.Now.ToString("dd/MM/yyyy HH:mm"));
-            if (!found)
-                await Dispatcher.UIThread.InvokeAsync(() => global::똜.똟.뙍(new global::똜.똈(Renrozo.Resources.Resources.NoUpdatesWarning, Renrozo.Resources.Resources.Ok), false, null, false));
-        }
+        /// <summary>Asks the backend for a newer version: the page shows its dialog, else "no updates".</summary>
+        public new Task 뙉() => CheckForUpdatesAsync();
     }
 }

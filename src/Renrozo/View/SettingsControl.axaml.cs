@@ -11,12 +11,11 @@ using Avalonia.Platform.Storage;
 using Avalonia.Threading;
 using Renrozo.Model;
 using Renrozo.Model.Update;
-using Renrozo.ViewModel;
 using Key = Avalonia.Input.Key;
 
-namespace Renrozo.View;
+namespace 똜;
 
-public partial class SettingsControl : ReactiveUserControl<SettingsViewModel>
+public partial class 똎
 {
     private void OnPropertyChanged(object sender, AvaloniaPropertyChangedEventArgs eventArgs)
     {

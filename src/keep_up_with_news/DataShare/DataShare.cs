@@ -92,7 +92,7 @@ public class JwtResponse
 /// <summary>
 /// The shortest audio, in seconds, that is sent for recognition.
 /// </summary>
-public static class AudioSettings
+public static partial class AudioSettings
 {
     public const int MinimumSampleLength = 5;
 }
