@@ -29,7 +29,7 @@ namespace Renrozo;
 /// Application entry point: installs error hooks, shows a splash, builds the service host and local
 /// state off the UI thread, then opens the main window.
 /// </summary>
-public class App : Application
+public partial class App : Application
 {
     private static IServiceProvider Services { get; set; }
     
@@ -166,6 +166,9 @@ public class App : Application
         Locator.CurrentMutable.Register<IViewFor<global::뙉.똋>>(() => new 똜.뙦());
         Locator.CurrentMutable.Register<IViewFor<global::뙉.똙>>(() => new 똜.똎());
         Locator.CurrentMutable.Register<IViewFor<global::뙉.똆>>(() => new 똜.뙣());
+        Locator.CurrentMutable.Register<IViewFor<Renrozo.Core.ViewModels.DashboardViewModel>>(() => new Renrozo.Views.DashboardView());
+        Locator.CurrentMutable.Register(() => new 똜.뗹(), typeof(IViewFor<Renrozo.Core.Objects.OpenMultipleAudioFilesOrPlaylists>));
+        Locator.CurrentMutable.Register(() => new AccountPagina(), typeof(IViewFor<UserProfileViewModel>));
         Locator.CurrentMutable.Register<IViewFor<Renrozo.Common.Utils.Lib.ViewModels.LoginViewModel>>(() => new Renrozo.AuthenticationViews.LoginView());
 
         // Splat - DI

@@ -377,7 +377,7 @@ namespace ViewModels
     }
 
     /// <summary>The program's state as the shell reaches it: the main window's router.</summary>
-    public class AppState
+    public partial class AppState
     {
         private static readonly AppState instance = new();
 
