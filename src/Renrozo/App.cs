@@ -167,6 +167,7 @@ public partial class App : Application
         Locator.CurrentMutable.Register<IViewFor<global::뙉.똙>>(() => new 똜.똎());
         Locator.CurrentMutable.Register<IViewFor<global::뙉.똆>>(() => new 똜.뙣());
         Locator.CurrentMutable.Register<IViewFor<Renrozo.Core.ViewModels.DashboardViewModel>>(() => new Renrozo.Views.DashboardView());
+        Locator.CurrentMutable.Register<IViewFor<AutoFillViewModel>>(() => new Renrozo.Views.AutoFillView());
         Locator.CurrentMutable.Register(() => new 똜.뗹(), typeof(IViewFor<Renrozo.Core.Objects.OpenMultipleAudioFilesOrPlaylists>));
         Locator.CurrentMutable.Register(() => new AccountPagina(), typeof(IViewFor<UserProfileViewModel>));
         Locator.CurrentMutable.Register<IViewFor<Renrozo.Common.Utils.Lib.ViewModels.LoginViewModel>>(() => new Renrozo.AuthenticationViews.LoginView());
