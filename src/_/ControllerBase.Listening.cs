@@ -45,6 +45,9 @@ namespace 똜
         /// <summary>The level stayed out of range while listening: its average, in dBV.</summary>
         public static event EventHandler<double>? VolumeWarning;
 
+        /// <summary>The level of what is being listened to.</summary>
+        public static event EventHandler<Renrozo.AudioLevelEventArgs>? AudioLevelChanged;
+
         /// <summary>The capture device failed while listening.</summary>
         public static event EventHandler? CaptureFailed;
 
@@ -193,6 +196,7 @@ namespace 똜
         /// </summary>
         private static void OnLevel(object? sender, LevelUpdateEventArgs e)
         {
+            AudioLevelChanged?.Invoke(null, new Renrozo.AudioLevelEventArgs(e.Average));
             if (e.Average >= -60 && e.Average <= -18)
             {
                 outOfRangeSince = null;

@@ -121,7 +121,7 @@ namespace 뙠
     /// <summary>
     /// A row of the final review.
     /// </summary>
-    public class 똋 : RecognizedTrack
+    public partial class 똋 : RecognizedTrack
     {
         public 똋(global::뙍.TrackInfo track)
             : base(track.TrackTitle, track.TrackArtist, track.TrackCompositor ?? string.Empty, track.FileName, track.SongInsertType)

@@ -115,11 +115,6 @@ namespace 똜
         public Task WaitForDialogCloseAsync() => ShowUntilClosedAsync();
     }
 
-    public static class WindowManager
-    {
-        public static void OpenIfNotAlreadyOpened(Window window, bool first, Window? owner, bool unique) => Renrozo.DialogQueue.Enqueue(window, first, owner!, unique);
-    }
-
     public partial class 똎
     {
         /// <summary>The page's columns, side by side on a wide window.</summary>
@@ -138,4 +133,12 @@ namespace 똜
         private Task InitializeAsync() => LoadPageAsync(this, new Avalonia.Interactivity.RoutedEventArgs());
         private Task ReloadSettingsAsync() => InitializeAsync();
     }
+}
+
+/// <summary>Opens windows through the program's dialog queue.</summary>
+public static class WindowManager
+{
+    public static void OpenIfNotAlreadyOpened(Window window, bool first, Window? owner, bool unique) => Renrozo.DialogQueue.Enqueue(window, first, owner!, unique);
+
+    public static void Show(Window window, bool first, Window? owner, bool unique) => Renrozo.DialogQueue.Enqueue(window, first, owner!, unique);
 }
