@@ -28,7 +28,7 @@ namespace 똜
     /// The message window (MessageWindow) under the name the pages use; 뙍 runs an action on its
     /// primary button.
     /// </summary>
-    public class 똈 : global::Renrozo.MessageWindow
+    public partial class 똈 : global::Renrozo.MessageWindow
     {
         public 똈(string text) : base(text) { }
 

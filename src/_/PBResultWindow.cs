@@ -12,7 +12,7 @@ namespace 뙉;
 /// <summary>
 /// Sheet results screen; it can be built with or without a navigation parameter.
 /// </summary>
-public class 똋 : 똜.똬
+public partial class 똋 : 똜.똬
 {
 	public 똋(IScreen screen)
 	{

@@ -229,7 +229,7 @@ namespace 똜
         private async void OnNewPlaylist_OnClick()
         {
             _nameCounter++;
-            await UploadPlaylistAsync($"{NomeBorderoText.Text} ({_nameCounter})", true);
+            await UploadPlaylistAsync(NomeBorderoText.Text + Renrozo.Constants.PlaylistNameCounterPrefix + _nameCounter + Renrozo.Constants.PlaylistNameCounterSuffix, true);
         }
 
         private void OnSizeChanged(Size size) => MainAndroid_OnSizeChanged(this, null);
@@ -241,7 +241,7 @@ namespace 똜
         }
 
         /// <summary>The portal's programmes still to fill in, for the bordero being sent.</summary>
-        private async Task InizializzaBordero(뙂? bordero)
+        private async Task InizializzaBordero(global::뙉.뙂? bordero)
         {
             if (bordero != null && bordero.Songs.Count > 0)
                 await CaricaProgrammiAsync();

@@ -26,7 +26,7 @@ namespace 뙉
     /// settings, lists the music programmes still to fill in, creates the bordero's setlist, assigns
     /// it to the chosen programme or uploads it alone, exports it, and marks the bordero uploaded.
     /// </summary>
-    public class UploadPlaylistController : 똜.뙨
+    public partial class UploadPlaylistController : 똜.뙨
     {
         /// <summary>The portal refused the credentials, or could not be reached.</summary>
         public event EventHandler? LoginProblem;
@@ -97,6 +97,7 @@ namespace 뙉
                 return false;
             await foreach (var program in fiy.GetMusicPrograms())
                 programs.Add(new ProgramView(program));
+            OnContentLoaded();
             return true;
         }
 

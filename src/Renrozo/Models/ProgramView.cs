@@ -4,7 +4,7 @@ namespace Renrozo.Models
     /// A row of the sending page's music programmes (PM): status, date, start, end, venue, number
     /// and type, from the portal's programme.
     /// </summary>
-    public class ProgramView
+    public partial class ProgramView
     {
         public ProgramView(Renrozo.Api.MusicProgram program)
         {

@@ -1,0 +1,189 @@
+// What _/Playlist.axaml.cs (the sending page's playlist view, a twin of 똜.뙦) names: its view
+// model (the sending page 뙉.똋), its rows (the programmes, BorderoIdItem = ProgramView), the
+// sending page's controller with the calls it makes, the navigation back to the hub.
+global using PlaylistViewModel = 뙉.똋;
+global using BorderoIdItem = Renrozo.Models.ProgramView;
+global using Constants = Renrozo.Constants;
+using Avalonia.Controls;
+using Avalonia.Input;
+using ReactiveUI;
+
+namespace 똜.뛭 { }
+namespace 똜.뜽.뛙 { }
+namespace 똜.뜽.뜲 { }
+namespace 똜.뜽.뤲 { }
+namespace 똜.뜽.뤳 { }
+namespace 뙔 { }
+
+namespace 뙂
+{
+    /// <summary>The pages a view goes back to: 뚬 is the hub.</summary>
+    public enum 뗴 { 뚬 }
+}
+
+namespace Renrozo.Models
+{
+    public partial class ProgramView
+    {
+        /// <summary>The programme's name and its type.</summary>
+        public string 뙇() => 곳;
+
+        public string 똊() => 채;
+    }
+}
+
+namespace 뙉
+{
+    public partial class 똋
+    {
+        /// <summary>The bordero being sent.</summary>
+        public long Id => global::똜.뙨.CurrentBordero?.Id ?? 0;
+    }
+
+    public partial class UploadPlaylistController
+    {
+        private EventHandler? contentLoaded;
+        private Task? export;
+
+        /// <summary>Follows the programmes being loaded.</summary>
+        public new void 뙠(EventHandler handler) => contentLoaded += handler;
+
+        public new void 뙇(EventHandler handler) => contentLoaded -= handler;
+
+        /// <summary>The page lets the controller go: no more notices.</summary>
+        public void 뙠()
+        {
+            contentLoaded = null;
+            uploadFinished = null;
+        }
+
+        /// <summary>The name the bordero goes to the portal under.</summary>
+        public string 똻() => GeraNomeDoBordero();
+
+        public Task<string> 뗻() => Task.FromResult(똻());
+
+        public 뙂? 똊() => CurrentBordero;
+
+        public void 뙍(global::똜.___ selection) => SelectedName = selection.Name;
+
+        public string? SelectedName { get; private set; }
+
+        /// <summary>The bordero goes to the portal as a setlist, assigned to the programme when one is named.</summary>
+        public async Task 뜉(string name, string previousName, string borderoType, string? programId)
+        {
+            var (done, setlist) = await UploadFilesPersonal(name);
+            if (done && programId != null)
+                await fiy.AssignActPerformance(setlist.ToString(), programId);
+        }
+
+        /// <summary>The export of the bordero's playlist CSV starts; 뙇() waits for it.</summary>
+        public void 뙍(뙂? bordero, string path) => export = ExportAsync(Path.GetDirectoryName(path)!);
+
+        public Task 뙇() => export ?? Task.CompletedTask;
+
+        private void OnContentLoaded() => contentLoaded?.Invoke(this, EventArgs.Empty);
+    }
+}
+
+namespace 똜
+{
+    /// <summary>The bordero chosen for an upload: its name and the page's id.</summary>
+    public record ___(string Name, long DashboardId);
+
+    public record PageRoute(뙂.뗴 Page, long DashboardId);
+
+    public static class 視圖
+    {
+        /// <summary>Back to the hub from the page the view shows, while it is the one shown.</summary>
+        public static void 뜴(Control view, PageRoute route)
+        {
+            if (view.DataContext is 똬 page && page.HostScreen.Router.GetCurrentViewModel() == page && route.Page == 뙂.뗴.뚬)
+                page.HostScreen.Router.NavigateAndReset.Execute(new global::뙉.뙊(page.HostScreen)).Subscribe();
+        }
+    }
+
+    public static class PlaylistUploadManager
+    {
+        /// <summary>The export's file name: an opaque token, like a.xt's.</summary>
+        public static string 똴똳() => "pl" + string.Concat("똴똳".Select(c => ((int)c).ToString("X4")));
+    }
+
+    /// <summary>A press outside the programmes' rows clears the choice, while it is on.</summary>
+    public class PointerSelection(DataGrid grid)
+    {
+        private void Clear(object? sender, PointerPressedEventArgs e)
+        {
+            if (!e.Handled && ReferenceEquals(sender, e.Source))
+                grid.SelectedItem = null;
+        }
+
+        public void 뙙() => (grid.Parent as Control)?.AddHandler(InputElement.PointerPressedEvent, Clear);
+
+        public void 뙗() => (grid.Parent as Control)?.RemoveHandler(InputElement.PointerPressedEvent, Clear);
+    }
+
+    public partial class 똈
+    {
+        public void 뙗() => Close();
+    }
+
+    public partial class Playlist
+    {
+        private readonly DataGrid ListaPM = new() { AutoGenerateColumns = true };
+        private readonly TextBlock PlaylistHeader = new() { FontSize = 20 };
+        private readonly PointerSelection _pointerControllerPMSelector, _pointerControllerDynamicFeatures;
+        private global::뙉.UploadPlaylistController? _uploadPlaylistController;
+        private 똈? _confirmDialog;
+        private readonly global::뙉.똵? _controllerPlayer = null;
+        private IDisposable _sizeChangedDisposable = System.Reactive.Disposables.Disposable.Empty;
+        private int _nameCounter;
+
+        public Playlist()
+        {
+            Content = new StackPanel { Children = { PlaylistHeader, ListaPM } };
+            _pointerControllerPMSelector = _pointerControllerDynamicFeatures = new PointerSelection(ListaPM);
+            ListaPM.SelectionChanged += OnSelectionChanged;
+        }
+
+        private global::뙉.똋 _dataContext => ViewModel!;
+
+        private async Task LoadAllBorderoIdItems()
+        {
+            await _uploadPlaylistController!.LoadProgramsAsync();
+            ListaPM.ItemsSource = 똻.뙙.뙍();
+        }
+
+        private Task HandleAppModeChanged(global::뙍.똷 mode)
+        {
+            IsEnabled = mode != global::뙍.똷.뙃;
+            return Task.CompletedTask;
+        }
+
+        private Task BringSiaeNameAndVisibility() => BringPMNameAndVisibility(Constants.SiaePlaylistName, true);
+
+        private Task BringPMNameAndVisibility() => BringPMNameAndVisibility(_uploadPlaylistController?.똻(), true);
+
+        /// <summary>A programme's name, shown unless its type can't take a bordero.</summary>
+        private Task BringPMNameAndVisibility(string? name, string? type) => BringPMNameAndVisibility(name, type != Calmevo.GetSemCartãoType() && type != Calmevo.GetSelecaoDuploType());
+
+        private Task BringPMNameAndVisibility(string? name, bool visible)
+        {
+            PlaylistHeader.Text = name;
+            PlaylistHeader.IsVisible = visible && !string.IsNullOrEmpty(name);
+            return Task.CompletedTask;
+        }
+
+        private void ApplyBackgroundColor() => Background = null;
+
+        private async Task SendCurrentPlaylist(string name) => await _uploadPlaylistController!.뙍(name, true);
+
+        private async Task SaveCurrentPlaylist()
+        {
+            if (_uploadPlaylistController != null)
+                await SendCurrentPlaylist(_uploadPlaylistController.똻());
+        }
+
+        private void UpdatePlaylistDeliveryState(bool delivered, string pmId) =>
+            PlaylistHeader.Text = delivered ? Renrozo.Resources.Resources.SentToBind : Renrozo.Resources.Resources.PlaylistUploadError;
+    }
+}
