@@ -140,15 +140,10 @@ public partial class 뗼 : ReactiveUserControl<global::뙉.똀>
 
     private void ProseguiButton_Click(object? sender, RoutedEventArgs e) => ShowUploadConfirmation();
 
-    private void HomeButton_Click(object? sender, RoutedEventArgs e) =>
-        _dataContext.HostScreen.Router.NavigateAndReset.Execute(new global::뙉.뙊(_dataContext.HostScreen)).Subscribe();
+    private void HomeButton_Click(object? sender, RoutedEventArgs e) => HomeButton_Click();
 
-    private void InserisciButton_Click(object? sender, RoutedEventArgs e)
-    {
-        var row = _finalReviewController!.AddManualRow();
-        ListaCanzoni.SelectedItem = row;
-        ListaCanzoni.ScrollIntoView(row);
-    }
+    /// <summary>A blank row, unless the last one is still blank.</summary>
+    private void InserisciButton_Click(object? sender, RoutedEventArgs e) => InserisciButton_Click();
 
     private void EliminaButton_Click(object? sender, RoutedEventArgs e)
     {

@@ -46,6 +46,9 @@ public class FinalReviewTests
             var manual = page.Rows![0];
             Assert.Equal(SongInsertType.Manual, manual.SongInsertType);
             Assert.StartsWith("Borderò ", page.FindControl<TextBox>("NomeBorderoTextBox")!.Text);
+            // "Inserisci" adds no second blank row while the last one is blank.
+            Click(page, "InserisciButton");
+            Assert.Single(page.Rows);
 
             // An incomplete row stops the save with the page's message.
             Click(page, "SalvaButton");
