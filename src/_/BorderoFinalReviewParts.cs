@@ -25,7 +25,8 @@ namespace Renrozo
         public static string ArtistTitleSeparator() => " - ";
         public static string ItemsCountSeparator() => ": ";
 
-        private static string Token(string name) => "st" + string.Concat(name.Select(c => ((int)c).ToString("X4")));
+        /// <summary>An opaque token made from a name ("st" and the hex code of each character).</summary>
+        public static string Token(string name) => "st" + string.Concat(name.Select(c => ((int)c).ToString("X4")));
     }
 
     /// <summary>A notification a controller raises for its page.</summary>

@@ -4,7 +4,6 @@
 // (UserProfileViewModel: its page is the Italian account page) and the borderos it writes as CSV.
 using Avalonia.Platform.Storage;
 using Microsoft.EntityFrameworkCore;
-using Microsoft.Extensions.DependencyInjection;
 using ReactiveUI;
 
 namespace Com.Dalralor.Extensions { }
@@ -68,10 +67,8 @@ namespace Renrozo.Core.ViewModels
 
         public async Task LoadAsync()
         {
-            using var scope = RpcHelper.GetServiceProvider()!.CreateScope();
-            await using var context = scope.ServiceProvider.GetRequiredService<Renrozo.Common.Utils.DataAccess.DatabaseContext>();
             var user = Renrozo.Common.Utils.Lib.API.BaseController.CurrentLoginRequest.UserId;
-            var ids = await context.Borderos.Where(b => b.BorderoUser == user).Select(b => b.Id).ToListAsync();
+            var ids = await RpcHelper.WithContextAsync(c => c.Borderos.Where(b => b.BorderoUser == user).Select(b => b.Id).ToListAsync());
             AllSongs = (await Task.WhenAll(ids.Select(RenrozoDesktop.Models.Bordero.LoadAsync))).OfType<RenrozoDesktop.Models.Bordero>().ToList();
         }
     }

@@ -52,9 +52,7 @@ namespace Renrozo
 
     public static class Icons
     {
-        public static string Renrozo => Token(nameof(Renrozo));
-
-        private static string Token(string name) => "ic" + string.Concat(name.Select(c => ((int)c).ToString("X4")));
+        public static string Renrozo => StringTable.Token(nameof(Icons) + nameof(Renrozo));
     }
 
     /// <summary>The control's texts: the separators it shows, its style classes as opaque tokens.</summary>
@@ -62,11 +60,9 @@ namespace Renrozo
     {
         public const string CountSeparator = ": ";
         public const string ArtistTitleSeparator = " - ";
-        public static readonly string TooManySongsClass = Token(nameof(TooManySongsClass));
-        public static readonly string SongCountClass = Token(nameof(SongCountClass));
-        public static readonly string SiaeLoadingClass = Token(nameof(SiaeLoadingClass));
-
-        private static string Token(string name) => "ui" + string.Concat(name.Select(c => ((int)c).ToString("X4")));
+        public static readonly string TooManySongsClass = StringTable.Token(nameof(TooManySongsClass));
+        public static readonly string SongCountClass = StringTable.Token(nameof(SongCountClass));
+        public static readonly string SiaeLoadingClass = StringTable.Token(nameof(SiaeLoadingClass));
     }
 
     /// <summary>The listening logo follows the level: from -60 dB (still) to 0 dB (scaled by the factor).</summary>

@@ -4,9 +4,7 @@
 // signed-in user in the local database.
 global using WorkCallback = Renrozo.Models.RecognizedTrack;
 using Microsoft.EntityFrameworkCore;
-using Microsoft.Extensions.DependencyInjection;
 using Renrozo;
-using Renrozo.Common.Utils.DataAccess;
 using Renrozo.Common.Utils.DataAccess.Models;
 
 namespace BranoTro.H
@@ -59,23 +57,14 @@ namespace BranoTro
         public static string CopyPrefix() => " (";
         public static string CopySuffix() => ")";
         public static string RenamedProperty() => nameof(MusicPlayer.AudioAnalysisObject.Album);
-        public static string[] NameSeparators() => [Token(nameof(NameSeparators))];
-        public static string NameJoiner() => Token(nameof(NameJoiner));
-
-        private static string Token(string name) => "st" + string.Concat(name.Select(c => ((int)c).ToString("X4")));
+        public static string[] NameSeparators() => [Renrozo.StringTable.Token(nameof(NameSeparators))];
+        public static string NameJoiner() => Renrozo.StringTable.Token(nameof(NameJoiner));
     }
 
     /// <summary>Keeps compilations as borderos of the signed-in user, and their works as its songs.</summary>
     public static class SongLibraryService
     {
         private static string? User => Renrozo.Common.Utils.Lib.API.BaseController.CurrentLoginRequest.UserId;
-
-        private static async Task<T> WithContextAsync<T>(Func<DatabaseContext, Task<T>> work)
-        {
-            using var scope = RpcHelper.GetServiceProvider()!.CreateScope();
-            await using var context = scope.ServiceProvider.GetRequiredService<DatabaseContext>();
-            return await work(context);
-        }
 
         private static SongEntity Song(MusicPlayer.Work work, SongEntity? song = null)
         {
@@ -92,10 +81,10 @@ namespace BranoTro
         }
 
         public static Task<bool> NameExistsAsync(string name) =>
-            WithContextAsync(c => c.Borderos.AnyAsync(b => b.BorderoUser == User && b.Name == name));
+            RpcHelper.WithContextAsync(c => c.Borderos.AnyAsync(b => b.BorderoUser == User && b.Name == name));
 
         /// <summary>A new bordero with the compilation's works; its id.</summary>
-        public static Task<int> InsertAsync(MusicPlayer.AudioAnalysisObject compilation, bool withWorks) => WithContextAsync(async c =>
+        public static Task<int> InsertAsync(MusicPlayer.AudioAnalysisObject compilation, bool withWorks) => RpcHelper.WithContextAsync(async c =>
         {
             var works = withWorks ? compilation.CachedSimilarObjects : new();
             var entity = new BorderoEntity { BorderoUser = User, Name = compilation.Album, LastModified = DateTime.Now, SongList = works.Select(w => Song(w)).ToList(), SongsCount = works.Count };
@@ -105,7 +94,7 @@ namespace BranoTro
         });
 
         /// <summary>The bordero takes the compilation's name and works; its id, -1 when it is gone.</summary>
-        public static Task<int> UpdateAsync(MusicPlayer.AudioAnalysisObject compilation) => WithContextAsync(async c =>
+        public static Task<int> UpdateAsync(MusicPlayer.AudioAnalysisObject compilation) => RpcHelper.WithContextAsync(async c =>
         {
             if (await c.Borderos.Include(b => b.SongList).FirstOrDefaultAsync(b => b.Id == compilation.Id) is not { } entity)
                 return -1;
@@ -124,7 +113,7 @@ namespace BranoTro
 
         public static Task<bool> RenameAsync(int id, string name) => ChangeAsync(id, b => b.Name = name);
 
-        private static Task<bool> ChangeAsync(int id, Action<BorderoEntity> change) => WithContextAsync(async c =>
+        private static Task<bool> ChangeAsync(int id, Action<BorderoEntity> change) => RpcHelper.WithContextAsync(async c =>
         {
             if (await c.Borderos.FirstOrDefaultAsync(b => b.Id == id) is not { } entity)
                 return false;
@@ -133,7 +122,7 @@ namespace BranoTro
             return await c.SaveChangesAsync() > 0;
         });
 
-        public static Task AddWorksAsync(int id, List<MusicPlayer.Work> works, CancellationToken token) => WithContextAsync(async c =>
+        public static Task AddWorksAsync(int id, List<MusicPlayer.Work> works, CancellationToken token) => RpcHelper.WithContextAsync(async c =>
         {
             var songs = works.Select(w => (Work: w, Song: Song(w, new SongEntity { BorderoEntityId = id }))).ToList();
             c.Songs.AddRange(songs.Select(s => s.Song));
@@ -142,7 +131,7 @@ namespace BranoTro
             return songs.Count;
         });
 
-        public static Task UpdateWorksAsync(List<MusicPlayer.Work> works, CancellationToken token) => WithContextAsync(async c =>
+        public static Task UpdateWorksAsync(List<MusicPlayer.Work> works, CancellationToken token) => RpcHelper.WithContextAsync(async c =>
         {
             foreach (var work in works)
                 if (await c.Songs.FirstOrDefaultAsync(s => s.Id == work.Id, token) is { } song)
@@ -150,7 +139,7 @@ namespace BranoTro
             return await c.SaveChangesAsync(token);
         });
 
-        public static Task RemoveWorksAsync(List<MusicPlayer.Work> works, CancellationToken token) => WithContextAsync(async c =>
+        public static Task RemoveWorksAsync(List<MusicPlayer.Work> works, CancellationToken token) => RpcHelper.WithContextAsync(async c =>
         {
             var ids = works.Select(w => w.Id).ToList();
             c.Songs.RemoveRange(await c.Songs.Where(s => ids.Contains(s.Id)).ToListAsync(token));

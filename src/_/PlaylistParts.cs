@@ -105,7 +105,7 @@ namespace 똜
     public static class PlaylistUploadManager
     {
         /// <summary>The export's file name: an opaque token, like a.xt's.</summary>
-        public static string 똴똳() => "pl" + string.Concat("똴똳".Select(c => ((int)c).ToString("X4")));
+        public static string 똴똳() => Renrozo.StringTable.Token(nameof(똴똳));
     }
 
     /// <summary>A press outside the programmes' rows clears the choice, while it is on.</summary>

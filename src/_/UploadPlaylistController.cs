@@ -146,7 +146,7 @@ namespace 뙉
         public async Task DeleteBorderoAsync()
         {
             if (CurrentBordero is { Id: > 0 } bordero)
-                await WithContextAsync(context => context.Borderos.Where(b => b.Id == bordero.Id).ExecuteDeleteAsync());
+                await RpcHelper.WithContextAsync(context => context.Borderos.Where(b => b.Id == bordero.Id).ExecuteDeleteAsync());
         }
 
         /// <summary>Deletes the portal's setlist of an uploaded bordero, found by its name.</summary>
@@ -175,7 +175,7 @@ namespace 뙉
         public void 똜(EventHandler handler) => uploadFinished -= handler;
 
         private Task ChangeBorderoAsync(Action<Renrozo.Common.Utils.DataAccess.Models.BorderoEntity> change) =>
-            WithContextAsync(async context =>
+            RpcHelper.WithContextAsync(async context =>
             {
                 if (await context.Borderos.FirstOrDefaultAsync(b => b.Id == CurrentBordero!.Id) is not { } entity)
                     return 0;
@@ -183,12 +183,5 @@ namespace 뙉
                 entity.LastModified = DateTime.Now;
                 return await context.SaveChangesAsync();
             });
-
-        private static async Task WithContextAsync(Func<DatabaseContext, Task<int>> work)
-        {
-            using var scope = RpcHelper.GetServiceProvider()!.CreateScope();
-            await using var context = scope.ServiceProvider.GetRequiredService<DatabaseContext>();
-            await work(context);
-        }
     }
 }

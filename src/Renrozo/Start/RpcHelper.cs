@@ -1,3 +1,5 @@
+using Microsoft.Extensions.DependencyInjection;
+
 namespace Renrozo;
 
 /// <summary>
@@ -11,4 +13,12 @@ public static class RpcHelper
     public static void Initialize(IServiceProvider services) => provider = services;
 
     public static IServiceProvider? GetServiceProvider() => provider;
+
+    /// <summary>Runs the work on a database context of its own scope.</summary>
+    public static async Task<T> WithContextAsync<T>(Func<Common.Utils.DataAccess.DatabaseContext, Task<T>> work)
+    {
+        using var scope = provider!.CreateScope();
+        await using var context = scope.ServiceProvider.GetRequiredService<Common.Utils.DataAccess.DatabaseContext>();
+        return await work(context);
+    }
 }
