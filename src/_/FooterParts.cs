@@ -57,12 +57,13 @@ namespace 뙉
     public partial class 뙏
     {
         private static event EventHandler<bool>? statusChanged;
-        private EventHandler<Renrozo.CountdownEventArgs>? countdown;
 
         /// <summary>Follows every final review's busy state (saving).</summary>
         public static void RegisterStatusHandler(EventHandler<bool> handler) => statusChanged += handler;
 
-        public void CountDownValidation(Renrozo.CountdownEventArgs e) => countdown?.Invoke(this, e);
+        /// <summary>The countdown's text shows as a notice.</summary>
+        public void CountDownValidation(Renrozo.CountdownEventArgs e) =>
+            ShowNotification(new Renrozo.NotificationMessage(Renrozo.Resources.Resources.Info, e.Text));
 
         /// <summary>Empty: nothing to save; a row lacking its title or authors: correctable.</summary>
         public Task<Renrozo.FinishValidationResult> FinishAndValidateBorderoAsync() => Task.FromResult(
