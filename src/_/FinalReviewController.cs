@@ -148,6 +148,21 @@ namespace 뙉
         /// <summary>The rows that lack a title, or both artist and composer.</summary>
         public List<global::뙠.똋> IncompleteRows() => Rows.Where(r => !r.IsValid).ToList();
 
+        /// <summary>A row as the database keeps it (written into the given song, or a new one).</summary>
+        public static SongEntity ToSong(global::뙍.TrackInfo row, SongEntity? song = null)
+        {
+            song ??= new SongEntity();
+            song.TrackTitle = row.TrackTitle;
+            song.TrackArtist = row.TrackArtist;
+            song.TrackCompositor = row.TrackCompositor;
+            song.FileName = row.FileName;
+            song.SongInsertType = row.SongInsertType;
+            song.SiaeTrackString = row.SiaeTrackString;
+            song.CoverImage = row.CoverImage;
+            song.AppleMusicUrl = row.AppleMusicUrl;
+            return song;
+        }
+
         /// <summary>
         /// Saves the bordero with its rows under the signed-in user: a new one is added, a saved one
         /// takes the rows as they are now. False when a row is incomplete or the bordero is empty.
@@ -171,12 +186,7 @@ namespace 뙉
                 entity.Name = string.IsNullOrWhiteSpace(Bordero.Name) ? global::뙉.뙂.GenerateName(Bordero.Date) : Bordero.Name.Trim();
                 entity.LastModified = DateTime.Now;
                 entity.SongsCount = Rows.Count;
-                entity.SongList = Rows.Select(r => new SongEntity
-                {
-                    TrackTitle = r.TrackTitle, TrackArtist = r.TrackArtist, TrackCompositor = r.TrackCompositor,
-                    FileName = r.FileName, SongInsertType = r.SongInsertType, SiaeTrackString = r.SiaeTrackString,
-                    CoverImage = r.CoverImage, AppleMusicUrl = r.AppleMusicUrl,
-                }).ToList();
+                entity.SongList = Rows.Select(r => ToSong(r)).ToList();
                 await context.SaveChangesAsync();
                 Bordero.Id = entity.Id;
                 Bordero.Name = entity.Name;

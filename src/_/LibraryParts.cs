@@ -66,20 +66,6 @@ namespace BranoTro
     {
         private static string? User => Renrozo.Common.Utils.Lib.API.BaseController.CurrentLoginRequest.UserId;
 
-        private static SongEntity Song(MusicPlayer.Work work, SongEntity? song = null)
-        {
-            song ??= new SongEntity();
-            song.TrackTitle = work.TrackTitle;
-            song.TrackArtist = work.TrackArtist;
-            song.TrackCompositor = work.TrackCompositor;
-            song.SiaeTrackString = work.SiaeTrackString;
-            song.FileName = work.FileName;
-            song.SongInsertType = work.SongInsertType;
-            song.CoverImage = work.CoverImage;
-            song.AppleMusicUrl = work.AppleMusicUrl;
-            return song;
-        }
-
         public static Task<bool> NameExistsAsync(string name) =>
             RpcHelper.WithContextAsync(c => c.Borderos.AnyAsync(b => b.BorderoUser == User && b.Name == name));
 
@@ -87,7 +73,7 @@ namespace BranoTro
         public static Task<int> InsertAsync(MusicPlayer.AudioAnalysisObject compilation, bool withWorks) => RpcHelper.WithContextAsync(async c =>
         {
             var works = withWorks ? compilation.CachedSimilarObjects : new();
-            var entity = new BorderoEntity { BorderoUser = User, Name = compilation.Album, LastModified = DateTime.Now, SongList = works.Select(w => Song(w)).ToList(), SongsCount = works.Count };
+            var entity = new BorderoEntity { BorderoUser = User, Name = compilation.Album, LastModified = DateTime.Now, SongList = works.Select(w => 뙉.뙏.ToSong(w)).ToList(), SongsCount = works.Count };
             c.Borderos.Add(entity);
             await c.SaveChangesAsync();
             return entity.Id;
@@ -99,7 +85,7 @@ namespace BranoTro
             if (await c.Borderos.Include(b => b.SongList).FirstOrDefaultAsync(b => b.Id == compilation.Id) is not { } entity)
                 return -1;
             entity.Name = compilation.Album;
-            entity.SongList = compilation.CachedSimilarObjects.Select(w => Song(w)).ToList();
+            entity.SongList = compilation.CachedSimilarObjects.Select(w => 뙉.뙏.ToSong(w)).ToList();
             entity.SongsCount = entity.SongList.Count;
             entity.LastModified = DateTime.Now;
             await c.SaveChangesAsync();
@@ -124,7 +110,7 @@ namespace BranoTro
 
         public static Task AddWorksAsync(int id, List<MusicPlayer.Work> works, CancellationToken token) => RpcHelper.WithContextAsync(async c =>
         {
-            var songs = works.Select(w => (Work: w, Song: Song(w, new SongEntity { BorderoEntityId = id }))).ToList();
+            var songs = works.Select(w => (Work: w, Song: 뙉.뙏.ToSong(w, new SongEntity { BorderoEntityId = id }))).ToList();
             c.Songs.AddRange(songs.Select(s => s.Song));
             await c.SaveChangesAsync(token);
             songs.ForEach(s => (s.Work.Id, s.Work.OwnerId) = (s.Song.Id, id));
@@ -135,7 +121,7 @@ namespace BranoTro
         {
             foreach (var work in works)
                 if (await c.Songs.FirstOrDefaultAsync(s => s.Id == work.Id, token) is { } song)
-                    Song(work, song);
+                    뙉.뙏.ToSong(work, song);
             return await c.SaveChangesAsync(token);
         });
 

@@ -78,12 +78,15 @@ namespace a.똨
     /// <summary>The logos of the "sent" notice: blank placeholders.</summary>
     public static class 이니셜라이즈콤포넌트네임
     {
-        private static Bitmap Blank() => new Avalonia.Media.Imaging.WriteableBitmap(new PixelSize(1, 1), new Vector(96, 96));
+        private static Bitmap? blank;
 
-        public static Bitmap siadaLogoBitmap => Blank();
-        public static Bitmap siaeLogoBitmap => Blank();
-        public static Bitmap aimiLogoBitmap => Blank();
-        public static Bitmap v2LogoBitmap => Blank();
+        /// <summary>One blank 1x1 image, made when first asked for.</summary>
+        public static Bitmap Blank => blank ??= new Avalonia.Media.Imaging.WriteableBitmap(new PixelSize(1, 1), new Vector(96, 96));
+
+        public static Bitmap siadaLogoBitmap => Blank;
+        public static Bitmap siaeLogoBitmap => Blank;
+        public static Bitmap aimiLogoBitmap => Blank;
+        public static Bitmap v2LogoBitmap => Blank;
     }
 }
 

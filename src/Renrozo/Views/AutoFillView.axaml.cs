@@ -82,10 +82,8 @@ namespace Renrozo.Converters
     /// <summary>The icon of a row's source: none for a song entered by hand, a blank placeholder for a file.</summary>
     public static class SourcePathConverters
     {
-        private static Bitmap? fileIcon;
-
         public static readonly IValueConverter SourcePathConverter = new FuncValueConverter<string?, Bitmap?>(path =>
-            string.IsNullOrEmpty(path) ? null : fileIcon ??= new WriteableBitmap(new global::Avalonia.PixelSize(1, 1), new global::Avalonia.Vector(96, 96)));
+            string.IsNullOrEmpty(path) ? null : a.똨.이니셜라이즈콤포넌트네임.Blank);
     }
 }
 
