@@ -406,7 +406,7 @@ namespace 뙉
         {
             if (!await DatabaseContext.BackupDatabase())
                 return null;
-            var file = Path.Combine(folder, "renrozo-" + DateTime.Now.ToString("yyyyMMdd-HHmmss") + ".db");
+            var file = Path.Combine(folder, "renrozo-" + DateTime.Now.ToString("yyyyMMdd-HHmmss") + Path.GetExtension(a.xt.똲뙐()));
             File.Copy(PathUtils.DatabaseFileBackupPath, file, true);
             return file;
         }

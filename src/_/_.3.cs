@@ -152,6 +152,7 @@ public partial class 똎 : ReactiveUserControl<global::뙉.똙>
         ((Visual)AccessoEseguitoText).IsVisible = false;
         ((Visual)UsernameText).IsVisible = false;
         ((Visual)LoginInCorsoText).IsVisible = false;
+        ((Visual)SiaeProgressRing).IsVisible = false;
         ((Visual)EmailField).IsVisible = true;
         ((InputElement)EmailField).IsEnabled = string.IsNullOrEmpty(((뙨)_settingsController).뙉().똁());
         ((Visual)PasswordField).IsVisible = true;

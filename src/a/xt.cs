@@ -1,6 +1,7 @@
 // Stand-in for the program's hidden-string class. Every method returns a fixed opaque token made
 // from its own name ("xt" and the hex code of each character); it holds none of the hidden text.
-// The two whose value the program uses as an HTTP content type give it as "xt/" and the same hex.
+// The two whose value the program uses as an HTTP content type give it as "xt/" and the same hex,
+// the one it uses as a file pattern as "*.xt" and the same hex.
 namespace a;
 
 public static class xt
@@ -77,7 +78,7 @@ public static class xt
     public static string 똲뙆() => Token(nameof(똲뙆));
     public static string 똲뙈() => Token(nameof(똲뙈));
     public static string 똲뙎() => Token(nameof(똲뙎));
-    public static string 똲뙐() => Token(nameof(똲뙐));
+    public static string 똲뙐() => FilePattern(nameof(똲뙐));
     public static string 똲뙖() => Token(nameof(똲뙖));
     public static string 똲뙧() => Token(nameof(똲뙧));
     public static string 똲뙪() => Token(nameof(똲뙪));
@@ -136,6 +137,9 @@ public static class xt
 
     // The two values the program sends as HTTP content types: the same token in media-type form.
     private static string MediaType(string name) => "xt/" + Hex(name);
+
+    // The archive's file pattern that the import picker offers: the same token as "*.xt" and the hex.
+    private static string FilePattern(string name) => "*." + Token(name);
 
     private static string Hex(string name) => string.Concat(name.Select(c => ((int)c).ToString("X4")));
 }

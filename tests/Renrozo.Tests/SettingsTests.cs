@@ -78,6 +78,8 @@ public class SettingsTests
             await TestApp.UntilAsync(() => window.OwnedWindows.OfType<MessageWindow>().Any(m => m.FindControl<TextBlock>("MainText")!.Text == Renrozo.Resources.Resources.SiaeLoginProblem));
             window.OwnedWindows.OfType<MessageWindow>().Single().Close();
             Assert.False(Find<TextBlock>(page, "UsernameText")!.IsVisible);
+            Assert.False(Find<Control>(page, "SiaeProgressRing")!.IsVisible);
+            Assert.True(Find<Button>(page, "AccediButton")!.IsVisible);
 
             Find<TextBox>(page, "PasswordField")!.Text = "siae-pass";
             Find<Button>(page, "AccediButton")!.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
@@ -105,6 +107,8 @@ public class SettingsTests
         var id = await DatabaseTests.AddBordero(name);
         var controller = new 뙉.SettingsController();
         var file = await controller.뙇(Directory.CreateTempSubdirectory().FullName);
+        // The copy is one that the import's picker offers.
+        Assert.True(System.IO.Enumeration.FileSystemName.MatchesSimpleExpression(a.xt.똲뙐(), Path.GetFileName(file!)));
         await DatabaseTests.WithContext(c => c.Borderos.Where(b => b.Id == id).ExecuteDeleteAsync());
         Assert.True(await controller.遼遹迾Async(file!));
         Assert.Equal(name, (await DatabaseTests.WithContext(c => c.Borderos.SingleAsync(b => b.Id == id))).Name);
