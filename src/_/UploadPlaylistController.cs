@@ -106,7 +106,7 @@ namespace 뙉
         {
             var result = await fiy.SaveCanzoniBrani(name, GetCanzoneNelBordero());
             if (result.Item1)
-                await MarkUploadedAsync();
+                await MarkUploadedAsync(name);
             return result;
         }
 
@@ -133,7 +133,7 @@ namespace 뙉
                 done = exists && await fiy.AddSongs(GetCanzoneNelBordero(), existing) == AppConstants.OperationSucceeded;
             if (!done)
                 return Renrozo.Services.Stringhe.playlist_errore;
-            await MarkUploadedAsync();
+            await MarkUploadedAsync(name);
             return Renrozo.Services.Stringhe.playlist_ok;
         }
 
@@ -158,12 +158,18 @@ namespace 뙉
             return long.TryParse(id, out _) && await fiy.DeleteShow(id);
         }
 
-        private async Task MarkUploadedAsync()
+        /// <summary>The bordero is kept as uploaded, under the name its setlist has on the portal.</summary>
+        private async Task MarkUploadedAsync(string name)
         {
             if (CurrentBordero is not { } bordero)
                 return;
             bordero.IsUploaded = true;
-            await ChangeBorderoAsync(entity => entity.IsUploaded = true);
+            bordero.Name = name;
+            await ChangeBorderoAsync(entity =>
+            {
+                entity.IsUploaded = true;
+                entity.Name = name;
+            });
             uploadFinished?.Invoke(this, EventArgs.Empty);
         }
 

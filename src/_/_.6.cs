@@ -25,6 +25,7 @@ public partial class 뙦 : ReactiveUserControl<global::뙉.똋> {
 
         // Results are compared case-insensitively, so "OK" and "ok" both count as success.
         if (string.Equals(risultatoCaricamento, Stringhe.playlist_ok, StringComparison.InvariantCultureIgnoreCase)) {
+            NomeBorderoText.Text = _uploadPlaylistController!.GeraNomeDoBordero();
             dialogo = new 똈(Renrozo.Resources.Resources.PlaylistUploadSuccess, Renrozo.Resources.Resources.GoBackToHome);
         } else if (string.Equals(risultatoCaricamento, Stringhe.playlist_esiste,
             StringComparison.InvariantCultureIgnoreCase)) {

@@ -115,13 +115,30 @@ public class SendingTests
             var csv = await new 뙉.UploadPlaylistController().ExportAsync(folder);
             Assert.Equal(4, File.ReadAllLines(csv!).Length);
 
-            // Deleting the uploaded bordero deletes its setlist on the portal.
-            window.MainView.ShowFirstPage().Wait(0);
-            await TestApp.UntilAsync(() => window.GetVisualDescendants().OfType<MyBorderosUserControl>().Any());
-            await window.GetVisualDescendants().OfType<MyBorderosUserControl>().Single().OpenBorderoAsync(saved.Id);
-            await TestApp.UntilAsync(() => window.OwnedWindows.OfType<RenrozoDesktop.Views.BorderoContentDialog>().Any());
-            Click(window.OwnedWindows.OfType<RenrozoDesktop.Views.BorderoContentDialog>().Single(), "DeleteButton");
-            await TestApp.UntilAsync(() => !SiaePortal.Setlists.ContainsKey(setlist.Id));
+            // A second bordero of that name, sent alone onto a new playlist, keeps the numbered name it was sent under.
+            (_, page) = await SendingPageAsync(window, name);
+            await TestApp.UntilAsync(() => programmes.Count == 1);
+            Click(page, "CaricaPlaylistButton");
+            Click(await MessageAsync(window, Renrozo.Resources.Resources.PlaylistAlreadyExists), "CloseButton");
+            var sent = await MessageAsync(window, Renrozo.Resources.Resources.PlaylistUploadSuccess);
+            Assert.Equal(name + " (1)", page.FindControl<TextBox>("NomeBorderoText")!.Text);
+            Click(sent, "CloseButton");
+            await TestApp.UntilAsync(() => window.GetVisualDescendants().OfType<똜.뗹>().Any());
+            var numbered = SiaePortal.Setlists.Values.Single(s => s.NomeSetlist == name + " (1)");
+            var copy = await DatabaseTests.WithContext(c => c.Borderos.SingleAsync(b => b.Name == name + " (1)"));
+            Assert.True(copy.IsUploaded);
+
+            // Deleting an uploaded bordero deletes its own setlist on the portal.
+            foreach (var (bordero, deleted) in new[] { (copy, numbered), (saved, setlist) })
+            {
+                window.MainView.ShowFirstPage().Wait(0);
+                await TestApp.UntilAsync(() => window.GetVisualDescendants().OfType<MyBorderosUserControl>().Any());
+                await window.GetVisualDescendants().OfType<MyBorderosUserControl>().Single().OpenBorderoAsync(bordero.Id);
+                await TestApp.UntilAsync(() => window.OwnedWindows.OfType<RenrozoDesktop.Views.BorderoContentDialog>().Any());
+                Click(window.OwnedWindows.OfType<RenrozoDesktop.Views.BorderoContentDialog>().Single(), "DeleteButton");
+                await TestApp.UntilAsync(() => !SiaePortal.Setlists.ContainsKey(deleted.Id));
+                Assert.Equal(bordero == copy, SiaePortal.Setlists.ContainsKey(setlist.Id));
+            }
         }
         finally
         {
