@@ -129,7 +129,7 @@ public class AccountTests
             Assert.Equal([Renrozo.Resources.Resources.RecognitionTimeEnding], await NoticesAsync());
             // A no-live plan below a twentieth of its recognitions.
             SetPlan(SubscriptionType.AbbonamentoNoLive, 20, initial: 100, remaining: 4);
-            Assert.Equal([string.Format(Renrozo.Resources.Resources.SubscriptionExpiringInDays, 4)], await NoticesAsync());
+            Assert.Equal(["Restano 4 riconoscimenti"], await NoticesAsync());
         }
         finally
         {
