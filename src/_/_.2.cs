@@ -66,8 +66,11 @@ namespace 똜
         #region event Control
         private async void AttachController()
         {
-            _accountController = new 똡();
+            var controller = _accountController = new 똡();
             await Dispatcher.UIThread.InvokeAsync(뙄);
+            // The page left before it had loaded: its controller is already released.
+            if (_accountController != controller)
+                return;
             똜();
             _dataContext.NavigatedFrom += OnNavigatedFrom;
             뙗();

@@ -97,6 +97,28 @@ public class AccountTests
     }
 
     [AvaloniaFact]
+    public async Task LeavingTheAccountPageBeforeItHasLoadedGoesOnToTheNextPage()
+    {
+        var window = await TestApp.SignedInWindowAsync();
+        try
+        {
+            global::Avalonia.Threading.Dispatcher.UIThread.RunJobs();
+            window.MainView.ShowThirdPage().Wait(0);
+            global::Avalonia.Threading.Dispatcher.UIThread.RunJobs();
+            Assert.NotNull(window.GetVisualDescendants().OfType<똜.뙣>().SingleOrDefault());
+            window.MainView.ShowFirstPage().Wait(0);
+            await TestApp.UntilAsync(() => window.GetVisualDescendants().OfType<MyBorderosUserControl>().Any());
+            await Task.Delay(500);
+            global::Avalonia.Threading.Dispatcher.UIThread.RunJobs();
+        }
+        finally
+        {
+            window.Close();
+            await TestApp.SignOutAsync();
+        }
+    }
+
+    [AvaloniaFact]
     public async Task SubscriptionNoticesFollowThePlanItsEndAndItsRecognitionsLeft()
     {
         await TestApp.ServicesAsync();
