@@ -35,7 +35,7 @@ public class FileRecognitionTests
             LiveRecognitionTests.AddToCatalogue("f", LiveRecognitionTests.Tones([820, 410, 1230], 60), "Terzo Tempo", "Gli Archi", "Rita Corda");
             var files = new List<string>
             {
-                Tagged("uno", LiveRecognitionTests.Tones([500], 40), "Primo Brano", "Uno", "Compositore Uno"),
+                Tagged("uno", LiveRecognitionTests.Tones([500], 40), "Notte di luna (Remastered)", "Gli Astri Blu", "Rossi Marco Antonio"),
                 Tagged("due", LiveRecognitionTests.Tones([600], 40), "Secondo Brano", "Due", "Compositore Due"),
                 Tagged("tre", LiveRecognitionTests.Tones([820, 410, 1230], 60, from: 1), null, null, null),
             };
@@ -45,8 +45,8 @@ public class FileRecognitionTests
             await controller.뙍(files);
             for (var i = 0; i < 300 && controller.뙉().Count < 3; i++)
                 await Task.Delay(100);
-            Assert.Equal(["Primo Brano|File", "Secondo Brano|File", "Terzo Tempo|File"],
-                controller.뙉().Select(s => $"{s.TrackTitle}|{s.SongInsertType}").Order());
+            Assert.Equal(["Notte Di Luna|Gli Astri Blu|Rossi Marco Antonio|File", "Secondo Brano|Due|Compositore Due|File", "Terzo Tempo|Gli Archi|Rita Corda|File"],
+                controller.뙉().Select(s => $"{s.TrackTitle}|{s.TrackArtist}|{s.TrackCompositor}|{s.SongInsertType}").Order());
 
             // Once the files are recognised the page goes on to the final review with the rows.
             await TestApp.UntilAsync(() => window.GetVisualDescendants().OfType<똜.뗼>().Any(p => p.Rows?.Count == 3));

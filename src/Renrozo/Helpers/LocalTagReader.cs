@@ -210,22 +210,21 @@ public class LocalTagReader
 			title = title.Trim();
 		}
 
-		// Cuts text from the first space through the next space and then trims. This repeats until
-		// only one space is left, and the missing second space throws, which ends the loop. "A B C
-		// D" ends as "D".
-		while (title.Contains(" "))
+		// Turns each run of spaces the removals above left into a single space and then trims, until
+		// no two spaces stand together. "A  B C" ends as "A B C".
+		while (title.Contains("  "))
 		{
 			int InStartIndex;
-			if (title.IndexOf(" ", StringComparison.InvariantCultureIgnoreCase) == 0)
+			if (title.IndexOf("  ", StringComparison.InvariantCultureIgnoreCase) == 0)
 				InStartIndex = 0;
 			else
-				InStartIndex = title.IndexOf(" ", StringComparison.InvariantCultureIgnoreCase);
+				InStartIndex = title.IndexOf("  ", StringComparison.InvariantCultureIgnoreCase);
 			int InEndIndex;
 			try
 			{
 				InEndIndex = title.IndexOf(" ", InStartIndex + 1, StringComparison.InvariantCultureIgnoreCase);
 				string Expression = title.Substring(InStartIndex, (InEndIndex - InStartIndex) + 1);
-				title = title.Replace(Expression, "").Trim();
+				title = title.Replace(Expression, " ").Trim();
 			}
 			catch
 			{
