@@ -231,7 +231,7 @@ namespace Renrozo
                 if (Integration.RealTime.TargetChannel.CHANNELNUM2 != -1)
                 {
 
-                    BassAsio.BASS_ASIO_ChannelJoin(Integration.RealTime.TargetChannel.ISINPUTCHANNEL, Integration.RealTime.TargetChannel.CHANNELNUM2, 0); //joins the second channel to channel 0
+                    BassAsio.BASS_ASIO_ChannelJoin(Integration.RealTime.TargetChannel.ISINPUTCHANNEL, Integration.RealTime.TargetChannel.CHANNELNUM2, Integration.RealTime.TargetChannel.CHANNELNUM); //joins the second channel to the first
                     channels++;
 
                 }
@@ -404,6 +404,7 @@ namespace Renrozo
             // _isRecording is set before the start so that LiveInfoLoop keeps running and
             // GetFFTLevel reports true.
             _isRecording = true;
+            _isrecfallback = false;
 
             // An existing capture channel is reused; a new one is only started when there is none.
             if (_hRecord == 0 && !Start())
@@ -446,6 +447,7 @@ namespace Renrozo
             {
 
                 BassEnc.BASS_Encode_Stop(_encoder);
+                _encoder = 0;
             }
         }
 
@@ -548,7 +550,7 @@ namespace Renrozo
 
             // Device failure, an ASIO reset and a failed start can all land here, sometimes at
             // once; the flag makes sure only the first of them raises ConnectionFailedEvent and
-            // stops the recording. StartLiveRecord clears the flag again.
+            // stops the recording. StartLiveRecord and Record clear the flag again.
             lock (LockandFallback)
             {
                 if (!_isrecfallback)

@@ -136,8 +136,8 @@ namespace 똜 {
             // operation.
             Dispatcher.UIThread.Invoke(() => e.DragEffects = DragDropEffects.Copy);
 
-            var dragged = e.DataTransfer
-                .TryGetFiles()!
+            var dragged = (e.DataTransfer
+                .TryGetFiles() ?? [])
                 .Select(file => file.Path.LocalPath)
                 .Where(p => string.Equals(System.IO.Path.GetExtension(p), a.xt.똏(), StringComparison.InvariantCultureIgnoreCase)
                          || string.Equals(System.IO.Path.GetExtension(p), a.xt.똛(), StringComparison.InvariantCultureIgnoreCase));

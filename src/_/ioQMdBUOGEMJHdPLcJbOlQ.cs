@@ -114,9 +114,9 @@ public partial class 뗹 : ReactiveUserControl<global::뙉.뙌>
 
 	private async Task 똈(bool show)
 	{
-		// The wait is not awaited, so the visibility change below can proceed before the semaphore
-		// is actually held.
-		_recognitionTextSemaphore?.WaitAsync();
+		// The visibility change waits until the semaphore is held.
+		if (_recognitionTextSemaphore != null)
+			await _recognitionTextSemaphore.WaitAsync();
 
 		await Dispatcher.UIThread.InvokeAsync(() =>
 		{
@@ -149,7 +149,7 @@ public partial class 뗹 : ReactiveUserControl<global::뙉.뙌>
 			// below, which may hide both again.
 			ExcelButton.IsVisible = término.IsVisible || _inputToggleSwitch.IsChecked == true;
 			_inputDeviceDescriptionDocument.IsEnabled = !isRecording;
-			InputDeviceDescription.IsEnabled = isRecording;
+			InputDeviceDescription.IsEnabled = !isRecording;
 			InputDevice.IsEnabled = !isRecording && appMode != global::뙍.똷.ExtraPor;
 
 			switch (appMode)

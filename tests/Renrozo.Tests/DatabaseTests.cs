@@ -100,4 +100,36 @@ public class DatabaseTests
         await after.LoadAsync();
         Assert.Equal(RenrozoViewModel.DefaultOutputFolder, after.GetOutputFolder());
     }
+
+    /// <summary>A compilation of works, made the two ways the library makes one.</summary>
+    private class Compilation : BranoTro.MusicPlayer.AudioAnalysisObject
+    {
+        public Compilation(string album) : base(album, string.Empty) { }
+
+        public Compilation(int id, string album) : base(string.Empty, album, null, string.Empty) => Id = id;
+    }
+
+    private static async Task UntilStoredAsync(int bordero, string title)
+    {
+        for (var i = 0; i < 100 && !await WithContext(c => c.Songs.AnyAsync(s => s.BorderoEntityId == bordero && s.TrackTitle == title)); i++)
+            await Task.Delay(100);
+        Assert.True(await WithContext(c => c.Songs.AnyAsync(s => s.BorderoEntityId == bordero && s.TrackTitle == title)));
+    }
+
+    [AvaloniaFact]
+    public async Task ACompilationStoresTheWorksAddedAfterAFullSaveAndWhenBuiltFromItsWorks()
+    {
+        await TestApp.ServicesAsync();
+        // A full save cancels the writes pending then, not those of works added after it.
+        var saved = new Compilation("Raccolta " + Guid.NewGuid().ToString("N")[..6]);
+        Assert.True(saved.Id > 0);
+        Assert.True(await saved.Sync());
+        Assert.True(await saved.AddWork(new BranoTro.MusicPlayer.Work { TrackTitle = "Dopo il salvataggio", TrackArtist = "Uno" }));
+        await UntilStoredAsync(saved.Id, "Dopo il salvataggio");
+
+        // One built from its works stores the works added to it as well.
+        var id = await AddBordero("Dalle opere");
+        Assert.True(await new Compilation(id, "Dalle opere").AddWork(new BranoTro.MusicPlayer.Work { TrackTitle = "Aggiunta", TrackArtist = "Due" }));
+        await UntilStoredAsync(id, "Aggiunta");
+    }
 }

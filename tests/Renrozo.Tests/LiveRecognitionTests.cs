@@ -99,6 +99,33 @@ public class LiveRecognitionTests
         Assert.Null(recognised);
     }
 
+    [Fact]
+    public async Task TheFileRecordingStartsAgainWithTheSnippetsAndLevelsAgreeForBothSampleForms()
+    {
+        // With file recording on, each start of the snippets starts a recording file too.
+        var folder = Path.Combine(TestApp.DataFolder, "registrazioni");
+        var engine = new AudioEngine();
+        Assert.True(engine.BreakConnection(folder, 6, true));
+        int Files() => Directory.Exists(folder) ? Directory.GetFiles(folder, "*.mp3", SearchOption.AllDirectories).Length : 0;
+        engine.StartLiveRecord();
+        for (var i = 0; i < 50 && Files() < 1; i++)
+            await Task.Delay(100);
+        engine.StopLiveRecord();
+        await Task.Delay(1100);
+        engine.StartLiveRecord();
+        for (var i = 0; i < 50 && Files() < 2; i++)
+            await Task.Delay(100);
+        engine.StopRecord();
+        Assert.Equal(2, Files());
+
+        // The same audio as 16-bit and as float samples has the same RMS and peak in dBFS.
+        var pcm = Enumerable.Range(0, 4410).Select(i => (short)(3000 * Math.Sin(2 * Math.PI * 440 * i / 44100))).ToArray();
+        var (rms, peak) = Renrozo.Desktop.AudioLevelCalculator.GetAudioLevels(pcm);
+        var (floatRms, floatPeak) = Renrozo.Desktop.AudioLevelCalculator.GetAudioLevels(pcm.Select(v => v / (float)short.MaxValue).ToArray());
+        Assert.Equal(rms, floatRms, 2);
+        Assert.Equal(peak, floatPeak, 2);
+    }
+
     [AvaloniaFact]
     public async Task ListeningKeepsEachRecognisedSongOnce()
     {

@@ -106,6 +106,7 @@ namespace BranoTro.MusicPlayer
         public AudioAnalysisObject()
         {
             InitializeMetadataCancellation();
+            _postAnalysisCancellationTokenSource = new CancellationTokenSource();
         }
 
         // Copy constructor
@@ -166,10 +167,11 @@ namespace BranoTro.MusicPlayer
             Artist = artist;
             Album = album;
             Title = title;
-            // This overload creates no semaphores or post-analysis token. Sync and merge then run
-            // unguarded, and the queue processing needs that token.
             similarIIDs?.ForEach(AddSimilarityToCache);
             InitializeMetadataCancellation();
+            _postAnalysisCancellationTokenSource = new CancellationTokenSource();
+            _updateSemaphore = new SemaphoreSlim(1);
+            _mergeSemaphore = new SemaphoreSlim(1);
         }
 
         /// <summary>
@@ -272,10 +274,12 @@ namespace BranoTro.MusicPlayer
             try
             {
                 // Cancelling pending work first keeps queued batch writes from racing the full
-                // save. AnalyzeWorksAsync passes false so that its own queued writes survive.
+                // save. AnalyzeWorksAsync passes false so that its own queued writes survive. Later
+                // writes run under a new token.
                 if (cancelPending && _postAnalysisCancellationTokenSource != null)
                 {
                     await _postAnalysisCancellationTokenSource.CancelAsync();
+                    _postAnalysisCancellationTokenSource = new CancellationTokenSource();
                 }
 
                 // The cache is rebuilt from clones of the whole library before saving, so later
@@ -307,9 +311,10 @@ namespace BranoTro.MusicPlayer
 
             try
             {
-                if (cancelPending)
+                if (cancelPending && _postAnalysisCancellationTokenSource != null)
                 {
-                    _postAnalysisCancellationTokenSource?.Cancel();
+                    _postAnalysisCancellationTokenSource.Cancel();
+                    _postAnalysisCancellationTokenSource = new CancellationTokenSource();
                 }
 
                 CachedSimilarObjects = AllAudioFiles.Select(c => c.Clone()).ToList();
@@ -639,20 +644,25 @@ namespace BranoTro.MusicPlayer
         {
             // Pending entries for the same work are matched by reference or, for stored works, by
             // Id. They are replaced only if one of them shares this Id, so the newest action for a
-            // stored work wins.
-            var pending = EditActions
-                .Where(e => ReferenceEquals(work, e.Value) || (work.Id != 0 && e.Value.Id == work.Id))
-                .ToArray();
-
-            if (pending.Any(e => e.Value.Id == work.Id))
+            // stored work wins; an update of a work still waiting for its insert stays that insert.
+            // The list is shared by concurrent callers, so it is changed under its lock.
+            lock (EditActions)
             {
-                foreach (var item in pending)
-                    EditActions.Remove(item);
-            }
+                var pending = EditActions
+                    .Where(e => ReferenceEquals(work, e.Value) || (work.Id != 0 && e.Value.Id == work.Id))
+                    .ToArray();
 
-            // The list is shared by concurrent callers and is not locked here. Only the batch copy
-            // in ProcessQueueAsync is taken under a semaphore.
-            EditActions.Add(new KeyValuePair<AnalysisAction, Work>(action, work));
+                if (action == AnalysisAction.Update && pending.Any(e => e.Key == AnalysisAction.Insert))
+                    action = AnalysisAction.Insert;
+
+                if (pending.Any(e => e.Value.Id == work.Id))
+                {
+                    foreach (var item in pending)
+                        EditActions.Remove(item);
+                }
+
+                EditActions.Add(new KeyValuePair<AnalysisAction, Work>(action, work));
+            }
 
             if (EditActions.Any())
             {
@@ -673,8 +683,12 @@ namespace BranoTro.MusicPlayer
 
             // The current queue is taken as one batch and removed under the semaphore. The
             // database calls then run outside it, so new entries can queue meanwhile.
-            var batch = EditActions.ToList();
-            EditActions.RemoveRange(0, batch.Count);
+            List<KeyValuePair<AnalysisAction, Work>> batch;
+            lock (EditActions)
+            {
+                batch = EditActions.ToList();
+                EditActions.RemoveRange(0, batch.Count);
+            }
             _similaritySemaphore?.Release();
 
             var inserts = batch.Where(e => e.Key == AnalysisAction.Insert).Select(e => e.Value).ToList();

@@ -145,9 +145,9 @@ namespace Renrozo.Desktop
             double rms = sumOfSquares;
             double meanRMS = rms / floatArray.Length;
             double rootMeanSquare = Math.Sqrt(meanRMS);
-            // This takes 10·log10 of the root, not of the mean square, so the result is half the
-            // usual RMS dBFS; for an RMS of 0.1 it gives -10 rather than -20.
-            double rootResult = (10 * Math.Log10(rootMeanSquare));
+            // 20·log10 of the root equals the RMS in dBFS, as the short samples' 10·log10 of the
+            // mean square; for an RMS of 0.1 it gives -20.
+            double rootResult = (20 * Math.Log10(rootMeanSquare));
 
             /* AudioChannelPeak-Wert */
             double channelPeakdBFS = 20 * Math.Log10(peakValue);

@@ -13,6 +13,7 @@ namespace Renrozo.Views;
 public partial class VolumeWarningWindow : Window
 {
     private bool _waitingToClose;
+    private double _lastVolume;
     private SemaphoreSlim? _waitForCloseSemaphore;
     
     
@@ -42,6 +43,7 @@ public partial class VolumeWarningWindow : Window
 
     private async void OnVolumeChange(object? sender, VolumeEventArgs args)
     {
+        _lastVolume = args.AverageVolume;
         Dispatcher.UIThread.InvokeAsync(() =>
         {
             // Named parts are null when the parameterless constructor skipped InitializeComponent.
@@ -58,15 +60,18 @@ public partial class VolumeWarningWindow : Window
             }
 
         });
-        // Only an in-range level starts the close timer, and only one timer runs at a time because
-        // _waitingToClose is never reset.
+        // Only an in-range level starts the close timer, and only one timer runs at a time.
         if (args.AverageVolume <= -60 || args.AverageVolume >= -18 || _waitingToClose) return;
         
         _waitingToClose = true;
-        // The two-second wait checks only this event's level; later events cannot cancel it, so
-        // the window may close even if the level left the range meanwhile.
+        // After the two-second wait the latest level decides: if it left the range meanwhile,
+        // the window stays open and the next in-range level starts the timer again.
         await Task.Delay(2000);
-        if (args.AverageVolume <= -60 || args.AverageVolume >= -18) return;
+        if (_lastVolume <= -60 || _lastVolume >= -18)
+        {
+            _waitingToClose = false;
+            return;
+        }
         
         // Unsubscribing before closing stops further events from touching a closed window.
         VolumeMonitor.VolumeChanged -= OnVolumeChange;
@@ -90,6 +95,7 @@ public partial class VolumeWarningWindow : Window
     
     private void OnClosed(object? sender, EventArgs e)
     {
+        VolumeMonitor.VolumeChanged -= OnVolumeChange;
         _waitForCloseSemaphore?.Release();
         _waitForCloseSemaphore?.Dispose();
     }

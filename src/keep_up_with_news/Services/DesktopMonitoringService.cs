@@ -235,9 +235,9 @@ public class DesktopMonitoringService : IDisposable
         }
         finally
         {
-            // The source is disposed only when no recognition is draining, because
+            // The source is disposed only when no recognition is draining or queued, because
             // ManageSongRecognition still reads it after this method returns.
-            if (!IsProcessing)
+            if (!IsProcessing && pendingItems.IsEmpty)
             {
                 try
                 {
@@ -403,8 +403,8 @@ public class DesktopMonitoringService : IDisposable
     }
 
     /// <summary>
-    /// Recognition fails unless there is a title plus either an artist or a composer. Every return
-    /// path releases the semaphore so the two slots are not lost.
+    /// Recognition fails unless there is a title plus either an artist or a composer. Every path,
+    /// a failed read or lookup too, releases the semaphore so the two slots are not lost.
     /// </summary>
     private async Task<string> RecognizeFromMetadata(string filePath, string fileName, bool skipComposerLookup)
     {
@@ -412,28 +412,33 @@ public class DesktopMonitoringService : IDisposable
         {
             await metadataSemaphore.WaitAsync();
         }
-        RecognitionType type = RecognitionType.Metadata;
-        string artist = AudioMetadataReader.GetArtist(filePath, false);
-        string title = AudioMetadataReader.GetTitle(filePath, false);
-        string composer = AudioMetadataReader.GetComposer(filePath);
-        if (string.IsNullOrEmpty(title) || string.IsNullOrEmpty(artist) && string.IsNullOrEmpty(composer))
+        try
+        {
+            RecognitionType type = RecognitionType.Metadata;
+            string artist = AudioMetadataReader.GetArtist(filePath, false);
+            string title = AudioMetadataReader.GetTitle(filePath, false);
+            string composer = AudioMetadataReader.GetComposer(filePath);
+            if (string.IsNullOrEmpty(title) || string.IsNullOrEmpty(artist) && string.IsNullOrEmpty(composer))
+            {
+                return AppGlobals.Strings.NoResultValue();
+            }
+            // A missing composer is looked up on the backend unless the caller skips the lookup. The
+            // type then becomes Brano.
+            if (string.IsNullOrEmpty(composer) && !skipComposerLookup)
+            {
+                type = RecognitionType.Brano;
+                composer = await AddNew(artist, title, type);
+            }
+            SongRecognizedEventArgs args = new SongRecognizedEventArgs(title, artist, composer, type, RecognitionSource.File, fileName);
+            OnMobileSongSeenRecognized?.Invoke(null, args);
+            // The result joins artist, title and composer with the field separator. The composer may
+            // be empty when the lookup is skipped or fails.
+            return artist + AppGlobals.Strings.FieldSeparator() + title + AppGlobals.Strings.FieldSeparator() + composer;
+        }
+        finally
         {
             metadataSemaphore?.Release();
-            return AppGlobals.Strings.NoResultValue();
         }
-        // A missing composer is looked up on the backend unless the caller skips the lookup. The
-        // type then becomes Brano.
-        if (string.IsNullOrEmpty(composer) && !skipComposerLookup)
-        {
-            type = RecognitionType.Brano;
-            composer = await AddNew(artist, title, type);
-        }
-        SongRecognizedEventArgs args = new SongRecognizedEventArgs(title, artist, composer, type, RecognitionSource.File, fileName);
-        OnMobileSongSeenRecognized?.Invoke(null, args);
-        metadataSemaphore?.Release();
-        // The result joins artist, title and composer with the field separator. The composer may
-        // be empty when the lookup is skipped or fails.
-        return artist + AppGlobals.Strings.FieldSeparator() + title + AppGlobals.Strings.FieldSeparator() + composer;
     }
 
     public async Task<string> AddNew(string artist, string title, RecognitionType type)
@@ -748,6 +753,11 @@ public class DesktopMonitoringService : IDisposable
         {
         }
         processingLock = new SemaphoreSlim(1);
+        // Items queued while this drain wound down are drained by another pass.
+        if (pendingItems != null && pendingItems.TryDequeue(out AudioQueueItem next))
+        {
+            ManageSongRecognition(next, options, useMetadata, skipComposerLookup, requireDoubleMatch);
+        }
     }
 
     public async Task<string> Login(string username, string password)

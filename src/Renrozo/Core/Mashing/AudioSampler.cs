@@ -190,6 +190,7 @@ public static int GetDuration(string path) {
             if (mixerStream != 0) {
                 BassMix.BASS_Mixer_StreamAddChannel(mixerStream, fileStream, BASSFlag.BASS_DEFAULT);
             } else {
+                Bass.BASS_StreamFree(fileStream);
                 yield break;
             }
             // Byte count for the window at 11025 Hz mono 16-bit. For example, 120 s gives
@@ -345,13 +346,13 @@ public static int GetDuration(string path) {
                 }
             } finally {
                 ArrayPool<byte>.Shared.Return(buffer);
-            }
 
-            // Stopped without waiting for queued data. The encoder frees itself with the channel
-            // because of BASS_ENCODE_AUTOFREE.
-            BassEnc.BASS_Encode_StopEx(encoder, false);
-            Bass.BASS_ChannelStop(stream);
-            Bass.BASS_StreamFree(stream);
+                // Stopped without waiting for queued data, also when the consumer stops early. The
+                // encoder frees itself with the channel because of BASS_ENCODE_AUTOFREE.
+                BassEnc.BASS_Encode_StopEx(encoder, false);
+                Bass.BASS_ChannelStop(stream);
+                Bass.BASS_StreamFree(stream);
+            }
         }
 
         private void OnEncoded(int handle, int channel, IntPtr buffer, int length, long offset, IntPtr user) {
