@@ -12,7 +12,7 @@ namespace Renrozo
         /// The timer table is a plain Dictionary shared statically with no locking, so calls from
         /// several threads at once can corrupt it.
         /// </summary>
-        private static Dictionary<string, Timer> Timers = new Dictionary<string, Timer>();
+        private static Dictionary<string, Timer> Timers = new Dictionary<string, Timer>(StringComparer.InvariantCultureIgnoreCase);
 
         /// <summary>
         /// The work of each timer started through Schedule, so Trigger can run it out of turn.
@@ -103,8 +103,7 @@ namespace Renrozo
             catch
             {
             }
-            // Removal uses the exact key given, so a match that differs only in case is disposed
-            // but stays in the table.
+            // The table ignores case, so the match is removed whatever the key's case.
             Timers.Remove(key);
         }
 

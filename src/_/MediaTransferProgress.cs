@@ -4,8 +4,8 @@ using System.Runtime.CompilerServices;
 namespace 뙍
 {
     /// <summary>
-    /// Holds one media item's transfer details as strings. It declares INotifyPropertyChanged, yet
-    /// no setter here calls OnPropertyChanged, so bound views see no change after assignment.
+    /// Holds one media item's transfer details as strings. Every setter raises PropertyChanged; a
+    /// new status also refreshes its description.
     /// </summary>
     public class MediaTransferProgress : INotifyPropertyChanged
     {
@@ -14,7 +14,7 @@ namespace 뙍
         public string Id
         {
             get => id;
-            set => id = value;
+            set { id = value; OnPropertyChanged(); }
         }
 
         private string title;
@@ -22,7 +22,7 @@ namespace 뙍
         public string Title
         {
             get => title;
-            set => title = value;
+            set { title = value; OnPropertyChanged(); }
         }
 
         private string artist;
@@ -30,7 +30,7 @@ namespace 뙍
         public string Artist
         {
             get => artist;
-            set => artist = value;
+            set { artist = value; OnPropertyChanged(); }
         }
 
         private string album;
@@ -38,7 +38,7 @@ namespace 뙍
         public string Album
         {
             get => album;
-            set => album = value;
+            set { album = value; OnPropertyChanged(); }
         }
 
         private string fileName;
@@ -46,7 +46,7 @@ namespace 뙍
         public string FileName
         {
             get => fileName;
-            set => fileName = value;
+            set { fileName = value; OnPropertyChanged(); }
         }
 
         private string sourcePath;
@@ -54,7 +54,7 @@ namespace 뙍
         public string SourcePath
         {
             get => sourcePath;
-            set => sourcePath = value;
+            set { sourcePath = value; OnPropertyChanged(); }
         }
 
         private string destinationPath;
@@ -62,7 +62,7 @@ namespace 뙍
         public string DestinationPath
         {
             get => destinationPath;
-            set => destinationPath = value;
+            set { destinationPath = value; OnPropertyChanged(); }
         }
 
         private string duration;
@@ -70,7 +70,7 @@ namespace 뙍
         public string Duration
         {
             get => duration;
-            set => duration = value;
+            set { duration = value; OnPropertyChanged(); }
         }
 
         private string progress;
@@ -78,7 +78,7 @@ namespace 뙍
         public string Progress
         {
             get => progress;
-            set => progress = value;
+            set { progress = value; OnPropertyChanged(); }
         }
 
         private string workingProgressStatus;
@@ -86,11 +86,11 @@ namespace 뙍
         public string WorkingProgressStatus
         {
             get => workingProgressStatus;
-            set => workingProgressStatus = value;
+            set { workingProgressStatus = value; OnPropertyChanged(); OnPropertyChanged(nameof(StatusDescription)); }
         }
 
         /// <summary>
-        /// Derived on every read and never stored. It yields the localized "to be compiled" text
+        /// Derived on every read and never stored; a new status raises its change too. It yields the localized "to be compiled" text
         /// for two particular status values and an empty string for any other value, null included.
         /// </summary>
         public string StatusDescription

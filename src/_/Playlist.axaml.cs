@@ -67,10 +67,10 @@ namespace 똜
         private async void 
         OnClickSaveBtn(object? sender, PointerPressedEventArgs e)
         {
-            await Dispatcher.UIThread.InvokeAsync(SaveCurrentPlaylist);
-            // The press is marked handled only after the save has finished, which stops it from
-            // routing to parent controls.
+            // The press is marked handled before the save, while it still routes, which stops it
+            // from reaching parent controls.
             e.Handled = true;
+            await Dispatcher.UIThread.InvokeAsync(SaveCurrentPlaylist);
         }
 
         /// <summary>

@@ -211,21 +211,13 @@ namespace 뙉
 
         public void Save(뙂 mb)
         {
-            // Save errors are swallowed, so a failed save reports nothing to the caller.
-            try
-            {
-                뙮.똜(mb);
-            }
-            catch { }
+            // A failed save throws to the caller.
+            뙮.똜(mb);
         }
 
         public void Save(뙂 mb, string pathSave)
         {
-            try
-            {
-                뙮.뙍(mb, pathSave);
-            }
-            catch { }
+            뙮.뙍(mb, pathSave);
         }
     }
 }

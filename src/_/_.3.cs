@@ -167,8 +167,7 @@ public partial class 똎 : ReactiveUserControl<global::뙉.똙>
     }
 
     /// <summary>
-    /// Despite the name, this removes then re-adds "error" on all four login fields, so they always
-    /// end up carrying the class; removing first keeps each class listed once.
+    /// Removes "error" from all four login fields.
     /// </summary>
     private void ClearTextFieldStatus()
     {
@@ -176,11 +175,6 @@ public partial class 똎 : ReactiveUserControl<global::뙉.똙>
         ((StyledElement)PasswordField).Classes.Remove("error");
         ((StyledElement)EmailBorder).Classes.Remove("error");
         ((StyledElement)PasswordBorder).Classes.Remove("error");
-
-        ((StyledElement)EmailField).Classes.Add("error");
-        ((StyledElement)PasswordField).Classes.Add("error");
-        ((StyledElement)EmailBorder).Classes.Add("error");
-        ((StyledElement)PasswordBorder).Classes.Add("error");
     }
 
     private void DisableOpenPath()

@@ -414,11 +414,14 @@ namespace 뙍
         public async Task 뙍(string url, string fileName, string directory)
         {
             // Each download replaces the shared source; 똜() cancels whichever download set it last
-            // and throws if none is running, because the field is null between downloads.
-            cancellationTokenSource = new CancellationTokenSource();
+            // and throws if none is running, because the field is null between downloads. This
+            // download keeps its own source, which another download's end leaves alone.
+            var source = cancellationTokenSource = new CancellationTokenSource();
             string path = directory + Path.DirectorySeparatorChar + fileName;
             using HttpClient httpClient = new ();
-            HttpResponseMessage httpResponseMessage = await httpClient.GetAsync(url, HttpCompletionOption.ResponseHeadersRead, cancellationTokenSource.Token);
+            HttpResponseMessage httpResponseMessage = await httpClient.GetAsync(url, HttpCompletionOption.ResponseHeadersRead, source.Token);
+            // An error answer is no file: its body is not saved and no completion is raised.
+            httpResponseMessage.EnsureSuccessStatusCode();
             long contentLength = httpResponseMessage.Content.Headers.ContentLength ?? 0;
             // A missing Content-Length counts as zero, so such a response writes no file and
             // raises no completion event.
@@ -436,7 +439,7 @@ namespace 뙍
                         // Cancellation is checked after each read rather than passed into
                         // ReadAsync, so the chunk just read is dropped and a cancel takes effect
                         // only once the next read returns.
-                        if (cancellationTokenSource.IsCancellationRequested)
+                        if (source.IsCancellationRequested)
                         {
                             break;
                         }
@@ -454,7 +457,7 @@ namespace 뙍
             // Runs even when the loop never started, so a cancel that arrives while headers are
             // still being read also removes the file; File.Delete raises no error when the path
             // does not exist.
-            if (cancellationTokenSource.IsCancellationRequested)
+            if (source.IsCancellationRequested)
             {
                 File.Delete( path );
             }
@@ -463,8 +466,8 @@ namespace 뙍
                 downloadCompleted?.Invoke(null, path);
             }
             httpClient.Dispose();
-            cancellationTokenSource.Dispose();
-            cancellationTokenSource = null;
+            Interlocked.CompareExchange(ref cancellationTokenSource, null, source);
+            source.Dispose();
         }
         public void 똜()
         {

@@ -81,7 +81,7 @@ public static class SiaePortal
         app.MapPost(Route + "portali-siae/login", (HttpRequest request) =>
         {
             var header = request.Headers.Authorization.ToString();
-            var credentials = header.StartsWith("Basic ") ? Encoding.ASCII.GetString(Convert.FromBase64String(header[6..])).Split(':', 2) : [];
+            var credentials = header.StartsWith("Basic ") ? Encoding.UTF8.GetString(Convert.FromBase64String(header[6..])).Split(':', 2) : [];
             if (credentials.Length < 2 || accounts.FirstOrDefault(a => string.Equals(a.Email, credentials[0], StringComparison.OrdinalIgnoreCase) && a.Password == credentials[1]) is not { } account)
                 return Results.Unauthorized();
             var jwt = new JwtSecurityTokenHandler().WriteToken(new JwtSecurityToken(

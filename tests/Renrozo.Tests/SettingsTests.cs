@@ -80,6 +80,9 @@ public class SettingsTests
             Assert.False(Find<TextBlock>(page, "UsernameText")!.IsVisible);
             Assert.False(Find<Control>(page, "SiaeProgressRing")!.IsVisible);
             Assert.True(Find<Button>(page, "AccediButton")!.IsVisible);
+            // The form comes back with its fields' status cleared.
+            Assert.DoesNotContain("error", Find<TextBox>(page, "EmailField")!.Classes);
+            Assert.DoesNotContain("error", Find<TextBox>(page, "PasswordField")!.Classes);
 
             Find<TextBox>(page, "PasswordField")!.Text = "siae-pass";
             Find<Button>(page, "AccediButton")!.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
@@ -112,5 +115,55 @@ public class SettingsTests
         await DatabaseTests.WithContext(c => c.Borderos.Where(b => b.Id == id).ExecuteDeleteAsync());
         Assert.True(await controller.遼遹迾Async(file!));
         Assert.Equal(name, (await DatabaseTests.WithContext(c => c.Borderos.SingleAsync(b => b.Id == id))).Name);
+    }
+
+    [Fact]
+    public async Task AnUpdateDownloadSavesOnlyWhatTheServerSendsAndTwoDownloadsBothFinish()
+    {
+        Directory.CreateDirectory(TestApp.DataFolder);
+        const string server = "http://127.0.0.1:5189/";
+        using var listener = new System.Net.HttpListener();
+        listener.Prefixes.Add(server);
+        listener.Start();
+        _ = Task.Run(async () =>
+        {
+            while (listener.IsListening)
+            {
+                var context = await listener.GetContextAsync();
+                _ = Task.Run(async () =>
+                {
+                    var name = context.Request.Url!.AbsolutePath;
+                    var body = System.Text.Encoding.UTF8.GetBytes(name.Contains("manca") ? "non trovato" : new string('x', 200000));
+                    context.Response.StatusCode = name.Contains("manca") ? 404 : 200;
+                    context.Response.ContentLength64 = body.Length;
+                    var half = body.Length / 2;
+                    await context.Response.OutputStream.WriteAsync(body.AsMemory(0, half));
+                    await Task.Delay(name.Contains("lento") ? 800 : 0);
+                    await context.Response.OutputStream.WriteAsync(body.AsMemory(half));
+                    context.Response.Close();
+                });
+            }
+        });
+        var completed = new List<string>();
+        EventHandler<string> done = (_, file) => { lock (completed) completed.Add(Path.GetFileName(file)); };
+        AppCore.UpdateDownloader.Instance.SubscribeDownloadCompleted(done);
+        try
+        {
+            // An error answer is no installer: nothing is kept and the download is not complete.
+            await Assert.ThrowsAnyAsync<HttpRequestException>(() => AppCore.UpdateDownloader.Instance.DownloadAsync(server + "manca.exe", AppCore.DownloadTarget.Installer));
+            Assert.False(File.Exists(Path.Combine(PathUtils.DataFolder, "manca.exe")));
+            Assert.Empty(completed);
+
+            await Task.WhenAll(
+                AppCore.UpdateDownloader.Instance.DownloadAsync(server + "lento.exe", AppCore.DownloadTarget.Installer),
+                AppCore.UpdateDownloader.Instance.DownloadAsync(server + "veloce.exe", AppCore.DownloadTarget.Installer));
+            Assert.Equal(["lento.exe", "veloce.exe"], completed.Order());
+            Assert.Equal(200000, new FileInfo(Path.Combine(PathUtils.DataFolder, "lento.exe")).Length);
+        }
+        finally
+        {
+            AppCore.UpdateDownloader.Instance.UnsubscribeDownloadCompleted(done);
+            listener.Stop();
+        }
     }
 }

@@ -1,3 +1,4 @@
+using Microsoft.EntityFrameworkCore;
 using Avalonia.Controls;
 using Avalonia.Headless.XUnit;
 using Avalonia.Interactivity;
@@ -66,6 +67,16 @@ public class SignInTests
         Assert.Null(BaseController.CurrentLoginRequest.Token);
         Assert.Equal(Renrozo.Resources.Resources.JustLoggedOut, controller.GetJustLogOut());
         Assert.Null(controller.GetJustLogOut());
+
+        // A timer is stopped, and stays stopped, whatever the case of the key it is named by.
+        await Scheduler.Start(3600, 3600, () => { }, "RinnovoProva");
+        await Scheduler.Stop("rinnovoprova");
+        var ticks = 0;
+        await Scheduler.Start(0.05, 0.05, () => ticks++, "rinnovoprova");
+        await Scheduler.Stop("RinnovoProva");
+        var stopped = ticks;
+        await Task.Delay(200);
+        Assert.Equal(stopped, ticks);
     }
 
     [AvaloniaFact]
@@ -125,10 +136,20 @@ public class SignInTests
         Assert.Equal("Credenziali non valide", refusal.MainText.Text);
         refusal.FindControl<Button>("CloseButton")!.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
 
+        // The borderos kept under the email go to the user's id; another address that contains
+        // it keeps its own.
+        var own = await DatabaseTests.AddBordero("Della mail");
+        var other = await DatabaseTests.AddBordero("Di un'altra mail");
+        await DatabaseTests.WithContext(c => c.Borderos.Where(b => b.Id == own).ExecuteUpdateAsync(u => u.SetProperty(b => b.BorderoUser, "DJ@renrozo.test")));
+        await DatabaseTests.WithContext(c => c.Borderos.Where(b => b.Id == other).ExecuteUpdateAsync(u => u.SetProperty(b => b.BorderoUser, "altro.dj@renrozo.test")));
+
         password.Text = Password;
         view.FindControl<CheckBox>("RicordamiCheck")!.IsChecked = true;
         signIn.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
         await TestApp.UntilAsync(() => router.GetCurrentViewModel() is 뙉.똾);
+        string? Owner(int id) => DatabaseTests.WithContext(c => c.Borderos.Where(b => b.Id == id).Select(b => b.BorderoUser).SingleAsync()).Result;
+        await TestApp.UntilAsync(() => Owner(own) == "u1");
+        Assert.Equal("altro.dj@renrozo.test", Owner(other));
         Assert.True(window.FindControl<StackPanel>("NavigationPanel")!.IsVisible);
         var stored = await SettingsStore.LoadAsync();
         Assert.Equal("dj@renrozo.test", stored["LoginEmail"]);

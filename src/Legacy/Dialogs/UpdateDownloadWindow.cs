@@ -50,6 +50,9 @@ namespace Legacy.Dialogs
             }
             catch
             {
+            }
+            finally
+            {
                 UpdateDownloader.Instance.UnsubscribeDownloadCompleted(OnDownloadCompleted);
                 UpdateDownloader.Instance.UnsubscribeProgressChanged(OnDownloadProgressChanged);
             }

@@ -214,7 +214,8 @@ public class AppConnector : IDisposable
             var loginTask = SiaeApiClient.Login(BuildAuthorizationHeader(username, password));
 
             var completedTask = await Task.WhenAny(loginTask, Task.Delay(GeneralTimeout));
-            if (completedTask != loginTask)
+            // A network error counts as a timeout.
+            if (completedTask != loginTask || loginTask.IsFaulted)
             {
                 continue;
             }
@@ -231,9 +232,9 @@ public class AppConnector : IDisposable
 
                 var anagrafica = await SiaeApiClient.GetDettagliUtente(jwt);
                 // This holds the display name, "first surname", not a token. With no details it
-                // becomes a single space, which does not equal NoLoggedUser and is returned as a
-                // success.
-                newSiaeJwt = anagrafica?.Content?.Customer?.Anagrafica?.Nome + AppConstants.Space + anagrafica?.Content?.Customer?.Anagrafica?.CognomeDenominazione;
+                // stays NoLoggedUser, as for refused credentials.
+                if (anagrafica?.Content?.Customer?.Anagrafica != null)
+                    newSiaeJwt = anagrafica?.Content?.Customer?.Anagrafica?.Nome + AppConstants.Space + anagrafica?.Content?.Customer?.Anagrafica?.CognomeDenominazione;
                 CrmId = anagrafica?.Content?.Customer?.IDCRM;
 
                 if (!string.IsNullOrEmpty(SiaeJwt) && _SiaeJwtExpiryTime != null && _SiaeJwtExpiryTime != DateTime.MinValue)
@@ -248,7 +249,7 @@ public class AppConnector : IDisposable
                 }
             }
 
-            // newSiaeJwt stays NoLoggedUser when no JWT arrived (refused credentials).
+            // newSiaeJwt stays NoLoggedUser when no JWT or no user details arrived.
             if (string.Equals(newSiaeJwt, AppConstants.NoLoggedUser, StringComparison.InvariantCultureIgnoreCase))
             {
                 if (attempts < maxAttempts)
@@ -337,7 +338,8 @@ public class AppConnector : IDisposable
         var loginTask = SiaeApiClient.Login(BuildAuthorizationHeader(username, password));
         var completedTask = await Task.WhenAny(loginTask, Task.Delay(GeneralTimeout));
 
-        if (completedTask != loginTask)
+        // A network error counts as a timeout, inside the renewal as well.
+        if (completedTask != loginTask || loginTask.IsFaulted)
         {
             Logout();
             return false;
@@ -984,9 +986,8 @@ public class AppConnector : IDisposable
 
     private string BuildAuthorizationHeader(string username, string password)
     {
-        // Credentials are encoded as ASCII, so non-ASCII characters in the username or password
-        // are lost before Base64.
-        var credentials = Convert.ToBase64String(Encoding.ASCII.GetBytes(username + AppConstants.CredentialSeparator + password));
+        // Credentials are encoded as UTF-8, so accented characters reach the portal as typed.
+        var credentials = Convert.ToBase64String(Encoding.UTF8.GetBytes(username + AppConstants.CredentialSeparator + password));
         return AppConstants.BasicAuthPrefix + credentials;
     }
 

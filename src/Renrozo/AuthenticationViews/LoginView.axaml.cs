@@ -48,8 +48,8 @@ public partial class LoginView : ReactiveUserControl<LoginViewModel>
             return;
         }
 
-        // Both values are trimmed here, while the Enter key path passes the text unchanged.
-        await LoginUser(EmailField.Text.Trim(), PasswordField.Text.Trim());
+        // The email is trimmed here; the password goes as typed, as on the Enter key path.
+        await LoginUser(EmailField.Text.Trim(), PasswordField.Text);
     }
 
     /// <summary>
@@ -270,7 +270,7 @@ public partial class LoginView : ReactiveUserControl<LoginViewModel>
         // Runs after a successful login on a worker thread; the existence check lets the common
         // case return before the id is read or an update is issued.
         bool userHasBorderos = await context.Borderos.AnyAsync(u =>
-            !string.IsNullOrEmpty(u.BorderoUser) && u.BorderoUser.ToLower().Contains(userEmail.ToLower()));
+            !string.IsNullOrEmpty(u.BorderoUser) && u.BorderoUser.ToLower() == userEmail.ToLower());
 
         if (!userHasBorderos)
         {
@@ -285,11 +285,10 @@ public partial class LoginView : ReactiveUserControl<LoginViewModel>
             return;
         }
 
-        // The email match is a case-insensitive substring test, so a record whose user field
-        // merely contains this email (for example a longer address ending in it) is also rewritten
-        // to the user id.
+        // The email match is case-insensitive and whole, so a record of a longer address that
+        // merely contains this email keeps its owner.
         await context.Borderos.Where(u =>
-                !string.IsNullOrEmpty(u.BorderoUser) && u.BorderoUser.ToLower().Contains(userEmail.ToLower()))
+                !string.IsNullOrEmpty(u.BorderoUser) && u.BorderoUser.ToLower() == userEmail.ToLower())
             .ExecuteUpdateAsync(u => u.SetProperty(m => m.BorderoUser, _ => userId));
     }
 
