@@ -165,8 +165,8 @@ namespace 똜
             // anyway.
             if (_finalReviewController.GetSongs().Count > 0)
             {
-                // The notification reports the first item in the list as the last recognised song.
-                SongFinalReview lastSong = _finalReviewController.GetSongs().FirstOrDefault();
+                // The notification reports the last item in the list as the last recognised song.
+                SongFinalReview lastSong = _finalReviewController.GetSongs().LastOrDefault();
                 if (lastSong != null)
                 {
                     ControllerBase.ShowNotification(new AppNotification(Renrozo.Resources.Resources.LastRecognizedSong, lastSong.TrackArtist + StringTable.ArtistTitleSeparator() + lastSong.TrackTitle,

@@ -5,8 +5,11 @@ namespace Renrozo;
 
 public class NamedItem : INotifyPropertyChanged, IDisposable
 {
-    public string Name { get; set; } = string.Empty;
-    public string Value { get; set; } = string.Empty;
+    private string _name = string.Empty;
+    private string _value = string.Empty;
+
+    public string Name { get => _name; set { _name = value; OnPropertyChanged(); } }
+    public string Value { get => _value; set { _value = value; OnPropertyChanged(); } }
 
     public event PropertyChangedEventHandler? PropertyChanged;
 

@@ -165,7 +165,7 @@ public partial class ProfileView : ReactiveUserControl<MainViewModel>
         rings.Styles.Add(CreateFadeStyle("firstOfTwo", TimeSpan.FromSeconds(8),
             ("0%", 0), ("5%", 1), ("45%", 1), ("50%", 0), ("100%", 0)));
         rings.Styles.Add(CreateFadeStyle("secondOfTwo", TimeSpan.FromSeconds(8),
-            ("0%", 0), ("50%", 0), ("63%", 1), ("95%", 1), ("100%", 0)));
+            ("0%", 0), ("50%", 0), ("55%", 1), ("95%", 1), ("100%", 0)));
         rings.Children.Add(CreateUsagePanel(Texts.LiveHours));
         rings.Children.Add(CreateUsagePanel("-"));
         rings.Children.Add(CreateUsagePanel("-"));

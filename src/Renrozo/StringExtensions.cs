@@ -197,24 +197,27 @@ namespace Renrozo
         /// <param name="str">변경할 문자열</param>
         public static string RemoveBracketedText(this string str)
         {
-            // Each loop removes from the first opening to the first closing character, inclusive;
-            // if the closing one comes first, count is zero or negative and Remove throws.
+            // Each loop removes from the first opening to the next closing character, inclusive,
+            // and stops when no closing character follows the opening one.
             while (str.Contains(a.xt.똞()) && str.Contains(a.xt.뙧()))
             {
                 int num = str.IndexOf(a.xt.똞(), StringComparison.InvariantCultureIgnoreCase);
-                int count = str.IndexOf(a.xt.뙧(), StringComparison.InvariantCultureIgnoreCase) - num + 1;
+                int count = str.IndexOf(a.xt.뙧(), num, StringComparison.InvariantCultureIgnoreCase) - num + 1;
+                if (count <= 0) break;
                 str = str.Remove(num, count).Trim();
             }
             while (str.Contains(a.xt.뗶()) && str.Contains(a.xt.똉()))
             {
                 int num2 = str.IndexOf(a.xt.뗶(), StringComparison.InvariantCultureIgnoreCase);
-                int count2 = str.IndexOf(a.xt.똉(), StringComparison.InvariantCultureIgnoreCase) - num2 + 1;
+                int count2 = str.IndexOf(a.xt.똉(), num2, StringComparison.InvariantCultureIgnoreCase) - num2 + 1;
+                if (count2 <= 0) break;
                 str = str.Remove(num2, count2).Trim();
             }
             while (str.Contains(a.xt.똼()) && str.Contains(a.xt.뙪()))
             {
                 int num3 = str.IndexOf(a.xt.똼(), StringComparison.InvariantCultureIgnoreCase);
-                int count3 = str.IndexOf(a.xt.뙪(), StringComparison.InvariantCultureIgnoreCase) - num3 + 1;
+                int count3 = str.IndexOf(a.xt.뙪(), num3, StringComparison.InvariantCultureIgnoreCase) - num3 + 1;
+                if (count3 <= 0) break;
                 str = str.Remove(num3, count3).Trim();
             }
             return str;
@@ -261,7 +264,11 @@ namespace Renrozo
             string right = target.ToUpperInvariant().RemoveFromMarker().RemoveBracketedText().KeepLettersAndDigits()
                 .RemoveDiacritics();
             // A containment hit counts as similar regardless of threshold, e.g. "STARWARS" and
-            // "STAR".
+            // "STAR"; a side that the cleanup left empty is like no title.
+            if (left.Length == 0 || right.Length == 0)
+            {
+                return false;
+            }
             if (left.Contains(right, StringComparison.InvariantCultureIgnoreCase) || right.Contains(left, StringComparison.InvariantCultureIgnoreCase))
             {
                 return true;

@@ -272,7 +272,8 @@ namespace Renrozo.Desktop.Functions
                 {
                     var matchCopy = (string) match.Value.Clone();
                     // Each pair of double quotes in the match, the outer ones included, becomes
-                    // two apostrophes. Every occurrence of that quoted text is replaced at once.
+                    // two apostrophes around the same text. Every occurrence of that quoted text
+                    // is replaced at once.
                     while (matchCopy.Contains(@""""))
                     {
                         int firstQ;
@@ -289,7 +290,7 @@ namespace Renrozo.Desktop.Functions
                         {
                             var lastQ = matchCopy.IndexOf(@"""", firstQ + 1, StringComparison.InvariantCultureIgnoreCase);
                             var subStr = matchCopy.Substring(firstQ, lastQ - firstQ + 1);
-                            matchCopy = matchCopy.Replace(subStr, "\'\'").Trim();
+                            matchCopy = matchCopy.Replace(subStr, "\'" + subStr[1..^1] + "\'").Trim();
                         }
                         catch
                         {
@@ -313,6 +314,12 @@ namespace Renrozo.Desktop.Functions
                     while (matchCopy.Contains("\\n"))
                     {
                         matchCopy = matchCopy.Replace("\\n", " ");
+                    }
+                    // The value's outer apostrophes become its quotes again.
+                    int open = matchCopy.IndexOf('\'');
+                    if (open >= 0 && open < matchCopy.Length - 1 && matchCopy.EndsWith('\''))
+                    {
+                        matchCopy = matchCopy[..open] + "\"" + matchCopy[(open + 1)..^1] + "\"";
                     }
                     // Every occurrence of the original match in the whole text is replaced, not
                     // just this one.

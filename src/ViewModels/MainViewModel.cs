@@ -60,17 +60,17 @@ namespace ViewModels
         }
         /// <summary>
         /// A null result from OnLeaving means no cleanup is needed, so OnLeft runs at once. When
-        /// navigation is cancelled, OnLeft is skipped and the current page stays.
+        /// navigation is cancelled, OnLeft is skipped, false is returned and the current page stays.
         /// </summary>
-        async private Task LeaveCurrentPage(Type destinationPageViewModelType)
+        async private Task<bool> LeaveCurrentPage(Type destinationPageViewModelType)
         {
             var unloadTask=(Router.GetCurrentViewModel() as PageViewModelBase)?.OnLeaving(destinationPageViewModelType);
             if(unloadTask==null){
                 (Router.GetCurrentViewModel() as PageViewModelBase)?.OnLeft();
-                return;
+                return true;
             }
             if(unloadTask.CancelNavigation){
-                return;
+                return false;
             }
             // OnLeft runs only after the cleanup task finishes, so the page is not told it has
             // left while its work is still running.
@@ -78,10 +78,11 @@ namespace ViewModels
                 await  unloadTask.TaskToExecute;
             }
             (Router.GetCurrentViewModel() as PageViewModelBase)?.OnLeft();
+            return true;
         }
         async private Task GoToAuthPage()
         {
-            await LeaveCurrentPage(typeof(Authentication));
+            if(!await LeaveCurrentPage(typeof(Authentication))) return;
             // NavigateAndReset clears the stack, so pages never pile up and back navigation has
             // nothing to return to.
             Router.NavigateAndReset.Execute(new Authentication(this));
@@ -89,24 +90,24 @@ namespace ViewModels
         }
         async private Task GoToConnectWifiPage()
         {
-            await LeaveCurrentPage(typeof(ConnectWifi));
+            if(!await LeaveCurrentPage(typeof(ConnectWifi))) return;
             Router.NavigateAndReset.Execute(new ConnectWifi(this));
 
         }
         async private Task GoToMarkPhotoPage()
         {
-            await LeaveCurrentPage(typeof(MarkPhotos));
+            if(!await LeaveCurrentPage(typeof(MarkPhotos))) return;
             Router.NavigateAndReset.Execute(new MarkPhotos(this));
         }
         async private Task GoToFileTransferPage()
         {
-            await LeaveCurrentPage(typeof(FileTransfer));
+            if(!await LeaveCurrentPage(typeof(FileTransfer))) return;
             Router.NavigateAndReset.Execute(new FileTransfer(this));
 
         }
         async private Task GoToSignalMapPage()
         {
-            await LeaveCurrentPage(typeof(SignalMap));
+            if(!await LeaveCurrentPage(typeof(SignalMap))) return;
             Router.NavigateAndReset.Execute(new SignalMap(this));
 
         }

@@ -154,7 +154,7 @@ public partial class 뗼 : ReactiveUserControl<global::뙉.똀>
         e.Handled = true;
         // Paths are read on the UI thread during the drop event, before the event data is no
         // longer available.
-        var dragged = e.DataTransfer.TryGetFiles()?.Select(f => f.Path.ToString());
+        var dragged = (e.DataTransfer.TryGetFiles() ?? []).Select(f => f.Path.ToString());
 
         _ = Task.Run(async () =>
         {
@@ -168,8 +168,7 @@ public partial class 뗼 : ReactiveUserControl<global::뙉.똀>
             // and the main window.
             await Dispatcher.UIThread.InvokeAsync(async () =>
             {
-                // With no files in the drop, dragged is null and this throws inside the dispatched
-                // call.
+                // With no files in the drop, dragged is empty and nothing is imported.
                 var playlistFiles = dragged.Where(file => validExtensions.Contains(Path.GetExtension(file))).ToList();
                 var hasPendingWork = playlistFiles.Any();
 

@@ -10,7 +10,7 @@ namespace Renrozo.Tests;
 
 public class FileRecognitionTests
 {
-    private static string Tagged(string name, byte[] wav, string? title, string? artist, string? composer)
+    internal static string Tagged(string name, byte[] wav, string? title, string? artist, string? composer)
     {
         var path = Path.Combine(TestApp.DataFolder, name + ".wav");
         File.WriteAllBytes(path, wav);
@@ -139,7 +139,7 @@ public class FileRecognitionTests
         {
             LiveRecognitionTests.AddToCatalogue("h", LiveRecognitionTests.Tones([330, 990], 20), "Mattino", "Coro Alba", "Pia Luce");
             var csv = Path.Combine(TestApp.DataFolder, "scaletta.csv");
-            File.WriteAllLines(csv, ["Brano;Interprete;Autori;Percorso", "Mattino;Coro Alba;;mattino.mp3", "Sera;Coro Notte;Leo Buio;sera.mp3"]);
+            File.WriteAllLines(csv, ["Brano;Interprete;Autori;Percorso", "Mattino;Coro Alba;;mattino.mp3", "Sera;\"Coro Notte; Archi\";Leo Buio;sera.mp3"]);
 
             var page = await TestApp.AcquisitionPageAsync(window);
             await Drop.FilesAsync(page, csv);
@@ -154,8 +154,22 @@ public class FileRecognitionTests
 
             var controller = new 뙉.똵();
             await TestApp.UntilAsync(() => controller.뙉().Count == 2);
-            Assert.Equal(["Mattino|Coro Alba|Pia Luce|mattino.mp3", "Sera|Coro Notte|Leo Buio|sera.mp3"],
+            Assert.Equal(["Mattino|Coro Alba|Pia Luce|mattino.mp3", "Sera|Coro Notte; Archi|Leo Buio|sera.mp3"],
                 controller.뙉().Select(s => $"{s.TrackTitle}|{s.TrackArtist}|{s.TrackCompositor}|{s.FileName}"));
+
+            // Without a title column the rows still come, with no title.
+            var untitled = new List<string>();
+            await foreach (var track in global::뙍.똲.뙍(csv, "Titolo", "Interprete", "Autori", "Percorso"))
+                untitled.Add(track.TrackTitle + "|" + track.TrackArtist);
+            Assert.Equal(["|Coro Alba", "|Coro Notte; Archi"], untitled);
+
+            // A file with no fields closes the mapping window, and whoever waits for it goes on.
+            var empty = Path.Combine(TestApp.DataFolder, "vuota.csv");
+            File.WriteAllText(empty, string.Empty);
+            var emptyMapping = new Renrozo.Windows.LanguageConfigWindow(empty);
+            var closed = emptyMapping.WaitForCloseAsync();
+            emptyMapping.Show();
+            await TestApp.UntilAsync(() => closed.IsCompleted);
         }
         finally
         {
@@ -176,6 +190,25 @@ public class FileRecognitionTests
         Directory.CreateDirectory(TestApp.DataFolder);
         File.WriteAllBytes(path, LiveRecognitionTests.Wav(pcm, rate));
         return path;
+    }
+
+    [Fact]
+    public void XmlPlaylistsOfEitherQuotingAndLineEndingAndTitlesWithALoneBracketAreRead()
+    {
+        // A well-formed playlist with its location in single quotes, and one that is not well
+        // formed, with a header line and old line endings.
+        var first = Tagged("xml-uno", LiveRecognitionTests.Tones([440], 2), "Luna) e Sole (Live", "Astri", null);
+        var second = Tagged("xml-due", LiveRecognitionTests.Tones([440], 2), null, null, null);
+        var quoted = Path.Combine(TestApp.DataFolder, "uno.iss");
+        File.WriteAllText(quoted, $"<?xml version=\"1.0\"?>\n<playlist location='{first}'/>");
+        var oldEndings = Path.Combine(TestApp.DataFolder, "due.xspf");
+        File.WriteAllText(oldEndings, $"#lista\r<playlist location=\"{second}\">\r");
+        var files = Renrozo.Desktop.XmlPlaylistReader.ResolvePlaylistFiles([quoted, oldEndings], Globals.AudioExtensions, out var errors);
+        Assert.Empty(errors);
+        Assert.Equal([first, second], files);
+
+        // A closing bracket before the only opening one is kept, as the rest of the title.
+        Assert.Equal("Luna) E Sole (Live", Renrozo.Helpers.LocalTagReader.GetTitle(first));
     }
 
     [Fact]

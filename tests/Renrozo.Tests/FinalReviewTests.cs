@@ -138,6 +138,11 @@ public class FinalReviewTests
             var correction = RenrozoServer.Backend.ReceivedCorrections.Last();
             Assert.Contains("\"recognizedTrackTitle\":\"cielo chiaro\"", correction);
             Assert.Contains("\"reportedTrackTitle\":\"Cielo Scuro\"", correction);
+
+            // A tagged audio file dropped on the page is read and joins the rows.
+            await TestApp.UntilAsync(() => !new 뙉.뙏().똁());
+            await Drop.FilesAsync(page, FileRecognitionTests.Tagged("pioggia", LiveRecognitionTests.Tones([640], 40), "Pioggia", "Le Gocce", "Ugo Nube"));
+            await TestApp.UntilAsync(() => page.Rows!.Any(r => r.TrackTitle == "Pioggia" && r.TrackCompositor == "Ugo Nube"));
         }
         finally
         {

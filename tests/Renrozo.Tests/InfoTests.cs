@@ -38,6 +38,14 @@ public class InfoTests
         var log = RenrozoServer.Backend.ReceivedLogs.Last();
         Assert.Contains("la lista non si apre", log);
         Assert.Contains("dj@renrozo.test", log);
+
+        // A log that can't be read as entries is kept, not cleared as if it held no unhandled errors.
+        var logFile = TELREZO.Classes.Settings.LogFile;
+        var before = File.Exists(logFile) ? File.ReadAllText(logFile) : string.Empty;
+        File.AppendAllText(logFile, "{ rotto,");
+        Assert.False(await TELREZO.Managers.LoggingManager.ClearLogIfHandledAsync());
+        Assert.Contains("{ rotto,", File.ReadAllText(logFile));
+        File.WriteAllText(logFile, before);
         window.Close();
         await TestApp.SignOutAsync();
     }

@@ -58,28 +58,26 @@ namespace Renrozo.Desktop
             string filename = Path.GetFileName(filepath);
             while (!reader.EndOfData)
             {
-                string line = null;
+                string[] values = null;
                 try
                 {
-                    // ReadLine returns the raw line; the split below is a plain split, so quoted
-                    // fields that contain the delimiter are not kept together.
-                    line = reader.ReadLine();
+                    // ReadFields splits at the delimiter, so quoted fields that contain the
+                    // delimiter are kept together.
+                    values = reader.ReadFields();
                 }
                 catch
                 {
                     continue;
                 }
 
-                string[] values = line?.Split(delimiter);
                 // Lines too short for any column that was found are skipped rather than padded.
                 if (values is null || (artistindex >= 0 && values.Length <= artistindex) || (title2index >= 0 && values.Length <= title2index) || (combinedindex >= 0 && values.Length <= combinedindex) || (alternateindex >= 0 && values.Length <= alternateindex))
                 {
                     continue;
                 }
 
-                // The artist column is read even when its index is -1, so the artist header must
-                // be present.
-                string title = UpperFirst(values[artistindex].Replace("（", "("));
+                // Without the artist column the title stays empty, as the other columns do.
+                string title = artistindex >= 0 ? UpperFirst(values[artistindex].Replace("（", "(")) : string.Empty;
                 string subtitle = string.Empty;
                 string combinedtitle = string.Empty;
                 string pathname = string.Empty;

@@ -14,16 +14,26 @@ namespace Renrozo.Desktop
         public static List<string> ResolvePlaylistFiles(List<string> filelist, string[] playlistextensions, out List<string> notfoundfilenamelist)
         {
             notfoundfilenamelist = [];
+            HashSet<string> expanded = new(StringComparer.InvariantCultureIgnoreCase);
             for (int i = 0; i < filelist.Count; i++)
             {
                 string file = filelist[i];
                 if (file.EndsWith(StaticValues.m3uFileExtension, StringComparison.InvariantCultureIgnoreCase) || file.EndsWith(StaticValues.m3u8FileExtension, StringComparison.InvariantCultureIgnoreCase))
                 {
+                    // A playlist already expanded is only removed, so playlists that name
+                    // themselves or each other end.
+                    if (!expanded.Add(Path.GetFullPath(file)))
+                    {
+                        filelist.Remove(file);
+                        i--;
+                        continue;
+                    }
+
                     List<string> playlistfiles = ReadPlaylistFile(file, playlistextensions, out List<string> playlistnotfoundlist);
                     foreach (string listfile in playlistfiles)
                     {
                         // Appended entries are checked again later in the loop, so nested
-                        // playlists are expanded too.
+                        // playlists are expanded too, each once.
                         filelist.Add(listfile);
                     }
 

@@ -48,9 +48,9 @@ namespace Renrozo.Desktop
             string xmldoctext = null;
             try
             {
-                // The file path is passed to LoadXml, which reads its argument as XML text, so
-                // this step throws and the text scan below runs instead.
-                xmldoctext = GetLocationText(filepath);
+                // The file's text is read as XML; when it is not well formed, the text scan below
+                // runs instead.
+                xmldoctext = GetLocationText(File.ReadAllText(filepath));
             }
             catch
             {
@@ -84,9 +84,8 @@ namespace Renrozo.Desktop
                 return null;
             }
 
-            // The content is split on the platform newline, so files with different line endings
-            // are seen as a single line.
-            string firstlinecontent = filecontent.Split(Environment.NewLine).FirstOrDefault(t => t.StartsWith(StaticValues.playlistTagPrefix, StringComparison.InvariantCultureIgnoreCase));
+            // The content is split into lines whatever their line endings.
+            string firstlinecontent = filecontent.ReplaceLineEndings().Split(Environment.NewLine).FirstOrDefault(t => t.StartsWith(StaticValues.playlistTagPrefix, StringComparison.InvariantCultureIgnoreCase));
             if (string.IsNullOrEmpty(firstlinecontent))
             {
                 return null;

@@ -134,18 +134,20 @@ public class LocalTagReader
 			title = title.Replace("version", "");
 		if (title.Contains("ver "))
 			title = title.Replace("ver ", "");
-		if (title.Contains("Ver"))
-			title = title.Replace("Ver", "");
-		if (title.Contains("VER"))
-			title = title.Replace("VER", "");
+		if (title.Contains("VERSION."))
+			title = title.Replace("VERSION.", "");
 		if (title.Contains("VERSION"))
 			title = title.Replace("VERSION", "");
+		if (title.Contains("Version"))
+			title = title.Replace("Version", "");
 		if (title.Contains("Ver."))
 			title = title.Replace("Ver.", "");
 		if (title.Contains("VER."))
 			title = title.Replace("VER.", "");
-		if (title.Contains("VERSION."))
-			title = title.Replace("VERSION.", "");
+		if (title.Contains("Ver"))
+			title = title.Replace("Ver", "");
+		if (title.Contains("VER"))
+			title = title.Replace("VER", "");
 		if (title.Contains("Dub Mix"))
 			title = title.Replace("Dub Mix", "");
 		if (title.Contains("dub mix"))
@@ -165,7 +167,7 @@ public class LocalTagReader
 		// once an opening bracket has no closing partner left in the string.
 		while (title.Contains("("))
 		{
-			if (!title.Contains(")"))
+			if (title.IndexOf(")", title.IndexOf("(", StringComparison.InvariantCultureIgnoreCase), StringComparison.InvariantCultureIgnoreCase) < 0)
 				break;
 			int InStartIndex = title.IndexOf("(", StringComparison.InvariantCultureIgnoreCase);
 			int InEndIndex = (title.IndexOf(")", InStartIndex, StringComparison.InvariantCultureIgnoreCase) - InStartIndex) + 1;
@@ -174,7 +176,7 @@ public class LocalTagReader
 		}
 		while (title.Contains("["))
 		{
-			if (!title.Contains("]"))
+			if (title.IndexOf("]", title.IndexOf("[", StringComparison.InvariantCultureIgnoreCase), StringComparison.InvariantCultureIgnoreCase) < 0)
 				break;
 			int InStartIndex = title.IndexOf("[", StringComparison.InvariantCultureIgnoreCase);
 			int InEndIndex = (title.IndexOf("]", InStartIndex, StringComparison.InvariantCultureIgnoreCase) - InStartIndex) + 1;
@@ -183,7 +185,7 @@ public class LocalTagReader
 		}
 		while (title.Contains("{"))
 		{
-			if (!title.Contains("}"))
+			if (title.IndexOf("}", title.IndexOf("{", StringComparison.InvariantCultureIgnoreCase), StringComparison.InvariantCultureIgnoreCase) < 0)
 				break;
 			int InStartIndex = title.IndexOf("{", StringComparison.InvariantCultureIgnoreCase);
 			int InEndIndex = (title.IndexOf("}", InStartIndex, StringComparison.InvariantCultureIgnoreCase) - InStartIndex) + 1;

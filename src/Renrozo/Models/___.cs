@@ -107,9 +107,8 @@ namespace Renrozo.Models
         }
 
         /// <summary>
-        /// Copies a recognized track into the form used for the programme. The reverse constructor
-        /// copies every field including the ISRC, so a round trip through both constructors loses
-        /// it.
+        /// Copies a recognized track into the form used for the programme, every field including
+        /// the ISRC, as the reverse constructor does.
         /// </summary>
         public SiaeTrack(RecognizedTrack source)
         {
@@ -118,9 +117,7 @@ namespace Renrozo.Models
             Performer = source.Performer;
             Autore = source.Autore;
             Compositore = source.Compositore;
-            // The ISRC is never carried over from a recognized track; it always starts null here
-            // even when the source has one.
-            CodiceIsrc = null;
+            CodiceIsrc = source.CodiceIsrc;
             CodiceOpera = source.CodiceOpera;
             IdMaster = source.IdMaster;
             Durata = source.Durata;

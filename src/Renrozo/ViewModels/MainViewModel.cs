@@ -65,8 +65,14 @@ public class MainViewModel : ViewModelBase
     {
         AppEvents.Updated -= OnUpdated;
         Notifications.MessageReceived -= OnMessageReceived;
-        Users.SessionChanged -= OnSessionChanged;
-        Licensing.StatusChanged -= OnLicenseChanged;
+        if (Users != null)
+        {
+            Users.SessionChanged -= OnSessionChanged;
+        }
+        if (Licensing != null)
+        {
+            Licensing.StatusChanged -= OnLicenseChanged;
+        }
     }
 
     private void OnLicenseChanged(object sender, EventArgs args)

@@ -157,12 +157,10 @@ namespace Renrozo.Views
             {
                 if (Directory.Exists(path) || File.Exists(path))
                 {
-                    // If a folder was picked, only an exact full-path match against the file name
-                    // counts. Because GetFiles returns full paths, this match succeeds only when
-                    // GetFileName itself holds a full path.
+                    // If a folder was picked, only a file of exactly the missing file's name counts.
                     if ((File.GetAttributes(path) & FileAttributes.Directory) == FileAttributes.Directory)
                     {
-                        if ((await Task.Run(() => Directory.GetFiles(path))).Any(e => e.Equals(missingFile.GetFileName())))
+                        if ((await Task.Run(() => Directory.GetFiles(path))).Any(e => Path.GetFileName(e).Equals(missingFile.GetFileName())))
                         {
                             _foundFilesList.Add(path + Path.DirectorySeparatorChar + missingFile.GetFileName());
                             MissingFiles.Remove(missingFile);
@@ -200,18 +198,21 @@ namespace Renrozo.Views
                 }
                 foreach (MissingFile file in MissingFiles.ToList())
                 {
-                    // This is a case-insensitive substring match on the full path. The first file
-                    // containing the name wins, so "a.wav" also matches "ba.wav".
-                    string found = files.FirstOrDefault(f => f.Contains(file.GetFileName(), StringComparison.InvariantCultureIgnoreCase));
+                    // This is a case-insensitive match of the whole file name, so "a.wav" does not
+                    // match "ba.wav".
+                    string found = files.FirstOrDefault(f => string.Equals(Path.GetFileName(f), file.GetFileName(), StringComparison.InvariantCultureIgnoreCase));
                     if (string.IsNullOrEmpty(found))
                     {
                         continue;
                     }
-                    // This runs off the UI thread and adds to _foundFilesList without locking,
-                    // while removals are marshalled to the UI thread. MissingFiles may already be
-                    // null if the window has closed.
-                    _foundFilesList.Add(found);
-                    await Dispatcher.UIThread.InvokeAsync(() => MissingFiles?.Remove(file));
+                    // This runs off the UI thread, so the found file is added on the UI thread
+                    // together with the removal. MissingFiles may already be null if the window
+                    // has closed.
+                    await Dispatcher.UIThread.InvokeAsync(() =>
+                    {
+                        _foundFilesList.Add(found);
+                        MissingFiles?.Remove(file);
+                    });
                 }
             }
             catch

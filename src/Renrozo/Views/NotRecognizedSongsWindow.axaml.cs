@@ -134,14 +134,22 @@ public partial class NotRecognizedSongsWindow : Window
                 // composer is present yet.
                 if (!string.IsNullOrEmpty(notRecognizedSong.TrackArtist) && !string.IsNullOrEmpty(notRecognizedSong.TrackTitle) && string.IsNullOrEmpty(notRecognizedSong.TrackCompositor))
                 {
-                    // Suche Komponist
-                    notRecognizedSong.TrackCompositor = await Task.Run(ComposerAutofill);
+                    // Suche Komponist; a failed search leaves the song without composer
+                    try
+                    {
+                        notRecognizedSong.TrackCompositor = await Task.Run(ComposerAutofill);
+                    }
+                    catch
+                    {
+                    }
                 }
 
                 NotFoundSongsCollection.Add(notRecognizedSong);
             }
             catch
             {
+                // No row was added, so no layout pass will end the wait below.
+                _initialLoadingSemaphore.Release();
             }
 
             try

@@ -64,6 +64,7 @@ namespace Renrozo.Windows
             CloseButtonClickEvent?.Invoke(sender, e);
             _waitForCloseSemaphore?.Release();
             _waitForCloseSemaphore?.Dispose();
+            _waitForCloseSemaphore = null;
             Close();
         }
 
@@ -89,6 +90,7 @@ namespace Renrozo.Windows
 
             _waitForCloseSemaphore?.Release();
             _waitForCloseSemaphore?.Dispose();
+            _waitForCloseSemaphore = null;
             Close();
         }
 
@@ -162,6 +164,12 @@ namespace Renrozo.Windows
             TrackCompositorComboBox.SelectionChanged -= TrackCompositorComboBoxSelectionChanged;
 
             TrackFileComboBox.SelectionChanged -= TrackFileComboBoxSelectionChanged;
+
+            // Closed by the title bar, or at once for a file with no fields: the waiter is
+            // released here, as the buttons do.
+            _waitForCloseSemaphore?.Release();
+            _waitForCloseSemaphore?.Dispose();
+            _waitForCloseSemaphore = null;
         }
 
         private void TrackTitleComboBoxSelectionChanged(object? sender, SelectionChangedEventArgs e)

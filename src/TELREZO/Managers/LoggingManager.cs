@@ -106,11 +106,12 @@ public class LoggingManager
     /// <param name="isOuter">Has an unhandled exception occurred.</param>
     public static void WriteErrorToFileSync(Exception e, bool isOuter = false)
     {
+        var entered = false;
         if (Semaphore != null)
         {
             // Waits at most 5 seconds, so a call made while the app is failing cannot hang on the
             // lock.
-            _ = Semaphore.Wait(5000); // Not a stopping issue as if this breaks we now have a problem.
+            entered = Semaphore.Wait(5000); // Not a stopping issue as if this breaks we now have a problem.
         }
 
         try
@@ -127,8 +128,11 @@ public class LoggingManager
             // Do nothing, nothing to do- doing anything may cause recursive loop
         }
 
-        // Releases even when the 5-second wait timed out.
-        _ = Semaphore?.Release();
+        // Releases only when the wait took the lock; a timed-out wait holds nothing to release.
+        if (entered)
+        {
+            _ = Semaphore?.Release();
+        }
     }
 
     /// <summary>
@@ -221,7 +225,10 @@ public class LoggingManager
         }
         catch
         {
-            // Do nothing, nothing to do- doing anything may cause recursive loop
+            // A log that can't be read as entries counts as holding unhandled ones, so it is kept.
+            _ = Semaphore?.Release();
+
+            return true;
         }
 
         _ = Semaphore?.Release();
@@ -248,8 +255,7 @@ public class LoggingManager
     /// <returns>True when the log file was recreated.</returns>
     public static async Task<bool> ClearLogIfHandledAsync()
     {
-        // IsUnhandled also returns false when the log cannot be read or parsed, so in that case
-        // the file is recreated too and its contents are lost.
+        // IsUnhandled returns true when the log cannot be parsed, so such a log is kept.
         if (await IsUnhandled(false))
         {
             return false;

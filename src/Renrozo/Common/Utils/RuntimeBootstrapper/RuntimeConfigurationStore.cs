@@ -49,10 +49,11 @@ public class RuntimeConfigurationStore
         }
         catch (InvalidOperationException)
         {
-            // Loads every row with the key, marks them all for removal and reuses the first one as
+            // Loads every row with the key, removes all but the first one and reuses that one as
             // the row to update.
             List<PropertyEntity> duplicates = await dbContext.Properties.Where(p => p.Key.Equals(key)).ToListAsync();
-            dbContext.Properties.RemoveRange(duplicates);
+            dbContext.Properties.RemoveRange(duplicates.Skip(1));
+            await dbContext.SaveChangesAsync();
             entity = duplicates.FirstOrDefault();
         }
 
