@@ -16,7 +16,8 @@ public class AccountTests
     {
         global::Avalonia.Threading.Dispatcher.UIThread.RunJobs();
         window.FindControl<Renrozo.UI.Controls.NavButton>("AccountButton")!.ViewModel!.Command.Execute(null);
-        await TestApp.UntilAsync(() => window.GetVisualDescendants().OfType<똜.뙣>().Any(p => p.FindControl<TextBlock>("NomeText")!.Text == "Mario Rossi"));
+        await TestApp.UntilAsync(() => window.GetVisualDescendants().OfType<똜.뙣>().Any(p => p.FindControl<TextBlock>("NomeText")!.Text == "Mario Rossi"
+            && p.FindControl<TextBlock>("DataScadenzaAbbonamentoText")!.Text != null));
         return window.GetVisualDescendants().OfType<똜.뙣>().Single();
     }
 

@@ -129,6 +129,7 @@ public class FinalReviewTests
             await TestApp.UntilAsync(() => row.TrackCompositor == "Nina Vento");
 
             var reported = RenrozoServer.Backend.ReceivedCorrections.Count;
+            await TestApp.UntilAsync(() => RowButton("SegnalaButton") != null);
             RowButton("SegnalaButton")!.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
             await TestApp.UntilAsync(() => window.OwnedWindows.OfType<Renrozo.Dialogs.ReportDialog>().Any());
             var dialog = window.OwnedWindows.OfType<Renrozo.Dialogs.ReportDialog>().Single();

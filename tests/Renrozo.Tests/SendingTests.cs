@@ -15,11 +15,16 @@ public class SendingTests
     private static void Click(Control owner, string button) =>
         owner.FindControl<Button>(button)!.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
 
-    private static Task SiaeCredentialsAsync(string password) => SettingsStore.SaveAsync(new()
+    private static async Task SiaeCredentialsAsync(string password)
     {
-        [뙍.UserSettings.SiaeEmailKey] = "dj@renrozo.test",
-        [뙍.UserSettings.SiaePasswordKey] = password,
-    });
+        // The settings live in the database, which the App makes at its start.
+        await TestApp.ServicesAsync();
+        await SettingsStore.SaveAsync(new()
+        {
+            [뙍.UserSettings.SiaeEmailKey] = "dj@renrozo.test",
+            [뙍.UserSettings.SiaePasswordKey] = password,
+        });
+    }
 
     private static async Task<MessageWindow> MessageAsync(MainWindow window, string text)
     {
