@@ -26,7 +26,7 @@ public class InfoTests
         await TestApp.UntilAsync(() => window.OwnedWindows.OfType<SendLogDialog>().Any());
         var dialog = window.OwnedWindows.OfType<SendLogDialog>().Single();
         dialog.FindControl<Button>("CloseButton")!.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
-        await TestApp.UntilAsync(() => !window.OwnedWindows.Any());
+        await TestApp.UntilAsync(() => !window.OwnedWindows.OfType<SendLogDialog>().Any());
 
         info.FindControl<Button>("InviaLogButton")!.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
         await TestApp.UntilAsync(() => window.OwnedWindows.OfType<SendLogDialog>().Any());

@@ -110,8 +110,10 @@ public class LiveRecognitionTests
         engine.StartLiveRecord();
         for (var i = 0; i < 50 && Files() < 1; i++)
             await Task.Delay(100);
+        // The snippets stop too, so that the second start's channel is the only one they run on.
+        engine.StopRecord(false);
         engine.StopLiveRecord();
-        await Task.Delay(1100);
+        await Task.Delay(2000);
         engine.StartLiveRecord();
         for (var i = 0; i < 50 && Files() < 2; i++)
             await Task.Delay(100);

@@ -109,6 +109,8 @@ public class SignInTests
         await TestApp.BackendAsync();
         await TestApp.ServicesAsync();
         BaseController.CurrentLoginRequest.Token = null;
+        // A password another test left in memory would sign this page in by itself.
+        BaseController.CurrentLoginRequest.Password = null;
         var window = new MainWindow();
         window.Show();
         Dispatcher.UIThread.RunJobs();
