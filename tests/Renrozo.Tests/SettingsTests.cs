@@ -113,7 +113,12 @@ public class SettingsTests
         // The copy is one that the import's picker offers.
         Assert.True(System.IO.Enumeration.FileSystemName.MatchesSimpleExpression(a.xt.똲뙐(), Path.GetFileName(file!)));
         await DatabaseTests.WithContext(c => c.Borderos.Where(b => b.Id == id).ExecuteDeleteAsync());
-        Assert.True(await controller.遼遹迾Async(file!));
+        // The restore needs the database to itself: a read that another test's background work
+        // makes at that moment refuses it, and the user would press "Importa" again.
+        var restored = false;
+        for (var i = 0; i < 20 && !(restored = await controller.遼遹迾Async(file!)); i++)
+            await Task.Delay(100);
+        Assert.True(restored);
         Assert.Equal(name, (await DatabaseTests.WithContext(c => c.Borderos.SingleAsync(b => b.Id == id))).Name);
     }
 

@@ -111,6 +111,13 @@ public class SignInTests
         BaseController.CurrentLoginRequest.Token = null;
         // A password another test left in memory would sign this page in by itself.
         BaseController.CurrentLoginRequest.Password = null;
+        // The borderos kept under the email go to the user's id once signed in; another address
+        // that contains it keeps its own.
+        var own = await DatabaseTests.AddBordero("Della mail");
+        var other = await DatabaseTests.AddBordero("Di un'altra mail");
+        await DatabaseTests.WithContext(c => c.Borderos.Where(b => b.Id == own).ExecuteUpdateAsync(u => u.SetProperty(b => b.BorderoUser, "DJ@renrozo.test")));
+        await DatabaseTests.WithContext(c => c.Borderos.Where(b => b.Id == other).ExecuteUpdateAsync(u => u.SetProperty(b => b.BorderoUser, "altro.dj@renrozo.test")));
+
         var window = new MainWindow();
         window.Show();
         Dispatcher.UIThread.RunJobs();
@@ -137,13 +144,6 @@ public class SignInTests
         var refusal = window.OwnedWindows.OfType<MessageWindow>().Single();
         Assert.Equal("Credenziali non valide", refusal.MainText.Text);
         refusal.FindControl<Button>("CloseButton")!.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
-
-        // The borderos kept under the email go to the user's id; another address that contains
-        // it keeps its own.
-        var own = await DatabaseTests.AddBordero("Della mail");
-        var other = await DatabaseTests.AddBordero("Di un'altra mail");
-        await DatabaseTests.WithContext(c => c.Borderos.Where(b => b.Id == own).ExecuteUpdateAsync(u => u.SetProperty(b => b.BorderoUser, "DJ@renrozo.test")));
-        await DatabaseTests.WithContext(c => c.Borderos.Where(b => b.Id == other).ExecuteUpdateAsync(u => u.SetProperty(b => b.BorderoUser, "altro.dj@renrozo.test")));
 
         password.Text = Password;
         view.FindControl<CheckBox>("RicordamiCheck")!.IsChecked = true;
