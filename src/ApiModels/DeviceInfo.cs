@@ -1,5 +1,5 @@
 using System.Text.Json.Serialization;
-using 뙍;
+using Models;
 
 namespace ApiModels;
 

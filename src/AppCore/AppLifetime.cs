@@ -23,7 +23,7 @@ public enum DownloadTarget
 /// Downloads the installer of a new version into the program's data folder (on the HTTP base 뗶,
 /// which reports progress and completion).
 /// </summary>
-public class UpdateDownloader : 뙍.뗶
+public class UpdateDownloader : Models.뗶
 {
     public static UpdateDownloader Instance { get; } = new();
 

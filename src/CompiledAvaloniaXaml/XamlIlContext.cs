@@ -5,7 +5,7 @@ using Avalonia.Markup.Xaml.XamlIl.Runtime;
 namespace CompiledAvaloniaXaml;
 
 /// <summary>
-/// The context that views built by hand in the compiled-XAML form (뙦) create: it hands the root
+/// The context that views built by hand in the compiled-XAML form (SendView) create: it hands the root
 /// object, the name scope, the parents stack and the shared services to the deferred templates.
 /// </summary>
 public static class XamlIlContext

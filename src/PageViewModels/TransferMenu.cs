@@ -1,7 +1,7 @@
 using System;
 using System.Reactive.Linq;
 using ReactiveUI;
-using BorderoItem = 뙉.뙂;
+using BorderoItem = Pages.BorderoSession;
 
 namespace PageViewModels
 {

@@ -159,16 +159,16 @@ public partial class App : Application
         // Splat - Servizi - Pagine - Controllo Utente
         Locator.CurrentMutable.Register<IViewFor<MainWindowViewModel>>(() => new MainWindow());
         // Each view model maps to the view that the view locator will create for it.
-        Locator.CurrentMutable.Register<IViewFor<뙉.똾>>(() => new MyBorderosView());
-        Locator.CurrentMutable.Register<IViewFor<뙉.똣>>(() => new Info());
-        Locator.CurrentMutable.Register<IViewFor<global::뙉.뙌>>(() => new 똜.뗹());
-        Locator.CurrentMutable.Register<IViewFor<global::뙉.똀>>(() => new 똜.뗼());
-        Locator.CurrentMutable.Register<IViewFor<global::뙉.똋>>(() => new 똜.뙦());
-        Locator.CurrentMutable.Register<IViewFor<global::뙉.똙>>(() => new 똜.똎());
-        Locator.CurrentMutable.Register<IViewFor<global::뙉.똆>>(() => new 똜.뙣());
+        Locator.CurrentMutable.Register<IViewFor<Pages.MyBorderosViewModel>>(() => new MyBorderosView());
+        Locator.CurrentMutable.Register<IViewFor<Pages.InfoViewModel>>(() => new Info());
+        Locator.CurrentMutable.Register<IViewFor<global::Pages.NewBorderoViewModel>>(() => new global::Views.NewBorderoView());
+        Locator.CurrentMutable.Register<IViewFor<global::Pages.FinalReviewViewModel>>(() => new global::Views.FinalReviewView());
+        Locator.CurrentMutable.Register<IViewFor<global::Pages.SendViewModel>>(() => new global::Views.SendView());
+        Locator.CurrentMutable.Register<IViewFor<global::Pages.SettingsViewModel>>(() => new global::Views.SettingsView());
+        Locator.CurrentMutable.Register<IViewFor<global::Pages.AccountViewModel>>(() => new global::Views.AccountView());
         Locator.CurrentMutable.Register<IViewFor<Renrozo.Core.ViewModels.DashboardViewModel>>(() => new Renrozo.Views.DashboardView());
         Locator.CurrentMutable.Register<IViewFor<AutoFillViewModel>>(() => new Renrozo.Views.AutoFillView());
-        Locator.CurrentMutable.Register(() => new 똜.뗹(), typeof(IViewFor<Renrozo.Core.Objects.OpenMultipleAudioFilesOrPlaylists>));
+        Locator.CurrentMutable.Register(() => new global::Views.NewBorderoView(), typeof(IViewFor<Renrozo.Core.Objects.OpenMultipleAudioFilesOrPlaylists>));
         Locator.CurrentMutable.Register(() => new AccountPagina(), typeof(IViewFor<UserProfileViewModel>));
         Locator.CurrentMutable.Register<IViewFor<Renrozo.Common.Utils.Lib.ViewModels.LoginViewModel>>(() => new Renrozo.AuthenticationViews.LoginView());
 

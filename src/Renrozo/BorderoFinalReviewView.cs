@@ -13,10 +13,10 @@ using Renrozo.Common;
 using Renrozo.Models;
 using Renrozo.ViewModels;
 
-namespace 똜
+namespace Views
 {
 
-    public partial class 뗼
+    public partial class FinalReviewView
     {
         private void HighlightFinalReviewStep()
         {

@@ -21,7 +21,7 @@ namespace Renrozo
         /// <summary>
         /// Recognises audio files dropped on a page.
         /// </summary>
-        public 똜.뙀 뙀 { get; } = new();
+        public global::Views.뙀 뙀 { get; } = new();
 
         /// <summary>
         /// Shows the program's notifications over the window.
@@ -39,7 +39,7 @@ namespace Renrozo
             SettingsButton.ViewModel = new NavButtonView(Renrozo.Resources.Resources.Settings, MainView.ShowFourthPage);
             InfoButton.ViewModel = new NavButtonView(Renrozo.Resources.Resources.Info, MainView.ShowFifthPage);
             // The navigation buttons are hidden while the sign-in page is shown.
-            ((똜.똔)MainView.DataContext!).Router.CurrentViewModel.Subscribe(page => NavigationPanel.IsVisible = page is not Renrozo.Common.Utils.Lib.ViewModels.LoginViewModel);
+            ((global::Views.RouterViewModel)MainView.DataContext!).Router.CurrentViewModel.Subscribe(page => NavigationPanel.IsVisible = page is not Renrozo.Common.Utils.Lib.ViewModels.LoginViewModel);
             Closed += (_, _) => (global::Avalonia.Application.Current?.ApplicationLifetime as IClassicDesktopStyleApplicationLifetime)?.Shutdown();
         }
 
@@ -50,7 +50,7 @@ namespace Renrozo
     }
 }
 
-namespace 뙍
+namespace Models
 {
     /// <summary>
     /// Gives the main window to the pages.

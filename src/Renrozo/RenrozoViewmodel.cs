@@ -6,7 +6,7 @@ using ReactiveUI;
 
 namespace Renrozo;
 
-public class RenrozoViewModel : 똜.뙨
+public class RenrozoViewModel : global::Views.ControllerBase
 {
     /// <summary>
     /// Built under the user's Documents folder; LoadAsync falls back to this value when a stored

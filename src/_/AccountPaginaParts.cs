@@ -1,8 +1,8 @@
 // The rest of Renrozo.AccountPagina (AccountPagina.axaml.cs): the account page under its Italian
-// name, over the account controller (ComUtente, a 뙉.똡) and the signed-in profile; its plan cards
-// are the program's (SchedaPiano = 똜.뙅).
-global using AccountVista = 뙉.똆;
-global using SchedaPiano = 똜.뙅;
+// name, over the account controller (ComUtente, an AccountController) and the signed-in profile; its plan cards
+// are the program's (SchedaPiano = PlanCard).
+global using AccountVista = Pages.AccountViewModel;
+global using SchedaPiano = Views.PlanCard;
 global using AbbonamentoTipo = Renrozo.TipoAbbonamento;
 using System.Collections.ObjectModel;
 using System.Globalization;
@@ -15,13 +15,13 @@ namespace Renrozo
     /// <summary>The profile as the Italian account page reads it: name, plan and what is left of it.</summary>
     public class AccountUtente
     {
-        private static 뙍.뙑 Session => new();
+        private static global::Models.뙑 Session => new();
 
-        public string getNome() => (뙍.뙑.Field("name") + " " + 뙍.뙑.Field("surname")).Trim();
-        public string getEmail() => 뙍.뙑.Field("email");
+        public string getNome() => (global::Models.뙑.Field("name") + " " + global::Models.뙑.Field("surname")).Trim();
+        public string getEmail() => global::Models.뙑.Field("email");
 
         /// <summary>Plus and Advanced plans listen live, as a live subscription.</summary>
-        public AbbonamentoTipo getTipoAbbonamento() => 뙍.UserSettings.Profile()?.SubscriptionType switch
+        public AbbonamentoTipo getTipoAbbonamento() => global::Models.UserSettings.Profile()?.SubscriptionType switch
         {
             null or SubscriptionType.None => AbbonamentoTipo.Nessuna,
             SubscriptionType.Plus or SubscriptionType.Advanced => AbbonamentoTipo.AbbonamentoLive,
@@ -34,11 +34,11 @@ namespace Renrozo
         public int? getCanzoniSett() => Session.똶();
         public int? getMaxCanzoniSett() => Session.뙙();
 
-        private const int SnippetSeconds = 똜.뙨.SnippetSeconds;
+        private const int SnippetSeconds = global::Views.ControllerBase.SnippetSeconds;
     }
 
     /// <summary>The account controller under the Italian page's name.</summary>
-    public class ComUtente : 뙉.똡
+    public class ComUtente : Pages.AccountController
     {
         private static AccountUtente? form;
 
@@ -64,7 +64,7 @@ namespace Renrozo
     }
 
     /// <summary>A plan card's values under the names the Italian page binds.</summary>
-    public record PianoScheda(뙍.똩 Card)
+    public record PianoScheda(global::Models.똩 Card)
     {
         public string Prezzo => Card.PrezzoText;
         public string Nome => Card.NomeText;
@@ -99,7 +99,7 @@ namespace Renrozo
         /// <summary>When the plan ends.</summary>
         private Task CaricaStorico()
         {
-            ScadenzaText.Text = new 뙍.뙑().뗻()?.ToString("d", CultureInfo.CurrentCulture) ?? string.Empty;
+            ScadenzaText.Text = new global::Models.뙑().뗻()?.ToString("d", CultureInfo.CurrentCulture) ?? string.Empty;
             return Task.CompletedTask;
         }
 
@@ -112,10 +112,10 @@ namespace Renrozo
         private async Task CaricaPiani(ITemplate<Panel?> panel, Func<Renrozo.Models.Api.Plan, bool> which)
         {
             PianiItemsControl.ItemsPanel = panel;
-            var plans = await 뙉.똡.PlansAsync();
+            var plans = await Pages.AccountController.PlansAsync();
             piani.Clear();
             foreach (var plan in plans.Where(which))
-                piani.Add(new PianoScheda(뙉.똡.Card(plan)));
+                piani.Add(new PianoScheda(Pages.AccountController.Card(plan)));
         }
 
         /// <summary>A card was tapped: its checkout opens.</summary>

@@ -35,9 +35,9 @@ namespace Renrozo
 namespace Renrozo.Entities
 {
     /// <summary>A feature line of a plan card: its text and whether the plan includes it.</summary>
-    public class Description : 뙍.PlanDescription
+    public class Description : global::Models.PlanDescription
     {
-        public Description(뙍.PlanDescription line)
+        public Description(global::Models.PlanDescription line)
         {
             Text = line.Text;
             Available = line.Available;
@@ -51,7 +51,7 @@ namespace Renrozo.Avalonia.Lib
 {
 }
 
-namespace 뙍
+namespace Models
 {
     /// <summary>The recognition session's notices to the acquisition page.</summary>
     public static class 똟
@@ -78,10 +78,10 @@ namespace 뙭
     public static class 뙮
     {
         /// <summary>The recording folder is made ready for the sessions.</summary>
-        public static void 똻() => Directory.CreateDirectory(new 뙍.UserSettings().똻());
+        public static void 똻() => Directory.CreateDirectory(new Models.UserSettings().똻());
 
         /// <summary>Saves the session as a bordero of the signed-in user.</summary>
-        public static void 똜(global::뙉.뙂 session) => Task.Run(async () =>
+        public static void 똜(global::Pages.BorderoSession session) => Task.Run(async () =>
         {
             using var scope = RpcHelper.GetServiceProvider()!.CreateScope();
             await using var context = scope.ServiceProvider.GetRequiredService<DatabaseContext>();
@@ -94,20 +94,20 @@ namespace 뙭
         }).GetAwaiter().GetResult();
 
         /// <summary>Writes the session's songs as a CSV file.</summary>
-        public static void 뙍(global::뙉.뙂 session, string path) => Task.Run(() => MyBorderosUserControl.WriteCsvAsync(session.Songs, path)).GetAwaiter().GetResult();
+        public static void 뙍(global::Pages.BorderoSession session, string path) => Task.Run(() => MyBorderosUserControl.WriteCsvAsync(session.Songs, path)).GetAwaiter().GetResult();
     }
 }
 
-namespace 뙉
+namespace Pages
 {
     /// <summary>A bordero as a recognition session: its name, its owner's token, its songs.</summary>
-    public partial class 뙂 : IDisposable
+    public partial class BorderoSession : IDisposable
     {
-        public 뙂()
+        public BorderoSession()
         {
         }
 
-        public 뙂(string name, string? token)
+        public BorderoSession(string name, string? token)
         {
             Name = name;
             Token = token;
@@ -116,13 +116,13 @@ namespace 뙉
         public string? Token { get; }
 
         /// <summary>Tells the acquisition page when the session's songs can be worked on.</summary>
-        public global::뙍.똟.cm? bkf;
+        public global::Models.똟.cm? bkf;
 
         /// <summary>The session takes these songs.</summary>
-        public void 뙍(List<global::뙠.똋> songs)
+        public void 뙍(List<global::Models.똋> songs)
         {
-            Songs = songs.Cast<global::뙍.TrackInfo>().ToList();
-            bkf?.Invoke(global::뙍.똷.뙠);
+            Songs = songs.Cast<global::Models.TrackInfo>().ToList();
+            bkf?.Invoke(global::Models.똷.뙠);
         }
 
         /// <summary>The session ends: its songs are dropped.</summary>
@@ -136,16 +136,16 @@ namespace 뙉
     /// decides its notices), the plans on offer for the live and no-live tabs, the checkout and the
     /// customer page.
     /// </summary>
-    public class 똡 : SubscriptionFix
+    public class AccountController : SubscriptionFix
     {
         private bool checkoutOpened;
 
         /// <summary>No browser could be opened.</summary>
         public event EventHandler? BrowserNotOpened;
 
-        public ObservableCollection<global::뙍.똩> LivePlans { get; } = new();
+        public ObservableCollection<global::Models.똩> LivePlans { get; } = new();
 
-        public ObservableCollection<global::뙍.똩> NoLivePlans { get; } = new();
+        public ObservableCollection<global::Models.똩> NoLivePlans { get; } = new();
 
         /// <summary>The page opens: no plans until they are loaded.</summary>
         public void 뙇()
@@ -184,20 +184,20 @@ namespace 뙉
         }
 
         /// <summary>A plan's card: a live plan is an offer, the others options.</summary>
-        public static global::뙍.똩 Card(Renrozo.Models.Api.Plan plan) => plan.SubscriptionType == SubscriptionType.AbbonamentoLive
-            ? new(new global::뙠.PlanOffer(plan)) : new(new global::뙠.PlanOption(plan));
+        public static global::Models.똩 Card(Renrozo.Models.Api.Plan plan) => plan.SubscriptionType == SubscriptionType.AbbonamentoLive
+            ? new(new global::Models.PlanOffer(plan)) : new(new global::Models.PlanOption(plan));
 
         /// <summary>The plan listens live: its live hours are counted.</summary>
         public bool 뙝() => base.똻() is SubscriptionType.AbbonamentoLive or SubscriptionType.ProvaGratuita or SubscriptionType.Plus or SubscriptionType.Advanced;
 
         /// <summary>The user's name and email, from the profile.</summary>
-        public string Name() => (global::뙍.뙑.Field("name") + " " + global::뙍.뙑.Field("surname")).Trim();
+        public string Name() => (global::Models.뙑.Field("name") + " " + global::Models.뙑.Field("surname")).Trim();
 
-        public string Email() => global::뙍.뙑.Field("email");
+        public string Email() => global::Models.뙑.Field("email");
 
-        public int? RemainingRecognitions() => ((global::뙍.뙑)fix).똶();
+        public int? RemainingRecognitions() => ((global::Models.뙑)fix).똶();
 
-        public TimeSpan RemainingTime() => ((global::뙍.뙑)fix).똁();
+        public TimeSpan RemainingTime() => ((global::Models.뙑)fix).똁();
 
         /// <summary>Opens the customer page ("manage account").</summary>
         public bool 뙠()
@@ -209,7 +209,7 @@ namespace 뙉
         }
 
         /// <summary>Opens the checkout page of the plan, with the checkout data encrypted.</summary>
-        public bool 뙍(global::뙍.똩 card)
+        public bool 뙍(global::Models.똩 card)
         {
             checkoutOpened = new Renrozo_Desktop.Views.AbbonamentiPageModel().OpenCheckoutLink(card.Plan);
             return checkoutOpened;
@@ -220,15 +220,15 @@ namespace 뙉
     }
 }
 
-namespace 똜
+namespace Views
 {
     /// <summary>A plan card (LibraryAlbumView) as the account page lists it.</summary>
-    public class 뙅 : Renrozo.Avalonia.UI.Controllers.LibraryElements.LibraryAlbumView
+    public class PlanCard : Renrozo.Avalonia.UI.Controllers.LibraryElements.LibraryAlbumView
     {
         protected override Type StyleKeyOverride => typeof(UserControl);
     }
 
-    public partial class 뙣
+    public partial class AccountView
     {
         protected override void OnAttachedToVisualTree(global::Avalonia.VisualTreeAttachmentEventArgs e)
         {
@@ -254,7 +254,7 @@ namespace 똜
             AbbonamentiNoLiveButton.Click += OnPlansTab;
             AggiornaButton.Click += OnRefresh;
             LogoutButton.Click += OnLogout;
-            var cards = new CompiledAvaloniaXaml.XamlIlContext.Context<뙣>(null, [], "avares://Renrozo/_/Account.axaml") { RootObject = this };
+            var cards = new CompiledAvaloniaXaml.XamlIlContext.Context<AccountView>(null, [], "avares://Renrozo/_/Account.axaml") { RootObject = this };
             AbbonamentiLiveGridView.ItemTemplate = AbbonamentiNoLiveGridView.ItemTemplate = new FuncDataTemplate<object>((_, _) => (Control)뙫.뙝(cards));
             AbbonamentiLiveGridView.ItemsSource = _accountController.LivePlans;
             AbbonamentiNoLiveGridView.ItemsSource = _accountController.NoLivePlans;
@@ -300,7 +300,7 @@ namespace 똜
                 return;
             NomeText.Text = _accountController.Name();
             EmailText.Text = _accountController.Email();
-            var plan = ((뙨)_accountController).똻();
+            var plan = ((ControllerBase)_accountController).똻();
             PianoText.Text = plan == Renrozo.SubscriptionType.None ? Renrozo.Resources.Resources.NoActiveSubscription : plan.ToString();
             var time = _accountController.RemainingTime();
             OreLiveText.Text = OreRimanentiText.Text = $"{(int)time.TotalHours}:{time.Minutes:00}";
@@ -326,7 +326,7 @@ namespace 똜
         /// <summary>A plan card was tapped: its checkout opens in the browser.</summary>
         private void 뙍(object? sender, TappedEventArgs e)
         {
-            if (sender is 뙅 { DataContext: global::뙍.똩 card } && _accountController != null && !_accountController.뙍(card))
+            if (sender is PlanCard { DataContext: global::Models.똩 card } && _accountController != null && !_accountController.뙍(card))
                 ShowCantOpenBrowser();
         }
 
@@ -343,7 +343,7 @@ namespace 똜
         private void OnBrowserNotOpened(object? sender, EventArgs e) => ShowCantOpenBrowser();
 
         private void OnSubscriptionNotice(object? sender, string notice) =>
-            뙨.ShowNotification(new NotificationMessage(Renrozo.Resources.Resources.Subscription, notice));
+            ControllerBase.ShowNotification(new NotificationMessage(Renrozo.Resources.Resources.Subscription, notice));
     }
 }
 
@@ -358,11 +358,11 @@ namespace Renrozo.Core
 
 namespace ViewModels
 {
-    /// <summary>The page base (똬) under the name these page view models use.</summary>
-    public class PageViewModelBase : 똜.똬
+    /// <summary>The page base (PageViewModel) under the name these page view models use.</summary>
+    public class PageViewModelBase : Views.PageViewModel
     {
         /// <summary>The page is about to be left for the destination: its answer (cancel, or work first).</summary>
-        public 똜.똖? OnLeaving(Type destination) => 똜(destination);
+        public Views.똖? OnLeaving(Type destination) => 똜(destination);
 
         /// <summary>The page has been left.</summary>
         public void OnLeft() => 뙍();
@@ -405,15 +405,15 @@ namespace PageViewModels
 
     public class FileTransfer(ReactiveUI.IScreen screen) : Authentication(screen);
 
-    public class BorderoTransfer(ReactiveUI.IScreen screen, ViewModels.TransferMode mode, 뙉.뙂 bordero) : Authentication(screen)
+    public class BorderoTransfer(ReactiveUI.IScreen screen, ViewModels.TransferMode mode, Pages.BorderoSession bordero) : Authentication(screen)
     {
         public ViewModels.TransferMode Mode { get; } = mode;
-        public 뙉.뙂 Bordero { get; } = bordero;
+        public Pages.BorderoSession Bordero { get; } = bordero;
     }
 }
 
-namespace 뙉
+namespace Pages
 {
-    /// <summary>The hub (뙊) as the upload screen (뙩) returns to it.</summary>
-    public class 뙈(ReactiveUI.IScreen screen) : 뙊(screen);
+    /// <summary>The hub (HubViewModel) as the upload screen (UploaderViewModel) returns to it.</summary>
+    public class 뙈(ReactiveUI.IScreen screen) : HubViewModel(screen);
 }

@@ -1,7 +1,7 @@
 using Avalonia.Controls.Shapes;
 using Avalonia.Media;
 
-namespace 뙍
+namespace Models
 {
     /// <summary>
     /// A tick of the listening time counted for the plan: the share of the current minute gone.
@@ -27,7 +27,7 @@ namespace 뙍
     }
 }
 
-namespace 똜
+namespace Views
 {
     /// <summary>
     /// The dialog queue (DialogQueue.Enqueue) under the name the pages call.
@@ -59,7 +59,7 @@ namespace Contracts.Dtos
     /// <summary>
     /// A device and the period of its history to download (뙍.똿, ApiModels.ReportRequest).
     /// </summary>
-    public class CaptureDataDto : 뙍.똿
+    public class CaptureDataDto : Models.똿
     {
     }
 
@@ -73,7 +73,7 @@ namespace Contracts.Dtos
     }
 }
 
-namespace 똜
+namespace Views
 {
     /// <summary>
     /// The device-history window (DownloadRecognizedTracksWindow) as the acquisition page opens it.
@@ -85,13 +85,13 @@ namespace 똜
             base.PrimaryButtonClickEvent += (sender, period) => PrimaryButtonClickEvent?.Invoke(sender, period);
         }
 
-        public new event EventHandler<global::뙍.똿>? PrimaryButtonClickEvent;
+        public new event EventHandler<global::Models.똿>? PrimaryButtonClickEvent;
 
         protected override Type StyleKeyOverride => typeof(global::Avalonia.Controls.Window);
     }
 }
 
-namespace 똜
+namespace Views
 {
     /// <summary>
     /// A round button of the acquisition page that can hide itself and take a text as content.

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace 뙍;
+namespace Models;
 
 /// <summary>
 /// An audio file to recognise, split into samples.

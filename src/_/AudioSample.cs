@@ -1,6 +1,6 @@
 using System.Linq;
 
-namespace 뙍;
+namespace Models;
 
 /// <summary>
 /// One sample sent for recognition, either as raw audio or as a fingerprint.

@@ -1,8 +1,8 @@
-// The rest of 똜.뗼 that Renrozo/BorderoFinalReviewView.cs holds (the final review under another
-// name): its controller is the final review's 뙏, its rows 뙠.똋 (SongFinalReview), its dialogs the
+// The rest of FinalReviewView that Renrozo/BorderoFinalReviewView.cs holds (the final review under another
+// name): its controller is the final review's FinalReviewController, its rows Models.똋 (SongFinalReview), its dialogs the
 // program's (ImportFromBorderoContentDialog = 똦, WindowHelper = the dialog queue).
-global using SongFinalReview = 뙠.똋;
-global using ImportFromBorderoContentDialog = 똜.똦;
+global using SongFinalReview = Models.똋;
+global using ImportFromBorderoContentDialog = Views.똦;
 global using AppNotification = Renrozo.NotificationMessage;
 using System.Collections.Specialized;
 using Avalonia.Controls;
@@ -42,16 +42,16 @@ namespace Renrozo
     }
 }
 
-namespace 똜
+namespace Views
 {
     public static class FinalReviewPageActions
     {
         /// <summary>A final review page is asked to import a file (its view's CSV import).</summary>
         public static event EventHandler? FileImportRequested;
 
-        public static void ImportFile(this global::뙉.똀 page) => FileImportRequested?.Invoke(page, EventArgs.Empty);
+        public static void ImportFile(this global::Pages.FinalReviewViewModel page) => FileImportRequested?.Invoke(page, EventArgs.Empty);
 
-        public static void GoHome(this global::뙉.똀 page) => page.HostScreen.Router.NavigateAndReset.Execute(new global::뙉.뙊(page.HostScreen)).Subscribe();
+        public static void GoHome(this global::Pages.FinalReviewViewModel page) => page.HostScreen.Router.NavigateAndReset.Execute(new global::Pages.HubViewModel(page.HostScreen)).Subscribe();
     }
 
     public partial class 똦
@@ -65,7 +65,7 @@ namespace 똜
         }
     }
 
-    public partial class 뙨
+    public partial class ControllerBase
     {
         private static event EventHandler<Renrozo.NotificationEventArgs>? notificationRaised;
 
@@ -77,7 +77,7 @@ namespace 똜
         public void Stop() => StopListening(true);
     }
 
-    public partial class 뗼
+    public partial class FinalReviewView
     {
         private TextBox NomeBorderoText => NomeBorderoTextBox;
         private TextBlock ItemsCountText => ContatoreText;
@@ -98,7 +98,7 @@ namespace 똜
         private void RefreshSongList() => 똻();
         private void UpdateState() => 똻();
         private void ReloadBordero() => 뗹();
-        private void Controller_NotificationRaised(object? sender, Renrozo.NotificationEventArgs e) => 뙨.ShowNotification(e.Message);
+        private void Controller_NotificationRaised(object? sender, Renrozo.NotificationEventArgs e) => ControllerBase.ShowNotification(e.Message);
         private void ListaCanzoni_CollectionChanged(object? sender, NotifyCollectionChangedEventArgs e) => BindItemsCount();
         private void ImportFromBorderoDialog_Result(object? sender, Renrozo.DialogResultEventArgs e)
         {
@@ -108,9 +108,9 @@ namespace 똜
     }
 }
 
-namespace 뙉
+namespace Pages
 {
-    public partial class 뙏
+    public partial class FinalReviewController
     {
         public Renrozo.BindableCollection<SongFinalReview> GetSongs() => Rows;
 

@@ -1,4 +1,4 @@
-namespace 뙍
+namespace Models
 {
     /// <summary>
     /// Pairs a client name with the checkout details it sends.

@@ -2,7 +2,7 @@ using System;
 using System.Diagnostics;
 using System.Runtime.InteropServices;
 
-namespace 뙍
+namespace Models
 {
     /// <summary>
     /// Gathers system details for support. OS, architecture, CPU count and audio device are read

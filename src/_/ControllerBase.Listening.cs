@@ -7,7 +7,7 @@ using Renrozo.Common.Utils.Lib.API;
 using Renrozo.Integration;
 using UserProfile = Renrozo.Models.Api.UserProfile;
 
-namespace 뙇
+namespace Models
 {
     /// <summary>
     /// A song recognised for the bordero, as a song of a saved bordero holds it.
@@ -17,7 +17,7 @@ namespace 뙇
     }
 }
 
-namespace 똜
+namespace Views
 {
     /// <summary>
     /// The bordero being acquired, shared by the acquisition and final review controllers: live
@@ -25,7 +25,7 @@ namespace 똜
     /// recognition service, the songs it recognises kept once each, the listening time counted
     /// while the plan is live, and the level watched for the volume warning.
     /// </summary>
-    public partial class 뙨
+    public partial class ControllerBase
     {
         /// <summary>Seconds of audio in each snippet sent for recognition.</summary>
         public const int SnippetSeconds = 10;
@@ -35,10 +35,10 @@ namespace 똜
 
         private static readonly AudioEngine engine = new();
         protected static readonly DesktopMonitoringService recognition = new();
-        private static readonly List<global::뙍.TrackInfo> songs = new();
-        private static EventHandler<global::뙇.뙍>? songRecognised;
-        private static EventHandler<global::뙍.뙱>? listeningTick;
-        private static EventHandler<global::뙍.뗴>? pageModeChanged;
+        private static readonly List<global::Models.TrackInfo> songs = new();
+        private static EventHandler<global::Models.뙍>? songRecognised;
+        private static EventHandler<global::Models.뙱>? listeningTick;
+        private static EventHandler<global::Models.뗴>? pageModeChanged;
         private static EventHandler? profileChanged;
         private static DateTime? outOfRangeSince;
 
@@ -57,7 +57,7 @@ namespace 똜
         /// <summary>Seconds listened while the plan is live, since the program started.</summary>
         public static int ListenedSeconds { get; private set; }
 
-        static 뙨()
+        static ControllerBase()
         {
             engine.LiveInfoEvent += (_, e) => _ = recognition.RecognizeLiveAudio(e.Audio);
             engine.LevelUpdateEvent += OnLevel;
@@ -67,33 +67,33 @@ namespace 똜
             recognition.OnRecognitionProgress += (s, e) => FilesRecognised?.Invoke(s, e.UnrecognizedFiles ?? new());
         }
 
-        public void 뙍(EventHandler<global::뙇.뙍> handler) => songRecognised += handler;
+        public void 뙍(EventHandler<global::Models.뙍> handler) => songRecognised += handler;
 
-        public void 똜(EventHandler<global::뙇.뙍> handler) => songRecognised -= handler;
+        public void 똜(EventHandler<global::Models.뙍> handler) => songRecognised -= handler;
 
-        public static void 뙍(EventHandler<global::뙍.뙱> handler) => listeningTick += handler;
+        public static void 뙍(EventHandler<global::Models.뙱> handler) => listeningTick += handler;
 
-        public static void 똜(EventHandler<global::뙍.뙱> handler) => listeningTick -= handler;
+        public static void 똜(EventHandler<global::Models.뙱> handler) => listeningTick -= handler;
 
-        public static void 뙍(EventHandler<global::뙍.뗴> handler) => pageModeChanged += handler;
+        public static void 뙍(EventHandler<global::Models.뗴> handler) => pageModeChanged += handler;
 
-        public static void 똜(EventHandler<global::뙍.뗴> handler) => pageModeChanged -= handler;
+        public static void 똜(EventHandler<global::Models.뗴> handler) => pageModeChanged -= handler;
 
         public static void 뙠(EventHandler handler) => profileChanged += handler;
 
         public static void 뙇(EventHandler handler) => profileChanged -= handler;
 
         /// <summary>Enables (똷.뙠) or disables (똷.뙃) the acquisition page's controls.</summary>
-        public static void 뙍(global::뙍.똷 mode) => pageModeChanged?.Invoke(null, new global::뙍.뗴(mode));
+        public static void 뙍(global::Models.똷 mode) => pageModeChanged?.Invoke(null, new global::Models.뗴(mode));
 
         /// <summary>True while listening.</summary>
         public bool 뗾() => engine.GetFFTLevel();
 
         /// <summary>The settings the controllers share.</summary>
-        public global::뙍.UserSettings 뙉() => fix;
+        public global::Models.UserSettings 뙉() => fix;
 
         /// <summary>The bordero's rows so far.</summary>
-        protected static List<global::뙍.TrackInfo> AcquiredSongs()
+        protected static List<global::Models.TrackInfo> AcquiredSongs()
         {
             lock (songs)
                 return songs.ToList();
@@ -103,7 +103,7 @@ namespace 똜
         public SubscriptionType 똻() => Profile()?.SubscriptionType ?? SubscriptionType.None;
 
         /// <summary>The signed-in user's profile, as the backend gave it.</summary>
-        protected static UserProfile? Profile() => global::뙍.UserSettings.Profile();
+        protected static UserProfile? Profile() => global::Models.UserSettings.Profile();
 
         /// <summary>
         /// Starts listening: the recognition service signs in with the user's credentials, then the
@@ -162,19 +162,19 @@ namespace 똜
             {
                 await Task.Delay(1000);
                 ListenedSeconds++;
-                listeningTick?.Invoke(null, new global::뙍.뙱(ListenedSeconds % 60 / 60.0));
+                listeningTick?.Invoke(null, new global::Models.뙱(ListenedSeconds % 60 / 60.0));
             }
         }
 
         private static void OnRecognised(object? sender, SongRecognizedEventArgs e) =>
-            AddSong(new global::뙍.TrackInfo(e.Title, e.Artist, e.Composer)
+            AddSong(new global::Models.TrackInfo(e.Title, e.Artist, e.Composer)
             {
                 SongInsertType = e.Source == RecognitionSource.File ? SongInsertType.File : SongInsertType.Listening,
                 FileName = e.FileName,
             });
 
         /// <summary>A song joins the bordero's rows, unless it is there already.</summary>
-        public static void AddSong(global::뙍.TrackInfo song)
+        public static void AddSong(global::Models.TrackInfo song)
         {
             lock (songs)
             {
@@ -183,7 +183,7 @@ namespace 똜
                     return;
                 songs.Add(song);
             }
-            songRecognised?.Invoke(null, new global::뙇.뙍
+            songRecognised?.Invoke(null, new global::Models.뙍
             {
                 TrackTitle = song.TrackTitle, TrackArtist = song.TrackArtist, TrackCompositor = song.TrackCompositor,
                 SongInsertType = song.SongInsertType, FileName = song.FileName,
@@ -213,9 +213,9 @@ namespace 똜
     }
 }
 
-namespace 똜
+namespace Views
 {
-    public partial class 뙨
+    public partial class ControllerBase
     {
         /// <summary>Work begins, with its notice shown when there is one.</summary>
         public void 뙍(또? notice)

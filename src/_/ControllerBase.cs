@@ -6,7 +6,7 @@ using Renrozo.Common.Utils.Lib.API;
 using Renrozo.Common.Utils.RuntimeBootstrapper;
 using Renrozo.Core;
 
-namespace 똜;
+namespace Views;
 
 /// <summary>
 /// The base of the controllers and view models (also named ControllerBase, AppController and
@@ -14,15 +14,15 @@ namespace 똜;
 /// the checks of the backend's replies, the account and plan they show, the engine settings, and
 /// the settings store.
 /// </summary>
-public partial class 뙨
+public partial class ControllerBase
 {
     protected static readonly RenrozoClient fiw = new();
-    protected static readonly 뙍.UserSettings fix = new 뙍.뙑();
+    protected static readonly Models.UserSettings fix = new Models.뙑();
     /// <summary>The bordero last saved by the final review: the one the sending page sends.</summary>
-    public static global::뙉.뙂? CurrentBordero { get; protected set; }
+    public static global::Pages.BorderoSession? CurrentBordero { get; protected set; }
 
     /// <summary>The recognition session of the controllers that save one (SubscriptionFix).</summary>
-    protected static global::뙉.뙂 fja = new();
+    protected static global::Pages.BorderoSession fja = new();
 
     protected static AppConnector fiy => Renrozo.UI.ViewModels.MainWindowViewModel.Soldaro ??= new AppConnector();
 
@@ -177,7 +177,7 @@ public class 뙉
 public static class BackendCalls
 {
     /// <summary>Reloads the signed-in user's profile (and with it the subscription).</summary>
-    public static async Task 뙍(this RenrozoClient client, string? token) => 뙨.뙠(await client.GetProfileAsync());
+    public static async Task 뙍(this RenrozoClient client, string? token) => ControllerBase.뙠(await client.GetProfileAsync());
 
     /// <summary>The SIAE portal's sign-in is under way.</summary>
     public static bool 뙇(this AppConnector portal) => portal.IsLoggingIn;
@@ -207,5 +207,5 @@ public static class BackendCalls
 /// </summary>
 public static class 똴
 {
-    public static bool 뙍(string key) => global::뙍.UserSettings.Flag(key);
+    public static bool 뙍(string key) => global::Models.UserSettings.Flag(key);
 }

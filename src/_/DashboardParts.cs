@@ -1,6 +1,6 @@
 // What Renrozo/Views/DashboardView.axaml.cs (the acquisition hub built in code) names: its view
 // model over the program's state (the main window's router), the files it opens for recognition on
-// the acquisition page, listening (the acquisition controller 똵), the signed-in user it checks
+// the acquisition page, listening (the acquisition controller NewBorderoController), the signed-in user it checks
 // (UserProfileViewModel: its page is the Italian account page) and the borderos it writes as CSV.
 using Avalonia.Platform.Storage;
 using Microsoft.EntityFrameworkCore;
@@ -13,7 +13,7 @@ namespace Renrozo.Runtime.Exceptions { }
 namespace Renrozo.Core.Objects
 {
     /// <summary>The acquisition page, opened on files to recognise: they are sent when set.</summary>
-    public class OpenMultipleAudioFilesOrPlaylists() : 뙉.뙌(global::ViewModels.AppState.GetInstance().MainRouter!)
+    public class OpenMultipleAudioFilesOrPlaylists() : Pages.NewBorderoViewModel(global::ViewModels.AppState.GetInstance().MainRouter!)
     {
         public IStorageFile[] Files
         {
@@ -35,7 +35,7 @@ namespace Renrozo.Core.Services
     /// <summary>Listening on a new bordero, as the acquisition page does it.</summary>
     public static class AudioService
     {
-        internal static readonly 뙉.똵 Controller = new();
+        internal static readonly Pages.NewBorderoController Controller = new();
 
         public static void StartContinousRecognition() => _ = Controller.뙇();
 
@@ -52,7 +52,7 @@ namespace Renrozo.Core.Services
 
 namespace Renrozo.Core.ViewModels
 {
-    public class DashboardViewModel : 똜.똬
+    public class DashboardViewModel : global::Views.PageViewModel
     {
         public DashboardViewModel()
         {
@@ -96,7 +96,7 @@ namespace Renrozo
     }
 
     /// <summary>The signed-in user's account page (AccountPagina), with the user's sign-in.</summary>
-    public class UserProfileViewModel() : 뙉.똆(global::ViewModels.AppState.GetInstance().MainRouter!)
+    public class UserProfileViewModel() : Pages.AccountViewModel(global::ViewModels.AppState.GetInstance().MainRouter!)
     {
         public string? Email => Renrozo.Common.Utils.Lib.API.BaseController.CurrentLoginRequest.Email;
 
@@ -106,6 +106,6 @@ namespace Renrozo
         public bool ShowLoginRequestMessage { get; set; }
 
         /// <summary>An empty bordero opens in the final review.</summary>
-        public void CreateEmptyBordero() => HostScreen.Router.Navigate.Execute(new 뙉.똀(HostScreen, global::똜.뙁.뙇)).Subscribe();
+        public void CreateEmptyBordero() => HostScreen.Router.Navigate.Execute(new Pages.FinalReviewViewModel(HostScreen, global::Views.뙁.뙇)).Subscribe();
     }
 }

@@ -1,7 +1,7 @@
 using System;
 using System.Globalization;
 
-namespace 뙍
+namespace Models
 {
     /// <summary>
     /// One recorded error. The parameterless constructor leaves every field unset, TimeStamp

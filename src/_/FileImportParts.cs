@@ -40,7 +40,7 @@ namespace Renrozo
     /// </summary>
     public static class Globals
     {
-        public static List<string> AudioFilePatterns => global::뙍.뙑.agu.Where(p => AudioExtensions.Contains(System.IO.Path.GetExtension(p))).ToList();
+        public static List<string> AudioFilePatterns => global::Models.뙑.agu.Where(p => AudioExtensions.Contains(System.IO.Path.GetExtension(p))).ToList();
 
         /// <summary>The extensions of the audio files a playlist may name.</summary>
         public static readonly string[] AudioExtensions = [".mp3", ".wav", ".flac", ".m4a", ".aac", ".ogg"];
@@ -84,7 +84,7 @@ namespace Renrozo.Models.Views
     /// <summary>
     /// A song of a bordero.
     /// </summary>
-    public class BorderoSong : global::뙍.TrackInfo
+    public class BorderoSong : global::Models.TrackInfo
     {
     }
 
@@ -97,9 +97,9 @@ namespace Renrozo.Models.Views
         public BorderoTableRowModel(string file)
         {
             FileName = System.IO.Path.GetFileName(file);
-            TrackTitle = global::뙍.뗼.뙍(file, true);
-            TrackArtist = global::뙍.뗼.똜(file, true) ?? string.Empty;
-            TrackCompositor = global::뙍.뗼.뙍(file) ?? string.Empty;
+            TrackTitle = global::Models.뗼.뙍(file, true);
+            TrackArtist = global::Models.뗼.똜(file, true) ?? string.Empty;
+            TrackCompositor = global::Models.뗼.뙍(file) ?? string.Empty;
             SongInsertType = SongInsertType.File;
         }
     }
@@ -110,7 +110,7 @@ namespace Renrozo.ViewModels
     /// <summary>
     /// The composer lookup of the unrecognised-songs window: the backend's catalogue is asked.
     /// </summary>
-    public class NotRecognizedSongsContentDialogController : 똜.뙨
+    public class NotRecognizedSongsContentDialogController : global::Views.ControllerBase
     {
         public async Task<string?> ShowDialog(string artist, string title)
         {

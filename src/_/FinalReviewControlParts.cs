@@ -1,9 +1,9 @@
 // What Renrozo/Controls/FinalReviewControl.axaml.cs (the final review as a control: a songs table
 // with listening, file import and the bordero's name) names: its view model (App.FinalReviewVM, a
-// final review page), its songs (SongItem = the final review's rows 뙠.똋) and their controller
-// over the final review's 뙏, the recognised-song and level notices, the edit window, its texts.
-global using SongItem = 뙠.똋;
-global using AppController = 똜.뙨;
+// final review page), its songs (SongItem = the final review's rows Models.똋) and their controller
+// over the final review's FinalReviewController, the recognised-song and level notices, the edit window, its texts.
+global using SongItem = Models.똋;
+global using AppController = Views.ControllerBase;
 using System.Collections.ObjectModel;
 using Avalonia;
 using Avalonia.Controls;
@@ -19,7 +19,7 @@ namespace Renrozo.SongRecognizer
     public enum RecognitionMode { Live, File }
 
     /// <summary>A song the recognition gave: from listening (live) or from a file.</summary>
-    public class RecognizedSong(global::뙇.뙍 song)
+    public class RecognizedSong(global::Models.뙍 song)
     {
         public string? TrackTitle => song.TrackTitle;
         public string? TrackArtist => song.TrackArtist;
@@ -103,11 +103,11 @@ namespace Renrozo
     public partial class App
     {
         /// <summary>The final review page as the control shows it.</summary>
-        public class FinalReviewVM(ReactiveUI.IScreen screen) : 뙉.똀(screen);
+        public class FinalReviewVM(ReactiveUI.IScreen screen) : Pages.FinalReviewViewModel(screen);
     }
 }
 
-namespace 뙠
+namespace Models
 {
     public partial class 똋
     {
@@ -123,7 +123,7 @@ namespace Renrozo.Controls
     /// <summary>The songs of the control: the final review's rows, their listening and import.</summary>
     public class FinalReviewSongs
     {
-        private readonly 뙉.뙏 review = new();
+        private readonly Pages.FinalReviewController review = new();
         private SongItem? editing;
 
         public FinalReviewSongs()
@@ -139,7 +139,7 @@ namespace Renrozo.Controls
         public bool IsExporting => review.똻();
         public bool IsListening => review.IsListening();
         public bool IsImporting => review.똁();
-        public SubscriptionType SubscriptionType => ((똜.뙨)review).똻();
+        public SubscriptionType SubscriptionType => ((global::Views.ControllerBase)review).똻();
         public bool IsServiceAvailable => new Common.Utils.Lib.API.BaseController().NetworkIsAvailable();
 
         public Task RemoveSongAsync(SongItem? song)
@@ -254,9 +254,9 @@ namespace Renrozo.Controls
     }
 }
 
-namespace 뙉
+namespace Pages
 {
-    public partial class 뙏
+    public partial class FinalReviewController
     {
         /// <summary>Sends files for recognition; the songs found join the bordero being acquired.</summary>
         public Task RecognizeAsync(List<string> files) => RecognizeFilesAsync(files);

@@ -6,16 +6,16 @@ using Renrozo.Common.Utils.DataAccess;
 using Renrozo.Common.Utils.DataAccess.Models;
 using Renrozo.Common.Utils.Lib.API;
 
-namespace 뙉
+namespace Pages
 {
     /// <summary>
     /// The controller of the final review: the bordero's rows (each song once, the more complete
     /// of two copies kept), its name, the composer lookup, and saving it with its rows in the local
     /// database under the signed-in user.
     /// </summary>
-    public partial class 뙏 : 똜.뙨
+    public partial class FinalReviewController : Views.ControllerBase
     {
-        private EventHandler<global::뙍.똇>? rowChanged;
+        private EventHandler<global::Models.똇>? rowChanged;
         private EventHandler<bool>? busyChanged;
         private EventHandler? changed;
         private EventHandler? borderoLoaded;
@@ -24,13 +24,13 @@ namespace 뙉
         /// <summary>The rows changed.</summary>
         public event EventHandler? fbv;
 
-        public global::뙍.뙜<global::뙠.똋> Rows { get; } = new();
+        public global::Models.뙜<global::Models.똋> Rows { get; } = new();
 
-        public global::뙉.뙂 Bordero { get; private set; } = new();
+        public global::Pages.BorderoSession Bordero { get; private set; } = new();
 
-        public void 뙍(EventHandler<global::뙍.똇> handler) => rowChanged += handler;
+        public void 뙍(EventHandler<global::Models.똇> handler) => rowChanged += handler;
 
-        public void 똜(EventHandler<global::뙍.똇> handler) => rowChanged -= handler;
+        public void 똜(EventHandler<global::Models.똇> handler) => rowChanged -= handler;
 
         public void 뙍(EventHandler<bool> handler) => busyChanged += handler;
 
@@ -46,12 +46,12 @@ namespace 뙉
         /// <summary>A new bordero with its generated name.</summary>
         public void 뙇()
         {
-            Bordero = new global::뙉.뙂();
-            Bordero.Name = global::뙉.뙂.GenerateName(Bordero.Date);
+            Bordero = new global::Pages.BorderoSession();
+            Bordero.Name = global::Pages.BorderoSession.GenerateName(Bordero.Date);
         }
 
         /// <summary>The songs acquired so far.</summary>
-        public new List<global::뙍.TrackInfo> 뙉() => AcquiredSongs();
+        public new List<global::Models.TrackInfo> 뙉() => AcquiredSongs();
 
         /// <summary>Files are being recognised.</summary>
         public bool 똁() => recognition.IsProcessing;
@@ -72,36 +72,36 @@ namespace 뙉
         public void 뙠() => StopListening(true);
 
         /// <summary>Opens a saved bordero with its rows.</summary>
-        public void 뙍(global::뙉.뙂 bordero)
+        public void 뙍(global::Pages.BorderoSession bordero)
         {
             Bordero = bordero;
             Rows.Clear();
             foreach (var song in bordero.Songs)
-                Rows.Add(new global::뙠.똋(song));
+                Rows.Add(new global::Models.똋(song));
             borderoLoaded?.Invoke(this, EventArgs.Empty);
             fbv?.Invoke(this, EventArgs.Empty);
         }
 
         /// <summary>Adds songs downloaded from a recording device.</summary>
-        public async Task 뙍(List<global::뙍.뙰> songs, global::똜.똶 source)
+        public async Task 뙍(List<global::Models.뙰> songs, global::Views.똶 source)
         {
             foreach (var song in songs ?? new())
             {
-                if (source == global::똜.똶.DownloadedFromDevice)
+                if (source == global::Views.똶.DownloadedFromDevice)
                     song.SongInsertType = SongInsertType.Device;
                 await 똜(song);
             }
         }
 
         /// <summary>The composer of a song, as the backend's catalogue gives it; empty when unknown.</summary>
-        public async Task<string> 뙍(string artist, string title, global::똜.똶 kind)
+        public async Task<string> 뙍(string artist, string title, global::Views.똶 kind)
         {
             await SignInRecognitionAsync();
             return await recognition.AddNew(artist, title, ContentKind.Brano);
         }
 
         /// <summary>Reports to the backend what was really played instead of a recognised row.</summary>
-        public async Task<bool> ReportAsync(global::뙍.TrackInfo row, string title, string artist, string composer)
+        public async Task<bool> ReportAsync(global::Models.TrackInfo row, string title, string artist, string composer)
         {
             await SignInRecognitionAsync();
             return await recognition.ReportTrackCorrection(row.TrackArtist, row.TrackTitle, row.TrackCompositor, artist, title, composer);
@@ -111,9 +111,9 @@ namespace 뙉
         /// Adds a row; a song already there (same title and artist) is not added again, but its row
         /// takes what the new copy has and it lacks.
         /// </summary>
-        public Task 똜(global::뙍.TrackInfo track)
+        public Task 똜(global::Models.TrackInfo track)
         {
-            var row = new global::뙠.똋(track);
+            var row = new global::Models.똋(track);
             var twin = Rows.FirstOrDefault(r => !string.IsNullOrWhiteSpace(r.TrackTitle)
                 && string.Equals(r.TrackTitle?.Trim(), track.TrackTitle?.Trim(), StringComparison.InvariantCultureIgnoreCase)
                 && string.Equals(r.TrackArtist?.Trim(), track.TrackArtist?.Trim(), StringComparison.InvariantCultureIgnoreCase));
@@ -124,32 +124,32 @@ namespace 뙉
                 twin.TrackTitle = string.IsNullOrWhiteSpace(twin.TrackTitle) ? row.TrackTitle : twin.TrackTitle;
                 twin.TrackArtist = string.IsNullOrWhiteSpace(twin.TrackArtist) ? row.TrackArtist : twin.TrackArtist;
                 twin.TrackCompositor = string.IsNullOrWhiteSpace(twin.TrackCompositor) ? row.TrackCompositor : twin.TrackCompositor;
-                rowChanged?.Invoke(this, new global::뙍.똇(twin));
+                rowChanged?.Invoke(this, new global::Models.똇(twin));
             }
             fbv?.Invoke(this, EventArgs.Empty);
             return Task.CompletedTask;
         }
 
         /// <summary>An empty row inserted by hand.</summary>
-        public global::뙠.똋 AddManualRow()
+        public global::Models.똋 AddManualRow()
         {
-            var row = new global::뙠.똋(new global::뙍.TrackInfo(string.Empty, string.Empty, string.Empty) { SongInsertType = SongInsertType.Manual });
+            var row = new global::Models.똋(new global::Models.TrackInfo(string.Empty, string.Empty, string.Empty) { SongInsertType = SongInsertType.Manual });
             Rows.Add(row);
             fbv?.Invoke(this, EventArgs.Empty);
             return row;
         }
 
-        public void Remove(global::뙠.똋 row)
+        public void Remove(global::Models.똋 row)
         {
             Rows.Remove(row);
             fbv?.Invoke(this, EventArgs.Empty);
         }
 
         /// <summary>The rows that lack a title, or both artist and composer.</summary>
-        public List<global::뙠.똋> IncompleteRows() => Rows.Where(r => !r.IsValid).ToList();
+        public List<global::Models.똋> IncompleteRows() => Rows.Where(r => !r.IsValid).ToList();
 
         /// <summary>A row as the database keeps it (written into the given song, or a new one).</summary>
-        public static SongEntity ToSong(global::뙍.TrackInfo row, SongEntity? song = null)
+        public static SongEntity ToSong(global::Models.TrackInfo row, SongEntity? song = null)
         {
             song ??= new SongEntity();
             song.TrackTitle = row.TrackTitle;
@@ -183,14 +183,14 @@ namespace 뙉
                     entity = new BorderoEntity { BorderoUser = BaseController.CurrentLoginRequest.UserId };
                     context.Borderos.Add(entity);
                 }
-                entity.Name = string.IsNullOrWhiteSpace(Bordero.Name) ? global::뙉.뙂.GenerateName(Bordero.Date) : Bordero.Name.Trim();
+                entity.Name = string.IsNullOrWhiteSpace(Bordero.Name) ? global::Pages.BorderoSession.GenerateName(Bordero.Date) : Bordero.Name.Trim();
                 entity.LastModified = DateTime.Now;
                 entity.SongsCount = Rows.Count;
                 entity.SongList = Rows.Select(r => ToSong(r)).ToList();
                 await context.SaveChangesAsync();
                 Bordero.Id = entity.Id;
                 Bordero.Name = entity.Name;
-                Bordero.Songs = Rows.Cast<global::뙍.TrackInfo>().ToList();
+                Bordero.Songs = Rows.Cast<global::Models.TrackInfo>().ToList();
                 CurrentBordero = Bordero;
                 changed?.Invoke(this, EventArgs.Empty);
                 return true;

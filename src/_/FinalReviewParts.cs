@@ -1,7 +1,7 @@
 using System.Runtime.CompilerServices;
 using Avalonia.Input;
 
-namespace 똜
+namespace Views
 {
     /// <summary>
     /// The "import from bordero" window (MyBorderoContentDialogWindow) as the final review opens it.
@@ -83,9 +83,9 @@ namespace 똜
     /// </summary>
     public class 뗷
     {
-        private EventHandler<global::뙍.똧>? mapped;
+        private EventHandler<global::Models.똧>? mapped;
 
-        public void 똜(EventHandler<global::뙍.똧> handler) => mapped -= handler;
+        public void 똜(EventHandler<global::Models.똧> handler) => mapped -= handler;
     }
 
     /// <summary>
@@ -93,12 +93,12 @@ namespace 똜
     /// </summary>
     internal class mk
     {
-        public 뗼 dvm;
+        public FinalReviewView dvm;
         public TappedEventArgs e;
 
         public void 뙍()
         {
-            if ((e.Source as global::Avalonia.StyledElement)?.DataContext is global::뙠.똋 row)
+            if ((e.Source as global::Avalonia.StyledElement)?.DataContext is global::Models.똋 row)
                 dvm.ListaCanzoni.SelectedItem = row;
         }
     }
@@ -116,14 +116,14 @@ namespace 똜
     }
 }
 
-namespace 뙠
+namespace Models
 {
     /// <summary>
     /// A row of the final review.
     /// </summary>
     public partial class 똋 : RecognizedTrack
     {
-        public 똋(global::뙍.TrackInfo track)
+        public 똋(global::Models.TrackInfo track)
             : base(track.TrackTitle, track.TrackArtist, track.TrackCompositor ?? string.Empty, track.FileName, track.SongInsertType)
         {
             SiaeTrackString = track.SiaeTrackString;
@@ -135,7 +135,7 @@ namespace 뙠
     }
 }
 
-namespace 뙍
+namespace Models
 {
     /// <summary>
     /// The fuzzy match of two names (StringExtensions.IsSimilarTo).
@@ -222,9 +222,9 @@ namespace Renrozo.Base.ViewModels
     /// <summary>
     /// A bordero's songs dialog opened, or closed, from the bordero list.
     /// </summary>
-    public class MyBorderoContentDialogEventArgs(global::똜.뙕? dialog) : EventArgs
+    public class MyBorderoContentDialogEventArgs(global::Views.뙕? dialog) : EventArgs
     {
-        public global::똜.뙕? Dialog { get; } = dialog;
+        public global::Views.뙕? Dialog { get; } = dialog;
     }
 }
 

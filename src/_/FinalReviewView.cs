@@ -6,16 +6,16 @@ using Avalonia.Interactivity;
 using Avalonia.Threading;
 using ReactiveUI;
 using ReactiveUI.Avalonia;
-using Song = 뙍.TrackInfo;
+using Song = Models.TrackInfo;
 
-namespace 똜;
+namespace Views;
 
 /// <summary>
 /// The final review page: the bordero's rows, edited in place, deleted with their icon or the
 /// Delete key, completed by the composer lookup; the bordero's name; saving it, and going on to
 /// sending or back home.
 /// </summary>
-public partial class 뗼 : ReactiveUserControl<global::뙉.똀>
+public partial class FinalReviewView : ReactiveUserControl<global::Pages.FinalReviewViewModel>
 {
     private object? _playerService;
     private CancellationTokenSource? _ctsForExport = new();
@@ -28,17 +28,17 @@ public partial class 뗼 : ReactiveUserControl<global::뙉.똀>
     }
 
     /// <summary>The rows of the bordero (for the list and the tests).</summary>
-    public global::뙍.뙜<global::뙠.똋>? Rows => _finalReviewController?.Rows;
+    public global::Models.뙜<global::Models.똋>? Rows => _finalReviewController?.Rows;
 
-    public global::뙉.뙏? Controller => _finalReviewController;
+    public global::Pages.FinalReviewController? Controller => _finalReviewController;
 
     // Handlers of the controller's events.
-    private void 뙍(object? sender, global::뙍.똇 e) => 똻();
+    private void 뙍(object? sender, global::Models.똇 e) => 똻();
 
-    private async void 뙍(object? sender, global::뙇.뙍 song)
+    private async void 뙍(object? sender, global::Models.뙍 song)
     {
         if (_finalReviewController != null)
-            await Dispatcher.UIThread.InvokeAsync(() => _finalReviewController.똜(new global::뙍.TrackInfo(song.TrackTitle, song.TrackArtist, song.TrackCompositor)
+            await Dispatcher.UIThread.InvokeAsync(() => _finalReviewController.똜(new global::Models.TrackInfo(song.TrackTitle, song.TrackArtist, song.TrackCompositor)
             {
                 SongInsertType = song.SongInsertType, FileName = song.FileName,
             }));
@@ -90,12 +90,12 @@ public partial class 뗼 : ReactiveUserControl<global::뙉.똀>
         if (audio.Count == 0 || _finalReviewController == null)
             return;
         // The songs recognised in them join the rows as they come.
-        _finalReviewController.똜(new EventHandler<global::뙇.뙍>(뙍));
-        _finalReviewController.뙍(new EventHandler<global::뙇.뙍>(뙍));
+        _finalReviewController.똜(new EventHandler<global::Models.뙍>(뙍));
+        _finalReviewController.뙍(new EventHandler<global::Models.뙍>(뙍));
         await new 뙀().뙍(audio);
     }
 
-    private async Task 뙍(global::뙍.똷 mode) => await Dispatcher.UIThread.InvokeAsync(() => IsEnabled = mode != global::뙍.똷.뙃);
+    private async Task 뙍(global::Models.똷 mode) => await Dispatcher.UIThread.InvokeAsync(() => IsEnabled = mode != global::Models.똷.뙃);
 
     /// <summary>Saves before the page is left; an incomplete bordero is not saved.</summary>
     private async Task 뙇()
@@ -147,13 +147,13 @@ public partial class 뗼 : ReactiveUserControl<global::뙉.똀>
 
     private void EliminaButton_Click(object? sender, RoutedEventArgs e)
     {
-        if ((sender as Control)?.DataContext is global::뙠.똋 row)
+        if ((sender as Control)?.DataContext is global::Models.똋 row)
             _finalReviewController!.Remove(row);
     }
 
     private async void CompositoreButton_Click(object? sender, RoutedEventArgs e)
     {
-        if ((sender as Control)?.DataContext is not global::뙠.똋 row || _finalReviewController == null)
+        if ((sender as Control)?.DataContext is not global::Models.똋 row || _finalReviewController == null)
             return;
         var composer = await _finalReviewController.뙍(row.TrackArtist, row.TrackTitle, 똶.Brano);
         if (!string.IsNullOrWhiteSpace(composer))
@@ -167,7 +167,7 @@ public partial class 뗼 : ReactiveUserControl<global::뙉.똀>
     /// <summary>"Report": what was really played goes to the backend as a correction.</summary>
     private void SegnalaButton_Click(object? sender, RoutedEventArgs e)
     {
-        if ((sender as Control)?.DataContext is not global::뙠.똋 row || _finalReviewController == null)
+        if ((sender as Control)?.DataContext is not global::Models.똋 row || _finalReviewController == null)
             return;
         var dialog = new global::Renrozo.Dialogs.ReportDialog();
         dialog.FindControl<TextBox>("ReportTitleTextBlock")!.Text = row.TrackTitle;
@@ -183,11 +183,11 @@ public partial class 뗼 : ReactiveUserControl<global::뙉.똀>
 
     private void ListaCanzoni_KeyDown(object? sender, KeyEventArgs e)
     {
-        if (e.Key == Key.Delete && e.Source is not TextBox && ListaCanzoni.SelectedItem is global::뙠.똋 row)
+        if (e.Key == Key.Delete && e.Source is not TextBox && ListaCanzoni.SelectedItem is global::Models.똋 row)
             _finalReviewController!.Remove(row);
     }
 
-    private static void ShowNotification(string text) => 뙨.ShowNotification(new global::Renrozo.NotificationMessage(Renrozo.Resources.Resources.Info, text));
+    private static void ShowNotification(string text) => ControllerBase.ShowNotification(new global::Renrozo.NotificationMessage(Renrozo.Resources.Resources.Info, text));
 
     /// <summary>The song counter, marked when the bordero holds no song.</summary>
     private void 똻()
@@ -218,7 +218,7 @@ public partial class 뗼 : ReactiveUserControl<global::뙉.똀>
     /// <summary>Back from the sending page: the bordero being sent opens again.</summary>
     private void 뙅()
     {
-        if (뙨.CurrentBordero is { } bordero)
+        if (ControllerBase.CurrentBordero is { } bordero)
             _finalReviewController!.뙍(bordero);
         똻();
     }
@@ -246,7 +246,7 @@ public partial class 뗼 : ReactiveUserControl<global::뙉.똀>
 /// <summary>
 /// Recognises audio files dropped on a page; their songs join the bordero.
 /// </summary>
-public class 뙀 : 뙨
+public class 뙀 : ControllerBase
 {
     public Task 뙍(List<string> files) => RecognizeFilesAsync(files);
 }
@@ -262,13 +262,13 @@ public static class FileSiaeHelpers
 /// <summary>
 /// Imports the rows of a CSV playlist into the final review once its header fields are mapped.
 /// </summary>
-public class SongsImporter(global::뙉.똀 page, object playerService)
+public class SongsImporter(global::Pages.FinalReviewViewModel page, object playerService)
 {
-    public async Task ImportFromCsvAsync(string path, global::뙉.뙏 controller, CancellationToken token)
+    public async Task ImportFromCsvAsync(string path, global::Pages.FinalReviewController controller, CancellationToken token)
     {
-        var header = global::뙍.똲.뙍(path);
+        var header = global::Models.똲.뙍(path);
         string Field(int i) => i < header.Count ? header[i] : string.Empty;
-        await foreach (var track in global::뙍.똲.뙍(path, Field(0), Field(1), Field(2), Field(3)).WithCancellation(token))
+        await foreach (var track in global::Models.똲.뙍(path, Field(0), Field(1), Field(2), Field(3)).WithCancellation(token))
             await controller.똜(track);
     }
 }

@@ -1,14 +1,14 @@
 using a;
-using 똜;
-using 뙍;
+using Views;
+using Models;
 using 뙭;
 
-namespace 뙉
+namespace Pages
 {
     /// <summary>
     /// Model with no behaviour beyond the base class.
     /// </summary>
-    public class FreeFix : 똜.뙨
+    public class FreeFix : Views.ControllerBase
     {
         public FreeFix() : base() { }
     }

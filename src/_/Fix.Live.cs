@@ -1,14 +1,14 @@
 using a;
-using 똜;
-using 뙍;
+using Views;
+using Models;
 using 뙭;
 using System;
 using System.Threading.Tasks;
-using FixSettings = 뙍.뙑;
+using FixSettings = Models.뙑;
 
-namespace 뙉
+namespace Pages
 {
-    public class LiveFix : 똜.뙨
+    public class LiveFix : Views.ControllerBase
     {
         event EventHandler changed;
 
@@ -55,7 +55,7 @@ namespace 뙉
 
             // A reply that does not pass this check stops the login even though the password is
             // already stored.
-            if (!global::똜.뙨.똜(check))
+            if (!global::Views.ControllerBase.똜(check))
                 return false;
 
             check = await fiw.똜(((FixSettings)fix).뙇());
@@ -63,7 +63,7 @@ namespace 뙉
             if (string.Equals(check, a.xt.똲똗(), StringComparison.InvariantCultureIgnoreCase))
                 return false;
 
-            if (!global::똜.뙨.뙠(check))
+            if (!global::Views.ControllerBase.뙠(check))
                 return false;
 
             RegisterCore();
@@ -73,7 +73,7 @@ namespace 뙉
 
         private void RegisterCore()
         {
-            global::똜.뙉 core = new()
+            global::Views.뙉 core = new()
             {
                 AppVersion = fix.똸(),
             };
@@ -94,17 +94,17 @@ namespace 뙉
 
         public bool CheckPrimary()
         {
-            return global::똜.똴.뙍(a.xt.뙉똔());
+            return global::Views.똴.뙍(a.xt.뙉똔());
         }
 
         public bool CheckSecondary()
         {
-            return global::똜.똴.뙍(a.xt.뙉똷());
+            return global::Views.똴.뙍(a.xt.뙉똷());
         }
 
         public async Task RefreshAsync()
         {
-            await global::똜.뙨.뙍(true);
+            await global::Views.ControllerBase.뙍(true);
         }
     }
 }

@@ -1,7 +1,7 @@
 // The rest of Renrozo.Controls.FooterControl (Controls/FooterControl.axaml.cs): the final review's
-// footer. Its controller is the final review's (BorderoReviewController = 뙉.뙏), its dialog the
+// footer. Its controller is the final review's (BorderoReviewController = FinalReviewController), its dialog the
 // program's message window (BorderWindow = MessageWindow).
-global using BorderoReviewController = 뙉.뙏;
+global using BorderoReviewController = Pages.FinalReviewController;
 global using BorderWindow = Renrozo.MessageWindow;
 using Avalonia.Controls;
 using ReactiveUI;
@@ -52,9 +52,9 @@ namespace Renrozo.ViewModels
     }
 }
 
-namespace 뙉
+namespace Pages
 {
-    public partial class 뙏
+    public partial class FinalReviewController
     {
         private static event EventHandler<bool>? statusChanged;
 

@@ -1,11 +1,11 @@
 using System.Net;
 
-namespace 뙍;
+namespace Models;
 
 /// <summary>
 /// The status and body of one HTTP call (HttpResult).
 /// </summary>
-public class 뙧
+public class HttpResult
 {
     public HttpStatusCode ds기;
     public string? ds정;

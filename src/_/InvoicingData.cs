@@ -1,4 +1,4 @@
-namespace 뙍
+namespace Models
 {
     /// <summary>
     /// Holds Italian-style invoicing details, all as plain strings with no validation. Any field

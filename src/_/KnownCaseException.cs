@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace 뙍
+namespace Models
 {
     /// <summary>
     /// Wraps a list of recorded error messages. The list starts null until it is assigned.

@@ -18,7 +18,7 @@ namespace BranoTro.H
 namespace BranoTro.MusicPlayer
 {
     /// <summary>A track row with the id it is stored under and the compilation (bordero) it belongs to.</summary>
-    public class Work : 뙠.RecognizedTrack
+    public class Work : Models.RecognizedTrack
     {
         public int Id { get; set; }
         public int OwnerId { get; set; }
@@ -73,7 +73,7 @@ namespace BranoTro
         public static Task<int> InsertAsync(MusicPlayer.AudioAnalysisObject compilation, bool withWorks) => RpcHelper.WithContextAsync(async c =>
         {
             var works = withWorks ? compilation.CachedSimilarObjects : new();
-            var entity = new BorderoEntity { BorderoUser = User, Name = compilation.Album, LastModified = DateTime.Now, SongList = works.Select(w => 뙉.뙏.ToSong(w)).ToList(), SongsCount = works.Count };
+            var entity = new BorderoEntity { BorderoUser = User, Name = compilation.Album, LastModified = DateTime.Now, SongList = works.Select(w => Pages.FinalReviewController.ToSong(w)).ToList(), SongsCount = works.Count };
             c.Borderos.Add(entity);
             await c.SaveChangesAsync();
             return entity.Id;
@@ -85,7 +85,7 @@ namespace BranoTro
             if (await c.Borderos.Include(b => b.SongList).FirstOrDefaultAsync(b => b.Id == compilation.Id) is not { } entity)
                 return -1;
             entity.Name = compilation.Album;
-            entity.SongList = compilation.CachedSimilarObjects.Select(w => 뙉.뙏.ToSong(w)).ToList();
+            entity.SongList = compilation.CachedSimilarObjects.Select(w => Pages.FinalReviewController.ToSong(w)).ToList();
             entity.SongsCount = entity.SongList.Count;
             entity.LastModified = DateTime.Now;
             await c.SaveChangesAsync();
@@ -110,7 +110,7 @@ namespace BranoTro
 
         public static Task AddWorksAsync(int id, List<MusicPlayer.Work> works, CancellationToken token) => RpcHelper.WithContextAsync(async c =>
         {
-            var songs = works.Select(w => (Work: w, Song: 뙉.뙏.ToSong(w, new SongEntity { BorderoEntityId = id }))).ToList();
+            var songs = works.Select(w => (Work: w, Song: Pages.FinalReviewController.ToSong(w, new SongEntity { BorderoEntityId = id }))).ToList();
             c.Songs.AddRange(songs.Select(s => s.Song));
             await c.SaveChangesAsync(token);
             songs.ForEach(s => (s.Work.Id, s.Work.OwnerId) = (s.Song.Id, id));
@@ -121,7 +121,7 @@ namespace BranoTro
         {
             foreach (var work in works)
                 if (await c.Songs.FirstOrDefaultAsync(s => s.Id == work.Id, token) is { } song)
-                    뙉.뙏.ToSong(work, song);
+                    Pages.FinalReviewController.ToSong(work, song);
             return await c.SaveChangesAsync(token);
         });
 

@@ -1,14 +1,14 @@
-using 뙉;
+using Pages;
 using 뙊;
-using 뙍;
+using Models;
 using 뙌;
 using 똛;
-using 뙇;
+using Models;
 using 뙈;
 using 뙙;
 using 뙚;
 using 뙛;
-using 똜.똝.뗼.뙛;
+using Views.똝.뗼.뙛;
 using 뙝;
 using 뙞;
 using ReactiveUI;
@@ -36,12 +36,12 @@ using Avalonia.VisualTree;
 using Avalonia.Styling;
 using MainWindow = Renrozo.MainWindow;
 
-namespace 똜;
+namespace Views;
 
 /// <summary>
 /// Interactive UI componente corresponding to the Main Page
 /// </summary>
-public partial class 뗼 : ReactiveUserControl<global::뙉.똀>
+public partial class FinalReviewView : ReactiveUserControl<global::Pages.FinalReviewViewModel>
 {
 
     #region Declarations
@@ -50,7 +50,7 @@ public partial class 뗼 : ReactiveUserControl<global::뙉.똀>
 
     똦 _importFromBorderoContentDialog;
 
-    global::뙉.뙏 _finalReviewController;
+    global::Pages.FinalReviewController _finalReviewController;
 
     bool _wasListeningBeforeAppModeChanged = false;
 
@@ -58,7 +58,7 @@ public partial class 뗼 : ReactiveUserControl<global::뙉.똀>
 
     #region Properties
 
-    global::뙉.똀 _dataContext => DataContext as global::뙉.똀;
+    global::Pages.FinalReviewViewModel _dataContext => DataContext as global::Pages.FinalReviewViewModel;
 
     public bool IsDetailedViewInFinalReviewEnabled { get => _finalReviewController.뙍(); }
 
@@ -66,7 +66,7 @@ public partial class 뗼 : ReactiveUserControl<global::뙉.똀>
 
     #region Constructors
 
-    public 뗼()
+    public FinalReviewView()
     {
         InitializeComponent(true);
     }
@@ -79,7 +79,7 @@ public partial class 뗼 : ReactiveUserControl<global::뙉.똀>
     {
         똈 confirmMessageBox = new(Renrozo.Resources.Resources.ConfirmSongListBeforeUploadToSiae, Renrozo.Resources.Resources.Continue, Renrozo.Resources.Resources.Cancel);
         confirmMessageBox.뙍(뙉);
-        global::똜.똟.뙍(confirmMessageBox, false, null, false);
+        global::Views.똟.뙍(confirmMessageBox, false, null, false);
     }
 
     private void OnScrollViewerDisabled(object? sender, RoutedEventArgs e)
@@ -110,14 +110,14 @@ public partial class 뗼 : ReactiveUserControl<global::뙉.똀>
     /// The handler unsubscribes itself first, so a repeated navigation raises no second cleanup
     /// pass against a controller that may already be null.
     /// </summary>
-    private void OnNavigatingFrom(object sender, global::똜.똖 e)
+    private void OnNavigatingFrom(object sender, global::Views.똖 e)
     {
         _dataContext.NavigatingFrom -= OnNavigatingFrom;
 
         if (_finalReviewController != null)
         {
-            _finalReviewController.똜(new EventHandler<global::뙍.똇>(뙍));
-            _finalReviewController.똜(new EventHandler<global::뙇.뙍>(뙍));
+            _finalReviewController.똜(new EventHandler<global::Models.똇>(뙍));
+            _finalReviewController.똜(new EventHandler<global::Models.뙍>(뙍));
             _finalReviewController.똜(new EventHandler<bool>(뙍));
         }
 
@@ -130,16 +130,16 @@ public partial class 뗼 : ReactiveUserControl<global::뙉.똀>
     {
         _dataContext.NavigatedFrom -= OnNavigatedFrom;
 
-        global::똜.뙨.뙇(new EventHandler(뙝));
+        global::Views.ControllerBase.뙇(new EventHandler(뙝));
 
         // A failed cast leaves null here and the unsubscribe would throw; the empty catch lets the
         // remaining teardown still run.
-        try { (ListaCanzoni.ItemsSource as global::뙍.뙜<global::뙠.똋>).CollectionChanged -= 뙍; } catch { }
+        try { (ListaCanzoni.ItemsSource as global::Models.뙜<global::Models.똋>).CollectionChanged -= 뙍; } catch { }
 
         _finalReviewController.fbv -= 뙇;
 
-        global::똜.뙨.똜(new EventHandler<global::뙍.뗴>(뙍));
-        global::똜.뙨.똜(new EventHandler<global::뙍.뙱>(뙍));
+        global::Views.ControllerBase.똜(new EventHandler<global::Models.뗴>(뙍));
+        global::Views.ControllerBase.똜(new EventHandler<global::Models.뙱>(뙍));
 
         _sizeChangedDisposable.Dispose();
         _finalReviewController.뙝();

@@ -2,23 +2,23 @@ using System;
 using System.Threading.Tasks;
 using Avalonia.Threading;
 using ReactiveUI.Avalonia;
-namespace 똜
+namespace Views
 {
-    public partial class MainView: ReactiveUserControl<똔>
+    public partial class MainView: ReactiveUserControl<RouterViewModel>
     {
         /// <summary>
-        /// Null when DataContext is not a 똔; every call below dereferences it with ! and would
+        /// Null when DataContext is not a RouterViewModel; every call below dereferences it with ! and would
         /// throw instead of skipping.
         /// </summary>
-        private 똔? _dataContext => DataContext as 똔;
+        private RouterViewModel? _dataContext => DataContext as RouterViewModel;
 
         /// <summary>
-        /// The constructor always sets a fresh 똔, so the XAML's Router binding resolves.
+        /// The constructor always sets a fresh RouterViewModel, so the XAML's Router binding resolves.
         /// </summary>
         public MainView()
         {
             InitializeComponent(true);
-            DataContext = new 똔();
+            DataContext = new RouterViewModel();
         }
         protected override async void OnInitialized()
         {
@@ -40,23 +40,23 @@ namespace 똜
         }
         public async Task ShowFirstPage()
         {
-            await Dispatcher.UIThread.InvokeAsync(async () => await _dataContext!.뙍(typeof(global::뙉.똾)));
+            await Dispatcher.UIThread.InvokeAsync(async () => await _dataContext!.뙍(typeof(global::Pages.MyBorderosViewModel)));
         }
         public async Task ShowSecondPage()
         {
-            await Dispatcher.UIThread.InvokeAsync(async () => await _dataContext!.뙍(typeof(global::뙉.뙊)));
+            await Dispatcher.UIThread.InvokeAsync(async () => await _dataContext!.뙍(typeof(global::Pages.HubViewModel)));
         }
         public async Task ShowThirdPage()
         {
-            await Dispatcher.UIThread.InvokeAsync(async () => await _dataContext!.뙍(typeof(global::뙉.똆)));
+            await Dispatcher.UIThread.InvokeAsync(async () => await _dataContext!.뙍(typeof(global::Pages.AccountViewModel)));
         }
         public async Task ShowFourthPage()
         {
-            await Dispatcher.UIThread.InvokeAsync(async () => await _dataContext!.뙍(typeof(global::뙉.똙)));
+            await Dispatcher.UIThread.InvokeAsync(async () => await _dataContext!.뙍(typeof(global::Pages.SettingsViewModel)));
         }
         public async Task ShowFifthPage()
         {
-            await Dispatcher.UIThread.InvokeAsync(async () => await _dataContext!.뙍(typeof(global::뙉.똣)));
+            await Dispatcher.UIThread.InvokeAsync(async () => await _dataContext!.뙍(typeof(global::Pages.InfoViewModel)));
         }
     }
 }

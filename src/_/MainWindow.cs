@@ -2,14 +2,14 @@ using ReactiveUI;
 using ReactiveUI.Avalonia;
 using System;
 
-namespace 뙉;
+namespace Pages;
 
 /// <summary>
 /// Start screen; it holds only the host screen and runs the startup routine.
 /// </summary>
-public class 똆 : 똜.똬
+public class AccountViewModel : Views.PageViewModel
 {
-	public 똆(IScreen screen)
+	public AccountViewModel(IScreen screen)
 	{
 		HostScreen = screen;
 	}
@@ -17,7 +17,7 @@ public class 똆 : 똜.똬
 	public async void 뙍()
 	{
 		// The prepare step must finish before the startup routine runs.
-		await 뙍(typeof(global::뙍.똷));
-		await global::뙍.뙠.뙍().뙉();
+		await 뙍(typeof(global::Models.똷));
+		await global::Models.뙠.뙍().뙉();
 	}
 }

@@ -4,16 +4,16 @@ using ReactiveUI;
 using ReactiveUI.Avalonia;
 using System;
 using System.Reactive.Linq;
-using 똜;
+using Views;
 
-namespace 뙉;
+namespace Pages;
 
 /// <summary>
 /// Mapping choice screen; every move replaces the navigation stack, so no back history remains.
 /// </summary>
-public class 뙊 : 똜.똬
+public class HubViewModel : Views.PageViewModel
 {
-	public 뙊(IScreen screen)
+	public HubViewModel(IScreen screen)
 	{
 		HostScreen = screen;
 		// The hub has no view of its own: once shown, it opens the song acquisition page (after the
@@ -24,27 +24,27 @@ public class 뙊 : 똜.똬
 	public async void 뙍()
 	{
 		// Each move awaits the prepare step first so the target screen is ready when shown.
-		await 뙍(typeof(뙌));
-		await HostScreen.Router.NavigateAndReset.Execute(new 뙌(HostScreen));
+		await 뙍(typeof(NewBorderoViewModel));
+		await HostScreen.Router.NavigateAndReset.Execute(new NewBorderoViewModel(HostScreen));
 	}
 	public async void 똜()
 	{
-		await 뙍(typeof(똙));
-		await HostScreen.Router.NavigateAndReset.Execute(new 똙(HostScreen));
+		await 뙍(typeof(SettingsViewModel));
+		await HostScreen.Router.NavigateAndReset.Execute(new SettingsViewModel(HostScreen));
 	}
 
 	public async void 뙠()
 	{
-		await 뙍(typeof(똆));
-		await HostScreen.Router.NavigateAndReset.Execute(new 똆(HostScreen));
+		await 뙍(typeof(AccountViewModel));
+		await HostScreen.Router.NavigateAndReset.Execute(new AccountViewModel(HostScreen));
 	}
 
 	/// <summary>
-	/// Opens 똀 in mode 뙁.똲 with the chosen item.
+	/// Opens FinalReviewViewModel in mode 뙁.똲 with the chosen item.
 	/// </summary>
-	public async void 뙍(뙂 borderoItem)
+	public async void 뙍(BorderoSession borderoItem)
 	{
-		await 뙍(typeof(똀));
-		await HostScreen.Router.NavigateAndReset.Execute(new 똀(HostScreen, global::똜.뙁.똲, borderoItem));
+		await 뙍(typeof(FinalReviewViewModel));
+		await HostScreen.Router.NavigateAndReset.Execute(new FinalReviewViewModel(HostScreen, global::Views.뙁.똲, borderoItem));
 	}
 }

@@ -1,7 +1,7 @@
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 
-namespace 뙍
+namespace Models
 {
     /// <summary>
     /// Holds one media item's transfer details as strings. Every setter raises PropertyChanged; a

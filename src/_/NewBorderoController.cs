@@ -1,23 +1,23 @@
 using Contracts.Dtos;
 using Renrozo;
 
-namespace 뙉
+namespace Pages
 {
     /// <summary>
     /// The controller of the song acquisition page: starts and stops listening, sends chosen files
     /// for recognition, and tells the plan, the devices and the capture failures the page shows.
     /// </summary>
-    public class 똵 : 똜.뙨
+    public class NewBorderoController : Views.ControllerBase
     {
         /// <summary>The songs acquired so far.</summary>
-        public new List<global::뙍.TrackInfo> 뙉() => AcquiredSongs();
+        public new List<global::Models.TrackInfo> 뙉() => AcquiredSongs();
 
         private List<string> files = new();
 
         /// <summary>The capture device failed while listening.</summary>
         public event EventHandler? fie;
 
-        public 똵()
+        public NewBorderoController()
         {
             CaptureFailed += OnCaptureFailed;
         }
@@ -58,9 +58,9 @@ namespace 뙉
         /// The rows of a CSV playlist, its columns mapped in the field-mapping window, join the
         /// bordero; a row without composer has it looked up in the backend.
         /// </summary>
-        public async Task ImportPlaylistAsync(global::뙍.똧 fields)
+        public async Task ImportPlaylistAsync(global::Models.똧 fields)
         {
-            await foreach (var track in global::뙍.똲.뙍(fields.뙝(), fields.뙍(), fields.똜(), fields.뙠(), fields.뙇()))
+            await foreach (var track in global::Models.똲.뙍(fields.뙝(), fields.뙍(), fields.똜(), fields.뙠(), fields.뙇()))
             {
                 if (string.IsNullOrWhiteSpace(track.TrackCompositor) && !string.IsNullOrWhiteSpace(track.TrackArtist))
                 {
@@ -78,11 +78,11 @@ namespace 뙉
         /// <summary>
         /// The songs a recording device recognised in a period, marked as downloaded from it.
         /// </summary>
-        public async Task<List<global::뙍.뙰>> DownloadAsync(global::뙍.똿 period)
+        public async Task<List<global::Models.뙰>> DownloadAsync(global::Models.똿 period)
         {
             await SignInRecognitionAsync();
             var tracks = await recognition.GetAudioOfCurrentHour(period.DeviceId, period.StartDate, period.EndDate, period.ExcludeShortTracks);
-            return tracks.Select(t => new global::뙍.뙰
+            return tracks.Select(t => new global::Models.뙰
             {
                 TrackTitle = t.TrackTitle, TrackArtist = t.TrackArtist, TrackCompositor = t.TrackCompositor,
                 SongInsertType = SongInsertType.Device,

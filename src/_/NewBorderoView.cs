@@ -5,26 +5,26 @@ using Renrozo;
 using Renrozo.Views;
 using ReactiveUI.Avalonia;
 
-namespace 똜;
+namespace Views;
 
 /// <summary>
 /// The song acquisition page: the listen button starts and stops listening, the recognised songs
 /// show as they come, and when listening stops the page goes on to the final review with them;
 /// files can be chosen or dropped, and a bordero can be begun by hand.
 /// </summary>
-public partial class 뗹 : ReactiveUserControl<global::뙉.뙌>
+public partial class NewBorderoView : ReactiveUserControl<global::Pages.NewBorderoViewModel>
 {
     private VolumeWarningWindow? _volumeWarning;
 
     protected override void OnInitialized()
     {
         base.OnInitialized();
-        _newBorderoController = new global::뙉.똵();
+        _newBorderoController = new global::Pages.NewBorderoController();
         _newBorderoController.NewBordero();
-        _newBorderoController.뙍(new EventHandler<global::뙇.뙍>(뙍));
+        _newBorderoController.뙍(new EventHandler<global::Models.뙍>(뙍));
         _newBorderoController.fie += 뙠;
-        뙨.뙍(new EventHandler<global::뙍.뗴>(뙍));
-        뙨.뙠(new EventHandler(뙇));
+        ControllerBase.뙍(new EventHandler<global::Models.뗴>(뙍));
+        ControllerBase.뙠(new EventHandler(뙇));
         DataContextChanged += (_, _) =>
         {
             if (_dataContext != null)
@@ -32,7 +32,7 @@ public partial class 뗹 : ReactiveUserControl<global::뙉.뙌>
         };
         EnableDragDrop();
         // The buttons' handlers are attached there, once.
-        _ = OnAppModeChangedAsync(global::뙍.똷.뙠);
+        _ = OnAppModeChangedAsync(global::Models.똷.뙠);
     }
 
     // Click handlers of the page's buttons.
@@ -51,19 +51,19 @@ public partial class 뗹 : ReactiveUserControl<global::뙉.뙌>
     protected override void OnAttachedToVisualTree(global::Avalonia.VisualTreeAttachmentEventArgs e)
     {
         base.OnAttachedToVisualTree(e);
-        뙨.VolumeWarning += OnVolumeWarning;
-        뙨.FilesRecognised += OnFilesRecognised;
+        ControllerBase.VolumeWarning += OnVolumeWarning;
+        ControllerBase.FilesRecognised += OnFilesRecognised;
     }
 
     protected override void OnDetachedFromVisualTree(global::Avalonia.VisualTreeAttachmentEventArgs e)
     {
         base.OnDetachedFromVisualTree(e);
-        뙨.VolumeWarning -= OnVolumeWarning;
-        뙨.FilesRecognised -= OnFilesRecognised;
+        ControllerBase.VolumeWarning -= OnVolumeWarning;
+        ControllerBase.FilesRecognised -= OnFilesRecognised;
     }
 
     /// <summary>The signed-in user's profile changed: the controls follow the plan.</summary>
-    private async void 뙇(object? sender, EventArgs e) => await OnAppModeChangedAsync(global::뙍.똷.뙠);
+    private async void 뙇(object? sender, EventArgs e) => await OnAppModeChangedAsync(global::Models.똷.뙠);
 
     /// <summary>The capture device failed: listening stops.</summary>
     private async void 뙠(object? sender, EventArgs e) => await Dispatcher.UIThread.InvokeAsync(StopAndResetAsync);
@@ -75,7 +75,7 @@ public partial class 뗹 : ReactiveUserControl<global::뙉.뙌>
     /// A device and a period were chosen in the device-history window: the songs it recognised
     /// then go on to the final review, or the page tells that there were none.
     /// </summary>
-    private async void 뙍(object? sender, global::뙍.똿 period)
+    private async void 뙍(object? sender, global::Models.똿 period)
     {
         var songs = await _newBorderoController!.DownloadAsync(period);
         if (songs.Count == 0)
@@ -84,9 +84,9 @@ public partial class 뗹 : ReactiveUserControl<global::뙉.뙌>
             _dataContext?.뙍(songs);
     }
 
-    private void 뙍(object? sender, global::뙍.뙱 tick) => OnUpdateBillingTime(sender, tick);
+    private void 뙍(object? sender, global::Models.뙱 tick) => OnUpdateBillingTime(sender, tick);
 
-    private async void 뙍(object? sender, global::뙍.뗴 mode) => await OnAppModeChangedAsync(mode.뙍());
+    private async void 뙍(object? sender, global::Models.뗴 mode) => await OnAppModeChangedAsync(mode.뙍());
 
     private void 뙍(object? sender, DragEventArgs e)
     {
@@ -94,7 +94,7 @@ public partial class 뗹 : ReactiveUserControl<global::뙉.뙌>
     }
 
     /// <summary>A song was recognised: the page tells the last one and how many there are.</summary>
-    private async void 뙍(object? sender, global::뙇.뙍? song)
+    private async void 뙍(object? sender, global::Models.뙍? song)
     {
         if (song == null)
             return;
@@ -128,7 +128,7 @@ public partial class 뗹 : ReactiveUserControl<global::뙉.뙌>
         window.ClosedEvent += (_, songs) =>
         {
             foreach (var song in songs)
-                뙨.AddSong(song);
+                ControllerBase.AddSong(song);
             Dispatcher.UIThread.Post(GoOnToFinalReview);
         };
         똟.뙍(window);
@@ -166,9 +166,9 @@ public partial class 뗹 : ReactiveUserControl<global::뙉.뙌>
     {
         if (_newBorderoController?.뙋() != true)
             return;
-        뙨.뙍(new EventHandler<global::뙍.뙱>(뙍));
+        ControllerBase.뙍(new EventHandler<global::Models.뙱>(뙍));
         await Task.Run(똄);
-        뙨.똜(new EventHandler<global::뙍.뙱>(뙍));
+        ControllerBase.똜(new EventHandler<global::Models.뙱>(뙍));
     }
 
     /// <summary>Reads the chosen or dropped files and sends them for recognition.</summary>
@@ -202,7 +202,7 @@ public partial class 뗹 : ReactiveUserControl<global::뙉.뙌>
         {
             files.Remove(playlist);
             var mapping = new Renrozo.Windows.LanguageConfigWindow(playlist);
-            global::뙍.똧? fields = null;
+            global::Models.똧? fields = null;
             mapping.PrimaryButtonClick += (_, chosen) => fields = chosen;
             var closed = new TaskCompletionSource();
             mapping.Closed += (_, _) => closed.TrySetResult();

@@ -3,14 +3,14 @@ using Avalonia.Controls;
 using ReactiveUI;
 using ReactiveUI.Avalonia;
 
-namespace 뙉;
+namespace Pages;
 
 /// <summary>
 /// Options screen; it stores only its host screen.
 /// </summary>
-public class 똙 : 똜.똬
+public class SettingsViewModel : Views.PageViewModel
 {
-	public 똙(IScreen screen)
+	public SettingsViewModel(IScreen screen)
 	{
 		HostScreen = screen;
 	}

@@ -3,16 +3,16 @@ using ReactiveUI.Avalonia;
 using System.Reactive.Linq;
 using System.Reactive.Threading.Tasks;
 using Avalonia.Controls;
-using 똜;
+using Views;
 
-namespace 뙉;
+namespace Pages;
 
 /// <summary>
 /// Sheet setup screen; it stores only its host screen.
 /// </summary>
-public class 똾 : 똜.똬
+public class MyBorderosViewModel : Views.PageViewModel
 {
-	public 똾(IScreen screen)
+	public MyBorderosViewModel(IScreen screen)
 	{
 		HostScreen = screen;
 	}

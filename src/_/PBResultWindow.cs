@@ -5,16 +5,16 @@ using ReactiveUI.Avalonia;
 using System;
 using System.Reactive.Linq;
 using System.Reactive.Threading.Tasks;
-using 똜;
+using Views;
 
-namespace 뙉;
+namespace Pages;
 
 /// <summary>
 /// Sheet results screen; it can be built with or without a navigation parameter.
 /// </summary>
-public partial class 똋 : 똜.똬
+public partial class SendViewModel : Views.PageViewModel
 {
-	public 똋(IScreen screen)
+	public SendViewModel(IScreen screen)
 	{
 		HostScreen = screen;
 	}
@@ -23,7 +23,7 @@ public partial class 똋 : 똜.똬
 	/// Stays at its default when the one-argument constructor is used.
 	/// </summary>
 	public 뙁 NavigationParameter { get; }
-	public 똋(IScreen screen, 뙁 parameter)
+	public SendViewModel(IScreen screen, 뙁 parameter)
 	{
 		HostScreen = screen;
 		NavigationParameter = parameter;
@@ -31,18 +31,18 @@ public partial class 똋 : 똜.똬
 
 	public async void 뙍()
 	{
-		await 뙍(typeof(똙));
-		await HostScreen.Router.NavigateAndReset.Execute(new 똙(HostScreen));
+		await 뙍(typeof(SettingsViewModel));
+		await HostScreen.Router.NavigateAndReset.Execute(new SettingsViewModel(HostScreen));
 	}
 	public async void 똜()
 	{
-		await 뙍(typeof(뙊));
-		await HostScreen.Router.NavigateAndReset.Execute(new 뙊(HostScreen));
+		await 뙍(typeof(HubViewModel));
+		await HostScreen.Router.NavigateAndReset.Execute(new HubViewModel(HostScreen));
 	}
 	public async void 뙠()
 	{
-		// Opens 똀 in mode 뙁.뙝 without an item, unlike the mapping screen.
-		await 뙍(typeof(똀));
-		await HostScreen.Router.NavigateAndReset.Execute(new 똀(HostScreen, global::똜.뙁.뙝));
+		// Opens FinalReviewViewModel in mode 뙁.뙝 without an item, unlike the mapping screen.
+		await 뙍(typeof(FinalReviewViewModel));
+		await HostScreen.Router.NavigateAndReset.Execute(new FinalReviewViewModel(HostScreen, global::Views.뙁.뙝));
 	}
 }

@@ -1,15 +1,15 @@
-namespace 뙉
+namespace Pages
 {
     /// <summary>
     /// A bordero being compiled: the item the final review page opens. Id is 0 until it is saved.
     /// </summary>
-    public partial class 뙂
+    public partial class BorderoSession
     {
         public int Id { get; set; }
         public string Name { get; set; } = string.Empty;
         public DateTime Date { get; set; } = DateTime.Now;
         public bool IsUploaded { get; set; }
-        public List<global::뙍.TrackInfo> Songs { get; set; } = new();
+        public List<global::Models.TrackInfo> Songs { get; set; } = new();
 
         /// <summary>
         /// A bordero's generated name: "Borderò" and the date and time it was begun.
@@ -18,7 +18,7 @@ namespace 뙉
     }
 }
 
-namespace 뙍
+namespace Models
 {
     /// <summary>
     /// A track downloaded from the recording device's history.
@@ -42,7 +42,7 @@ namespace 뙍
     }
 }
 
-namespace 뙍
+namespace Models
 {
     /// <summary>
     /// The kind of a device, as the backend numbers it.
@@ -52,7 +52,7 @@ namespace 뙍
     }
 }
 
-namespace 뙍
+namespace Models
 {
     /// <summary>
     /// The signed-in user's session values as the controllers use them (FixSettings), over the
@@ -137,6 +137,6 @@ namespace 뙈 { }
 namespace 뙙 { }
 namespace 뙚 { }
 namespace 똞 { }
-namespace 똜.똝.뗼.뙛 { }
+namespace Views.똝.뗼.뙛 { }
 namespace Renrozo.Common.Logging { }
 namespace Services { }

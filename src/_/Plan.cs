@@ -5,7 +5,7 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using a;
 
-namespace 뙍;
+namespace Models;
 
 /// <summary>
 /// A purchasable subscription plan built once from a product record.

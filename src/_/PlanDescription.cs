@@ -1,4 +1,4 @@
-namespace 뙍;
+namespace Models;
 
 /// <summary>
 /// One feature line of a plan and whether the plan includes it.

@@ -1,9 +1,9 @@
-namespace 뙠;
+namespace Models;
 
 /// <summary>
 /// Adds nothing to Plan; its constructor only forwards the product.
 /// </summary>
-public class PlanOffer : global::뙍.Plan
+public class PlanOffer : global::Models.Plan
 {
   public PlanOffer(Renrozo.Models.Api.Plan product)
     : base(product)

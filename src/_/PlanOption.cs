@@ -1,9 +1,9 @@
-namespace 뙠;
+namespace Models;
 
 /// <summary>
 /// Adds nothing to Plan; its constructor only forwards the product.
 /// </summary>
-public class PlanOption : global::뙍.Plan
+public class PlanOption : global::Models.Plan
 {
   public PlanOption(Renrozo.Models.Api.Plan product)
     : base(product)

@@ -3,15 +3,15 @@ using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.IO;
 using System.Threading.Tasks;
-using 똜.뛭;
-using 똜.뜽.뛙;
-using 똜.뜽.뜲;
-using 똜.뜽.뤲;
-using 똜.뜽.뤳;
+using Views.뛭;
+using Views.뜽.뛙;
+using Views.뜽.뜲;
+using Views.뜽.뤲;
+using Views.뜽.뤳;
 using 뙂;
 using 뙔;
-using 뙍;
-using 뙉;
+using Models;
+using Pages;
 using Avalonia.Controls;
 using Avalonia.Input;
 using Avalonia.Interactivity;
@@ -21,7 +21,7 @@ using ReactiveUI;
 using ReactiveUI.Avalonia;
 using System.Reactive.Disposables;
 
-namespace 똜
+namespace Views
 {
     /// <summary>
     /// A ReactiveUI UserControl for managing and displaying a playlist UI, including playlist selection, export functionality, and navigation events.
@@ -155,7 +155,7 @@ namespace 똜
             // A new controller is created on every load. It must exist before the content
             // subscription on the next lines.
             _uploadPlaylistController = new();
-            뙨.뙍(OnAppModeChanged);
+            ControllerBase.뙍(OnAppModeChanged);
 
             // Subscribe to upload playlist events
             _uploadPlaylistController.뙠(OnUploadPlaylistLoadContent);
@@ -170,7 +170,7 @@ namespace 똜
         /// <summary>
         /// Event handler for the application mode changed event.
         /// </summary>
-        private async void OnAppModeChanged(object sender, global::뙍.뗴 appMode)
+        private async void OnAppModeChanged(object sender, global::Models.뗴 appMode)
         {
             // The app mode is converted before it is passed to the async handler.
             await HandleAppModeChanged(appMode.뙍());
@@ -254,7 +254,7 @@ namespace 똜
         private async void OnNavigatedFrom(object? sender, EventArgs e)
         {
             // Unsubscribe from app mode layout events
-            뙨.똜(OnAppModeChanged);
+            ControllerBase.똜(OnAppModeChanged);
 
             // Unsubscribe from upload playlist events
             _uploadPlaylistController.뙇(OnUploadPlaylistLoadContent);

@@ -1,18 +1,18 @@
-// What _/Playlist.axaml.cs (the sending page's playlist view, a twin of 똜.뙦) names: its view
-// model (the sending page 뙉.똋), its rows (the programmes, BorderoIdItem = ProgramView), the
+// What _/Playlist.axaml.cs (the sending page's playlist view, a twin of SendView) names: its view
+// model (the sending page SendViewModel), its rows (the programmes, BorderoIdItem = ProgramView), the
 // sending page's controller with the calls it makes, the navigation back to the hub.
-global using PlaylistViewModel = 뙉.똋;
+global using PlaylistViewModel = Pages.SendViewModel;
 global using BorderoIdItem = Renrozo.Models.ProgramView;
 global using Constants = Renrozo.Constants;
 using Avalonia.Controls;
 using Avalonia.Input;
 using ReactiveUI;
 
-namespace 똜.뛭 { }
-namespace 똜.뜽.뛙 { }
-namespace 똜.뜽.뜲 { }
-namespace 똜.뜽.뤲 { }
-namespace 똜.뜽.뤳 { }
+namespace Views.뛭 { }
+namespace Views.뜽.뛙 { }
+namespace Views.뜽.뜲 { }
+namespace Views.뜽.뤲 { }
+namespace Views.뜽.뤳 { }
 namespace 뙔 { }
 
 namespace 뙂
@@ -32,12 +32,12 @@ namespace Renrozo.Models
     }
 }
 
-namespace 뙉
+namespace Pages
 {
-    public partial class 똋
+    public partial class SendViewModel
     {
         /// <summary>The bordero being sent.</summary>
-        public long Id => global::똜.뙨.CurrentBordero?.Id ?? 0;
+        public long Id => global::Views.ControllerBase.CurrentBordero?.Id ?? 0;
     }
 
     public partial class UploadPlaylistController
@@ -62,9 +62,9 @@ namespace 뙉
 
         public Task<string> 뗻() => Task.FromResult(똻());
 
-        public 뙂? 똊() => CurrentBordero;
+        public BorderoSession? 똊() => CurrentBordero;
 
-        public void 뙍(global::똜.___ selection) => SelectedName = selection.Name;
+        public void 뙍(global::Views.___ selection) => SelectedName = selection.Name;
 
         public string? SelectedName { get; private set; }
 
@@ -77,7 +77,7 @@ namespace 뙉
         }
 
         /// <summary>The export of the bordero's playlist CSV starts; 뙇() waits for it.</summary>
-        public void 뙍(뙂? bordero, string path) => export = ExportAsync(Path.GetDirectoryName(path)!);
+        public void 뙍(BorderoSession? bordero, string path) => export = ExportAsync(Path.GetDirectoryName(path)!);
 
         public Task 뙇() => export ?? Task.CompletedTask;
 
@@ -85,7 +85,7 @@ namespace 뙉
     }
 }
 
-namespace 똜
+namespace Views
 {
     /// <summary>The bordero chosen for an upload: its name and the page's id.</summary>
     public record ___(string Name, long DashboardId);
@@ -97,8 +97,8 @@ namespace 똜
         /// <summary>Back to the hub from the page the view shows, while it is the one shown.</summary>
         public static void 뜴(Control view, PageRoute route)
         {
-            if (view.DataContext is 똬 page && page.HostScreen.Router.GetCurrentViewModel() == page && route.Page == 뙂.뗴.뚬)
-                page.HostScreen.Router.NavigateAndReset.Execute(new global::뙉.뙊(page.HostScreen)).Subscribe();
+            if (view.DataContext is PageViewModel page && page.HostScreen.Router.GetCurrentViewModel() == page && route.Page == 뙂.뗴.뚬)
+                page.HostScreen.Router.NavigateAndReset.Execute(new global::Pages.HubViewModel(page.HostScreen)).Subscribe();
         }
     }
 
@@ -132,9 +132,9 @@ namespace 똜
         private readonly DataGrid ListaPM = new() { AutoGenerateColumns = true };
         private readonly TextBlock PlaylistHeader = new() { FontSize = 20 };
         private readonly PointerSelection _pointerControllerPMSelector, _pointerControllerDynamicFeatures;
-        private global::뙉.UploadPlaylistController? _uploadPlaylistController;
+        private global::Pages.UploadPlaylistController? _uploadPlaylistController;
         private 똈? _confirmDialog;
-        private readonly global::뙉.똵? _controllerPlayer = null;
+        private readonly global::Pages.NewBorderoController? _controllerPlayer = null;
         private IDisposable _sizeChangedDisposable = System.Reactive.Disposables.Disposable.Empty;
         private int _nameCounter;
 
@@ -145,17 +145,17 @@ namespace 똜
             ListaPM.SelectionChanged += OnSelectionChanged;
         }
 
-        private global::뙉.똋 _dataContext => ViewModel!;
+        private global::Pages.SendViewModel _dataContext => ViewModel!;
 
         private async Task LoadAllBorderoIdItems()
         {
             await _uploadPlaylistController!.LoadProgramsAsync();
-            ListaPM.ItemsSource = 똻.뙙.뙍();
+            ListaPM.ItemsSource = Models.뙙.뙍();
         }
 
-        private Task HandleAppModeChanged(global::뙍.똷 mode)
+        private Task HandleAppModeChanged(global::Models.똷 mode)
         {
-            IsEnabled = mode != global::뙍.똷.뙃;
+            IsEnabled = mode != global::Models.똷.뙃;
             return Task.CompletedTask;
         }
 

@@ -1,8 +1,8 @@
 // The rest of Renrozo.ProfileView (ProfileView.axaml.cs): the profile page built in code, its plans
-// the backend's (monthly under a year, yearly from a year), as plan cards (뙅) whose tap opens the
+// the backend's (monthly under a year, yearly from a year), as plan cards (PlanCard) whose tap opens the
 // checkout; "manage account" opens the customer page, logout signs out.
-global using MonthlyPlan = 뙍.똩;
-global using YearlyPlan = 뙍.똩;
+global using MonthlyPlan = Models.똩;
+global using YearlyPlan = Models.똩;
 using System.Collections.ObjectModel;
 using Avalonia.Controls;
 using Avalonia.Interactivity;
@@ -30,13 +30,13 @@ namespace Renrozo
 
             private static async Task LoadAsync()
             {
-                var plans = await 뙉.똡.PlansAsync();
+                var plans = await Pages.AccountController.PlansAsync();
                 await Dispatcher.UIThread.InvokeAsync(() =>
                 {
                     monthly.Clear();
                     yearly.Clear();
                     foreach (var plan in plans)
-                        (plan.SubscriptionDays >= 365 ? yearly : monthly).Add(뙉.똡.Card(plan));
+                        (plan.SubscriptionDays >= 365 ? yearly : monthly).Add(Pages.AccountController.Card(plan));
                 });
             }
         }
@@ -49,9 +49,9 @@ namespace Renrozo
 
         private Control CreateYearlyPlanItem(YearlyPlan plan) => CreatePlanCard(plan);
 
-        private static Control CreatePlanCard(뙍.똩 plan)
+        private static Control CreatePlanCard(global::Models.똩 plan)
         {
-            var card = new 똜.뙅
+            var card = new global::Views.PlanCard
             {
                 PrezzoText = plan.PrezzoText, NomeText = plan.NomeText, Descriptions = plan.Descriptions, QuantitaText = plan.QuantitaText,
                 DiscountDescriptionText = plan.DiscountDescriptionText, OriginalPriceText = plan.OriginalPriceText,

@@ -1,14 +1,14 @@
 using ReactiveUI;
 using ReactiveUI.Avalonia;
 
-namespace 뙉;
+namespace Pages;
 
 /// <summary>
 /// Quality choice screen; it stores only its host screen.
 /// </summary>
-public class 똣 : 똜.똬
+public class InfoViewModel : Views.PageViewModel
 {
-	public 똣(IScreen screen)
+	public InfoViewModel(IScreen screen)
 	{
 		HostScreen = screen;
 	}

@@ -6,12 +6,12 @@ using System.Runtime.CompilerServices;
 using Renrozo.Resources;
 using a;
 
-namespace 뙠;
+namespace Models;
 
 /// <summary>
 /// A track in the recognised list, with change notification for the views bound to its insert type.
 /// </summary>
-public class RecognizedTrack : global::뙍.TrackInfo, INotifyPropertyChanged
+public class RecognizedTrack : global::Models.TrackInfo, INotifyPropertyChanged
 {
   private int number;
 
@@ -92,7 +92,7 @@ public class RecognizedTrack : global::뙍.TrackInfo, INotifyPropertyChanged
     base.FileName = fileName;
   }
 
-  public RecognizedTrack(뙇.뙍 entity)
+  public RecognizedTrack(Models.뙍 entity)
   {
     base.TrackTitle = entity.TrackTitle;
     base.TrackArtist = entity.TrackArtist;
@@ -211,7 +211,7 @@ public class RecognizedTrack : global::뙍.TrackInfo, INotifyPropertyChanged
 
     // Fuzzy fallback with threshold 40; unlike the exact check, it needs title, artist and
     // composer to all match.
-    if (global::뙍.똰.뙍(base.TrackTitle, obj.TrackTitle, 40) && !string.IsNullOrEmpty(obj.TrackArtist) && global::뙍.똰.뙍(base.TrackArtist, obj.TrackArtist, 40) && !string.IsNullOrEmpty(obj.TrackCompositor) && global::뙍.똰.뙍(base.TrackCompositor, obj.TrackCompositor, 40))
+    if (global::Models.똰.뙍(base.TrackTitle, obj.TrackTitle, 40) && !string.IsNullOrEmpty(obj.TrackArtist) && global::Models.똰.뙍(base.TrackArtist, obj.TrackArtist, 40) && !string.IsNullOrEmpty(obj.TrackCompositor) && global::Models.똰.뙍(base.TrackCompositor, obj.TrackCompositor, 40))
     {
       return true;
     }

@@ -1,13 +1,13 @@
 using System.Reactive.Linq;
 using ReactiveUI;
 
-namespace 똜;
+namespace Views;
 
 /// <summary>
 /// The router of MainView: it opens the first page and moves to the page of a given type, letting
 /// the current page prepare or cancel first.
 /// </summary>
-public class 똔 : ReactiveObject, IScreen
+public class RouterViewModel : ReactiveObject, IScreen
 {
     public RoutingState Router { get; } = new();
 
@@ -18,7 +18,7 @@ public class 똔 : ReactiveObject, IScreen
     {
         IRoutableViewModel first = string.IsNullOrEmpty(Renrozo.Common.Utils.Lib.API.BaseController.CurrentLoginRequest.Token)
             ? new Renrozo.Common.Utils.Lib.ViewModels.LoginViewModel(this)
-            : new global::뙉.똾(this);
+            : new global::Pages.MyBorderosViewModel(this);
         Router.NavigateAndReset.Execute(first).Subscribe();
     }
 
@@ -26,7 +26,7 @@ public class 똔 : ReactiveObject, IScreen
     {
         if (Router.GetCurrentViewModel()?.GetType() == page)
             return;
-        if (Router.GetCurrentViewModel() is 똬 current)
+        if (Router.GetCurrentViewModel() is PageViewModel current)
             await current.뙍(page);
         await Router.NavigateAndReset.Execute((IRoutableViewModel)Activator.CreateInstance(page, this)!);
     }

@@ -9,15 +9,15 @@ using Avalonia.Platform.Storage;
 using Avalonia.Threading;
 using ReactiveUI;
 using ReactiveUI.Avalonia;
-using 뙉;
+using Pages;
 
-namespace 똜
+namespace Views
 {
     /// <summary>
     /// The values of the sending page's hand-built tree (_.4.cs): its document, the names of its
-    /// controls (the fields of 뙦), style classes, resource keys and the animation and layout values.
+    /// controls (the fields of SendView), style classes, resource keys and the animation and layout values.
     /// </summary>
-    public partial class 똬
+    public partial class PageViewModel
     {
         public const string 뙇똎 = "avares://Renrozo/_/_.4.axaml";
         public const string 똜똇 = "MainGrid";
@@ -100,10 +100,10 @@ namespace 똜
     }
 
     /// <summary>
-    /// The sending page (뙉.똋): the music programmes still to fill in, compile a bordero onto one,
+    /// The sending page (SendViewModel): the music programmes still to fill in, compile a bordero onto one,
     /// upload it as a playlist only, or export it.
     /// </summary>
-    public partial class 뙦 : ReactiveUserControl<똋>
+    public partial class SendView : ReactiveUserControl<SendViewModel>
     {
         private Grid MainGrid = null!;
         private StackPanel DataBorderoStackPanel = null!;
@@ -150,16 +150,16 @@ namespace 똜
         {
             뙍(null!, this);
             var names = NameScope.GetNameScope(this)!;
-            MainGrid = names.Find<Grid>(똬.똜똇)!;
-            DataBorderoStackPanel = names.Find<StackPanel>(똬.뙇뙋)!;
-            NomeBorderoText = names.Find<TextBox>(똬.뙇뙬)!;
-            ListaPM = names.Find<DataGrid>(똬.뙇똶)!;
-            CompilaBorderoButton = names.Find<Button>(똬.뙇뙑)!;
-            CaricaPlaylistButton = names.Find<Button>(똬.뙇뙣)!;
-            IndietroButton = names.Find<Button>(똬.뙇뗻)!;
-            EsportaPlaylistButton = names.Find<Button>(똬.뙇뙜)!;
-            RicaricaButton = names.Find<Button>(똬.뙇뙙)!;
-            AnimazioneLogoEllipse = names.Find<Ellipse>(똬.뙇똁)!;
+            MainGrid = names.Find<Grid>(PageViewModel.똜똇)!;
+            DataBorderoStackPanel = names.Find<StackPanel>(PageViewModel.뙇뙋)!;
+            NomeBorderoText = names.Find<TextBox>(PageViewModel.뙇뙬)!;
+            ListaPM = names.Find<DataGrid>(PageViewModel.뙇똶)!;
+            CompilaBorderoButton = names.Find<Button>(PageViewModel.뙇뙑)!;
+            CaricaPlaylistButton = names.Find<Button>(PageViewModel.뙇뙣)!;
+            IndietroButton = names.Find<Button>(PageViewModel.뙇뗻)!;
+            EsportaPlaylistButton = names.Find<Button>(PageViewModel.뙇뙜)!;
+            RicaricaButton = names.Find<Button>(PageViewModel.뙇뙙)!;
+            AnimazioneLogoEllipse = names.Find<Ellipse>(PageViewModel.뙇똁)!;
         }
 
         protected override void OnAttachedToVisualTree(VisualTreeAttachmentEventArgs e)
@@ -241,7 +241,7 @@ namespace 똜
         }
 
         /// <summary>The portal's programmes still to fill in, for the bordero being sent.</summary>
-        private async Task InizializzaBordero(global::뙉.뙂? bordero)
+        private async Task InizializzaBordero(global::Pages.BorderoSession? bordero)
         {
             if (bordero != null && bordero.Songs.Count > 0)
                 await CaricaProgrammiAsync();

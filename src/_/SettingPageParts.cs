@@ -1,12 +1,12 @@
-// The rest of 똜.똎 that Views/SettingPageView.axaml.cs holds (the settings page under another
+// The rest of SettingsView that Views/SettingPageView.axaml.cs holds (the settings page under another
 // name): its options are flags of the settings store, its controls Settings' (see SettingsPage.cs);
 // the primary option is the event recording, the secondary the tags preference.
-global using ControllerBase = 똜.뙨;
+global using ControllerBase = Views.ControllerBase;
 global using MainWindowLocator = Renrozo.WindowHelper;
 using Avalonia;
 using Avalonia.Controls;
 
-namespace 뙉
+namespace Pages
 {
     /// <summary>Options kept in the settings store, each raising its event when it changes.</summary>
     public class StoredOptions
@@ -18,15 +18,15 @@ namespace 뙉
         public const string ApiIsAllowedKey = "ApiIsAllowed", AutoMoveKey = "AutoMove1WithLts", HighlightPlaybackKey = "HighlightPlayback",
             ButtonDefaultColorKey = "ButtonDefaultColor";
 
-        public bool ToogleApiIsAllowed() => global::뙍.UserSettings.Flag(ApiIsAllowedKey);
+        public bool ToogleApiIsAllowed() => global::Models.UserSettings.Flag(ApiIsAllowedKey);
 
-        public bool ToogleAutoMove1WithLts() => global::뙍.UserSettings.Flag(AutoMoveKey);
+        public bool ToogleAutoMove1WithLts() => global::Models.UserSettings.Flag(AutoMoveKey);
 
-        public string ButtonDefaultColor() => global::뙍.UserSettings.Get(ButtonDefaultColorKey);
+        public string ButtonDefaultColor() => global::Models.UserSettings.Get(ButtonDefaultColorKey);
 
         public void Set(string key, bool on)
         {
-            global::뙍.UserSettings.Set(key, on.ToString());
+            global::Models.UserSettings.Set(key, on.ToString());
             (key switch { ApiIsAllowedKey => ToogleApiIsAllowedChanged, AutoMoveKey => ToogleAutoMove1WithLtsChanged, HighlightPlaybackKey => CambiarYTResaltarReproduccion, _ => null })
                 ?.Invoke(this, EventArgs.Empty);
         }
@@ -43,33 +43,33 @@ namespace 뙉
         /// <summary>The settings are read from the store at each use: nothing to reload but the profile.</summary>
         public Task Refresh() => Task.Run(Profile);
 
-        public void RestoreDefaults() => global::뙍.UserSettings.Restore();
+        public void RestoreDefaults() => global::Models.UserSettings.Restore();
     }
 }
 
-namespace 똜
+namespace Views
 {
-    public partial class 뙨
+    public partial class ControllerBase
     {
         /// <summary>Raised once the main window has been drawn.</summary>
         public static event EventHandler? WindowRendered;
 
-        public global::뙉.StoredOptions Appearance() => global::뙉.SettingsController.options;
+        public global::Pages.StoredOptions Appearance() => global::Pages.SettingsController.options;
     }
 
-    public partial class 똎
+    public partial class SettingsView
     {
         private IDisposable? _isDispositivoDiRegistrazioneComboBoxOpenDisposable, _isCanaliAsioComboBoxOpenDisposable, _sizeChangedDisposable;
         private readonly SemaphoreSlim? _initializeSemaphore = new(0);
         private bool _initializeSemaphoreDisposed;
-        private global::뙉.똙 _dataContext => ViewModel!;
+        private global::Pages.SettingsViewModel _dataContext => ViewModel!;
 
         private void InitializeComponent() => BuildVisualTree();
 
-        private void EnablePrimaryOption() => _settingsController.Button().Set(global::뙍.UserSettings.RecordEventKey, true);
-        private void DisablePrimaryOption() => _settingsController.Button().Set(global::뙍.UserSettings.RecordEventKey, false);
-        private void EnableSecondaryOption() => _settingsController.Button().Set(global::뙍.UserSettings.PreferTagsKey, true);
-        private void DisableSecondaryOption() => _settingsController.Button().Set(global::뙍.UserSettings.PreferTagsKey, false);
+        private void EnablePrimaryOption() => _settingsController.Button().Set(global::Models.UserSettings.RecordEventKey, true);
+        private void DisablePrimaryOption() => _settingsController.Button().Set(global::Models.UserSettings.RecordEventKey, false);
+        private void EnableSecondaryOption() => _settingsController.Button().Set(global::Models.UserSettings.PreferTagsKey, true);
+        private void DisableSecondaryOption() => _settingsController.Button().Set(global::Models.UserSettings.PreferTagsKey, false);
         private void ShowPrimaryOptionEnabled() => RegistraEventoCheckBox.IsChecked = true;
         private void ShowPrimaryOptionDisabled() => RegistraEventoCheckBox.IsChecked = false;
         private void ShowSecondaryOptionEnabled() => PreferisciTagCheckBox.IsChecked = true;
@@ -83,8 +83,8 @@ namespace 똜
         /// <summary>Both options off: their defaults are kept.</summary>
         private Task InitializeWhenSettingsAreInitialized_InvokeSaveDefaultMiddlewareServiceConfigurationRequest() => Task.Run(() =>
         {
-            _settingsController.Button().Set(global::뙉.StoredOptions.ApiIsAllowedKey, false);
-            _settingsController.Button().Set(global::뙉.StoredOptions.AutoMoveKey, false);
+            _settingsController.Button().Set(global::Pages.StoredOptions.ApiIsAllowedKey, false);
+            _settingsController.Button().Set(global::Pages.StoredOptions.AutoMoveKey, false);
         });
 
         private Task InitializeWhenSettingsAreInitialized_SetAccent(string color)

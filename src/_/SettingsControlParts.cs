@@ -1,10 +1,10 @@
-// What Renrozo/View/SettingsControl.axaml.cs (another part of the settings page 똎) names: the
+// What Renrozo/View/SettingsControl.axaml.cs (another part of the settings page SettingsView) names: the
 // settings controller's members under its names, the page's mode, its dialogs (ContentDialog = the
 // message window, ChangelogWindow = UpdateAvailableWindow, WindowManager = the dialog queue) and its
 // ASIO channel rows (WrappedAsioChannel = 뙃).
-global using Notifica = 똜.또;
+global using Notifica = Views.또;
 global using ChangelogWindow = Renrozo.Views.UpdateAvailableWindow;
-global using WrappedAsioChannel = 똜.뙃;
+global using WrappedAsioChannel = Views.뙃;
 global using AudioSettings = keep_up_with_news.DataShare.AudioSettings;
 using Avalonia.Controls;
 using Avalonia.Threading;
@@ -46,7 +46,7 @@ namespace keep_up_with_news.DataShare
     }
 }
 
-namespace 뙉
+namespace Pages
 {
     public partial class SettingsController
     {
@@ -95,13 +95,13 @@ namespace 뙉
                 return Task.CompletedTask;
             };
             await login.GetAppVersion();
-            global::뙍.UserSettings.Set(global::뙍.UserSettings.LastUpdateCheckKey, DateTime.Now.ToString("dd/MM/yyyy HH:mm"));
+            global::Models.UserSettings.Set(global::Models.UserSettings.LastUpdateCheckKey, DateTime.Now.ToString("dd/MM/yyyy HH:mm"));
             updateChecked?.Invoke(this, found);
         }
     }
 }
 
-namespace 똜
+namespace Views
 {
     /// <summary>The message window as the settings page's dialogs: confirmed, and waited on.</summary>
     public class ContentDialog : 똈
@@ -115,7 +115,7 @@ namespace 똜
         public Task WaitForDialogCloseAsync() => ShowUntilClosedAsync();
     }
 
-    public partial class 똎
+    public partial class SettingsView
     {
         /// <summary>The page's columns, side by side on a wide window.</summary>
         private StackPanel MainStackPanel => Find<StackPanel>(Renrozo.Views.ViewStrings.ColumnsPanelName());

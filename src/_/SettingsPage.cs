@@ -12,14 +12,14 @@ using Un4seen.Bass;
 namespace Renrozo.Views
 {
     /// <summary>
-    /// The settings page's controls, built in code; what they do is the page's (똎, which hosts
+    /// The settings page's controls, built in code; what they do is the page's (SettingsView, which hosts
     /// them and finds them by their names).
     /// </summary>
     public partial class Settings
     {
         public Settings() => InitializeComponent();
 
-        private 똜.똎? Page => this.FindAncestorOfType<똜.똎>();
+        private global::Views.SettingsView? Page => this.FindAncestorOfType<global::Views.SettingsView>();
 
         private static bool On(object? sender) => (sender as CheckBox)?.IsChecked == true;
 
@@ -43,11 +43,11 @@ namespace Renrozo.Views
 
         private async void Logout_Click(object? sender, RoutedEventArgs e) => await (Page?.LogoutAsync(sender, e) ?? Task.CompletedTask);
 
-        private void DetailedViewInFinalReview_IsCheckedChanged(object? sender, RoutedEventArgs e) => Page?.SetFlag(뙍.UserSettings.DetailedViewKey, On(sender));
+        private void DetailedViewInFinalReview_IsCheckedChanged(object? sender, RoutedEventArgs e) => Page?.SetFlag(global::Models.UserSettings.DetailedViewKey, On(sender));
 
         private void DisableSiaeDataRequest_IsCheckedChanged(object? sender, RoutedEventArgs e) => Page?.DisableSiaeDataRequestChanged(On(sender));
 
-        private void ExcludeShortTracks_IsCheckedChanged(object? sender, RoutedEventArgs e) => Page?.SetFlag(뙍.UserSettings.ExcludeShortTracksKey, On(sender));
+        private void ExcludeShortTracks_IsCheckedChanged(object? sender, RoutedEventArgs e) => Page?.SetFlag(global::Models.UserSettings.ExcludeShortTracksKey, On(sender));
 
         private void Restore_Click(object? sender, RoutedEventArgs e) => Page?.RestoreAsync();
 
@@ -64,7 +64,7 @@ namespace Renrozo.Views
     }
 }
 
-namespace 똜
+namespace Views
 {
     /// <summary>An ASIO channel selection as the settings page lists it (WrappedAsioChannel).</summary>
     public class 뙃 : Renrozo.Controls.AsioChannelItem
@@ -79,12 +79,12 @@ namespace 똜
     }
 
     /// <summary>
-    /// The settings page (뙉.똙): its controls come from the page built in code (Settings), found
+    /// The settings page (SettingsViewModel): its controls come from the page built in code (Settings), found
     /// by the names ViewStrings gives them.
     /// </summary>
-    public partial class 똎 : ReactiveUI.Avalonia.ReactiveUserControl<global::뙉.똙>
+    public partial class SettingsView : ReactiveUI.Avalonia.ReactiveUserControl<global::Pages.SettingsViewModel>
     {
-        private global::뙉.SettingsController _settingsController = new();
+        private global::Pages.SettingsController _settingsController = new();
         private readonly Grid MainGrid;
         private readonly CheckBox RegistraEventoCheckBox;
         private readonly TextBlock PercorsoDiRegistrazioneField;
@@ -114,7 +114,7 @@ namespace 똜
 
         private static string NoDevices => Renrozo.Resources.Resources.NoDevices;
 
-        public 똎()
+        public SettingsView()
         {
             var view = new Renrozo.Views.Settings();
             Content = view;
@@ -160,7 +160,7 @@ namespace 똜
         {
             BuildVisualTree();
             await UserControl_Loaded(sender!, e);
-            if (((뙨)_settingsController).뙉().SiaeUser() is { Length: > 0 } user)
+            if (((ControllerBase)_settingsController).뙉().SiaeUser() is { Length: > 0 } user)
                 ShowSignedIn(user);
             else
                 MostraFormDiAccesso();
@@ -170,7 +170,7 @@ namespace 똜
 
         internal void RecordEventChanged(bool on)
         {
-            SetFlag(뙍.UserSettings.RecordEventKey, on);
+            SetFlag(Models.UserSettings.RecordEventKey, on);
             if (on)
                 똊();
             else
@@ -179,7 +179,7 @@ namespace 똜
 
         internal void PreferTagsChanged(bool on)
         {
-            SetFlag(뙍.UserSettings.PreferTagsKey, on);
+            SetFlag(Models.UserSettings.PreferTagsKey, on);
             if (on)
                 PreferisciTag_Checked();
             else
@@ -202,7 +202,7 @@ namespace 똜
                 DisabilitaSiaeDataReqCheckBox_Unchecked();
         }
 
-        internal void SetFlag(string key, bool on) => ((뙨)_settingsController).뙉().Set(key, on);
+        internal void SetFlag(string key, bool on) => ((ControllerBase)_settingsController).뙉().Set(key, on);
 
         internal Task ChooseRecordingPathAsync(object? sender, RoutedEventArgs e) => PercorsoDiRegistrazioneButton_Click(sender, e);
 
@@ -261,7 +261,7 @@ namespace 똜
             MostraControlloAggiornamentiInCorso();
             await _settingsController.뙉();
             TerminaControlloAggiornamenti();
-            DataUltimoAggiornamentoText.Text = ((뙨)_settingsController).뙉().똭();
+            DataUltimoAggiornamentoText.Text = ((ControllerBase)_settingsController).뙉().똭();
         }
 
         /// <summary>Stops the capture before the recording device changes.</summary>
@@ -294,7 +294,7 @@ namespace 똜
     }
 }
 
-namespace 뙍
+namespace Models
 {
     /// <summary>The recording device in use.</summary>
     public static class 똴
@@ -326,33 +326,33 @@ namespace Renrozo.Controllers
     }
 }
 
-namespace 뙉
+namespace Pages
 {
     /// <summary>
     /// The settings page's controller: the recording devices (BASS), the recording folder, the
     /// switches, the SIAE portal's sign-in, restore, export and import of the data, the update check.
     /// </summary>
-    public partial class SettingsController : 똜.뙨
+    public partial class SettingsController : Views.ControllerBase
     {
         public List<string> 똜() => 뙠().Select(d => d.Name).ToList();
 
-        public List<global::뙍.똗> 뙠() =>
-            Bass.BASS_RecordGetDeviceInfos().Select((d, i) => (d, i)).Where(x => x.d.IsEnabled).Select(x => new global::뙍.똗(x.i, x.d.name)).ToList();
+        public List<global::Models.똗> 뙠() =>
+            Bass.BASS_RecordGetDeviceInfos().Select((d, i) => (d, i)).Where(x => x.d.IsEnabled).Select(x => new global::Models.똗(x.i, x.d.name)).ToList();
 
         /// <summary>Chooses the recording device by its name (empty: the default one).</summary>
         public void 뙠(string device)
         {
-            global::뙍.UserSettings.Set(global::뙍.UserSettings.RecordingDeviceKey, device);
+            global::Models.UserSettings.Set(global::Models.UserSettings.RecordingDeviceKey, device);
             Renrozo.Integration.RealTime.TargetDeviceIndex = 뙠().FirstOrDefault(d => d.Name == device)?.Index ?? 0;
         }
 
         public List<Renrozo.Audio.AsioChannelSelection> AsioChannels() => new();
 
-        public void 뙍(bool on) => fix.Set(global::뙍.UserSettings.PercentageFilterKey, on);
+        public void 뙍(bool on) => fix.Set(global::Models.UserSettings.PercentageFilterKey, on);
 
-        public void 똜(bool searchMissingTags) => fix.Set(global::뙍.UserSettings.SkipMissingTagsKey, !searchMissingTags);
+        public void 똜(bool searchMissingTags) => fix.Set(global::Models.UserSettings.SkipMissingTagsKey, !searchMissingTags);
 
-        public void 뙠(bool on) => fix.Set(global::뙍.UserSettings.DisableSiaeDataRequestKey, on);
+        public void 뙠(bool on) => fix.Set(global::Models.UserSettings.DisableSiaeDataRequestKey, on);
 
         /// <summary>Keeps the recording folder if it can be written to.</summary>
         public bool 뙍(string path)
@@ -397,7 +397,7 @@ namespace 뙉
         public async Task RestoreAsync()
         {
             await fiy.LogoutAsync();
-            global::뙍.UserSettings.Restore();
+            global::Models.UserSettings.Restore();
             Renrozo.Integration.RealTime.TargetDeviceIndex = 0;
         }
 

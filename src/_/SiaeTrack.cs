@@ -1,6 +1,6 @@
 using System;
 
-namespace 뙍;
+namespace Models;
 
 public class SiaeTrack
 {

@@ -1,7 +1,7 @@
 using System;
 using CsvHelper.Configuration;
 
-namespace 뙍;
+namespace Models;
 
 /// <summary>
 /// CsvHelper column order: title, author, composer, performer, duration at indexes 0 to 4; changing

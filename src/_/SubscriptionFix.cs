@@ -1,7 +1,7 @@
 using a;
-using 똜;
-using 뙍;
-using 뙠;
+using Views;
+using Models;
+using Models;
 using 뙭;
 using System;
 using System.Collections.Concurrent;
@@ -9,16 +9,16 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO.Compression;
 using System.Threading.Tasks;
-using FixSettings = 뙍.뙑;
+using FixSettings = Models.뙑;
 using SubscriptionStatus = Renrozo.SubscriptionType;
 
-namespace 뙉
+namespace Pages
 {
     /// <summary>
     /// Shared subscription model: handles the rights-society login, expiry and recognition-time
     /// notices, and the reset, load and save of recognition sessions.
     /// </summary>
-    public class SubscriptionFix : 똜.뙨
+    public class SubscriptionFix : Views.ControllerBase
     {
         event EventHandler<string> subscriptionNotice;
         event EventHandler<string> loginError;
@@ -175,7 +175,7 @@ namespace 뙉
         }
 
 
-        public 뙂 Load(List<global::뙠.똋> datas)
+        public BorderoSession Load(List<global::Models.똋> datas)
         {
             // Load always starts from a fresh session, so the data never mixes with an earlier
             // one.
@@ -194,7 +194,7 @@ namespace 뙉
         {
             if (fja.bkf != null)
             {
-                fja.bkf -= new global::뙍.똟.cm(global::똜.뙨.뙍);
+                fja.bkf -= new global::Models.똟.cm(global::Views.ControllerBase.뙍);
                 fja.뙬();
             }
 
@@ -203,19 +203,19 @@ namespace 뙉
 
             // The new session name is a prefix followed by the current time, formatted with a
             // fixed culture so names match across machine locales.
-            fja = new 뙂(a.xt.뙉뙚() + DateTime.Now.ToString(a.xt.뙝뙢(), new CultureInfo(a.xt.똶())), ((FixSettings)fix).뙇());
+            fja = new BorderoSession(a.xt.뙉뙚() + DateTime.Now.ToString(a.xt.뙝뙢(), new CultureInfo(a.xt.똶())), ((FixSettings)fix).뙇());
 
             if (!fix.뙬())
-                fja.bkf += new global::뙍.똟.cm(global::똜.뙨.뙍);
+                fja.bkf += new global::Models.똟.cm(global::Views.ControllerBase.뙍);
         }
 
-        public void Save(뙂 mb)
+        public void Save(BorderoSession mb)
         {
             // A failed save throws to the caller.
             뙮.똜(mb);
         }
 
-        public void Save(뙂 mb, string pathSave)
+        public void Save(BorderoSession mb, string pathSave)
         {
             뙮.뙍(mb, pathSave);
         }

@@ -2,24 +2,24 @@ using Renrozo.Common.Utils.Lib.API;
 
 namespace Renrozo_Desktop
 {
-    /// <summary>The base of the page models: the controllers' base (뙨).</summary>
-    public class PageModelBase : 똜.뙨
+    /// <summary>The base of the page models: the controllers' base (ControllerBase).</summary>
+    public class PageModelBase : global::Views.ControllerBase
     {
     }
 
     /// <summary>The signed-in user, as the backend's profile gives it.</summary>
     public static class UserData
     {
-        public static List<ApiModels.Subscription> GetSubscriptions() => 뙍.UserSettings.Profile()?.Subscriptions ?? new();
+        public static List<ApiModels.Subscription> GetSubscriptions() => Models.UserSettings.Profile()?.Subscriptions ?? new();
 
         public static string? Sub() => BaseController.CurrentLoginRequest.UserId;
 
-        public static string FirstName() => 뙍.뙑.Field("name");
+        public static string FirstName() => Models.뙑.Field("name");
 
-        public static string LastName() => 뙍.뙑.Field("surname");
+        public static string LastName() => Models.뙑.Field("surname");
 
         /// <summary>The profile holds no invoicing data: the checkout page asks for it.</summary>
-        public static 뙍.InvoicingData? GetInvoicingData() => null;
+        public static Models.InvoicingData? GetInvoicingData() => null;
     }
 
     /// <summary>The backend, as the subscriptions page calls it.</summary>
@@ -27,7 +27,7 @@ namespace Renrozo_Desktop
     {
         public static async Task<List<ApiModels.Subscription>?> GetSubscriptionsAsync()
         {
-            await 똜.뙨.뙣();
+            await global::Views.ControllerBase.뙣();
             return UserData.GetSubscriptions();
         }
 
@@ -37,9 +37,9 @@ namespace Renrozo_Desktop
     /// <summary>The vendor's pages (WebLinks) and the checkout's client and number format.</summary>
     public static class WAS
     {
-        public static string GetSubscriptionsUrl() => 뙍.WebLinks.Purchase;
-        public static string GetCustomerInfoUrl() => 뙍.WebLinks.CustomerArea;
-        public static string GetCheckoutUrl() => 뙍.WebLinks.Checkout + "?data=";
+        public static string GetSubscriptionsUrl() => Models.WebLinks.Purchase;
+        public static string GetCustomerInfoUrl() => Models.WebLinks.CustomerArea;
+        public static string GetCheckoutUrl() => Models.WebLinks.Checkout + "?data=";
         public static string GetClientName() => "Renrozo";
         public static string GetDecimalSeparator() => ".";
     }

@@ -1,6 +1,6 @@
 using Renrozo.Helpers;
 
-namespace 뙍;
+namespace Models;
 
 /// <summary>
 /// The tag reader (LocalTagReader) under the names the track classes call, with the file-name getter.

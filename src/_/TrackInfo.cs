@@ -2,7 +2,7 @@ using System.Runtime.CompilerServices;
 using System.Text.Json.Serialization;
 using 뗷 = Renrozo.SongInsertType;
 
-namespace 뙍;
+namespace Models;
 
 /// <summary>
 /// Shared track data; the JsonIgnore members are runtime state or derived values and are not

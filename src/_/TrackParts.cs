@@ -2,8 +2,8 @@ using Avalonia.Input;
 
 namespace Renrozo.ViewModels
 {
-    /// <summary>A row of the final review (뙠.똋) as the track control shows it.</summary>
-    public class TrackViewModel(뙍.TrackInfo track) : 뙠.똋(track);
+    /// <summary>A row of the final review (Models.똋) as the track control shows it.</summary>
+    public class TrackViewModel(global::Models.TrackInfo track) : global::Models.똋(track);
 }
 
 namespace Renrozo

@@ -1,14 +1,14 @@
-namespace 똜;
+namespace Views;
 
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using global::뙉;
-using 뙍;
+using global::Pages;
+using Models;
 using 뙌;
 using 뙎;
-using 똻;
+using Models;
 using a.똝;
 using a.뗺;
 using a.똨;
@@ -24,7 +24,7 @@ using ReactiveUI.Avalonia;
 /// <summary>
 /// Pagina di compilazione del borderò
 /// </summary>
-public partial class 뙦
+public partial class SendView
 {
 
     private IDisposable _sizeChangedDisposable;
@@ -33,7 +33,7 @@ public partial class 뙦
 
     private int _nameCounter;
 
-    public 뙦()
+    public SendView()
     {
         this.InitializeComponent();
     }

@@ -1,14 +1,14 @@
-// What the sending page's part UnchainePage.axaml.cs (a part of 똜.뙦) names and the program lacked:
-// its view model (UnchaineMainModel = 뙉.똋), its popups (the message window), the playlist
+// What the sending page's part UnchainePage.axaml.cs (a part of SendView) names and the program lacked:
+// its view model (UnchaineMainModel = SendViewModel), its popups (the message window), the playlist
 // importer, the page's logos (blank placeholders) and its selection.
-global using UnchaineMainModel = 뙉.똋;
+global using UnchaineMainModel = Pages.SendViewModel;
 using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Media.Imaging;
 
-namespace 똜
+namespace Views
 {
-    public partial class 뙦
+    public partial class SendView
     {
         /// <summary>The grid the programmes' arrows are laid out on: the page's own.</summary>
         private Grid ArrowsGrid => MainGrid;
@@ -20,7 +20,7 @@ namespace 똜
 namespace a.똝
 {
     /// <summary>The message window as the sending page's popups: buttons, or a notice with logos that an action waits on.</summary>
-    public class Popup : 똜.똈
+    public class Popup : Views.똈
     {
         public Popup(string text, string primary, string close) : base(text, primary, close) { }
 
@@ -49,9 +49,9 @@ namespace a.뗺
         {
             if (string.IsNullOrEmpty(path))
                 return false;
-            var controller = new 뙉.뙏();
+            var controller = new Pages.FinalReviewController();
             controller.뙇();
-            await new 똜.SongsImporter(null!, null!).ImportFromCsvAsync(path, controller, CancellationToken.None);
+            await new Views.SongsImporter(null!, null!).ImportFromCsvAsync(path, controller, CancellationToken.None);
             return await controller.SaveAsync();
         }
     }

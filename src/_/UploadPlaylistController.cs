@@ -16,7 +16,7 @@ namespace Renrozo.Services
     }
 }
 
-namespace 뙉
+namespace Pages
 {
     /// <summary>The bordero being compiled and the music programme chosen for it.</summary>
     public record BorderoSelection(string CurrentBorderoName, string CurrentPmId);
@@ -26,19 +26,19 @@ namespace 뙉
     /// settings, lists the music programmes still to fill in, creates the bordero's setlist, assigns
     /// it to the chosen programme or uploads it alone, exports it, and marks the bordero uploaded.
     /// </summary>
-    public partial class UploadPlaylistController : 똜.뙨
+    public partial class UploadPlaylistController : Views.ControllerBase
     {
         /// <summary>The portal refused the credentials, or could not be reached.</summary>
         public event EventHandler? LoginProblem;
 
         public ProgramView? SelectedProgram { get; set; }
 
-        public 뙂? GetBorderoCorrente() => CurrentBordero;
+        public BorderoSession? GetBorderoCorrente() => CurrentBordero;
 
         public string GeraNomeDoBordero() =>
-            string.IsNullOrWhiteSpace(CurrentBordero?.Name) ? 뙂.GenerateName(CurrentBordero?.Date ?? DateTime.Now) : CurrentBordero.Name;
+            string.IsNullOrWhiteSpace(CurrentBordero?.Name) ? BorderoSession.GenerateName(CurrentBordero?.Date ?? DateTime.Now) : CurrentBordero.Name;
 
-        public List<global::뙍.TrackInfo> GetCanzoneNelBordero() => CurrentBordero?.Songs ?? new();
+        public List<global::Models.TrackInfo> GetCanzoneNelBordero() => CurrentBordero?.Songs ?? new();
 
         public Task PulisceBorderoSelezionato()
         {
@@ -58,7 +58,7 @@ namespace 뙉
         public Task<BorderoSelection?> GetCurrentBordero() =>
             Task.FromResult(CurrentBordero == null || SelectedProgram == null ? null : new BorderoSelection(GeraNomeDoBordero(), SelectedProgram.Id));
 
-        public void ShowProgressBar(global::똜.또 notice) => 뙍(notice);
+        public void ShowProgressBar(global::Views.또 notice) => 뙍(notice);
 
         public void HideProgressBar() => 뙗();
 
@@ -91,7 +91,7 @@ namespace 뙉
         /// <summary>Lists the programmes still to fill in; false when the portal refuses the sign-in.</summary>
         public async Task<bool> LoadProgramsAsync()
         {
-            var programs = global::똻.뙙.뙍();
+            var programs = global::Models.뙙.뙍();
             programs.Clear();
             if (string.IsNullOrEmpty(await GetDestinationPathAsync()))
                 return false;

@@ -3,14 +3,14 @@ using System.Reactive.Linq;
 using ReactiveUI;
 using ReactiveUI.Avalonia;
 
-namespace 뙉;
+namespace Pages;
 
 /// <summary>
 /// Upload screen; its only move resets the stack to 뙈.
 /// </summary>
-public class 뙩 : 똜.똬
+public class UploaderViewModel : Views.PageViewModel
 {
-	public 뙩(IScreen screen)
+	public UploaderViewModel(IScreen screen)
 	{
 		HostScreen = screen;
 	}

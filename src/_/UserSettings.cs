@@ -1,9 +1,9 @@
 using Renrozo;
 
-namespace 뙍;
+namespace Models;
 
 /// <summary>
-/// The settings the controllers read and write (뙨.뙉()), kept in the settings store: the SIAE
+/// The settings the controllers read and write (ControllerBase.뙉()), kept in the settings store: the SIAE
 /// portal's credentials and the user shown for them, the recording and recognition options and the
 /// other switches of the settings page. Restore brings the defaults back.
 /// </summary>

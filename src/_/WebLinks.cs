@@ -1,4 +1,4 @@
-namespace 뙍;
+namespace Models;
 
 /// <summary>
 /// Vendor and social links shown by the application; all are compile-time constants.

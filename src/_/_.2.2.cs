@@ -2,8 +2,8 @@ using System;
 using System.Threading.Tasks;
 using ReactiveUI;
 
-namespace 똜 {
-    public partial class 똬 : ReactiveUI.ReactiveObject, ReactiveUI.IRoutableViewModel, Splat.IEnableLogger {
+namespace Views {
+    public partial class PageViewModel : ReactiveUI.ReactiveObject, ReactiveUI.IRoutableViewModel, Splat.IEnableLogger {
         // routing 정의
         public string UrlPathSegment { get; set; } = System.Guid.NewGuid().ToString().Substring(0, 5);
         public ReactiveUI.IScreen HostScreen { get; set; }
@@ -12,11 +12,11 @@ namespace 똜 {
         protected async Task TaskToExecute(Type destinationPageViewModelType) {
             // Handlers on the current screen may set CancelNavigation or attach a task, which is
             // awaited before NavigatedFrom is raised.
-            if ((HostScreen.Router.GetCurrentViewModel() as 똬)?.똜(destinationPageViewModelType) is { } navigationEvent) {
+            if ((HostScreen.Router.GetCurrentViewModel() as PageViewModel)?.똜(destinationPageViewModelType) is { } navigationEvent) {
                 if (navigationEvent.CancelNavigation) return;
                 if (navigationEvent.TaskToExecute != null) await navigationEvent.TaskToExecute;
             }
-            (HostScreen.Router.GetCurrentViewModel() as 똬)?.뙍();
+            (HostScreen.Router.GetCurrentViewModel() as PageViewModel)?.뙍();
         }
 
         // 네비게이션 호출되기

@@ -5,18 +5,18 @@ using System.Threading;
 using System.Threading.Tasks;
 using Avalonia.Input;
 using ReactiveUI.Avalonia;
-using 뙉;
+using Pages;
 
-namespace 똜
+namespace Views
 {
-    public partial class 뗹 : ReactiveUserControl<global::뙉.뙌>
+    public partial class NewBorderoView : ReactiveUserControl<global::Pages.NewBorderoViewModel>
     {
-        private global::뙉.똵? _newBorderoController;
+        private global::Pages.NewBorderoController? _newBorderoController;
         private bool _wasListeningBeforeAppModeChanged;
         private bool _csvLoadingInProgress;
-        private global::뙉.뙌? _dataContext => DataContext as global::뙉.뙌;
+        private global::Pages.NewBorderoViewModel? _dataContext => DataContext as global::Pages.NewBorderoViewModel;
         private SemaphoreSlim _recognitionTextSemaphore = new(1);
-        public 뗹()
+        public NewBorderoView()
         {
             InitializeComponent();
         }
@@ -168,7 +168,7 @@ namespace 똜
                 _dataContext?.뙍(뙁.똜);
                 if (_newBorderoController != null)
                 {
-                    _newBorderoController.똜(new EventHandler<global::뙇.뙍>(this.뙍));
+                    _newBorderoController.똜(new EventHandler<global::Models.뙍>(this.뙍));
                 }
             }
             catch {}
@@ -189,7 +189,7 @@ namespace 똜
         /// </summary>
         private void SimulateBorderoEvent()
         {
-            this.뙍(null, (global::뙇.뙍?)null);
+            this.뙍(null, (global::Models.뙍?)null);
         }
     }
 }

@@ -6,19 +6,19 @@ using ReactiveUI.Avalonia;
 using System;
 using System.Runtime.InteropServices;
 using System.Threading.Tasks;
-using 뙉;
-using 뙍;
+using Pages;
+using Models;
 
-namespace 똜
+namespace Views
 {
-    public partial class 뙣 : ReactiveUserControl<똆>
+    public partial class AccountView : ReactiveUserControl<AccountViewModel>
     {
         private async void OnNavigatedFrom(object? sender, EventArgs e)
         {
             // A navigation source carrying a 똩 context is handed to the controller; any other
             // source takes the alternative call. Either way, a false result releases the
             // controller.
-            if ((sender as 뙅)?.DataContext is 똩 sender1)
+            if ((sender as PlanCard)?.DataContext is 똩 sender1)
             {
                 if (!_accountController.뙍(sender1))
                 {
@@ -66,7 +66,7 @@ namespace 똜
         #region event Control
         private async void AttachController()
         {
-            var controller = _accountController = new 똡();
+            var controller = _accountController = new AccountController();
             await Dispatcher.UIThread.InvokeAsync(뙄);
             // The page left before it had loaded: its controller is already released.
             if (_accountController != controller)
@@ -87,7 +87,7 @@ namespace 똜
 
         private async void ReloadAccounts()
         {
-            ((뙨)_accountController)?.뙍((또)null);
+            ((ControllerBase)_accountController)?.뙍((또)null);
             // Gives the cleared selection a short pause before accounts are reloaded; the reload
             // itself runs off the UI thread.
             await Task.Delay(50);
@@ -108,7 +108,7 @@ namespace 똜
 
         private async Task ShowExpirationAsync()
         {
-            var expiration = ((뙑)((뙨)_accountController).뙉()).뗻();
+            var expiration = ((뙑)((ControllerBase)_accountController).뙉()).뗻();
             await Dispatcher.UIThread.InvokeAsync(() =>
             {
                 // A missing date counts the same as a past one: both show the "none" text. The

@@ -2,7 +2,7 @@ using Avalonia.Media.Imaging;
 using Avalonia.Platform;
 using System;
 
-namespace 똜 {
+namespace Views {
     public class 뙢 : Bitmap {
         /// <summary>
         /// The asset at the URI must exist in the application's resources, because the stream is

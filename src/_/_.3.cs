@@ -12,9 +12,9 @@ using System.Collections.Generic;
 using System.Reactive;
 using System.Reactive.Linq;
 
-namespace 똜;
+namespace Views;
 
-public partial class 똎 : ReactiveUserControl<global::뙉.똙>
+public partial class SettingsView : ReactiveUserControl<global::Pages.SettingsViewModel>
 {
     private void BuildVisualTree()
     {
@@ -34,12 +34,12 @@ public partial class 똎 : ReactiveUserControl<global::뙉.똙>
 
     private void CaricaValoriIniziali()
     {
-        PercorsoDiRegistrazioneField.Text = 똜(((뙨)_settingsController).뙉().똻());
+        PercorsoDiRegistrazioneField.Text = 똜(((ControllerBase)_settingsController).뙉().똻());
         // With no stored device name, the placeholder falls back to NoDevices rather than an empty
         // string.
-        if (!string.IsNullOrEmpty(global::뙍.똴.똜()))
+        if (!string.IsNullOrEmpty(global::Models.똴.똜()))
         {
-            DispositivoDiRegistrazioneComboBox.PlaceholderText = 뙠(global::뙍.똴.똜());
+            DispositivoDiRegistrazioneComboBox.PlaceholderText = 뙠(global::Models.똴.똜());
         }
         else
         {
@@ -143,7 +143,7 @@ public partial class 똎 : ReactiveUserControl<global::뙉.똙>
     /// </summary>
     private void MostraFormDiAccesso()
     {
-        if (((뙨)_settingsController).뙍())
+        if (((ControllerBase)_settingsController).뙍())
         {
             ((InputElement)AccediButton).IsEnabled = true;
         }
@@ -154,14 +154,14 @@ public partial class 똎 : ReactiveUserControl<global::뙉.똙>
         ((Visual)LoginInCorsoText).IsVisible = false;
         ((Visual)SiaeProgressRing).IsVisible = false;
         ((Visual)EmailField).IsVisible = true;
-        ((InputElement)EmailField).IsEnabled = string.IsNullOrEmpty(((뙨)_settingsController).뙉().똁());
+        ((InputElement)EmailField).IsEnabled = string.IsNullOrEmpty(((ControllerBase)_settingsController).뙉().똁());
         ((Visual)PasswordField).IsVisible = true;
         ((Visual)AccediButton).IsVisible = true;
         ((Visual)EmailBorder).IsVisible = true;
         ((Visual)PasswordBorder).IsVisible = true;
     }
 
-    private List<global::뙍.똗> RicavaDispositivi()
+    private List<global::Models.똗> RicavaDispositivi()
     {
         return _settingsController.뙠();
     }

@@ -1,22 +1,22 @@
 using System.Collections.Generic;
 using System.Reactive.Linq;
-using 똜;
+using Views;
 
-namespace 뙉;
+namespace Pages;
 
 /// <summary>
 ///     마스킹 해제를 진행합니다.
 /// </summary>
-public class 똀 : 똬 {
+public class FinalReviewViewModel : PageViewModel {
     // 생성자
-    public 똀(ReactiveUI.IScreen screen) {
+    public FinalReviewViewModel(ReactiveUI.IScreen screen) {
         HostScreen = screen;
     }
 
     /// <summary>
     /// Songs stays null when a bordero item is given.
     /// </summary>
-    public 똀(ReactiveUI.IScreen screen, 똜.뙁 navigation, 뙂 borderoItem) {
+    public FinalReviewViewModel(ReactiveUI.IScreen screen, Views.뙁 navigation, BorderoSession borderoItem) {
         HostScreen = screen;
         NavigationParameter = navigation;
         BorderoItem = borderoItem;
@@ -25,7 +25,7 @@ public class 똀 : 똬 {
     /// <summary>
     /// BorderoItem stays null when songs are given.
     /// </summary>
-    public 똀(ReactiveUI.IScreen screen, 똜.뙁 navigation, List<뙍.뙰> songs) {
+    public FinalReviewViewModel(ReactiveUI.IScreen screen, Views.뙁 navigation, List<Models.뙰> songs) {
         HostScreen = screen;
         NavigationParameter = navigation;
         Songs = songs;
@@ -34,25 +34,25 @@ public class 똀 : 똬 {
     /// <summary>
     /// Both BorderoItem and Songs stay null here.
     /// </summary>
-    public 똀(ReactiveUI.IScreen screen, 똜.뙁 navigation) {
+    public FinalReviewViewModel(ReactiveUI.IScreen screen, Views.뙁 navigation) {
         HostScreen = screen;
         NavigationParameter = navigation;
     }
 
-    public 뙂 BorderoItem { get; }
-    public List<뙍.뙰> Songs { get; }
+    public BorderoSession BorderoItem { get; }
+    public List<Models.뙰> Songs { get; }
 
 
-    public 똜.뙁 NavigationParameter { get; }
+    public Views.뙁 NavigationParameter { get; }
 
     public async void 뙍() {
-        await TaskToExecute(typeof(똙));
+        await TaskToExecute(typeof(SettingsViewModel));
         // The back stack is cleared, so this screen cannot be returned to.
-        await HostScreen.Router.NavigateAndReset.Execute(new 똙(HostScreen));
+        await HostScreen.Router.NavigateAndReset.Execute(new SettingsViewModel(HostScreen));
     }
 
     public async void 똜() {
-        await TaskToExecute(typeof(똋));
-        await HostScreen.Router.NavigateAndReset.Execute(new 똋(HostScreen));
+        await TaskToExecute(typeof(SendViewModel));
+        await HostScreen.Router.NavigateAndReset.Execute(new SendViewModel(HostScreen));
     }
 }

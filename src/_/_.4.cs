@@ -15,24 +15,24 @@ using Avalonia.Media;
 using Avalonia.Media.Immutable;
 using Avalonia.Styling;
 using ReactiveUI.Avalonia;
-using 뙉;
-using 똻;
+using Pages;
+using Models;
 
-namespace 똜
+namespace Views
 {
-    public partial class 뙦 : ReactiveUserControl<똋>
+    public partial class SendView : ReactiveUserControl<SendViewModel>
     {
         /// <summary>
         /// Builds the whole view tree by hand: creates every control, sets its properties, wires
         /// its handlers and registers the named ones. The name scope is attached to the view and
         /// completed only at the end, after every control is registered.
         /// </summary>
-        private static unsafe void 뙍(IServiceProvider serviceProvider, 뙦 view)
+        private static unsafe void 뙍(IServiceProvider serviceProvider, SendView view)
         {
             // The context carries the service provider and the root object, and the two deferred
             // templates below are built from it. Root and intermediate root must be set before any
             // template factory captures the context.
-            var context = new global::CompiledAvaloniaXaml.XamlIlContext.Context<뙦>(serviceProvider, new object[] { global::CompiledAvaloniaXaml.vp.xf.Singleton }, 똬.뙇똎);
+            var context = new global::CompiledAvaloniaXaml.XamlIlContext.Context<SendView>(serviceProvider, new object[] { global::CompiledAvaloniaXaml.vp.xf.Singleton }, PageViewModel.뙇똎);
             context.RootObject = view;
             context.IntermediateRoot = view;
             var nameScope = context.AvaloniaNameScope;
@@ -76,7 +76,7 @@ namespace 똜
 
             var rootGrid = new Grid();
             view.Content = rootGrid;
-            Register(rootGrid, 똬.똜똇);
+            Register(rootGrid, PageViewModel.똜똇);
             // The content is fixed at 620 by 600, while the view's own minimum is 500 by 500.
             // Vertical scrolling is disabled, so if the host is shorter than 600 the content is
             // clipped rather than scrolled.
@@ -89,32 +89,32 @@ namespace 똜
             // bar, search panel, refresh control and grid are all measured from this shifted top.
             rootGrid.Margin = new Thickness(0, -10, 0, 0);
 
-            var pulseStyle = new Style(x => x.OfType<Ellipse>().Class(똬.뙇뙠));
+            var pulseStyle = new Style(x => x.OfType<Ellipse>().Class(PageViewModel.뙇뙠));
             // 10,000,000 ticks is one second. With alternating direction, each odd pass scales the
             // pulse ellipses 1 to 1.25 to 1 and each even pass plays the same frames in reverse.
             var pulseAnimation = new Animation
             {
                 Duration = TimeSpan.FromTicks(10000000),
                 PlaybackDirection = PlaybackDirection.Alternate,
-                IterationCount = IterationCount.Parse(똬.뙠뙠),
+                IterationCount = IterationCount.Parse(PageViewModel.뙠뙠),
             };
-            pulseAnimation.Children.Add(ScaleKeyFrame(똬.뙠뙇, 1d));
-            pulseAnimation.Children.Add(ScaleKeyFrame(똬.뙇똳, 1.25d));
-            pulseAnimation.Children.Add(ScaleKeyFrame(똬.뙠똻, 1d));
+            pulseAnimation.Children.Add(ScaleKeyFrame(PageViewModel.뙠뙇, 1d));
+            pulseAnimation.Children.Add(ScaleKeyFrame(PageViewModel.뙇똳, 1.25d));
+            pulseAnimation.Children.Add(ScaleKeyFrame(PageViewModel.뙠똻, 1d));
             pulseStyle.Animations.Add(pulseAnimation);
             rootGrid.Styles.Add(pulseStyle);
 
             // Only buttons with the matching class get the spin. Each one-second pass turns the
             // button 0 to 360 degrees. The refresh button's RotateTransform exists so the animated
             // Angle has a target.
-            var spinStyle = new Style(x => x.OfType<Button>().Class(똬.뙇뙇));
+            var spinStyle = new Style(x => x.OfType<Button>().Class(PageViewModel.뙇뙇));
             var spinAnimation = new Animation
             {
                 Duration = TimeSpan.FromTicks(10000000),
                 PlaybackDirection = PlaybackDirection.Normal,
-                IterationCount = IterationCount.Parse(똬.뙠뙠),
+                IterationCount = IterationCount.Parse(PageViewModel.뙠뙠),
             };
-            var spinKeyFrame = new KeyFrame { Cue = Cue.Parse(똬.뙠똻, CultureInfo.InvariantCulture) };
+            var spinKeyFrame = new KeyFrame { Cue = Cue.Parse(PageViewModel.뙠똻, CultureInfo.InvariantCulture) };
             spinKeyFrame.Setters.Add(new Setter(RotateTransform.AngleProperty, 360d));
             spinAnimation.Children.Add(spinKeyFrame);
             spinStyle.Animations.Add(spinAnimation);
@@ -130,20 +130,20 @@ namespace 똜
 
             var stepsBorder = new Border();
             rootGrid.Children.Add(stepsBorder);
-            BindResource(stepsBorder, Border.CornerRadiusProperty, 똬.뙄);
+            BindResource(stepsBorder, Border.CornerRadiusProperty, PageViewModel.뙄);
             stepsBorder.HorizontalAlignment = HorizontalAlignment.Center;
             stepsBorder.Margin = new Thickness(0, 0, 16, 0);
 
             var stepsGrid = new Grid();
             stepsBorder.Child = stepsGrid;
-            Register(stepsGrid, 똬.뙇뙝);
+            Register(stepsGrid, PageViewModel.뙇뙝);
             stepsGrid.Height = 40;
             stepsGrid.VerticalAlignment = VerticalAlignment.Top;
             stepsGrid.HorizontalAlignment = HorizontalAlignment.Center;
 
             var firstStepShape = new Polygon();
             stepsGrid.Children.Add(firstStepShape);
-            Register(firstStepShape, 똬.뙇똲);
+            Register(firstStepShape, PageViewModel.뙇똲);
             firstStepShape.Stretch = Stretch.Fill;
             firstStepShape.Width = 180;
             firstStepShape.Height = 40;
@@ -159,12 +159,12 @@ namespace 똜
 
             var firstStepText = new TextBlock();
             stepsGrid.Children.Add(firstStepText);
-            Register(firstStepText, 똬.뙇뙉);
+            Register(firstStepText, PageViewModel.뙇뙉);
             firstStepText.Margin = new Thickness(44, 18, 0, 0);
             firstStepText.VerticalAlignment = VerticalAlignment.Center;
             firstStepText.Text = global::Renrozo.Resources.Resources.SongsAcquisition;
             firstStepText.TextWrapping = TextWrapping.Wrap;
-            BindResource(firstStepText, TextBlock.ForegroundProperty, 똬.뙇뙦);
+            BindResource(firstStepText, TextBlock.ForegroundProperty, PageViewModel.뙇뙦);
             firstStepText.FontSize = 15;
             firstStepText.FontWeight = FontWeight.Bold;
             firstStepText.FontStyle = FontStyle.Normal;
@@ -172,7 +172,7 @@ namespace 똜
 
             var secondStepShape = new Polygon();
             stepsGrid.Children.Add(secondStepShape);
-            Register(secondStepShape, 똬.뙇똻);
+            Register(secondStepShape, PageViewModel.뙇똻);
             secondStepShape.Stretch = Stretch.Fill;
             secondStepShape.Width = 180;
             secondStepShape.Height = 40;
@@ -185,12 +185,12 @@ namespace 똜
 
             var secondStepText = new TextBlock();
             stepsGrid.Children.Add(secondStepText);
-            Register(secondStepText, 똬.뙇똊);
+            Register(secondStepText, PageViewModel.뙇똊);
             secondStepText.Margin = new Thickness(24, 18, 0, 0);
             secondStepText.VerticalAlignment = VerticalAlignment.Center;
             secondStepText.Text = global::Renrozo.Resources.Resources.FinalReview;
             secondStepText.TextWrapping = TextWrapping.Wrap;
-            BindResource(secondStepText, TextBlock.ForegroundProperty, 똬.뙇뙦);
+            BindResource(secondStepText, TextBlock.ForegroundProperty, PageViewModel.뙇뙦);
             secondStepText.FontSize = 15;
             secondStepText.FontWeight = FontWeight.Bold;
             secondStepText.FontStyle = FontStyle.Normal;
@@ -198,13 +198,13 @@ namespace 똜
 
             var thirdStepShape = new Polygon();
             stepsGrid.Children.Add(thirdStepShape);
-            Register(thirdStepShape, 똬.뙇뙄);
+            Register(thirdStepShape, PageViewModel.뙇뙄);
             thirdStepShape.Stretch = Stretch.Fill;
             thirdStepShape.Width = 180;
             thirdStepShape.Height = 40;
             // This step's fill and text colour differ from the first two steps, which marks it
             // apart on the bar.
-            BindResource(thirdStepShape, Shape.FillProperty, 똬.뙠똶);
+            BindResource(thirdStepShape, Shape.FillProperty, PageViewModel.뙠똶);
             thirdStepShape.Points = new[] { new Point(50, 22.5), new Point(67, 2.5), new Point(50, -17.5), new Point(220, -17.5), new Point(220, 22.5) };
             // A 329 left offset places the third step past the first two, which start at left
             // offsets 18 and 29. Each step is 180 wide, so the three shapes line up as a row
@@ -215,7 +215,7 @@ namespace 똜
 
             var thirdStepText = new TextBlock();
             stepsGrid.Children.Add(thirdStepText);
-            Register(thirdStepText, 똬.뙇뙗);
+            Register(thirdStepText, PageViewModel.뙇뙗);
             thirdStepText.Margin = new Thickness(0, 18, 48, 0);
             thirdStepText.VerticalAlignment = VerticalAlignment.Center;
             thirdStepText.Text = global::Renrozo.Resources.Resources.SendToSiae;
@@ -230,7 +230,7 @@ namespace 똜
 
             var searchPanel = new StackPanel();
             rootGrid.Children.Add(searchPanel);
-            Register(searchPanel, 똬.뙇뙋);
+            Register(searchPanel, PageViewModel.뙇뙋);
             searchPanel.VerticalAlignment = VerticalAlignment.Top;
             searchPanel.Margin = new Thickness(0, 50, 0, 0);
             searchPanel.HorizontalAlignment = HorizontalAlignment.Center;
@@ -238,32 +238,32 @@ namespace 똜
 
             var searchBox = new TextBox();
             searchPanel.Children.Add(searchBox);
-            Register(searchBox, 똬.뙇뙬);
-            searchBox.Text = 똬.뙰;
+            Register(searchBox, PageViewModel.뙇뙬);
+            searchBox.Text = PageViewModel.뙰;
             searchBox.Padding = new Thickness(0);
             // Zero padding and zero minimum height let the box take only the height of its
             // 20-point text. The 4-high underline border then sits directly under the text.
             searchBox.MinHeight = 0;
             // The search handler runs on focus loss, not on each keystroke.
             searchBox.AddHandler(InputElement.LostFocusEvent, view.똲, routing);
-            searchBox.Classes.Add(똬.뙠똥);
+            searchBox.Classes.Add(PageViewModel.뙠똥);
             searchBox.TextAlignment = TextAlignment.Center;
             searchBox.TextWrapping = TextWrapping.NoWrap;
-            BindResource(searchBox, TemplatedControl.ForegroundProperty, 똬.똜똨);
+            BindResource(searchBox, TemplatedControl.ForegroundProperty, PageViewModel.똜똨);
             searchBox.FontWeight = FontWeight.Bold;
             searchBox.FontSize = 20;
             searchBox.VerticalAlignment = VerticalAlignment.Top;
 
             var searchUnderline = new Border();
             searchPanel.Children.Add(searchUnderline);
-            Register(searchUnderline, 똬.뙇뗾);
+            Register(searchUnderline, PageViewModel.뙇뗾);
             searchUnderline.Height = 4;
             searchUnderline.BorderThickness = new Thickness(0, 0, 0, 2);
-            BindResource(searchUnderline, Border.BorderBrushProperty, 똬.똜똨);
+            BindResource(searchUnderline, Border.BorderBrushProperty, PageViewModel.똜똨);
 
             var refreshGrid = new Grid();
             rootGrid.Children.Add(refreshGrid);
-            Register(refreshGrid, 똬.뙇뙫);
+            Register(refreshGrid, PageViewModel.뙇뙫);
             refreshGrid.Width = 50;
             refreshGrid.Height = 50;
             // A top offset of 88 places the 50 by 50 refresh area below the search panel, which
@@ -275,11 +275,11 @@ namespace 똜
 
             var refreshEllipse = new Ellipse();
             refreshGrid.Children.Add(refreshEllipse);
-            Register(refreshEllipse, 똬.뙇똁);
+            Register(refreshEllipse, PageViewModel.뙇똁);
             refreshEllipse.Height = 40;
             refreshEllipse.Width = 40;
-            BindResource(refreshEllipse, Shape.FillProperty, 똬.뙠똶);
-            BindResource(refreshEllipse, Shape.StrokeProperty, 똬.뙠똶);
+            BindResource(refreshEllipse, Shape.FillProperty, PageViewModel.뙠똶);
+            BindResource(refreshEllipse, Shape.StrokeProperty, PageViewModel.뙠똶);
             refreshEllipse.VerticalAlignment = VerticalAlignment.Top;
             refreshEllipse.HorizontalAlignment = HorizontalAlignment.Center;
             // An identity ScaleTransform gives the pulse keyframes a ScaleX and ScaleY to animate.
@@ -288,7 +288,7 @@ namespace 똜
 
             var refreshButton = new Button();
             refreshGrid.Children.Add(refreshButton);
-            Register(refreshButton, 똬.뙇뙙);
+            Register(refreshButton, PageViewModel.뙇뙙);
             refreshButton.AddHandler(Button.ClickEvent, view.뙝, routing);
             refreshButton.Height = 40;
             refreshButton.Width = 40;
@@ -309,25 +309,25 @@ namespace 똜
             rootGrid.Children.Add(gridBorder);
             gridBorder.Margin = new Thickness(20, 136, 20, 0);
             gridBorder.VerticalAlignment = VerticalAlignment.Top;
-            gridBorder.BoxShadow = BoxShadows.Parse(똬.뙇똰);
+            gridBorder.BoxShadow = BoxShadows.Parse(PageViewModel.뙇똰);
 
             // Single selection only. The selection handler is the same one wired to pointer
             // presses on the root grid and the canvas.
             var programGrid = new DataGrid();
             gridBorder.Child = programGrid;
-            Register(programGrid, 똬.뙇똶);
-            programGrid.Classes.Add(똬.뙇똸);
+            Register(programGrid, PageViewModel.뙇똶);
+            programGrid.Classes.Add(PageViewModel.뙇똸);
             programGrid.CanUserResizeColumns = true;
             programGrid.AddHandler(DataGrid.SelectionChangedEvent, view.뙍, routing);
             // Presses inside the grid also bubble to the root grid, so with Bubble routing this
             // handler can run twice for one press.
             programGrid.AddHandler(InputElement.PointerPressedEvent, view.뙍, routing);
             programGrid.ColumnHeaderHeight = 30;
-            BindResource(programGrid, TemplatedControl.ForegroundProperty, 똬.뙇뙦);
+            BindResource(programGrid, TemplatedControl.ForegroundProperty, PageViewModel.뙇뙦);
             programGrid.SelectionMode = DataGridSelectionMode.Single;
             programGrid.VerticalAlignment = VerticalAlignment.Top;
             programGrid.Background = new ImmutableSolidColorBrush(0xFFFFFFFFu);
-            programGrid.ItemsSource = global::똻.뙙.뙍();
+            programGrid.ItemsSource = global::Models.뙙.뙍();
             programGrid.VerticalScrollBarVisibility = ScrollBarVisibility.Visible;
 
             programGrid.Columns.Add(new DataGridTextColumn
@@ -367,7 +367,7 @@ namespace 똜
                 Header = global::Renrozo.Resources.Resources.Location,
                 Binding = new Binding(nameof(global::Renrozo.Models.ProgramView.곳)),
                 MinWidth = 80,
-                Width = (DataGridLength)new DataGridLengthConverter().ConvertFrom(null, CultureInfo.InvariantCulture, 똬.뙇똭),
+                Width = (DataGridLength)new DataGridLengthConverter().ConvertFrom(null, CultureInfo.InvariantCulture, PageViewModel.뙇똭),
                 IsReadOnly = true,
             });
             programGrid.Columns.Add(new DataGridTextColumn
@@ -390,7 +390,7 @@ namespace 똜
             // this column as parent.
             var actionColumn = new DataGridTemplateColumn
             {
-                Width = (DataGridLength)new DataGridLengthConverter().ConvertFrom(null, CultureInfo.InvariantCulture, 똬.뙇뗺),
+                Width = (DataGridLength)new DataGridLengthConverter().ConvertFrom(null, CultureInfo.InvariantCulture, PageViewModel.뙇뗺),
                 IsReadOnly = true,
                 CanUserResize = false,
             };
@@ -415,17 +415,17 @@ namespace 똜
 
             var backButton = new Button();
             leftButtons.Children.Add(backButton);
-            Register(backButton, 똬.뙇뗻);
+            Register(backButton, PageViewModel.뙇뗻);
             backButton.Content = global::Renrozo.Resources.Resources.Back;
-            backButton.Classes.Add(똬.똜똵);
+            backButton.Classes.Add(PageViewModel.똜똵);
             backButton.AddHandler(Button.ClickEvent, view.뙍, routing);
             backButton.VerticalAlignment = VerticalAlignment.Bottom;
             backButton.Height = 30;
 
             var uploadButton = new Button();
             leftButtons.Children.Add(uploadButton);
-            Register(uploadButton, 똬.뙇뙣);
-            uploadButton.Classes.Add(똬.똜똵);
+            Register(uploadButton, PageViewModel.뙇뙣);
+            uploadButton.Classes.Add(PageViewModel.똜똵);
             uploadButton.AddHandler(Button.ClickEvent, view.똜, routing);
             uploadButton.Content = global::Renrozo.Resources.Resources.PlaylistOnlyUpload;
             uploadButton.VerticalAlignment = VerticalAlignment.Top;
@@ -434,8 +434,8 @@ namespace 똜
 
             var exportButton = new Button();
             leftButtons.Children.Add(exportButton);
-            Register(exportButton, 똬.뙇뙜);
-            exportButton.Classes.Add(똬.똜똵);
+            Register(exportButton, PageViewModel.뙇뙜);
+            exportButton.Classes.Add(PageViewModel.똜똵);
             exportButton.AddHandler(Button.ClickEvent, view.뙇, routing);
             exportButton.Content = global::Renrozo.Resources.Resources.ExportPlaylist;
             exportButton.VerticalAlignment = VerticalAlignment.Top;
@@ -444,8 +444,8 @@ namespace 똜
 
             var compileButton = new Button();
             bottomGrid.Children.Add(compileButton);
-            Register(compileButton, 똬.뙇뙑);
-            compileButton.Classes.Add(똬.똜똵);
+            Register(compileButton, PageViewModel.뙇뙑);
+            compileButton.Classes.Add(PageViewModel.똜똵);
             compileButton.AddHandler(Button.ClickEvent, view.뙠, routing);
             // Starts disabled. Nothing in this method enables it, so it stays disabled until other
             // code turns it on.

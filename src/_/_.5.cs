@@ -6,11 +6,11 @@ using Avalonia.Controls;
 using Avalonia.Interactivity;
 using Avalonia.Threading;
 using ReactiveUI.Avalonia;
-using 뙉;
+using Pages;
 
-namespace 똜;
+namespace Views;
 
-public partial class 뙦 : ReactiveUserControl<똋>
+public partial class SendView : ReactiveUserControl<SendViewModel>
 {
 	private async void ScrollViewer_Loaded(object? sender, RoutedEventArgs e)
 	{

@@ -7,9 +7,9 @@ using Renrozo.Resources;
 using Renrozo.Services;
 using ReactiveUI.Avalonia;
 
-namespace 똜;
+namespace Views;
 
-public partial class 뙦 : ReactiveUserControl<global::뙉.똋> {
+public partial class SendView : ReactiveUserControl<global::Pages.SendViewModel> {
 
     private async Task UploadPlaylistAsync(string playlistName, bool createPlaylist) {
         _uploadPlaylistController?.뙍(new 또(Renrozo.Resources.Resources.SiaePlaylistUploadInProgress, false));

@@ -8,11 +8,11 @@ using Avalonia.Platform.Storage;
 using Avalonia.Threading;
 using ReactiveUI.Avalonia;
 
-namespace 똜 {
+namespace Views {
     /// <summary>
     /// Represents the main application view handling compilation features and file operations upon user interactions.
     /// </summary>
-    public partial class 뗹 : ReactiveUserControl<global::뙉.뙌>
+    public partial class NewBorderoView : ReactiveUserControl<global::Pages.NewBorderoViewModel>
     {
         /// <summary>
         /// Opens the bordero dialog and wires its button and close handlers.
@@ -22,9 +22,9 @@ namespace 똜 {
 
             await this.뙦();
 
-            var borderoDialog = new global::똜.뙰(this._newBorderoController.뙝());
+            var borderoDialog = new global::Views.뙰(this._newBorderoController.뙝());
             똟.뙍(borderoDialog, false, null, false);
-            borderoDialog.PrimaryButtonClickEvent += new EventHandler<global::뙍.똿>(this.뙍);
+            borderoDialog.PrimaryButtonClickEvent += new EventHandler<global::Models.똿>(this.뙍);
             borderoDialog.Closed += new EventHandler(this.뙍);
         }
 
@@ -94,7 +94,7 @@ namespace 똜 {
                     FileTypeFilter = new FilePickerFileType[]
                     {
                         new(Renrozo.Resources.Resources.AudioFile) {
-                            Patterns = global::뙍.뙑.agu
+                            Patterns = global::Models.뙑.agu
                         }
                     }
                 });
@@ -184,7 +184,7 @@ namespace 똜 {
         /// <summary>
         /// Updates the billing progress animation on the UI thread.
         /// </summary>
-        void OnUpdateBillingTime(object? sender, global::뙍.뙱 args) {
+        void OnUpdateBillingTime(object? sender, global::Models.뙱 args) {
             Dispatcher.UIThread.Invoke(() => {
                 // The ellipse can be null if billing ticks arrive before the control tree is
                 // loaded or after it is torn down.
@@ -205,7 +205,7 @@ namespace 똜 {
         /// <summary>
         /// Updates controls and listening state when the application mode changes.
         /// </summary>
-        async Task OnAppModeChangedAsync(global::뙍.똷 appMode) {
+        async Task OnAppModeChangedAsync(global::Models.똷 appMode) {
             var subscriptionType = this._newBorderoController?.똻();
             var isRecording = this._newBorderoController?.뗾() == true;
             // The recording flag and subscription type are read once, before the UI-thread hop.
@@ -214,7 +214,7 @@ namespace 똜 {
             var showDownloadButton = (isRecording || subscriptionType == global::Renrozo.SubscriptionType.AbbonamentoLive);
 
             await Dispatcher.UIThread.InvokeAsync(async () => {
-                if (appMode == global::뙍.똷.뙠) {
+                if (appMode == global::Models.똷.뙠) {
                     // The controls are reset only when not recording, so an ongoing recording
                     // keeps its current visual state.
                     if (this._newBorderoController != null && !this._newBorderoController.뗾()) {
@@ -268,7 +268,7 @@ namespace 똜 {
                     return;
                 }
 
-                if (appMode == global::뙍.똷.뙃) {
+                if (appMode == global::Models.똷.뙃) {
                     this.RenrozoButton.IsEnabled = false;
                     this.ScegliFileButton.IsEnabled = false;
                     this.DownloadButtonGrid.IsVisible = false;
@@ -280,7 +280,7 @@ namespace 똜 {
                         // Detaches the billing-time handler before recording is stopped, so no
                         // more progress ticks reach the ellipse animation while the controls are
                         // hidden.
-                        뙨.똜(new EventHandler<global::뙍.뙱>(this.OnUpdateBillingTime));
+                        ControllerBase.똜(new EventHandler<global::Models.뙱>(this.OnUpdateBillingTime));
                         // The controller is non-null here because isRecording can only be true
                         // when it exists.
                         this._newBorderoController!.뙠(false);

@@ -5,9 +5,9 @@ using Avalonia.Controls;
 using Avalonia.Input;
 using Avalonia.Threading;
 
-namespace 똜 {
-    public partial class 뗼 : ReactiveUI.Avalonia.ReactiveUserControl<global::뙉.똀> {
-        private async void 뙍(object? sender, global::뙍.뗴 appMode) {
+namespace Views {
+    public partial class FinalReviewView : ReactiveUI.Avalonia.ReactiveUserControl<global::Pages.FinalReviewViewModel> {
+        private async void 뙍(object? sender, global::Models.뗴 appMode) {
             await 뙍(appMode.뙍());
         }
 
@@ -34,11 +34,11 @@ namespace 똜 {
             }
         }
 
-        private async void 뙍(object? sender, global::뙍.똧 args) {
+        private async void 뙍(object? sender, global::Models.똧 args) {
             // Detach this handler from the importer that raised the event, so a later raise from
             // the same importer does not run a second import.
             if (sender is 뗷 importer) {
-                importer.똜(new EventHandler<global::뙍.똧>(뙍));
+                importer.똜(new EventHandler<global::Models.똧>(뙍));
             }
 
             _finalReviewController?.뙍(new 또(string.Concat(Renrozo.Resources.Resources.SongsImportFromFile, a.xt.똄(), args.똲()), false));
@@ -47,7 +47,7 @@ namespace 똜 {
                 // The loop and everything in it sit inside a catch that swallows every exception,
                 // so a failing row or parse ends the import quietly and the list is still released
                 // below.
-                await foreach (var track in global::뙍.똲.뙍(args.뙝(), args.뙍(), args.똜(), args.뙠(), args.뙇())) {
+                await foreach (var track in global::Models.똲.뙍(args.뙝(), args.뙍(), args.똜(), args.뙠(), args.뙇())) {
                     // Re-read on every track because the controller can be cleared while the
                     // import is awaiting; once null, the rest of the tracks are dropped.
                     if (_finalReviewController is null) {
@@ -57,7 +57,7 @@ namespace 똜 {
                     // Only blank or whitespace composers are looked up; a composer already present
                     // in the file is kept as is.
                     if (string.IsNullOrWhiteSpace(track.TrackCompositor)) {
-                        track.TrackCompositor = await _finalReviewController.뙍(track.TrackArtist, track.TrackTitle, global::똜.똶.Brano);
+                        track.TrackCompositor = await _finalReviewController.뙍(track.TrackArtist, track.TrackTitle, global::Views.똶.Brano);
                     }
 
                     await _finalReviewController.똜(track);
@@ -65,32 +65,32 @@ namespace 똜 {
             } catch {
             }
 
-            ((global::똜.뙨)_finalReviewController)?.뙗();
+            ((global::Views.ControllerBase)_finalReviewController)?.뙗();
         }
 
         private async void Initialize() {
             뗸();
-            _finalReviewController = new global::뙉.뙏();
+            _finalReviewController = new global::Pages.FinalReviewController();
             _finalReviewController.뙍(new EventHandler(뙠));
-            _finalReviewController.뙍(new EventHandler<global::뙍.똇>(뙍));
+            _finalReviewController.뙍(new EventHandler<global::Models.똇>(뙍));
             _finalReviewController.뙍(new EventHandler<bool>(뙍));
             _finalReviewController.fbv += new EventHandler(뙇);
-            global::똜.뙨.뙠(new EventHandler(뙝));
-            global::똜.뙨.뙍(new EventHandler<global::뙍.뗴>(뙍));
+            global::Views.ControllerBase.뙠(new EventHandler(뙝));
+            global::Views.ControllerBase.뙍(new EventHandler<global::Models.뗴>(뙍));
             _finalReviewController.뙇();
             await Dispatcher.UIThread.InvokeAsync(뗹);
 
             var navigationParameter = _dataContext.NavigationParameter;
             // The subscription is kept in a field so it can be disposed later; each client size
             // change calls the resize handler.
-            var clientSize = ((AvaloniaObject)global::뙍.뙠.뙍()).GetObservable(TopLevel.ClientSizeProperty);
+            var clientSize = ((AvaloniaObject)global::Models.뙠.뙍()).GetObservable(TopLevel.ClientSizeProperty);
             _sizeChangedDisposable = clientSize.Subscribe(new Action<Size>(뙍));
             await Dispatcher.UIThread.InvokeAsync(dtf);
             await Dispatcher.UIThread.InvokeAsync(똯);
 
-            if (navigationParameter == global::똜.뙁.뙝) {
+            if (navigationParameter == global::Views.뙁.뙝) {
                 await Dispatcher.UIThread.InvokeAsync(뙅);
-            } else if (navigationParameter == global::똜.뙁.똲) {
+            } else if (navigationParameter == global::Views.뙁.똲) {
                 var borderoItem = _dataContext.BorderoItem;
                 // When opened with this parameter the scroll viewer is turned off before the item
                 // is loaded.
@@ -98,19 +98,19 @@ namespace 똜 {
                 _finalReviewController.뙠(new EventHandler(똜));
                 _finalReviewController.뙍(borderoItem);
                 await Dispatcher.UIThread.InvokeAsync(똻);
-            } else if (navigationParameter == global::똜.뙁.뙉) {
-                ((global::똜.뙨)_finalReviewController).뙍((또?)null);
+            } else if (navigationParameter == global::Views.뙁.뙉) {
+                ((global::Views.ControllerBase)_finalReviewController).뙍((또?)null);
                 var songs = _dataContext.Songs;
-                await _finalReviewController.뙍(songs, global::똜.똶.DownloadedFromDevice);
+                await _finalReviewController.뙍(songs, global::Views.똶.DownloadedFromDevice);
                 await Dispatcher.UIThread.InvokeAsync(똻);
-                ((global::똜.뙨)_finalReviewController).뙗();
-            } else if (navigationParameter == global::똜.뙁.똜) {
+                ((global::Views.ControllerBase)_finalReviewController).뙗();
+            } else if (navigationParameter == global::Views.뙁.똜) {
                 if (_finalReviewController.똁()) {
                     await Dispatcher.UIThread.InvokeAsync(뙉);
                 }
 
                 if (_finalReviewController.뗾()) {
-                    _finalReviewController.뙍(new EventHandler<global::뙇.뙍>(뙍));
+                    _finalReviewController.뙍(new EventHandler<global::Models.뙍>(뙍));
                     await Dispatcher.UIThread.InvokeAsync(뙃);
                 }
 
@@ -119,7 +119,7 @@ namespace 똜 {
                 if (_finalReviewController.똁() is false && _finalReviewController.뗾() is false && _finalReviewController.똻() is false && _finalReviewController.뙉().Count > 0) {
                     await Dispatcher.UIThread.InvokeAsync(뙘);
                 }
-            } else if (navigationParameter == global::똜.뙁.뙇) {
+            } else if (navigationParameter == global::Views.뙁.뙇) {
                 await Dispatcher.UIThread.InvokeAsync(똝);
             }
 

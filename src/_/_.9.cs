@@ -1,15 +1,15 @@
 using System.Collections.Generic;
 using System.Reactive.Linq;
 using ReactiveUI;
-using 똜;
+using Views;
 
-namespace 뙉;
+namespace Pages;
 
 /// <summary>
 /// 작업 선택 화면입니다.
 /// </summary>
-public class 뙌 : 똬 {
-    public 뙌(IScreen screen) {
+public class NewBorderoViewModel : PageViewModel {
+    public NewBorderoViewModel(IScreen screen) {
         HostScreen = screen;
     }
 
@@ -18,16 +18,16 @@ public class 뙌 : 똬 {
     /// </summary>
     public bool isFile(string path) => System.IO.File.Exists(path);
 
-    public async void 뙍(똜.뙁 navigateParameter) {
-        await TaskToExecute(typeof(똀));
+    public async void 뙍(Views.뙁 navigateParameter) {
+        await TaskToExecute(typeof(FinalReviewViewModel));
         // NavigateAndReset clears the back stack, and the current screen's navigation handlers run
         // first.
-        await HostScreen.Router.NavigateAndReset.Execute(new 똀(HostScreen, navigateParameter));
+        await HostScreen.Router.NavigateAndReset.Execute(new FinalReviewViewModel(HostScreen, navigateParameter));
     }
 
-    public async void 뙍(List<뙍.뙰> songs) {
-        await TaskToExecute(typeof(똀));
+    public async void 뙍(List<Models.뙰> songs) {
+        await TaskToExecute(typeof(FinalReviewViewModel));
         // Song lists always open the processing screen in the 뙉 mode.
-        await HostScreen.Router.NavigateAndReset.Execute(new 똀(HostScreen, global::똜.뙁.뙉, songs));
+        await HostScreen.Router.NavigateAndReset.Execute(new FinalReviewViewModel(HostScreen, global::Views.뙁.뙉, songs));
     }
 }

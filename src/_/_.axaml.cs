@@ -2,21 +2,21 @@ using Avalonia.Controls;
 using Avalonia.Interactivity;
 using ReactiveUI.Avalonia;
 
-using 똡 = global::뙉.똡;
-using 똆 = global::뙉.똆;
+using AccountController = global::Pages.AccountController;
+using AccountViewModel = global::Pages.AccountViewModel;
 
-namespace 똜
+namespace Views
 {
-    public partial class 뙣 : ReactiveUserControl<똆>
+    public partial class AccountView : ReactiveUserControl<AccountViewModel>
     {
-        private 똡 _accountController;
+        private AccountController _accountController;
 
         /// <summary>
-        /// This is null whenever DataContext is not a 똆.
+        /// This is null whenever DataContext is not an AccountViewModel.
         /// </summary>
-        private 똆? _dataContext => DataContext as 똆;
+        private AccountViewModel? _dataContext => DataContext as AccountViewModel;
 
-        public 뙣()
+        public AccountView()
         {
             InitializeComponent();
         }

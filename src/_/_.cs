@@ -8,7 +8,7 @@ using System.Text.Json;
 using System.Threading;
 using System.Threading.Tasks;
 
-namespace 뙍
+namespace Models
 {
     /// <summary>
     /// Base for web access. Request methods share one handler and cookie container and report
@@ -135,27 +135,27 @@ namespace 뙍
         /// <summary>
         /// This overload sends PUT; the other string-json overloads send POST.
         /// </summary>
-        protected async Task<뙧> 뙍(string url, string json, IDictionary<string, string> headers, string contentType)
+        protected async Task<HttpResult> 뙍(string url, string json, IDictionary<string, string> headers, string contentType)
         {
             return await SendPutAsync(url, headers, contentType, CancellationToken.None, null, json);
         }
-        protected async Task<뙧> 뙍(string url, IDictionary<string, string> body, IDictionary<string, string> headers, string contentType)
+        protected async Task<HttpResult> 뙍(string url, IDictionary<string, string> body, IDictionary<string, string> headers, string contentType)
         {
             return await SendPostAsync(url, headers, contentType, CancellationToken.None, body, null);
         }
-        protected async Task<뙧> 똜(string url, string json, IDictionary<string, string> headers, string contentType)
+        protected async Task<HttpResult> 똜(string url, string json, IDictionary<string, string> headers, string contentType)
         {
             return await SendPostAsync(url, headers, contentType, CancellationToken.None, null, json);
         }
-        protected async Task<뙧> 뙍(string url, IDictionary<string, string> body, IDictionary<string, string> headers, string contentType, CancellationToken cancellationToken)
+        protected async Task<HttpResult> 뙍(string url, IDictionary<string, string> body, IDictionary<string, string> headers, string contentType, CancellationToken cancellationToken)
         {
             return await SendPostAsync(url, headers, contentType, cancellationToken, body, null);
         }
-        protected async Task<뙧> 뙍(string url, string json, IDictionary<string, string> headers, string contentType, CancellationToken cancellationToken)
+        protected async Task<HttpResult> 뙍(string url, string json, IDictionary<string, string> headers, string contentType, CancellationToken cancellationToken)
         {
             return await SendPostAsync(url, headers, contentType, cancellationToken, null, json);
         }
-        private async Task<뙧> SendPostAsync(string url, IDictionary<string, string> headers, string contentType, CancellationToken cancellationToken, IDictionary<string, string> body = null, string json = null)
+        private async Task<HttpResult> SendPostAsync(string url, IDictionary<string, string> headers, string contentType, CancellationToken cancellationToken, IDictionary<string, string> body = null, string json = null)
         {
             HttpRequestMessage httpRequestMessage = new();
             httpRequestMessage.RequestUri = new Uri(url);
@@ -253,7 +253,7 @@ namespace 뙍
                 ds정 = s,
             };
         }
-        private async Task<뙧> SendPutAsync(string url, IDictionary<string, string> headers, string contentType, CancellationToken cancellationToken, IDictionary<string, string> body = null, string json = null)
+        private async Task<HttpResult> SendPutAsync(string url, IDictionary<string, string> headers, string contentType, CancellationToken cancellationToken, IDictionary<string, string> body = null, string json = null)
         {
             HttpRequestMessage httpRequestMessage = new();
             httpRequestMessage.RequestUri = new Uri(url);
@@ -340,11 +340,11 @@ namespace 뙍
         /// <summary>
         /// GET without headers or cancellation.
         /// </summary>
-        protected async Task<뙧> 뙍(string url)
+        protected async Task<HttpResult> 뙍(string url)
         {
             return await 뙍(url, null, CancellationToken.None);
         }
-        protected async Task<뙧> 뙍(string url, Dictionary<string, string> headers)
+        protected async Task<HttpResult> 뙍(string url, Dictionary<string, string> headers)
         {
             return await 뙍(url, headers, CancellationToken.None);
         }
@@ -352,7 +352,7 @@ namespace 뙍
         /// GET with optional headers. It follows the same failure and 401 handling as the POST and
         /// PUT paths, but without logging a request body.
         /// </summary>
-        protected async Task<뙧> 뙍(string url, Dictionary<string, string> headers, CancellationToken cancellationToken)
+        protected async Task<HttpResult> 뙍(string url, Dictionary<string, string> headers, CancellationToken cancellationToken)
         {
             HttpRequestMessage httpRequestMessage = new ();
             httpRequestMessage.RequestUri = new Uri(url);

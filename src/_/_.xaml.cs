@@ -16,9 +16,9 @@ using System.Runtime;
 using System.Runtime.InteropServices;
 using System.Threading.Tasks;
 
-namespace 똜;
+namespace Views;
 
-public partial class 똎 : ReactiveUserControl<global::뙉.똙>
+public partial class SettingsView : ReactiveUserControl<global::Pages.SettingsViewModel>
 {
     /// <summary>
     /// Clears the ASIO channel selection. Channels are taken from the selected item; when it is not
@@ -50,9 +50,9 @@ public partial class 똎 : ReactiveUserControl<global::뙉.똙>
             await Task.Run(뗹);
             // The device name decides the follow-up. A name containing this marker takes the 똜
             // path after 뙇 runs; any other name takes the 뙠 path.
-            if (global::뙍.똴.똜().Contains(a.xt.똜똦()))
+            if (global::Models.똴.똜().Contains(a.xt.똜똦()))
             {
-                await Task.Run(global::뙍.똴.뙇);
+                await Task.Run(global::Models.똴.뙇);
                 await 똜();
             }
             else
@@ -63,7 +63,7 @@ public partial class 똎 : ReactiveUserControl<global::뙉.똙>
             }
         }
 
-        DispositivoDiRegistrazioneComboBox.PlaceholderText = 뙠(global::뙍.똴.똜());
+        DispositivoDiRegistrazioneComboBox.PlaceholderText = 뙠(global::Models.똴.똜());
         DispositivoDiRegistrazioneComboBox.SelectedItem = null;
         DispositivoDiRegistrazioneComboBox.InvalidateVisual();
     }
@@ -161,7 +161,7 @@ public partial class 똎 : ReactiveUserControl<global::뙉.똙>
         // Shows the message dialog before the refresh starts. The refresh itself runs afterwards.
         똟.뙍(new 똈(Renrozo.Resources.Resources.CantSetSiaeEmail), false, null, false);
         await _settingsController!.뙉();
-        await 뙨.뙣();
+        await ControllerBase.뙣();
     }
 
     private async Task PercorsoDiRegistrazioneButton_Click(object? sender, RoutedEventArgs e)
@@ -198,7 +198,7 @@ public partial class 똎 : ReactiveUserControl<global::뙉.똙>
             // Adds 8 to the top margin on macOS only.
             MainGrid.Margin += new Thickness(0, 8, 0, 0);
         }
-        var email = ((뙨)_settingsController!).뙉().똁();
+        var email = ((ControllerBase)_settingsController!).뙉().똁();
         // A stored email locks the field, so it cannot be edited from here. With no stored email
         // the field stays editable.
         if (!string.IsNullOrWhiteSpace(email))
@@ -209,17 +209,17 @@ public partial class 똎 : ReactiveUserControl<global::뙉.똙>
         { 
             EmailField.IsEnabled = true;
         }
-        PercorsoDiRegistrazioneField.Text = 똜(((뙨)_settingsController).뙉().똻());
-        if (!string.IsNullOrEmpty(global::뙍.똴.똜()))
+        PercorsoDiRegistrazioneField.Text = 똜(((ControllerBase)_settingsController).뙉().똻());
+        if (!string.IsNullOrEmpty(global::Models.똴.똜()))
         {
-            DispositivoDiRegistrazioneComboBox.PlaceholderText = 뙠(global::뙍.똴.똜());
+            DispositivoDiRegistrazioneComboBox.PlaceholderText = 뙠(global::Models.똴.똜());
         } 
         else 
         {
             DispositivoDiRegistrazioneComboBox.PlaceholderText = NoDevices;
         }
         // Null is checked first because 똜() can return null. Contains on null would throw.
-        if (global::뙍.똴.똜() != null && global::뙍.똴.똜()!.Contains(a.xt.똜똦()))
+        if (global::Models.똴.똜() != null && global::Models.똴.똜()!.Contains(a.xt.똜똦()))
         {
             await 똜();
         } 
@@ -227,9 +227,9 @@ public partial class 똎 : ReactiveUserControl<global::뙉.똙>
         {
             await 뙠();
         }
-        DataUltimoAggiornamentoText.Text = ((뙨)_settingsController).뙉().똭();
-        VersioneText.Text = ((뙨)_settingsController).뙉().똸();
-        var isRegistraEventoChecked = ((뙨)_settingsController).뙉().똊();
+        DataUltimoAggiornamentoText.Text = ((ControllerBase)_settingsController).뙉().똭();
+        VersioneText.Text = ((ControllerBase)_settingsController).뙉().똸();
+        var isRegistraEventoChecked = ((ControllerBase)_settingsController).뙉().똊();
         RegistraEventoCheckBox.IsChecked = isRegistraEventoChecked;
         if (isRegistraEventoChecked)
         {
@@ -239,15 +239,15 @@ public partial class 똎 : ReactiveUserControl<global::뙉.똙>
         {
             똻();
         }
-        PreferisciTagCheckBox.IsChecked = ((뙨)_settingsController).뙉().뙄();
+        PreferisciTagCheckBox.IsChecked = ((ControllerBase)_settingsController).뙉().뙄();
         // The checkbox shows the inverse of the stored flag.
-        CercaMetadataMancantiCheckBox.IsChecked = !((뙨)_settingsController).뙉().뙗();
-        AbilitaVisualizzazioneDettagliataInRevisioneFinaleCheckBox.IsChecked = ((뙨)_settingsController).뙉().뙋();
-        EscludiBraniCortiDaRiconoscimentoLiveCheckBox.IsChecked = ((뙨)_settingsController).뙉().뗾();
-        DisabilitaSiaeDataRequestCheckBox.IsChecked = ((뙨)_settingsController).뙉().뙬();
+        CercaMetadataMancantiCheckBox.IsChecked = !((ControllerBase)_settingsController).뙉().뙗();
+        AbilitaVisualizzazioneDettagliataInRevisioneFinaleCheckBox.IsChecked = ((ControllerBase)_settingsController).뙉().뙋();
+        EscludiBraniCortiDaRiconoscimentoLiveCheckBox.IsChecked = ((ControllerBase)_settingsController).뙉().뗾();
+        DisabilitaSiaeDataRequestCheckBox.IsChecked = ((ControllerBase)_settingsController).뙉().뙬();
         // 똻 runs again when 똊() is false, even though the branch at 208 has already called it in
         // that case.
-        if (!((뙨)_settingsController).뙉().똊())
+        if (!((ControllerBase)_settingsController).뙉().똊())
         {
             똻();
         }

@@ -8,22 +8,22 @@ using Avalonia.Markup.Xaml;
 using Avalonia.Media;
 using ReactiveUI.Avalonia;
 
-namespace 똜
+namespace Views
 {
-    public partial class 뙣 : ReactiveUserControl<global::뙉.똆>
+    public partial class AccountView : ReactiveUserControl<global::Pages.AccountViewModel>
     {
         private partial class 뙫
         {
             /// <summary>
             /// Builds one product card for the templated list; the root control supplies the tap
-            /// handler, so this factory must run inside a 뙣 tree.
+            /// handler, so this factory must run inside an AccountView tree.
             /// </summary>
             public static object 뙝(IServiceProvider serviceProvider)
             {
                 var rootProvider = (IRootObjectProvider)serviceProvider.GetService(typeof(IRootObjectProvider));
-                var root = (뙣)rootProvider.RootObject;
+                var root = (AccountView)rootProvider.RootObject;
 
-                var item = new 뙅();
+                var item = new PlanCard();
                 // Property assignments and bindings sit between BeginInit and EndInit so the card
                 // applies them as one batch.
                 item.BeginInit();
@@ -34,14 +34,14 @@ namespace 똜
                 // control do not reach 뙍.
                 item.AddHandler(InputElement.TappedEvent, new EventHandler<TappedEventArgs>(root.뙍), RoutingStrategies.Direct | RoutingStrategies.Bubble, false);
 
-                item.Bind(뙅.PrezzoTextProperty, new Binding("PrezzoText"));
-                item.Bind(뙅.NomeTextProperty, new Binding("NomeText"));
-                item.Bind(뙅.DescriptionsProperty, new Binding("Descriptions"));
+                item.Bind(PlanCard.PrezzoTextProperty, new Binding("PrezzoText"));
+                item.Bind(PlanCard.NomeTextProperty, new Binding("NomeText"));
+                item.Bind(PlanCard.DescriptionsProperty, new Binding("Descriptions"));
                 item.Margin = new Thickness(0, 16, 16, 16);
-                item.Bind(뙅.QuantitaTextProperty, new Binding("QuantitaText"));
+                item.Bind(PlanCard.QuantitaTextProperty, new Binding("QuantitaText"));
                 item.TipoQuantitaText = global::a.xt.똲뙳();
-                item.Bind(뙅.DiscountDescriptionTextProperty, new Binding("DiscountDescriptionText"));
-                item.Bind(뙅.OriginalPriceTextProperty, new Binding("OriginalPriceText"));
+                item.Bind(PlanCard.DiscountDescriptionTextProperty, new Binding("DiscountDescriptionText"));
+                item.Bind(PlanCard.OriginalPriceTextProperty, new Binding("OriginalPriceText"));
                 // A fresh ScaleTransform per card gives each card its own transform instance.
                 item.RenderTransform = new ScaleTransform();
 

@@ -15,13 +15,13 @@ using 똝;
 using 똚;
 using 똦;
 using WkA0CYCPgkCtXJErCn9cZw;
-using 뙉;
+using Pages;
 using 뙊;
 using 뙋;
 using 뙌;
-using 뙍;
+using Models;
 using 뙎;
-using 뙇;
+using Models;
 using 뙰;
 using 뙱;
 using 똣;
@@ -40,17 +40,17 @@ using System.Security.Cryptography;
 using Avalonia.Platform.Storage;
 using 뙆;
 
-namespace 똜;
+namespace Views;
 
-public partial class 뗹 : ReactiveUserControl<global::뙉.뙌>
+public partial class NewBorderoView : ReactiveUserControl<global::Pages.NewBorderoViewModel>
 {
 	private async void OnClosed(EventArgs e)
 	{
-		_newBorderoController.똜(new EventHandler<global::뙇.뙍>(뙍));
+		_newBorderoController.똜(new EventHandler<global::Models.뙍>(뙍));
 		_dataContext.NavigatedFrom -= 똜;
-		뙨.뙇(new EventHandler(뙇));
-		뙨.똜(new EventHandler<global::뙍.뙱>(뙍));
-		뙨.똜(new EventHandler<global::뙍.뗴>(뙍));
+		ControllerBase.뙇(new EventHandler(뙇));
+		ControllerBase.똜(new EventHandler<global::Models.뙱>(뙍));
+		ControllerBase.똜(new EventHandler<global::Models.뗴>(뙍));
 		_newBorderoController.fie -= 뙠;
 		// Handlers are detached before the final UI cleanup and before the controller is released
 		// and set to null, so no event reaches a half-torn-down view.
@@ -89,7 +89,7 @@ public partial class 뗹 : ReactiveUserControl<global::뙉.뙌>
 		// being awaited.
 		if (_newBorderoController != null && _newBorderoController.뙋())
 		{
-			뙨.뙍(new EventHandler<global::뙍.뙱>(뙍));
+			ControllerBase.뙍(new EventHandler<global::Models.뙱>(뙍));
 			_ = Task.Run(똄);
 		}
 	}
@@ -130,7 +130,7 @@ public partial class 뗹 : ReactiveUserControl<global::뙉.뙌>
 		_recognitionTextSemaphore?.Release();
 	}
 
-	private async Task 똚(global::뙍.똷 appMode)
+	private async Task 똚(global::Models.똷 appMode)
 	{
 		var subscriptionType = _newBorderoController.똻();
 		var showDownloadButton = subscriptionType == global::Renrozo.SubscriptionType.AbbonamentoLocale && _newBorderoController.똲();
@@ -140,38 +140,38 @@ public partial class 뗹 : ReactiveUserControl<global::뙉.뙌>
 
 		await Dispatcher.UIThread.InvokeAsync(async () =>
 		{
-			В_ЗДешь.IsEnabled = appMode != global::뙍.똷.ExtraPor;
-			DownloadButton!.IsEnabled = appMode != global::뙍.똷.CIO;
+			В_ЗДешь.IsEnabled = appMode != global::Models.똷.ExtraPor;
+			DownloadButton!.IsEnabled = appMode != global::Models.똷.CIO;
 			DownloadButton!.ShowButton = showDownloadButton;
-			_optionsStackPanel.IsVisible = appMode != global::뙍.똷.ExtraPor;
-			_renrozoButtonsStackPanel.IsVisible = appMode == global::뙍.똷.Начинально;
+			_optionsStackPanel.IsVisible = appMode != global::Models.똷.ExtraPor;
+			_renrozoButtonsStackPanel.IsVisible = appMode == global::Models.똷.Начинально;
 			// The Excel button depends on término's visibility as it was before the mode switch
 			// below, which may hide both again.
 			ExcelButton.IsVisible = término.IsVisible || _inputToggleSwitch.IsChecked == true;
 			_inputDeviceDescriptionDocument.IsEnabled = !isRecording;
 			InputDeviceDescription.IsEnabled = !isRecording;
-			InputDevice.IsEnabled = !isRecording && appMode != global::뙍.똷.ExtraPor;
+			InputDevice.IsEnabled = !isRecording && appMode != global::Models.똷.ExtraPor;
 
 			switch (appMode)
 			{
-				case global::뙍.똷.Начинально:
+				case global::Models.똷.Начинально:
 					DownloadButton!.ButtonContent = this.FindResource("Scarica")?.ToString();
 					break;
-				case global::뙍.똷.ExtraPor:
+				case global::Models.똷.ExtraPor:
 					término.IsVisible = false;
 					ExcelButton.IsVisible = false;
 					break;
-				case global::뙍.똷.локальΓACIОHilolKалJahAJAHнюн:
+				case global::Models.똷.локальΓACIОHilolKалJahAJAHнюн:
 					término.IsVisible = false;
 					ExcelButton.IsVisible = false;
 					DownloadButton!.ButtonContent = this.FindResource("Cumpara")?.ToString();
 					break;
-				case global::뙍.똷.localAbbonamento:
+				case global::Models.똷.localAbbonamento:
 					término.IsVisible = false;
 					ExcelButton.IsVisible = false;
 					DownloadButton!.ButtonContent = this.FindResource("AbbonamentoLocale")?.ToString();
 					break;
-				case global::뙍.똷.CIO:
+				case global::Models.똷.CIO:
 					término.IsVisible = true;
 					DownloadButton!.ButtonContent = this.FindResource("Check_in")?.ToString();
 					break;
@@ -183,7 +183,7 @@ public partial class 뗹 : ReactiveUserControl<global::뙉.뙌>
 	{
 		// The 뙱 handler is detached before 뙓 runs in the background, so that work raises no
 		// updates into this view.
-		뙨.똜(new EventHandler<global::뙍.뙱>(뙍));
+		ControllerBase.똜(new EventHandler<global::Models.뙱>(뙍));
 		await Task.Run(뙓);
 		await Dispatcher.UIThread.InvokeAsync(뙘);
 	}

@@ -12,13 +12,13 @@ public class AccountTests
 {
     private const string Email = "dj@renrozo.test";
 
-    private static async Task<똜.뙣> AccountPageAsync(MainWindow window)
+    private static async Task<global::Views.AccountView> AccountPageAsync(MainWindow window)
     {
         global::Avalonia.Threading.Dispatcher.UIThread.RunJobs();
         window.FindControl<Renrozo.UI.Controls.NavButton>("AccountButton")!.ViewModel!.Command.Execute(null);
-        await TestApp.UntilAsync(() => window.GetVisualDescendants().OfType<똜.뙣>().Any(p => p.FindControl<TextBlock>("NomeText")!.Text == "Mario Rossi"
+        await TestApp.UntilAsync(() => window.GetVisualDescendants().OfType<global::Views.AccountView>().Any(p => p.FindControl<TextBlock>("NomeText")!.Text == "Mario Rossi"
             && p.FindControl<TextBlock>("DataScadenzaAbbonamentoText")!.Text != null));
-        return window.GetVisualDescendants().OfType<똜.뙣>().Single();
+        return window.GetVisualDescendants().OfType<global::Views.AccountView>().Single();
     }
 
     /// <summary>A plan for the account on the stand-in, ending at noon so many days from today, with its recognitions.</summary>
@@ -51,13 +51,13 @@ public class AccountTests
             Assert.Equal(Renrozo.Resources.Resources.NoneF, page.FindControl<TextBlock>("DataScadenzaAbbonamentoText")!.Text);
 
             // The stand-in's plans as cards: prices with VAT, the discount, the features.
-            await TestApp.UntilAsync(() => page.GetVisualDescendants().OfType<똜.뙅>().Count() == 2);
-            var live = page.GetVisualDescendants().OfType<똜.뙅>().Select(c => (c.NomeText, c.PrezzoText, c.OriginalPriceText, c.DiscountDescriptionText, c.QuantitaText)).ToList();
+            await TestApp.UntilAsync(() => page.GetVisualDescendants().OfType<global::Views.PlanCard>().Count() == 2);
+            var live = page.GetVisualDescendants().OfType<global::Views.PlanCard>().Select(c => (c.NomeText, c.PrezzoText, c.OriginalPriceText, c.DiscountDescriptionText, c.QuantitaText)).ToList();
             Assert.Equal([("Live Mensile", "35.38", "47.58", "-25%", "40"), ("Live Annuale", "353.80", null, "", "500")], live);
             page.FindControl<Button>("AbbonamentiNoLiveButton")!.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
             var noLive = page.FindControl<ItemsControl>("AbbonamentiNoLiveGridView")!;
-            await TestApp.UntilAsync(() => noLive.GetVisualDescendants().OfType<똜.뙅>().Any());
-            var card = noLive.GetVisualDescendants().OfType<똜.뙅>().Single();
+            await TestApp.UntilAsync(() => noLive.GetVisualDescendants().OfType<global::Views.PlanCard>().Any());
+            var card = noLive.GetVisualDescendants().OfType<global::Views.PlanCard>().Single();
             Assert.Equal(("File 100", "10.98", "100"), (card.NomeText, card.PrezzoText, card.QuantitaText));
             Assert.Equal([false, true, true], card.Descriptions.Select(d => d.IsIncluded));
 
@@ -65,7 +65,7 @@ public class AccountTests
             Environment.SetEnvironmentVariable("PATH", bin + ":" + path);
             card.RaiseEvent(new global::Avalonia.Input.TappedEventArgs(global::Avalonia.Input.InputElement.TappedEvent, null!));
             await TestApp.UntilAsync(() => File.Exists(opened));
-            Assert.StartsWith(뙍.WebLinks.Checkout + "?data=", File.ReadAllText(opened).Trim());
+            Assert.StartsWith(global::Models.WebLinks.Checkout + "?data=", File.ReadAllText(opened).Trim());
 
             page.FindControl<Button>("LogoutButton")!.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
             await TestApp.UntilAsync(() => window.GetVisualDescendants().OfType<Renrozo.AuthenticationViews.LoginView>().Any());
@@ -106,7 +106,7 @@ public class AccountTests
             global::Avalonia.Threading.Dispatcher.UIThread.RunJobs();
             window.MainView.ShowThirdPage().Wait(0);
             global::Avalonia.Threading.Dispatcher.UIThread.RunJobs();
-            Assert.NotNull(window.GetVisualDescendants().OfType<똜.뙣>().SingleOrDefault());
+            Assert.NotNull(window.GetVisualDescendants().OfType<global::Views.AccountView>().SingleOrDefault());
             window.MainView.ShowFirstPage().Wait(0);
             await TestApp.UntilAsync(() => window.GetVisualDescendants().OfType<MyBorderosUserControl>().Any());
             await Task.Delay(500);
@@ -125,7 +125,7 @@ public class AccountTests
         await TestApp.ServicesAsync();
         await TestApp.BackendAsync();
         Assert.True(await new Renrozo.Common.Utils.Lib.API.LoginController().LoginUserAsync(Email, "Password1!"));
-        var controller = new 뙉.똡();
+        var controller = new Pages.AccountController();
         var notices = new List<string>();
         controller.SubscriptionNotice += (_, notice) => notices.Add(notice);
         async Task<List<string>> NoticesAsync()

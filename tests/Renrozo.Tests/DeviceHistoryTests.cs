@@ -38,8 +38,8 @@ public class DeviceHistoryTests
             async Task<Renrozo.Gui.Views.DownloadRecognizedTracksWindow> OpenHistory()
             {
                 download.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
-                await TestApp.UntilAsync(() => window.OwnedWindows.OfType<똜.뙰>().Any());
-                return window.OwnedWindows.OfType<똜.뙰>().Single();
+                await TestApp.UntilAsync(() => window.OwnedWindows.OfType<global::Views.뙰>().Any());
+                return window.OwnedWindows.OfType<global::Views.뙰>().Single();
             }
 
             // A period in which nothing was recognised brings the page's message and no rows.
@@ -50,13 +50,13 @@ public class DeviceHistoryTests
             await TestApp.UntilAsync(() => window.OwnedWindows.OfType<MessageWindow>().Any());
             Assert.Equal(Renrozo.Resources.Resources.NoTracksForPeriod, window.OwnedWindows.OfType<MessageWindow>().Single().MainText.Text);
             window.OwnedWindows.OfType<MessageWindow>().Single().Close();
-            Assert.IsType<뙉.뙌>(window.MainView.ViewModel!.Router.GetCurrentViewModel());
+            Assert.IsType<Pages.NewBorderoViewModel>(window.MainView.ViewModel!.Router.GetCurrentViewModel());
 
             // The last day gives both songs, on the final review, as rows from the device.
             history = await OpenHistory();
             history.FindControl<Button>("PrimaryButton")!.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
-            await TestApp.UntilAsync(() => window.GetVisualDescendants().OfType<똜.뗼>().Any(p => p.Rows?.Count == 2));
-            var review = window.GetVisualDescendants().OfType<똜.뗼>().Single();
+            await TestApp.UntilAsync(() => window.GetVisualDescendants().OfType<global::Views.FinalReviewView>().Any(p => p.Rows?.Count == 2));
+            var review = window.GetVisualDescendants().OfType<global::Views.FinalReviewView>().Single();
             Assert.Equal(["Primo Giro|Device", "Secondo Giro|Device"], review.Rows!.Select(r => $"{r.TrackTitle}|{r.SongInsertType}"));
         }
         finally

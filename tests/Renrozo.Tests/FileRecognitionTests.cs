@@ -39,9 +39,9 @@ public class FileRecognitionTests
                 Tagged("due", LiveRecognitionTests.Tones([600], 40), "Secondo Brano", "Due", "Compositore Due"),
                 Tagged("tre", LiveRecognitionTests.Tones([820, 410, 1230], 60, from: 1), null, null, null),
             };
-            await TestApp.UntilAsync(() => !new 뙉.뙏().똁());
+            await TestApp.UntilAsync(() => !new Pages.FinalReviewController().똁());
             var page = await TestApp.AcquisitionPageAsync(window);
-            var controller = new 뙉.똵();
+            var controller = new Pages.NewBorderoController();
             await controller.뙍(files);
             for (var i = 0; i < 300 && controller.뙉().Count < 3; i++)
                 await Task.Delay(100);
@@ -49,7 +49,7 @@ public class FileRecognitionTests
                 controller.뙉().Select(s => $"{s.TrackTitle}|{s.TrackArtist}|{s.TrackCompositor}|{s.SongInsertType}").Order());
 
             // Once the files are recognised the page goes on to the final review with the rows.
-            await TestApp.UntilAsync(() => window.GetVisualDescendants().OfType<똜.뗼>().Any(p => p.Rows?.Count == 3));
+            await TestApp.UntilAsync(() => window.GetVisualDescendants().OfType<global::Views.FinalReviewView>().Any(p => p.Rows?.Count == 3));
         }
         finally
         {
@@ -70,7 +70,7 @@ public class FileRecognitionTests
             var playlist = Path.Combine(folder, "serata.m3u");
             File.WriteAllLines(playlist, ["#EXTM3U", "quattro.wav", "perso.wav", "copertina.jpg"]);
 
-            await TestApp.UntilAsync(() => !new 뙉.뙏().똁());
+            await TestApp.UntilAsync(() => !new Pages.FinalReviewController().똁());
             var page = await TestApp.AcquisitionPageAsync(window);
             await Drop.FilesAsync(page, playlist);
 
@@ -81,7 +81,7 @@ public class FileRecognitionTests
             await TestApp.UntilAsync(() => missing.FindControl<Button>("ContinueAnywayButton")!.IsEnabled);
             missing.FindControl<Button>("ContinueAnywayButton")!.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
 
-            var controller = new 뙉.똵();
+            var controller = new Pages.NewBorderoController();
             for (var i = 0; i < 200 && controller.뙉().All(s => s.TrackTitle != "Quarto Brano"); i++)
             {
                 Dispatcher.UIThread.RunJobs();
@@ -106,7 +106,7 @@ public class FileRecognitionTests
             var unknown = Tagged("Ignoti - Notturno", LiveRecognitionTests.Tones([3100, 150, 2700], 40), null, null, null);
 
             // The service takes new files once an earlier recognition has ended.
-            await TestApp.UntilAsync(() => !new 뙉.뙏().똁());
+            await TestApp.UntilAsync(() => !new Pages.FinalReviewController().똁());
             var page = await TestApp.AcquisitionPageAsync(window);
             await Drop.FilesAsync(page, unknown);
 
@@ -122,7 +122,7 @@ public class FileRecognitionTests
 
             await TestApp.UntilAsync(() => unrecognised.FindControl<Button>("AddToBorderoButton")!.IsEnabled);
             unrecognised.FindControl<Button>("AddToBorderoButton")!.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
-            await TestApp.UntilAsync(() => new 뙉.똵().뙉().Any(s => s.TrackTitle == "Notturno" && s.TrackCompositor == "Eva Nota"));
+            await TestApp.UntilAsync(() => new Pages.NewBorderoController().뙉().Any(s => s.TrackTitle == "Notturno" && s.TrackCompositor == "Eva Nota"));
         }
         finally
         {
@@ -152,14 +152,14 @@ public class FileRecognitionTests
             mapping.FindControl<ComboBox>("TrackFileComboBox")!.SelectedItem = "Percorso";
             mapping.FindControl<Button>("PrimaryButton")!.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
 
-            var controller = new 뙉.똵();
+            var controller = new Pages.NewBorderoController();
             await TestApp.UntilAsync(() => controller.뙉().Count == 2);
             Assert.Equal(["Mattino|Coro Alba|Pia Luce|mattino.mp3", "Sera|Coro Notte; Archi|Leo Buio|sera.mp3"],
                 controller.뙉().Select(s => $"{s.TrackTitle}|{s.TrackArtist}|{s.TrackCompositor}|{s.FileName}"));
 
             // Without a title column the rows still come, with no title.
             var untitled = new List<string>();
-            await foreach (var track in global::뙍.똲.뙍(csv, "Titolo", "Interprete", "Autori", "Percorso"))
+            await foreach (var track in global::Models.똲.뙍(csv, "Titolo", "Interprete", "Autori", "Percorso"))
                 untitled.Add(track.TrackTitle + "|" + track.TrackArtist);
             Assert.Equal(["|Coro Alba", "|Coro Notte; Archi"], untitled);
 
@@ -214,9 +214,9 @@ public class FileRecognitionTests
     [Fact]
     public async Task TheSamplerTakesNothingFromAShortFileThreeSamplesFromASongAndSlicesALongMix()
     {
-        async Task<List<List<뙍.AudioFile>>> Samples(string path)
+        async Task<List<List<global::Models.AudioFile>>> Samples(string path)
         {
-            var batches = new List<List<뙍.AudioFile>>();
+            var batches = new List<List<global::Models.AudioFile>>();
             await foreach (var batch in new Renrozo.Core.Mashing.AudioSampler().GetSamplesAsync(path, Renrozo.Core.Mashing.AudioSampler.GetDuration(path)))
                 batches.Add(batch.ToList());
             return batches;

@@ -15,10 +15,10 @@ public class FinalReviewTests
     private static void Click(Control owner, string button) =>
         owner.FindControl<Button>(button)!.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
 
-    private static async Task<똜.뗼> ReviewAsync(MainWindow window)
+    private static async Task<global::Views.FinalReviewView> ReviewAsync(MainWindow window)
     {
-        await TestApp.UntilAsync(() => window.GetVisualDescendants().OfType<똜.뗼>().Any(p => p.Rows != null));
-        return window.GetVisualDescendants().OfType<똜.뗼>().Single();
+        await TestApp.UntilAsync(() => window.GetVisualDescendants().OfType<global::Views.FinalReviewView>().Any(p => p.Rows != null));
+        return window.GetVisualDescendants().OfType<global::Views.FinalReviewView>().Single();
     }
 
     /// <summary>
@@ -28,7 +28,7 @@ public class FinalReviewTests
     {
         Dispatcher.UIThread.RunJobs();
         var screen = window.MainView.ViewModel!;
-        screen.Router.NavigateAndReset.Execute(new 뙉.똀(screen, 똜.뙁.뙇)).Subscribe();
+        screen.Router.NavigateAndReset.Execute(new Pages.FinalReviewViewModel(screen, global::Views.뙁.뙇)).Subscribe();
         return screen;
     }
 
@@ -59,8 +59,8 @@ public class FinalReviewTests
             manual.TrackTitle = "Notturno";
             manual.TrackArtist = "Quartetto Sera";
             // The same song again only completes its row; another song is a second row.
-            await page.Controller!.똜(new 뙍.TrackInfo("notturno", "QUARTETTO SERA", "Ada Luna") { SongInsertType = SongInsertType.File });
-            await page.Controller.똜(new 뙍.TrackInfo("Alba", "", "Ugo Sole") { SongInsertType = SongInsertType.Listening });
+            await page.Controller!.똜(new global::Models.TrackInfo("notturno", "QUARTETTO SERA", "Ada Luna") { SongInsertType = SongInsertType.File });
+            await page.Controller.똜(new global::Models.TrackInfo("Alba", "", "Ugo Sole") { SongInsertType = SongInsertType.Listening });
             Assert.Equal(["Notturno|Quartetto Sera|Ada Luna|Manual", "Alba||Ugo Sole|Listening"],
                 page.Rows.Select(r => $"{r.TrackTitle}|{r.TrackArtist}|{r.TrackCompositor}|{r.SongInsertType}"));
             await TestApp.UntilAsync(() => page.FindControl<TextBlock>("ContatoreText")!.Text == "2");
@@ -80,7 +80,7 @@ public class FinalReviewTests
             await list.OpenBorderoAsync(saved.Id);
             await TestApp.UntilAsync(() => window.OwnedWindows.OfType<BorderoContentDialog>().Any(d => d.SongsCollection.Count == 2));
             Click(window.OwnedWindows.OfType<BorderoContentDialog>().Single(), "PrimaryButton");
-            await TestApp.UntilAsync(() => screen.Router.GetCurrentViewModel() is 뙉.똀 { NavigationParameter: 똜.뙁.똲 });
+            await TestApp.UntilAsync(() => screen.Router.GetCurrentViewModel() is Pages.FinalReviewViewModel { NavigationParameter: global::Views.뙁.똲 });
             page = await ReviewAsync(window);
             await TestApp.UntilAsync(() => page.Rows!.Count == 2);
             Assert.Equal(["Notturno|Quartetto Sera|Ada Luna|Manual", "Alba||Ugo Sole|Listening"],
@@ -90,11 +90,11 @@ public class FinalReviewTests
             // "Importa da borderò": the songs selected in another bordero join the rows.
             var other = await DatabaseTests.AddBordero("Altra serata " + Guid.NewGuid().ToString("N")[..6]);
             Click(page, "ImportaDaBorderoButton");
-            await TestApp.UntilAsync(() => window.OwnedWindows.OfType<똜.똦>().Any());
-            var import = window.OwnedWindows.OfType<똜.똦>().Single();
+            await TestApp.UntilAsync(() => window.OwnedWindows.OfType<global::Views.똦>().Any());
+            var import = window.OwnedWindows.OfType<global::Views.똦>().Single();
             await import.GetVisualDescendants().OfType<MyBorderosUserControl>().Single().OpenBorderoAsync(other);
-            await TestApp.UntilAsync(() => window.OwnedWindows.OfType<똜.뙕>().Any(d => d.SongsCollection.Count == 2));
-            var songs = window.OwnedWindows.OfType<똜.뙕>().Single();
+            await TestApp.UntilAsync(() => window.OwnedWindows.OfType<global::Views.뙕>().Any(d => d.SongsCollection.Count == 2));
+            var songs = window.OwnedWindows.OfType<global::Views.뙕>().Single();
             var grid = songs.FindControl<DataGrid>("ListaCanzoni")!;
             grid.SelectedItems.Add(songs.SongsCollection.Single(s => s.TrackTitle == "Brano due"));
             Click(songs, "SecondaryButton");
@@ -141,7 +141,7 @@ public class FinalReviewTests
             Assert.Contains("\"reportedTrackTitle\":\"Cielo Scuro\"", correction);
 
             // A tagged audio file dropped on the page is read and joins the rows.
-            await TestApp.UntilAsync(() => !new 뙉.뙏().똁());
+            await TestApp.UntilAsync(() => !new Pages.FinalReviewController().똁());
             await Drop.FilesAsync(page, FileRecognitionTests.Tagged("pioggia", LiveRecognitionTests.Tones([640], 40), "Pioggia", "Le Gocce", "Ugo Nube"));
             await TestApp.UntilAsync(() => page.Rows!.Any(r => r.TrackTitle == "Pioggia" && r.TrackCompositor == "Ugo Nube"));
         }

@@ -137,10 +137,10 @@ public class LiveRecognitionTests
         File.WriteAllBytes(device, Tones(SongA, 20, from: 7));
         Environment.SetEnvironmentVariable("RENROZO_RECORD_WAV", device);
         Environment.SetEnvironmentVariable("RENROZO_STUB_TOKEN_SECONDS", "3600");
-        var controller = new 뙉.똵();
+        var controller = new Pages.NewBorderoController();
         var warnings = 0;
         EventHandler<double> warned = (_, _) => warnings++;
-        똜.뙨.VolumeWarning += warned;
+        global::Views.ControllerBase.VolumeWarning += warned;
         try
         {
             Assert.True(await controller.뙇());
@@ -157,7 +157,7 @@ public class LiveRecognitionTests
         }
         finally
         {
-            똜.뙨.VolumeWarning -= warned;
+            global::Views.ControllerBase.VolumeWarning -= warned;
             controller.뙠(true);
             Environment.SetEnvironmentVariable("RENROZO_RECORD_WAV", null);
             Environment.SetEnvironmentVariable("RENROZO_STUB_TOKEN_SECONDS", "6");
@@ -200,8 +200,8 @@ public class LiveRecognitionTests
             }
             window.OwnedWindows.OfType<Renrozo.Views.VolumeWarningWindow>().Single().Close();
             listen.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
-            await TestApp.UntilAsync(() => !new 뙉.똵().뗾());
-            Assert.IsType<뙉.뙌>(window.MainView.ViewModel!.Router.GetCurrentViewModel());
+            await TestApp.UntilAsync(() => !new Pages.NewBorderoController().뗾());
+            Assert.IsType<Pages.NewBorderoViewModel>(window.MainView.ViewModel!.Router.GetCurrentViewModel());
             // The engine's snippet loop ends a second after it is stopped.
             await Task.Delay(2000);
 
@@ -218,10 +218,10 @@ public class LiveRecognitionTests
             // Stopping goes on to the final review page, which holds the song.
             listen.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
             var router = window.MainView.ViewModel!.Router;
-            await TestApp.UntilAsync(() => router.GetCurrentViewModel() is 뙉.똀);
-            var review = (뙉.똀)router.GetCurrentViewModel()!;
-            Assert.Equal(똜.뙁.똜, review.NavigationParameter);
-            Assert.Equal("Onde Lunghe", Assert.Single(new 뙉.똵().뙉()).TrackTitle);
+            await TestApp.UntilAsync(() => router.GetCurrentViewModel() is Pages.FinalReviewViewModel);
+            var review = (Pages.FinalReviewViewModel)router.GetCurrentViewModel()!;
+            Assert.Equal(global::Views.뙁.똜, review.NavigationParameter);
+            Assert.Equal("Onde Lunghe", Assert.Single(new Pages.NewBorderoController().뙉()).TrackTitle);
         }
         finally
         {

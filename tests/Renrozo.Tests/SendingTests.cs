@@ -21,8 +21,8 @@ public class SendingTests
         await TestApp.ServicesAsync();
         await SettingsStore.SaveAsync(new()
         {
-            [뙍.UserSettings.SiaeEmailKey] = "dj@renrozo.test",
-            [뙍.UserSettings.SiaePasswordKey] = password,
+            [global::Models.UserSettings.SiaeEmailKey] = "dj@renrozo.test",
+            [global::Models.UserSettings.SiaePasswordKey] = password,
         });
     }
 
@@ -35,21 +35,21 @@ public class SendingTests
     /// <summary>
     /// A saved bordero of three songs, from the final review's "Continua" to the sending page.
     /// </summary>
-    private static async Task<(뙉.똀, 똜.뙦)> SendingPageAsync(MainWindow window, string name)
+    private static async Task<(Pages.FinalReviewViewModel, global::Views.SendView)> SendingPageAsync(MainWindow window, string name)
     {
         Dispatcher.UIThread.RunJobs();
         var screen = window.MainView.ViewModel!;
-        screen.Router.NavigateAndReset.Execute(new 뙉.똀(screen, 똜.뙁.뙇)).Subscribe();
-        await TestApp.UntilAsync(() => window.GetVisualDescendants().OfType<똜.뗼>().Any(p => p.Rows?.Count == 1));
-        var review = window.GetVisualDescendants().OfType<똜.뗼>().Single();
+        screen.Router.NavigateAndReset.Execute(new Pages.FinalReviewViewModel(screen, global::Views.뙁.뙇)).Subscribe();
+        await TestApp.UntilAsync(() => window.GetVisualDescendants().OfType<global::Views.FinalReviewView>().Any(p => p.Rows?.Count == 1));
+        var review = window.GetVisualDescendants().OfType<global::Views.FinalReviewView>().Single();
         review.Controller!.Remove(review.Rows![0]);
         foreach (var (title, artist) in new[] { ("Notte di luna", "I Notturni"), ("Estate al mare", "Le Onde"), ("Alba", "Ugo Sole") })
-            await review.Controller.똜(new 뙍.TrackInfo(title, artist, "Autore") { SongInsertType = SongInsertType.Manual });
+            await review.Controller.똜(new global::Models.TrackInfo(title, artist, "Autore") { SongInsertType = SongInsertType.Manual });
         review.FindControl<TextBox>("NomeBorderoTextBox")!.Text = name;
         Click(review, "ProseguiButton");
         Click(await MessageAsync(window, Renrozo.Resources.Resources.ConfirmSongListBeforeUploadToSiae), "PrimaryButton");
-        await TestApp.UntilAsync(() => window.GetVisualDescendants().OfType<똜.뙦>().Any());
-        return ((뙉.똀)review.DataContext!, window.GetVisualDescendants().OfType<똜.뙦>().Single());
+        await TestApp.UntilAsync(() => window.GetVisualDescendants().OfType<global::Views.SendView>().Any());
+        return ((Pages.FinalReviewViewModel)review.DataContext!, window.GetVisualDescendants().OfType<global::Views.SendView>().Single());
     }
 
     [AvaloniaFact]
@@ -69,11 +69,11 @@ public class SendingTests
         Assert.Equal(open.Select(p => p.IdProgrammaMusicale.ToString()), programmes.Select(p => p.Id));
 
         var name = "Connettore " + Guid.NewGuid().ToString("N")[..6];
-        var (complete, id) = await portal.SaveCanzoniBrani(name, [new 뙍.TrackInfo("Uno", "A", "X"), new 뙍.TrackInfo("Due", "B", "Y")]);
+        var (complete, id) = await portal.SaveCanzoniBrani(name, [new global::Models.TrackInfo("Uno", "A", "X"), new global::Models.TrackInfo("Due", "B", "Y")]);
         Assert.True(complete);
         Assert.Equal(["UNO", "DUE"], SiaePortal.Setlists[id].Canzoni.Select(c => (string)c["titolo"]!));
         Assert.Equal(id.ToString(), await portal.GetPlaylistIdByName(name));
-        Assert.Equal((false, 0), await portal.SaveCanzoniBrani(name, [new 뙍.TrackInfo("Tre", "C", "Z")]));
+        Assert.Equal((false, 0), await portal.SaveCanzoniBrani(name, [new global::Models.TrackInfo("Tre", "C", "Z")]));
 
         Assert.True(await portal.RenameActPerformance(id.ToString(), name + " bis"));
         Assert.Equal(id.ToString(), await portal.GetPlaylistIdByName(name + " bis"));
@@ -90,7 +90,7 @@ public class SendingTests
         {
             var name = "Serata SIAE " + Guid.NewGuid().ToString("N")[..6];
             var (_, page) = await SendingPageAsync(window, name);
-            var programmes = 똻.뙙.뙍();
+            var programmes = global::Models.뙙.뙍();
             await TestApp.UntilAsync(() => programmes.Count == 2);
             var nameBox = page.FindControl<TextBox>("NomeBorderoText")!;
             Assert.Equal(name, nameBox.Text);
@@ -113,11 +113,11 @@ public class SendingTests
             Assert.Equal(setlist.Id, SiaePortal.Programmes.Single(p => p.IdProgrammaMusicale == 5001).IdSetlist);
             var saved = await DatabaseTests.WithContext(c => c.Borderos.SingleAsync(b => b.Name == name));
             Assert.True(saved.IsUploaded);
-            await TestApp.UntilAsync(() => window.GetVisualDescendants().OfType<똜.뗹>().Any());
+            await TestApp.UntilAsync(() => window.GetVisualDescendants().OfType<global::Views.NewBorderoView>().Any());
 
             // Export writes the bordero's three songs.
             var folder = Directory.CreateTempSubdirectory().FullName;
-            var csv = await new 뙉.UploadPlaylistController().ExportAsync(folder);
+            var csv = await new Pages.UploadPlaylistController().ExportAsync(folder);
             Assert.Equal(4, File.ReadAllLines(csv!).Length);
 
             // A second bordero of that name, sent alone onto a new playlist, keeps the numbered name it was sent under.
@@ -128,7 +128,7 @@ public class SendingTests
             var sent = await MessageAsync(window, Renrozo.Resources.Resources.PlaylistUploadSuccess);
             Assert.Equal(name + " (1)", page.FindControl<TextBox>("NomeBorderoText")!.Text);
             Click(sent, "CloseButton");
-            await TestApp.UntilAsync(() => window.GetVisualDescendants().OfType<똜.뗹>().Any());
+            await TestApp.UntilAsync(() => window.GetVisualDescendants().OfType<global::Views.NewBorderoView>().Any());
             var numbered = SiaePortal.Setlists.Values.Single(s => s.NomeSetlist == name + " (1)");
             var copy = await DatabaseTests.WithContext(c => c.Borderos.SingleAsync(b => b.Name == name + " (1)"));
             Assert.True(copy.IsUploaded);
@@ -162,7 +162,7 @@ public class SendingTests
         {
             await SendingPageAsync(window, "Serata rifiutata " + Guid.NewGuid().ToString("N")[..6]);
             await MessageAsync(window, Renrozo.Resources.Resources.SiaeLoginProblemBackToSettings);
-            Assert.Empty(똻.뙙.뙍());
+            Assert.Empty(global::Models.뙙.뙍());
         }
         finally
         {

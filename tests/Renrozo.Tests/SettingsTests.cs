@@ -9,18 +9,18 @@ namespace Renrozo.Tests;
 
 public class SettingsTests
 {
-    private static async Task<똜.똎> SettingsPageAsync(MainWindow window)
+    private static async Task<global::Views.SettingsView> SettingsPageAsync(MainWindow window)
     {
         global::Avalonia.Threading.Dispatcher.UIThread.RunJobs();
         window.FindControl<Renrozo.UI.Controls.NavButton>("SettingsButton")!.ViewModel!.Command.Execute(null);
-        await TestApp.UntilAsync(() => window.GetVisualDescendants().OfType<똜.똎>().Any(p => p.IsLoaded));
-        return window.GetVisualDescendants().OfType<똜.똎>().Single();
+        await TestApp.UntilAsync(() => window.GetVisualDescendants().OfType<global::Views.SettingsView>().Any(p => p.IsLoaded));
+        return window.GetVisualDescendants().OfType<global::Views.SettingsView>().Single();
     }
 
     /// <summary>A control of the page, by name (the controls are those of the page built in code).</summary>
-    private static T Find<T>(똜.똎 page, string name) where T : Control => ((Control)page.Content!).FindControl<T>(name)!;
+    private static T Find<T>(global::Views.SettingsView page, string name) where T : Control => ((Control)page.Content!).FindControl<T>(name)!;
 
-    private static CheckBox Check(똜.똎 page, string name) => Find<CheckBox>(page, name);
+    private static CheckBox Check(global::Views.SettingsView page, string name) => Find<CheckBox>(page, name);
 
     [AvaloniaFact]
     public async Task TheSwitchesAndTheRecordingFolderAreKeptAndRestoreBringsTheDefaultsBack()
@@ -39,7 +39,7 @@ public class SettingsTests
             Check(page, "CercaMetadataMancantiCheckBox").IsChecked = false;
 
             // A folder that can't be written to is refused; one that can is kept.
-            var controller = new 뙉.SettingsController();
+            var controller = new Pages.SettingsController();
             var file = Path.GetTempFileName();
             Assert.False(controller.뙍(Path.Combine(file, "sub")));
             var folder = Directory.CreateTempSubdirectory().FullName;
@@ -56,7 +56,7 @@ public class SettingsTests
             await TestApp.UntilAsync(() => Check(page, "RegistraEventoCheckBox").IsChecked == false);
             Assert.All(switches, name => Assert.False(Check(page, name).IsChecked));
             Assert.True(Check(page, "CercaMetadataMancantiCheckBox").IsChecked);
-            Assert.Equal(뙍.UserSettings.DefaultRecordingPath, Find<TextBlock>(page, "PercorsoDiRegistrazioneField")!.Text);
+            Assert.Equal(global::Models.UserSettings.DefaultRecordingPath, Find<TextBlock>(page, "PercorsoDiRegistrazioneField")!.Text);
         }
         finally
         {
@@ -88,12 +88,12 @@ public class SettingsTests
             Find<Button>(page, "AccediButton")!.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
             await TestApp.UntilAsync(() => Find<TextBlock>(page, "UsernameText")!.IsVisible);
             Assert.Equal("Mario Rossi", Find<TextBlock>(page, "UsernameText")!.Text);
-            Assert.Equal("siae-pass", new 뙍.UserSettings().뙙());
+            Assert.Equal("siae-pass", new global::Models.UserSettings().뙙());
 
             Find<Button>(page, "LogoutButton")!.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
             await TestApp.UntilAsync(() => Find<TextBox>(page, "EmailField")!.IsVisible);
-            Assert.Equal(string.Empty, new 뙍.UserSettings().SiaeUser());
-            Assert.Equal(string.Empty, new 뙍.UserSettings().뙙());
+            Assert.Equal(string.Empty, new global::Models.UserSettings().SiaeUser());
+            Assert.Equal(string.Empty, new global::Models.UserSettings().뙙());
         }
         finally
         {
@@ -108,7 +108,7 @@ public class SettingsTests
         await TestApp.ServicesAsync();
         var name = "Da esportare " + Guid.NewGuid().ToString("N")[..6];
         var id = await DatabaseTests.AddBordero(name);
-        var controller = new 뙉.SettingsController();
+        var controller = new Pages.SettingsController();
         var file = await controller.뙇(Directory.CreateTempSubdirectory().FullName);
         // The copy is one that the import's picker offers.
         Assert.True(System.IO.Enumeration.FileSystemName.MatchesSimpleExpression(a.xt.똲뙐(), Path.GetFileName(file!)));

@@ -122,7 +122,7 @@ public class SignInTests
         window.Show();
         Dispatcher.UIThread.RunJobs();
         var view = window.GetVisualDescendants().OfType<LoginView>().Single();
-        var router = ((똜.똔)window.FindControl<똜.MainView>("MainView")!.DataContext!).Router;
+        var router = ((global::Views.RouterViewModel)window.FindControl<global::Views.MainView>("MainView")!.DataContext!).Router;
         var email = view.FindControl<TextBox>("EmailField")!;
         var password = view.FindControl<TextBox>("PasswordField")!;
         var signIn = view.FindControl<Button>("AccediButton")!;
@@ -148,7 +148,7 @@ public class SignInTests
         password.Text = Password;
         view.FindControl<CheckBox>("RicordamiCheck")!.IsChecked = true;
         signIn.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
-        await TestApp.UntilAsync(() => router.GetCurrentViewModel() is 뙉.똾);
+        await TestApp.UntilAsync(() => router.GetCurrentViewModel() is Pages.MyBorderosViewModel);
         string? Owner(int id) => DatabaseTests.WithContext(c => c.Borderos.Where(b => b.Id == id).Select(b => b.BorderoUser).SingleAsync()).Result;
         await TestApp.UntilAsync(() => Owner(own) == "u1");
         Assert.Equal("altro.dj@renrozo.test", Owner(other));
@@ -161,8 +161,8 @@ public class SignInTests
         BaseController.CurrentLoginRequest.Token = null;
         var next = new MainWindow();
         next.Show();
-        var nextRouter = ((똜.똔)next.FindControl<똜.MainView>("MainView")!.DataContext!).Router;
-        await TestApp.UntilAsync(() => nextRouter.GetCurrentViewModel() is 뙉.똾);
+        var nextRouter = ((global::Views.RouterViewModel)next.FindControl<global::Views.MainView>("MainView")!.DataContext!).Router;
+        await TestApp.UntilAsync(() => nextRouter.GetCurrentViewModel() is Pages.MyBorderosViewModel);
 
         // Logout returns to the sign-in page.
         await LoginController.LogoutAsync();

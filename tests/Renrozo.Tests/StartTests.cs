@@ -22,7 +22,7 @@ public class StartTests
         Dispatcher.UIThread.RunJobs();
 
         Assert.Same(window, MainWindow.Instance);
-        Assert.Same(window, 뙍.뙠.뙍());
+        Assert.Same(window, global::Models.뙠.뙍());
         Assert.Single(window.GetVisualDescendants().OfType<LoginView>());
         Assert.False(window.FindControl<StackPanel>("NavigationPanel")!.IsVisible);
         Assert.False(window.FindControl<Border>("Overlay")!.IsVisible);
@@ -36,8 +36,8 @@ public class StartTests
 
         window.FindControl<Renrozo.UI.Controls.NavButton>("SettingsButton")!.ViewModel!.Command.Execute(null);
         Dispatcher.UIThread.RunJobs();
-        var router = ((똜.똔)window.FindControl<똜.MainView>("MainView")!.DataContext!).Router;
-        Assert.IsType<뙉.똙>(router.GetCurrentViewModel());
+        var router = ((global::Views.RouterViewModel)window.FindControl<global::Views.MainView>("MainView")!.DataContext!).Router;
+        Assert.IsType<Pages.SettingsViewModel>(router.GetCurrentViewModel());
         window.Close();
         await TestApp.SignOutAsync();
     }

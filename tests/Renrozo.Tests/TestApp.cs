@@ -96,11 +96,11 @@ public static class TestApp
     /// <summary>
     /// Opens the acquisition page from the main window's second button.
     /// </summary>
-    public static async Task<똜.뗹> AcquisitionPageAsync(MainWindow window)
+    public static async Task<global::Views.NewBorderoView> AcquisitionPageAsync(MainWindow window)
     {
         global::Avalonia.Threading.Dispatcher.UIThread.RunJobs();
         window.FindControl<Renrozo.UI.Controls.NavButton>("NewBorderoButton")!.ViewModel!.Command.Execute(null);
-        await TestApp.UntilAsync(() => global::Avalonia.VisualTree.VisualExtensions.GetVisualDescendants(window).OfType<똜.뗹>().Any());
-        return global::Avalonia.VisualTree.VisualExtensions.GetVisualDescendants(window).OfType<똜.뗹>().Single();
+        await TestApp.UntilAsync(() => global::Avalonia.VisualTree.VisualExtensions.GetVisualDescendants(window).OfType<global::Views.NewBorderoView>().Any());
+        return global::Avalonia.VisualTree.VisualExtensions.GetVisualDescendants(window).OfType<global::Views.NewBorderoView>().Single();
     }
 }

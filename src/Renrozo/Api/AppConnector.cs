@@ -11,7 +11,7 @@ using Refit;
 using System.Text;
 using System.Text.Json;
 using TELREZO.Managers;
-using Brano = 뙍.TrackInfo;
+using Brano = Models.TrackInfo;
 using CanzoneDb = Renrozo.Models.RecognizedTrack;
 using ProgrammaMusicale = Renrozo.Models.MusicProgram;
 using ProgramStates = Renrozo.Models.MusicProgramStatus;

@@ -1,5 +1,5 @@
 using System.Net;
-using 뙍;
+using Models;
 
 namespace Renrozo.Api;
 
@@ -19,13 +19,13 @@ public abstract class RestClientBase : 뗶
 
     protected CookieContainer CookieJar => bwc;
 
-    protected Task<뙧> PostFormAsync(string url, IDictionary<string, string> form, IDictionary<string, string> headers, string contentType) => 뙍(url, form, headers, contentType);
+    protected Task<HttpResult> PostFormAsync(string url, IDictionary<string, string> form, IDictionary<string, string> headers, string contentType) => 뙍(url, form, headers, contentType);
 
-    protected Task<뙧> PostAsync(string url, string body, IDictionary<string, string> headers, string contentType) => 똜(url, body, headers, contentType);
+    protected Task<HttpResult> PostAsync(string url, string body, IDictionary<string, string> headers, string contentType) => 똜(url, body, headers, contentType);
 
-    protected Task<뙧> GetAsync(string url, Dictionary<string, string> headers) => 뙍(url, headers);
+    protected Task<HttpResult> GetAsync(string url, Dictionary<string, string> headers) => 뙍(url, headers);
 
-    protected Task<뙧> GetAsync(string url) => 뙍(url);
+    protected Task<HttpResult> GetAsync(string url) => 뙍(url);
 
     /// <summary>
     /// The statuses of the backend's answers and the contents 뗶 gives for an unauthorised or

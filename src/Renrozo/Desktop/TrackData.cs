@@ -11,7 +11,7 @@ namespace Renrozo.Desktop
     /// <summary>
     /// A track read from a CSV playlist: its title, artist and composers, and the file it names.
     /// </summary>
-    public class TrackData : global::뙍.TrackInfo
+    public class TrackData : global::Models.TrackInfo
     {
         public TrackData(string title, string artist, string composers, string file, TrackApplicationData source)
             : base(title, artist, composers)

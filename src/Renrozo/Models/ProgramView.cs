@@ -32,7 +32,7 @@ namespace Renrozo.Models
     }
 }
 
-namespace 똻
+namespace Models
 {
     /// <summary>The music programmes still to fill in, as the sending page lists them.</summary>
     public static class 뙙

@@ -1,6 +1,6 @@
 using System;
 using Renrozo.Desktop.Functions;
-using 뙍;
+using Models;
 
 namespace Renrozo.Models
 {

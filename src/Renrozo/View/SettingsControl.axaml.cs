@@ -13,9 +13,9 @@ using Renrozo.Model;
 using Renrozo.Model.Update;
 using Key = Avalonia.Input.Key;
 
-namespace 똜;
+namespace Views;
 
-public partial class 똎
+public partial class SettingsView
 {
     private void OnPropertyChanged(object sender, AvaloniaPropertyChangedEventArgs eventArgs)
     {

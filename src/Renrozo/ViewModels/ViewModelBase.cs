@@ -1,4 +1,4 @@
-global using ViewModelBase = 똜.뙨;
+global using ViewModelBase = Views.ControllerBase;
 using System.Runtime.InteropServices;
 using Avalonia.Threading;
 using Renrozo.Api;
@@ -51,7 +51,7 @@ namespace Renrozo.Services
         /// <summary>
         /// Goes on to the home page of the signed-in user.
         /// </summary>
-        public void Connect() => 똜.뙨.Open(ViewKind.Main);
+        public void Connect() => global::Views.ControllerBase.Open(ViewKind.Main);
     }
 
     /// <summary>
@@ -151,9 +151,9 @@ namespace Renrozo
     }
 }
 
-namespace 똜
+namespace Views
 {
-    public partial class 뙨
+    public partial class ControllerBase
     {
         protected static UserSession Users { get; } = new();
 

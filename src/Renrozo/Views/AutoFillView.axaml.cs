@@ -1,5 +1,5 @@
 // The code of Views/AutoFillView.axaml: the final review as one table (its rows the final review
-// controller's 뙏, shown through AutoFillRow), with listening, insert, CSV and bordero import, and
+// controller's FinalReviewController, shown through AutoFillRow), with listening, insert, CSV and bordero import, and
 // "continue" saving the bordero and going on to the sending page.
 using System.Collections.ObjectModel;
 using System.Globalization;
@@ -16,9 +16,9 @@ using ReactiveUI.Avalonia;
 namespace Renrozo
 {
     /// <summary>A final review row as the table shows it.</summary>
-    public class AutoFillRow(뙠.똋 row) : ReactiveObject
+    public class AutoFillRow(global::Models.똋 row) : ReactiveObject
     {
-        public 뙠.똋 Row { get; } = row;
+        public global::Models.똋 Row { get; } = row;
         public string? Title { get => Row.TrackTitle; set { Row.TrackTitle = value; Changed(); } }
         public string? Artist { get => Row.TrackArtist; set { Row.TrackArtist = value; Changed(); } }
         public string? Composers { get => Row.TrackCompositor; set { Row.TrackCompositor = value; Changed(); } }
@@ -40,7 +40,7 @@ namespace Renrozo
         }
     }
 
-    public class AutoFillViewModel : 똜.똬
+    public class AutoFillViewModel : global::Views.PageViewModel
     {
         public AutoFillViewModel(IScreen screen)
         {
@@ -49,7 +49,7 @@ namespace Renrozo
             Controller.Rows.CollectionChanged += (_, _) => Dispatcher.UIThread.Post(Sync);
         }
 
-        public 뙉.뙏 Controller { get; } = new();
+        public Pages.FinalReviewController Controller { get; } = new();
 
         public ObservableCollection<AutoFillRow> FillSongsRows { get; } = new();
 
@@ -65,7 +65,7 @@ namespace Renrozo
         {
             if (!await Controller.SaveAsync())
                 return false;
-            HostScreen.Router.NavigateAndReset.Execute(new 뙉.똋(HostScreen)).Subscribe();
+            HostScreen.Router.NavigateAndReset.Execute(new Pages.SendViewModel(HostScreen)).Subscribe();
             return true;
         }
     }
@@ -100,7 +100,7 @@ namespace Renrozo.Views
         /// <summary>The source and the row's state columns are shown.</summary>
         public bool ManageProcessInfosVisible { get; set; } = true;
 
-        private 뙉.뙏 Controller => ViewModel!.Controller;
+        private Pages.FinalReviewController Controller => ViewModel!.Controller;
 
         private void OnKeyDown(object? sender, KeyEventArgs e)
         {
@@ -157,25 +157,25 @@ namespace Renrozo.Views
                 FileTypeFilter = [new FilePickerFileType("CSV") { Patterns = ["*.csv"] }],
             });
             if (files.Count > 0 && files[0].TryGetLocalPath() is { } path)
-                await new 똜.SongsImporter(null!, null!).ImportFromCsvAsync(path, Controller, CancellationToken.None);
+                await new global::Views.SongsImporter(null!, null!).ImportFromCsvAsync(path, Controller, CancellationToken.None);
         }
 
         /// <summary>The songs chosen in a saved bordero join the rows.</summary>
         private void OnImportFromBorderoClick(object? sender, RoutedEventArgs e)
         {
-            var dialog = new 똜.똦();
+            var dialog = new global::Views.똦();
             dialog.MyBorderoContentDialogShowed += (_, args) => args.Dialog!.ExportSongsRequested += async (_, songs) =>
             {
                 foreach (var song in songs ?? new())
                     await Controller.똜(song);
             };
-            똜.똟.뙍(dialog);
+            global::Views.똟.뙍(dialog);
         }
 
         private async void OnContinueClick(object? sender, RoutedEventArgs e)
         {
             if (!await ViewModel!.ContinueAsync())
-                똜.똟.뙍(new 똜.똈(Renrozo.Resources.Resources.BorderoSongIncomplete, Renrozo.Resources.Resources.Ok));
+                global::Views.똟.뙍(new global::Views.똈(Renrozo.Resources.Resources.BorderoSongIncomplete, Renrozo.Resources.Resources.Ok));
         }
     }
 }

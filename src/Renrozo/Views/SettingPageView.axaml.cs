@@ -10,9 +10,9 @@ using System.Threading.Tasks;
 using Renrozo.ViewModels;
 using Renrozo.Services;
 
-namespace 똜;
+namespace Views;
 
-public partial class 똎
+public partial class SettingsView
 {
     private async void PrimaryCheckBox_CheckedChanged(object? sender, RoutedEventArgs e)
     {

@@ -2,7 +2,7 @@ namespace Renrozo.Views;
 
 /// <summary>
 /// The names, style classes, resource keys and animation values of the settings page built in code
-/// (Settings): the names are the fields of the page 똎 that uses them.
+/// (Settings): the names are the fields of the page SettingsView that uses them.
 /// </summary>
 public static class ViewStrings
 {

@@ -11,9 +11,9 @@ using TELREZO.Managers;
 using global::Avalonia.Threading;
 
 namespace Renrozo.Views {
-    public partial class Info: ReactiveUserControl<뙉.똣> {
+    public partial class Info: ReactiveUserControl<Pages.InfoViewModel> {
         InfoController? _infoController;
-        뙉.똣? _dataContext => DataContext as 뙉.똣;
+        Pages.InfoViewModel? _dataContext => DataContext as Pages.InfoViewModel;
 
         public Info() {
             InitializeComponent();
@@ -64,19 +64,19 @@ namespace Renrozo.Views {
             Boolean result = await _infoController!.SendLog(false);
             // The toast is marshalled to the UI thread because the await above may resume
             // elsewhere; on failure nothing is shown.
-            if (result) await Dispatcher.UIThread.InvokeAsync(static () => 똜.뙨.ShowNotification(new NotificationMessage(Renrozo.Resources.Resources.Warning, Renrozo.Resources.Resources.LogUploaded, type: global::Avalonia.Controls.Notifications.NotificationType.Information)));
+            if (result) await Dispatcher.UIThread.InvokeAsync(static () => global::Views.ControllerBase.ShowNotification(new NotificationMessage(Renrozo.Resources.Resources.Warning, Renrozo.Resources.Resources.LogUploaded, type: global::Avalonia.Controls.Notifications.NotificationType.Information)));
         }
 
-        private void TACButton_Click(Object? sender, RoutedEventArgs e) => ProcessLauncher.Open(global::뙍.WebLinks.Terms);
+        private void TACButton_Click(Object? sender, RoutedEventArgs e) => ProcessLauncher.Open(global::Models.WebLinks.Terms);
 
-        private void EULAButton_Click(Object? sender, RoutedEventArgs e) => ProcessLauncher.Open(global::뙍.WebLinks.Eula);
+        private void EULAButton_Click(Object? sender, RoutedEventArgs e) => ProcessLauncher.Open(global::Models.WebLinks.Eula);
 
-        private void RenrozoWebButton_Click(Object? sender, RoutedEventArgs e) => ProcessLauncher.Open(global::뙍.WebLinks.Support);
+        private void RenrozoWebButton_Click(Object? sender, RoutedEventArgs e) => ProcessLauncher.Open(global::Models.WebLinks.Support);
 
-        private void FacebookButton_Click(Object? sender, RoutedEventArgs e) => ProcessLauncher.Open(global::뙍.WebLinks.Facebook);
+        private void FacebookButton_Click(Object? sender, RoutedEventArgs e) => ProcessLauncher.Open(global::Models.WebLinks.Facebook);
 
-        private void InstagramButton_Click(Object? sender, RoutedEventArgs e) => ProcessLauncher.Open(global::뙍.WebLinks.Instagram);
+        private void InstagramButton_Click(Object? sender, RoutedEventArgs e) => ProcessLauncher.Open(global::Models.WebLinks.Instagram);
 
-        private void YouTubeButton_Click(Object? sender, RoutedEventArgs e) => ProcessLauncher.Open(global::뙍.WebLinks.YouTube);
+        private void YouTubeButton_Click(Object? sender, RoutedEventArgs e) => ProcessLauncher.Open(global::Models.WebLinks.YouTube);
     }
 }

@@ -6,9 +6,9 @@ using ReactiveUI.Avalonia;
 
 namespace Renrozo.Views;
 
-public partial class MyBorderosView : ReactiveUserControl<뙉.똾>
+public partial class MyBorderosView : ReactiveUserControl<Pages.MyBorderosViewModel>
 {
-    private 뙉.똾 _dataContext => DataContext as 뙉.똾;
+    private Pages.MyBorderosViewModel _dataContext => DataContext as Pages.MyBorderosViewModel;
 
     public MyBorderosView()
     {

@@ -3,7 +3,7 @@ using Microsoft.Extensions.DependencyInjection;
 using Renrozo;
 using Renrozo.Common.Utils.DataAccess;
 using Renrozo.Common.Utils.DataAccess.Models;
-using 뙍;
+using Models;
 
 namespace RenrozoDesktop.Models;
 

@@ -17,7 +17,7 @@ using Avalonia.Media.Immutable;
 using Avalonia.Threading;
 using System.Runtime.InteropServices;
 using System.Collections.Specialized;
-using Song = 뙍.TrackInfo;
+using Song = Models.TrackInfo;
 using SongInsertionTypeEnum = Renrozo.SongInsertType;
 
 

@@ -6,9 +6,9 @@ using System.Linq;
 using System.Text.Json;
 using SubscriptionData = ApiModels.Subscription;
 using Enums = Renrozo;
-using CheckoutData = 뙍.CheckoutData;
-using CheckoutDataAPI = 뙍.CheckoutRequest;
-using MyPlanDto = 뙍.Plan;
+using CheckoutData = Models.CheckoutData;
+using CheckoutDataAPI = Models.CheckoutRequest;
+using MyPlanDto = Models.Plan;
 
 namespace Renrozo_Desktop.Views
 {

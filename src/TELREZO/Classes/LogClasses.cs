@@ -1,5 +1,5 @@
 using System.Runtime.InteropServices;
-using 뙍;
+using Models;
 
 namespace TELREZO.Classes;
 

@@ -1,7 +1,7 @@
 using System.Text;
 using System.Text.Json;
 using TELREZO.Classes;
-using 뙍;
+using Models;
 
 namespace TELREZO.Managers;
 

@@ -1,7 +1,7 @@
 using System.Text.Json;
 using Renrozo.Api;
 using AudioHistoryRequest = ApiModels.ReportRequest;
-using AudioSample = 뙍.AudioSample;
+using AudioSample = Models.AudioSample;
 using RecognitionType = Renrozo.Api.ContentKind;
 using TrackCorrectionRequest = ApiModels.TrackCorrection;
 

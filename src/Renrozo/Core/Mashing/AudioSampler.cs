@@ -11,8 +11,8 @@ namespace Renrozo.Core.Mashing {
     using Un4seen.Bass.AddOn.EncMp3;
     using Un4seen.Bass.AddOn.Mix;
     using Un4seen.Bass;
-    using AudioSample = 뙍.AudioSample;
-    using AudioTrack = 뙍.AudioFile;
+    using AudioSample = global::Models.AudioSample;
+    using AudioTrack = global::Models.AudioFile;
 
 public class AudioSampler {
         public const string LameStereoCbr128 = "lame -m s -a --alt-preset cbr 128";

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Subscription = ApiModels.Subscription;
 using Device = ApiModels.DeviceInfo;
 using OsInfo = TELREZO.Classes.SystemInformation;
-using ExceptionMessage = 뙍.ExceptionMessage;
+using ExceptionMessage = Models.ExceptionMessage;
 
 namespace Renrozo.Models.Api
 {

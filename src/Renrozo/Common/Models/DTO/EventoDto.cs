@@ -1,4 +1,4 @@
-using 뙍;
+using Models;
 
 namespace Renrozo.Common.Models.DTO.Soldaro;
 

@@ -1,5 +1,5 @@
 using Renrozo.Common.Models.EntityModels;
-using TrackModelBase = 뙍.TrackInfo;
+using TrackModelBase = Models.TrackInfo;
 
 namespace Renrozo.Common.Models.Lobby;
 

@@ -6,7 +6,7 @@ using Renrozo.Common.Utils.DataAccess;
 using Renrozo.Common.Utils.DataAccess.Models;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
-using 뙍;
+using Models;
 
 namespace Renrozo.Common.Utils.RuntimeBootstrapper;
 

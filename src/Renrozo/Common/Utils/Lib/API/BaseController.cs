@@ -7,7 +7,7 @@ namespace Renrozo.Common.Utils.Lib.API;
 /// What the controllers share beyond the controller base: the backend client, the signed-in user
 /// and the network's state.
 /// </summary>
-public class BaseController : 똜.뙨
+public class BaseController : global::Views.ControllerBase
 {
     public static event EventHandler<bool>? NetworkStatusChanged;
 

@@ -39,9 +39,9 @@ public class LoginController : BaseController, IDisposable
         }
     }
 
-    public void PasswordDimenticata() => ProcessLauncher.Open(global::뙍.WebLinks.ForgotPassword);
+    public void PasswordDimenticata() => ProcessLauncher.Open(global::Models.WebLinks.ForgotPassword);
 
-    public void OpenRegisterView() => ProcessLauncher.Open(global::뙍.WebLinks.Register);
+    public void OpenRegisterView() => ProcessLauncher.Open(global::Models.WebLinks.Register);
 
     /// <summary>
     /// Puts an internet shortcut to the program on the Windows desktop, replacing a broken one.
@@ -98,7 +98,7 @@ public class LoginController : BaseController, IDisposable
         string? refusal = null;
         void OnRefused(object? sender, string reply) => refusal = reply;
         LoginRefused += OnRefused;
-        var live = new 뙉.LiveFix();
+        var live = new Pages.LiveFix();
         bool signedIn;
         try
         {
@@ -144,7 +144,7 @@ public class LoginController : BaseController, IDisposable
         CurrentLoginRequest.Password = null;
         await RuntimeConfigurationStore.SetPropertyAsync(RememberedPasswordKey, string.Empty);
         justLogOut = Renrozo.Resources.Resources.JustLoggedOut;
-        if (MainWindow.Instance?.MainView.DataContext is 똜.똔 screen)
+        if (MainWindow.Instance?.MainView.DataContext is global::Views.RouterViewModel screen)
             await Dispatcher.UIThread.InvokeAsync(screen.뙍);
     }
 

@@ -7,7 +7,7 @@ namespace Renrozo.Common.Utils.Lib.ViewModels;
 /// The sign-in page of MainView, shown while nobody is signed in; a successful sign-in goes on to
 /// the first page, the one MainView opens for a signed-in user.
 /// </summary>
-public class LoginViewModel : 똜.똬
+public class LoginViewModel : global::Views.PageViewModel
 {
     public LoginViewModel(IScreen screen)
     {
@@ -16,7 +16,7 @@ public class LoginViewModel : 똜.똬
 
     public async void GoToMainView()
     {
-        await 뙍(typeof(뙉.똾));
-        await HostScreen.Router.NavigateAndReset.Execute(new 뙉.똾(HostScreen));
+        await 뙍(typeof(Pages.MyBorderosViewModel));
+        await HostScreen.Router.NavigateAndReset.Execute(new Pages.MyBorderosViewModel(HostScreen));
     }
 }
