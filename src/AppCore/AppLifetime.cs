@@ -20,10 +20,10 @@ public enum DownloadTarget
 }
 
 /// <summary>
-/// Downloads the installer of a new version into the program's data folder (on the HTTP base 뗶,
+/// Downloads the installer of a new version into the program's data folder (on the HTTP base WebClientBase,
 /// which reports progress and completion).
 /// </summary>
-public class UpdateDownloader : Models.뗶
+public class UpdateDownloader : Models.WebClientBase
 {
     public static UpdateDownloader Instance { get; } = new();
 

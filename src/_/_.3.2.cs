@@ -3,16 +3,16 @@ using Avalonia.Platform;
 using System;
 
 namespace Views {
-    public class 뙢 : Bitmap {
+    public class AssetBitmap : Bitmap {
         /// <summary>
         /// The asset at the URI must exist in the application's resources, because the stream is
         /// opened right away.
         /// </summary>
-        public 뙢(Uri uri) : this(AssetLoader.Open(uri)) {
+        public AssetBitmap(Uri uri) : this(AssetLoader.Open(uri)) {
         }
 
         /// <summary>The bitmap is read whole from the stream, which is then closed.</summary>
-        private 뙢(System.IO.Stream stream) : base(stream) {
+        private AssetBitmap(System.IO.Stream stream) : base(stream) {
             stream.Dispose();
         }
     }

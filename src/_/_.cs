@@ -15,7 +15,7 @@ namespace Models
     /// failures as a result with a null body rather than throwing; only the download methods use a
     /// separate client and the cancellation source.
     /// </summary>
-    public class 뗶 : IDisposable
+    public class WebClientBase : IDisposable
     {
         private EventHandler<int> progressChanged;
         private EventHandler<string> downloadCompleted;
@@ -81,7 +81,7 @@ namespace Models
             while (handler != handler2);
         }
         #endregion Delegates
-        protected 뗶(bool ignoreCertificateErrors)
+        protected WebClientBase(bool ignoreCertificateErrors)
         {
             Initialize(ignoreCertificateErrors);
         }
@@ -244,7 +244,7 @@ namespace Models
                 return new ()
                 {
                     ds기 = HttpStatusCode.Unauthorized,
-                    ds정 = 뗶.ds.뙇,
+                    ds정 = WebClientBase.ds.뙇,
                 };
             }
             return new ()
@@ -328,7 +328,7 @@ namespace Models
                 return new ()
                 {
                     ds기 = HttpStatusCode.Unauthorized,
-                    ds정 = 뗶.ds.뙇,
+                    ds정 = WebClientBase.ds.뙇,
                 };
             }
             return new ()
@@ -402,7 +402,7 @@ namespace Models
                 return new ()
                 {
                     ds기 = HttpStatusCode.Unauthorized,
-                    ds정 = 뗶.ds.뙇,
+                    ds정 = WebClientBase.ds.뙇,
                 };
             }
             return new ()

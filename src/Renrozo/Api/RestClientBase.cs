@@ -4,16 +4,16 @@ using Models;
 namespace Renrozo.Api;
 
 /// <summary>
-/// The HTTP base of the backend client (뙍.뗶) under the names RenrozoClient calls.
+/// The HTTP base of the backend client (WebClientBase) under the names RenrozoClient calls.
 /// </summary>
-public abstract class RestClientBase : 뗶
+public abstract class RestClientBase : WebClientBase
 {
     protected RestClientBase(bool ignoreCertificateErrors) : base(ignoreCertificateErrors)
     {
     }
 
     /// <summary>
-    /// The content type for which 뗶 posts JSON: a JSON body as it is, a form as a JSON object.
+    /// The content type for which WebClientBase posts JSON: a JSON body as it is, a form as a JSON object.
     /// </summary>
     protected static string DefaultRequestOptions => bvx;
 
@@ -28,7 +28,7 @@ public abstract class RestClientBase : 뗶
     protected Task<HttpResult> GetAsync(string url) => 뙍(url);
 
     /// <summary>
-    /// The statuses of the backend's answers and the contents 뗶 gives for an unauthorised or
+    /// The statuses of the backend's answers and the contents WebClientBase gives for an unauthorised or
     /// unreachable call.
     /// </summary>
     public static class Markers
