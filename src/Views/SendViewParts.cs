@@ -14,12 +14,12 @@ using Pages;
 namespace Views
 {
     /// <summary>
-    /// The values of the sending page's hand-built tree (_.4.cs): its document, the names of its
+    /// The values of the sending page's hand-built tree (SendView.Tree.cs): its document, the names of its
     /// controls (the fields of SendView), style classes, resource keys and the animation and layout values.
     /// </summary>
     public partial class PageViewModel
     {
-        public const string 뙇똎 = "avares://Renrozo/_/_.4.axaml";
+        public const string 뙇똎 = "avares://Renrozo/Views/SendView.axaml";
         public const string 똜똇 = "MainGrid";
         public const string 뙇뙝 = "StepsGrid";
         public const string 뙇똲 = "FirstStepShape";
@@ -145,7 +145,7 @@ namespace Views
             public Task OkContinue() => ShowUntilClosedAsync();
         }
 
-        /// <summary>The page's tree (_.4.cs) and its named controls.</summary>
+        /// <summary>The page's tree (SendView.Tree.cs) and its named controls.</summary>
         private void InitializeComponent()
         {
             뙍(null!, this);

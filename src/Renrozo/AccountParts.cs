@@ -254,7 +254,7 @@ namespace Views
             AbbonamentiNoLiveButton.Click += OnPlansTab;
             AggiornaButton.Click += OnRefresh;
             LogoutButton.Click += OnLogout;
-            var cards = new CompiledAvaloniaXaml.XamlIlContext.Context<AccountView>(null, [], "avares://Renrozo/_/Account.axaml") { RootObject = this };
+            var cards = new CompiledAvaloniaXaml.XamlIlContext.Context<AccountView>(null, [], "avares://Renrozo/Views/AccountView.axaml") { RootObject = this };
             AbbonamentiLiveGridView.ItemTemplate = AbbonamentiNoLiveGridView.ItemTemplate = new FuncDataTemplate<object>((_, _) => (Control)뙫.뙝(cards));
             AbbonamentiLiveGridView.ItemsSource = _accountController.LivePlans;
             AbbonamentiNoLiveGridView.ItemsSource = _accountController.NoLivePlans;

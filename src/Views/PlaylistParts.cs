@@ -1,4 +1,4 @@
-// What _/Playlist.axaml.cs (the sending page's playlist view, a twin of SendView) names: its view
+// What Views/Playlist.axaml.cs (the sending page's playlist view, a twin of SendView) names: its view
 // model (the sending page SendViewModel), its rows (the programmes, BorderoIdItem = ProgramView), the
 // sending page's controller with the calls it makes, the navigation back to the hub.
 global using PlaylistViewModel = Pages.SendViewModel;
