@@ -1,4 +1,4 @@
-// The rest of SettingsView that Views/SettingPageView.axaml.cs holds (the settings page under another
+// The rest of SettingsView that Views/SettingPageView.cs holds (the settings page under another
 // name): its options are flags of the settings store, its controls Settings' (see SettingsPage.cs);
 // the primary option is the event recording, the secondary the tags preference.
 global using ControllerBase = Views.ControllerBase;

@@ -59,7 +59,7 @@ public partial class App : Application
         AppDomain.CurrentDomain.FirstChanceException += OnFirstChanceException;
         Dispatcher.UnhandledException += OnUnhandledException;
 
-        MainNight? splashWindow = null;
+        SplashWindow? splashWindow = null;
 
         if (ApplicationLifetime is IClassicDesktopStyleApplicationLifetime desktop)
         {
@@ -71,7 +71,7 @@ public partial class App : Application
                 Thread.CurrentThread.CurrentUICulture = CultureInfo.GetCultureInfo(StaticValues.cultureInfo);
                 Thread.CurrentThread.CurrentCulture = CultureInfo.GetCultureInfo(StaticValues.cultureInfo);
             });
-            splashWindow = new MainNight();
+            splashWindow = new SplashWindow();
             splashWindow.Show();
             splashWindow.Activate();
         }

@@ -1,4 +1,4 @@
-// The rest of FinalReviewView that Renrozo/BorderoFinalReviewView.cs holds (the final review under another
+// The rest of FinalReviewView that Views/BorderoFinalReviewView.cs holds (the final review under another
 // name): its controller is the final review's FinalReviewController, its rows Models.똋 (SongFinalReview), its dialogs the
 // program's (ImportFromBorderoContentDialog = 똦, WindowHelper = the dialog queue).
 global using SongFinalReview = Models.똋;

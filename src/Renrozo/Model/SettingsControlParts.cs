@@ -1,4 +1,4 @@
-// What Renrozo/View/SettingsControl.axaml.cs (another part of the settings page SettingsView) names: the
+// What Views/SettingsControl.cs (another part of the settings page SettingsView) names: the
 // settings controller's members under its names, the page's mode, its dialogs (ContentDialog = the
 // message window, ChangelogWindow = UpdateAvailableWindow, WindowManager = the dialog queue) and its
 // ASIO channel rows (WrappedAsioChannel = 뙃).

@@ -10,9 +10,9 @@ using System.Threading.Tasks;
 /// <summary>
 /// Represents the splash screen window displayed while Renrozo starts.
 /// </summary>
-public partial class MainNight : Window
+public partial class SplashWindow : Window
 {
-    public MainNight()
+    public SplashWindow()
     {
         InitializeComponent();
     }
