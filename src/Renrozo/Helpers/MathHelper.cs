@@ -2,7 +2,7 @@ using System;
 
 namespace Renrozo.Helpers;
 
-public class MathHelpger
+public class MathHelper
 {
 	/// <summary>
 	/// Floors first, so 17.9 with a multiple of 5 gives 15. For negatives, -7 gives -5 because C# %
