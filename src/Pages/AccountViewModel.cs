@@ -18,6 +18,6 @@ public class AccountViewModel : Views.PageViewModel
 	{
 		// The prepare step must finish before the startup routine runs.
 		await 뙍(typeof(global::Models.똷));
-		await global::Models.뙠.뙍().뙉();
+		await global::Models.MainWindowAccess.GetMainWindow().뙉();
 	}
 }

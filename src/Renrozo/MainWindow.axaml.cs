@@ -55,8 +55,8 @@ namespace Models
     /// <summary>
     /// Gives the main window to the pages.
     /// </summary>
-    public static class 뙠
+    public static class MainWindowAccess
     {
-        public static Renrozo.MainWindow 뙍() => Renrozo.MainWindow.Instance!;
+        public static Renrozo.MainWindow GetMainWindow() => Renrozo.MainWindow.Instance!;
     }
 }

@@ -83,7 +83,7 @@ namespace Views {
             var navigationParameter = _dataContext.NavigationParameter;
             // The subscription is kept in a field so it can be disposed later; each client size
             // change calls the resize handler.
-            var clientSize = ((AvaloniaObject)global::Models.뙠.뙍()).GetObservable(TopLevel.ClientSizeProperty);
+            var clientSize = ((AvaloniaObject)global::Models.MainWindowAccess.GetMainWindow()).GetObservable(TopLevel.ClientSizeProperty);
             _sizeChangedDisposable = clientSize.Subscribe(new Action<Size>(뙍));
             await Dispatcher.UIThread.InvokeAsync(dtf);
             await Dispatcher.UIThread.InvokeAsync(똯);

@@ -22,7 +22,7 @@ public class StartTests
         Dispatcher.UIThread.RunJobs();
 
         Assert.Same(window, MainWindow.Instance);
-        Assert.Same(window, global::Models.뙠.뙍());
+        Assert.Same(window, global::Models.MainWindowAccess.GetMainWindow());
         Assert.Single(window.GetVisualDescendants().OfType<LoginView>());
         Assert.False(window.FindControl<StackPanel>("NavigationPanel")!.IsVisible);
         Assert.False(window.FindControl<Border>("Overlay")!.IsVisible);
