@@ -16,7 +16,7 @@ public class FinalReviewViewModel : PageViewModel {
     /// <summary>
     /// Songs stays null when a bordero item is given.
     /// </summary>
-    public FinalReviewViewModel(ReactiveUI.IScreen screen, Views.뙁 navigation, BorderoSession borderoItem) {
+    public FinalReviewViewModel(ReactiveUI.IScreen screen, Views.FinalReviewMode navigation, BorderoSession borderoItem) {
         HostScreen = screen;
         NavigationParameter = navigation;
         BorderoItem = borderoItem;
@@ -25,7 +25,7 @@ public class FinalReviewViewModel : PageViewModel {
     /// <summary>
     /// BorderoItem stays null when songs are given.
     /// </summary>
-    public FinalReviewViewModel(ReactiveUI.IScreen screen, Views.뙁 navigation, List<Models.뙰> songs) {
+    public FinalReviewViewModel(ReactiveUI.IScreen screen, Views.FinalReviewMode navigation, List<Models.뙰> songs) {
         HostScreen = screen;
         NavigationParameter = navigation;
         Songs = songs;
@@ -34,7 +34,7 @@ public class FinalReviewViewModel : PageViewModel {
     /// <summary>
     /// Both BorderoItem and Songs stay null here.
     /// </summary>
-    public FinalReviewViewModel(ReactiveUI.IScreen screen, Views.뙁 navigation) {
+    public FinalReviewViewModel(ReactiveUI.IScreen screen, Views.FinalReviewMode navigation) {
         HostScreen = screen;
         NavigationParameter = navigation;
     }
@@ -43,7 +43,7 @@ public class FinalReviewViewModel : PageViewModel {
     public List<Models.뙰> Songs { get; }
 
 
-    public Views.뙁 NavigationParameter { get; }
+    public Views.FinalReviewMode NavigationParameter { get; }
 
     public async void 뙍() {
         await TaskToExecute(typeof(SettingsViewModel));

@@ -24,27 +24,27 @@ public class HubViewModel : Views.PageViewModel
 	public async void 뙍()
 	{
 		// Each move awaits the prepare step first so the target screen is ready when shown.
-		await 뙍(typeof(NewBorderoViewModel));
+		await LeaveForAsync(typeof(NewBorderoViewModel));
 		await HostScreen.Router.NavigateAndReset.Execute(new NewBorderoViewModel(HostScreen));
 	}
 	public async void 똜()
 	{
-		await 뙍(typeof(SettingsViewModel));
+		await LeaveForAsync(typeof(SettingsViewModel));
 		await HostScreen.Router.NavigateAndReset.Execute(new SettingsViewModel(HostScreen));
 	}
 
 	public async void 뙠()
 	{
-		await 뙍(typeof(AccountViewModel));
+		await LeaveForAsync(typeof(AccountViewModel));
 		await HostScreen.Router.NavigateAndReset.Execute(new AccountViewModel(HostScreen));
 	}
 
 	/// <summary>
-	/// Opens FinalReviewViewModel in mode 뙁.똲 with the chosen item.
+	/// Opens FinalReviewViewModel in mode FinalReviewMode.똲 with the chosen item.
 	/// </summary>
 	public async void 뙍(BorderoSession borderoItem)
 	{
-		await 뙍(typeof(FinalReviewViewModel));
-		await HostScreen.Router.NavigateAndReset.Execute(new FinalReviewViewModel(HostScreen, global::Views.뙁.똲, borderoItem));
+		await LeaveForAsync(typeof(FinalReviewViewModel));
+		await HostScreen.Router.NavigateAndReset.Execute(new FinalReviewViewModel(HostScreen, global::Views.FinalReviewMode.똲, borderoItem));
 	}
 }

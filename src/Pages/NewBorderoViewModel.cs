@@ -18,7 +18,7 @@ public class NewBorderoViewModel : PageViewModel {
     /// </summary>
     public bool isFile(string path) => System.IO.File.Exists(path);
 
-    public async void 뙍(Views.뙁 navigateParameter) {
+    public async void 뙍(Views.FinalReviewMode navigateParameter) {
         await TaskToExecute(typeof(FinalReviewViewModel));
         // NavigateAndReset clears the back stack, and the current screen's navigation handlers run
         // first.
@@ -28,6 +28,6 @@ public class NewBorderoViewModel : PageViewModel {
     public async void 뙍(List<Models.뙰> songs) {
         await TaskToExecute(typeof(FinalReviewViewModel));
         // Song lists always open the processing screen in the 뙉 mode.
-        await HostScreen.Router.NavigateAndReset.Execute(new FinalReviewViewModel(HostScreen, global::Views.뙁.뙉, songs));
+        await HostScreen.Router.NavigateAndReset.Execute(new FinalReviewViewModel(HostScreen, global::Views.FinalReviewMode.뙉, songs));
     }
 }

@@ -22,8 +22,8 @@ public partial class SendViewModel : Views.PageViewModel
 	/// <summary>
 	/// Stays at its default when the one-argument constructor is used.
 	/// </summary>
-	public 뙁 NavigationParameter { get; }
-	public SendViewModel(IScreen screen, 뙁 parameter)
+	public FinalReviewMode NavigationParameter { get; }
+	public SendViewModel(IScreen screen, FinalReviewMode parameter)
 	{
 		HostScreen = screen;
 		NavigationParameter = parameter;
@@ -31,18 +31,18 @@ public partial class SendViewModel : Views.PageViewModel
 
 	public async void 뙍()
 	{
-		await 뙍(typeof(SettingsViewModel));
+		await LeaveForAsync(typeof(SettingsViewModel));
 		await HostScreen.Router.NavigateAndReset.Execute(new SettingsViewModel(HostScreen));
 	}
 	public async void 똜()
 	{
-		await 뙍(typeof(HubViewModel));
+		await LeaveForAsync(typeof(HubViewModel));
 		await HostScreen.Router.NavigateAndReset.Execute(new HubViewModel(HostScreen));
 	}
 	public async void 뙠()
 	{
-		// Opens FinalReviewViewModel in mode 뙁.뙝 without an item, unlike the mapping screen.
-		await 뙍(typeof(FinalReviewViewModel));
-		await HostScreen.Router.NavigateAndReset.Execute(new FinalReviewViewModel(HostScreen, global::Views.뙁.뙝));
+		// Opens FinalReviewViewModel in mode FinalReviewMode.뙝 without an item, unlike the mapping screen.
+		await LeaveForAsync(typeof(FinalReviewViewModel));
+		await HostScreen.Router.NavigateAndReset.Execute(new FinalReviewViewModel(HostScreen, global::Views.FinalReviewMode.뙝));
 	}
 }

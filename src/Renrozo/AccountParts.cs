@@ -362,10 +362,10 @@ namespace ViewModels
     public class PageViewModelBase : Views.PageViewModel
     {
         /// <summary>The page is about to be left for the destination: its answer (cancel, or work first).</summary>
-        public Views.똖? OnLeaving(Type destination) => 똜(destination);
+        public Views.NavigationEvent? OnLeaving(Type destination) => RaiseNavigatingFrom(destination);
 
         /// <summary>The page has been left.</summary>
-        public void OnLeft() => 뙍();
+        public void OnLeft() => RaiseNavigatedFrom();
 
         protected Task LeaveTo(Type destination) => TaskToExecute(destination);
     }

@@ -88,9 +88,9 @@ namespace Views {
             await Dispatcher.UIThread.InvokeAsync(dtf);
             await Dispatcher.UIThread.InvokeAsync(똯);
 
-            if (navigationParameter == global::Views.뙁.뙝) {
+            if (navigationParameter == global::Views.FinalReviewMode.뙝) {
                 await Dispatcher.UIThread.InvokeAsync(뙅);
-            } else if (navigationParameter == global::Views.뙁.똲) {
+            } else if (navigationParameter == global::Views.FinalReviewMode.똲) {
                 var borderoItem = _dataContext.BorderoItem;
                 // When opened with this parameter the scroll viewer is turned off before the item
                 // is loaded.
@@ -98,13 +98,13 @@ namespace Views {
                 _finalReviewController.뙠(new EventHandler(똜));
                 _finalReviewController.뙍(borderoItem);
                 await Dispatcher.UIThread.InvokeAsync(똻);
-            } else if (navigationParameter == global::Views.뙁.뙉) {
+            } else if (navigationParameter == global::Views.FinalReviewMode.뙉) {
                 ((global::Views.ControllerBase)_finalReviewController).뙍((또?)null);
                 var songs = _dataContext.Songs;
                 await _finalReviewController.뙍(songs, global::Views.똶.DownloadedFromDevice);
                 await Dispatcher.UIThread.InvokeAsync(똻);
                 ((global::Views.ControllerBase)_finalReviewController).뙗();
-            } else if (navigationParameter == global::Views.뙁.똜) {
+            } else if (navigationParameter == global::Views.FinalReviewMode.똜) {
                 if (_finalReviewController.똁()) {
                     await Dispatcher.UIThread.InvokeAsync(뙉);
                 }
@@ -119,7 +119,7 @@ namespace Views {
                 if (_finalReviewController.똁() is false && _finalReviewController.뗾() is false && _finalReviewController.똻() is false && _finalReviewController.뙉().Count > 0) {
                     await Dispatcher.UIThread.InvokeAsync(뙘);
                 }
-            } else if (navigationParameter == global::Views.뙁.뙇) {
+            } else if (navigationParameter == global::Views.FinalReviewMode.뙇) {
                 await Dispatcher.UIThread.InvokeAsync(똝);
             }
 

@@ -110,7 +110,7 @@ public partial class FinalReviewView : ReactiveUserControl<global::Pages.FinalRe
     /// The handler unsubscribes itself first, so a repeated navigation raises no second cleanup
     /// pass against a controller that may already be null.
     /// </summary>
-    private void OnNavigatingFrom(object sender, global::Views.똖 e)
+    private void OnNavigatingFrom(object sender, global::Views.NavigationEvent e)
     {
         _dataContext.NavigatingFrom -= OnNavigatingFrom;
 

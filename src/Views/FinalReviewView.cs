@@ -58,7 +58,7 @@ public partial class FinalReviewView : ReactiveUserControl<global::Pages.FinalRe
 
     private void 뙍(object? sender, EventArgs e) => OnNavigatedFrom(sender!, e);
 
-    private void 뙍(object? sender, 똖 e) => OnNavigatingFrom(sender!, e);
+    private void 뙍(object? sender, NavigationEvent e) => OnNavigatingFrom(sender!, e);
 
     private void 뙍(object? sender, DragEventArgs e) =>
         e.DragEffects = e.DataTransfer.TryGetFiles() is { Length: > 0 } ? DragDropEffects.Copy : DragDropEffects.None;

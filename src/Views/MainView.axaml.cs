@@ -26,7 +26,7 @@ namespace Views
             // Loaded priority runs 뙍() only after layout and loading, so page setup waits until
             // the screen has loaded.
             await Dispatcher.UIThread.InvokeAsync(
-                () => { _dataContext!.뙍(); },
+                () => { _dataContext!.ShowFirstPage(); },
                 DispatcherPriority.Loaded
             );
         }
@@ -36,27 +36,27 @@ namespace Views
         {
             // InvokeAsync lets callers on any thread switch pages; awaiting covers the inner
             // navigation, not just the dispatch.
-            await Dispatcher.UIThread.InvokeAsync(async () => await _dataContext!.뙍(page));
+            await Dispatcher.UIThread.InvokeAsync(async () => await _dataContext!.NavigateAsync(page));
         }
         public async Task ShowFirstPage()
         {
-            await Dispatcher.UIThread.InvokeAsync(async () => await _dataContext!.뙍(typeof(global::Pages.MyBorderosViewModel)));
+            await Dispatcher.UIThread.InvokeAsync(async () => await _dataContext!.NavigateAsync(typeof(global::Pages.MyBorderosViewModel)));
         }
         public async Task ShowSecondPage()
         {
-            await Dispatcher.UIThread.InvokeAsync(async () => await _dataContext!.뙍(typeof(global::Pages.HubViewModel)));
+            await Dispatcher.UIThread.InvokeAsync(async () => await _dataContext!.NavigateAsync(typeof(global::Pages.HubViewModel)));
         }
         public async Task ShowThirdPage()
         {
-            await Dispatcher.UIThread.InvokeAsync(async () => await _dataContext!.뙍(typeof(global::Pages.AccountViewModel)));
+            await Dispatcher.UIThread.InvokeAsync(async () => await _dataContext!.NavigateAsync(typeof(global::Pages.AccountViewModel)));
         }
         public async Task ShowFourthPage()
         {
-            await Dispatcher.UIThread.InvokeAsync(async () => await _dataContext!.뙍(typeof(global::Pages.SettingsViewModel)));
+            await Dispatcher.UIThread.InvokeAsync(async () => await _dataContext!.NavigateAsync(typeof(global::Pages.SettingsViewModel)));
         }
         public async Task ShowFifthPage()
         {
-            await Dispatcher.UIThread.InvokeAsync(async () => await _dataContext!.뙍(typeof(global::Pages.InfoViewModel)));
+            await Dispatcher.UIThread.InvokeAsync(async () => await _dataContext!.NavigateAsync(typeof(global::Pages.InfoViewModel)));
         }
     }
 }

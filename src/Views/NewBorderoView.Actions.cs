@@ -52,7 +52,7 @@ namespace Views {
         async Task ChangeAppModeAsync() {
             this.똲();
             await this.똳();
-            this._dataContext.뙍(뙁.뙇);
+            this._dataContext.뙍(FinalReviewMode.뙇);
         }
 
         /// <summary>

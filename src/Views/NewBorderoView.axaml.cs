@@ -158,14 +158,14 @@ namespace Views
         }
 
         /// <summary>
-        /// The data context is told 뙁.똜 before the handler is detached from the controller, and
+        /// The data context is told FinalReviewMode.똜 before the handler is detached from the controller, and
         /// errors are discarded.
         /// </summary>
         private void TeardownBorderoController()
         {
             try
             {
-                _dataContext?.뙍(뙁.똜);
+                _dataContext?.뙍(FinalReviewMode.똜);
                 if (_newBorderoController != null)
                 {
                     _newBorderoController.똜(new EventHandler<global::Models.뙍>(this.뙍));

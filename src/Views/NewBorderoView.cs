@@ -138,7 +138,7 @@ public partial class NewBorderoView : ReactiveUserControl<global::Pages.NewBorde
     private void GoOnToFinalReview()
     {
         if (_newBorderoController is { } controller && !controller.뗾() && controller.뙉().Count > 0)
-            _dataContext?.뙍(뙁.똜);
+            _dataContext?.뙍(FinalReviewMode.똜);
     }
 
     /// <summary>Starts listening; the button and its ring show it.</summary>
@@ -159,7 +159,7 @@ public partial class NewBorderoView : ReactiveUserControl<global::Pages.NewBorde
         _newBorderoController.뙠(true);
         await Dispatcher.UIThread.InvokeAsync(똝);
         if (_newBorderoController.뙉().Count > 0)
-            _dataContext?.뙍(뙁.똜);
+            _dataContext?.뙍(FinalReviewMode.똜);
     }
 
     private async Task 뙕Counting()

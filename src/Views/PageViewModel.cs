@@ -7,24 +7,24 @@ namespace Views {
         // routing 정의
         public string UrlPathSegment { get; set; } = System.Guid.NewGuid().ToString().Substring(0, 5);
         public ReactiveUI.IScreen HostScreen { get; set; }
-        public Task 뙍(Type destinationPageViewModelType) => TaskToExecute(destinationPageViewModelType);
+        public Task LeaveForAsync(Type destinationPageViewModelType) => TaskToExecute(destinationPageViewModelType);
         // 이전 화면의 VM을 가져옵니다.
         protected async Task TaskToExecute(Type destinationPageViewModelType) {
             // Handlers on the current screen may set CancelNavigation or attach a task, which is
             // awaited before NavigatedFrom is raised.
-            if ((HostScreen.Router.GetCurrentViewModel() as PageViewModel)?.똜(destinationPageViewModelType) is { } navigationEvent) {
+            if ((HostScreen.Router.GetCurrentViewModel() as PageViewModel)?.RaiseNavigatingFrom(destinationPageViewModelType) is { } navigationEvent) {
                 if (navigationEvent.CancelNavigation) return;
                 if (navigationEvent.TaskToExecute != null) await navigationEvent.TaskToExecute;
             }
-            (HostScreen.Router.GetCurrentViewModel() as PageViewModel)?.뙍();
+            (HostScreen.Router.GetCurrentViewModel() as PageViewModel)?.RaiseNavigatedFrom();
         }
 
         // 네비게이션 호출되기
         // ReSharper disable once InconsistentNaming
-        public EventHandler<똖> NavigatingFrom;
+        public EventHandler<NavigationEvent> NavigatingFrom;
         // ReSharper disable once InconsistentNaming
         public EventHandler NavigatedFrom;
-        public void 뙍()
+        public void RaiseNavigatedFrom()
         {
             if (NavigatedFrom != null) // null 체크
             {
@@ -34,14 +34,14 @@ namespace Views {
             NavigatedFrom?.Invoke(null, EventArgs.Empty);
         }
         // ReSharper disable once InconsistentNaming
-        public 똖? 똜(Type destinationPageViewModelType) {
+        public NavigationEvent? RaiseNavigatingFrom(Type destinationPageViewModelType) {
             if (NavigatingFrom != null) // null 체크
             {
                 // With no subscribers, null is returned and the caller skips the cancel and task
                 // checks.
                 if (NavigatingFrom.GetInvocationList().Length < 1) return null;
             }
-            var navigationEvent = new 똖
+            var navigationEvent = new NavigationEvent
             {
                 DestinationPageViewModel = destinationPageViewModelType, CancelNavigation = false
             };
@@ -53,7 +53,7 @@ namespace Views {
     }
 
     // 네비게이션 이벤트
-    public class 똖 {
+    public class NavigationEvent {
         // 목적지
         public Type DestinationPageViewModel { get; set; }
         // 페이지 이동 취소 여부

@@ -14,7 +14,7 @@ public class RouterViewModel : ReactiveObject, IScreen
     /// <summary>
     /// Opens the sign-in page while nobody is signed in, else the first page.
     /// </summary>
-    public void 뙍()
+    public void ShowFirstPage()
     {
         IRoutableViewModel first = string.IsNullOrEmpty(Renrozo.Common.Utils.Lib.API.BaseController.CurrentLoginRequest.Token)
             ? new Renrozo.Common.Utils.Lib.ViewModels.LoginViewModel(this)
@@ -22,12 +22,12 @@ public class RouterViewModel : ReactiveObject, IScreen
         Router.NavigateAndReset.Execute(first).Subscribe();
     }
 
-    public async Task 뙍(Type page)
+    public async Task NavigateAsync(Type page)
     {
         if (Router.GetCurrentViewModel()?.GetType() == page)
             return;
         if (Router.GetCurrentViewModel() is PageViewModel current)
-            await current.뙍(page);
+            await current.LeaveForAsync(page);
         await Router.NavigateAndReset.Execute((IRoutableViewModel)Activator.CreateInstance(page, this)!);
     }
 }
@@ -35,7 +35,7 @@ public class RouterViewModel : ReactiveObject, IScreen
 /// <summary>
 /// How the final review page is opened.
 /// </summary>
-public enum 뙁
+public enum FinalReviewMode
 {
     뙝,
     똲,

@@ -28,7 +28,7 @@ public class FinalReviewTests
     {
         Dispatcher.UIThread.RunJobs();
         var screen = window.MainView.ViewModel!;
-        screen.Router.NavigateAndReset.Execute(new Pages.FinalReviewViewModel(screen, global::Views.뙁.뙇)).Subscribe();
+        screen.Router.NavigateAndReset.Execute(new Pages.FinalReviewViewModel(screen, global::Views.FinalReviewMode.뙇)).Subscribe();
         return screen;
     }
 
@@ -80,7 +80,7 @@ public class FinalReviewTests
             await list.OpenBorderoAsync(saved.Id);
             await TestApp.UntilAsync(() => window.OwnedWindows.OfType<BorderoContentDialog>().Any(d => d.SongsCollection.Count == 2));
             Click(window.OwnedWindows.OfType<BorderoContentDialog>().Single(), "PrimaryButton");
-            await TestApp.UntilAsync(() => screen.Router.GetCurrentViewModel() is Pages.FinalReviewViewModel { NavigationParameter: global::Views.뙁.똲 });
+            await TestApp.UntilAsync(() => screen.Router.GetCurrentViewModel() is Pages.FinalReviewViewModel { NavigationParameter: global::Views.FinalReviewMode.똲 });
             page = await ReviewAsync(window);
             await TestApp.UntilAsync(() => page.Rows!.Count == 2);
             Assert.Equal(["Notturno|Quartetto Sera|Ada Luna|Manual", "Alba||Ugo Sole|Listening"],

@@ -220,7 +220,7 @@ public class LiveRecognitionTests
             var router = window.MainView.ViewModel!.Router;
             await TestApp.UntilAsync(() => router.GetCurrentViewModel() is Pages.FinalReviewViewModel);
             var review = (Pages.FinalReviewViewModel)router.GetCurrentViewModel()!;
-            Assert.Equal(global::Views.뙁.똜, review.NavigationParameter);
+            Assert.Equal(global::Views.FinalReviewMode.똜, review.NavigationParameter);
             Assert.Equal("Onde Lunghe", Assert.Single(new Pages.NewBorderoController().뙉()).TrackTitle);
         }
         finally

@@ -39,7 +39,7 @@ public class SendingTests
     {
         Dispatcher.UIThread.RunJobs();
         var screen = window.MainView.ViewModel!;
-        screen.Router.NavigateAndReset.Execute(new Pages.FinalReviewViewModel(screen, global::Views.뙁.뙇)).Subscribe();
+        screen.Router.NavigateAndReset.Execute(new Pages.FinalReviewViewModel(screen, global::Views.FinalReviewMode.뙇)).Subscribe();
         await TestApp.UntilAsync(() => window.GetVisualDescendants().OfType<global::Views.FinalReviewView>().Any(p => p.Rows?.Count == 1));
         var review = window.GetVisualDescendants().OfType<global::Views.FinalReviewView>().Single();
         review.Controller!.Remove(review.Rows![0]);

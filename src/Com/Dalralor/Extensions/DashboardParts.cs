@@ -106,6 +106,6 @@ namespace Renrozo
         public bool ShowLoginRequestMessage { get; set; }
 
         /// <summary>An empty bordero opens in the final review.</summary>
-        public void CreateEmptyBordero() => HostScreen.Router.Navigate.Execute(new Pages.FinalReviewViewModel(HostScreen, global::Views.뙁.뙇)).Subscribe();
+        public void CreateEmptyBordero() => HostScreen.Router.Navigate.Execute(new Pages.FinalReviewViewModel(HostScreen, global::Views.FinalReviewMode.뙇)).Subscribe();
     }
 }

@@ -145,7 +145,7 @@ public class LoginController : BaseController, IDisposable
         await RuntimeConfigurationStore.SetPropertyAsync(RememberedPasswordKey, string.Empty);
         justLogOut = Renrozo.Resources.Resources.JustLoggedOut;
         if (MainWindow.Instance?.MainView.DataContext is global::Views.RouterViewModel screen)
-            await Dispatcher.UIThread.InvokeAsync(screen.뙍);
+            await Dispatcher.UIThread.InvokeAsync(screen.ShowFirstPage);
     }
 
     /// <summary>

@@ -16,7 +16,7 @@ public class LoginViewModel : global::Views.PageViewModel
 
     public async void GoToMainView()
     {
-        await 뙍(typeof(Pages.MyBorderosViewModel));
+        await LeaveForAsync(typeof(Pages.MyBorderosViewModel));
         await HostScreen.Router.NavigateAndReset.Execute(new Pages.MyBorderosViewModel(HostScreen));
     }
 }
