@@ -73,7 +73,7 @@ namespace Pages
 
         private void RegisterCore()
         {
-            global::Views.뙉 core = new()
+            global::Views.ClientInfo core = new()
             {
                 AppVersion = fix.똸(),
             };

@@ -1,8 +1,8 @@
 // The rest of FinalReviewView that Views/BorderoFinalReviewView.cs holds (the final review under another
 // name): its controller is the final review's FinalReviewController, its rows Models.똋 (SongFinalReview), its dialogs the
-// program's (ImportFromBorderoContentDialog = 똦, WindowHelper = the dialog queue).
+// program's (ImportFromBorderoContentDialog = ImportBorderoWindow, WindowHelper = the dialog queue).
 global using SongFinalReview = Models.똋;
-global using ImportFromBorderoContentDialog = Views.똦;
+global using ImportFromBorderoContentDialog = Views.ImportBorderoWindow;
 global using AppNotification = Renrozo.NotificationMessage;
 using System.Collections.Specialized;
 using Avalonia.Controls;
@@ -54,7 +54,7 @@ namespace Views
         public static void GoHome(this global::Pages.FinalReviewViewModel page) => page.HostScreen.Router.NavigateAndReset.Execute(new global::Pages.HubViewModel(page.HostScreen)).Subscribe();
     }
 
-    public partial class 똦
+    public partial class ImportBorderoWindow
     {
         /// <summary>The dialog closed: the handler learns whether a bordero was imported from it.</summary>
         public void AddResultHandler(EventHandler<Renrozo.DialogResultEventArgs> handler)

@@ -21,7 +21,7 @@ namespace Renrozo
         /// <summary>
         /// Recognises audio files dropped on a page.
         /// </summary>
-        public global::Views.뙀 뙀 { get; } = new();
+        public global::Views.DroppedFilesRecognizer 뙀 { get; } = new();
 
         /// <summary>
         /// Shows the program's notifications over the window.

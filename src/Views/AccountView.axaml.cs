@@ -57,7 +57,7 @@ namespace Views
 
         private void ShowCantOpenBrowser()
         {
-            var dialog = new 똈(Renrozo.Resources.Resources.CantOpenBrowser, Renrozo.Resources.Resources.Ok);
+            var dialog = new PageMessageWindow(Renrozo.Resources.Resources.CantOpenBrowser, Renrozo.Resources.Resources.Ok);
             // 뙗 runs before the dialog is shown and is skipped when there is no controller.
             _accountController?.뙗();
             똟.뙍(dialog, false, null, false);

@@ -166,7 +166,7 @@ public partial class ControllerBase
 /// <summary>
 /// What the program tells the backend of itself when a user signs in.
 /// </summary>
-public class 뙉
+public class ClientInfo
 {
     public string? AppVersion { get; set; }
 }
@@ -195,7 +195,7 @@ public static class BackendCalls
     /// <summary>
     /// Tells the backend which version of the program signed in.
     /// </summary>
-    public static Task<string> 뙍(this RenrozoClient client, 뙉 core, string token) => client.SubmitAsync(JsonSerializer.Serialize(core));
+    public static Task<string> 뙍(this RenrozoClient client, ClientInfo core, string token) => client.SubmitAsync(JsonSerializer.Serialize(core));
 
     public static void 뙙(this RenrozoClient client, EventHandler handler) => client.Unauthorized += handler;
 

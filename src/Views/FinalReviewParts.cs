@@ -6,7 +6,7 @@ namespace Views
     /// <summary>
     /// The "import from bordero" window (MyBorderoContentDialogWindow) as the final review opens it.
     /// </summary>
-    public partial class 똦 : global::Renrozo.MyBorderoContentDialogWindow
+    public partial class ImportBorderoWindow : global::Renrozo.MyBorderoContentDialogWindow
     {
         protected override Type StyleKeyOverride => typeof(global::Avalonia.Controls.Window);
     }
@@ -14,9 +14,9 @@ namespace Views
     /// <summary>
     /// A bordero's songs dialog (BorderoContentDialog) opened from the import window.
     /// </summary>
-    public class 뙕 : global::RenrozoDesktop.Views.BorderoContentDialog
+    public class BorderoSongsDialog : global::RenrozoDesktop.Views.BorderoContentDialog
     {
-        public 뙕(global::RenrozoDesktop.Models.Bordero bordero, string source, global::RenrozoDesktop.MyClasses.ContentDialogAction action)
+        public BorderoSongsDialog(global::RenrozoDesktop.Models.Bordero bordero, string source, global::RenrozoDesktop.MyClasses.ContentDialogAction action)
             : base(bordero, source, action)
         {
         }
@@ -28,15 +28,15 @@ namespace Views
     /// The message window (MessageWindow) under the name the pages use; 뙍 runs an action on its
     /// primary button.
     /// </summary>
-    public partial class 똈 : global::Renrozo.MessageWindow
+    public partial class PageMessageWindow : global::Renrozo.MessageWindow
     {
-        public 똈(string text) : base(text) { }
+        public PageMessageWindow(string text) : base(text) { }
 
-        public 똈(string text, string ok) : base(text, ok) { }
+        public PageMessageWindow(string text, string ok) : base(text, ok) { }
 
-        public 똈(string text, string primary, string close) : base(text, primary, close) { }
+        public PageMessageWindow(string text, string primary, string close) : base(text, primary, close) { }
 
-        public 똈(string text, string primary, string secondary, string close) : base(text, primary, secondary, close) { }
+        public PageMessageWindow(string text, string primary, string secondary, string close) : base(text, primary, secondary, close) { }
 
         protected override Type StyleKeyOverride => typeof(global::Avalonia.Controls.Window);
 
@@ -222,9 +222,9 @@ namespace Renrozo.Base.ViewModels
     /// <summary>
     /// A bordero's songs dialog opened, or closed, from the bordero list.
     /// </summary>
-    public class MyBorderoContentDialogEventArgs(global::Views.뙕? dialog) : EventArgs
+    public class MyBorderoContentDialogEventArgs(global::Views.BorderoSongsDialog? dialog) : EventArgs
     {
-        public global::Views.뙕? Dialog { get; } = dialog;
+        public global::Views.BorderoSongsDialog? Dialog { get; } = dialog;
     }
 }
 

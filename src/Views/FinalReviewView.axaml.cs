@@ -48,7 +48,7 @@ public partial class FinalReviewView : ReactiveUserControl<global::Pages.FinalRe
 
     IDisposable _sizeChangedDisposable;
 
-    똦 _importFromBorderoContentDialog;
+    ImportBorderoWindow _importFromBorderoContentDialog;
 
     global::Pages.FinalReviewController _finalReviewController;
 
@@ -77,7 +77,7 @@ public partial class FinalReviewView : ReactiveUserControl<global::Pages.FinalRe
 
     private void ShowUploadConfirmation()
     {
-        똈 confirmMessageBox = new(Renrozo.Resources.Resources.ConfirmSongListBeforeUploadToSiae, Renrozo.Resources.Resources.Continue, Renrozo.Resources.Resources.Cancel);
+        PageMessageWindow confirmMessageBox = new(Renrozo.Resources.Resources.ConfirmSongListBeforeUploadToSiae, Renrozo.Resources.Resources.Continue, Renrozo.Resources.Resources.Cancel);
         confirmMessageBox.뙍(뙉);
         global::Views.똟.뙍(confirmMessageBox, false, null, false);
     }
@@ -227,7 +227,7 @@ public partial class FinalReviewView : ReactiveUserControl<global::Pages.FinalRe
 
     private bool _isScrollViewerEnabled = true;
 
-    private void OnSongsDialogCreated(object? sender, 뙕 dialog)
+    private void OnSongsDialogCreated(object? sender, BorderoSongsDialog dialog)
     {
         dialog.ExportSongsRequested += 똜;
         dialog.GoBackRequested += 똲;

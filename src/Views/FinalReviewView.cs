@@ -92,7 +92,7 @@ public partial class FinalReviewView : ReactiveUserControl<global::Pages.FinalRe
         // The songs recognised in them join the rows as they come.
         _finalReviewController.똜(new EventHandler<global::Models.뙍>(뙍));
         _finalReviewController.뙍(new EventHandler<global::Models.뙍>(뙍));
-        await new 뙀().뙍(audio);
+        await new DroppedFilesRecognizer().뙍(audio);
     }
 
     private async Task 뙍(global::Models.똷 mode) => await Dispatcher.UIThread.InvokeAsync(() => IsEnabled = mode != global::Models.똷.뙃);
@@ -119,7 +119,7 @@ public partial class FinalReviewView : ReactiveUserControl<global::Pages.FinalRe
         _finalReviewController!.Bordero.Name = NomeBorderoTextBox.Text ?? string.Empty;
         if (_finalReviewController.Rows.Count == 0 || _finalReviewController.IncompleteRows().Count > 0)
         {
-            똟.뙍(new 똈(Renrozo.Resources.Resources.BorderoSongIncomplete, Renrozo.Resources.Resources.Ok));
+            똟.뙍(new PageMessageWindow(Renrozo.Resources.Resources.BorderoSongIncomplete, Renrozo.Resources.Resources.Ok));
             return false;
         }
         return await _finalReviewController.SaveAsync();
@@ -127,7 +127,7 @@ public partial class FinalReviewView : ReactiveUserControl<global::Pages.FinalRe
 
     private void ImportaDaBorderoButton_Click(object? sender, RoutedEventArgs e)
     {
-        _importFromBorderoContentDialog = new 똦();
+        _importFromBorderoContentDialog = new ImportBorderoWindow();
         _importFromBorderoContentDialog.MyBorderoContentDialogShowed += (dialog, args) => OnSongsDialogCreated(dialog, args.Dialog!);
         똟.뙍(_importFromBorderoContentDialog);
     }
@@ -246,7 +246,7 @@ public partial class FinalReviewView : ReactiveUserControl<global::Pages.FinalRe
 /// <summary>
 /// Recognises audio files dropped on a page; their songs join the bordero.
 /// </summary>
-public class 뙀 : ControllerBase
+public class DroppedFilesRecognizer : ControllerBase
 {
     public Task 뙍(List<string> files) => RecognizeFilesAsync(files);
 }

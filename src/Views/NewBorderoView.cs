@@ -79,7 +79,7 @@ public partial class NewBorderoView : ReactiveUserControl<global::Pages.NewBorde
     {
         var songs = await _newBorderoController!.DownloadAsync(period);
         if (songs.Count == 0)
-            똟.뙍(new 똈(Renrozo.Resources.Resources.NoTracksForPeriod, Renrozo.Resources.Resources.Ok));
+            똟.뙍(new PageMessageWindow(Renrozo.Resources.Resources.NoTracksForPeriod, Renrozo.Resources.Resources.Ok));
         else
             _dataContext?.뙍(songs);
     }

@@ -131,7 +131,7 @@ namespace Views
             _uploadPlaylistController?.뙗();
 
             // Show success dialog
-            똈 successDialog = new(Renrozo.Resources.Resources.PlaylistExportSuccess, Renrozo.Resources.Resources.GoBackToHome);
+            PageMessageWindow successDialog = new(Renrozo.Resources.Resources.PlaylistExportSuccess, Renrozo.Resources.Resources.GoBackToHome);
             // The success dialog is shown and then awaited, so navigation to the dashboard happens
             // only after it is dismissed.
             똟.뙍(successDialog, false, null, false);

@@ -122,7 +122,7 @@ namespace Views
         public void 뙗() => (grid.Parent as Control)?.RemoveHandler(InputElement.PointerPressedEvent, Clear);
     }
 
-    public partial class 똈
+    public partial class PageMessageWindow
     {
         public void 뙗() => Close();
     }
@@ -133,7 +133,7 @@ namespace Views
         private readonly TextBlock PlaylistHeader = new() { FontSize = 20 };
         private readonly PointerSelection _pointerControllerPMSelector, _pointerControllerDynamicFeatures;
         private global::Pages.UploadPlaylistController? _uploadPlaylistController;
-        private 똈? _confirmDialog;
+        private PageMessageWindow? _confirmDialog;
         private readonly global::Pages.NewBorderoController? _controllerPlayer = null;
         private IDisposable _sizeChangedDisposable = System.Reactive.Disposables.Disposable.Empty;
         private int _nameCounter;

@@ -21,19 +21,19 @@ public partial class SendView : ReactiveUserControl<global::Pages.SendViewModel>
 
         _uploadPlaylistController?.뙗();
 
-        똈 dialogo;
+        PageMessageWindow dialogo;
 
         // Results are compared case-insensitively, so "OK" and "ok" both count as success.
         if (string.Equals(risultatoCaricamento, Stringhe.playlist_ok, StringComparison.InvariantCultureIgnoreCase)) {
             NomeBorderoText.Text = _uploadPlaylistController!.GeraNomeDoBordero();
-            dialogo = new 똈(Renrozo.Resources.Resources.PlaylistUploadSuccess, Renrozo.Resources.Resources.GoBackToHome);
+            dialogo = new PageMessageWindow(Renrozo.Resources.Resources.PlaylistUploadSuccess, Renrozo.Resources.Resources.GoBackToHome);
         } else if (string.Equals(risultatoCaricamento, Stringhe.playlist_esiste,
             StringComparison.InvariantCultureIgnoreCase)) {
-            dialogo = new 똈(Renrozo.Resources.Resources.PlaylistAlreadyExists, Renrozo.Resources.Resources.OnExistingPlaylist, Renrozo.Resources.Resources.OnNewPlaylist);
+            dialogo = new PageMessageWindow(Renrozo.Resources.Resources.PlaylistAlreadyExists, Renrozo.Resources.Resources.OnExistingPlaylist, Renrozo.Resources.Resources.OnNewPlaylist);
             dialogo.뙝(OnNewPlaylist_OnClick);
             dialogo.뙍(OnExistingPlaylist_OnClick);
         } else {
-            dialogo = new 똈(Renrozo.Resources.Resources.PlaylistUploadError);
+            dialogo = new PageMessageWindow(Renrozo.Resources.Resources.PlaylistUploadError);
         }
 
         똟.뙍(dialogo, false, null, false);

@@ -125,7 +125,7 @@ namespace Views
         }
 
         /// <summary>The message window as this page's code names it: OK and Cancel, waited on.</summary>
-        private class MainWindow : 똈
+        private class MainWindow : PageMessageWindow
         {
             public MainWindow(string text, string ok) : base(text, ok) { }
 
@@ -219,7 +219,7 @@ namespace Views
             _uploadPlaylistController.ShowProgressBar(new ProgressBarHelper(Renrozo.Resources.Resources.DataExportInProgress, false));
             await _uploadPlaylistController.ExportAsync(folders[0].Path.LocalPath);
             _uploadPlaylistController.HideProgressBar();
-            HelperControl.ShowMessageBox(new 똈(Renrozo.Resources.Resources.PlaylistExportSuccess, Renrozo.Resources.Resources.Ok));
+            HelperControl.ShowMessageBox(new PageMessageWindow(Renrozo.Resources.Resources.PlaylistExportSuccess, Renrozo.Resources.Resources.Ok));
         }
 
         /// <summary>The same bordero goes onto the existing playlist of its name.</summary>
@@ -284,7 +284,7 @@ namespace Views
         /// <summary>The outcome of compiling: sent, back to the hub; else the error, to try again.</summary>
         private async void PassaProssimoProceso(bool delivered, string pmId)
         {
-            var message = delivered ? new 똈(Renrozo.Resources.Resources.SentToBind, Renrozo.Resources.Resources.GoBackToHome) : new 똈(Renrozo.Resources.Resources.PlaylistUploadError);
+            var message = delivered ? new PageMessageWindow(Renrozo.Resources.Resources.SentToBind, Renrozo.Resources.Resources.GoBackToHome) : new PageMessageWindow(Renrozo.Resources.Resources.PlaylistUploadError);
             HelperControl.ShowMessageBox(message);
             await message.ShowUntilClosedAsync();
             if (delivered)

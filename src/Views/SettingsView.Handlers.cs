@@ -121,7 +121,7 @@ public partial class SettingsView : ReactiveUserControl<global::Pages.SettingsVi
             var import = result?.FirstOrDefault()?.Path.LocalPath;
             if (!string.IsNullOrEmpty(import))
             {
-                var confirmContentDialog = new 똈(
+                var confirmContentDialog = new PageMessageWindow(
                     Renrozo.Resources.Resources.ConfirmImportData,
                     Renrozo.Resources.Resources.Yes,
                     Renrozo.Resources.Resources.No,
@@ -159,7 +159,7 @@ public partial class SettingsView : ReactiveUserControl<global::Pages.SettingsVi
     private async Task AggiornaButton_Click(object? sender, RoutedEventArgs e)
     {
         // Shows the message dialog before the refresh starts. The refresh itself runs afterwards.
-        똟.뙍(new 똈(Renrozo.Resources.Resources.CantSetSiaeEmail), false, null, false);
+        똟.뙍(new PageMessageWindow(Renrozo.Resources.Resources.CantSetSiaeEmail), false, null, false);
         await _settingsController!.뙉();
         await ControllerBase.뙣();
     }
@@ -186,7 +186,7 @@ public partial class SettingsView : ReactiveUserControl<global::Pages.SettingsVi
             }
             else
             {
-                똟.뙍(new 똈(Renrozo.Resources.Resources.CantSetRecordingPath, Renrozo.Resources.Resources.Ok), false, null, false);
+                똟.뙍(new PageMessageWindow(Renrozo.Resources.Resources.CantSetRecordingPath, Renrozo.Resources.Resources.Ok), false, null, false);
             }
         }
     }

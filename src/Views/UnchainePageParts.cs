@@ -20,7 +20,7 @@ namespace Views
 namespace a.똝
 {
     /// <summary>The message window as the sending page's popups: buttons, or a notice with logos that an action waits on.</summary>
-    public class Popup : Views.똈
+    public class Popup : Views.PageMessageWindow
     {
         public Popup(string text, string primary, string close) : base(text, primary, close) { }
 

@@ -90,11 +90,11 @@ public class FinalReviewTests
             // "Importa da borderò": the songs selected in another bordero join the rows.
             var other = await DatabaseTests.AddBordero("Altra serata " + Guid.NewGuid().ToString("N")[..6]);
             Click(page, "ImportaDaBorderoButton");
-            await TestApp.UntilAsync(() => window.OwnedWindows.OfType<global::Views.똦>().Any());
-            var import = window.OwnedWindows.OfType<global::Views.똦>().Single();
+            await TestApp.UntilAsync(() => window.OwnedWindows.OfType<global::Views.ImportBorderoWindow>().Any());
+            var import = window.OwnedWindows.OfType<global::Views.ImportBorderoWindow>().Single();
             await import.GetVisualDescendants().OfType<MyBorderosUserControl>().Single().OpenBorderoAsync(other);
-            await TestApp.UntilAsync(() => window.OwnedWindows.OfType<global::Views.뙕>().Any(d => d.SongsCollection.Count == 2));
-            var songs = window.OwnedWindows.OfType<global::Views.뙕>().Single();
+            await TestApp.UntilAsync(() => window.OwnedWindows.OfType<global::Views.BorderoSongsDialog>().Any(d => d.SongsCollection.Count == 2));
+            var songs = window.OwnedWindows.OfType<global::Views.BorderoSongsDialog>().Single();
             var grid = songs.FindControl<DataGrid>("ListaCanzoni")!;
             grid.SelectedItems.Add(songs.SongsCollection.Single(s => s.TrackTitle == "Brano due"));
             Click(songs, "SecondaryButton");

@@ -104,7 +104,7 @@ namespace Pages
 namespace Views
 {
     /// <summary>The message window as the settings page's dialogs: confirmed, and waited on.</summary>
-    public class ContentDialog : 똈
+    public class ContentDialog : PageMessageWindow
     {
         public ContentDialog(string text, string ok) : base(text, ok) { }
 

@@ -163,7 +163,7 @@ namespace Renrozo.Views
         /// <summary>The songs chosen in a saved bordero join the rows.</summary>
         private void OnImportFromBorderoClick(object? sender, RoutedEventArgs e)
         {
-            var dialog = new global::Views.똦();
+            var dialog = new global::Views.ImportBorderoWindow();
             dialog.MyBorderoContentDialogShowed += (_, args) => args.Dialog!.ExportSongsRequested += async (_, songs) =>
             {
                 foreach (var song in songs ?? new())
@@ -175,7 +175,7 @@ namespace Renrozo.Views
         private async void OnContinueClick(object? sender, RoutedEventArgs e)
         {
             if (!await ViewModel!.ContinueAsync())
-                global::Views.똟.뙍(new global::Views.똈(Renrozo.Resources.Resources.BorderoSongIncomplete, Renrozo.Resources.Resources.Ok));
+                global::Views.똟.뙍(new global::Views.PageMessageWindow(Renrozo.Resources.Resources.BorderoSongIncomplete, Renrozo.Resources.Resources.Ok));
         }
     }
 }

@@ -231,7 +231,7 @@ namespace Views
             }
             MostraFormDiAccesso();
             ClearTextFieldStatus();
-            똟.뙍(new 똈(Renrozo.Resources.Resources.SiaeLoginProblem, Renrozo.Resources.Resources.Ok), false, null, false);
+            똟.뙍(new PageMessageWindow(Renrozo.Resources.Resources.SiaeLoginProblem, Renrozo.Resources.Resources.Ok), false, null, false);
         }
 
         private void ShowSignedIn(string user)

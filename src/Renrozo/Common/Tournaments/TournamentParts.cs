@@ -41,7 +41,7 @@ namespace Renrozo.TournamentView
         public void Enqueue(string path, Exception exception)
         {
             TELREZO.Managers.LoggingManager.WriteErrorToFile(exception, true);
-            Renrozo.DialogQueue.Enqueue(new global::Views.똈(path + Environment.NewLine + exception.Message), false, null, false);
+            Renrozo.DialogQueue.Enqueue(new global::Views.PageMessageWindow(path + Environment.NewLine + exception.Message), false, null, false);
         }
     }
 }
