@@ -3,7 +3,7 @@ using Renrozo;
 namespace Models;
 
 /// <summary>
-/// The settings the controllers read and write (ControllerBase.뙉()), kept in the settings store: the SIAE
+/// The settings the controllers read and write (ControllerBase.GetSettings()), kept in the settings store: the SIAE
 /// portal's credentials and the user shown for them, the recording and recognition options and the
 /// other switches of the settings page. Restore brings the defaults back.
 /// </summary>
@@ -55,22 +55,22 @@ public class UserSettings
         Task.Run(() => SettingsStore.SaveAsync(new Dictionary<string, string> { [key] = value })).GetAwaiter().GetResult();
 
     /// <summary>Keeps the password of the user signing in.</summary>
-    public void 뙝(string password) => Renrozo.Common.Utils.Lib.API.BaseController.CurrentLoginRequest.Password = password;
+    public void KeepPassword(string password) => Renrozo.Common.Utils.Lib.API.BaseController.CurrentLoginRequest.Password = password;
 
     /// <summary>The version of the program.</summary>
-    public string? 똸() => typeof(UserSettings).Assembly.GetName().Version?.ToString();
+    public string? ProgramVersion() => typeof(UserSettings).Assembly.GetName().Version?.ToString();
 
     /// <summary>The SIAE portal's email.</summary>
-    public string 똁() => Get(SiaeEmailKey);
+    public string SiaeEmail() => Get(SiaeEmailKey);
 
     /// <summary>The SIAE portal's password.</summary>
-    public string 뙙() => Get(SiaePasswordKey);
+    public string SiaePassword() => Get(SiaePasswordKey);
 
     /// <summary>Sets the SIAE portal's password.</summary>
-    public void 뙇(string password) => Set(SiaePasswordKey, password);
+    public void SetSiaePassword(string password) => Set(SiaePasswordKey, password);
 
     /// <summary>Keeps the name of the user signed in to the SIAE portal.</summary>
-    public void 뙍(string user) => Set(SiaeUserKey, user);
+    public void KeepSiaeUserName(string user) => Set(SiaeUserKey, user);
 
     public void SetSiaeEmail(string email) => Set(SiaeEmailKey, email);
 
@@ -86,28 +86,28 @@ public class UserSettings
     public string RecordingDevice() => Get(RecordingDeviceKey);
 
     /// <summary>When the updates were last looked for.</summary>
-    public string 똭() => Get(LastUpdateCheckKey) is { Length: > 0 } date ? date : "-";
+    public string LastUpdateCheck() => Get(LastUpdateCheckKey) is { Length: > 0 } date ? date : "-";
 
     /// <summary>Event recordings are saved.</summary>
-    public bool 똊() => Flag(RecordEventKey);
+    public bool SavesEventRecordings() => Flag(RecordEventKey);
 
     /// <summary>A file's tags are preferred to recognition.</summary>
-    public bool 뙄() => Flag(PreferTagsKey);
+    public bool PrefersTags() => Flag(PreferTagsKey);
 
     /// <summary>Missing tags are not looked for.</summary>
-    public bool 뙗() => Flag(SkipMissingTagsKey);
+    public bool SkipsMissingTags() => Flag(SkipMissingTagsKey);
 
     /// <summary>The final review shows the detailed view.</summary>
-    public bool 뙋() => Flag(DetailedViewKey);
+    public bool ShowsDetailedView() => Flag(DetailedViewKey);
 
     /// <summary>Short songs are left out of live recognition.</summary>
-    public bool 뗾() => Flag(ExcludeShortTracksKey);
+    public bool SkipsShortSongs() => Flag(ExcludeShortTracksKey);
 
     /// <summary>The SIAE catalogue is not asked for the songs' data.</summary>
-    public bool 뙬() => Flag(DisableSiaeDataRequestKey);
+    public bool SkipsSiaeCatalogue() => Flag(DisableSiaeDataRequestKey);
 
     /// <summary>The plan renews itself: an automatic renewal neither cancelled nor suspended.</summary>
-    public bool 뙣() => Profile()?.Subscriptions?.Any(s => s.RecurringSubscriptionDetails is { IsAutoRenewalSubscriptionCancelled: false, IsAutoRenewalSubscriptionSuspended: false }) == true;
+    public bool RenewsAutomatically() => Profile()?.Subscriptions?.Any(s => s.RecurringSubscriptionDetails is { IsAutoRenewalSubscriptionCancelled: false, IsAutoRenewalSubscriptionSuspended: false }) == true;
 
     /// <summary>Restores the factory settings of the settings page.</summary>
     public static void Restore()

@@ -127,7 +127,7 @@ namespace Models
         /// Rebuilds the handler and cookie container, so all stored cookies are lost. The
         /// certificate flag is passed on but Initialize does not use it.
         /// </summary>
-        public void 똜(bool ignoreCertificateErrors)
+        public void ResetConnection(bool ignoreCertificateErrors)
         {
             Dispose();
             Initialize(ignoreCertificateErrors);

@@ -18,6 +18,6 @@ public class AccountViewModel : Views.PageViewModel
 	{
 		// The prepare step must finish before the startup routine runs.
 		await LeaveForAsync(typeof(global::Models.똷));
-		await global::Models.MainWindowAccess.GetMainWindow().뙉();
+		await global::Models.MainWindowAccess.GetMainWindow().ShowAccountPageAsync();
 	}
 }

@@ -41,10 +41,10 @@ namespace Pages
         public void 뙠(EventHandler handler) => borderoLoaded += handler;
 
         /// <summary>The detailed view (source files shown) is off: the rows show their songs.</summary>
-        public bool 뙍() => false;
+        public bool DetailedViewOff() => false;
 
         /// <summary>A new bordero with its generated name.</summary>
-        public void 뙇()
+        public void NewBordero()
         {
             Bordero = new global::Pages.BorderoSession();
             Bordero.Name = global::Pages.BorderoSession.GenerateName(Bordero.Date);
@@ -54,13 +54,13 @@ namespace Pages
         public new List<global::Models.TrackInfo> 뙉() => AcquiredSongs();
 
         /// <summary>Files are being recognised.</summary>
-        public bool 똁() => recognition.IsProcessing;
+        public bool IsRecognizingFiles() => recognition.IsProcessing;
 
         /// <summary>The bordero is being saved.</summary>
         public bool 똻() => saving;
 
         /// <summary>The page is left: no more row events.</summary>
-        public void 뙝()
+        public void Release()
         {
             rowChanged = null;
             busyChanged = null;
@@ -69,10 +69,10 @@ namespace Pages
         }
 
         /// <summary>Listening, if it goes on, stops with the page.</summary>
-        public void 뙠() => StopListening(true);
+        public void StopListeningWithPage() => StopListening(true);
 
         /// <summary>Opens a saved bordero with its rows.</summary>
-        public void 뙍(global::Pages.BorderoSession bordero)
+        public void OpenBordero(global::Pages.BorderoSession bordero)
         {
             Bordero = bordero;
             Rows.Clear();
@@ -83,18 +83,18 @@ namespace Pages
         }
 
         /// <summary>Adds songs downloaded from a recording device.</summary>
-        public async Task 뙍(List<global::Models.뙰> songs, global::Views.똶 source)
+        public async Task AddDeviceSongsAsync(List<global::Models.뙰> songs, global::Views.똶 source)
         {
             foreach (var song in songs ?? new())
             {
                 if (source == global::Views.똶.DownloadedFromDevice)
                     song.SongInsertType = SongInsertType.Device;
-                await 똜(song);
+                await AddRowAsync(song);
             }
         }
 
         /// <summary>The composer of a song, as the backend's catalogue gives it; empty when unknown.</summary>
-        public async Task<string> 뙍(string artist, string title, global::Views.똶 kind)
+        public async Task<string> FindComposerAsync(string artist, string title, global::Views.똶 kind)
         {
             await SignInRecognitionAsync();
             return await recognition.AddNew(artist, title, ContentKind.Brano);
@@ -111,7 +111,7 @@ namespace Pages
         /// Adds a row; a song already there (same title and artist) is not added again, but its row
         /// takes what the new copy has and it lacks.
         /// </summary>
-        public Task 똜(global::Models.TrackInfo track)
+        public Task AddRowAsync(global::Models.TrackInfo track)
         {
             var row = new global::Models.똋(track);
             var twin = Rows.FirstOrDefault(r => !string.IsNullOrWhiteSpace(r.TrackTitle)

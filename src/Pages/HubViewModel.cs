@@ -42,7 +42,7 @@ public class HubViewModel : Views.PageViewModel
 	/// <summary>
 	/// Opens FinalReviewViewModel in mode FinalReviewMode.똲 with the chosen item.
 	/// </summary>
-	public async void 뙍(BorderoSession borderoItem)
+	public async void OpenBordero(BorderoSession borderoItem)
 	{
 		await LeaveForAsync(typeof(FinalReviewViewModel));
 		await HostScreen.Router.NavigateAndReset.Execute(new FinalReviewViewModel(HostScreen, global::Views.FinalReviewMode.똲, borderoItem));

@@ -51,19 +51,19 @@ namespace Pages
             if (string.Equals(check, a.xt.똲똗(), StringComparison.InvariantCultureIgnoreCase))
                 return false;
 
-            fix.뙝(password);
+            fix.KeepPassword(password);
 
             // A reply that does not pass this check stops the login even though the password is
             // already stored.
-            if (!global::Views.ControllerBase.똜(check))
+            if (!global::Views.ControllerBase.CheckSignInReply(check))
                 return false;
 
-            check = await fiw.똜(((FixSettings)fix).뙇());
+            check = await fiw.GetProfileAsync(((FixSettings)fix).SessionToken());
 
             if (string.Equals(check, a.xt.똲똗(), StringComparison.InvariantCultureIgnoreCase))
                 return false;
 
-            if (!global::Views.ControllerBase.뙠(check))
+            if (!global::Views.ControllerBase.CheckProfile(check))
                 return false;
 
             RegisterCore();
@@ -75,14 +75,14 @@ namespace Pages
         {
             global::Views.ClientInfo core = new()
             {
-                AppVersion = fix.똸(),
+                AppVersion = fix.ProgramVersion(),
             };
 
             // Registration runs in the background without being awaited, so its result and any
             // failure never reach LoginAsync.
             Task.Run(async () =>
             {
-                return await fiw.뙍(core, ((FixSettings)fix).뙇());
+                return await fiw.SendClientInfoAsync(core, ((FixSettings)fix).SessionToken());
             });
         }
 
@@ -104,7 +104,7 @@ namespace Pages
 
         public async Task RefreshAsync()
         {
-            await global::Views.ControllerBase.뙍(true);
+            await global::Views.ControllerBase.RenewTokenAsync(true);
         }
     }
 }

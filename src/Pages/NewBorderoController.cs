@@ -42,10 +42,10 @@ namespace Pages
         public void 뙠(bool stopCapture) => StopListening(stopCapture);
 
         /// <summary>Whether the recognition service takes the captured audio.</summary>
-        public void 뙍(bool process) => recognition.SetProcessAudioBuffers(process);
+        public void SetRecognitionEnabled(bool process) => recognition.SetProcessAudioBuffers(process);
 
         /// <summary>The files last sent for recognition.</summary>
-        public List<string> 뗺() => files;
+        public List<string> LastSentFiles() => files;
 
         /// <summary>Sends the files for recognition.</summary>
         public Task 뙍(List<string> paths)
@@ -72,7 +72,7 @@ namespace Pages
         }
 
         /// <summary>The user's recording devices, as the profile lists them.</summary>
-        public List<DeviceInfoDto> 뙝() =>
+        public List<DeviceInfoDto> RecordingDevices() =>
             (Profile()?.Devices ?? new()).Select(d => new DeviceInfoDto { Id = d.DeviceId, Name = d.DeviceId, DeviceType = d.DeviceType }).ToList();
 
         /// <summary>
@@ -90,10 +90,10 @@ namespace Pages
         }
 
         /// <summary>True when the user has a recording device whose history can be downloaded.</summary>
-        public bool 똲() => 뙝().Count > 0;
+        public bool HasDeviceHistory() => RecordingDevices().Count > 0;
 
         /// <summary>True while listening on a live plan, whose listening time is counted.</summary>
-        public bool 뙋() => 뗾() && 똻() == SubscriptionType.AbbonamentoLive;
+        public bool IsListeningLive() => 뗾() && 똻() == SubscriptionType.AbbonamentoLive;
 
         /// <summary>Counts the listening time until listening stops.</summary>
         public Task 똄() => CountListeningAsync();

@@ -64,12 +64,12 @@ namespace Models
         public static readonly List<string> agu = ["*.mp3", "*.wav", "*.flac", "*.m4a", "*.aac", "*.ogg", "*.m3u", "*.m3u8", "*.csv", "*.xml"];
 
         /// <summary>The session token.</summary>
-        public string? 뙇() => Renrozo.Common.Utils.Lib.API.BaseController.CurrentLoginRequest.Token;
+        public string? SessionToken() => Renrozo.Common.Utils.Lib.API.BaseController.CurrentLoginRequest.Token;
 
         private static bool checkPending;
 
         /// <summary>The signed-in user: name, surname and email.</summary>
-        public string 뙉() => string.IsNullOrEmpty(Field("email")) ? string.Empty : $"{Field("name")} {Field("surname")} ({Field("email")})";
+        public string SignedInUser() => string.IsNullOrEmpty(Field("email")) ? string.Empty : $"{Field("name")} {Field("surname")} ({Field("email")})";
 
         /// <summary>A text field of the profile the backend gave.</summary>
         public static string Field(string name)
@@ -86,25 +86,25 @@ namespace Models
         }
 
         /// <summary>The plan is active: there is one, and it has not ended.</summary>
-        public bool 뙝() => Profile() is { } p && p.SubscriptionType != Renrozo.SubscriptionType.None && (p.EndSubscription == null || p.EndSubscription >= DateTime.Now);
+        public bool PlanActive() => Profile() is { } p && p.SubscriptionType != Renrozo.SubscriptionType.None && (p.EndSubscription == null || p.EndSubscription >= DateTime.Now);
 
         /// <summary>Asks for the subscription to be checked again once it is reloaded.</summary>
-        public void 뙍(bool pending) => checkPending = pending;
+        public void RequestSubscriptionCheck(bool pending) => checkPending = pending;
 
         /// <summary>A subscription check is pending.</summary>
-        public new bool 뙋() => checkPending;
+        public new bool SubscriptionCheckPending() => checkPending;
 
         /// <summary>When the plan ends.</summary>
-        public DateTime? 뗻() => Profile()?.EndSubscription;
+        public DateTime? PlanEnd() => Profile()?.EndSubscription;
 
         /// <summary>The recognition time left: one snippet per recognition left.</summary>
-        public new TimeSpan 똁() => TimeSpan.FromSeconds((똶() ?? 0) * 10);
+        public new TimeSpan RecognitionTimeLeft() => TimeSpan.FromSeconds((똶() ?? 0) * 10);
 
         /// <summary>The recognitions left.</summary>
         public int? 똶() => Profile()?.TotalRemainingRecognitionCount;
 
         /// <summary>The recognitions the plan began with.</summary>
-        public new int? 뙙() => Profile()?.TotalInitialRecognitionCount;
+        public new int? RecognitionsAtStart() => Profile()?.TotalInitialRecognitionCount;
     }
 }
 

@@ -103,7 +103,7 @@ namespace Views
         private void OnCanaliAsioComboBoxOpenChanged(bool open)
         {
             if (open)
-                _ = 똜();
+                _ = ShowAsioChannelsAsync();
         }
 
         private void ToogleControls(object? sender, EventArgs e)

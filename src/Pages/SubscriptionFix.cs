@@ -36,13 +36,13 @@ namespace Pages
         }
 
 
-        public string AccountInfo => ((FixSettings)fix).뙉();
+        public string AccountInfo => ((FixSettings)fix).SignedInUser();
 
-        public bool IsAccountActive => ((FixSettings)fix).뙝();
+        public bool IsAccountActive => ((FixSettings)fix).PlanActive();
 
         public SubscriptionFix()
         {
-            Task.Run(async () => await 뙣());
+            Task.Run(async () => await RefreshProfileAsync());
             Task.Run(StartBackground);
         }
 
@@ -51,8 +51,8 @@ namespace Pages
         /// </summary>
         public async void UpdateSubscription()
         {
-            ((FixSettings)fix).뙍(true);
-            await fiw.뙍(((FixSettings)fix).뙇());
+            ((FixSettings)fix).RequestSubscriptionCheck(true);
+            await fiw.ReloadProfileAsync(((FixSettings)fix).SessionToken());
         }
 
         /// <summary>
@@ -62,26 +62,26 @@ namespace Pages
         public async Task<bool> LoginSiaeAsync()
         {
             // Returns false without raising an error when this check holds.
-            if (fiy.뙇())
+            if (fiy.SiaeSignInPending())
             {
                 return await Task.FromResult(false);
             }
 
-            if (string.IsNullOrEmpty(fix.뙙()))
+            if (string.IsNullOrEmpty(fix.SiaePassword()))
             {
                 string msg = Renrozo.Resources.Resources.NotLoggedInSiae;
                 loginError?.Invoke(a.xt.똲뙀(), msg);
                 return await Task.FromResult(false);
             }
 
-            string check = await fiy.뙍(fix.똁(), fix.뙙());
+            string check = await fiy.SignInToSiaeAsync(fix.SiaeEmail(), fix.SiaePassword());
 
             // Any reply other than the two known failure strings counts as a successful login and
             // is stored.
             if (!string.Equals(check, a.xt.똲똗(), StringComparison.InvariantCultureIgnoreCase)
                 && !string.Equals(check, a.xt.똲똟(), StringComparison.InvariantCultureIgnoreCase))
             {
-                fix.뙍(check);
+                fix.KeepSiaeUserName(check);
 
                 return await Task.FromResult(true);
             }
@@ -89,7 +89,7 @@ namespace Pages
             // Only the second failure reply clears the stored value, so the next attempt starts
             // without it.
             if (string.Equals(check, a.xt.똲똟(), StringComparison.InvariantCultureIgnoreCase))
-                fix.뙇(string.Empty);
+                fix.SetSiaePassword(string.Empty);
 
             string msg2 = Renrozo.Resources.Resources.SiaeLoginProblem;
             loginError?.Invoke(a.xt.똲뙀(), msg2);
@@ -104,7 +104,7 @@ namespace Pages
 
         public bool RunCheck()
         {
-            return ((FixSettings)fix).뙋();
+            return ((FixSettings)fix).SubscriptionCheckPending();
         }
 
         /// <summary>
@@ -113,7 +113,7 @@ namespace Pages
         public void CheckSubscription()
         {
             SubscriptionStatus status = 똻();
-            DateTime? subAt = ((FixSettings)fix).뗻();
+            DateTime? subAt = ((FixSettings)fix).PlanEnd();
             // With no date, or with the default status, only the "no active subscription" notice
             // is raised and every other check is skipped.
             if (!subAt.HasValue || status == default(SubscriptionStatus))
@@ -122,11 +122,11 @@ namespace Pages
                 return;
             }
 
-            if (!fix.뙣())
+            if (!fix.RenewsAutomatically())
             {
                 if (status == SubscriptionStatus.ProvaGratuita)
                 {
-                    subAt = ((FixSettings)fix).뗻();
+                    subAt = ((FixSettings)fix).PlanEnd();
 
                     // Days left counts from today's date at midnight, so an expiry later today
                     // still gives 0 and falls into the "ended" branch.
@@ -141,7 +141,7 @@ namespace Pages
                 }
                 else if (status == SubscriptionStatus.Plus || status == SubscriptionStatus.Advanced)
                 {
-                    subAt = ((FixSettings)fix).뗻();
+                    subAt = ((FixSettings)fix).PlanEnd();
 
                     int dayLeft = (subAt.Value - DateTime.Now.Date).Days;
 
@@ -157,9 +157,9 @@ namespace Pages
 
             // The low-time warning fires at 15 minutes or less of remaining recognition time, and
             // only for trial and Plus plans.
-            if ((status == SubscriptionStatus.ProvaGratuita || status == SubscriptionStatus.Plus) && ((FixSettings)fix).똁() <= TimeSpan.FromMinutes(15))
+            if ((status == SubscriptionStatus.ProvaGratuita || status == SubscriptionStatus.Plus) && ((FixSettings)fix).RecognitionTimeLeft() <= TimeSpan.FromMinutes(15))
             {
-                subAt = ((FixSettings)fix).뗻();
+                subAt = ((FixSettings)fix).PlanEnd();
                 // Skipped when the plan ends within a day, so the expiry notice above is not
                 // doubled by this one.
                 if ((subAt.Value - DateTime.Now.Date).Days > 1)
@@ -169,7 +169,7 @@ namespace Pages
             {
                 // Warns once the first value drops below a twentieth of the second. For example,
                 // with 100 the notice appears below 5. Both values must be non-null.
-                if (((FixSettings)fix).똶() != null && ((FixSettings)fix).뙙() != null && ((FixSettings)fix).똶() < (((FixSettings)fix).뙙() / 20))
+                if (((FixSettings)fix).똶() != null && ((FixSettings)fix).RecognitionsAtStart() != null && ((FixSettings)fix).똶() < (((FixSettings)fix).RecognitionsAtStart() / 20))
                     subscriptionNotice?.Invoke(null, string.Format(Renrozo.Resources.Resources.SubscriptionExpiringInDays, ((FixSettings)fix).똶().Value));
             }
         }
@@ -181,7 +181,7 @@ namespace Pages
             // one.
             ResetCore();
 
-            fja.뙍(datas);
+            fja.TakeSongs(datas);
 
             return fja;
         }
@@ -194,8 +194,8 @@ namespace Pages
         {
             if (fja.bkf != null)
             {
-                fja.bkf -= new global::Models.똟.cm(global::Views.ControllerBase.뙍);
-                fja.뙬();
+                fja.bkf -= new global::Models.똟.cm(global::Views.ControllerBase.SetPageMode);
+                fja.End();
             }
 
             if (fja != null)
@@ -203,21 +203,21 @@ namespace Pages
 
             // The new session name is a prefix followed by the current time, formatted with a
             // fixed culture so names match across machine locales.
-            fja = new BorderoSession(a.xt.뙉뙚() + DateTime.Now.ToString(a.xt.뙝뙢(), new CultureInfo(a.xt.똶())), ((FixSettings)fix).뙇());
+            fja = new BorderoSession(a.xt.뙉뙚() + DateTime.Now.ToString(a.xt.뙝뙢(), new CultureInfo(a.xt.똶())), ((FixSettings)fix).SessionToken());
 
-            if (!fix.뙬())
-                fja.bkf += new global::Models.똟.cm(global::Views.ControllerBase.뙍);
+            if (!fix.SkipsSiaeCatalogue())
+                fja.bkf += new global::Models.똟.cm(global::Views.ControllerBase.SetPageMode);
         }
 
         public void Save(BorderoSession mb)
         {
             // A failed save throws to the caller.
-            뙮.똜(mb);
+            뙮.SaveBordero(mb);
         }
 
         public void Save(BorderoSession mb, string pathSave)
         {
-            뙮.뙍(mb, pathSave);
+            뙮.WriteCsv(mb, pathSave);
         }
     }
 }

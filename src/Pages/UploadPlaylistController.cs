@@ -58,9 +58,9 @@ namespace Pages
         public Task<BorderoSelection?> GetCurrentBordero() =>
             Task.FromResult(CurrentBordero == null || SelectedProgram == null ? null : new BorderoSelection(GeraNomeDoBordero(), SelectedProgram.Id));
 
-        public void ShowProgressBar(global::Views.또 notice) => 뙍(notice);
+        public void ShowProgressBar(global::Views.또 notice) => BeginWork(notice);
 
-        public void HideProgressBar() => 뙗();
+        public void HideProgressBar() => EndWork();
 
         /// <summary>Renames the bordero, in the database too.</summary>
         public async Task<bool> ImpostaNomeBordero(string name)
@@ -80,13 +80,13 @@ namespace Pages
                 LoginProblem?.Invoke(this, EventArgs.Empty);
                 return string.Empty;
             }
-            fix.뙍(user);
+            fix.KeepSiaeUserName(user);
             return user;
         }
 
         /// <summary>The portal's user signed in with the settings' credentials, or null when refused.</summary>
         private static async Task<string?> PortalUserAsync() =>
-            await fiy.GetLoggedUser(fix.똁(), fix.뙙()) is var user && user is AppConstants.ConnectionError or AppConstants.NoLoggedUser ? null : user;
+            await fiy.GetLoggedUser(fix.SiaeEmail(), fix.SiaePassword()) is var user && user is AppConstants.ConnectionError or AppConstants.NoLoggedUser ? null : user;
 
         /// <summary>Lists the programmes still to fill in; false when the portal refuses the sign-in.</summary>
         public async Task<bool> LoadProgramsAsync()
@@ -118,7 +118,7 @@ namespace Pages
         /// Uploads the bordero as a playlist only: a new one under the name, or its songs added to
         /// the existing one of that name.
         /// </summary>
-        public async Task<string> 뙍(string name, bool createPlaylist)
+        public async Task<string> UploadPlaylistOnlyAsync(string name, bool createPlaylist)
         {
             if (string.IsNullOrEmpty(await GetDestinationPathAsync()))
                 return Renrozo.Services.Stringhe.playlist_errore;
@@ -176,7 +176,7 @@ namespace Pages
         private EventHandler? uploadFinished;
 
         /// <summary>Follows the end of an upload: the bordero marked uploaded.</summary>
-        public void 뙍(EventHandler handler) => uploadFinished += handler;
+        public void FollowUploads(EventHandler handler) => uploadFinished += handler;
 
         public void 똜(EventHandler handler) => uploadFinished -= handler;
 

@@ -30,9 +30,9 @@ namespace Renrozo
 
         /// <summary>The recognition time left, and the time the plan began with (one snippet per recognition).</summary>
         public TimeSpan? getMinutiSett() => Session.똶() is { } left ? TimeSpan.FromSeconds(left * SnippetSeconds) : null;
-        public TimeSpan? getMaxMinutiSett() => Session.뙙() is { } initial ? TimeSpan.FromSeconds(initial * SnippetSeconds) : null;
+        public TimeSpan? getMaxMinutiSett() => Session.RecognitionsAtStart() is { } initial ? TimeSpan.FromSeconds(initial * SnippetSeconds) : null;
         public int? getCanzoniSett() => Session.똶();
-        public int? getMaxCanzoniSett() => Session.뙙();
+        public int? getMaxCanzoniSett() => Session.RecognitionsAtStart();
 
         private const int SnippetSeconds = global::Views.ControllerBase.SnippetSeconds;
     }
@@ -46,9 +46,9 @@ namespace Renrozo
 
         public static void SvuotaCache() => form = null;
 
-        public static Task AggiornaUtente() => 뙣();
+        public static Task AggiornaUtente() => RefreshProfileAsync();
 
-        public bool isLive() => 뙝();
+        public bool isLive() => IsLivePlan();
 
         public TimeSpan? getLiveTempoRicRegistered() => getForm().getMinutiSett();
 
@@ -99,7 +99,7 @@ namespace Renrozo
         /// <summary>When the plan ends.</summary>
         private Task CaricaStorico()
         {
-            ScadenzaText.Text = new global::Models.뙑().뗻()?.ToString("d", CultureInfo.CurrentCulture) ?? string.Empty;
+            ScadenzaText.Text = new global::Models.뙑().PlanEnd()?.ToString("d", CultureInfo.CurrentCulture) ?? string.Empty;
             return Task.CompletedTask;
         }
 
@@ -122,7 +122,7 @@ namespace Renrozo
         private void SchedaPiano_Tapped(object? sender, TappedEventArgs e)
         {
             if (sender is SchedaPiano { DataContext: PianoScheda piano })
-                _accountController.뙍(piano.Card);
+                _accountController.OpenCheckout(piano.Card);
         }
     }
 }

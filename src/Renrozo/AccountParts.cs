@@ -81,7 +81,7 @@ namespace 뙭
         public static void 똻() => Directory.CreateDirectory(new Models.UserSettings().똻());
 
         /// <summary>Saves the session as a bordero of the signed-in user.</summary>
-        public static void 똜(global::Pages.BorderoSession session) => Task.Run(async () =>
+        public static void SaveBordero(global::Pages.BorderoSession session) => Task.Run(async () =>
         {
             using var scope = RpcHelper.GetServiceProvider()!.CreateScope();
             await using var context = scope.ServiceProvider.GetRequiredService<DatabaseContext>();
@@ -94,7 +94,7 @@ namespace 뙭
         }).GetAwaiter().GetResult();
 
         /// <summary>Writes the session's songs as a CSV file.</summary>
-        public static void 뙍(global::Pages.BorderoSession session, string path) => Task.Run(() => MyBorderosUserControl.WriteCsvAsync(session.Songs, path)).GetAwaiter().GetResult();
+        public static void WriteCsv(global::Pages.BorderoSession session, string path) => Task.Run(() => MyBorderosUserControl.WriteCsvAsync(session.Songs, path)).GetAwaiter().GetResult();
     }
 }
 
@@ -119,14 +119,14 @@ namespace Pages
         public global::Models.똟.cm? bkf;
 
         /// <summary>The session takes these songs.</summary>
-        public void 뙍(List<global::Models.똋> songs)
+        public void TakeSongs(List<global::Models.똋> songs)
         {
             Songs = songs.Cast<global::Models.TrackInfo>().ToList();
             bkf?.Invoke(global::Models.똷.뙠);
         }
 
         /// <summary>The session ends: its songs are dropped.</summary>
-        public void 뙬() => Songs.Clear();
+        public void End() => Songs.Clear();
 
         public void Dispose() => bkf = null;
     }
@@ -148,20 +148,20 @@ namespace Pages
         public ObservableCollection<global::Models.똩> NoLivePlans { get; } = new();
 
         /// <summary>The page opens: no plans until they are loaded.</summary>
-        public void 뙇()
+        public void ClearPlans()
         {
             LivePlans.Clear();
             NoLivePlans.Clear();
         }
 
         /// <summary>Reloads the profile and the plans on offer.</summary>
-        public async Task 뙑()
+        public async Task ReloadAsync()
         {
-            await 뙣();
+            await RefreshProfileAsync();
             var plans = await PlansAsync();
             await Dispatcher.UIThread.InvokeAsync(() =>
             {
-                뙇();
+                ClearPlans();
                 foreach (var plan in plans.Where(p => p.SubscriptionType == SubscriptionType.AbbonamentoLive))
                     LivePlans.Add(Card(plan));
                 foreach (var plan in plans.Where(p => p.SubscriptionType == SubscriptionType.AbbonamentoNoLive))
@@ -188,7 +188,7 @@ namespace Pages
             ? new(new global::Models.PlanOffer(plan)) : new(new global::Models.PlanOption(plan));
 
         /// <summary>The plan listens live: its live hours are counted.</summary>
-        public bool 뙝() => base.똻() is SubscriptionType.AbbonamentoLive or SubscriptionType.ProvaGratuita or SubscriptionType.Plus or SubscriptionType.Advanced;
+        public bool IsLivePlan() => base.똻() is SubscriptionType.AbbonamentoLive or SubscriptionType.ProvaGratuita or SubscriptionType.Plus or SubscriptionType.Advanced;
 
         /// <summary>The user's name and email, from the profile.</summary>
         public string Name() => (global::Models.뙑.Field("name") + " " + global::Models.뙑.Field("surname")).Trim();
@@ -197,10 +197,10 @@ namespace Pages
 
         public int? RemainingRecognitions() => ((global::Models.뙑)fix).똶();
 
-        public TimeSpan RemainingTime() => ((global::Models.뙑)fix).똁();
+        public TimeSpan RemainingTime() => ((global::Models.뙑)fix).RecognitionTimeLeft();
 
         /// <summary>Opens the customer page ("manage account").</summary>
-        public bool 뙠()
+        public bool OpenCustomerPage()
         {
             if (new Renrozo_Desktop.Views.AbbonamentiPageModel().OpenCustomerInfoPage())
                 return true;
@@ -209,7 +209,7 @@ namespace Pages
         }
 
         /// <summary>Opens the checkout page of the plan, with the checkout data encrypted.</summary>
-        public bool 뙍(global::Models.똩 card)
+        public bool OpenCheckout(global::Models.똩 card)
         {
             checkoutOpened = new Renrozo_Desktop.Views.AbbonamentiPageModel().OpenCheckoutLink(card.Plan);
             return checkoutOpened;
@@ -246,7 +246,7 @@ namespace Views
         private Task 뙄() => InitializeViewAsync();
 
         /// <summary>The page follows the controller's notices and its own buttons.</summary>
-        private void 똜()
+        private void AttachHandlers()
         {
             _accountController.SubscriptionNotice += OnSubscriptionNotice;
             _accountController.BrowserNotOpened += OnBrowserNotOpened;
@@ -261,7 +261,7 @@ namespace Views
         }
 
         /// <summary>The subscription's notices, as SubscriptionFix decides them.</summary>
-        private void 뙗() => _accountController?.CheckSubscription();
+        private void ShowSubscriptionNotices() => _accountController?.CheckSubscription();
 
         private void 뙋()
         {
@@ -284,7 +284,7 @@ namespace Views
             await ShowExpirationAsync();
         }
 
-        private void 똻() => _accountController?.뙑().GetAwaiter().GetResult();
+        private void 똻() => _accountController?.ReloadAsync().GetAwaiter().GetResult();
 
         private async void 똊()
         {
@@ -294,7 +294,7 @@ namespace Views
         }
 
         /// <summary>The user, the plan and the counters.</summary>
-        private void 뙬()
+        private void ShowAccount()
         {
             if (_accountController == null)
                 return;
@@ -306,12 +306,12 @@ namespace Views
             OreLiveText.Text = OreRimanentiText.Text = $"{(int)time.TotalHours}:{time.Minutes:00}";
             BraniRimanentiText.Text = _accountController.RemainingRecognitions()?.ToString() ?? "-";
             ApplyCounterClasses();
-            AbbonamentoLiveHoursStackPanel.IsVisible = _accountController.뙝();
-            AbbonamentoHoursStackPanel.IsVisible = !_accountController.뙝();
+            AbbonamentoLiveHoursStackPanel.IsVisible = _accountController.IsLivePlan();
+            AbbonamentoHoursStackPanel.IsVisible = !_accountController.IsLivePlan();
         }
 
         /// <summary>The tab of the plans shown follows the buttons' classes.</summary>
-        private void 뗾()
+        private void ApplyPlanTab()
         {
             // The live plans first.
             if (!AbbonamentiLiveButton.Classes.Contains(a.xt.똜똵()) && !AbbonamentiLiveButton.Classes.Contains(a.xt.똜뙮()))
@@ -324,9 +324,9 @@ namespace Views
         }
 
         /// <summary>A plan card was tapped: its checkout opens in the browser.</summary>
-        private void 뙍(object? sender, TappedEventArgs e)
+        private void PlanCard_Tapped(object? sender, TappedEventArgs e)
         {
-            if (sender is PlanCard { DataContext: global::Models.똩 card } && _accountController != null && !_accountController.뙍(card))
+            if (sender is PlanCard { DataContext: global::Models.똩 card } && _accountController != null && !_accountController.OpenCheckout(card))
                 ShowCantOpenBrowser();
         }
 

@@ -118,7 +118,7 @@ namespace Pages
         public void Initialize(bool newBordero)
         {
             if (newBordero)
-                뙇();
+                NewBordero();
         }
 
         public string GetBorderoName() => Bordero.Name;
@@ -128,14 +128,14 @@ namespace Pages
             : !Rows.Select(r => (r.TrackTitle, r.TrackArtist, r.TrackCompositor)).SequenceEqual(Bordero.Songs.Select(s => (s.TrackTitle, s.TrackArtist, s.TrackCompositor)));
 
         /// <summary>Not recognising files and not saving.</summary>
-        public bool ReadyToExit() => !똁() && !똻();
+        public bool ReadyToExit() => !IsRecognizingFiles() && !똻();
 
         /// <summary>The songs acquired while listening join the rows, and the page is told how many.</summary>
         public async void ProcessSongs()
         {
             var songs = AcquiredSongs();
             foreach (var song in songs)
-                await 똜(song);
+                await AddRowAsync(song);
             RaiseNotification(new Renrozo.NotificationMessage(Renrozo.Resources.Resources.Info, $"{Renrozo.Resources.Resources.Songs}: {songs.Count}"));
         }
     }

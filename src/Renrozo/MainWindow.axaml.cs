@@ -21,7 +21,7 @@ namespace Renrozo
         /// <summary>
         /// Recognises audio files dropped on a page.
         /// </summary>
-        public global::Views.DroppedFilesRecognizer 뙀 { get; } = new();
+        public global::Views.DroppedFilesRecognizer DroppedFilesRecognizer { get; } = new();
 
         /// <summary>
         /// Shows the program's notifications over the window.
@@ -46,7 +46,7 @@ namespace Renrozo
         /// <summary>
         /// Opens the account page anew, so it shows the account as it is now.
         /// </summary>
-        public Task 뙉() => MainView.ShowThirdPage();
+        public Task ShowAccountPageAsync() => MainView.ShowThirdPage();
     }
 }
 

@@ -27,7 +27,7 @@ namespace Renrozo_Desktop
     {
         public static async Task<List<ApiModels.Subscription>?> GetSubscriptionsAsync()
         {
-            await global::Views.ControllerBase.뙣();
+            await global::Views.ControllerBase.RefreshProfileAsync();
             return UserData.GetSubscriptions();
         }
 

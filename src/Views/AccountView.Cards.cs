@@ -32,7 +32,7 @@ namespace Views
                 item.VerticalAlignment = VerticalAlignment.Stretch;
                 // Direct plus Bubble with handledEventsToo false: taps already handled by an inner
                 // control do not reach 뙍.
-                item.AddHandler(InputElement.TappedEvent, new EventHandler<TappedEventArgs>(root.뙍), RoutingStrategies.Direct | RoutingStrategies.Bubble, false);
+                item.AddHandler(InputElement.TappedEvent, new EventHandler<TappedEventArgs>(root.PlanCard_Tapped), RoutingStrategies.Direct | RoutingStrategies.Bubble, false);
 
                 item.Bind(PlanCard.PrezzoTextProperty, new Binding("PrezzoText"));
                 item.Bind(PlanCard.NomeTextProperty, new Binding("NomeText"));

@@ -20,7 +20,7 @@ namespace Views
             // controller.
             if ((sender as PlanCard)?.DataContext is 똩 sender1)
             {
-                if (!_accountController.뙍(sender1))
+                if (!_accountController.OpenCheckout(sender1))
                 {
                     await Dispatcher.UIThread.InvokeAsync(DetachController);
                 }
@@ -36,7 +36,7 @@ namespace Views
 
         private async Task RefreshAccountAsync()
         {
-            await _accountController.뙑();
+            await _accountController.ReloadAsync();
         }
 
         private async Task InitializeViewAsync()
@@ -48,7 +48,7 @@ namespace Views
                 AbbonamentoStackPanel.Margin += new Thickness(0, 8, 0, 0);
                 MainGrid.Margin += new Thickness(0, 8, 0, 0);
             }
-            _accountController.뙇();
+            _accountController.ClearPlans();
             await TryRefreshAsync();
         }
 
@@ -71,9 +71,9 @@ namespace Views
             // The page left before it had loaded: its controller is already released.
             if (_accountController != controller)
                 return;
-            똜();
+            AttachHandlers();
             _dataContext.NavigatedFrom += OnNavigatedFrom;
-            뙗();
+            ShowSubscriptionNotices();
         }
 
         public async void DetachController()
@@ -87,28 +87,28 @@ namespace Views
 
         private async void ReloadAccounts()
         {
-            ((ControllerBase)_accountController)?.뙍((또)null);
+            ((ControllerBase)_accountController)?.BeginWork((또)null);
             // Gives the cleared selection a short pause before accounts are reloaded; the reload
             // itself runs off the UI thread.
             await Task.Delay(50);
             await Task.Run(똻);
-            _accountController?.뙗();
+            _accountController?.EndWork();
             await Dispatcher.UIThread.InvokeAsync(똊);
         }
 
         private async Task UpdateViewAsync()
         {
-            await Dispatcher.UIThread.InvokeAsync(뙬);
+            await Dispatcher.UIThread.InvokeAsync(ShowAccount);
         }
 
         private async Task UpdateStateAsync()
         {
-            await Dispatcher.UIThread.InvokeAsync(뗾);
+            await Dispatcher.UIThread.InvokeAsync(ApplyPlanTab);
         }
 
         private async Task ShowExpirationAsync()
         {
-            var expiration = ((뙑)((ControllerBase)_accountController).뙉()).뗻();
+            var expiration = ((뙑)((ControllerBase)_accountController).GetSettings()).PlanEnd();
             await Dispatcher.UIThread.InvokeAsync(() =>
             {
                 // A missing date counts the same as a past one: both show the "none" text. The

@@ -23,7 +23,7 @@ namespace Views
 
         private void AccountButton_Click(object? sender, RoutedEventArgs e)
         {
-            _accountController.뙠();
+            _accountController.OpenCustomerPage();
         }
 
         /// <summary>
@@ -58,8 +58,8 @@ namespace Views
         private void ShowCantOpenBrowser()
         {
             var dialog = new PageMessageWindow(Renrozo.Resources.Resources.CantOpenBrowser, Renrozo.Resources.Resources.Ok);
-            // 뙗 runs before the dialog is shown and is skipped when there is no controller.
-            _accountController?.뙗();
+            // EndWork runs before the dialog is shown and is skipped when there is no controller.
+            _accountController?.EndWork();
             똟.뙍(dialog, false, null, false);
         }
 
@@ -69,12 +69,12 @@ namespace Views
         }
 
         /// <summary>
-        /// The two class sets depend on 뙝(). The other branch's classes are removed before its own
+        /// The two class sets depend on IsLivePlan(). The other branch's classes are removed before its own
         /// are added, so a panel never holds classes from both sets after a switch.
         /// </summary>
         private void ApplyCounterClasses()
         {
-            if (_accountController.뙝())
+            if (_accountController.IsLivePlan())
             {
                 AbbonamentoHoursStackPanel.Classes.Remove(a.xt.똜뙐());
                 AbbonamentoSongsStackPanel.Classes
@@ -100,12 +100,12 @@ namespace Views
         }
 
         /// <summary>
-        /// Only the set for the current 뙝() result is removed. If 뙝() changed since
+        /// Only the set for the current IsLivePlan() result is removed. If IsLivePlan() changed since
         /// ApplyCounterClasses ran, the previously added classes stay.
         /// </summary>
         private void ClearCounterClasses()
         {
-            if (_accountController.뙝())
+            if (_accountController.IsLivePlan())
             {
                 AbbonamentoLiveHoursStackPanel.Classes
                     .Remove(a.xt.똜뙭());

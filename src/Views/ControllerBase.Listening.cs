@@ -84,13 +84,13 @@ namespace Views
         public static void 뙇(EventHandler handler) => profileChanged -= handler;
 
         /// <summary>Enables (똷.뙠) or disables (똷.뙃) the acquisition page's controls.</summary>
-        public static void 뙍(global::Models.똷 mode) => pageModeChanged?.Invoke(null, new global::Models.뗴(mode));
+        public static void SetPageMode(global::Models.똷 mode) => pageModeChanged?.Invoke(null, new global::Models.뗴(mode));
 
         /// <summary>True while listening.</summary>
         public bool 뗾() => engine.GetFFTLevel();
 
         /// <summary>The settings the controllers share.</summary>
-        public global::Models.UserSettings 뙉() => fix;
+        public global::Models.UserSettings GetSettings() => fix;
 
         /// <summary>The bordero's rows so far.</summary>
         protected static List<global::Models.TrackInfo> AcquiredSongs()
@@ -218,7 +218,7 @@ namespace Views
     public partial class ControllerBase
     {
         /// <summary>Work begins, with its notice shown when there is one.</summary>
-        public void 뙍(또? notice)
+        public void BeginWork(또? notice)
         {
             SetBusy(true);
             if (notice != null)
@@ -226,6 +226,6 @@ namespace Views
         }
 
         /// <summary>The work is done.</summary>
-        public void 뙗() => SetBusy(false);
+        public void EndWork() => SetBusy(false);
     }
 }

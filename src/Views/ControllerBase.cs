@@ -49,7 +49,7 @@ public partial class ControllerBase
     /// Checks a sign-in reply: a token is kept for the session; anything else is the server's
     /// reason for refusing, which LoginRefused tells.
     /// </summary>
-    public static bool 똜(string reply)
+    public static bool CheckSignInReply(string reply)
     {
         if (!IsToken(reply))
         {
@@ -63,7 +63,7 @@ public partial class ControllerBase
     /// <summary>
     /// Checks the profile the backend gives for the session and keeps it with the user's id.
     /// </summary>
-    public static bool 뙠(string profile)
+    public static bool CheckProfile(string profile)
     {
         try
         {
@@ -84,7 +84,7 @@ public partial class ControllerBase
     /// <summary>
     /// Renews the token through the session; with force it does so even while the token is valid.
     /// </summary>
-    public static async Task 뙍(bool force)
+    public static async Task RenewTokenAsync(bool force)
     {
         var token = BaseController.CurrentLoginRequest.Token;
         if (!force && IsToken(token))
@@ -97,13 +97,13 @@ public partial class ControllerBase
     }
 
     /// <summary>A sign-in to the SIAE portal can start: none is under way.</summary>
-    public bool 뙍() => !fiy.IsLoggingIn;
+    public bool CanSignInToSiae() => !fiy.IsLoggingIn;
 
     /// <summary>Renews the session and reloads the user's profile from the backend.</summary>
-    public static async Task 뙣()
+    public static async Task RefreshProfileAsync()
     {
-        await 뙍(true);
-        뙠(await fiw.GetProfileAsync());
+        await RenewTokenAsync(true);
+        CheckProfile(await fiw.GetProfileAsync());
     }
 
     protected static bool IsToken(string? reply)
@@ -177,25 +177,25 @@ public class ClientInfo
 public static class BackendCalls
 {
     /// <summary>Reloads the signed-in user's profile (and with it the subscription).</summary>
-    public static async Task 뙍(this RenrozoClient client, string? token) => ControllerBase.뙠(await client.GetProfileAsync());
+    public static async Task ReloadProfileAsync(this RenrozoClient client, string? token) => ControllerBase.CheckProfile(await client.GetProfileAsync());
 
     /// <summary>The SIAE portal's sign-in is under way.</summary>
-    public static bool 뙇(this AppConnector portal) => portal.IsLoggingIn;
+    public static bool SiaeSignInPending(this AppConnector portal) => portal.IsLoggingIn;
 
     /// <summary>Signs in to the SIAE portal: the user's name, or the portal client's failure reply.</summary>
-    public static Task<string> 뙍(this AppConnector portal, string user, string password) => portal.GetLoggedUser(user, password);
+    public static Task<string> SignInToSiaeAsync(this AppConnector portal, string user, string password) => portal.GetLoggedUser(user, password);
 
     public static Task<string> 똜(this RenrozoClient client, string email, string password) => client.LoginAsync(email, password);
 
     /// <summary>
     /// The profile of the signed-in session.
     /// </summary>
-    public static Task<string> 똜(this RenrozoClient client, string token) => client.GetProfileAsync();
+    public static Task<string> GetProfileAsync(this RenrozoClient client, string token) => client.GetProfileAsync();
 
     /// <summary>
     /// Tells the backend which version of the program signed in.
     /// </summary>
-    public static Task<string> 뙍(this RenrozoClient client, ClientInfo core, string token) => client.SubmitAsync(JsonSerializer.Serialize(core));
+    public static Task<string> SendClientInfoAsync(this RenrozoClient client, ClientInfo core, string token) => client.SubmitAsync(JsonSerializer.Serialize(core));
 
     public static void 뙙(this RenrozoClient client, EventHandler handler) => client.Unauthorized += handler;
 

@@ -28,7 +28,7 @@ namespace Views {
             if (_finalReviewController is { }) {
                 // The follow-up step runs only when all three controller checks come back false
                 // after every file has been imported.
-                if (_finalReviewController.똁() is false && _finalReviewController.뗾() is false && _finalReviewController.똻() is false) {
+                if (_finalReviewController.IsRecognizingFiles() is false && _finalReviewController.뗾() is false && _finalReviewController.똻() is false) {
                     await Dispatcher.UIThread.InvokeAsync(똻);
                 }
             }
@@ -41,7 +41,7 @@ namespace Views {
                 importer.똜(new EventHandler<global::Models.똧>(뙍));
             }
 
-            _finalReviewController?.뙍(new 또(string.Concat(Renrozo.Resources.Resources.SongsImportFromFile, a.xt.똄(), args.똲()), false));
+            _finalReviewController?.BeginWork(new 또(string.Concat(Renrozo.Resources.Resources.SongsImportFromFile, a.xt.똄(), args.똲()), false));
 
             try {
                 // The loop and everything in it sit inside a catch that swallows every exception,
@@ -57,15 +57,15 @@ namespace Views {
                     // Only blank or whitespace composers are looked up; a composer already present
                     // in the file is kept as is.
                     if (string.IsNullOrWhiteSpace(track.TrackCompositor)) {
-                        track.TrackCompositor = await _finalReviewController.뙍(track.TrackArtist, track.TrackTitle, global::Views.똶.Brano);
+                        track.TrackCompositor = await _finalReviewController.FindComposerAsync(track.TrackArtist, track.TrackTitle, global::Views.똶.Brano);
                     }
 
-                    await _finalReviewController.똜(track);
+                    await _finalReviewController.AddRowAsync(track);
                 }
             } catch {
             }
 
-            ((global::Views.ControllerBase)_finalReviewController)?.뙗();
+            ((global::Views.ControllerBase)_finalReviewController)?.EndWork();
         }
 
         private async void Initialize() {
@@ -77,7 +77,7 @@ namespace Views {
             _finalReviewController.fbv += new EventHandler(뙇);
             global::Views.ControllerBase.뙠(new EventHandler(뙝));
             global::Views.ControllerBase.뙍(new EventHandler<global::Models.뗴>(뙍));
-            _finalReviewController.뙇();
+            _finalReviewController.NewBordero();
             await Dispatcher.UIThread.InvokeAsync(뗹);
 
             var navigationParameter = _dataContext.NavigationParameter;
@@ -89,38 +89,38 @@ namespace Views {
             await Dispatcher.UIThread.InvokeAsync(똯);
 
             if (navigationParameter == global::Views.FinalReviewMode.뙝) {
-                await Dispatcher.UIThread.InvokeAsync(뙅);
+                await Dispatcher.UIThread.InvokeAsync(ReopenSentBordero);
             } else if (navigationParameter == global::Views.FinalReviewMode.똲) {
                 var borderoItem = _dataContext.BorderoItem;
                 // When opened with this parameter the scroll viewer is turned off before the item
                 // is loaded.
                 _isScrollViewerEnabled = false;
                 _finalReviewController.뙠(new EventHandler(똜));
-                _finalReviewController.뙍(borderoItem);
+                _finalReviewController.OpenBordero(borderoItem);
                 await Dispatcher.UIThread.InvokeAsync(똻);
             } else if (navigationParameter == global::Views.FinalReviewMode.뙉) {
-                ((global::Views.ControllerBase)_finalReviewController).뙍((또?)null);
+                ((global::Views.ControllerBase)_finalReviewController).BeginWork((또?)null);
                 var songs = _dataContext.Songs;
-                await _finalReviewController.뙍(songs, global::Views.똶.DownloadedFromDevice);
+                await _finalReviewController.AddDeviceSongsAsync(songs, global::Views.똶.DownloadedFromDevice);
                 await Dispatcher.UIThread.InvokeAsync(똻);
-                ((global::Views.ControllerBase)_finalReviewController).뙗();
+                ((global::Views.ControllerBase)_finalReviewController).EndWork();
             } else if (navigationParameter == global::Views.FinalReviewMode.똜) {
-                if (_finalReviewController.똁()) {
-                    await Dispatcher.UIThread.InvokeAsync(뙉);
+                if (_finalReviewController.IsRecognizingFiles()) {
+                    await Dispatcher.UIThread.InvokeAsync(OnUploadConfirmed);
                 }
 
                 if (_finalReviewController.뗾()) {
                     _finalReviewController.뙍(new EventHandler<global::Models.뙍>(뙍));
-                    await Dispatcher.UIThread.InvokeAsync(뙃);
+                    await Dispatcher.UIThread.InvokeAsync(ContinueListening);
                 }
 
                 // The last step runs only when all three checks are false and the list returned by
                 // the controller holds at least one entry.
-                if (_finalReviewController.똁() is false && _finalReviewController.뗾() is false && _finalReviewController.똻() is false && _finalReviewController.뙉().Count > 0) {
-                    await Dispatcher.UIThread.InvokeAsync(뙘);
+                if (_finalReviewController.IsRecognizingFiles() is false && _finalReviewController.뗾() is false && _finalReviewController.똻() is false && _finalReviewController.뙉().Count > 0) {
+                    await Dispatcher.UIThread.InvokeAsync(ShowRecognizedSongs);
                 }
             } else if (navigationParameter == global::Views.FinalReviewMode.뙇) {
-                await Dispatcher.UIThread.InvokeAsync(똝);
+                await Dispatcher.UIThread.InvokeAsync(StartManualBordero);
             }
 
             await Dispatcher.UIThread.InvokeAsync(똄);

@@ -60,7 +60,7 @@ public partial class FinalReviewView : ReactiveUserControl<global::Pages.FinalRe
 
     global::Pages.FinalReviewViewModel _dataContext => DataContext as global::Pages.FinalReviewViewModel;
 
-    public bool IsDetailedViewInFinalReviewEnabled { get => _finalReviewController.뙍(); }
+    public bool IsDetailedViewInFinalReviewEnabled { get => _finalReviewController.DetailedViewOff(); }
 
     #endregion Properties
 
@@ -78,7 +78,7 @@ public partial class FinalReviewView : ReactiveUserControl<global::Pages.FinalRe
     private void ShowUploadConfirmation()
     {
         PageMessageWindow confirmMessageBox = new(Renrozo.Resources.Resources.ConfirmSongListBeforeUploadToSiae, Renrozo.Resources.Resources.Continue, Renrozo.Resources.Resources.Cancel);
-        confirmMessageBox.뙍(뙉);
+        confirmMessageBox.뙍(OnUploadConfirmed);
         global::Views.똟.뙍(confirmMessageBox, false, null, false);
     }
 
@@ -123,7 +123,7 @@ public partial class FinalReviewView : ReactiveUserControl<global::Pages.FinalRe
 
         // The caller receives this task through the event args and can await it before leaving the
         // page.
-        e.TaskToExecute = 뙇();
+        e.TaskToExecute = SaveBeforeLeavingAsync();
     }
 
     private void OnNavigatedFrom(object sender, EventArgs e)
@@ -142,8 +142,8 @@ public partial class FinalReviewView : ReactiveUserControl<global::Pages.FinalRe
         global::Views.ControllerBase.똜(new EventHandler<global::Models.뙱>(뙍));
 
         _sizeChangedDisposable.Dispose();
-        _finalReviewController.뙝();
-        _finalReviewController.뙠();
+        _finalReviewController.Release();
+        _finalReviewController.StopListeningWithPage();
         // Cleared last, after the calls that still need the controller; a later OnNavigatingFrom
         // sees null and skips its unsubscriptions.
         _finalReviewController = null;
@@ -185,7 +185,7 @@ public partial class FinalReviewView : ReactiveUserControl<global::Pages.FinalRe
                     else if (dragged.Any(File.Exists))
                     {
                         // Only the first dragged path is handed on, even when several files exist.
-                        await MainWindow.Instance.뙀.뙍(FileSiaeHelpers.똜(dragged.First()));
+                        await MainWindow.Instance.DroppedFilesRecognizer.뙍(FileSiaeHelpers.똜(dragged.First()));
                         return;
                     }
                 }
@@ -194,13 +194,13 @@ public partial class FinalReviewView : ReactiveUserControl<global::Pages.FinalRe
                 // import entirely.
                 if (hasPendingWork && IsDetailedViewInFinalReviewEnabled)
                 {
-                    var importFilesCanceled = await 똜(dragged);
+                    var importFilesCanceled = await AcceptsPlaylistDropAsync(dragged);
 
                     if (importFilesCanceled) return;
                 }
 
                 // Receives every dragged path, not just the filtered playlist files.
-                await 뙍(dragged);
+                await RecognizeDroppedFilesAsync(dragged);
             });
         });
     }
@@ -229,7 +229,7 @@ public partial class FinalReviewView : ReactiveUserControl<global::Pages.FinalRe
 
     private void OnSongsDialogCreated(object? sender, BorderoSongsDialog dialog)
     {
-        dialog.ExportSongsRequested += 똜;
+        dialog.ExportSongsRequested += OnSongsImported;
         dialog.GoBackRequested += 똲;
     }
 

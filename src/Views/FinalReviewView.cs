@@ -38,7 +38,7 @@ public partial class FinalReviewView : ReactiveUserControl<global::Pages.FinalRe
     private async void 뙍(object? sender, global::Models.뙍 song)
     {
         if (_finalReviewController != null)
-            await Dispatcher.UIThread.InvokeAsync(() => _finalReviewController.똜(new global::Models.TrackInfo(song.TrackTitle, song.TrackArtist, song.TrackCompositor)
+            await Dispatcher.UIThread.InvokeAsync(() => _finalReviewController.AddRowAsync(new global::Models.TrackInfo(song.TrackTitle, song.TrackArtist, song.TrackCompositor)
             {
                 SongInsertType = song.SongInsertType, FileName = song.FileName,
             }));
@@ -66,22 +66,22 @@ public partial class FinalReviewView : ReactiveUserControl<global::Pages.FinalRe
     private void 뙍(Size size) => ListaCanzoni.MaxHeight = Math.Max(200, size.Height - 320);
 
     /// <summary>Songs chosen in another bordero join the rows.</summary>
-    private async void 똜(object? sender, List<Song> songs)
+    private async void OnSongsImported(object? sender, List<Song> songs)
     {
         foreach (var song in songs ?? new())
-            await _finalReviewController!.똜(song);
+            await _finalReviewController!.AddRowAsync(song);
     }
 
     private void 똲(object? sender, EventArgs e) => ImportaDaBorderoButton_Click(this, new RoutedEventArgs());
 
     /// <summary>Whether a drop of playlists goes on; the rows are shown as songs, so it does.</summary>
-    private Task<bool> 똜(IEnumerable<string> files) => Task.FromResult(false);
+    private Task<bool> AcceptsPlaylistDropAsync(IEnumerable<string> files) => Task.FromResult(false);
 
     /// <summary>
     /// Dropped audio files, and those the dropped playlists name, are recognised, and their songs
     /// join the rows.
     /// </summary>
-    private async Task 뙍(IEnumerable<string> files)
+    private async Task RecognizeDroppedFilesAsync(IEnumerable<string> files)
     {
         var paths = files.Select(f => Uri.TryCreate(f, UriKind.Absolute, out var uri) && uri.IsFile ? uri.LocalPath : f).ToList();
         paths = global::Renrozo.Desktop.M3uPlaylistReader.ResolvePlaylistFiles(paths, global::Renrozo.Globals.AudioExtensions, out _);
@@ -98,17 +98,17 @@ public partial class FinalReviewView : ReactiveUserControl<global::Pages.FinalRe
     private async Task 뙍(global::Models.똷 mode) => await Dispatcher.UIThread.InvokeAsync(() => IsEnabled = mode != global::Models.똷.뙃);
 
     /// <summary>Saves before the page is left; an incomplete bordero is not saved.</summary>
-    private async Task 뙇()
+    private async Task SaveBeforeLeavingAsync()
     {
         if (_finalReviewController != null && _finalReviewController.Rows.Count > 0 && _finalReviewController.IncompleteRows().Count == 0)
             await _finalReviewController.SaveAsync();
     }
 
     /// <summary>The upload was confirmed: the bordero is saved and the page goes on to sending.</summary>
-    private async void 뙉()
+    private async void OnUploadConfirmed()
     {
         // While files are still being recognised the bordero waits for their songs.
-        if (_finalReviewController!.똁())
+        if (_finalReviewController!.IsRecognizingFiles())
             return;
         if (await SaveWithChecksAsync())
             _dataContext.똜();
@@ -155,7 +155,7 @@ public partial class FinalReviewView : ReactiveUserControl<global::Pages.FinalRe
     {
         if ((sender as Control)?.DataContext is not global::Models.똋 row || _finalReviewController == null)
             return;
-        var composer = await _finalReviewController.뙍(row.TrackArtist, row.TrackTitle, 똶.Brano);
+        var composer = await _finalReviewController.FindComposerAsync(row.TrackArtist, row.TrackTitle, 똶.Brano);
         if (!string.IsNullOrWhiteSpace(composer))
         {
             row.TrackCompositor = composer;
@@ -216,25 +216,25 @@ public partial class FinalReviewView : ReactiveUserControl<global::Pages.FinalRe
     private void 똯() => AddLogoAnimationClass();
 
     /// <summary>Back from the sending page: the bordero being sent opens again.</summary>
-    private void 뙅()
+    private void ReopenSentBordero()
     {
         if (ControllerBase.CurrentBordero is { } bordero)
-            _finalReviewController!.뙍(bordero);
+            _finalReviewController!.OpenBordero(bordero);
         똻();
     }
 
     /// <summary>Listening goes on on this page.</summary>
-    private void 뙃() => RemoveLogoHighlightClass();
+    private void ContinueListening() => RemoveLogoHighlightClass();
 
     /// <summary>The songs recognised by listening become the rows.</summary>
-    private async void 뙘()
+    private async void ShowRecognizedSongs()
     {
         foreach (var song in _finalReviewController!.뙉())
-            await _finalReviewController.똜(song);
+            await _finalReviewController.AddRowAsync(song);
     }
 
     /// <summary>A bordero begun by hand: one empty row to fill in.</summary>
-    private void 똝() => InserisciButton_Click(this, new RoutedEventArgs());
+    private void StartManualBordero() => InserisciButton_Click(this, new RoutedEventArgs());
 
     private void 똄() => 똻();
 
@@ -269,6 +269,6 @@ public class SongsImporter(global::Pages.FinalReviewViewModel page, object playe
         var header = global::Models.똲.뙍(path);
         string Field(int i) => i < header.Count ? header[i] : string.Empty;
         await foreach (var track in global::Models.똲.뙍(path, Field(0), Field(1), Field(2), Field(3)).WithCancellation(token))
-            await controller.똜(track);
+            await controller.AddRowAsync(track);
     }
 }

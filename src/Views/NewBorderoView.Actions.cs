@@ -20,12 +20,12 @@ namespace Views {
         async Task OpenBorderoDialogAsync() {
             this.뙄();
 
-            await this.뙦();
+            await this.StopListeningForDialogAsync();
 
-            var borderoDialog = new global::Views.뙰(this._newBorderoController.뙝());
+            var borderoDialog = new global::Views.뙰(this._newBorderoController.RecordingDevices());
             똟.뙍(borderoDialog, false, null, false);
-            borderoDialog.PrimaryButtonClickEvent += new EventHandler<global::Models.똿>(this.뙍);
-            borderoDialog.Closed += new EventHandler(this.뙍);
+            borderoDialog.PrimaryButtonClickEvent += new EventHandler<global::Models.똿>(this.OnDeviceHistoryChosen);
+            borderoDialog.Closed += new EventHandler(this.OnDeviceHistoryClosed);
         }
 
         /// <summary>
@@ -36,11 +36,11 @@ namespace Views {
 
             // Swapping the handler out first means a second click during the awaited start or stop
             // is ignored rather than re-entering this method. It is re-attached only after the
-            // await, so if 뙠 or 뙇 throws, the button stays without its handler.
+            // await, so if StopListeningAsync or StartListeningAsync throws, the button stays without its handler.
             if (this._newBorderoController.뗾()) {
-                await this.뙠();
+                await this.StopListeningAsync();
             } else {
-                await this.뙇();
+                await this.StartListeningAsync();
             }
 
             this.RenrozoButton.Click += new EventHandler<RoutedEventArgs>(this.뙍);
@@ -59,7 +59,7 @@ namespace Views {
         /// Runs the reload step without resetting.
         /// </summary>
         async Task RefreshAsync() {
-            await this.뙍(false);
+            await this.ShowPromptAsync(false);
         }
 
         /// <summary>
@@ -75,8 +75,8 @@ namespace Views {
         /// Loads the files known to the bordero controller.
         /// </summary>
         async Task ReloadControllerFilesAsync() {
-            await this.뙍(this._newBorderoController.뗺());
-            this._newBorderoController.뙍(true);
+            await this.RecognizeFilesAsync(this._newBorderoController.LastSentFiles());
+            this._newBorderoController.SetRecognitionEnabled(true);
             this.뙝();
         }
 
@@ -105,7 +105,7 @@ namespace Views {
                 // Any would throw here, and the catch below would swallow it so that the UI
                 // restore steps still run.
                 if (pathes!.Any()) {
-                    await this.뙍(pathes);
+                    await this.RecognizeFilesAsync(pathes);
                 }
             }
             catch {
@@ -147,7 +147,7 @@ namespace Views {
             // that load are discarded.
             _ = Dispatcher.UIThread.InvokeAsync(async () => {
                 try {
-                    await this.뙍(dragged);
+                    await this.RecognizeFilesAsync(dragged);
                 }
                 catch {
                 }
@@ -160,7 +160,7 @@ namespace Views {
         async Task ResetListeningAsync() {
             this.뙫();
             await this.똎();
-            await this.뙍(true);
+            await this.ShowPromptAsync(true);
         }
 
         /// <summary>
@@ -168,7 +168,7 @@ namespace Views {
         /// </summary>
         async Task StopAndResetAsync() {
             똅.뙍(this.AnimazioneRenrozoEllipse);
-            await this.뙍(false);
+            await this.ShowPromptAsync(false);
             this.뙫();
             this.뗾();
             this.뙑();
@@ -256,13 +256,13 @@ namespace Views {
                     this.뗻();
                     _ = this.ResetListeningAsync();
                     this.CliccaPerAnalizzareText.Text = Renrozo.Resources.Resources.StartListening;
-                    this.뙍();
+                    this.AttachHandlers();
                     
                     // Set only in the 뙃 branch below, where it records whether recording was
                     // active when the view was disabled. Listening therefore resumes automatically
                     // only if it was running before the mode switch.
                     if (this._wasListeningBeforeAppModeChanged) {
-                        await this.뙇();
+                        await this.StartListeningAsync();
                     }
                     
                     return;

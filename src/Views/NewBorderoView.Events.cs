@@ -46,12 +46,12 @@ public partial class NewBorderoView : ReactiveUserControl<global::Pages.NewBorde
 {
 	private async void OnClosed(EventArgs e)
 	{
-		_newBorderoController.똜(new EventHandler<global::Models.뙍>(뙍));
-		_dataContext.NavigatedFrom -= 똜;
-		ControllerBase.뙇(new EventHandler(뙇));
+		_newBorderoController.똜(new EventHandler<global::Models.뙍>(OnSongRecognized));
+		_dataContext.NavigatedFrom -= OnPageLeft;
+		ControllerBase.뙇(new EventHandler(OnProfileChanged));
 		ControllerBase.똜(new EventHandler<global::Models.뙱>(뙍));
 		ControllerBase.똜(new EventHandler<global::Models.뗴>(뙍));
-		_newBorderoController.fie -= 뙠;
+		_newBorderoController.fie -= OnCaptureFailed;
 		// Handlers are detached before the final UI cleanup and before the controller is released
 		// and set to null, so no event reaches a half-torn-down view.
 		await Dispatcher.UIThread.InvokeAsync(뗼);
@@ -64,7 +64,7 @@ public partial class NewBorderoView : ReactiveUserControl<global::Pages.NewBorde
 
 	private async void 뙰()
 	{
-		await 뙍(false);
+		await ShowPromptAsync(false);
 	}
 
 	private async void 뗷()
@@ -74,20 +74,20 @@ public partial class NewBorderoView : ReactiveUserControl<global::Pages.NewBorde
 
 	private async Task 뙕()
 	{
-		// When the controller reports 뗾 as true, 뙠 is awaited before the view is refreshed, so the
+		// When the controller reports 뗾 as true, StopListeningAsync is awaited before the view is refreshed, so the
 		// refresh sees its result.
 		if (_newBorderoController != null && _newBorderoController.뗾())
 		{
-			await 뙠();
+			await StopListeningAsync();
 		}
 
 		await Dispatcher.UIThread.InvokeAsync(똝);
 
-		_newBorderoController?.뙍(true);
+		_newBorderoController?.SetRecognitionEnabled(true);
 
 		// The 뙱 handler is attached only in this branch, and 똄 runs off the UI thread without
 		// being awaited.
-		if (_newBorderoController != null && _newBorderoController.뙋())
+		if (_newBorderoController != null && _newBorderoController.IsListeningLive())
 		{
 			ControllerBase.뙍(new EventHandler<global::Models.뙱>(뙍));
 			_ = Task.Run(똄);
@@ -133,7 +133,7 @@ public partial class NewBorderoView : ReactiveUserControl<global::Pages.NewBorde
 	private async Task 똚(global::Models.똷 appMode)
 	{
 		var subscriptionType = _newBorderoController.똻();
-		var showDownloadButton = subscriptionType == global::Renrozo.SubscriptionType.AbbonamentoLocale && _newBorderoController.똲();
+		var showDownloadButton = subscriptionType == global::Renrozo.SubscriptionType.AbbonamentoLocale && _newBorderoController.HasDeviceHistory();
 		// Recording is taken as "controller present and 뗾 false"; the device pickers are enabled
 		// only while not recording.
 		var isRecording = _newBorderoController != null && !_newBorderoController.뗾();
@@ -214,7 +214,7 @@ public partial class NewBorderoView : ReactiveUserControl<global::Pages.NewBorde
 		});
 		await Dispatcher.UIThread.InvokeAsync(async () =>
 		{
-			await 됪(true, fileList, fileNotFoundList);
+			await ExpandPlaylistsAsync(true, fileList, fileNotFoundList);
 		});
 	}
 }

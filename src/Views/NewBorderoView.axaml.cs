@@ -38,7 +38,7 @@ namespace Views
                 // Only the first dropped path is tested with isFile, and nothing proceeds while no
                 // bordero controller is attached.
                 if (_newBorderoController == null || !dataContext!.isFile(dragged.First())) return;
-                _ = this.뙍(dragged);
+                _ = this.RecognizeFilesAsync(dragged);
             });
         }
 
@@ -168,7 +168,7 @@ namespace Views
                 _dataContext?.뙍(FinalReviewMode.똜);
                 if (_newBorderoController != null)
                 {
-                    _newBorderoController.똜(new EventHandler<global::Models.뙍>(this.뙍));
+                    _newBorderoController.똜(new EventHandler<global::Models.뙍>(this.OnSongRecognized));
                 }
             }
             catch {}
@@ -189,7 +189,7 @@ namespace Views
         /// </summary>
         private void SimulateBorderoEvent()
         {
-            this.뙍(null, (global::Models.뙍?)null);
+            this.OnSongRecognized(null, (global::Models.뙍?)null);
         }
     }
 }

@@ -21,14 +21,14 @@ public partial class NewBorderoView : ReactiveUserControl<global::Pages.NewBorde
         base.OnInitialized();
         _newBorderoController = new global::Pages.NewBorderoController();
         _newBorderoController.NewBordero();
-        _newBorderoController.뙍(new EventHandler<global::Models.뙍>(뙍));
-        _newBorderoController.fie += 뙠;
+        _newBorderoController.뙍(new EventHandler<global::Models.뙍>(OnSongRecognized));
+        _newBorderoController.fie += OnCaptureFailed;
         ControllerBase.뙍(new EventHandler<global::Models.뗴>(뙍));
-        ControllerBase.뙠(new EventHandler(뙇));
+        ControllerBase.뙠(new EventHandler(OnProfileChanged));
         DataContextChanged += (_, _) =>
         {
             if (_dataContext != null)
-                _dataContext.NavigatedFrom += 똜;
+                _dataContext.NavigatedFrom += OnPageLeft;
         };
         EnableDragDrop();
         // The buttons' handlers are attached there, once.
@@ -45,7 +45,7 @@ public partial class NewBorderoView : ReactiveUserControl<global::Pages.NewBorde
     private async void 뙇(object? sender, RoutedEventArgs e) => await OpenBorderoDialogAsync();
 
     /// <summary>The page is left: its handlers go and the controller is released.</summary>
-    private void 똜(object? sender, EventArgs e) => OnClosed(e);
+    private void OnPageLeft(object? sender, EventArgs e) => OnClosed(e);
 
     // The volume warning and the unrecognised files are shown only by a page on the screen.
     protected override void OnAttachedToVisualTree(global::Avalonia.VisualTreeAttachmentEventArgs e)
@@ -63,19 +63,19 @@ public partial class NewBorderoView : ReactiveUserControl<global::Pages.NewBorde
     }
 
     /// <summary>The signed-in user's profile changed: the controls follow the plan.</summary>
-    private async void 뙇(object? sender, EventArgs e) => await OnAppModeChangedAsync(global::Models.똷.뙠);
+    private async void OnProfileChanged(object? sender, EventArgs e) => await OnAppModeChangedAsync(global::Models.똷.뙠);
 
     /// <summary>The capture device failed: listening stops.</summary>
-    private async void 뙠(object? sender, EventArgs e) => await Dispatcher.UIThread.InvokeAsync(StopAndResetAsync);
+    private async void OnCaptureFailed(object? sender, EventArgs e) => await Dispatcher.UIThread.InvokeAsync(StopAndResetAsync);
 
     /// <summary>The device-history window was closed.</summary>
-    private void 뙍(object? sender, EventArgs e) => 똲();
+    private void OnDeviceHistoryClosed(object? sender, EventArgs e) => 똲();
 
     /// <summary>
     /// A device and a period were chosen in the device-history window: the songs it recognised
     /// then go on to the final review, or the page tells that there were none.
     /// </summary>
-    private async void 뙍(object? sender, global::Models.똿 period)
+    private async void OnDeviceHistoryChosen(object? sender, global::Models.똿 period)
     {
         var songs = await _newBorderoController!.DownloadAsync(period);
         if (songs.Count == 0)
@@ -94,7 +94,7 @@ public partial class NewBorderoView : ReactiveUserControl<global::Pages.NewBorde
     }
 
     /// <summary>A song was recognised: the page tells the last one and how many there are.</summary>
-    private async void 뙍(object? sender, global::Models.뙍? song)
+    private async void OnSongRecognized(object? sender, global::Models.뙍? song)
     {
         if (song == null)
             return;
@@ -142,7 +142,7 @@ public partial class NewBorderoView : ReactiveUserControl<global::Pages.NewBorde
     }
 
     /// <summary>Starts listening; the button and its ring show it.</summary>
-    private async Task 뙇()
+    private async Task StartListeningAsync()
     {
         if (_newBorderoController == null || !await _newBorderoController.뙇())
             return;
@@ -152,7 +152,7 @@ public partial class NewBorderoView : ReactiveUserControl<global::Pages.NewBorde
     }
 
     /// <summary>Stops listening and goes on to the final review with the songs recognised.</summary>
-    private async Task 뙠()
+    private async Task StopListeningAsync()
     {
         if (_newBorderoController == null)
             return;
@@ -164,7 +164,7 @@ public partial class NewBorderoView : ReactiveUserControl<global::Pages.NewBorde
 
     private async Task 뙕Counting()
     {
-        if (_newBorderoController?.뙋() != true)
+        if (_newBorderoController?.IsListeningLive() != true)
             return;
         ControllerBase.뙍(new EventHandler<global::Models.뙱>(뙍));
         await Task.Run(똄);
@@ -172,7 +172,7 @@ public partial class NewBorderoView : ReactiveUserControl<global::Pages.NewBorde
     }
 
     /// <summary>Reads the chosen or dropped files and sends them for recognition.</summary>
-    private Task 뙍(IEnumerable<string> files) => 똍(files.ToList());
+    private Task RecognizeFilesAsync(IEnumerable<string> files) => 똍(files.ToList());
 
     /// <summary>
     /// Playlists (.m3u, .m3u8, .iss, .xspf) become the audio files they name, and a CSV playlist's
@@ -180,7 +180,7 @@ public partial class NewBorderoView : ReactiveUserControl<global::Pages.NewBorde
     /// the disk are shown in the missing-files window, where they can be found or left out, and a
     /// cancel there stops the whole choice. The rest goes to recognition.
     /// </summary>
-    private async Task 됪(bool recognise, List<string> files, List<string> notFound)
+    private async Task ExpandPlaylistsAsync(bool recognise, List<string> files, List<string> notFound)
     {
         files = Renrozo.Desktop.M3uPlaylistReader.ResolvePlaylistFiles(files, Globals.AudioExtensions, out var notInM3u);
         files = Renrozo.Desktop.XmlPlaylistReader.ResolvePlaylistFiles(files, Globals.AudioExtensions, out var notInXml);
@@ -222,7 +222,7 @@ public partial class NewBorderoView : ReactiveUserControl<global::Pages.NewBorde
     }
 
     /// <summary>Shows the prompt that fits the plan and the listening state.</summary>
-    private async Task 뙍(bool reset)
+    private async Task ShowPromptAsync(bool reset)
     {
         await Dispatcher.UIThread.InvokeAsync(() =>
         {
@@ -234,13 +234,13 @@ public partial class NewBorderoView : ReactiveUserControl<global::Pages.NewBorde
     }
 
     /// <summary>Attaches the buttons' handlers once.</summary>
-    private void 뙍() => 똦();
+    private void AttachHandlers() => 똦();
 
     /// <summary>Stops listening first when a dialog is to open over the page.</summary>
-    private async Task 뙦()
+    private async Task StopListeningForDialogAsync()
     {
         if (_newBorderoController?.뗾() == true)
-            await 뙠();
+            await StopListeningAsync();
     }
 
     private Task 똳()

@@ -47,7 +47,7 @@ namespace Views
                 _uploadPlaylistController.뙍(new ___(_uploadPlaylistController.똻(), _dataContext.Id));
 
                 // Start playlist update flow
-                await _uploadPlaylistController.뜉(_uploadPlaylistController.똻(), borderoName, borderoType, pmPlaylistId);
+                await _uploadPlaylistController.UploadSetlistAsync(_uploadPlaylistController.똻(), borderoName, borderoType, pmPlaylistId);
             });
         }
 
@@ -119,16 +119,16 @@ namespace Views
             }
 
             // Start export PLS data flow
-            _uploadPlaylistController?.뙍(new 또(Renrozo.Resources.Resources.DataExportInProgress, false));
+            _uploadPlaylistController?.BeginWork(new 또(Renrozo.Resources.Resources.DataExportInProgress, false));
             // The progress message stays up for half a second before the export call is made.
             await Task.Delay(500);
-            _uploadPlaylistController?.뙍(borderoItem, destinationPath);
-            _uploadPlaylistController?.뙗();
+            _uploadPlaylistController?.StartExport(borderoItem, destinationPath);
+            _uploadPlaylistController?.EndWork();
             if (_uploadPlaylistController != null)
             {
                 await _uploadPlaylistController.뙇();
             }
-            _uploadPlaylistController?.뙗();
+            _uploadPlaylistController?.EndWork();
 
             // Show success dialog
             PageMessageWindow successDialog = new(Renrozo.Resources.Resources.PlaylistExportSuccess, Renrozo.Resources.Resources.GoBackToHome);
@@ -158,7 +158,7 @@ namespace Views
             ControllerBase.뙍(OnAppModeChanged);
 
             // Subscribe to upload playlist events
-            _uploadPlaylistController.뙠(OnUploadPlaylistLoadContent);
+            _uploadPlaylistController.FollowProgrammesLoaded(OnUploadPlaylistLoadContent);
 
             // All bordero items are loaded on the UI thread before the back handler is attached.
             await Dispatcher.UIThread.InvokeAsync(LoadAllBorderoIdItems);
@@ -186,7 +186,7 @@ namespace Views
 
             // The progress message covers the await for the current bordero name and is hidden
             // afterwards.
-            _uploadPlaylistController?.뙍(new 또(Renrozo.Resources.Resources.SiaePlaylistUploadInProgress, false));
+            _uploadPlaylistController?.BeginWork(new 또(Renrozo.Resources.Resources.SiaePlaylistUploadInProgress, false));
 
             string currentborderoName = null;
             if (_uploadPlaylistController != null)
@@ -197,7 +197,7 @@ namespace Views
             }
 
             // Hide progress
-            _uploadPlaylistController?.뙗();
+            _uploadPlaylistController?.EndWork();
 
             // Check and update header text visibility for the selected bordero
             if (!string.IsNullOrEmpty(currentborderoName) && string.Equals(currentborderoName, Constants.SiaePlaylistName, StringComparison.InvariantCultureIgnoreCase))
@@ -275,7 +275,7 @@ namespace Views
             _sizeChangedDisposable.Dispose();
             // The controller is released and nulled after all of its handlers are detached. The
             // null-conditional uses elsewhere rely on this null.
-            _uploadPlaylistController.뙠();
+            _uploadPlaylistController.Release();
             _uploadPlaylistController = null;
             // Detaching the back handler stops a later NavigatedFrom from navigating to the
             // dashboard again.
@@ -314,7 +314,7 @@ namespace Views
         {
             // Both values are null when nothing is selected or the item is not a BorderoIdItem,
             // and they are passed on as null.
-            string name = (ListaPM.SelectedItem as BorderoIdItem)?.뙇();
+            string name = (ListaPM.SelectedItem as BorderoIdItem)?.NameAndType();
             string borderoType = (ListaPM.SelectedItem as BorderoIdItem)?.똊();
 
             // Update PM name and visibility
@@ -331,7 +331,7 @@ namespace Views
             {
                 // The player may be absent. Stopping it and navigating both happen in the same
                 // UI-thread call.
-                _controllerPlayer?.똲();
+                _controllerPlayer?.HasDeviceHistory();
 
                 // Navigate to dashboard view
                 視圖.뜴(this, new(뙂.뗴.뚬, DashboardId: _dataContext.Id));

@@ -26,7 +26,7 @@ namespace Renrozo.Models
     public partial class ProgramView
     {
         /// <summary>The programme's name and its type.</summary>
-        public string 뙇() => 곳;
+        public string NameAndType() => 곳;
 
         public string 똊() => 채;
     }
@@ -46,12 +46,12 @@ namespace Pages
         private Task? export;
 
         /// <summary>Follows the programmes being loaded.</summary>
-        public new void 뙠(EventHandler handler) => contentLoaded += handler;
+        public new void FollowProgrammesLoaded(EventHandler handler) => contentLoaded += handler;
 
         public new void 뙇(EventHandler handler) => contentLoaded -= handler;
 
         /// <summary>The page lets the controller go: no more notices.</summary>
-        public void 뙠()
+        public void Release()
         {
             contentLoaded = null;
             uploadFinished = null;
@@ -69,7 +69,7 @@ namespace Pages
         public string? SelectedName { get; private set; }
 
         /// <summary>The bordero goes to the portal as a setlist, assigned to the programme when one is named.</summary>
-        public async Task 뜉(string name, string previousName, string borderoType, string? programId)
+        public async Task UploadSetlistAsync(string name, string previousName, string borderoType, string? programId)
         {
             var (done, setlist) = await UploadFilesPersonal(name);
             if (done && programId != null)
@@ -77,7 +77,7 @@ namespace Pages
         }
 
         /// <summary>The export of the bordero's playlist CSV starts; 뙇() waits for it.</summary>
-        public void 뙍(BorderoSession? bordero, string path) => export = ExportAsync(Path.GetDirectoryName(path)!);
+        public void StartExport(BorderoSession? bordero, string path) => export = ExportAsync(Path.GetDirectoryName(path)!);
 
         public Task 뙇() => export ?? Task.CompletedTask;
 
@@ -175,7 +175,7 @@ namespace Views
 
         private void ApplyBackgroundColor() => Background = null;
 
-        private async Task SendCurrentPlaylist(string name) => await _uploadPlaylistController!.뙍(name, true);
+        private async Task SendCurrentPlaylist(string name) => await _uploadPlaylistController!.UploadPlaylistOnlyAsync(name, true);
 
         private async Task SaveCurrentPlaylist()
         {

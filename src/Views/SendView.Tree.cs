@@ -27,7 +27,7 @@ namespace Views
         /// its handlers and registers the named ones. The name scope is attached to the view and
         /// completed only at the end, after every control is registered.
         /// </summary>
-        private static unsafe void 뙍(IServiceProvider serviceProvider, SendView view)
+        private static unsafe void BuildTree(IServiceProvider serviceProvider, SendView view)
         {
             // The context carries the service provider and the root object, and the two deferred
             // templates below are built from it. Root and intermediate root must be set before any
@@ -82,7 +82,7 @@ namespace Views
             // clipped rather than scrolled.
             rootGrid.Height = 600;
             rootGrid.Width = 620;
-            rootGrid.AddHandler(InputElement.PointerPressedEvent, view.뙍, routing);
+            rootGrid.AddHandler(InputElement.PointerPressedEvent, view.OnPointerPressedOutside, routing);
             rootGrid.VerticalAlignment = VerticalAlignment.Top;
             rootGrid.HorizontalAlignment = HorizontalAlignment.Center;
             // The negative top margin pulls the content up by 10 pixels. The offsets of the steps
@@ -126,7 +126,7 @@ namespace Views
             // brush it is hit-testable, and pointer presses on empty areas reach the handler. With
             // no background those presses would pass through.
             canvas.Background = new ImmutableSolidColorBrush(0x00FFFFFFu);
-            canvas.AddHandler(InputElement.PointerPressedEvent, view.뙍, routing);
+            canvas.AddHandler(InputElement.PointerPressedEvent, view.OnPointerPressedOutside, routing);
 
             var stepsBorder = new Border();
             rootGrid.Children.Add(stepsBorder);
@@ -321,7 +321,7 @@ namespace Views
             programGrid.AddHandler(DataGrid.SelectionChangedEvent, view.뙍, routing);
             // Presses inside the grid also bubble to the root grid, so with Bubble routing this
             // handler can run twice for one press.
-            programGrid.AddHandler(InputElement.PointerPressedEvent, view.뙍, routing);
+            programGrid.AddHandler(InputElement.PointerPressedEvent, view.OnPointerPressedOutside, routing);
             programGrid.ColumnHeaderHeight = 30;
             BindResource(programGrid, TemplatedControl.ForegroundProperty, PageViewModel.뙇뙦);
             programGrid.SelectionMode = DataGridSelectionMode.Single;
@@ -418,7 +418,7 @@ namespace Views
             Register(backButton, PageViewModel.뙇뗻);
             backButton.Content = global::Renrozo.Resources.Resources.Back;
             backButton.Classes.Add(PageViewModel.똜똵);
-            backButton.AddHandler(Button.ClickEvent, view.뙍, routing);
+            backButton.AddHandler(Button.ClickEvent, view.Back_Click, routing);
             backButton.VerticalAlignment = VerticalAlignment.Bottom;
             backButton.Height = 30;
 
@@ -426,7 +426,7 @@ namespace Views
             leftButtons.Children.Add(uploadButton);
             Register(uploadButton, PageViewModel.뙇뙣);
             uploadButton.Classes.Add(PageViewModel.똜똵);
-            uploadButton.AddHandler(Button.ClickEvent, view.똜, routing);
+            uploadButton.AddHandler(Button.ClickEvent, view.UploadOnly_Click, routing);
             uploadButton.Content = global::Renrozo.Resources.Resources.PlaylistOnlyUpload;
             uploadButton.VerticalAlignment = VerticalAlignment.Top;
             ToolTip.SetTip(uploadButton, global::Renrozo.Resources.Resources.PlaylistOnlyUploadTip);
@@ -436,7 +436,7 @@ namespace Views
             leftButtons.Children.Add(exportButton);
             Register(exportButton, PageViewModel.뙇뙜);
             exportButton.Classes.Add(PageViewModel.똜똵);
-            exportButton.AddHandler(Button.ClickEvent, view.뙇, routing);
+            exportButton.AddHandler(Button.ClickEvent, view.Export_Click, routing);
             exportButton.Content = global::Renrozo.Resources.Resources.ExportPlaylist;
             exportButton.VerticalAlignment = VerticalAlignment.Top;
             ToolTip.SetTip(exportButton, global::Renrozo.Resources.Resources.ExportPlaylistTip);

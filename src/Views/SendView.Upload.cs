@@ -12,14 +12,14 @@ namespace Views;
 public partial class SendView : ReactiveUserControl<global::Pages.SendViewModel> {
 
     private async Task UploadPlaylistAsync(string playlistName, bool createPlaylist) {
-        _uploadPlaylistController?.뙍(new 또(Renrozo.Resources.Resources.SiaePlaylistUploadInProgress, false));
+        _uploadPlaylistController?.BeginWork(new 또(Renrozo.Resources.Resources.SiaePlaylistUploadInProgress, false));
 
         // Task.Run keeps the upload work off the UI thread. The await resumes on the caller's
         // context, so the dialog code below runs where it started.
         var risultatoCaricamento = await Task.Run(async ()
-            => await _uploadPlaylistController!.뙍(playlistName, createPlaylist));
+            => await _uploadPlaylistController!.UploadPlaylistOnlyAsync(playlistName, createPlaylist));
 
-        _uploadPlaylistController?.뙗();
+        _uploadPlaylistController?.EndWork();
 
         PageMessageWindow dialogo;
 

@@ -148,7 +148,7 @@ namespace Views
         /// <summary>The page's tree (SendView.Tree.cs) and its named controls.</summary>
         private void InitializeComponent()
         {
-            뙍(null!, this);
+            BuildTree(null!, this);
             var names = NameScope.GetNameScope(this)!;
             MainGrid = names.Find<Grid>(PageViewModel.똜똇)!;
             DataBorderoStackPanel = names.Find<StackPanel>(PageViewModel.뙇뙋)!;
@@ -180,7 +180,7 @@ namespace Views
         }
 
         /// <summary>A press outside the programmes' rows clears the choice.</summary>
-        private void 뙍(object? sender, PointerPressedEventArgs e)
+        private void OnPointerPressedOutside(object? sender, PointerPressedEventArgs e)
         {
             if (!e.Handled && ReferenceEquals(sender, e.Source))
                 ListaPM.SelectedItem = null;
@@ -194,7 +194,7 @@ namespace Views
         }
 
         /// <summary>Back to the final review.</summary>
-        private void 뙍(object? sender, RoutedEventArgs e) => _dataContext.뙠();
+        private void Back_Click(object? sender, RoutedEventArgs e) => _dataContext.뙠();
 
         private async void 똲(object? sender, RoutedEventArgs e) => await NomeBorderoText_LostFocus(sender, e);
 
@@ -203,7 +203,7 @@ namespace Views
         private void 뙠(object? sender, RoutedEventArgs e) => CompilaBordero_Click(sender, e);
 
         /// <summary>Upload only: the bordero goes to the portal as a playlist under its name.</summary>
-        private async void 똜(object? sender, RoutedEventArgs e)
+        private async void UploadOnly_Click(object? sender, RoutedEventArgs e)
         {
             CaricaPlaylistButton.IsEnabled = false;
             IndietroButton.IsEnabled = false;
@@ -211,7 +211,7 @@ namespace Views
         }
 
         /// <summary>Export: the bordero's songs as a playlist CSV in a chosen folder.</summary>
-        private async void 뙇(object? sender, RoutedEventArgs e)
+        private async void Export_Click(object? sender, RoutedEventArgs e)
         {
             var folders = await TopLevel.GetTopLevel(this)!.StorageProvider.OpenFolderPickerAsync(new FolderPickerOpenOptions { AllowMultiple = false });
             if (folders.Count == 0 || _uploadPlaylistController == null)

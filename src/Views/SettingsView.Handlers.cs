@@ -33,7 +33,7 @@ public partial class SettingsView : ReactiveUserControl<global::Pages.SettingsVi
             // result is discarded.
             await Task.Run(() =>
             {
-                return asioChannels != null ? AsioController.똜빿뗣(asioChannels) : false;
+                return asioChannels != null ? AsioController.ForgetChannelSelection(asioChannels) : false;
             });
 
             CanaliAsioComboBox.SelectedItem = null;
@@ -47,19 +47,19 @@ public partial class SettingsView : ReactiveUserControl<global::Pages.SettingsVi
         // placeholder. The placeholder is refreshed either way.
         if (DispositivoDiRegistrazioneComboBox.SelectedItem != null && DispositivoDiRegistrazioneComboBox.SelectedItem.ToString() != NoDevices)
         {
-            await Task.Run(뗹);
-            // The device name decides the follow-up. A name containing this marker takes the 똜
-            // path after 뙇 runs; any other name takes the 뙠 path.
+            await Task.Run(StopCaptureForDeviceChange);
+            // The device name decides the follow-up. A name containing this marker takes the ShowAsioChannelsAsync
+            // path after 똴.뙇 runs; any other name takes the HideAsioChannelsAsync path.
             if (global::Models.똴.똜().Contains(a.xt.똜똦()))
             {
                 await Task.Run(global::Models.똴.뙇);
-                await 똜();
+                await ShowAsioChannelsAsync();
             }
             else
             {
-                // Fire-and-forget: the 뙠 refresh does not wait for this task to finish.
+                // Fire-and-forget: the HideAsioChannelsAsync refresh does not wait for this task to finish.
                 _ = Task.Run(伸.伿);
-                await 뙠();
+                await HideAsioChannelsAsync();
             }
         }
 
@@ -83,16 +83,16 @@ public partial class SettingsView : ReactiveUserControl<global::Pages.SettingsVi
             // nothing is exported.
             if (!string.IsNullOrEmpty(export))
             {
-                _settingsController?.뙍(new 또(Renrozo.Resources.Resources.DataExportInProgress, false));
+                _settingsController?.BeginWork(new 또(Renrozo.Resources.Resources.DataExportInProgress, false));
                 if (_settingsController != null)
                 {
-                    await _settingsController.뙇(export);
+                    await _settingsController.ExportDatabaseAsync(export);
                 }
             }
         }
         catch (Exception) { }
         // Always runs, even on cancel or exception, so any progress state set above is cleared.
-        _settingsController?.뙗();
+        _settingsController?.EndWork();
         EsportaButton.IsEnabled = true;
     }
 
@@ -153,7 +153,7 @@ public partial class SettingsView : ReactiveUserControl<global::Pages.SettingsVi
     {
         UsernameText.Text = string.Empty;
         PasswordField.Text = string.Empty;
-        await 뙇();
+        await SignOutOfPortalAsync();
     }
 
     private async Task AggiornaButton_Click(object? sender, RoutedEventArgs e)
@@ -161,7 +161,7 @@ public partial class SettingsView : ReactiveUserControl<global::Pages.SettingsVi
         // Shows the message dialog before the refresh starts. The refresh itself runs afterwards.
         똟.뙍(new PageMessageWindow(Renrozo.Resources.Resources.CantSetSiaeEmail), false, null, false);
         await _settingsController!.뙉();
-        await ControllerBase.뙣();
+        await ControllerBase.RefreshProfileAsync();
     }
 
     private async Task PercorsoDiRegistrazioneButton_Click(object? sender, RoutedEventArgs e)
@@ -174,7 +174,7 @@ public partial class SettingsView : ReactiveUserControl<global::Pages.SettingsVi
         {
             // The path field changes only when the controller accepts the path. Otherwise the
             // CantSetRecordingPath dialog is shown and the old text stays.
-            bool didSetRecordingPath = _settingsController!.뙍(recordingPath);
+            bool didSetRecordingPath = _settingsController!.SetRecordingFolder(recordingPath);
             if (didSetRecordingPath)
             {
                 var recordingPathText = 똜(recordingPath);
@@ -198,7 +198,7 @@ public partial class SettingsView : ReactiveUserControl<global::Pages.SettingsVi
             // Adds 8 to the top margin on macOS only.
             MainGrid.Margin += new Thickness(0, 8, 0, 0);
         }
-        var email = ((ControllerBase)_settingsController!).뙉().똁();
+        var email = ((ControllerBase)_settingsController!).GetSettings().SiaeEmail();
         // A stored email locks the field, so it cannot be edited from here. With no stored email
         // the field stays editable.
         if (!string.IsNullOrWhiteSpace(email))
@@ -209,7 +209,7 @@ public partial class SettingsView : ReactiveUserControl<global::Pages.SettingsVi
         { 
             EmailField.IsEnabled = true;
         }
-        PercorsoDiRegistrazioneField.Text = 똜(((ControllerBase)_settingsController).뙉().똻());
+        PercorsoDiRegistrazioneField.Text = 똜(((ControllerBase)_settingsController).GetSettings().똻());
         if (!string.IsNullOrEmpty(global::Models.똴.똜()))
         {
             DispositivoDiRegistrazioneComboBox.PlaceholderText = 뙠(global::Models.똴.똜());
@@ -221,15 +221,15 @@ public partial class SettingsView : ReactiveUserControl<global::Pages.SettingsVi
         // Null is checked first because 똜() can return null. Contains on null would throw.
         if (global::Models.똴.똜() != null && global::Models.똴.똜()!.Contains(a.xt.똜똦()))
         {
-            await 똜();
+            await ShowAsioChannelsAsync();
         } 
         else 
         {
-            await 뙠();
+            await HideAsioChannelsAsync();
         }
-        DataUltimoAggiornamentoText.Text = ((ControllerBase)_settingsController).뙉().똭();
-        VersioneText.Text = ((ControllerBase)_settingsController).뙉().똸();
-        var isRegistraEventoChecked = ((ControllerBase)_settingsController).뙉().똊();
+        DataUltimoAggiornamentoText.Text = ((ControllerBase)_settingsController).GetSettings().LastUpdateCheck();
+        VersioneText.Text = ((ControllerBase)_settingsController).GetSettings().ProgramVersion();
+        var isRegistraEventoChecked = ((ControllerBase)_settingsController).GetSettings().SavesEventRecordings();
         RegistraEventoCheckBox.IsChecked = isRegistraEventoChecked;
         if (isRegistraEventoChecked)
         {
@@ -239,15 +239,15 @@ public partial class SettingsView : ReactiveUserControl<global::Pages.SettingsVi
         {
             똻();
         }
-        PreferisciTagCheckBox.IsChecked = ((ControllerBase)_settingsController).뙉().뙄();
+        PreferisciTagCheckBox.IsChecked = ((ControllerBase)_settingsController).GetSettings().PrefersTags();
         // The checkbox shows the inverse of the stored flag.
-        CercaMetadataMancantiCheckBox.IsChecked = !((ControllerBase)_settingsController).뙉().뙗();
-        AbilitaVisualizzazioneDettagliataInRevisioneFinaleCheckBox.IsChecked = ((ControllerBase)_settingsController).뙉().뙋();
-        EscludiBraniCortiDaRiconoscimentoLiveCheckBox.IsChecked = ((ControllerBase)_settingsController).뙉().뗾();
-        DisabilitaSiaeDataRequestCheckBox.IsChecked = ((ControllerBase)_settingsController).뙉().뙬();
+        CercaMetadataMancantiCheckBox.IsChecked = !((ControllerBase)_settingsController).GetSettings().SkipsMissingTags();
+        AbilitaVisualizzazioneDettagliataInRevisioneFinaleCheckBox.IsChecked = ((ControllerBase)_settingsController).GetSettings().ShowsDetailedView();
+        EscludiBraniCortiDaRiconoscimentoLiveCheckBox.IsChecked = ((ControllerBase)_settingsController).GetSettings().SkipsShortSongs();
+        DisabilitaSiaeDataRequestCheckBox.IsChecked = ((ControllerBase)_settingsController).GetSettings().SkipsSiaeCatalogue();
         // 똻 runs again when 똊() is false, even though the branch at 208 has already called it in
         // that case.
-        if (!((ControllerBase)_settingsController).뙉().똊())
+        if (!((ControllerBase)_settingsController).GetSettings().SavesEventRecordings())
         {
             똻();
         }

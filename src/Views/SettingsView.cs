@@ -34,7 +34,7 @@ public partial class SettingsView : ReactiveUserControl<global::Pages.SettingsVi
 
     private void CaricaValoriIniziali()
     {
-        PercorsoDiRegistrazioneField.Text = 똜(((ControllerBase)_settingsController).뙉().똻());
+        PercorsoDiRegistrazioneField.Text = 똜(((ControllerBase)_settingsController).GetSettings().똻());
         // With no stored device name, the placeholder falls back to NoDevices rather than an empty
         // string.
         if (!string.IsNullOrEmpty(global::Models.똴.똜()))
@@ -51,19 +51,19 @@ public partial class SettingsView : ReactiveUserControl<global::Pages.SettingsVi
     {
         // The null-conditional call lets update-check status calls run before the controller is
         // set, doing nothing then.
-        _settingsController?.뙍(new 또(Renrozo.Resources.Resources.CheckingForUpdateInProgress, false));
+        _settingsController?.BeginWork(new 또(Renrozo.Resources.Resources.CheckingForUpdateInProgress, false));
     }
 
     private void TerminaControlloAggiornamenti()
     {
-        _settingsController?.뙗();
+        _settingsController?.EndWork();
     }
 
     private void DispositivoDiRegistrazioneComboBox_SelectionChanged()
     {
         // Assumes a selected item; SelectedItem is null when the selection is cleared, and the
         // null-forgiving operator only silences the warning.
-        _settingsController.뙠(((SelectingItemsControl)DispositivoDiRegistrazioneComboBox).SelectedItem!.ToString());
+        _settingsController.ChooseRecordingDevice(((SelectingItemsControl)DispositivoDiRegistrazioneComboBox).SelectedItem!.ToString());
     }
 
     /// <summary>
@@ -143,7 +143,7 @@ public partial class SettingsView : ReactiveUserControl<global::Pages.SettingsVi
     /// </summary>
     private void MostraFormDiAccesso()
     {
-        if (((ControllerBase)_settingsController).뙍())
+        if (((ControllerBase)_settingsController).CanSignInToSiae())
         {
             ((InputElement)AccediButton).IsEnabled = true;
         }
@@ -154,7 +154,7 @@ public partial class SettingsView : ReactiveUserControl<global::Pages.SettingsVi
         ((Visual)LoginInCorsoText).IsVisible = false;
         ((Visual)SiaeProgressRing).IsVisible = false;
         ((Visual)EmailField).IsVisible = true;
-        ((InputElement)EmailField).IsEnabled = string.IsNullOrEmpty(((ControllerBase)_settingsController).뙉().똁());
+        ((InputElement)EmailField).IsEnabled = string.IsNullOrEmpty(((ControllerBase)_settingsController).GetSettings().SiaeEmail());
         ((Visual)PasswordField).IsVisible = true;
         ((Visual)AccediButton).IsVisible = true;
         ((Visual)EmailBorder).IsVisible = true;

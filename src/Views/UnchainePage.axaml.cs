@@ -113,7 +113,7 @@ public partial class SendView
 
         popup.뙍(OnGoToSettingsClick); // Aggiunge la callback dello yes
         // The null check makes this call optional when no upload controller has been set.
-        _uploadPlaylistController?.뙗();
+        _uploadPlaylistController?.EndWork();
 
         똟.뙍(popup, false, null, false);
     }
@@ -166,7 +166,7 @@ public partial class SendView
     {
         if (_uploadPlaylistController != null)
         {
-            _uploadPlaylistController.뙍(OnUploadFinished);
+            _uploadPlaylistController.FollowUploads(OnUploadFinished);
         }
         // Upload events may arrive off the UI thread, and changing control classes must happen on
         // the Avalonia UI thread, so the update is posted through the dispatcher.

@@ -50,7 +50,7 @@ namespace a.뗺
             if (string.IsNullOrEmpty(path))
                 return false;
             var controller = new Pages.FinalReviewController();
-            controller.뙇();
+            controller.NewBordero();
             await new Views.SongsImporter(null!, null!).ImportFromCsvAsync(path, controller, CancellationToken.None);
             return await controller.SaveAsync();
         }

@@ -131,7 +131,7 @@ public class AccountTests
         async Task<List<string>> NoticesAsync()
         {
             notices.Clear();
-            await controller.뙑();
+            await controller.ReloadAsync();
             controller.CheckSubscription();
             return notices.ToList();
         }

@@ -39,7 +39,7 @@ public class FileRecognitionTests
                 Tagged("due", LiveRecognitionTests.Tones([600], 40), "Secondo Brano", "Due", "Compositore Due"),
                 Tagged("tre", LiveRecognitionTests.Tones([820, 410, 1230], 60, from: 1), null, null, null),
             };
-            await TestApp.UntilAsync(() => !new Pages.FinalReviewController().똁());
+            await TestApp.UntilAsync(() => !new Pages.FinalReviewController().IsRecognizingFiles());
             var page = await TestApp.AcquisitionPageAsync(window);
             var controller = new Pages.NewBorderoController();
             await controller.뙍(files);
@@ -70,7 +70,7 @@ public class FileRecognitionTests
             var playlist = Path.Combine(folder, "serata.m3u");
             File.WriteAllLines(playlist, ["#EXTM3U", "quattro.wav", "perso.wav", "copertina.jpg"]);
 
-            await TestApp.UntilAsync(() => !new Pages.FinalReviewController().똁());
+            await TestApp.UntilAsync(() => !new Pages.FinalReviewController().IsRecognizingFiles());
             var page = await TestApp.AcquisitionPageAsync(window);
             await Drop.FilesAsync(page, playlist);
 
@@ -106,7 +106,7 @@ public class FileRecognitionTests
             var unknown = Tagged("Ignoti - Notturno", LiveRecognitionTests.Tones([3100, 150, 2700], 40), null, null, null);
 
             // The service takes new files once an earlier recognition has ended.
-            await TestApp.UntilAsync(() => !new Pages.FinalReviewController().똁());
+            await TestApp.UntilAsync(() => !new Pages.FinalReviewController().IsRecognizingFiles());
             var page = await TestApp.AcquisitionPageAsync(window);
             await Drop.FilesAsync(page, unknown);
 

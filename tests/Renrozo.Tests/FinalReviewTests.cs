@@ -59,8 +59,8 @@ public class FinalReviewTests
             manual.TrackTitle = "Notturno";
             manual.TrackArtist = "Quartetto Sera";
             // The same song again only completes its row; another song is a second row.
-            await page.Controller!.똜(new global::Models.TrackInfo("notturno", "QUARTETTO SERA", "Ada Luna") { SongInsertType = SongInsertType.File });
-            await page.Controller.똜(new global::Models.TrackInfo("Alba", "", "Ugo Sole") { SongInsertType = SongInsertType.Listening });
+            await page.Controller!.AddRowAsync(new global::Models.TrackInfo("notturno", "QUARTETTO SERA", "Ada Luna") { SongInsertType = SongInsertType.File });
+            await page.Controller.AddRowAsync(new global::Models.TrackInfo("Alba", "", "Ugo Sole") { SongInsertType = SongInsertType.Listening });
             Assert.Equal(["Notturno|Quartetto Sera|Ada Luna|Manual", "Alba||Ugo Sole|Listening"],
                 page.Rows.Select(r => $"{r.TrackTitle}|{r.TrackArtist}|{r.TrackCompositor}|{r.SongInsertType}"));
             await TestApp.UntilAsync(() => page.FindControl<TextBlock>("ContatoreText")!.Text == "2");
@@ -141,7 +141,7 @@ public class FinalReviewTests
             Assert.Contains("\"reportedTrackTitle\":\"Cielo Scuro\"", correction);
 
             // A tagged audio file dropped on the page is read and joins the rows.
-            await TestApp.UntilAsync(() => !new Pages.FinalReviewController().똁());
+            await TestApp.UntilAsync(() => !new Pages.FinalReviewController().IsRecognizingFiles());
             await Drop.FilesAsync(page, FileRecognitionTests.Tagged("pioggia", LiveRecognitionTests.Tones([640], 40), "Pioggia", "Le Gocce", "Ugo Nube"));
             await TestApp.UntilAsync(() => page.Rows!.Any(r => r.TrackTitle == "Pioggia" && r.TrackCompositor == "Ugo Nube"));
         }

@@ -44,7 +44,7 @@ public class SendingTests
         var review = window.GetVisualDescendants().OfType<global::Views.FinalReviewView>().Single();
         review.Controller!.Remove(review.Rows![0]);
         foreach (var (title, artist) in new[] { ("Notte di luna", "I Notturni"), ("Estate al mare", "Le Onde"), ("Alba", "Ugo Sole") })
-            await review.Controller.똜(new global::Models.TrackInfo(title, artist, "Autore") { SongInsertType = SongInsertType.Manual });
+            await review.Controller.AddRowAsync(new global::Models.TrackInfo(title, artist, "Autore") { SongInsertType = SongInsertType.Manual });
         review.FindControl<TextBox>("NomeBorderoTextBox")!.Text = name;
         Click(review, "ProseguiButton");
         Click(await MessageAsync(window, Renrozo.Resources.Resources.ConfirmSongListBeforeUploadToSiae), "PrimaryButton");

@@ -41,9 +41,9 @@ public class SettingsTests
             // A folder that can't be written to is refused; one that can is kept.
             var controller = new Pages.SettingsController();
             var file = Path.GetTempFileName();
-            Assert.False(controller.뙍(Path.Combine(file, "sub")));
+            Assert.False(controller.SetRecordingFolder(Path.Combine(file, "sub")));
             var folder = Directory.CreateTempSubdirectory().FullName;
-            Assert.True(controller.뙍(folder));
+            Assert.True(controller.SetRecordingFolder(folder));
 
             // The page opened again shows what was kept.
             window.MainView.ShowFirstPage().Wait(0);
@@ -88,12 +88,12 @@ public class SettingsTests
             Find<Button>(page, "AccediButton")!.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
             await TestApp.UntilAsync(() => Find<TextBlock>(page, "UsernameText")!.IsVisible);
             Assert.Equal("Mario Rossi", Find<TextBlock>(page, "UsernameText")!.Text);
-            Assert.Equal("siae-pass", new global::Models.UserSettings().뙙());
+            Assert.Equal("siae-pass", new global::Models.UserSettings().SiaePassword());
 
             Find<Button>(page, "LogoutButton")!.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
             await TestApp.UntilAsync(() => Find<TextBox>(page, "EmailField")!.IsVisible);
             Assert.Equal(string.Empty, new global::Models.UserSettings().SiaeUser());
-            Assert.Equal(string.Empty, new global::Models.UserSettings().뙙());
+            Assert.Equal(string.Empty, new global::Models.UserSettings().SiaePassword());
         }
         finally
         {
@@ -109,7 +109,7 @@ public class SettingsTests
         var name = "Da esportare " + Guid.NewGuid().ToString("N")[..6];
         var id = await DatabaseTests.AddBordero(name);
         var controller = new Pages.SettingsController();
-        var file = await controller.뙇(Directory.CreateTempSubdirectory().FullName);
+        var file = await controller.ExportDatabaseAsync(Directory.CreateTempSubdirectory().FullName);
         // The copy is one that the import's picker offers.
         Assert.True(System.IO.Enumeration.FileSystemName.MatchesSimpleExpression(a.xt.똲뙐(), Path.GetFileName(file!)));
         await DatabaseTests.WithContext(c => c.Borderos.Where(b => b.Id == id).ExecuteDeleteAsync());

@@ -54,22 +54,22 @@ namespace Pages
 
         public Modalità SelectedMode { get; set; } = Modalità.RecordEvents;
 
-        public bool RecordFullEvent => fix.똊();
+        public bool RecordFullEvent => fix.SavesEventRecordings();
 
         public bool IsLoggedIn() => fiy.IsLoggedIn;
 
-        public bool AreCredentialsSaved() => fix.똁().Length > 0 && fix.뙙().Length > 0;
+        public bool AreCredentialsSaved() => fix.SiaeEmail().Length > 0 && fix.SiaePassword().Length > 0;
 
-        public SiaeCredential? SiaeMailCredential => fix.똁() is { Length: > 0 } email ? new(email) : null;
+        public SiaeCredential? SiaeMailCredential => fix.SiaeEmail() is { Length: > 0 } email ? new(email) : null;
 
         /// <summary>A password to sign in with was given.</summary>
         public bool CredentialsSaved(string? password) => !string.IsNullOrEmpty(password);
 
         public async Task<string?> SaveCredentialsAsync(string? email, string? password) => await LoginSiaeAsync(email!, password!);
 
-        public void ShowSettingsMessage(Notifica notice) => 뙍(notice);
+        public void ShowSettingsMessage(Notifica notice) => BeginWork(notice);
 
-        public void HideSettingsMessage() => 뙗();
+        public void HideSettingsMessage() => EndWork();
 
         public List<string> GetAudioDevices() => 똜();
 

@@ -128,7 +128,7 @@ namespace Renrozo.Controls
 
         public FinalReviewSongs()
         {
-            review.뙇();
+            review.NewBordero();
             review.뙍((_, song) => SongRecognized?.Invoke(this, new SongRecognizer.RecognizedSong(song)));
         }
 
@@ -138,7 +138,7 @@ namespace Renrozo.Controls
         /// <summary>The bordero is being saved.</summary>
         public bool IsExporting => review.똻();
         public bool IsListening => review.IsListening();
-        public bool IsImporting => review.똁();
+        public bool IsImporting => review.IsRecognizingFiles();
         public SubscriptionType SubscriptionType => ((global::Views.ControllerBase)review).똻();
         public bool IsServiceAvailable => new Common.Utils.Lib.API.BaseController().NetworkIsAvailable();
 

@@ -195,7 +195,7 @@ namespace Views
         protected static async Task RefreshAsync()
         {
             var before = BaseController.CurrentLoginRequest.Token;
-            await 뙍(true);
+            await RenewTokenAsync(true);
             if (BaseController.CurrentLoginRequest.Token != before)
                 AppEvents.RaiseUpdated();
         }

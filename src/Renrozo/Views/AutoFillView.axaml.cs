@@ -45,7 +45,7 @@ namespace Renrozo
         public AutoFillViewModel(IScreen screen)
         {
             HostScreen = screen;
-            Controller.뙇();
+            Controller.NewBordero();
             Controller.Rows.CollectionChanged += (_, _) => Dispatcher.UIThread.Post(Sync);
         }
 
@@ -167,7 +167,7 @@ namespace Renrozo.Views
             dialog.MyBorderoContentDialogShowed += (_, args) => args.Dialog!.ExportSongsRequested += async (_, songs) =>
             {
                 foreach (var song in songs ?? new())
-                    await Controller.똜(song);
+                    await Controller.AddRowAsync(song);
             };
             global::Views.똟.뙍(dialog);
         }

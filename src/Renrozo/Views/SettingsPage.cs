@@ -160,7 +160,7 @@ namespace Views
         {
             BuildVisualTree();
             await UserControl_Loaded(sender!, e);
-            if (((ControllerBase)_settingsController).뙉().SiaeUser() is { Length: > 0 } user)
+            if (((ControllerBase)_settingsController).GetSettings().SiaeUser() is { Length: > 0 } user)
                 ShowSignedIn(user);
             else
                 MostraFormDiAccesso();
@@ -202,7 +202,7 @@ namespace Views
                 DisabilitaSiaeDataReqCheckBox_Unchecked();
         }
 
-        internal void SetFlag(string key, bool on) => ((ControllerBase)_settingsController).뙉().Set(key, on);
+        internal void SetFlag(string key, bool on) => ((ControllerBase)_settingsController).GetSettings().Set(key, on);
 
         internal Task ChooseRecordingPathAsync(object? sender, RoutedEventArgs e) => PercorsoDiRegistrazioneButton_Click(sender, e);
 
@@ -243,7 +243,7 @@ namespace Views
         }
 
         /// <summary>Signs out of the portal: its credentials are forgotten.</summary>
-        private async Task 뙇()
+        private async Task SignOutOfPortalAsync()
         {
             await _settingsController.LogoutSiaeAsync();
             EmailField.Text = string.Empty;
@@ -261,14 +261,14 @@ namespace Views
             MostraControlloAggiornamentiInCorso();
             await _settingsController.뙉();
             TerminaControlloAggiornamenti();
-            DataUltimoAggiornamentoText.Text = ((ControllerBase)_settingsController).뙉().똭();
+            DataUltimoAggiornamentoText.Text = ((ControllerBase)_settingsController).GetSettings().LastUpdateCheck();
         }
 
         /// <summary>Stops the capture before the recording device changes.</summary>
-        private void 뗹() => _settingsController.뙠(string.Empty);
+        private void StopCaptureForDeviceChange() => _settingsController.ChooseRecordingDevice(string.Empty);
 
         /// <summary>An ASIO device: its channels are offered (the stand-in has none, so they stay hidden).</summary>
-        private Task 똜()
+        private Task ShowAsioChannelsAsync()
         {
             CanaliAsioComboBox.Items.Clear();
             foreach (var channel in _settingsController.AsioChannels())
@@ -278,7 +278,7 @@ namespace Views
         }
 
         /// <summary>Not an ASIO device: no channels.</summary>
-        private Task 뙠()
+        private Task HideAsioChannelsAsync()
         {
             NascondiCanaliAsio();
             return Task.CompletedTask;
@@ -316,7 +316,7 @@ namespace Renrozo.Controllers
     public static class AsioController
     {
         /// <summary>Drops an ASIO channel selection: the one in use is forgotten.</summary>
-        public static bool 똜빿뗣(Renrozo.Audio.AsioChannelSelection channels)
+        public static bool ForgetChannelSelection(Renrozo.Audio.AsioChannelSelection channels)
         {
             if (Renrozo.Integration.RealTime.TargetChannel != channels)
                 return false;
@@ -340,7 +340,7 @@ namespace Pages
             Bass.BASS_RecordGetDeviceInfos().Select((d, i) => (d, i)).Where(x => x.d.IsEnabled).Select(x => new global::Models.똗(x.i, x.d.name)).ToList();
 
         /// <summary>Chooses the recording device by its name (empty: the default one).</summary>
-        public void 뙠(string device)
+        public void ChooseRecordingDevice(string device)
         {
             global::Models.UserSettings.Set(global::Models.UserSettings.RecordingDeviceKey, device);
             Renrozo.Integration.RealTime.TargetDeviceIndex = 뙠().FirstOrDefault(d => d.Name == device)?.Index ?? 0;
@@ -355,7 +355,7 @@ namespace Pages
         public void 뙠(bool on) => fix.Set(global::Models.UserSettings.DisableSiaeDataRequestKey, on);
 
         /// <summary>Keeps the recording folder if it can be written to.</summary>
-        public bool 뙍(string path)
+        public bool SetRecordingFolder(string path)
         {
             try
             {
@@ -380,8 +380,8 @@ namespace Pages
             if (user is AppConstants.ConnectionError or AppConstants.NoLoggedUser || string.IsNullOrWhiteSpace(user))
                 return null;
             fix.SetSiaeEmail(email);
-            fix.뙇(password);
-            fix.뙍(user);
+            fix.SetSiaePassword(password);
+            fix.KeepSiaeUserName(user);
             fiy.IsLoggedIn = true;
             return user;
         }
@@ -390,8 +390,8 @@ namespace Pages
         {
             await fiy.LogoutAsync();
             fix.SetSiaeEmail(string.Empty);
-            fix.뙇(string.Empty);
-            fix.뙍(string.Empty);
+            fix.SetSiaePassword(string.Empty);
+            fix.KeepSiaeUserName(string.Empty);
         }
 
         public async Task RestoreAsync()
@@ -402,7 +402,7 @@ namespace Pages
         }
 
         /// <summary>Writes a copy of the local database in the folder.</summary>
-        public async Task<string?> 뙇(string folder)
+        public async Task<string?> ExportDatabaseAsync(string folder)
         {
             if (!await DatabaseContext.BackupDatabase())
                 return null;

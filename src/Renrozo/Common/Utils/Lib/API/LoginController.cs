@@ -162,7 +162,7 @@ public class LoginController : BaseController, IDisposable
     private static async void RefreshToken()
     {
         var before = CurrentLoginRequest.Token;
-        await 뙍(true);
+        await RenewTokenAsync(true);
         if (CurrentLoginRequest.Token is { } token && token != before)
             await ScheduleRefreshAsync(token);
     }
