@@ -9,5 +9,5 @@ public class DeviceDetails
 {
     public string DeviceId { get; set; }
     public string Name { get; set; }
-    public 뙫 DeviceType { get; set; }
+    public DeviceKind DeviceType { get; set; }
 }

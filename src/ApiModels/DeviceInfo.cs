@@ -12,5 +12,5 @@ public class DeviceInfo
     public string DeviceId { get; set; }
     
     [JsonPropertyName("deviceType")]
-    public 뙫 DeviceType { get; set; }
+    public DeviceKind DeviceType { get; set; }
 }

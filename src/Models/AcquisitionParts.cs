@@ -6,23 +6,23 @@ namespace Models
     /// <summary>
     /// A tick of the listening time counted for the plan: the share of the current minute gone.
     /// </summary>
-    public class 뙱(double progress) : EventArgs
+    public class ListeningTickEventArgs(double progress) : EventArgs
     {
         public double 똜() => progress;
     }
 
     /// <summary>
-    /// The acquisition page's controls are to be enabled (똷.뙠) or disabled (똷.뙃).
+    /// The acquisition page's controls are to be enabled (AcquisitionMode.뙠) or disabled (AcquisitionMode.뙃).
     /// </summary>
-    public class 뗴(똷 mode) : EventArgs
+    public class PageModeEventArgs(AcquisitionMode mode) : EventArgs
     {
-        public 똷 뙍() => mode;
+        public AcquisitionMode 뙍() => mode;
     }
 
     /// <summary>
     /// A device and the period of its history to download (the device-history window's choice).
     /// </summary>
-    public class 똿 : ApiModels.ReportRequest
+    public class DeviceHistoryRequest : ApiModels.ReportRequest
     {
     }
 }
@@ -32,7 +32,7 @@ namespace Views
     /// <summary>
     /// The dialog queue (DialogQueue.Enqueue) under the name the pages call.
     /// </summary>
-    public static class 똟
+    public static class DialogOpener
     {
         public static void 뙍(global::Avalonia.Controls.Window window, bool first = false, global::Avalonia.Controls.Window? owner = null, bool unique = false) =>
             global::Renrozo.DialogQueue.Enqueue(window, first, owner, unique);
@@ -42,7 +42,7 @@ namespace Views
     /// The pulse of the acquisition page's round buttons: an ellipse grows with the progress, up to
     /// the given scale, and is set back to its size.
     /// </summary>
-    public static class 똅
+    public static class ButtonPulse
     {
         public static void 뙍(Ellipse ellipse) => ellipse.RenderTransform = new ScaleTransform(1, 1);
 
@@ -57,9 +57,9 @@ namespace Views
 namespace Contracts.Dtos
 {
     /// <summary>
-    /// A device and the period of its history to download (뙍.똿, ApiModels.ReportRequest).
+    /// A device and the period of its history to download (DeviceHistoryRequest, ApiModels.ReportRequest).
     /// </summary>
-    public class CaptureDataDto : Models.똿
+    public class CaptureDataDto : Models.DeviceHistoryRequest
     {
     }
 
@@ -78,14 +78,14 @@ namespace Views
     /// <summary>
     /// The device-history window (DownloadRecognizedTracksWindow) as the acquisition page opens it.
     /// </summary>
-    public class 뙰 : global::Renrozo.Gui.Views.DownloadRecognizedTracksWindow
+    public class DeviceHistoryWindow : global::Renrozo.Gui.Views.DownloadRecognizedTracksWindow
     {
-        public 뙰(List<Contracts.Dtos.DeviceInfoDto> devices) : base(devices)
+        public DeviceHistoryWindow(List<Contracts.Dtos.DeviceInfoDto> devices) : base(devices)
         {
             base.PrimaryButtonClickEvent += (sender, period) => PrimaryButtonClickEvent?.Invoke(sender, period);
         }
 
-        public new event EventHandler<global::Models.똿>? PrimaryButtonClickEvent;
+        public new event EventHandler<global::Models.DeviceHistoryRequest>? PrimaryButtonClickEvent;
 
         protected override Type StyleKeyOverride => typeof(global::Avalonia.Controls.Window);
     }

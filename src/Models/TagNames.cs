@@ -5,7 +5,7 @@ namespace Models;
 /// <summary>
 /// The tag reader (LocalTagReader) under the names the track classes call, with the file-name getter.
 /// </summary>
-public static class 뗼
+public static class TagNames
 {
     public static string 뙉(string path) => System.IO.Path.GetFileName(path);
 

@@ -17,7 +17,7 @@ public class AccountViewModel : Views.PageViewModel
 	public async void 뙍()
 	{
 		// The prepare step must finish before the startup routine runs.
-		await LeaveForAsync(typeof(global::Models.똷));
+		await LeaveForAsync(typeof(global::Models.AcquisitionMode));
 		await global::Models.MainWindowAccess.GetMainWindow().ShowAccountPageAsync();
 	}
 }

@@ -15,7 +15,7 @@ namespace Pages
     /// </summary>
     public partial class FinalReviewController : Views.ControllerBase
     {
-        private EventHandler<global::Models.똇>? rowChanged;
+        private EventHandler<global::Models.RowChangedEventArgs>? rowChanged;
         private EventHandler<bool>? busyChanged;
         private EventHandler? changed;
         private EventHandler? borderoLoaded;
@@ -24,13 +24,13 @@ namespace Pages
         /// <summary>The rows changed.</summary>
         public event EventHandler? fbv;
 
-        public global::Models.뙜<global::Models.똋> Rows { get; } = new();
+        public global::Models.RowCollection<global::Models.FinalReviewRow> Rows { get; } = new();
 
         public global::Pages.BorderoSession Bordero { get; private set; } = new();
 
-        public void 뙍(EventHandler<global::Models.똇> handler) => rowChanged += handler;
+        public void 뙍(EventHandler<global::Models.RowChangedEventArgs> handler) => rowChanged += handler;
 
-        public void 똜(EventHandler<global::Models.똇> handler) => rowChanged -= handler;
+        public void 똜(EventHandler<global::Models.RowChangedEventArgs> handler) => rowChanged -= handler;
 
         public void 뙍(EventHandler<bool> handler) => busyChanged += handler;
 
@@ -77,24 +77,24 @@ namespace Pages
             Bordero = bordero;
             Rows.Clear();
             foreach (var song in bordero.Songs)
-                Rows.Add(new global::Models.똋(song));
+                Rows.Add(new global::Models.FinalReviewRow(song));
             borderoLoaded?.Invoke(this, EventArgs.Empty);
             fbv?.Invoke(this, EventArgs.Empty);
         }
 
         /// <summary>Adds songs downloaded from a recording device.</summary>
-        public async Task AddDeviceSongsAsync(List<global::Models.뙰> songs, global::Views.똶 source)
+        public async Task AddDeviceSongsAsync(List<global::Models.DeviceHistoryTrack> songs, global::Views.SongSource source)
         {
             foreach (var song in songs ?? new())
             {
-                if (source == global::Views.똶.DownloadedFromDevice)
+                if (source == global::Views.SongSource.DownloadedFromDevice)
                     song.SongInsertType = SongInsertType.Device;
                 await AddRowAsync(song);
             }
         }
 
         /// <summary>The composer of a song, as the backend's catalogue gives it; empty when unknown.</summary>
-        public async Task<string> FindComposerAsync(string artist, string title, global::Views.똶 kind)
+        public async Task<string> FindComposerAsync(string artist, string title, global::Views.SongSource kind)
         {
             await SignInRecognitionAsync();
             return await recognition.AddNew(artist, title, ContentKind.Brano);
@@ -113,7 +113,7 @@ namespace Pages
         /// </summary>
         public Task AddRowAsync(global::Models.TrackInfo track)
         {
-            var row = new global::Models.똋(track);
+            var row = new global::Models.FinalReviewRow(track);
             var twin = Rows.FirstOrDefault(r => !string.IsNullOrWhiteSpace(r.TrackTitle)
                 && string.Equals(r.TrackTitle?.Trim(), track.TrackTitle?.Trim(), StringComparison.InvariantCultureIgnoreCase)
                 && string.Equals(r.TrackArtist?.Trim(), track.TrackArtist?.Trim(), StringComparison.InvariantCultureIgnoreCase));
@@ -124,29 +124,29 @@ namespace Pages
                 twin.TrackTitle = string.IsNullOrWhiteSpace(twin.TrackTitle) ? row.TrackTitle : twin.TrackTitle;
                 twin.TrackArtist = string.IsNullOrWhiteSpace(twin.TrackArtist) ? row.TrackArtist : twin.TrackArtist;
                 twin.TrackCompositor = string.IsNullOrWhiteSpace(twin.TrackCompositor) ? row.TrackCompositor : twin.TrackCompositor;
-                rowChanged?.Invoke(this, new global::Models.똇(twin));
+                rowChanged?.Invoke(this, new global::Models.RowChangedEventArgs(twin));
             }
             fbv?.Invoke(this, EventArgs.Empty);
             return Task.CompletedTask;
         }
 
         /// <summary>An empty row inserted by hand.</summary>
-        public global::Models.똋 AddManualRow()
+        public global::Models.FinalReviewRow AddManualRow()
         {
-            var row = new global::Models.똋(new global::Models.TrackInfo(string.Empty, string.Empty, string.Empty) { SongInsertType = SongInsertType.Manual });
+            var row = new global::Models.FinalReviewRow(new global::Models.TrackInfo(string.Empty, string.Empty, string.Empty) { SongInsertType = SongInsertType.Manual });
             Rows.Add(row);
             fbv?.Invoke(this, EventArgs.Empty);
             return row;
         }
 
-        public void Remove(global::Models.똋 row)
+        public void Remove(global::Models.FinalReviewRow row)
         {
             Rows.Remove(row);
             fbv?.Invoke(this, EventArgs.Empty);
         }
 
         /// <summary>The rows that lack a title, or both artist and composer.</summary>
-        public List<global::Models.똋> IncompleteRows() => Rows.Where(r => !r.IsValid).ToList();
+        public List<global::Models.FinalReviewRow> IncompleteRows() => Rows.Where(r => !r.IsValid).ToList();
 
         /// <summary>A row as the database keeps it (written into the given song, or a new one).</summary>
         public static SongEntity ToSong(global::Models.TrackInfo row, SongEntity? song = null)

@@ -25,7 +25,7 @@ public class FinalReviewViewModel : PageViewModel {
     /// <summary>
     /// BorderoItem stays null when songs are given.
     /// </summary>
-    public FinalReviewViewModel(ReactiveUI.IScreen screen, Views.FinalReviewMode navigation, List<Models.뙰> songs) {
+    public FinalReviewViewModel(ReactiveUI.IScreen screen, Views.FinalReviewMode navigation, List<Models.DeviceHistoryTrack> songs) {
         HostScreen = screen;
         NavigationParameter = navigation;
         Songs = songs;
@@ -40,7 +40,7 @@ public class FinalReviewViewModel : PageViewModel {
     }
 
     public BorderoSession BorderoItem { get; }
-    public List<Models.뙰> Songs { get; }
+    public List<Models.DeviceHistoryTrack> Songs { get; }
 
 
     public Views.FinalReviewMode NavigationParameter { get; }

@@ -4,7 +4,7 @@ using Models;
 using 뙭;
 using System;
 using System.Threading.Tasks;
-using FixSettings = Models.뙑;
+using FixSettings = Models.FixSettings;
 
 namespace Pages
 {
@@ -94,12 +94,12 @@ namespace Pages
 
         public bool CheckPrimary()
         {
-            return global::Views.똴.뙍(a.xt.뙉똔());
+            return global::Views.StoredSwitches.뙍(a.xt.뙉똔());
         }
 
         public bool CheckSecondary()
         {
-            return global::Views.똴.뙍(a.xt.뙉똷());
+            return global::Views.StoredSwitches.뙍(a.xt.뙉똷());
         }
 
         public async Task RefreshAsync()

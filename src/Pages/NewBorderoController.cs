@@ -58,9 +58,9 @@ namespace Pages
         /// The rows of a CSV playlist, its columns mapped in the field-mapping window, join the
         /// bordero; a row without composer has it looked up in the backend.
         /// </summary>
-        public async Task ImportPlaylistAsync(global::Models.똧 fields)
+        public async Task ImportPlaylistAsync(global::Models.PlaylistImportEventArgs fields)
         {
-            await foreach (var track in global::Models.똲.뙍(fields.뙝(), fields.뙍(), fields.똜(), fields.뙠(), fields.뙇()))
+            await foreach (var track in global::Models.CsvPlaylistReader.뙍(fields.뙝(), fields.뙍(), fields.똜(), fields.뙠(), fields.뙇()))
             {
                 if (string.IsNullOrWhiteSpace(track.TrackCompositor) && !string.IsNullOrWhiteSpace(track.TrackArtist))
                 {
@@ -78,11 +78,11 @@ namespace Pages
         /// <summary>
         /// The songs a recording device recognised in a period, marked as downloaded from it.
         /// </summary>
-        public async Task<List<global::Models.뙰>> DownloadAsync(global::Models.똿 period)
+        public async Task<List<global::Models.DeviceHistoryTrack>> DownloadAsync(global::Models.DeviceHistoryRequest period)
         {
             await SignInRecognitionAsync();
             var tracks = await recognition.GetAudioOfCurrentHour(period.DeviceId, period.StartDate, period.EndDate, period.ExcludeShortTracks);
-            return tracks.Select(t => new global::Models.뙰
+            return tracks.Select(t => new global::Models.DeviceHistoryTrack
             {
                 TrackTitle = t.TrackTitle, TrackArtist = t.TrackArtist, TrackCompositor = t.TrackCompositor,
                 SongInsertType = SongInsertType.Device,

@@ -25,7 +25,7 @@ public class NewBorderoViewModel : PageViewModel {
         await HostScreen.Router.NavigateAndReset.Execute(new FinalReviewViewModel(HostScreen, navigateParameter));
     }
 
-    public async void 뙍(List<Models.뙰> songs) {
+    public async void 뙍(List<Models.DeviceHistoryTrack> songs) {
         await TaskToExecute(typeof(FinalReviewViewModel));
         // Song lists always open the processing screen in the 뙉 mode.
         await HostScreen.Router.NavigateAndReset.Execute(new FinalReviewViewModel(HostScreen, global::Views.FinalReviewMode.뙉, songs));

@@ -23,14 +23,14 @@ namespace Models
     /// <summary>
     /// A track downloaded from the recording device's history.
     /// </summary>
-    public class 뙰 : TrackInfo
+    public class DeviceHistoryTrack : TrackInfo
     {
     }
 
     /// <summary>
     /// The mode the song acquisition page runs in.
     /// </summary>
-    public enum 똷
+    public enum AcquisitionMode
     {
         Начинально,
         ExtraPor,
@@ -47,7 +47,7 @@ namespace Models
     /// <summary>
     /// The kind of a device, as the backend numbers it.
     /// </summary>
-    public enum 뙫
+    public enum DeviceKind
     {
     }
 }
@@ -58,7 +58,7 @@ namespace Models
     /// The signed-in user's session values as the controllers use them (FixSettings), over the
     /// settings they share.
     /// </summary>
-    public class 뙑 : UserSettings
+    public class FixSettings : UserSettings
     {
         /// <summary>The audio files and playlists that can be chosen for recognition.</summary>
         public static readonly List<string> agu = ["*.mp3", "*.wav", "*.flac", "*.m4a", "*.aac", "*.ogg", "*.m3u", "*.m3u8", "*.csv", "*.xml"];

@@ -9,7 +9,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO.Compression;
 using System.Threading.Tasks;
-using FixSettings = Models.뙑;
+using FixSettings = Models.FixSettings;
 using SubscriptionStatus = Renrozo.SubscriptionType;
 
 namespace Pages
@@ -99,7 +99,7 @@ namespace Pages
 
         private void StartBackground()
         {
-            뙮.똻();
+            SessionStore.똻();
         }
 
         public bool RunCheck()
@@ -175,7 +175,7 @@ namespace Pages
         }
 
 
-        public BorderoSession Load(List<global::Models.똋> datas)
+        public BorderoSession Load(List<global::Models.FinalReviewRow> datas)
         {
             // Load always starts from a fresh session, so the data never mixes with an earlier
             // one.
@@ -194,7 +194,7 @@ namespace Pages
         {
             if (fja.bkf != null)
             {
-                fja.bkf -= new global::Models.똟.cm(global::Views.ControllerBase.SetPageMode);
+                fja.bkf -= new global::Models.SessionNotices.cm(global::Views.ControllerBase.SetPageMode);
                 fja.End();
             }
 
@@ -206,18 +206,18 @@ namespace Pages
             fja = new BorderoSession(a.xt.뙉뙚() + DateTime.Now.ToString(a.xt.뙝뙢(), new CultureInfo(a.xt.똶())), ((FixSettings)fix).SessionToken());
 
             if (!fix.SkipsSiaeCatalogue())
-                fja.bkf += new global::Models.똟.cm(global::Views.ControllerBase.SetPageMode);
+                fja.bkf += new global::Models.SessionNotices.cm(global::Views.ControllerBase.SetPageMode);
         }
 
         public void Save(BorderoSession mb)
         {
             // A failed save throws to the caller.
-            뙮.SaveBordero(mb);
+            SessionStore.SaveBordero(mb);
         }
 
         public void Save(BorderoSession mb, string pathSave)
         {
-            뙮.WriteCsv(mb, pathSave);
+            SessionStore.WriteCsv(mb, pathSave);
         }
     }
 }

@@ -58,7 +58,7 @@ namespace Pages
         public Task<BorderoSelection?> GetCurrentBordero() =>
             Task.FromResult(CurrentBordero == null || SelectedProgram == null ? null : new BorderoSelection(GeraNomeDoBordero(), SelectedProgram.Id));
 
-        public void ShowProgressBar(global::Views.또 notice) => BeginWork(notice);
+        public void ShowProgressBar(global::Views.ReviewNotice notice) => BeginWork(notice);
 
         public void HideProgressBar() => EndWork();
 
@@ -91,7 +91,7 @@ namespace Pages
         /// <summary>Lists the programmes still to fill in; false when the portal refuses the sign-in.</summary>
         public async Task<bool> LoadProgramsAsync()
         {
-            var programs = global::Models.뙙.뙍();
+            var programs = global::Models.OpenProgrammes.뙍();
             programs.Clear();
             if (string.IsNullOrEmpty(await GetDestinationPathAsync()))
                 return false;

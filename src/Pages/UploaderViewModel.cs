@@ -18,7 +18,7 @@ public class UploaderViewModel : Views.PageViewModel
 	public async void 뙍()
 	{
 		// Preparing first means 뙈 is ready before it is shown.
-		await LeaveForAsync(typeof(뙈));
-		await HostScreen.Router.NavigateAndReset.Execute(new 뙈(HostScreen));
+		await LeaveForAsync(typeof(UploadHubViewModel));
+		await HostScreen.Router.NavigateAndReset.Execute(new UploadHubViewModel(HostScreen));
 	}
 }

@@ -15,10 +15,10 @@ namespace Renrozo
     /// <summary>The profile as the Italian account page reads it: name, plan and what is left of it.</summary>
     public class AccountUtente
     {
-        private static global::Models.뙑 Session => new();
+        private static global::Models.FixSettings Session => new();
 
-        public string getNome() => (global::Models.뙑.Field("name") + " " + global::Models.뙑.Field("surname")).Trim();
-        public string getEmail() => global::Models.뙑.Field("email");
+        public string getNome() => (global::Models.FixSettings.Field("name") + " " + global::Models.FixSettings.Field("surname")).Trim();
+        public string getEmail() => global::Models.FixSettings.Field("email");
 
         /// <summary>Plus and Advanced plans listen live, as a live subscription.</summary>
         public AbbonamentoTipo getTipoAbbonamento() => global::Models.UserSettings.Profile()?.SubscriptionType switch
@@ -64,7 +64,7 @@ namespace Renrozo
     }
 
     /// <summary>A plan card's values under the names the Italian page binds.</summary>
-    public record PianoScheda(global::Models.똩 Card)
+    public record PianoScheda(global::Models.PlanCardInfo Card)
     {
         public string Prezzo => Card.PrezzoText;
         public string Nome => Card.NomeText;
@@ -99,7 +99,7 @@ namespace Renrozo
         /// <summary>When the plan ends.</summary>
         private Task CaricaStorico()
         {
-            ScadenzaText.Text = new global::Models.뙑().PlanEnd()?.ToString("d", CultureInfo.CurrentCulture) ?? string.Empty;
+            ScadenzaText.Text = new global::Models.FixSettings().PlanEnd()?.ToString("d", CultureInfo.CurrentCulture) ?? string.Empty;
             return Task.CompletedTask;
         }
 

@@ -54,13 +54,13 @@ namespace Renrozo.Avalonia.Lib
 namespace Models
 {
     /// <summary>The recognition session's notices to the acquisition page.</summary>
-    public static class 똟
+    public static class SessionNotices
     {
-        public delegate void cm(똷 mode);
+        public delegate void cm(AcquisitionMode mode);
     }
 
     /// <summary>A plan as its card shows it: price with VAT, name, features, hours or songs, discount.</summary>
-    public class 똩(Plan plan)
+    public class PlanCardInfo(Plan plan)
     {
         public Plan Plan { get; } = plan;
         public string PrezzoText => Plan.ParsedPrice;
@@ -75,7 +75,7 @@ namespace Models
 namespace 뙭
 {
     /// <summary>Keeps recognition sessions: in the local database, or as a CSV file.</summary>
-    public static class 뙮
+    public static class SessionStore
     {
         /// <summary>The recording folder is made ready for the sessions.</summary>
         public static void 똻() => Directory.CreateDirectory(new Models.UserSettings().똻());
@@ -116,13 +116,13 @@ namespace Pages
         public string? Token { get; }
 
         /// <summary>Tells the acquisition page when the session's songs can be worked on.</summary>
-        public global::Models.똟.cm? bkf;
+        public global::Models.SessionNotices.cm? bkf;
 
         /// <summary>The session takes these songs.</summary>
-        public void TakeSongs(List<global::Models.똋> songs)
+        public void TakeSongs(List<global::Models.FinalReviewRow> songs)
         {
             Songs = songs.Cast<global::Models.TrackInfo>().ToList();
-            bkf?.Invoke(global::Models.똷.뙠);
+            bkf?.Invoke(global::Models.AcquisitionMode.뙠);
         }
 
         /// <summary>The session ends: its songs are dropped.</summary>
@@ -143,9 +143,9 @@ namespace Pages
         /// <summary>No browser could be opened.</summary>
         public event EventHandler? BrowserNotOpened;
 
-        public ObservableCollection<global::Models.똩> LivePlans { get; } = new();
+        public ObservableCollection<global::Models.PlanCardInfo> LivePlans { get; } = new();
 
-        public ObservableCollection<global::Models.똩> NoLivePlans { get; } = new();
+        public ObservableCollection<global::Models.PlanCardInfo> NoLivePlans { get; } = new();
 
         /// <summary>The page opens: no plans until they are loaded.</summary>
         public void ClearPlans()
@@ -184,20 +184,20 @@ namespace Pages
         }
 
         /// <summary>A plan's card: a live plan is an offer, the others options.</summary>
-        public static global::Models.똩 Card(Renrozo.Models.Api.Plan plan) => plan.SubscriptionType == SubscriptionType.AbbonamentoLive
+        public static global::Models.PlanCardInfo Card(Renrozo.Models.Api.Plan plan) => plan.SubscriptionType == SubscriptionType.AbbonamentoLive
             ? new(new global::Models.PlanOffer(plan)) : new(new global::Models.PlanOption(plan));
 
         /// <summary>The plan listens live: its live hours are counted.</summary>
         public bool IsLivePlan() => base.똻() is SubscriptionType.AbbonamentoLive or SubscriptionType.ProvaGratuita or SubscriptionType.Plus or SubscriptionType.Advanced;
 
         /// <summary>The user's name and email, from the profile.</summary>
-        public string Name() => (global::Models.뙑.Field("name") + " " + global::Models.뙑.Field("surname")).Trim();
+        public string Name() => (global::Models.FixSettings.Field("name") + " " + global::Models.FixSettings.Field("surname")).Trim();
 
-        public string Email() => global::Models.뙑.Field("email");
+        public string Email() => global::Models.FixSettings.Field("email");
 
-        public int? RemainingRecognitions() => ((global::Models.뙑)fix).똶();
+        public int? RemainingRecognitions() => ((global::Models.FixSettings)fix).똶();
 
-        public TimeSpan RemainingTime() => ((global::Models.뙑)fix).RecognitionTimeLeft();
+        public TimeSpan RemainingTime() => ((global::Models.FixSettings)fix).RecognitionTimeLeft();
 
         /// <summary>Opens the customer page ("manage account").</summary>
         public bool OpenCustomerPage()
@@ -209,7 +209,7 @@ namespace Pages
         }
 
         /// <summary>Opens the checkout page of the plan, with the checkout data encrypted.</summary>
-        public bool OpenCheckout(global::Models.똩 card)
+        public bool OpenCheckout(global::Models.PlanCardInfo card)
         {
             checkoutOpened = new Renrozo_Desktop.Views.AbbonamentiPageModel().OpenCheckoutLink(card.Plan);
             return checkoutOpened;
@@ -326,7 +326,7 @@ namespace Views
         /// <summary>A plan card was tapped: its checkout opens in the browser.</summary>
         private void PlanCard_Tapped(object? sender, TappedEventArgs e)
         {
-            if (sender is PlanCard { DataContext: global::Models.똩 card } && _accountController != null && !_accountController.OpenCheckout(card))
+            if (sender is PlanCard { DataContext: global::Models.PlanCardInfo card } && _accountController != null && !_accountController.OpenCheckout(card))
                 ShowCantOpenBrowser();
         }
 
@@ -415,5 +415,5 @@ namespace PageViewModels
 namespace Pages
 {
     /// <summary>The hub (HubViewModel) as the upload screen (UploaderViewModel) returns to it.</summary>
-    public class 뙈(ReactiveUI.IScreen screen) : HubViewModel(screen);
+    public class UploadHubViewModel(ReactiveUI.IScreen screen) : HubViewModel(screen);
 }

@@ -1,7 +1,7 @@
 // The rest of FinalReviewView that Views/BorderoFinalReviewView.cs holds (the final review under another
-// name): its controller is the final review's FinalReviewController, its rows Models.똋 (SongFinalReview), its dialogs the
+// name): its controller is the final review's FinalReviewController, its rows FinalReviewRow (SongFinalReview), its dialogs the
 // program's (ImportFromBorderoContentDialog = ImportBorderoWindow, WindowHelper = the dialog queue).
-global using SongFinalReview = Models.똋;
+global using SongFinalReview = Models.FinalReviewRow;
 global using ImportFromBorderoContentDialog = Views.ImportBorderoWindow;
 global using AppNotification = Renrozo.NotificationMessage;
 using System.Collections.Specialized;

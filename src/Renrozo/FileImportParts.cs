@@ -7,7 +7,7 @@ namespace Renrozo
     {
     }
 
-    /// <summary>The final review's rows (뙍.뙜) under the name its twin view uses.</summary>
+    /// <summary>The final review's rows (RowCollection) under the name its twin view uses.</summary>
     public class BindableCollection<T> : global::MyClasses.ObservableRangeCollection<T>
     {
     }
@@ -40,7 +40,7 @@ namespace Renrozo
     /// </summary>
     public static class Globals
     {
-        public static List<string> AudioFilePatterns => global::Models.뙑.agu.Where(p => AudioExtensions.Contains(System.IO.Path.GetExtension(p))).ToList();
+        public static List<string> AudioFilePatterns => global::Models.FixSettings.agu.Where(p => AudioExtensions.Contains(System.IO.Path.GetExtension(p))).ToList();
 
         /// <summary>The extensions of the audio files a playlist may name.</summary>
         public static readonly string[] AudioExtensions = [".mp3", ".wav", ".flac", ".m4a", ".aac", ".ogg"];
@@ -97,9 +97,9 @@ namespace Renrozo.Models.Views
         public BorderoTableRowModel(string file)
         {
             FileName = System.IO.Path.GetFileName(file);
-            TrackTitle = global::Models.뗼.뙍(file, true);
-            TrackArtist = global::Models.뗼.똜(file, true) ?? string.Empty;
-            TrackCompositor = global::Models.뗼.뙍(file) ?? string.Empty;
+            TrackTitle = global::Models.TagNames.뙍(file, true);
+            TrackArtist = global::Models.TagNames.똜(file, true) ?? string.Empty;
+            TrackCompositor = global::Models.TagNames.뙍(file) ?? string.Empty;
             SongInsertType = SongInsertType.File;
         }
     }

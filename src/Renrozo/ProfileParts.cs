@@ -1,8 +1,8 @@
 // The rest of Renrozo.ProfileView (ProfileView.axaml.cs): the profile page built in code, its plans
 // the backend's (monthly under a year, yearly from a year), as plan cards (PlanCard) whose tap opens the
 // checkout; "manage account" opens the customer page, logout signs out.
-global using MonthlyPlan = Models.똩;
-global using YearlyPlan = Models.똩;
+global using MonthlyPlan = Models.PlanCardInfo;
+global using YearlyPlan = Models.PlanCardInfo;
 using System.Collections.ObjectModel;
 using Avalonia.Controls;
 using Avalonia.Interactivity;
@@ -49,7 +49,7 @@ namespace Renrozo
 
         private Control CreateYearlyPlanItem(YearlyPlan plan) => CreatePlanCard(plan);
 
-        private static Control CreatePlanCard(global::Models.똩 plan)
+        private static Control CreatePlanCard(global::Models.PlanCardInfo plan)
         {
             var card = new global::Views.PlanCard
             {

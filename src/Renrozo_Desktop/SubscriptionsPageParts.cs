@@ -14,9 +14,9 @@ namespace Renrozo_Desktop
 
         public static string? Sub() => BaseController.CurrentLoginRequest.UserId;
 
-        public static string FirstName() => Models.뙑.Field("name");
+        public static string FirstName() => Models.FixSettings.Field("name");
 
-        public static string LastName() => Models.뙑.Field("surname");
+        public static string LastName() => Models.FixSettings.Field("surname");
 
         /// <summary>The profile holds no invoicing data: the checkout page asks for it.</summary>
         public static Models.InvoicingData? GetInvoicingData() => null;

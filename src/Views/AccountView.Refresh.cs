@@ -15,10 +15,10 @@ namespace Views
     {
         private async void OnNavigatedFrom(object? sender, EventArgs e)
         {
-            // A navigation source carrying a 똩 context is handed to the controller; any other
+            // A navigation source carrying a PlanCardInfo context is handed to the controller; any other
             // source takes the alternative call. Either way, a false result releases the
             // controller.
-            if ((sender as PlanCard)?.DataContext is 똩 sender1)
+            if ((sender as PlanCard)?.DataContext is PlanCardInfo sender1)
             {
                 if (!_accountController.OpenCheckout(sender1))
                 {
@@ -87,7 +87,7 @@ namespace Views
 
         private async void ReloadAccounts()
         {
-            ((ControllerBase)_accountController)?.BeginWork((또)null);
+            ((ControllerBase)_accountController)?.BeginWork((ReviewNotice)null);
             // Gives the cleared selection a short pause before accounts are reloaded; the reload
             // itself runs off the UI thread.
             await Task.Delay(50);
@@ -108,7 +108,7 @@ namespace Views
 
         private async Task ShowExpirationAsync()
         {
-            var expiration = ((뙑)((ControllerBase)_accountController).GetSettings()).PlanEnd();
+            var expiration = ((FixSettings)((ControllerBase)_accountController).GetSettings()).PlanEnd();
             await Dispatcher.UIThread.InvokeAsync(() =>
             {
                 // A missing date counts the same as a past one: both show the "none" text. The

@@ -12,7 +12,7 @@ namespace Models
     /// <summary>
     /// A song recognised for the bordero, as a song of a saved bordero holds it.
     /// </summary>
-    public class 뙍 : Renrozo.Common.Utils.DataAccess.Models.SongEntity
+    public class AcquiredSong : Renrozo.Common.Utils.DataAccess.Models.SongEntity
     {
     }
 }
@@ -36,9 +36,9 @@ namespace Views
         private static readonly AudioEngine engine = new();
         protected static readonly DesktopMonitoringService recognition = new();
         private static readonly List<global::Models.TrackInfo> songs = new();
-        private static EventHandler<global::Models.뙍>? songRecognised;
-        private static EventHandler<global::Models.뙱>? listeningTick;
-        private static EventHandler<global::Models.뗴>? pageModeChanged;
+        private static EventHandler<global::Models.AcquiredSong>? songRecognised;
+        private static EventHandler<global::Models.ListeningTickEventArgs>? listeningTick;
+        private static EventHandler<global::Models.PageModeEventArgs>? pageModeChanged;
         private static EventHandler? profileChanged;
         private static DateTime? outOfRangeSince;
 
@@ -67,24 +67,24 @@ namespace Views
             recognition.OnRecognitionProgress += (s, e) => FilesRecognised?.Invoke(s, e.UnrecognizedFiles ?? new());
         }
 
-        public void 뙍(EventHandler<global::Models.뙍> handler) => songRecognised += handler;
+        public void 뙍(EventHandler<global::Models.AcquiredSong> handler) => songRecognised += handler;
 
-        public void 똜(EventHandler<global::Models.뙍> handler) => songRecognised -= handler;
+        public void 똜(EventHandler<global::Models.AcquiredSong> handler) => songRecognised -= handler;
 
-        public static void 뙍(EventHandler<global::Models.뙱> handler) => listeningTick += handler;
+        public static void 뙍(EventHandler<global::Models.ListeningTickEventArgs> handler) => listeningTick += handler;
 
-        public static void 똜(EventHandler<global::Models.뙱> handler) => listeningTick -= handler;
+        public static void 똜(EventHandler<global::Models.ListeningTickEventArgs> handler) => listeningTick -= handler;
 
-        public static void 뙍(EventHandler<global::Models.뗴> handler) => pageModeChanged += handler;
+        public static void 뙍(EventHandler<global::Models.PageModeEventArgs> handler) => pageModeChanged += handler;
 
-        public static void 똜(EventHandler<global::Models.뗴> handler) => pageModeChanged -= handler;
+        public static void 똜(EventHandler<global::Models.PageModeEventArgs> handler) => pageModeChanged -= handler;
 
         public static void 뙠(EventHandler handler) => profileChanged += handler;
 
         public static void 뙇(EventHandler handler) => profileChanged -= handler;
 
-        /// <summary>Enables (똷.뙠) or disables (똷.뙃) the acquisition page's controls.</summary>
-        public static void SetPageMode(global::Models.똷 mode) => pageModeChanged?.Invoke(null, new global::Models.뗴(mode));
+        /// <summary>Enables (AcquisitionMode.뙠) or disables (AcquisitionMode.뙃) the acquisition page's controls.</summary>
+        public static void SetPageMode(global::Models.AcquisitionMode mode) => pageModeChanged?.Invoke(null, new global::Models.PageModeEventArgs(mode));
 
         /// <summary>True while listening.</summary>
         public bool 뗾() => engine.GetFFTLevel();
@@ -162,7 +162,7 @@ namespace Views
             {
                 await Task.Delay(1000);
                 ListenedSeconds++;
-                listeningTick?.Invoke(null, new global::Models.뙱(ListenedSeconds % 60 / 60.0));
+                listeningTick?.Invoke(null, new global::Models.ListeningTickEventArgs(ListenedSeconds % 60 / 60.0));
             }
         }
 
@@ -183,7 +183,7 @@ namespace Views
                     return;
                 songs.Add(song);
             }
-            songRecognised?.Invoke(null, new global::Models.뙍
+            songRecognised?.Invoke(null, new global::Models.AcquiredSong
             {
                 TrackTitle = song.TrackTitle, TrackArtist = song.TrackArtist, TrackCompositor = song.TrackCompositor,
                 SongInsertType = song.SongInsertType, FileName = song.FileName,
@@ -218,7 +218,7 @@ namespace Views
     public partial class ControllerBase
     {
         /// <summary>Work begins, with its notice shown when there is one.</summary>
-        public void BeginWork(또? notice)
+        public void BeginWork(ReviewNotice? notice)
         {
             SetBusy(true);
             if (notice != null)

@@ -17,7 +17,7 @@ namespace Views;
 public partial class ControllerBase
 {
     protected static readonly RenrozoClient fiw = new();
-    protected static readonly Models.UserSettings fix = new Models.뙑();
+    protected static readonly Models.UserSettings fix = new Models.FixSettings();
     /// <summary>The bordero last saved by the final review: the one the sending page sends.</summary>
     public static global::Pages.BorderoSession? CurrentBordero { get; protected set; }
 
@@ -205,7 +205,7 @@ public static class BackendCalls
 /// <summary>
 /// The switches of the program kept in the settings store.
 /// </summary>
-public static class 똴
+public static class StoredSwitches
 {
     public static bool 뙍(string key) => global::Models.UserSettings.Flag(key);
 }

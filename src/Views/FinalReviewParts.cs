@@ -54,7 +54,7 @@ namespace Views
     /// <summary>
     /// A notice of the final review: its text, and whether it is an error.
     /// </summary>
-    public class 또(string text, bool isError)
+    public class ReviewNotice(string text, bool isError)
     {
         public string Text { get; } = text;
         public bool IsError { get; } = isError;
@@ -63,7 +63,7 @@ namespace Views
     /// <summary>
     /// How songs are added to the final review.
     /// </summary>
-    public enum 똶
+    public enum SongSource
     {
         Brano,
         DownloadedFromDevice,
@@ -72,7 +72,7 @@ namespace Views
     /// <summary>
     /// Whether a drop onto the final review is a folder, which opens the import from a bordero.
     /// </summary>
-    public static class 똣
+    public static class FolderDrop
     {
         public static bool 뙍(IEnumerable<string> paths) => paths.Any(Directory.Exists);
     }
@@ -81,11 +81,11 @@ namespace Views
     /// A playlist file being imported, whose listener the final review detaches once its fields
     /// are mapped.
     /// </summary>
-    public class 뗷
+    public class PlaylistImport
     {
-        private EventHandler<global::Models.똧>? mapped;
+        private EventHandler<global::Models.PlaylistImportEventArgs>? mapped;
 
-        public void 똜(EventHandler<global::Models.똧> handler) => mapped -= handler;
+        public void 똜(EventHandler<global::Models.PlaylistImportEventArgs> handler) => mapped -= handler;
     }
 
     /// <summary>
@@ -98,7 +98,7 @@ namespace Views
 
         public void 뙍()
         {
-            if ((e.Source as global::Avalonia.StyledElement)?.DataContext is global::Models.똋 row)
+            if ((e.Source as global::Avalonia.StyledElement)?.DataContext is global::Models.FinalReviewRow row)
                 dvm.ListaCanzoni.SelectedItem = row;
         }
     }
@@ -121,9 +121,9 @@ namespace Models
     /// <summary>
     /// A row of the final review.
     /// </summary>
-    public partial class 똋 : RecognizedTrack
+    public partial class FinalReviewRow : RecognizedTrack
     {
-        public 똋(global::Models.TrackInfo track)
+        public FinalReviewRow(global::Models.TrackInfo track)
             : base(track.TrackTitle, track.TrackArtist, track.TrackCompositor ?? string.Empty, track.FileName, track.SongInsertType)
         {
             SiaeTrackString = track.SiaeTrackString;
@@ -131,7 +131,7 @@ namespace Models
             AppleMusicUrl = track.AppleMusicUrl;
         }
 
-        public 똋(string title, string artist, string compositor) : base(title, artist, compositor) { }
+        public FinalReviewRow(string title, string artist, string compositor) : base(title, artist, compositor) { }
     }
 }
 
@@ -140,7 +140,7 @@ namespace Models
     /// <summary>
     /// The fuzzy match of two names (StringExtensions.IsSimilarTo).
     /// </summary>
-    public static class 똰
+    public static class NameMatcher
     {
         public static bool 뙍(string source, string target, int threshold) => global::Renrozo.StringExtensions.IsSimilarTo(source, target, threshold);
     }
@@ -148,14 +148,14 @@ namespace Models
     /// <summary>
     /// The rows of the final review (ObservableRangeCollection).
     /// </summary>
-    public class 뙜<T> : global::Renrozo.BindableCollection<T>
+    public class RowCollection<T> : global::Renrozo.BindableCollection<T>
     {
     }
 
     /// <summary>
     /// Something of a row changed: the row.
     /// </summary>
-    public class 똇(TrackInfo row) : EventArgs
+    public class RowChangedEventArgs(TrackInfo row) : EventArgs
     {
         public TrackInfo Row { get; } = row;
     }
@@ -164,7 +164,7 @@ namespace Models
     /// A playlist file to import, with the fields of its header that hold the title, the artist,
     /// the composers and the file (the field-mapping window's choice).
     /// </summary>
-    public class 똧 : EventArgs
+    public class PlaylistImportEventArgs : EventArgs
     {
         public string Title { get; set; } = string.Empty;
         public string FilePath { get; set; } = string.Empty;
@@ -184,7 +184,7 @@ namespace Models
     /// <summary>
     /// The CSV playlist reader (Renrozo.Desktop.CsvFileReader) under the names the pages call.
     /// </summary>
-    public static class 똲
+    public static class CsvPlaylistReader
     {
         public static List<string> 뙍(string path) => Renrozo.Desktop.CsvFileReader.ReadHeaderFields(path) ?? [];
 

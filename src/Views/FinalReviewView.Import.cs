@@ -7,7 +7,7 @@ using Avalonia.Threading;
 
 namespace Views {
     public partial class FinalReviewView : ReactiveUI.Avalonia.ReactiveUserControl<global::Pages.FinalReviewViewModel> {
-        private async void 뙍(object? sender, global::Models.뗴 appMode) {
+        private async void 뙍(object? sender, global::Models.PageModeEventArgs appMode) {
             await 뙍(appMode.뙍());
         }
 
@@ -34,20 +34,20 @@ namespace Views {
             }
         }
 
-        private async void 뙍(object? sender, global::Models.똧 args) {
+        private async void 뙍(object? sender, global::Models.PlaylistImportEventArgs args) {
             // Detach this handler from the importer that raised the event, so a later raise from
             // the same importer does not run a second import.
-            if (sender is 뗷 importer) {
-                importer.똜(new EventHandler<global::Models.똧>(뙍));
+            if (sender is PlaylistImport importer) {
+                importer.똜(new EventHandler<global::Models.PlaylistImportEventArgs>(뙍));
             }
 
-            _finalReviewController?.BeginWork(new 또(string.Concat(Renrozo.Resources.Resources.SongsImportFromFile, a.xt.똄(), args.똲()), false));
+            _finalReviewController?.BeginWork(new ReviewNotice(string.Concat(Renrozo.Resources.Resources.SongsImportFromFile, a.xt.똄(), args.똲()), false));
 
             try {
                 // The loop and everything in it sit inside a catch that swallows every exception,
                 // so a failing row or parse ends the import quietly and the list is still released
                 // below.
-                await foreach (var track in global::Models.똲.뙍(args.뙝(), args.뙍(), args.똜(), args.뙠(), args.뙇())) {
+                await foreach (var track in global::Models.CsvPlaylistReader.뙍(args.뙝(), args.뙍(), args.똜(), args.뙠(), args.뙇())) {
                     // Re-read on every track because the controller can be cleared while the
                     // import is awaiting; once null, the rest of the tracks are dropped.
                     if (_finalReviewController is null) {
@@ -57,7 +57,7 @@ namespace Views {
                     // Only blank or whitespace composers are looked up; a composer already present
                     // in the file is kept as is.
                     if (string.IsNullOrWhiteSpace(track.TrackCompositor)) {
-                        track.TrackCompositor = await _finalReviewController.FindComposerAsync(track.TrackArtist, track.TrackTitle, global::Views.똶.Brano);
+                        track.TrackCompositor = await _finalReviewController.FindComposerAsync(track.TrackArtist, track.TrackTitle, global::Views.SongSource.Brano);
                     }
 
                     await _finalReviewController.AddRowAsync(track);
@@ -72,11 +72,11 @@ namespace Views {
             뗸();
             _finalReviewController = new global::Pages.FinalReviewController();
             _finalReviewController.뙍(new EventHandler(뙠));
-            _finalReviewController.뙍(new EventHandler<global::Models.똇>(뙍));
+            _finalReviewController.뙍(new EventHandler<global::Models.RowChangedEventArgs>(뙍));
             _finalReviewController.뙍(new EventHandler<bool>(뙍));
             _finalReviewController.fbv += new EventHandler(뙇);
             global::Views.ControllerBase.뙠(new EventHandler(뙝));
-            global::Views.ControllerBase.뙍(new EventHandler<global::Models.뗴>(뙍));
+            global::Views.ControllerBase.뙍(new EventHandler<global::Models.PageModeEventArgs>(뙍));
             _finalReviewController.NewBordero();
             await Dispatcher.UIThread.InvokeAsync(뗹);
 
@@ -99,9 +99,9 @@ namespace Views {
                 _finalReviewController.OpenBordero(borderoItem);
                 await Dispatcher.UIThread.InvokeAsync(똻);
             } else if (navigationParameter == global::Views.FinalReviewMode.뙉) {
-                ((global::Views.ControllerBase)_finalReviewController).BeginWork((또?)null);
+                ((global::Views.ControllerBase)_finalReviewController).BeginWork((ReviewNotice?)null);
                 var songs = _dataContext.Songs;
-                await _finalReviewController.AddDeviceSongsAsync(songs, global::Views.똶.DownloadedFromDevice);
+                await _finalReviewController.AddDeviceSongsAsync(songs, global::Views.SongSource.DownloadedFromDevice);
                 await Dispatcher.UIThread.InvokeAsync(똻);
                 ((global::Views.ControllerBase)_finalReviewController).EndWork();
             } else if (navigationParameter == global::Views.FinalReviewMode.똜) {
@@ -110,7 +110,7 @@ namespace Views {
                 }
 
                 if (_finalReviewController.뗾()) {
-                    _finalReviewController.뙍(new EventHandler<global::Models.뙍>(뙍));
+                    _finalReviewController.뙍(new EventHandler<global::Models.AcquiredSong>(뙍));
                     await Dispatcher.UIThread.InvokeAsync(ContinueListening);
                 }
 

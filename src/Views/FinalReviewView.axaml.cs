@@ -79,7 +79,7 @@ public partial class FinalReviewView : ReactiveUserControl<global::Pages.FinalRe
     {
         PageMessageWindow confirmMessageBox = new(Renrozo.Resources.Resources.ConfirmSongListBeforeUploadToSiae, Renrozo.Resources.Resources.Continue, Renrozo.Resources.Resources.Cancel);
         confirmMessageBox.뙍(OnUploadConfirmed);
-        global::Views.똟.뙍(confirmMessageBox, false, null, false);
+        global::Views.DialogOpener.뙍(confirmMessageBox, false, null, false);
     }
 
     private void OnScrollViewerDisabled(object? sender, RoutedEventArgs e)
@@ -116,8 +116,8 @@ public partial class FinalReviewView : ReactiveUserControl<global::Pages.FinalRe
 
         if (_finalReviewController != null)
         {
-            _finalReviewController.똜(new EventHandler<global::Models.똇>(뙍));
-            _finalReviewController.똜(new EventHandler<global::Models.뙍>(뙍));
+            _finalReviewController.똜(new EventHandler<global::Models.RowChangedEventArgs>(뙍));
+            _finalReviewController.똜(new EventHandler<global::Models.AcquiredSong>(뙍));
             _finalReviewController.똜(new EventHandler<bool>(뙍));
         }
 
@@ -134,12 +134,12 @@ public partial class FinalReviewView : ReactiveUserControl<global::Pages.FinalRe
 
         // A failed cast leaves null here and the unsubscribe would throw; the empty catch lets the
         // remaining teardown still run.
-        try { (ListaCanzoni.ItemsSource as global::Models.뙜<global::Models.똋>).CollectionChanged -= 뙍; } catch { }
+        try { (ListaCanzoni.ItemsSource as global::Models.RowCollection<global::Models.FinalReviewRow>).CollectionChanged -= 뙍; } catch { }
 
         _finalReviewController.fbv -= 뙇;
 
-        global::Views.ControllerBase.똜(new EventHandler<global::Models.뗴>(뙍));
-        global::Views.ControllerBase.똜(new EventHandler<global::Models.뙱>(뙍));
+        global::Views.ControllerBase.똜(new EventHandler<global::Models.PageModeEventArgs>(뙍));
+        global::Views.ControllerBase.똜(new EventHandler<global::Models.ListeningTickEventArgs>(뙍));
 
         _sizeChangedDisposable.Dispose();
         _finalReviewController.Release();
@@ -177,7 +177,7 @@ public partial class FinalReviewView : ReactiveUserControl<global::Pages.FinalRe
                     // Dropping the Music folder, or any drop the check on the next line accepts,
                     // opens the bordero import instead of reading files.
                     if (dragged.Contains(Environment.GetFolderPath(Environment.SpecialFolder.MyMusic))
-                        || 똣.뙍(dragged))
+                        || FolderDrop.뙍(dragged))
                     {
                         ImportaDaBorderoButton_Click(this, default);
                         return;

@@ -28,14 +28,14 @@ public partial class FinalReviewView : ReactiveUserControl<global::Pages.FinalRe
     }
 
     /// <summary>The rows of the bordero (for the list and the tests).</summary>
-    public global::Models.뙜<global::Models.똋>? Rows => _finalReviewController?.Rows;
+    public global::Models.RowCollection<global::Models.FinalReviewRow>? Rows => _finalReviewController?.Rows;
 
     public global::Pages.FinalReviewController? Controller => _finalReviewController;
 
     // Handlers of the controller's events.
-    private void 뙍(object? sender, global::Models.똇 e) => 똻();
+    private void 뙍(object? sender, global::Models.RowChangedEventArgs e) => 똻();
 
-    private async void 뙍(object? sender, global::Models.뙍 song)
+    private async void 뙍(object? sender, global::Models.AcquiredSong song)
     {
         if (_finalReviewController != null)
             await Dispatcher.UIThread.InvokeAsync(() => _finalReviewController.AddRowAsync(new global::Models.TrackInfo(song.TrackTitle, song.TrackArtist, song.TrackCompositor)
@@ -90,12 +90,12 @@ public partial class FinalReviewView : ReactiveUserControl<global::Pages.FinalRe
         if (audio.Count == 0 || _finalReviewController == null)
             return;
         // The songs recognised in them join the rows as they come.
-        _finalReviewController.똜(new EventHandler<global::Models.뙍>(뙍));
-        _finalReviewController.뙍(new EventHandler<global::Models.뙍>(뙍));
+        _finalReviewController.똜(new EventHandler<global::Models.AcquiredSong>(뙍));
+        _finalReviewController.뙍(new EventHandler<global::Models.AcquiredSong>(뙍));
         await new DroppedFilesRecognizer().뙍(audio);
     }
 
-    private async Task 뙍(global::Models.똷 mode) => await Dispatcher.UIThread.InvokeAsync(() => IsEnabled = mode != global::Models.똷.뙃);
+    private async Task 뙍(global::Models.AcquisitionMode mode) => await Dispatcher.UIThread.InvokeAsync(() => IsEnabled = mode != global::Models.AcquisitionMode.뙃);
 
     /// <summary>Saves before the page is left; an incomplete bordero is not saved.</summary>
     private async Task SaveBeforeLeavingAsync()
@@ -119,7 +119,7 @@ public partial class FinalReviewView : ReactiveUserControl<global::Pages.FinalRe
         _finalReviewController!.Bordero.Name = NomeBorderoTextBox.Text ?? string.Empty;
         if (_finalReviewController.Rows.Count == 0 || _finalReviewController.IncompleteRows().Count > 0)
         {
-            똟.뙍(new PageMessageWindow(Renrozo.Resources.Resources.BorderoSongIncomplete, Renrozo.Resources.Resources.Ok));
+            DialogOpener.뙍(new PageMessageWindow(Renrozo.Resources.Resources.BorderoSongIncomplete, Renrozo.Resources.Resources.Ok));
             return false;
         }
         return await _finalReviewController.SaveAsync();
@@ -129,7 +129,7 @@ public partial class FinalReviewView : ReactiveUserControl<global::Pages.FinalRe
     {
         _importFromBorderoContentDialog = new ImportBorderoWindow();
         _importFromBorderoContentDialog.MyBorderoContentDialogShowed += (dialog, args) => OnSongsDialogCreated(dialog, args.Dialog!);
-        똟.뙍(_importFromBorderoContentDialog);
+        DialogOpener.뙍(_importFromBorderoContentDialog);
     }
 
     private async void SalvaButton_Click(object? sender, RoutedEventArgs e)
@@ -147,15 +147,15 @@ public partial class FinalReviewView : ReactiveUserControl<global::Pages.FinalRe
 
     private void EliminaButton_Click(object? sender, RoutedEventArgs e)
     {
-        if ((sender as Control)?.DataContext is global::Models.똋 row)
+        if ((sender as Control)?.DataContext is global::Models.FinalReviewRow row)
             _finalReviewController!.Remove(row);
     }
 
     private async void CompositoreButton_Click(object? sender, RoutedEventArgs e)
     {
-        if ((sender as Control)?.DataContext is not global::Models.똋 row || _finalReviewController == null)
+        if ((sender as Control)?.DataContext is not global::Models.FinalReviewRow row || _finalReviewController == null)
             return;
-        var composer = await _finalReviewController.FindComposerAsync(row.TrackArtist, row.TrackTitle, 똶.Brano);
+        var composer = await _finalReviewController.FindComposerAsync(row.TrackArtist, row.TrackTitle, SongSource.Brano);
         if (!string.IsNullOrWhiteSpace(composer))
         {
             row.TrackCompositor = composer;
@@ -167,7 +167,7 @@ public partial class FinalReviewView : ReactiveUserControl<global::Pages.FinalRe
     /// <summary>"Report": what was really played goes to the backend as a correction.</summary>
     private void SegnalaButton_Click(object? sender, RoutedEventArgs e)
     {
-        if ((sender as Control)?.DataContext is not global::Models.똋 row || _finalReviewController == null)
+        if ((sender as Control)?.DataContext is not global::Models.FinalReviewRow row || _finalReviewController == null)
             return;
         var dialog = new global::Renrozo.Dialogs.ReportDialog();
         dialog.FindControl<TextBox>("ReportTitleTextBlock")!.Text = row.TrackTitle;
@@ -178,12 +178,12 @@ public partial class FinalReviewView : ReactiveUserControl<global::Pages.FinalRe
             if (await _finalReviewController.ReportAsync(row, report.ReportTitleData ?? string.Empty, report.ReportArtistData ?? string.Empty, report.ReportComposersData ?? string.Empty))
                 ShowNotification(Renrozo.Resources.Resources.ReportTrack);
         };
-        똟.뙍(dialog);
+        DialogOpener.뙍(dialog);
     }
 
     private void ListaCanzoni_KeyDown(object? sender, KeyEventArgs e)
     {
-        if (e.Key == Key.Delete && e.Source is not TextBox && ListaCanzoni.SelectedItem is global::Models.똋 row)
+        if (e.Key == Key.Delete && e.Source is not TextBox && ListaCanzoni.SelectedItem is global::Models.FinalReviewRow row)
             _finalReviewController!.Remove(row);
     }
 
@@ -266,9 +266,9 @@ public class SongsImporter(global::Pages.FinalReviewViewModel page, object playe
 {
     public async Task ImportFromCsvAsync(string path, global::Pages.FinalReviewController controller, CancellationToken token)
     {
-        var header = global::Models.똲.뙍(path);
+        var header = global::Models.CsvPlaylistReader.뙍(path);
         string Field(int i) => i < header.Count ? header[i] : string.Empty;
-        await foreach (var track in global::Models.똲.뙍(path, Field(0), Field(1), Field(2), Field(3)).WithCancellation(token))
+        await foreach (var track in global::Models.CsvPlaylistReader.뙍(path, Field(0), Field(1), Field(2), Field(3)).WithCancellation(token))
             await controller.AddRowAsync(track);
     }
 }

@@ -22,9 +22,9 @@ namespace Views {
 
             await this.StopListeningForDialogAsync();
 
-            var borderoDialog = new global::Views.뙰(this._newBorderoController.RecordingDevices());
-            똟.뙍(borderoDialog, false, null, false);
-            borderoDialog.PrimaryButtonClickEvent += new EventHandler<global::Models.똿>(this.OnDeviceHistoryChosen);
+            var borderoDialog = new global::Views.DeviceHistoryWindow(this._newBorderoController.RecordingDevices());
+            DialogOpener.뙍(borderoDialog, false, null, false);
+            borderoDialog.PrimaryButtonClickEvent += new EventHandler<global::Models.DeviceHistoryRequest>(this.OnDeviceHistoryChosen);
             borderoDialog.Closed += new EventHandler(this.OnDeviceHistoryClosed);
         }
 
@@ -94,7 +94,7 @@ namespace Views {
                     FileTypeFilter = new FilePickerFileType[]
                     {
                         new(Renrozo.Resources.Resources.AudioFile) {
-                            Patterns = global::Models.뙑.agu
+                            Patterns = global::Models.FixSettings.agu
                         }
                     }
                 });
@@ -167,7 +167,7 @@ namespace Views {
         /// Stops the listening animation, reloads and restores the listening controls.
         /// </summary>
         async Task StopAndResetAsync() {
-            똅.뙍(this.AnimazioneRenrozoEllipse);
+            ButtonPulse.뙍(this.AnimazioneRenrozoEllipse);
             await this.ShowPromptAsync(false);
             this.뙫();
             this.뗾();
@@ -184,7 +184,7 @@ namespace Views {
         /// <summary>
         /// Updates the billing progress animation on the UI thread.
         /// </summary>
-        void OnUpdateBillingTime(object? sender, global::Models.뙱 args) {
+        void OnUpdateBillingTime(object? sender, global::Models.ListeningTickEventArgs args) {
             Dispatcher.UIThread.Invoke(() => {
                 // The ellipse can be null if billing ticks arrive before the control tree is
                 // loaded or after it is torn down.
@@ -195,7 +195,7 @@ namespace Views {
                 // Animation errors are swallowed so that a failed frame does not propagate out of
                 // the billing-time event.
                 try {
-                    똅.뙍(this.AnimazioneRenrozoEllipse, args.똜(), 1.15);
+                    ButtonPulse.뙍(this.AnimazioneRenrozoEllipse, args.똜(), 1.15);
                 }
                 catch {
                 }
@@ -205,7 +205,7 @@ namespace Views {
         /// <summary>
         /// Updates controls and listening state when the application mode changes.
         /// </summary>
-        async Task OnAppModeChangedAsync(global::Models.똷 appMode) {
+        async Task OnAppModeChangedAsync(global::Models.AcquisitionMode appMode) {
             var subscriptionType = this._newBorderoController?.똻();
             var isRecording = this._newBorderoController?.뗾() == true;
             // The recording flag and subscription type are read once, before the UI-thread hop.
@@ -214,7 +214,7 @@ namespace Views {
             var showDownloadButton = (isRecording || subscriptionType == global::Renrozo.SubscriptionType.AbbonamentoLive);
 
             await Dispatcher.UIThread.InvokeAsync(async () => {
-                if (appMode == global::Models.똷.뙠) {
+                if (appMode == global::Models.AcquisitionMode.뙠) {
                     // The controls are reset only when not recording, so an ongoing recording
                     // keeps its current visual state.
                     if (this._newBorderoController != null && !this._newBorderoController.뗾()) {
@@ -268,7 +268,7 @@ namespace Views {
                     return;
                 }
 
-                if (appMode == global::Models.똷.뙃) {
+                if (appMode == global::Models.AcquisitionMode.뙃) {
                     this.RenrozoButton.IsEnabled = false;
                     this.ScegliFileButton.IsEnabled = false;
                     this.DownloadButtonGrid.IsVisible = false;
@@ -280,7 +280,7 @@ namespace Views {
                         // Detaches the billing-time handler before recording is stopped, so no
                         // more progress ticks reach the ellipse animation while the controls are
                         // hidden.
-                        ControllerBase.똜(new EventHandler<global::Models.뙱>(this.OnUpdateBillingTime));
+                        ControllerBase.똜(new EventHandler<global::Models.ListeningTickEventArgs>(this.OnUpdateBillingTime));
                         // The controller is non-null here because isRecording can only be true
                         // when it exists.
                         this._newBorderoController!.뙠(false);

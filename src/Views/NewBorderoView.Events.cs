@@ -46,11 +46,11 @@ public partial class NewBorderoView : ReactiveUserControl<global::Pages.NewBorde
 {
 	private async void OnClosed(EventArgs e)
 	{
-		_newBorderoController.똜(new EventHandler<global::Models.뙍>(OnSongRecognized));
+		_newBorderoController.똜(new EventHandler<global::Models.AcquiredSong>(OnSongRecognized));
 		_dataContext.NavigatedFrom -= OnPageLeft;
 		ControllerBase.뙇(new EventHandler(OnProfileChanged));
-		ControllerBase.똜(new EventHandler<global::Models.뙱>(뙍));
-		ControllerBase.똜(new EventHandler<global::Models.뗴>(뙍));
+		ControllerBase.똜(new EventHandler<global::Models.ListeningTickEventArgs>(뙍));
+		ControllerBase.똜(new EventHandler<global::Models.PageModeEventArgs>(뙍));
 		_newBorderoController.fie -= OnCaptureFailed;
 		// Handlers are detached before the final UI cleanup and before the controller is released
 		// and set to null, so no event reaches a half-torn-down view.
@@ -89,7 +89,7 @@ public partial class NewBorderoView : ReactiveUserControl<global::Pages.NewBorde
 		// being awaited.
 		if (_newBorderoController != null && _newBorderoController.IsListeningLive())
 		{
-			ControllerBase.뙍(new EventHandler<global::Models.뙱>(뙍));
+			ControllerBase.뙍(new EventHandler<global::Models.ListeningTickEventArgs>(뙍));
 			_ = Task.Run(똄);
 		}
 	}
@@ -130,7 +130,7 @@ public partial class NewBorderoView : ReactiveUserControl<global::Pages.NewBorde
 		_recognitionTextSemaphore?.Release();
 	}
 
-	private async Task 똚(global::Models.똷 appMode)
+	private async Task 똚(global::Models.AcquisitionMode appMode)
 	{
 		var subscriptionType = _newBorderoController.똻();
 		var showDownloadButton = subscriptionType == global::Renrozo.SubscriptionType.AbbonamentoLocale && _newBorderoController.HasDeviceHistory();
@@ -140,38 +140,38 @@ public partial class NewBorderoView : ReactiveUserControl<global::Pages.NewBorde
 
 		await Dispatcher.UIThread.InvokeAsync(async () =>
 		{
-			В_ЗДешь.IsEnabled = appMode != global::Models.똷.ExtraPor;
-			DownloadButton!.IsEnabled = appMode != global::Models.똷.CIO;
+			В_ЗДешь.IsEnabled = appMode != global::Models.AcquisitionMode.ExtraPor;
+			DownloadButton!.IsEnabled = appMode != global::Models.AcquisitionMode.CIO;
 			DownloadButton!.ShowButton = showDownloadButton;
-			_optionsStackPanel.IsVisible = appMode != global::Models.똷.ExtraPor;
-			_renrozoButtonsStackPanel.IsVisible = appMode == global::Models.똷.Начинально;
+			_optionsStackPanel.IsVisible = appMode != global::Models.AcquisitionMode.ExtraPor;
+			_renrozoButtonsStackPanel.IsVisible = appMode == global::Models.AcquisitionMode.Начинально;
 			// The Excel button depends on término's visibility as it was before the mode switch
 			// below, which may hide both again.
 			ExcelButton.IsVisible = término.IsVisible || _inputToggleSwitch.IsChecked == true;
 			_inputDeviceDescriptionDocument.IsEnabled = !isRecording;
 			InputDeviceDescription.IsEnabled = !isRecording;
-			InputDevice.IsEnabled = !isRecording && appMode != global::Models.똷.ExtraPor;
+			InputDevice.IsEnabled = !isRecording && appMode != global::Models.AcquisitionMode.ExtraPor;
 
 			switch (appMode)
 			{
-				case global::Models.똷.Начинально:
+				case global::Models.AcquisitionMode.Начинально:
 					DownloadButton!.ButtonContent = this.FindResource("Scarica")?.ToString();
 					break;
-				case global::Models.똷.ExtraPor:
+				case global::Models.AcquisitionMode.ExtraPor:
 					término.IsVisible = false;
 					ExcelButton.IsVisible = false;
 					break;
-				case global::Models.똷.локальΓACIОHilolKалJahAJAHнюн:
+				case global::Models.AcquisitionMode.локальΓACIОHilolKалJahAJAHнюн:
 					término.IsVisible = false;
 					ExcelButton.IsVisible = false;
 					DownloadButton!.ButtonContent = this.FindResource("Cumpara")?.ToString();
 					break;
-				case global::Models.똷.localAbbonamento:
+				case global::Models.AcquisitionMode.localAbbonamento:
 					término.IsVisible = false;
 					ExcelButton.IsVisible = false;
 					DownloadButton!.ButtonContent = this.FindResource("AbbonamentoLocale")?.ToString();
 					break;
-				case global::Models.똷.CIO:
+				case global::Models.AcquisitionMode.CIO:
 					término.IsVisible = true;
 					DownloadButton!.ButtonContent = this.FindResource("Check_in")?.ToString();
 					break;
@@ -183,7 +183,7 @@ public partial class NewBorderoView : ReactiveUserControl<global::Pages.NewBorde
 	{
 		// The 뙱 handler is detached before 뙓 runs in the background, so that work raises no
 		// updates into this view.
-		ControllerBase.똜(new EventHandler<global::Models.뙱>(뙍));
+		ControllerBase.똜(new EventHandler<global::Models.ListeningTickEventArgs>(뙍));
 		await Task.Run(뙓);
 		await Dispatcher.UIThread.InvokeAsync(뙘);
 	}

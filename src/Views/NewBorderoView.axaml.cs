@@ -147,7 +147,7 @@ namespace Views
             try
             {
                 // The renrozo ellipse is passed to 똅.뙍 before its listening class is removed.
-                똅.뙍(AnimazioneRenrozoEllipse);
+                ButtonPulse.뙍(AnimazioneRenrozoEllipse);
                 this.StopRenrozoListeningAnimation();
                 this.StopHintTextAnimation();
                 this.StopScegliFileAnimation();
@@ -168,7 +168,7 @@ namespace Views
                 _dataContext?.뙍(FinalReviewMode.똜);
                 if (_newBorderoController != null)
                 {
-                    _newBorderoController.똜(new EventHandler<global::Models.뙍>(this.OnSongRecognized));
+                    _newBorderoController.똜(new EventHandler<global::Models.AcquiredSong>(this.OnSongRecognized));
                 }
             }
             catch {}
@@ -189,7 +189,7 @@ namespace Views
         /// </summary>
         private void SimulateBorderoEvent()
         {
-            this.OnSongRecognized(null, (global::Models.뙍?)null);
+            this.OnSongRecognized(null, (global::Models.AcquiredSong?)null);
         }
     }
 }

@@ -21,9 +21,9 @@ public partial class NewBorderoView : ReactiveUserControl<global::Pages.NewBorde
         base.OnInitialized();
         _newBorderoController = new global::Pages.NewBorderoController();
         _newBorderoController.NewBordero();
-        _newBorderoController.뙍(new EventHandler<global::Models.뙍>(OnSongRecognized));
+        _newBorderoController.뙍(new EventHandler<global::Models.AcquiredSong>(OnSongRecognized));
         _newBorderoController.fie += OnCaptureFailed;
-        ControllerBase.뙍(new EventHandler<global::Models.뗴>(뙍));
+        ControllerBase.뙍(new EventHandler<global::Models.PageModeEventArgs>(뙍));
         ControllerBase.뙠(new EventHandler(OnProfileChanged));
         DataContextChanged += (_, _) =>
         {
@@ -32,7 +32,7 @@ public partial class NewBorderoView : ReactiveUserControl<global::Pages.NewBorde
         };
         EnableDragDrop();
         // The buttons' handlers are attached there, once.
-        _ = OnAppModeChangedAsync(global::Models.똷.뙠);
+        _ = OnAppModeChangedAsync(global::Models.AcquisitionMode.뙠);
     }
 
     // Click handlers of the page's buttons.
@@ -63,7 +63,7 @@ public partial class NewBorderoView : ReactiveUserControl<global::Pages.NewBorde
     }
 
     /// <summary>The signed-in user's profile changed: the controls follow the plan.</summary>
-    private async void OnProfileChanged(object? sender, EventArgs e) => await OnAppModeChangedAsync(global::Models.똷.뙠);
+    private async void OnProfileChanged(object? sender, EventArgs e) => await OnAppModeChangedAsync(global::Models.AcquisitionMode.뙠);
 
     /// <summary>The capture device failed: listening stops.</summary>
     private async void OnCaptureFailed(object? sender, EventArgs e) => await Dispatcher.UIThread.InvokeAsync(StopAndResetAsync);
@@ -75,18 +75,18 @@ public partial class NewBorderoView : ReactiveUserControl<global::Pages.NewBorde
     /// A device and a period were chosen in the device-history window: the songs it recognised
     /// then go on to the final review, or the page tells that there were none.
     /// </summary>
-    private async void OnDeviceHistoryChosen(object? sender, global::Models.똿 period)
+    private async void OnDeviceHistoryChosen(object? sender, global::Models.DeviceHistoryRequest period)
     {
         var songs = await _newBorderoController!.DownloadAsync(period);
         if (songs.Count == 0)
-            똟.뙍(new PageMessageWindow(Renrozo.Resources.Resources.NoTracksForPeriod, Renrozo.Resources.Resources.Ok));
+            DialogOpener.뙍(new PageMessageWindow(Renrozo.Resources.Resources.NoTracksForPeriod, Renrozo.Resources.Resources.Ok));
         else
             _dataContext?.뙍(songs);
     }
 
-    private void 뙍(object? sender, global::Models.뙱 tick) => OnUpdateBillingTime(sender, tick);
+    private void 뙍(object? sender, global::Models.ListeningTickEventArgs tick) => OnUpdateBillingTime(sender, tick);
 
-    private async void 뙍(object? sender, global::Models.뗴 mode) => await OnAppModeChangedAsync(mode.뙍());
+    private async void 뙍(object? sender, global::Models.PageModeEventArgs mode) => await OnAppModeChangedAsync(mode.뙍());
 
     private void 뙍(object? sender, DragEventArgs e)
     {
@@ -94,7 +94,7 @@ public partial class NewBorderoView : ReactiveUserControl<global::Pages.NewBorde
     }
 
     /// <summary>A song was recognised: the page tells the last one and how many there are.</summary>
-    private async void OnSongRecognized(object? sender, global::Models.뙍? song)
+    private async void OnSongRecognized(object? sender, global::Models.AcquiredSong? song)
     {
         if (song == null)
             return;
@@ -109,7 +109,7 @@ public partial class NewBorderoView : ReactiveUserControl<global::Pages.NewBorde
             return;
         _volumeWarning = new VolumeWarningWindow(average);
         _volumeWarning.Closed += (_, _) => _volumeWarning = null;
-        똟.뙍(_volumeWarning);
+        DialogOpener.뙍(_volumeWarning);
     });
 
     /// <summary>
@@ -131,7 +131,7 @@ public partial class NewBorderoView : ReactiveUserControl<global::Pages.NewBorde
                 ControllerBase.AddSong(song);
             Dispatcher.UIThread.Post(GoOnToFinalReview);
         };
-        똟.뙍(window);
+        DialogOpener.뙍(window);
     });
 
     /// <summary>Songs taken from files go on to the final review, unless listening goes on.</summary>
@@ -166,9 +166,9 @@ public partial class NewBorderoView : ReactiveUserControl<global::Pages.NewBorde
     {
         if (_newBorderoController?.IsListeningLive() != true)
             return;
-        ControllerBase.뙍(new EventHandler<global::Models.뙱>(뙍));
+        ControllerBase.뙍(new EventHandler<global::Models.ListeningTickEventArgs>(뙍));
         await Task.Run(똄);
-        ControllerBase.똜(new EventHandler<global::Models.뙱>(뙍));
+        ControllerBase.똜(new EventHandler<global::Models.ListeningTickEventArgs>(뙍));
     }
 
     /// <summary>Reads the chosen or dropped files and sends them for recognition.</summary>
@@ -192,7 +192,7 @@ public partial class NewBorderoView : ReactiveUserControl<global::Pages.NewBorde
             window.CancelButtonClickEvent += (_, _) => cancelled = true;
             window.ClosedEvent += (_, found) => files.AddRange(found);
             var closed = window.WaitForCloseAsync();
-            똟.뙍(window);
+            DialogOpener.뙍(window);
             await closed;
             if (cancelled)
                 return;
@@ -202,11 +202,11 @@ public partial class NewBorderoView : ReactiveUserControl<global::Pages.NewBorde
         {
             files.Remove(playlist);
             var mapping = new Renrozo.Windows.LanguageConfigWindow(playlist);
-            global::Models.똧? fields = null;
+            global::Models.PlaylistImportEventArgs? fields = null;
             mapping.PrimaryButtonClick += (_, chosen) => fields = chosen;
             var closed = new TaskCompletionSource();
             mapping.Closed += (_, _) => closed.TrySetResult();
-            똟.뙍(mapping);
+            DialogOpener.뙍(mapping);
             await closed.Task;
             if (fields != null && _newBorderoController != null)
                 await _newBorderoController.ImportPlaylistAsync(fields);

@@ -119,7 +119,7 @@ namespace Views
             }
 
             // Start export PLS data flow
-            _uploadPlaylistController?.BeginWork(new 또(Renrozo.Resources.Resources.DataExportInProgress, false));
+            _uploadPlaylistController?.BeginWork(new ReviewNotice(Renrozo.Resources.Resources.DataExportInProgress, false));
             // The progress message stays up for half a second before the export call is made.
             await Task.Delay(500);
             _uploadPlaylistController?.StartExport(borderoItem, destinationPath);
@@ -134,7 +134,7 @@ namespace Views
             PageMessageWindow successDialog = new(Renrozo.Resources.Resources.PlaylistExportSuccess, Renrozo.Resources.Resources.GoBackToHome);
             // The success dialog is shown and then awaited, so navigation to the dashboard happens
             // only after it is dismissed.
-            똟.뙍(successDialog, false, null, false);
+            DialogOpener.뙍(successDialog, false, null, false);
             await successDialog.뙍();
 
             await Dispatcher.UIThread.InvokeAsync(() =>
@@ -170,7 +170,7 @@ namespace Views
         /// <summary>
         /// Event handler for the application mode changed event.
         /// </summary>
-        private async void OnAppModeChanged(object sender, global::Models.뗴 appMode)
+        private async void OnAppModeChanged(object sender, global::Models.PageModeEventArgs appMode)
         {
             // The app mode is converted before it is passed to the async handler.
             await HandleAppModeChanged(appMode.뙍());
@@ -186,7 +186,7 @@ namespace Views
 
             // The progress message covers the await for the current bordero name and is hidden
             // afterwards.
-            _uploadPlaylistController?.BeginWork(new 또(Renrozo.Resources.Resources.SiaePlaylistUploadInProgress, false));
+            _uploadPlaylistController?.BeginWork(new ReviewNotice(Renrozo.Resources.Resources.SiaePlaylistUploadInProgress, false));
 
             string currentborderoName = null;
             if (_uploadPlaylistController != null)

@@ -150,12 +150,12 @@ namespace Views
         private async Task LoadAllBorderoIdItems()
         {
             await _uploadPlaylistController!.LoadProgramsAsync();
-            ListaPM.ItemsSource = Models.뙙.뙍();
+            ListaPM.ItemsSource = Models.OpenProgrammes.뙍();
         }
 
-        private Task HandleAppModeChanged(global::Models.똷 mode)
+        private Task HandleAppModeChanged(global::Models.AcquisitionMode mode)
         {
-            IsEnabled = mode != global::Models.똷.뙃;
+            IsEnabled = mode != global::Models.AcquisitionMode.뙃;
             return Task.CompletedTask;
         }
 

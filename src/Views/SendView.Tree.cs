@@ -301,7 +301,7 @@ namespace Views
             // content resolves its parents correctly. The pop must follow, or later controls would
             // see the template as their parent.
             context.PushParent(refreshTemplate);
-            refreshTemplate.Content = XamlIlRuntimeHelpers.DeferredTransformationFactoryV3<Control>((nint)(delegate*<IServiceProvider, object>)&뙘.뙍, context);
+            refreshTemplate.Content = XamlIlRuntimeHelpers.DeferredTransformationFactoryV3<Control>((nint)(delegate*<IServiceProvider, object>)&SendViewTemplates.뙍, context);
             context.PopParent();
             refreshButton.Template = refreshTemplate;
 
@@ -327,7 +327,7 @@ namespace Views
             programGrid.SelectionMode = DataGridSelectionMode.Single;
             programGrid.VerticalAlignment = VerticalAlignment.Top;
             programGrid.Background = new ImmutableSolidColorBrush(0xFFFFFFFFu);
-            programGrid.ItemsSource = global::Models.뙙.뙍();
+            programGrid.ItemsSource = global::Models.OpenProgrammes.뙍();
             programGrid.VerticalScrollBarVisibility = ScrollBarVisibility.Visible;
 
             programGrid.Columns.Add(new DataGridTextColumn
@@ -397,7 +397,7 @@ namespace Views
             context.PushParent(actionColumn);
             actionColumn.CellTemplate = new DataTemplate
             {
-                Content = XamlIlRuntimeHelpers.DeferredTransformationFactoryV3<Control>((nint)(delegate*<IServiceProvider, object>)&뙘.뙠, context),
+                Content = XamlIlRuntimeHelpers.DeferredTransformationFactoryV3<Control>((nint)(delegate*<IServiceProvider, object>)&SendViewTemplates.뙠, context),
             };
             context.PopParent();
             programGrid.Columns.Add(actionColumn);

@@ -12,7 +12,7 @@ namespace Views;
 public partial class SendView : ReactiveUserControl<global::Pages.SendViewModel> {
 
     private async Task UploadPlaylistAsync(string playlistName, bool createPlaylist) {
-        _uploadPlaylistController?.BeginWork(new 또(Renrozo.Resources.Resources.SiaePlaylistUploadInProgress, false));
+        _uploadPlaylistController?.BeginWork(new ReviewNotice(Renrozo.Resources.Resources.SiaePlaylistUploadInProgress, false));
 
         // Task.Run keeps the upload work off the UI thread. The await resumes on the caller's
         // context, so the dialog code below runs where it started.
@@ -36,7 +36,7 @@ public partial class SendView : ReactiveUserControl<global::Pages.SendViewModel>
             dialogo = new PageMessageWindow(Renrozo.Resources.Resources.PlaylistUploadError);
         }
 
-        똟.뙍(dialogo, false, null, false);
+        DialogOpener.뙍(dialogo, false, null, false);
         await dialogo.뙍();
 
         // Success hands control to the data context. The "already exists" result leaves both

@@ -59,7 +59,7 @@ namespace Views
     }
 
     /// <summary>The deferred templates of the sending page: the refresh button and a programme's arrow.</summary>
-    public static class 뙘
+    public static class SendViewTemplates
     {
         public static object 뙍(IServiceProvider services) => new TextBlock
         {
@@ -82,11 +82,11 @@ namespace Views
     /// <summary>Shows a message window through the dialog queue.</summary>
     public static class HelperControl
     {
-        public static void ShowMessageBox(Window window) => 똟.뙍(window, false, null, false);
+        public static void ShowMessageBox(Window window) => DialogOpener.뙍(window, false, null, false);
     }
 
     /// <summary>A progress notice of the sending page.</summary>
-    public class ProgressBarHelper(string text, bool isError) : 또(text, isError);
+    public class ProgressBarHelper(string text, bool isError) : ReviewNotice(text, isError);
 
     /// <summary>
     /// The programme types a bordero can't be compiled onto, and the answer of a destination the

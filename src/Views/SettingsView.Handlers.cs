@@ -22,13 +22,13 @@ public partial class SettingsView : ReactiveUserControl<global::Pages.SettingsVi
 {
     /// <summary>
     /// Clears the ASIO channel selection. Channels are taken from the selected item; when it is not
-    /// a 뙃, nothing is passed to the controller, but the selection is still cleared.
+    /// an AsioChannelEntry, nothing is passed to the controller, but the selection is still cleared.
     /// </summary>
     private async Task CanaliAsioResetButton_Click(object? sender, RoutedEventArgs e)
     {
         if (CanaliAsioComboBox.SelectedItem != null)
         {
-            var asioChannels = (CanaliAsioComboBox.SelectedItem as 뙃)?.SourceAsioChannels;
+            var asioChannels = (CanaliAsioComboBox.SelectedItem as AsioChannelEntry)?.SourceAsioChannels;
             // Runs the controller call on the thread pool so the UI thread stays free. Its boolean
             // result is discarded.
             await Task.Run(() =>
@@ -50,9 +50,9 @@ public partial class SettingsView : ReactiveUserControl<global::Pages.SettingsVi
             await Task.Run(StopCaptureForDeviceChange);
             // The device name decides the follow-up. A name containing this marker takes the ShowAsioChannelsAsync
             // path after 똴.뙇 runs; any other name takes the HideAsioChannelsAsync path.
-            if (global::Models.똴.똜().Contains(a.xt.똜똦()))
+            if (global::Models.CurrentRecordingDevice.똜().Contains(a.xt.똜똦()))
             {
-                await Task.Run(global::Models.똴.뙇);
+                await Task.Run(global::Models.CurrentRecordingDevice.뙇);
                 await ShowAsioChannelsAsync();
             }
             else
@@ -63,7 +63,7 @@ public partial class SettingsView : ReactiveUserControl<global::Pages.SettingsVi
             }
         }
 
-        DispositivoDiRegistrazioneComboBox.PlaceholderText = 뙠(global::Models.똴.똜());
+        DispositivoDiRegistrazioneComboBox.PlaceholderText = 뙠(global::Models.CurrentRecordingDevice.똜());
         DispositivoDiRegistrazioneComboBox.SelectedItem = null;
         DispositivoDiRegistrazioneComboBox.InvalidateVisual();
     }
@@ -83,7 +83,7 @@ public partial class SettingsView : ReactiveUserControl<global::Pages.SettingsVi
             // nothing is exported.
             if (!string.IsNullOrEmpty(export))
             {
-                _settingsController?.BeginWork(new 또(Renrozo.Resources.Resources.DataExportInProgress, false));
+                _settingsController?.BeginWork(new ReviewNotice(Renrozo.Resources.Resources.DataExportInProgress, false));
                 if (_settingsController != null)
                 {
                     await _settingsController.ExportDatabaseAsync(export);
@@ -159,7 +159,7 @@ public partial class SettingsView : ReactiveUserControl<global::Pages.SettingsVi
     private async Task AggiornaButton_Click(object? sender, RoutedEventArgs e)
     {
         // Shows the message dialog before the refresh starts. The refresh itself runs afterwards.
-        똟.뙍(new PageMessageWindow(Renrozo.Resources.Resources.CantSetSiaeEmail), false, null, false);
+        DialogOpener.뙍(new PageMessageWindow(Renrozo.Resources.Resources.CantSetSiaeEmail), false, null, false);
         await _settingsController!.뙉();
         await ControllerBase.RefreshProfileAsync();
     }
@@ -186,7 +186,7 @@ public partial class SettingsView : ReactiveUserControl<global::Pages.SettingsVi
             }
             else
             {
-                똟.뙍(new PageMessageWindow(Renrozo.Resources.Resources.CantSetRecordingPath, Renrozo.Resources.Resources.Ok), false, null, false);
+                DialogOpener.뙍(new PageMessageWindow(Renrozo.Resources.Resources.CantSetRecordingPath, Renrozo.Resources.Resources.Ok), false, null, false);
             }
         }
     }
@@ -210,16 +210,16 @@ public partial class SettingsView : ReactiveUserControl<global::Pages.SettingsVi
             EmailField.IsEnabled = true;
         }
         PercorsoDiRegistrazioneField.Text = 똜(((ControllerBase)_settingsController).GetSettings().똻());
-        if (!string.IsNullOrEmpty(global::Models.똴.똜()))
+        if (!string.IsNullOrEmpty(global::Models.CurrentRecordingDevice.똜()))
         {
-            DispositivoDiRegistrazioneComboBox.PlaceholderText = 뙠(global::Models.똴.똜());
+            DispositivoDiRegistrazioneComboBox.PlaceholderText = 뙠(global::Models.CurrentRecordingDevice.똜());
         } 
         else 
         {
             DispositivoDiRegistrazioneComboBox.PlaceholderText = NoDevices;
         }
         // Null is checked first because 똜() can return null. Contains on null would throw.
-        if (global::Models.똴.똜() != null && global::Models.똴.똜()!.Contains(a.xt.똜똦()))
+        if (global::Models.CurrentRecordingDevice.똜() != null && global::Models.CurrentRecordingDevice.똜()!.Contains(a.xt.똜똦()))
         {
             await ShowAsioChannelsAsync();
         } 

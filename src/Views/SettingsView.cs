@@ -37,9 +37,9 @@ public partial class SettingsView : ReactiveUserControl<global::Pages.SettingsVi
         PercorsoDiRegistrazioneField.Text = 똜(((ControllerBase)_settingsController).GetSettings().똻());
         // With no stored device name, the placeholder falls back to NoDevices rather than an empty
         // string.
-        if (!string.IsNullOrEmpty(global::Models.똴.똜()))
+        if (!string.IsNullOrEmpty(global::Models.CurrentRecordingDevice.똜()))
         {
-            DispositivoDiRegistrazioneComboBox.PlaceholderText = 뙠(global::Models.똴.똜());
+            DispositivoDiRegistrazioneComboBox.PlaceholderText = 뙠(global::Models.CurrentRecordingDevice.똜());
         }
         else
         {
@@ -51,7 +51,7 @@ public partial class SettingsView : ReactiveUserControl<global::Pages.SettingsVi
     {
         // The null-conditional call lets update-check status calls run before the controller is
         // set, doing nothing then.
-        _settingsController?.BeginWork(new 또(Renrozo.Resources.Resources.CheckingForUpdateInProgress, false));
+        _settingsController?.BeginWork(new ReviewNotice(Renrozo.Resources.Resources.CheckingForUpdateInProgress, false));
     }
 
     private void TerminaControlloAggiornamenti()
@@ -161,7 +161,7 @@ public partial class SettingsView : ReactiveUserControl<global::Pages.SettingsVi
         ((Visual)PasswordBorder).IsVisible = true;
     }
 
-    private List<global::Models.똗> RicavaDispositivi()
+    private List<global::Models.RecordingDeviceEntry> RicavaDispositivi()
     {
         return _settingsController.뙠();
     }

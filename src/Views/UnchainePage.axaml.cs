@@ -115,7 +115,7 @@ public partial class SendView
         // The null check makes this call optional when no upload controller has been set.
         _uploadPlaylistController?.EndWork();
 
-        똟.뙍(popup, false, null, false);
+        DialogOpener.뙍(popup, false, null, false);
     }
 
     /// <summary>

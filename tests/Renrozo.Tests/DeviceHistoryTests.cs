@@ -38,8 +38,8 @@ public class DeviceHistoryTests
             async Task<Renrozo.Gui.Views.DownloadRecognizedTracksWindow> OpenHistory()
             {
                 download.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
-                await TestApp.UntilAsync(() => window.OwnedWindows.OfType<global::Views.뙰>().Any());
-                return window.OwnedWindows.OfType<global::Views.뙰>().Single();
+                await TestApp.UntilAsync(() => window.OwnedWindows.OfType<global::Views.DeviceHistoryWindow>().Any());
+                return window.OwnedWindows.OfType<global::Views.DeviceHistoryWindow>().Single();
             }
 
             // A period in which nothing was recognised brings the page's message and no rows.

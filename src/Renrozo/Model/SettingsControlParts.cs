@@ -1,10 +1,10 @@
 // What Views/SettingsControl.cs (another part of the settings page SettingsView) names: the
 // settings controller's members under its names, the page's mode, its dialogs (ContentDialog = the
 // message window, ChangelogWindow = UpdateAvailableWindow, WindowManager = the dialog queue) and its
-// ASIO channel rows (WrappedAsioChannel = 뙃).
-global using Notifica = Views.또;
+// ASIO channel rows (WrappedAsioChannel = AsioChannelEntry).
+global using Notifica = Views.ReviewNotice;
 global using ChangelogWindow = Renrozo.Views.UpdateAvailableWindow;
-global using WrappedAsioChannel = Views.뙃;
+global using WrappedAsioChannel = Views.AsioChannelEntry;
 global using AudioSettings = keep_up_with_news.DataShare.AudioSettings;
 using Avalonia.Controls;
 using Avalonia.Threading;

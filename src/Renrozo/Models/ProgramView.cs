@@ -35,7 +35,7 @@ namespace Renrozo.Models
 namespace Models
 {
     /// <summary>The music programmes still to fill in, as the sending page lists them.</summary>
-    public static class 뙙
+    public static class OpenProgrammes
     {
         private static readonly System.Collections.ObjectModel.ObservableCollection<Renrozo.Models.ProgramView> programs = new();
 

@@ -1,8 +1,8 @@
 // What Renrozo/Controls/FinalReviewControl.axaml.cs (the final review as a control: a songs table
 // with listening, file import and the bordero's name) names: its view model (App.FinalReviewVM, a
-// final review page), its songs (SongItem = the final review's rows Models.똋) and their controller
+// final review page), its songs (SongItem = the final review's rows FinalReviewRow) and their controller
 // over the final review's FinalReviewController, the recognised-song and level notices, the edit window, its texts.
-global using SongItem = Models.똋;
+global using SongItem = Models.FinalReviewRow;
 global using AppController = Views.ControllerBase;
 using System.Collections.ObjectModel;
 using Avalonia;
@@ -19,7 +19,7 @@ namespace Renrozo.SongRecognizer
     public enum RecognitionMode { Live, File }
 
     /// <summary>A song the recognition gave: from listening (live) or from a file.</summary>
-    public class RecognizedSong(global::Models.뙍 song)
+    public class RecognizedSong(global::Models.AcquiredSong song)
     {
         public string? TrackTitle => song.TrackTitle;
         public string? TrackArtist => song.TrackArtist;
@@ -109,7 +109,7 @@ namespace Renrozo
 
 namespace Models
 {
-    public partial class 똋
+    public partial class FinalReviewRow
     {
         /// <summary>The row's SIAE data is being fetched (the final review has no such lookup).</summary>
         public bool IsGettingSiaeData => false;

@@ -2,8 +2,8 @@ using Avalonia.Input;
 
 namespace Renrozo.ViewModels
 {
-    /// <summary>A row of the final review (Models.똋) as the track control shows it.</summary>
-    public class TrackViewModel(global::Models.TrackInfo track) : global::Models.똋(track);
+    /// <summary>A row of the final review (FinalReviewRow) as the track control shows it.</summary>
+    public class TrackViewModel(global::Models.TrackInfo track) : global::Models.FinalReviewRow(track);
 }
 
 namespace Renrozo

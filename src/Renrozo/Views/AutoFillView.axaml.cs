@@ -16,9 +16,9 @@ using ReactiveUI.Avalonia;
 namespace Renrozo
 {
     /// <summary>A final review row as the table shows it.</summary>
-    public class AutoFillRow(global::Models.똋 row) : ReactiveObject
+    public class AutoFillRow(global::Models.FinalReviewRow row) : ReactiveObject
     {
-        public global::Models.똋 Row { get; } = row;
+        public global::Models.FinalReviewRow Row { get; } = row;
         public string? Title { get => Row.TrackTitle; set { Row.TrackTitle = value; Changed(); } }
         public string? Artist { get => Row.TrackArtist; set { Row.TrackArtist = value; Changed(); } }
         public string? Composers { get => Row.TrackCompositor; set { Row.TrackCompositor = value; Changed(); } }
@@ -169,13 +169,13 @@ namespace Renrozo.Views
                 foreach (var song in songs ?? new())
                     await Controller.AddRowAsync(song);
             };
-            global::Views.똟.뙍(dialog);
+            global::Views.DialogOpener.뙍(dialog);
         }
 
         private async void OnContinueClick(object? sender, RoutedEventArgs e)
         {
             if (!await ViewModel!.ContinueAsync())
-                global::Views.똟.뙍(new global::Views.PageMessageWindow(Renrozo.Resources.Resources.BorderoSongIncomplete, Renrozo.Resources.Resources.Ok));
+                global::Views.DialogOpener.뙍(new global::Views.PageMessageWindow(Renrozo.Resources.Resources.BorderoSongIncomplete, Renrozo.Resources.Resources.Ok));
         }
     }
 }

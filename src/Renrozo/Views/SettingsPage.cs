@@ -67,9 +67,9 @@ namespace Renrozo.Views
 namespace Views
 {
     /// <summary>An ASIO channel selection as the settings page lists it (WrappedAsioChannel).</summary>
-    public class 뙃 : Renrozo.Controls.AsioChannelItem
+    public class AsioChannelEntry : Renrozo.Controls.AsioChannelItem
     {
-        public 뙃(Renrozo.Audio.AsioChannelSelection data) : base(data) { }
+        public AsioChannelEntry(Renrozo.Audio.AsioChannelSelection data) : base(data) { }
     }
 
     /// <summary>Goes back to the default recording device.</summary>
@@ -231,7 +231,7 @@ namespace Views
             }
             MostraFormDiAccesso();
             ClearTextFieldStatus();
-            똟.뙍(new PageMessageWindow(Renrozo.Resources.Resources.SiaeLoginProblem, Renrozo.Resources.Resources.Ok), false, null, false);
+            DialogOpener.뙍(new PageMessageWindow(Renrozo.Resources.Resources.SiaeLoginProblem, Renrozo.Resources.Resources.Ok), false, null, false);
         }
 
         private void ShowSignedIn(string user)
@@ -272,7 +272,7 @@ namespace Views
         {
             CanaliAsioComboBox.Items.Clear();
             foreach (var channel in _settingsController.AsioChannels())
-                CanaliAsioComboBox.Items.Add(new 뙃(channel));
+                CanaliAsioComboBox.Items.Add(new AsioChannelEntry(channel));
             CanaliAsioStackPanel.IsVisible = CanaliAsioComboBox.Items.Count > 0;
             return Task.CompletedTask;
         }
@@ -297,7 +297,7 @@ namespace Views
 namespace Models
 {
     /// <summary>The recording device in use.</summary>
-    public static class 똴
+    public static class CurrentRecordingDevice
     {
         /// <summary>Its name: the one chosen, else the default device's.</summary>
         public static string 똜() => new UserSettings().RecordingDevice() is { Length: > 0 } device ? device
@@ -308,7 +308,7 @@ namespace Models
     }
 
     /// <summary>A recording device: its index and name.</summary>
-    public record 똗(int Index, string Name);
+    public record RecordingDeviceEntry(int Index, string Name);
 }
 
 namespace Renrozo.Controllers
@@ -336,8 +336,8 @@ namespace Pages
     {
         public List<string> 똜() => 뙠().Select(d => d.Name).ToList();
 
-        public List<global::Models.똗> 뙠() =>
-            Bass.BASS_RecordGetDeviceInfos().Select((d, i) => (d, i)).Where(x => x.d.IsEnabled).Select(x => new global::Models.똗(x.i, x.d.name)).ToList();
+        public List<global::Models.RecordingDeviceEntry> 뙠() =>
+            Bass.BASS_RecordGetDeviceInfos().Select((d, i) => (d, i)).Where(x => x.d.IsEnabled).Select(x => new global::Models.RecordingDeviceEntry(x.i, x.d.name)).ToList();
 
         /// <summary>Chooses the recording device by its name (empty: the default one).</summary>
         public void ChooseRecordingDevice(string device)

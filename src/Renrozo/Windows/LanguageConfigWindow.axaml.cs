@@ -17,9 +17,9 @@ namespace Renrozo.Windows
 {
     public partial class LanguageConfigWindow : Window
     {
-        private EventHandler<global::Models.똧>? PrimaryButtonClickEvent;
+        private EventHandler<global::Models.PlaylistImportEventArgs>? PrimaryButtonClickEvent;
 
-        public event EventHandler<global::Models.똧>? PrimaryButtonClick
+        public event EventHandler<global::Models.PlaylistImportEventArgs>? PrimaryButtonClick
         {
             add => PrimaryButtonClickEvent += value;
             remove => PrimaryButtonClickEvent -= value;
@@ -70,9 +70,9 @@ namespace Renrozo.Windows
 
         private void OkButton_OnClickEvent(object sender, RoutedEventArgs e)
         {
-            var data = new global::Models.똧
+            var data = new global::Models.PlaylistImportEventArgs
             {
-                Title = global::Models.뗼.뙉(_filePath),
+                Title = global::Models.TagNames.뙉(_filePath),
                 FilePath = _filePath,
                 TrackTitleField = TrackTitleField,
                 TrackArtistField = TrackArtistField,
@@ -114,7 +114,7 @@ namespace Renrozo.Windows
 
             TrackFileComboBox.SelectionChanged += TrackFileComboBoxSelectionChanged;
 
-            Fields = global::Models.똲.뙍(_filePath);
+            Fields = global::Models.CsvPlaylistReader.뙍(_filePath);
 
             // A file with no fields closes the dialog straight away, without raising either button
             // event.
