@@ -8,7 +8,7 @@ namespace Models
     /// </summary>
     public class ListeningTickEventArgs(double progress) : EventArgs
     {
-        public double 똜() => progress;
+        public double Progress() => progress;
     }
 
     /// <summary>
@@ -16,7 +16,7 @@ namespace Models
     /// </summary>
     public class PageModeEventArgs(AcquisitionMode mode) : EventArgs
     {
-        public AcquisitionMode 뙍() => mode;
+        public AcquisitionMode Mode() => mode;
     }
 
     /// <summary>
@@ -34,7 +34,7 @@ namespace Views
     /// </summary>
     public static class DialogOpener
     {
-        public static void 뙍(global::Avalonia.Controls.Window window, bool first = false, global::Avalonia.Controls.Window? owner = null, bool unique = false) =>
+        public static void Open(global::Avalonia.Controls.Window window, bool first = false, global::Avalonia.Controls.Window? owner = null, bool unique = false) =>
             global::Renrozo.DialogQueue.Enqueue(window, first, owner, unique);
     }
 
@@ -44,9 +44,9 @@ namespace Views
     /// </summary>
     public static class ButtonPulse
     {
-        public static void 뙍(Ellipse ellipse) => ellipse.RenderTransform = new ScaleTransform(1, 1);
+        public static void Reset(Ellipse ellipse) => ellipse.RenderTransform = new ScaleTransform(1, 1);
 
-        public static void 뙍(Ellipse ellipse, double progress, double maxScale)
+        public static void Grow(Ellipse ellipse, double progress, double maxScale)
         {
             var scale = 1 + (maxScale - 1) * Math.Clamp(progress, 0, 1);
             ellipse.RenderTransform = new ScaleTransform(scale, scale);

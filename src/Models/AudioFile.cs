@@ -12,7 +12,7 @@ public class AudioFile
   /// <summary>
   /// Derived from FilePath each time it is read.
   /// </summary>
-  public string FileName => TagNames.뙉(this.FilePath);
+  public string FileName => TagNames.FileName(this.FilePath);
 
   public int Duration { get; set; }
 

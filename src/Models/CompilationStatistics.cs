@@ -43,7 +43,7 @@ namespace Models
         /// The value is taken once, when the object is built, and is not refreshed if the device
         /// changes later.
         /// </summary>
-        private readonly string audioDeviceName = CurrentRecordingDevice.똜();
+        private readonly string audioDeviceName = CurrentRecordingDevice.Name();
         public string AudioDeviceName => audioDeviceName;
     }
 }

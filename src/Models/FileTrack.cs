@@ -7,9 +7,9 @@ public class FileTrack : global::Models.RecognizedTrack
 {
   public FileTrack(string filePath)
   {
-    base.FileName = global::Models.TagNames.뙉(filePath);
-    base.TrackArtist = global::Models.TagNames.똜(filePath, false);
-    base.TrackTitle = global::Models.TagNames.뙍(filePath, false);
-    base.TrackCompositor = global::Models.TagNames.뙍(filePath);
+    base.FileName = global::Models.TagNames.FileName(filePath);
+    base.TrackArtist = global::Models.TagNames.Artist(filePath, false);
+    base.TrackTitle = global::Models.TagNames.Title(filePath, false);
+    base.TrackCompositor = global::Models.TagNames.Composer(filePath);
   }
 }

@@ -211,7 +211,7 @@ public class RecognizedTrack : global::Models.TrackInfo, INotifyPropertyChanged
 
     // Fuzzy fallback with threshold 40; unlike the exact check, it needs title, artist and
     // composer to all match.
-    if (global::Models.NameMatcher.뙍(base.TrackTitle, obj.TrackTitle, 40) && !string.IsNullOrEmpty(obj.TrackArtist) && global::Models.NameMatcher.뙍(base.TrackArtist, obj.TrackArtist, 40) && !string.IsNullOrEmpty(obj.TrackCompositor) && global::Models.NameMatcher.뙍(base.TrackCompositor, obj.TrackCompositor, 40))
+    if (global::Models.NameMatcher.IsMatch(base.TrackTitle, obj.TrackTitle, 40) && !string.IsNullOrEmpty(obj.TrackArtist) && global::Models.NameMatcher.IsMatch(base.TrackArtist, obj.TrackArtist, 40) && !string.IsNullOrEmpty(obj.TrackCompositor) && global::Models.NameMatcher.IsMatch(base.TrackCompositor, obj.TrackCompositor, 40))
     {
       return true;
     }

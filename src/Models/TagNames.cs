@@ -7,11 +7,11 @@ namespace Models;
 /// </summary>
 public static class TagNames
 {
-    public static string 뙉(string path) => System.IO.Path.GetFileName(path);
+    public static string FileName(string path) => System.IO.Path.GetFileName(path);
 
-    public static string 똜(string path, bool useFilename) => LocalTagReader.GetArtist(path, useFilename);
+    public static string Artist(string path, bool useFilename) => LocalTagReader.GetArtist(path, useFilename);
 
-    public static string 뙍(string path, bool useFilename) => LocalTagReader.GetTitle(path, useFilename);
+    public static string Title(string path, bool useFilename) => LocalTagReader.GetTitle(path, useFilename);
 
-    public static string 뙍(string path) => LocalTagReader.GetComposer(path);
+    public static string Composer(string path) => LocalTagReader.GetComposer(path);
 }

@@ -78,7 +78,7 @@ public class UserSettings
     public string SiaeUser() => Get(SiaeUserKey);
 
     /// <summary>The folder of the event recordings.</summary>
-    public string 똻() => Get(RecordingPathKey) is { Length: > 0 } path ? path : DefaultRecordingPath;
+    public string RecordingFolder() => Get(RecordingPathKey) is { Length: > 0 } path ? path : DefaultRecordingPath;
 
     public void SetRecordingPath(string path) => Set(RecordingPathKey, path);
 

@@ -57,7 +57,7 @@ namespace Pages
         public bool IsRecognizingFiles() => recognition.IsProcessing;
 
         /// <summary>The bordero is being saved.</summary>
-        public bool 똻() => saving;
+        public bool IsSaving() => saving;
 
         /// <summary>The page is left: no more row events.</summary>
         public void Release()

@@ -94,12 +94,12 @@ namespace Pages
 
         public bool CheckPrimary()
         {
-            return global::Views.StoredSwitches.뙍(a.xt.뙉똔());
+            return global::Views.StoredSwitches.IsOn(a.xt.뙉똔());
         }
 
         public bool CheckSecondary()
         {
-            return global::Views.StoredSwitches.뙍(a.xt.뙉똷());
+            return global::Views.StoredSwitches.IsOn(a.xt.뙉똷());
         }
 
         public async Task RefreshAsync()

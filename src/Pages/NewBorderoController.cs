@@ -60,7 +60,7 @@ namespace Pages
         /// </summary>
         public async Task ImportPlaylistAsync(global::Models.PlaylistImportEventArgs fields)
         {
-            await foreach (var track in global::Models.CsvPlaylistReader.뙍(fields.뙝(), fields.뙍(), fields.똜(), fields.뙠(), fields.뙇()))
+            await foreach (var track in global::Models.CsvPlaylistReader.EnumerateTracks(fields.GetFilePath(), fields.GetTitleField(), fields.GetArtistField(), fields.GetComposerField(), fields.GetFileField()))
             {
                 if (string.IsNullOrWhiteSpace(track.TrackCompositor) && !string.IsNullOrWhiteSpace(track.TrackArtist))
                 {
@@ -93,10 +93,10 @@ namespace Pages
         public bool HasDeviceHistory() => RecordingDevices().Count > 0;
 
         /// <summary>True while listening on a live plan, whose listening time is counted.</summary>
-        public bool IsListeningLive() => 뗾() && 똻() == SubscriptionType.AbbonamentoLive;
+        public bool IsListeningLive() => 뗾() && CurrentPlan() == SubscriptionType.AbbonamentoLive;
 
         /// <summary>Counts the listening time until listening stops.</summary>
-        public Task 똄() => CountListeningAsync();
+        public Task CountListeningTimeAsync() => CountListeningAsync();
 
         public void 똜()
         {

@@ -98,10 +98,10 @@ namespace Models
         public DateTime? PlanEnd() => Profile()?.EndSubscription;
 
         /// <summary>The recognition time left: one snippet per recognition left.</summary>
-        public new TimeSpan RecognitionTimeLeft() => TimeSpan.FromSeconds((똶() ?? 0) * 10);
+        public new TimeSpan RecognitionTimeLeft() => TimeSpan.FromSeconds((RecognitionsLeft() ?? 0) * 10);
 
         /// <summary>The recognitions left.</summary>
-        public int? 똶() => Profile()?.TotalRemainingRecognitionCount;
+        public int? RecognitionsLeft() => Profile()?.TotalRemainingRecognitionCount;
 
         /// <summary>The recognitions the plan began with.</summary>
         public new int? RecognitionsAtStart() => Profile()?.TotalInitialRecognitionCount;

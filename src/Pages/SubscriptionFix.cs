@@ -99,7 +99,7 @@ namespace Pages
 
         private void StartBackground()
         {
-            SessionStore.똻();
+            SessionStore.PrepareRecordingFolder();
         }
 
         public bool RunCheck()
@@ -112,7 +112,7 @@ namespace Pages
         /// </summary>
         public void CheckSubscription()
         {
-            SubscriptionStatus status = 똻();
+            SubscriptionStatus status = CurrentPlan();
             DateTime? subAt = ((FixSettings)fix).PlanEnd();
             // With no date, or with the default status, only the "no active subscription" notice
             // is raised and every other check is skipped.
@@ -169,8 +169,8 @@ namespace Pages
             {
                 // Warns once the first value drops below a twentieth of the second. For example,
                 // with 100 the notice appears below 5. Both values must be non-null.
-                if (((FixSettings)fix).똶() != null && ((FixSettings)fix).RecognitionsAtStart() != null && ((FixSettings)fix).똶() < (((FixSettings)fix).RecognitionsAtStart() / 20))
-                    subscriptionNotice?.Invoke(null, string.Format(Renrozo.Resources.Resources.SubscriptionExpiringInDays, ((FixSettings)fix).똶().Value));
+                if (((FixSettings)fix).RecognitionsLeft() != null && ((FixSettings)fix).RecognitionsAtStart() != null && ((FixSettings)fix).RecognitionsLeft() < (((FixSettings)fix).RecognitionsAtStart() / 20))
+                    subscriptionNotice?.Invoke(null, string.Format(Renrozo.Resources.Resources.SubscriptionExpiringInDays, ((FixSettings)fix).RecognitionsLeft().Value));
             }
         }
 

@@ -91,7 +91,7 @@ namespace Pages
         /// <summary>Lists the programmes still to fill in; false when the portal refuses the sign-in.</summary>
         public async Task<bool> LoadProgramsAsync()
         {
-            var programs = global::Models.OpenProgrammes.뙍();
+            var programs = global::Models.OpenProgrammes.Items();
             programs.Clear();
             if (string.IsNullOrEmpty(await GetDestinationPathAsync()))
                 return false;

@@ -29,9 +29,9 @@ namespace Renrozo
         };
 
         /// <summary>The recognition time left, and the time the plan began with (one snippet per recognition).</summary>
-        public TimeSpan? getMinutiSett() => Session.똶() is { } left ? TimeSpan.FromSeconds(left * SnippetSeconds) : null;
+        public TimeSpan? getMinutiSett() => Session.RecognitionsLeft() is { } left ? TimeSpan.FromSeconds(left * SnippetSeconds) : null;
         public TimeSpan? getMaxMinutiSett() => Session.RecognitionsAtStart() is { } initial ? TimeSpan.FromSeconds(initial * SnippetSeconds) : null;
-        public int? getCanzoniSett() => Session.똶();
+        public int? getCanzoniSett() => Session.RecognitionsLeft();
         public int? getMaxCanzoniSett() => Session.RecognitionsAtStart();
 
         private const int SnippetSeconds = global::Views.ControllerBase.SnippetSeconds;

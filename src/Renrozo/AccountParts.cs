@@ -78,7 +78,7 @@ namespace 뙭
     public static class SessionStore
     {
         /// <summary>The recording folder is made ready for the sessions.</summary>
-        public static void 똻() => Directory.CreateDirectory(new Models.UserSettings().똻());
+        public static void PrepareRecordingFolder() => Directory.CreateDirectory(new Models.UserSettings().RecordingFolder());
 
         /// <summary>Saves the session as a bordero of the signed-in user.</summary>
         public static void SaveBordero(global::Pages.BorderoSession session) => Task.Run(async () =>
@@ -188,14 +188,14 @@ namespace Pages
             ? new(new global::Models.PlanOffer(plan)) : new(new global::Models.PlanOption(plan));
 
         /// <summary>The plan listens live: its live hours are counted.</summary>
-        public bool IsLivePlan() => base.똻() is SubscriptionType.AbbonamentoLive or SubscriptionType.ProvaGratuita or SubscriptionType.Plus or SubscriptionType.Advanced;
+        public bool IsLivePlan() => base.CurrentPlan() is SubscriptionType.AbbonamentoLive or SubscriptionType.ProvaGratuita or SubscriptionType.Plus or SubscriptionType.Advanced;
 
         /// <summary>The user's name and email, from the profile.</summary>
         public string Name() => (global::Models.FixSettings.Field("name") + " " + global::Models.FixSettings.Field("surname")).Trim();
 
         public string Email() => global::Models.FixSettings.Field("email");
 
-        public int? RemainingRecognitions() => ((global::Models.FixSettings)fix).똶();
+        public int? RemainingRecognitions() => ((global::Models.FixSettings)fix).RecognitionsLeft();
 
         public TimeSpan RemainingTime() => ((global::Models.FixSettings)fix).RecognitionTimeLeft();
 
@@ -216,7 +216,7 @@ namespace Pages
         }
 
         /// <summary>A checkout was opened from the page.</summary>
-        public new bool 똻() => checkoutOpened;
+        public new bool CheckoutOpened() => checkoutOpened;
     }
 }
 
@@ -300,7 +300,7 @@ namespace Views
                 return;
             NomeText.Text = _accountController.Name();
             EmailText.Text = _accountController.Email();
-            var plan = ((ControllerBase)_accountController).똻();
+            var plan = ((ControllerBase)_accountController).CurrentPlan();
             PianoText.Text = plan == Renrozo.SubscriptionType.None ? Renrozo.Resources.Resources.NoActiveSubscription : plan.ToString();
             var time = _accountController.RemainingTime();
             OreLiveText.Text = OreRimanentiText.Text = $"{(int)time.TotalHours}:{time.Minutes:00}";

@@ -94,9 +94,9 @@ namespace Views
         private void ResetArrows() => UpdateStepIndicators();
         private void RestoreAcquisitionStep() => UpdateStepIndicators();
         private void SetStatusText(string text) => ShowNotification(text);
-        private void UpdateButtons() => 똻();
-        private void RefreshSongList() => 똻();
-        private void UpdateState() => 똻();
+        private void UpdateButtons() => UpdateSongCounter();
+        private void RefreshSongList() => UpdateSongCounter();
+        private void UpdateState() => UpdateSongCounter();
         private void ReloadBordero() => 뗹();
         private void Controller_NotificationRaised(object? sender, Renrozo.NotificationEventArgs e) => ControllerBase.ShowNotification(e.Message);
         private void ListaCanzoni_CollectionChanged(object? sender, NotifyCollectionChangedEventArgs e) => BindItemsCount();
@@ -128,7 +128,7 @@ namespace Pages
             : !Rows.Select(r => (r.TrackTitle, r.TrackArtist, r.TrackCompositor)).SequenceEqual(Bordero.Songs.Select(s => (s.TrackTitle, s.TrackArtist, s.TrackCompositor)));
 
         /// <summary>Not recognising files and not saving.</summary>
-        public bool ReadyToExit() => !IsRecognizingFiles() && !똻();
+        public bool ReadyToExit() => !IsRecognizingFiles() && !IsSaving();
 
         /// <summary>The songs acquired while listening join the rows, and the page is told how many.</summary>
         public async void ProcessSongs()

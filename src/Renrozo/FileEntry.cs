@@ -12,6 +12,6 @@ public class FileEntry : INotifyPropertyChanged
     {
         this.FilePath = path;
         // Name is set once from the path here; setting FilePath later leaves Name unchanged.
-        this.Name = global::Models.TagNames.뙉(path);
+        this.Name = global::Models.TagNames.FileName(path);
     }
 }

@@ -97,9 +97,9 @@ namespace Renrozo.Models.Views
         public BorderoTableRowModel(string file)
         {
             FileName = System.IO.Path.GetFileName(file);
-            TrackTitle = global::Models.TagNames.뙍(file, true);
-            TrackArtist = global::Models.TagNames.똜(file, true) ?? string.Empty;
-            TrackCompositor = global::Models.TagNames.뙍(file) ?? string.Empty;
+            TrackTitle = global::Models.TagNames.Title(file, true);
+            TrackArtist = global::Models.TagNames.Artist(file, true) ?? string.Empty;
+            TrackCompositor = global::Models.TagNames.Composer(file) ?? string.Empty;
             SongInsertType = SongInsertType.File;
         }
     }

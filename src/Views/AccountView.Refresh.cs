@@ -27,7 +27,7 @@ namespace Views
             }
             else
             {
-                if (!_accountController.똻())
+                if (!_accountController.CheckoutOpened())
                 {
                     await Dispatcher.UIThread.InvokeAsync(DetachController);
                 }

@@ -60,7 +60,7 @@ namespace Views
             var dialog = new PageMessageWindow(Renrozo.Resources.Resources.CantOpenBrowser, Renrozo.Resources.Resources.Ok);
             // EndWork runs before the dialog is shown and is skipped when there is no controller.
             _accountController?.EndWork();
-            DialogOpener.뙍(dialog, false, null, false);
+            DialogOpener.Open(dialog, false, null, false);
         }
 
         private void RefreshViewModel()

@@ -67,21 +67,21 @@ namespace Views
             recognition.OnRecognitionProgress += (s, e) => FilesRecognised?.Invoke(s, e.UnrecognizedFiles ?? new());
         }
 
-        public void 뙍(EventHandler<global::Models.AcquiredSong> handler) => songRecognised += handler;
+        public void AddSongRecognisedHandler(EventHandler<global::Models.AcquiredSong> handler) => songRecognised += handler;
 
-        public void 똜(EventHandler<global::Models.AcquiredSong> handler) => songRecognised -= handler;
+        public void RemoveSongRecognisedHandler(EventHandler<global::Models.AcquiredSong> handler) => songRecognised -= handler;
 
-        public static void 뙍(EventHandler<global::Models.ListeningTickEventArgs> handler) => listeningTick += handler;
+        public static void AddListeningTickHandler(EventHandler<global::Models.ListeningTickEventArgs> handler) => listeningTick += handler;
 
-        public static void 똜(EventHandler<global::Models.ListeningTickEventArgs> handler) => listeningTick -= handler;
+        public static void RemoveListeningTickHandler(EventHandler<global::Models.ListeningTickEventArgs> handler) => listeningTick -= handler;
 
-        public static void 뙍(EventHandler<global::Models.PageModeEventArgs> handler) => pageModeChanged += handler;
+        public static void AddPageModeHandler(EventHandler<global::Models.PageModeEventArgs> handler) => pageModeChanged += handler;
 
-        public static void 똜(EventHandler<global::Models.PageModeEventArgs> handler) => pageModeChanged -= handler;
+        public static void RemovePageModeHandler(EventHandler<global::Models.PageModeEventArgs> handler) => pageModeChanged -= handler;
 
-        public static void 뙠(EventHandler handler) => profileChanged += handler;
+        public static void AddProfileChangedHandler(EventHandler handler) => profileChanged += handler;
 
-        public static void 뙇(EventHandler handler) => profileChanged -= handler;
+        public static void RemoveProfileChangedHandler(EventHandler handler) => profileChanged -= handler;
 
         /// <summary>Enables (AcquisitionMode.뙠) or disables (AcquisitionMode.뙃) the acquisition page's controls.</summary>
         public static void SetPageMode(global::Models.AcquisitionMode mode) => pageModeChanged?.Invoke(null, new global::Models.PageModeEventArgs(mode));
@@ -100,7 +100,7 @@ namespace Views
         }
 
         /// <summary>The signed-in user's plan.</summary>
-        public SubscriptionType 똻() => Profile()?.SubscriptionType ?? SubscriptionType.None;
+        public SubscriptionType CurrentPlan() => Profile()?.SubscriptionType ?? SubscriptionType.None;
 
         /// <summary>The signed-in user's profile, as the backend gave it.</summary>
         protected static UserProfile? Profile() => global::Models.UserSettings.Profile();

@@ -207,5 +207,5 @@ public static class BackendCalls
 /// </summary>
 public static class StoredSwitches
 {
-    public static bool 뙍(string key) => global::Models.UserSettings.Flag(key);
+    public static bool IsOn(string key) => global::Models.UserSettings.Flag(key);
 }

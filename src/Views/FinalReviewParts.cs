@@ -40,13 +40,13 @@ namespace Views
 
         protected override Type StyleKeyOverride => typeof(global::Avalonia.Controls.Window);
 
-        public void 뙍(Action action) => PrimaryButtonClickEvent += (_, _) => action();
+        public void OnPrimary(Action action) => PrimaryButtonClickEvent += (_, _) => action();
 
-        public void 뙝(Action action) => CloseButtonClickEvent += (_, _) => action();
+        public void OnClose(Action action) => CloseButtonClickEvent += (_, _) => action();
 
-        public void 뙍(EventHandler handler) => PrimaryButtonClickEvent += handler;
+        public void OnPrimary(EventHandler handler) => PrimaryButtonClickEvent += handler;
 
-        public void 뙠(EventHandler handler) => SecondaryButtonClickEvent += handler;
+        public void OnSecondary(EventHandler handler) => SecondaryButtonClickEvent += handler;
 
         public Task 뙍() => ShowUntilClosedAsync();
     }
@@ -74,7 +74,7 @@ namespace Views
     /// </summary>
     public static class FolderDrop
     {
-        public static bool 뙍(IEnumerable<string> paths) => paths.Any(Directory.Exists);
+        public static bool IsFolder(IEnumerable<string> paths) => paths.Any(Directory.Exists);
     }
 
     /// <summary>
@@ -85,7 +85,7 @@ namespace Views
     {
         private EventHandler<global::Models.PlaylistImportEventArgs>? mapped;
 
-        public void 똜(EventHandler<global::Models.PlaylistImportEventArgs> handler) => mapped -= handler;
+        public void RemoveMappedHandler(EventHandler<global::Models.PlaylistImportEventArgs> handler) => mapped -= handler;
     }
 
     /// <summary>
@@ -142,7 +142,7 @@ namespace Models
     /// </summary>
     public static class NameMatcher
     {
-        public static bool 뙍(string source, string target, int threshold) => global::Renrozo.StringExtensions.IsSimilarTo(source, target, threshold);
+        public static bool IsMatch(string source, string target, int threshold) => global::Renrozo.StringExtensions.IsSimilarTo(source, target, threshold);
     }
 
     /// <summary>
@@ -173,12 +173,12 @@ namespace Models
         public string? TrackCompositorField { get; set; }
         public string? TrackFileField { get; set; }
 
-        public string 똲() => Title;
-        public string 뙝() => FilePath;
-        public string? 뙍() => TrackTitleField;
-        public string? 똜() => TrackArtistField;
-        public string? 뙠() => TrackCompositorField;
-        public string? 뙇() => TrackFileField;
+        public string GetTitle() => Title;
+        public string GetFilePath() => FilePath;
+        public string? GetTitleField() => TrackTitleField;
+        public string? GetArtistField() => TrackArtistField;
+        public string? GetComposerField() => TrackCompositorField;
+        public string? GetFileField() => TrackFileField;
     }
 
     /// <summary>
@@ -186,9 +186,9 @@ namespace Models
     /// </summary>
     public static class CsvPlaylistReader
     {
-        public static List<string> 뙍(string path) => Renrozo.Desktop.CsvFileReader.ReadHeaderFields(path) ?? [];
+        public static List<string> ReadHeaderFields(string path) => Renrozo.Desktop.CsvFileReader.ReadHeaderFields(path) ?? [];
 
-        public static IAsyncEnumerable<Renrozo.Desktop.TrackData> 뙍(string path, string? title, string? artist, string? composers, string? file) =>
+        public static IAsyncEnumerable<Renrozo.Desktop.TrackData> EnumerateTracks(string path, string? title, string? artist, string? composers, string? file) =>
             Renrozo.Desktop.CsvFileReader.EnumerateCsvFile(path, title, artist, composers, file);
     }
 }

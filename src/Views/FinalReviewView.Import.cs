@@ -8,7 +8,7 @@ using Avalonia.Threading;
 namespace Views {
     public partial class FinalReviewView : ReactiveUI.Avalonia.ReactiveUserControl<global::Pages.FinalReviewViewModel> {
         private async void 뙍(object? sender, global::Models.PageModeEventArgs appMode) {
-            await 뙍(appMode.뙍());
+            await 뙍(appMode.Mode());
         }
 
         private async void Refresh() {
@@ -28,8 +28,8 @@ namespace Views {
             if (_finalReviewController is { }) {
                 // The follow-up step runs only when all three controller checks come back false
                 // after every file has been imported.
-                if (_finalReviewController.IsRecognizingFiles() is false && _finalReviewController.뗾() is false && _finalReviewController.똻() is false) {
-                    await Dispatcher.UIThread.InvokeAsync(똻);
+                if (_finalReviewController.IsRecognizingFiles() is false && _finalReviewController.뗾() is false && _finalReviewController.IsSaving() is false) {
+                    await Dispatcher.UIThread.InvokeAsync(UpdateSongCounter);
                 }
             }
         }
@@ -38,16 +38,16 @@ namespace Views {
             // Detach this handler from the importer that raised the event, so a later raise from
             // the same importer does not run a second import.
             if (sender is PlaylistImport importer) {
-                importer.똜(new EventHandler<global::Models.PlaylistImportEventArgs>(뙍));
+                importer.RemoveMappedHandler(new EventHandler<global::Models.PlaylistImportEventArgs>(뙍));
             }
 
-            _finalReviewController?.BeginWork(new ReviewNotice(string.Concat(Renrozo.Resources.Resources.SongsImportFromFile, a.xt.똄(), args.똲()), false));
+            _finalReviewController?.BeginWork(new ReviewNotice(string.Concat(Renrozo.Resources.Resources.SongsImportFromFile, a.xt.똄(), args.GetTitle()), false));
 
             try {
                 // The loop and everything in it sit inside a catch that swallows every exception,
                 // so a failing row or parse ends the import quietly and the list is still released
                 // below.
-                await foreach (var track in global::Models.CsvPlaylistReader.뙍(args.뙝(), args.뙍(), args.똜(), args.뙠(), args.뙇())) {
+                await foreach (var track in global::Models.CsvPlaylistReader.EnumerateTracks(args.GetFilePath(), args.GetTitleField(), args.GetArtistField(), args.GetComposerField(), args.GetFileField())) {
                     // Re-read on every track because the controller can be cleared while the
                     // import is awaiting; once null, the rest of the tracks are dropped.
                     if (_finalReviewController is null) {
@@ -75,8 +75,8 @@ namespace Views {
             _finalReviewController.뙍(new EventHandler<global::Models.RowChangedEventArgs>(뙍));
             _finalReviewController.뙍(new EventHandler<bool>(뙍));
             _finalReviewController.fbv += new EventHandler(뙇);
-            global::Views.ControllerBase.뙠(new EventHandler(뙝));
-            global::Views.ControllerBase.뙍(new EventHandler<global::Models.PageModeEventArgs>(뙍));
+            global::Views.ControllerBase.AddProfileChangedHandler(new EventHandler(뙝));
+            global::Views.ControllerBase.AddPageModeHandler(new EventHandler<global::Models.PageModeEventArgs>(뙍));
             _finalReviewController.NewBordero();
             await Dispatcher.UIThread.InvokeAsync(뗹);
 
@@ -97,12 +97,12 @@ namespace Views {
                 _isScrollViewerEnabled = false;
                 _finalReviewController.뙠(new EventHandler(똜));
                 _finalReviewController.OpenBordero(borderoItem);
-                await Dispatcher.UIThread.InvokeAsync(똻);
+                await Dispatcher.UIThread.InvokeAsync(UpdateSongCounter);
             } else if (navigationParameter == global::Views.FinalReviewMode.뙉) {
                 ((global::Views.ControllerBase)_finalReviewController).BeginWork((ReviewNotice?)null);
                 var songs = _dataContext.Songs;
                 await _finalReviewController.AddDeviceSongsAsync(songs, global::Views.SongSource.DownloadedFromDevice);
-                await Dispatcher.UIThread.InvokeAsync(똻);
+                await Dispatcher.UIThread.InvokeAsync(UpdateSongCounter);
                 ((global::Views.ControllerBase)_finalReviewController).EndWork();
             } else if (navigationParameter == global::Views.FinalReviewMode.똜) {
                 if (_finalReviewController.IsRecognizingFiles()) {
@@ -110,13 +110,13 @@ namespace Views {
                 }
 
                 if (_finalReviewController.뗾()) {
-                    _finalReviewController.뙍(new EventHandler<global::Models.AcquiredSong>(뙍));
+                    _finalReviewController.AddSongRecognisedHandler(new EventHandler<global::Models.AcquiredSong>(뙍));
                     await Dispatcher.UIThread.InvokeAsync(ContinueListening);
                 }
 
                 // The last step runs only when all three checks are false and the list returned by
                 // the controller holds at least one entry.
-                if (_finalReviewController.IsRecognizingFiles() is false && _finalReviewController.뗾() is false && _finalReviewController.똻() is false && _finalReviewController.뙉().Count > 0) {
+                if (_finalReviewController.IsRecognizingFiles() is false && _finalReviewController.뗾() is false && _finalReviewController.IsSaving() is false && _finalReviewController.뙉().Count > 0) {
                     await Dispatcher.UIThread.InvokeAsync(ShowRecognizedSongs);
                 }
             } else if (navigationParameter == global::Views.FinalReviewMode.뙇) {

@@ -78,8 +78,8 @@ public partial class FinalReviewView : ReactiveUserControl<global::Pages.FinalRe
     private void ShowUploadConfirmation()
     {
         PageMessageWindow confirmMessageBox = new(Renrozo.Resources.Resources.ConfirmSongListBeforeUploadToSiae, Renrozo.Resources.Resources.Continue, Renrozo.Resources.Resources.Cancel);
-        confirmMessageBox.뙍(OnUploadConfirmed);
-        global::Views.DialogOpener.뙍(confirmMessageBox, false, null, false);
+        confirmMessageBox.OnPrimary(OnUploadConfirmed);
+        global::Views.DialogOpener.Open(confirmMessageBox, false, null, false);
     }
 
     private void OnScrollViewerDisabled(object? sender, RoutedEventArgs e)
@@ -117,7 +117,7 @@ public partial class FinalReviewView : ReactiveUserControl<global::Pages.FinalRe
         if (_finalReviewController != null)
         {
             _finalReviewController.똜(new EventHandler<global::Models.RowChangedEventArgs>(뙍));
-            _finalReviewController.똜(new EventHandler<global::Models.AcquiredSong>(뙍));
+            _finalReviewController.RemoveSongRecognisedHandler(new EventHandler<global::Models.AcquiredSong>(뙍));
             _finalReviewController.똜(new EventHandler<bool>(뙍));
         }
 
@@ -130,7 +130,7 @@ public partial class FinalReviewView : ReactiveUserControl<global::Pages.FinalRe
     {
         _dataContext.NavigatedFrom -= OnNavigatedFrom;
 
-        global::Views.ControllerBase.뙇(new EventHandler(뙝));
+        global::Views.ControllerBase.RemoveProfileChangedHandler(new EventHandler(뙝));
 
         // A failed cast leaves null here and the unsubscribe would throw; the empty catch lets the
         // remaining teardown still run.
@@ -138,8 +138,8 @@ public partial class FinalReviewView : ReactiveUserControl<global::Pages.FinalRe
 
         _finalReviewController.fbv -= 뙇;
 
-        global::Views.ControllerBase.똜(new EventHandler<global::Models.PageModeEventArgs>(뙍));
-        global::Views.ControllerBase.똜(new EventHandler<global::Models.ListeningTickEventArgs>(뙍));
+        global::Views.ControllerBase.RemovePageModeHandler(new EventHandler<global::Models.PageModeEventArgs>(뙍));
+        global::Views.ControllerBase.RemoveListeningTickHandler(new EventHandler<global::Models.ListeningTickEventArgs>(뙍));
 
         _sizeChangedDisposable.Dispose();
         _finalReviewController.Release();
@@ -177,7 +177,7 @@ public partial class FinalReviewView : ReactiveUserControl<global::Pages.FinalRe
                     // Dropping the Music folder, or any drop the check on the next line accepts,
                     // opens the bordero import instead of reading files.
                     if (dragged.Contains(Environment.GetFolderPath(Environment.SpecialFolder.MyMusic))
-                        || FolderDrop.뙍(dragged))
+                        || FolderDrop.IsFolder(dragged))
                     {
                         ImportaDaBorderoButton_Click(this, default);
                         return;
@@ -185,7 +185,7 @@ public partial class FinalReviewView : ReactiveUserControl<global::Pages.FinalRe
                     else if (dragged.Any(File.Exists))
                     {
                         // Only the first dragged path is handed on, even when several files exist.
-                        await MainWindow.Instance.DroppedFilesRecognizer.뙍(FileSiaeHelpers.똜(dragged.First()));
+                        await MainWindow.Instance.DroppedFilesRecognizer.RecognizeAsync(FileSiaeHelpers.똜(dragged.First()));
                         return;
                     }
                 }

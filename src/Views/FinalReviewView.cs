@@ -33,7 +33,7 @@ public partial class FinalReviewView : ReactiveUserControl<global::Pages.FinalRe
     public global::Pages.FinalReviewController? Controller => _finalReviewController;
 
     // Handlers of the controller's events.
-    private void 뙍(object? sender, global::Models.RowChangedEventArgs e) => 똻();
+    private void 뙍(object? sender, global::Models.RowChangedEventArgs e) => UpdateSongCounter();
 
     private async void 뙍(object? sender, global::Models.AcquiredSong song)
     {
@@ -46,11 +46,11 @@ public partial class FinalReviewView : ReactiveUserControl<global::Pages.FinalRe
 
     private void 뙍(object? sender, bool busy) => Dispatcher.UIThread.Post(() => IsEnabled = !busy);
 
-    private void 뙍(object? sender, NotifyCollectionChangedEventArgs e) => 똻();
+    private void 뙍(object? sender, NotifyCollectionChangedEventArgs e) => UpdateSongCounter();
 
-    private void 뙇(object? sender, EventArgs e) => Dispatcher.UIThread.Post(똻);
+    private void 뙇(object? sender, EventArgs e) => Dispatcher.UIThread.Post(UpdateSongCounter);
 
-    private void 뙝(object? sender, EventArgs e) => Dispatcher.UIThread.Post(똻);
+    private void 뙝(object? sender, EventArgs e) => Dispatcher.UIThread.Post(UpdateSongCounter);
 
     private void 뙠(object? sender, EventArgs e) => Dispatcher.UIThread.Post(() => NomeBorderoTextBox.Text = _finalReviewController?.Bordero.Name);
 
@@ -90,9 +90,9 @@ public partial class FinalReviewView : ReactiveUserControl<global::Pages.FinalRe
         if (audio.Count == 0 || _finalReviewController == null)
             return;
         // The songs recognised in them join the rows as they come.
-        _finalReviewController.똜(new EventHandler<global::Models.AcquiredSong>(뙍));
-        _finalReviewController.뙍(new EventHandler<global::Models.AcquiredSong>(뙍));
-        await new DroppedFilesRecognizer().뙍(audio);
+        _finalReviewController.RemoveSongRecognisedHandler(new EventHandler<global::Models.AcquiredSong>(뙍));
+        _finalReviewController.AddSongRecognisedHandler(new EventHandler<global::Models.AcquiredSong>(뙍));
+        await new DroppedFilesRecognizer().RecognizeAsync(audio);
     }
 
     private async Task 뙍(global::Models.AcquisitionMode mode) => await Dispatcher.UIThread.InvokeAsync(() => IsEnabled = mode != global::Models.AcquisitionMode.뙃);
@@ -119,7 +119,7 @@ public partial class FinalReviewView : ReactiveUserControl<global::Pages.FinalRe
         _finalReviewController!.Bordero.Name = NomeBorderoTextBox.Text ?? string.Empty;
         if (_finalReviewController.Rows.Count == 0 || _finalReviewController.IncompleteRows().Count > 0)
         {
-            DialogOpener.뙍(new PageMessageWindow(Renrozo.Resources.Resources.BorderoSongIncomplete, Renrozo.Resources.Resources.Ok));
+            DialogOpener.Open(new PageMessageWindow(Renrozo.Resources.Resources.BorderoSongIncomplete, Renrozo.Resources.Resources.Ok));
             return false;
         }
         return await _finalReviewController.SaveAsync();
@@ -129,7 +129,7 @@ public partial class FinalReviewView : ReactiveUserControl<global::Pages.FinalRe
     {
         _importFromBorderoContentDialog = new ImportBorderoWindow();
         _importFromBorderoContentDialog.MyBorderoContentDialogShowed += (dialog, args) => OnSongsDialogCreated(dialog, args.Dialog!);
-        DialogOpener.뙍(_importFromBorderoContentDialog);
+        DialogOpener.Open(_importFromBorderoContentDialog);
     }
 
     private async void SalvaButton_Click(object? sender, RoutedEventArgs e)
@@ -178,7 +178,7 @@ public partial class FinalReviewView : ReactiveUserControl<global::Pages.FinalRe
             if (await _finalReviewController.ReportAsync(row, report.ReportTitleData ?? string.Empty, report.ReportArtistData ?? string.Empty, report.ReportComposersData ?? string.Empty))
                 ShowNotification(Renrozo.Resources.Resources.ReportTrack);
         };
-        DialogOpener.뙍(dialog);
+        DialogOpener.Open(dialog);
     }
 
     private void ListaCanzoni_KeyDown(object? sender, KeyEventArgs e)
@@ -190,7 +190,7 @@ public partial class FinalReviewView : ReactiveUserControl<global::Pages.FinalRe
     private static void ShowNotification(string text) => ControllerBase.ShowNotification(new global::Renrozo.NotificationMessage(Renrozo.Resources.Resources.Info, text));
 
     /// <summary>The song counter, marked when the bordero holds no song.</summary>
-    private void 똻()
+    private void UpdateSongCounter()
     {
         var count = _finalReviewController?.Rows.Count ?? 0;
         ContatoreText.Text = count.ToString();
@@ -198,9 +198,9 @@ public partial class FinalReviewView : ReactiveUserControl<global::Pages.FinalRe
         ProseguiButton.IsEnabled = count > 0;
     }
 
-    private void 똚() => 똻();
+    private void 똚() => UpdateSongCounter();
 
-    private void 똸() => 똻();
+    private void 똸() => UpdateSongCounter();
 
     private void 뗸() => UpdateStepIndicators();
 
@@ -220,7 +220,7 @@ public partial class FinalReviewView : ReactiveUserControl<global::Pages.FinalRe
     {
         if (ControllerBase.CurrentBordero is { } bordero)
             _finalReviewController!.OpenBordero(bordero);
-        똻();
+        UpdateSongCounter();
     }
 
     /// <summary>Listening goes on on this page.</summary>
@@ -236,11 +236,11 @@ public partial class FinalReviewView : ReactiveUserControl<global::Pages.FinalRe
     /// <summary>A bordero begun by hand: one empty row to fill in.</summary>
     private void StartManualBordero() => InserisciButton_Click(this, new RoutedEventArgs());
 
-    private void 똄() => 똻();
+    private void 똄() => UpdateSongCounter();
 
     private void 또() => RemoveLogoAnimationClass();
 
-    private void 뙰() => 똻();
+    private void 뙰() => UpdateSongCounter();
 }
 
 /// <summary>
@@ -248,7 +248,7 @@ public partial class FinalReviewView : ReactiveUserControl<global::Pages.FinalRe
 /// </summary>
 public class DroppedFilesRecognizer : ControllerBase
 {
-    public Task 뙍(List<string> files) => RecognizeFilesAsync(files);
+    public Task RecognizeAsync(List<string> files) => RecognizeFilesAsync(files);
 }
 
 /// <summary>
@@ -266,9 +266,9 @@ public class SongsImporter(global::Pages.FinalReviewViewModel page, object playe
 {
     public async Task ImportFromCsvAsync(string path, global::Pages.FinalReviewController controller, CancellationToken token)
     {
-        var header = global::Models.CsvPlaylistReader.뙍(path);
+        var header = global::Models.CsvPlaylistReader.ReadHeaderFields(path);
         string Field(int i) => i < header.Count ? header[i] : string.Empty;
-        await foreach (var track in global::Models.CsvPlaylistReader.뙍(path, Field(0), Field(1), Field(2), Field(3)).WithCancellation(token))
+        await foreach (var track in global::Models.CsvPlaylistReader.EnumerateTracks(path, Field(0), Field(1), Field(2), Field(3)).WithCancellation(token))
             await controller.AddRowAsync(track);
     }
 }

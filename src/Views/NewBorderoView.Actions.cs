@@ -23,7 +23,7 @@ namespace Views {
             await this.StopListeningForDialogAsync();
 
             var borderoDialog = new global::Views.DeviceHistoryWindow(this._newBorderoController.RecordingDevices());
-            DialogOpener.뙍(borderoDialog, false, null, false);
+            DialogOpener.Open(borderoDialog, false, null, false);
             borderoDialog.PrimaryButtonClickEvent += new EventHandler<global::Models.DeviceHistoryRequest>(this.OnDeviceHistoryChosen);
             borderoDialog.Closed += new EventHandler(this.OnDeviceHistoryClosed);
         }
@@ -113,7 +113,7 @@ namespace Views {
 
             // Live subscriptions get their listening controls restored after a file pick. Other
             // subscription types skip this restore.
-            if (this._newBorderoController?.똻() == global::Renrozo.SubscriptionType.AbbonamentoLive) {
+            if (this._newBorderoController?.CurrentPlan() == global::Renrozo.SubscriptionType.AbbonamentoLive) {
                 this.뙫();
                 this.똁();
                 this.뗾();
@@ -167,7 +167,7 @@ namespace Views {
         /// Stops the listening animation, reloads and restores the listening controls.
         /// </summary>
         async Task StopAndResetAsync() {
-            ButtonPulse.뙍(this.AnimazioneRenrozoEllipse);
+            ButtonPulse.Reset(this.AnimazioneRenrozoEllipse);
             await this.ShowPromptAsync(false);
             this.뙫();
             this.뗾();
@@ -195,7 +195,7 @@ namespace Views {
                 // Animation errors are swallowed so that a failed frame does not propagate out of
                 // the billing-time event.
                 try {
-                    ButtonPulse.뙍(this.AnimazioneRenrozoEllipse, args.똜(), 1.15);
+                    ButtonPulse.Grow(this.AnimazioneRenrozoEllipse, args.Progress(), 1.15);
                 }
                 catch {
                 }
@@ -206,7 +206,7 @@ namespace Views {
         /// Updates controls and listening state when the application mode changes.
         /// </summary>
         async Task OnAppModeChangedAsync(global::Models.AcquisitionMode appMode) {
-            var subscriptionType = this._newBorderoController?.똻();
+            var subscriptionType = this._newBorderoController?.CurrentPlan();
             var isRecording = this._newBorderoController?.뗾() == true;
             // The recording flag and subscription type are read once, before the UI-thread hop.
             // Both branches below act on these snapshots, even if the controller changes state
@@ -280,7 +280,7 @@ namespace Views {
                         // Detaches the billing-time handler before recording is stopped, so no
                         // more progress ticks reach the ellipse animation while the controls are
                         // hidden.
-                        ControllerBase.똜(new EventHandler<global::Models.ListeningTickEventArgs>(this.OnUpdateBillingTime));
+                        ControllerBase.RemoveListeningTickHandler(new EventHandler<global::Models.ListeningTickEventArgs>(this.OnUpdateBillingTime));
                         // The controller is non-null here because isRecording can only be true
                         // when it exists.
                         this._newBorderoController!.뙠(false);

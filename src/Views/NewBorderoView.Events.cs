@@ -46,11 +46,11 @@ public partial class NewBorderoView : ReactiveUserControl<global::Pages.NewBorde
 {
 	private async void OnClosed(EventArgs e)
 	{
-		_newBorderoController.똜(new EventHandler<global::Models.AcquiredSong>(OnSongRecognized));
+		_newBorderoController.RemoveSongRecognisedHandler(new EventHandler<global::Models.AcquiredSong>(OnSongRecognized));
 		_dataContext.NavigatedFrom -= OnPageLeft;
-		ControllerBase.뙇(new EventHandler(OnProfileChanged));
-		ControllerBase.똜(new EventHandler<global::Models.ListeningTickEventArgs>(뙍));
-		ControllerBase.똜(new EventHandler<global::Models.PageModeEventArgs>(뙍));
+		ControllerBase.RemoveProfileChangedHandler(new EventHandler(OnProfileChanged));
+		ControllerBase.RemoveListeningTickHandler(new EventHandler<global::Models.ListeningTickEventArgs>(뙍));
+		ControllerBase.RemovePageModeHandler(new EventHandler<global::Models.PageModeEventArgs>(뙍));
 		_newBorderoController.fie -= OnCaptureFailed;
 		// Handlers are detached before the final UI cleanup and before the controller is released
 		// and set to null, so no event reaches a half-torn-down view.
@@ -85,11 +85,11 @@ public partial class NewBorderoView : ReactiveUserControl<global::Pages.NewBorde
 
 		_newBorderoController?.SetRecognitionEnabled(true);
 
-		// The 뙱 handler is attached only in this branch, and 똄 runs off the UI thread without
+		// The listening-tick handler is attached only in this branch, and 똄 runs off the UI thread without
 		// being awaited.
 		if (_newBorderoController != null && _newBorderoController.IsListeningLive())
 		{
-			ControllerBase.뙍(new EventHandler<global::Models.ListeningTickEventArgs>(뙍));
+			ControllerBase.AddListeningTickHandler(new EventHandler<global::Models.ListeningTickEventArgs>(뙍));
 			_ = Task.Run(똄);
 		}
 	}
@@ -132,7 +132,7 @@ public partial class NewBorderoView : ReactiveUserControl<global::Pages.NewBorde
 
 	private async Task 똚(global::Models.AcquisitionMode appMode)
 	{
-		var subscriptionType = _newBorderoController.똻();
+		var subscriptionType = _newBorderoController.CurrentPlan();
 		var showDownloadButton = subscriptionType == global::Renrozo.SubscriptionType.AbbonamentoLocale && _newBorderoController.HasDeviceHistory();
 		// Recording is taken as "controller present and 뗾 false"; the device pickers are enabled
 		// only while not recording.
@@ -181,9 +181,9 @@ public partial class NewBorderoView : ReactiveUserControl<global::Pages.NewBorde
 
 	private async Task 똩()
 	{
-		// The 뙱 handler is detached before 뙓 runs in the background, so that work raises no
+		// The listening-tick handler is detached before 뙓 runs in the background, so that work raises no
 		// updates into this view.
-		ControllerBase.똜(new EventHandler<global::Models.ListeningTickEventArgs>(뙍));
+		ControllerBase.RemoveListeningTickHandler(new EventHandler<global::Models.ListeningTickEventArgs>(뙍));
 		await Task.Run(뙓);
 		await Dispatcher.UIThread.InvokeAsync(뙘);
 	}

@@ -146,8 +146,8 @@ namespace Views
         {
             try
             {
-                // The renrozo ellipse is passed to 똅.뙍 before its listening class is removed.
-                ButtonPulse.뙍(AnimazioneRenrozoEllipse);
+                // The renrozo ellipse is passed to ButtonPulse.Reset before its listening class is removed.
+                ButtonPulse.Reset(AnimazioneRenrozoEllipse);
                 this.StopRenrozoListeningAnimation();
                 this.StopHintTextAnimation();
                 this.StopScegliFileAnimation();
@@ -168,7 +168,7 @@ namespace Views
                 _dataContext?.뙍(FinalReviewMode.똜);
                 if (_newBorderoController != null)
                 {
-                    _newBorderoController.똜(new EventHandler<global::Models.AcquiredSong>(this.OnSongRecognized));
+                    _newBorderoController.RemoveSongRecognisedHandler(new EventHandler<global::Models.AcquiredSong>(this.OnSongRecognized));
                 }
             }
             catch {}

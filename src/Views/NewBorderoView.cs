@@ -21,10 +21,10 @@ public partial class NewBorderoView : ReactiveUserControl<global::Pages.NewBorde
         base.OnInitialized();
         _newBorderoController = new global::Pages.NewBorderoController();
         _newBorderoController.NewBordero();
-        _newBorderoController.뙍(new EventHandler<global::Models.AcquiredSong>(OnSongRecognized));
+        _newBorderoController.AddSongRecognisedHandler(new EventHandler<global::Models.AcquiredSong>(OnSongRecognized));
         _newBorderoController.fie += OnCaptureFailed;
-        ControllerBase.뙍(new EventHandler<global::Models.PageModeEventArgs>(뙍));
-        ControllerBase.뙠(new EventHandler(OnProfileChanged));
+        ControllerBase.AddPageModeHandler(new EventHandler<global::Models.PageModeEventArgs>(뙍));
+        ControllerBase.AddProfileChangedHandler(new EventHandler(OnProfileChanged));
         DataContextChanged += (_, _) =>
         {
             if (_dataContext != null)
@@ -79,14 +79,14 @@ public partial class NewBorderoView : ReactiveUserControl<global::Pages.NewBorde
     {
         var songs = await _newBorderoController!.DownloadAsync(period);
         if (songs.Count == 0)
-            DialogOpener.뙍(new PageMessageWindow(Renrozo.Resources.Resources.NoTracksForPeriod, Renrozo.Resources.Resources.Ok));
+            DialogOpener.Open(new PageMessageWindow(Renrozo.Resources.Resources.NoTracksForPeriod, Renrozo.Resources.Resources.Ok));
         else
             _dataContext?.뙍(songs);
     }
 
     private void 뙍(object? sender, global::Models.ListeningTickEventArgs tick) => OnUpdateBillingTime(sender, tick);
 
-    private async void 뙍(object? sender, global::Models.PageModeEventArgs mode) => await OnAppModeChangedAsync(mode.뙍());
+    private async void 뙍(object? sender, global::Models.PageModeEventArgs mode) => await OnAppModeChangedAsync(mode.Mode());
 
     private void 뙍(object? sender, DragEventArgs e)
     {
@@ -109,7 +109,7 @@ public partial class NewBorderoView : ReactiveUserControl<global::Pages.NewBorde
             return;
         _volumeWarning = new VolumeWarningWindow(average);
         _volumeWarning.Closed += (_, _) => _volumeWarning = null;
-        DialogOpener.뙍(_volumeWarning);
+        DialogOpener.Open(_volumeWarning);
     });
 
     /// <summary>
@@ -131,7 +131,7 @@ public partial class NewBorderoView : ReactiveUserControl<global::Pages.NewBorde
                 ControllerBase.AddSong(song);
             Dispatcher.UIThread.Post(GoOnToFinalReview);
         };
-        DialogOpener.뙍(window);
+        DialogOpener.Open(window);
     });
 
     /// <summary>Songs taken from files go on to the final review, unless listening goes on.</summary>
@@ -166,9 +166,9 @@ public partial class NewBorderoView : ReactiveUserControl<global::Pages.NewBorde
     {
         if (_newBorderoController?.IsListeningLive() != true)
             return;
-        ControllerBase.뙍(new EventHandler<global::Models.ListeningTickEventArgs>(뙍));
+        ControllerBase.AddListeningTickHandler(new EventHandler<global::Models.ListeningTickEventArgs>(뙍));
         await Task.Run(똄);
-        ControllerBase.똜(new EventHandler<global::Models.ListeningTickEventArgs>(뙍));
+        ControllerBase.RemoveListeningTickHandler(new EventHandler<global::Models.ListeningTickEventArgs>(뙍));
     }
 
     /// <summary>Reads the chosen or dropped files and sends them for recognition.</summary>
@@ -192,7 +192,7 @@ public partial class NewBorderoView : ReactiveUserControl<global::Pages.NewBorde
             window.CancelButtonClickEvent += (_, _) => cancelled = true;
             window.ClosedEvent += (_, found) => files.AddRange(found);
             var closed = window.WaitForCloseAsync();
-            DialogOpener.뙍(window);
+            DialogOpener.Open(window);
             await closed;
             if (cancelled)
                 return;
@@ -206,7 +206,7 @@ public partial class NewBorderoView : ReactiveUserControl<global::Pages.NewBorde
             mapping.PrimaryButtonClick += (_, chosen) => fields = chosen;
             var closed = new TaskCompletionSource();
             mapping.Closed += (_, _) => closed.TrySetResult();
-            DialogOpener.뙍(mapping);
+            DialogOpener.Open(mapping);
             await closed.Task;
             if (fields != null && _newBorderoController != null)
                 await _newBorderoController.ImportPlaylistAsync(fields);
@@ -293,7 +293,7 @@ public partial class NewBorderoView : ReactiveUserControl<global::Pages.NewBorde
         DisableDragDrop();
     }
 
-    private Task 똄() => _newBorderoController?.똄() ?? Task.CompletedTask;
+    private Task 똄() => _newBorderoController?.CountListeningTimeAsync() ?? Task.CompletedTask;
 
     private void 뙓() => _newBorderoController?.뙠(true);
 

@@ -37,17 +37,17 @@ namespace Views
             // The name is read once here, before the UI-thread hop; the flow then receives both
             // this earlier value and a fresh read taken inside the dispatched call.
             bool delivered = false;
-            string borderoName = _uploadPlaylistController.똻();
+            string borderoName = _uploadPlaylistController.UploadName();
 
             // Update bordero info in the UI element of the upload playlist controller before showing the dialog
             await Dispatcher.UIThread.InvokeAsync(async () =>
             {
                 // The bordero info is pushed to the controller's UI element before the update flow
                 // starts, so the dialog opens with the current name and dashboard id.
-                _uploadPlaylistController.뙍(new ___(_uploadPlaylistController.똻(), _dataContext.Id));
+                _uploadPlaylistController.뙍(new ___(_uploadPlaylistController.UploadName(), _dataContext.Id));
 
                 // Start playlist update flow
-                await _uploadPlaylistController.UploadSetlistAsync(_uploadPlaylistController.똻(), borderoName, borderoType, pmPlaylistId);
+                await _uploadPlaylistController.UploadSetlistAsync(_uploadPlaylistController.UploadName(), borderoName, borderoType, pmPlaylistId);
             });
         }
 
@@ -134,7 +134,7 @@ namespace Views
             PageMessageWindow successDialog = new(Renrozo.Resources.Resources.PlaylistExportSuccess, Renrozo.Resources.Resources.GoBackToHome);
             // The success dialog is shown and then awaited, so navigation to the dashboard happens
             // only after it is dismissed.
-            DialogOpener.뙍(successDialog, false, null, false);
+            DialogOpener.Open(successDialog, false, null, false);
             await successDialog.뙍();
 
             await Dispatcher.UIThread.InvokeAsync(() =>
@@ -155,7 +155,7 @@ namespace Views
             // A new controller is created on every load. It must exist before the content
             // subscription on the next lines.
             _uploadPlaylistController = new();
-            ControllerBase.뙍(OnAppModeChanged);
+            ControllerBase.AddPageModeHandler(OnAppModeChanged);
 
             // Subscribe to upload playlist events
             _uploadPlaylistController.FollowProgrammesLoaded(OnUploadPlaylistLoadContent);
@@ -173,7 +173,7 @@ namespace Views
         private async void OnAppModeChanged(object sender, global::Models.PageModeEventArgs appMode)
         {
             // The app mode is converted before it is passed to the async handler.
-            await HandleAppModeChanged(appMode.뙍());
+            await HandleAppModeChanged(appMode.Mode());
         }
 
         /// <summary>
@@ -208,7 +208,7 @@ namespace Views
             else if (!string.IsNullOrEmpty(currentborderoName))
             {
                 // Update PM header text and visibility
-                await BringPMNameAndVisibility(_uploadPlaylistController?.똻(), true);
+                await BringPMNameAndVisibility(_uploadPlaylistController?.UploadName(), true);
             }
         }
 
@@ -227,7 +227,7 @@ namespace Views
 
             // The name is built as the current name + prefix + counter + suffix. For example,
             // "Mix", counter 3 and the constants produce "Mix" + prefix + "3" + suffix.
-            string name = _uploadPlaylistController.똻() + Constants.PlaylistNameCounterPrefix + _nameCounter.ToString() + Constants.PlaylistNameCounterSuffix;
+            string name = _uploadPlaylistController.UploadName() + Constants.PlaylistNameCounterPrefix + _nameCounter.ToString() + Constants.PlaylistNameCounterSuffix;
             await BringPMNameAndVisibility(name, true);
         }
 
@@ -242,7 +242,7 @@ namespace Views
             }
 
             // Unlike the numbered name path, this passes false as the second argument.
-            await BringPMNameAndVisibility(_uploadPlaylistController.똻(), false);
+            await BringPMNameAndVisibility(_uploadPlaylistController.UploadName(), false);
         }
 
         /// <summary>
@@ -254,7 +254,7 @@ namespace Views
         private async void OnNavigatedFrom(object? sender, EventArgs e)
         {
             // Unsubscribe from app mode layout events
-            ControllerBase.똜(OnAppModeChanged);
+            ControllerBase.RemovePageModeHandler(OnAppModeChanged);
 
             // Unsubscribe from upload playlist events
             _uploadPlaylistController.뙇(OnUploadPlaylistLoadContent);
@@ -299,7 +299,7 @@ namespace Views
                 {
                     // The upload runs only while the controller exists. The header refresh below
                     // runs either way.
-                    await SendCurrentPlaylist(_uploadPlaylistController.똻());
+                    await SendCurrentPlaylist(_uploadPlaylistController.UploadName());
                 }
 
                 // Start bring PM name and visibility

@@ -58,9 +58,9 @@ namespace Pages
         }
 
         /// <summary>The name the bordero goes to the portal under.</summary>
-        public string 똻() => GeraNomeDoBordero();
+        public string UploadName() => GeraNomeDoBordero();
 
-        public Task<string> 뗻() => Task.FromResult(똻());
+        public Task<string> 뗻() => Task.FromResult(UploadName());
 
         public BorderoSession? 똊() => CurrentBordero;
 
@@ -150,7 +150,7 @@ namespace Views
         private async Task LoadAllBorderoIdItems()
         {
             await _uploadPlaylistController!.LoadProgramsAsync();
-            ListaPM.ItemsSource = Models.OpenProgrammes.뙍();
+            ListaPM.ItemsSource = Models.OpenProgrammes.Items();
         }
 
         private Task HandleAppModeChanged(global::Models.AcquisitionMode mode)
@@ -161,7 +161,7 @@ namespace Views
 
         private Task BringSiaeNameAndVisibility() => BringPMNameAndVisibility(Constants.SiaePlaylistName, true);
 
-        private Task BringPMNameAndVisibility() => BringPMNameAndVisibility(_uploadPlaylistController?.똻(), true);
+        private Task BringPMNameAndVisibility() => BringPMNameAndVisibility(_uploadPlaylistController?.UploadName(), true);
 
         /// <summary>A programme's name, shown unless its type can't take a bordero.</summary>
         private Task BringPMNameAndVisibility(string? name, string? type) => BringPMNameAndVisibility(name, type != Calmevo.GetSemCartãoType() && type != Calmevo.GetSelecaoDuploType());
@@ -180,7 +180,7 @@ namespace Views
         private async Task SaveCurrentPlaylist()
         {
             if (_uploadPlaylistController != null)
-                await SendCurrentPlaylist(_uploadPlaylistController.똻());
+                await SendCurrentPlaylist(_uploadPlaylistController.UploadName());
         }
 
         private void UpdatePlaylistDeliveryState(bool delivered, string pmId) =>

@@ -327,7 +327,7 @@ namespace Views
             programGrid.SelectionMode = DataGridSelectionMode.Single;
             programGrid.VerticalAlignment = VerticalAlignment.Top;
             programGrid.Background = new ImmutableSolidColorBrush(0xFFFFFFFFu);
-            programGrid.ItemsSource = global::Models.OpenProgrammes.뙍();
+            programGrid.ItemsSource = global::Models.OpenProgrammes.Items();
             programGrid.VerticalScrollBarVisibility = ScrollBarVisibility.Visible;
 
             programGrid.Columns.Add(new DataGridTextColumn

@@ -30,13 +30,13 @@ public partial class SendView : ReactiveUserControl<global::Pages.SendViewModel>
         } else if (string.Equals(risultatoCaricamento, Stringhe.playlist_esiste,
             StringComparison.InvariantCultureIgnoreCase)) {
             dialogo = new PageMessageWindow(Renrozo.Resources.Resources.PlaylistAlreadyExists, Renrozo.Resources.Resources.OnExistingPlaylist, Renrozo.Resources.Resources.OnNewPlaylist);
-            dialogo.뙝(OnNewPlaylist_OnClick);
-            dialogo.뙍(OnExistingPlaylist_OnClick);
+            dialogo.OnClose(OnNewPlaylist_OnClick);
+            dialogo.OnPrimary(OnExistingPlaylist_OnClick);
         } else {
             dialogo = new PageMessageWindow(Renrozo.Resources.Resources.PlaylistUploadError);
         }
 
-        DialogOpener.뙍(dialogo, false, null, false);
+        DialogOpener.Open(dialogo, false, null, false);
         await dialogo.뙍();
 
         // Success hands control to the data context. The "already exists" result leaves both

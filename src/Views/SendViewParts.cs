@@ -82,7 +82,7 @@ namespace Views
     /// <summary>Shows a message window through the dialog queue.</summary>
     public static class HelperControl
     {
-        public static void ShowMessageBox(Window window) => DialogOpener.뙍(window, false, null, false);
+        public static void ShowMessageBox(Window window) => DialogOpener.Open(window, false, null, false);
     }
 
     /// <summary>A progress notice of the sending page.</summary>

@@ -49,10 +49,10 @@ public partial class SettingsView : ReactiveUserControl<global::Pages.SettingsVi
         {
             await Task.Run(StopCaptureForDeviceChange);
             // The device name decides the follow-up. A name containing this marker takes the ShowAsioChannelsAsync
-            // path after 똴.뙇 runs; any other name takes the HideAsioChannelsAsync path.
-            if (global::Models.CurrentRecordingDevice.똜().Contains(a.xt.똜똦()))
+            // path after CurrentRecordingDevice.ClearAsioChannels runs; any other name takes the HideAsioChannelsAsync path.
+            if (global::Models.CurrentRecordingDevice.Name().Contains(a.xt.똜똦()))
             {
-                await Task.Run(global::Models.CurrentRecordingDevice.뙇);
+                await Task.Run(global::Models.CurrentRecordingDevice.ClearAsioChannels);
                 await ShowAsioChannelsAsync();
             }
             else
@@ -63,7 +63,7 @@ public partial class SettingsView : ReactiveUserControl<global::Pages.SettingsVi
             }
         }
 
-        DispositivoDiRegistrazioneComboBox.PlaceholderText = 뙠(global::Models.CurrentRecordingDevice.똜());
+        DispositivoDiRegistrazioneComboBox.PlaceholderText = 뙠(global::Models.CurrentRecordingDevice.Name());
         DispositivoDiRegistrazioneComboBox.SelectedItem = null;
         DispositivoDiRegistrazioneComboBox.InvalidateVisual();
     }
@@ -129,7 +129,7 @@ public partial class SettingsView : ReactiveUserControl<global::Pages.SettingsVi
                 );
                 // The import runs only if the user confirms. Exceptions raised inside the callback
                 // are swallowed here, because the outer try has already completed by then.
-                confirmContentDialog.뙍(async (o, e) =>
+                confirmContentDialog.OnPrimary(async (o, e) =>
                 {
                     try
                     {
@@ -140,7 +140,7 @@ public partial class SettingsView : ReactiveUserControl<global::Pages.SettingsVi
                     }
                     catch (Exception) { }
                 });
-                confirmContentDialog.뙠(async (o, e) => { try { await Task.Run(() => { }); } catch (Exception) { } });
+                confirmContentDialog.OnSecondary(async (o, e) => { try { await Task.Run(() => { }); } catch (Exception) { } });
                 // Shows the dialog on the UI thread.
                 await Dispatcher.UIThread.InvokeAsync(() => confirmContentDialog.Show());
             }
@@ -159,7 +159,7 @@ public partial class SettingsView : ReactiveUserControl<global::Pages.SettingsVi
     private async Task AggiornaButton_Click(object? sender, RoutedEventArgs e)
     {
         // Shows the message dialog before the refresh starts. The refresh itself runs afterwards.
-        DialogOpener.뙍(new PageMessageWindow(Renrozo.Resources.Resources.CantSetSiaeEmail), false, null, false);
+        DialogOpener.Open(new PageMessageWindow(Renrozo.Resources.Resources.CantSetSiaeEmail), false, null, false);
         await _settingsController!.뙉();
         await ControllerBase.RefreshProfileAsync();
     }
@@ -186,7 +186,7 @@ public partial class SettingsView : ReactiveUserControl<global::Pages.SettingsVi
             }
             else
             {
-                DialogOpener.뙍(new PageMessageWindow(Renrozo.Resources.Resources.CantSetRecordingPath, Renrozo.Resources.Resources.Ok), false, null, false);
+                DialogOpener.Open(new PageMessageWindow(Renrozo.Resources.Resources.CantSetRecordingPath, Renrozo.Resources.Resources.Ok), false, null, false);
             }
         }
     }
@@ -209,17 +209,17 @@ public partial class SettingsView : ReactiveUserControl<global::Pages.SettingsVi
         { 
             EmailField.IsEnabled = true;
         }
-        PercorsoDiRegistrazioneField.Text = 똜(((ControllerBase)_settingsController).GetSettings().똻());
-        if (!string.IsNullOrEmpty(global::Models.CurrentRecordingDevice.똜()))
+        PercorsoDiRegistrazioneField.Text = 똜(((ControllerBase)_settingsController).GetSettings().RecordingFolder());
+        if (!string.IsNullOrEmpty(global::Models.CurrentRecordingDevice.Name()))
         {
-            DispositivoDiRegistrazioneComboBox.PlaceholderText = 뙠(global::Models.CurrentRecordingDevice.똜());
+            DispositivoDiRegistrazioneComboBox.PlaceholderText = 뙠(global::Models.CurrentRecordingDevice.Name());
         } 
         else 
         {
             DispositivoDiRegistrazioneComboBox.PlaceholderText = NoDevices;
         }
         // Null is checked first because 똜() can return null. Contains on null would throw.
-        if (global::Models.CurrentRecordingDevice.똜() != null && global::Models.CurrentRecordingDevice.똜()!.Contains(a.xt.똜똦()))
+        if (global::Models.CurrentRecordingDevice.Name() != null && global::Models.CurrentRecordingDevice.Name()!.Contains(a.xt.똜똦()))
         {
             await ShowAsioChannelsAsync();
         } 

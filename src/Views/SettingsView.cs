@@ -34,12 +34,12 @@ public partial class SettingsView : ReactiveUserControl<global::Pages.SettingsVi
 
     private void CaricaValoriIniziali()
     {
-        PercorsoDiRegistrazioneField.Text = 똜(((ControllerBase)_settingsController).GetSettings().똻());
+        PercorsoDiRegistrazioneField.Text = 똜(((ControllerBase)_settingsController).GetSettings().RecordingFolder());
         // With no stored device name, the placeholder falls back to NoDevices rather than an empty
         // string.
-        if (!string.IsNullOrEmpty(global::Models.CurrentRecordingDevice.똜()))
+        if (!string.IsNullOrEmpty(global::Models.CurrentRecordingDevice.Name()))
         {
-            DispositivoDiRegistrazioneComboBox.PlaceholderText = 뙠(global::Models.CurrentRecordingDevice.똜());
+            DispositivoDiRegistrazioneComboBox.PlaceholderText = 뙠(global::Models.CurrentRecordingDevice.Name());
         }
         else
         {

@@ -111,11 +111,11 @@ public partial class SendView
 
         Popup popup = new Popup(Renrozo.Resources.Resources.SiaeLoginProblemBackToSettings, Renrozo.Resources.Resources.GoToSettings, Renrozo.Resources.Resources.Ok);
 
-        popup.뙍(OnGoToSettingsClick); // Aggiunge la callback dello yes
+        popup.OnPrimary(OnGoToSettingsClick); // Aggiunge la callback dello yes
         // The null check makes this call optional when no upload controller has been set.
         _uploadPlaylistController?.EndWork();
 
-        DialogOpener.뙍(popup, false, null, false);
+        DialogOpener.Open(popup, false, null, false);
     }
 
     /// <summary>

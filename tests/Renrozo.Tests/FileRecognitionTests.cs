@@ -159,7 +159,7 @@ public class FileRecognitionTests
 
             // Without a title column the rows still come, with no title.
             var untitled = new List<string>();
-            await foreach (var track in global::Models.CsvPlaylistReader.뙍(csv, "Titolo", "Interprete", "Autori", "Percorso"))
+            await foreach (var track in global::Models.CsvPlaylistReader.EnumerateTracks(csv, "Titolo", "Interprete", "Autori", "Percorso"))
                 untitled.Add(track.TrackTitle + "|" + track.TrackArtist);
             Assert.Equal(["|Coro Alba", "|Coro Notte; Archi"], untitled);
 

@@ -90,7 +90,7 @@ public class SendingTests
         {
             var name = "Serata SIAE " + Guid.NewGuid().ToString("N")[..6];
             var (_, page) = await SendingPageAsync(window, name);
-            var programmes = global::Models.OpenProgrammes.뙍();
+            var programmes = global::Models.OpenProgrammes.Items();
             await TestApp.UntilAsync(() => programmes.Count == 2);
             var nameBox = page.FindControl<TextBox>("NomeBorderoText")!;
             Assert.Equal(name, nameBox.Text);
@@ -162,7 +162,7 @@ public class SendingTests
         {
             await SendingPageAsync(window, "Serata rifiutata " + Guid.NewGuid().ToString("N")[..6]);
             await MessageAsync(window, Renrozo.Resources.Resources.SiaeLoginProblemBackToSettings);
-            Assert.Empty(global::Models.OpenProgrammes.뙍());
+            Assert.Empty(global::Models.OpenProgrammes.Items());
         }
         finally
         {

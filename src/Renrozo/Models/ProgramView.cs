@@ -39,6 +39,6 @@ namespace Models
     {
         private static readonly System.Collections.ObjectModel.ObservableCollection<Renrozo.Models.ProgramView> programs = new();
 
-        public static System.Collections.ObjectModel.ObservableCollection<Renrozo.Models.ProgramView> 뙍() => programs;
+        public static System.Collections.ObjectModel.ObservableCollection<Renrozo.Models.ProgramView> Items() => programs;
     }
 }

@@ -129,17 +129,17 @@ namespace Renrozo.Controls
         public FinalReviewSongs()
         {
             review.NewBordero();
-            review.뙍((_, song) => SongRecognized?.Invoke(this, new SongRecognizer.RecognizedSong(song)));
+            review.AddSongRecognisedHandler((_, song) => SongRecognized?.Invoke(this, new SongRecognizer.RecognizedSong(song)));
         }
 
         public event EventHandler<SongRecognizer.RecognizedSong>? SongRecognized;
 
         public ObservableCollection<SongItem> Songs => review.Rows;
         /// <summary>The bordero is being saved.</summary>
-        public bool IsExporting => review.똻();
+        public bool IsExporting => review.IsSaving();
         public bool IsListening => review.IsListening();
         public bool IsImporting => review.IsRecognizingFiles();
-        public SubscriptionType SubscriptionType => ((global::Views.ControllerBase)review).똻();
+        public SubscriptionType SubscriptionType => ((global::Views.ControllerBase)review).CurrentPlan();
         public bool IsServiceAvailable => new Common.Utils.Lib.API.BaseController().NetworkIsAvailable();
 
         public Task RemoveSongAsync(SongItem? song)

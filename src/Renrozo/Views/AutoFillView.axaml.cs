@@ -169,13 +169,13 @@ namespace Renrozo.Views
                 foreach (var song in songs ?? new())
                     await Controller.AddRowAsync(song);
             };
-            global::Views.DialogOpener.뙍(dialog);
+            global::Views.DialogOpener.Open(dialog);
         }
 
         private async void OnContinueClick(object? sender, RoutedEventArgs e)
         {
             if (!await ViewModel!.ContinueAsync())
-                global::Views.DialogOpener.뙍(new global::Views.PageMessageWindow(Renrozo.Resources.Resources.BorderoSongIncomplete, Renrozo.Resources.Resources.Ok));
+                global::Views.DialogOpener.Open(new global::Views.PageMessageWindow(Renrozo.Resources.Resources.BorderoSongIncomplete, Renrozo.Resources.Resources.Ok));
         }
     }
 }

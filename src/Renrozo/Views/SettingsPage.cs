@@ -231,7 +231,7 @@ namespace Views
             }
             MostraFormDiAccesso();
             ClearTextFieldStatus();
-            DialogOpener.뙍(new PageMessageWindow(Renrozo.Resources.Resources.SiaeLoginProblem, Renrozo.Resources.Resources.Ok), false, null, false);
+            DialogOpener.Open(new PageMessageWindow(Renrozo.Resources.Resources.SiaeLoginProblem, Renrozo.Resources.Resources.Ok), false, null, false);
         }
 
         private void ShowSignedIn(string user)
@@ -300,11 +300,11 @@ namespace Models
     public static class CurrentRecordingDevice
     {
         /// <summary>Its name: the one chosen, else the default device's.</summary>
-        public static string 똜() => new UserSettings().RecordingDevice() is { Length: > 0 } device ? device
+        public static string Name() => new UserSettings().RecordingDevice() is { Length: > 0 } device ? device
             : Bass.BASS_RecordGetDeviceInfos().FirstOrDefault(d => d.IsDefault)?.name ?? string.Empty;
 
         /// <summary>Clears the ASIO channels chosen.</summary>
-        public static void 뙇() => Renrozo.Integration.RealTime.TargetChannel = null;
+        public static void ClearAsioChannels() => Renrozo.Integration.RealTime.TargetChannel = null;
     }
 
     /// <summary>A recording device: its index and name.</summary>

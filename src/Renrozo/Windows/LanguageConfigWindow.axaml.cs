@@ -72,7 +72,7 @@ namespace Renrozo.Windows
         {
             var data = new global::Models.PlaylistImportEventArgs
             {
-                Title = global::Models.TagNames.뙉(_filePath),
+                Title = global::Models.TagNames.FileName(_filePath),
                 FilePath = _filePath,
                 TrackTitleField = TrackTitleField,
                 TrackArtistField = TrackArtistField,
@@ -114,7 +114,7 @@ namespace Renrozo.Windows
 
             TrackFileComboBox.SelectionChanged += TrackFileComboBoxSelectionChanged;
 
-            Fields = global::Models.CsvPlaylistReader.뙍(_filePath);
+            Fields = global::Models.CsvPlaylistReader.ReadHeaderFields(_filePath);
 
             // A file with no fields closes the dialog straight away, without raising either button
             // event.
