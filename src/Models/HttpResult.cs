@@ -7,9 +7,9 @@ namespace Models;
 /// </summary>
 public class HttpResult
 {
-    public HttpStatusCode ds기;
-    public string? ds정;
+    public HttpStatusCode Status;
+    public string? Body;
 
-    public HttpStatusCode StatusCode => ds기;
-    public string? Content => ds정;
+    public HttpStatusCode StatusCode => Status;
+    public string? Content => Body;
 }

@@ -216,13 +216,13 @@ namespace Models
             // turned into a default status with a null body instead of propagating.
             if (httpResponseMessage == null)
             {
-                return new () { ds기 = default, ds정 = null };
+                return new () { Status = default, Body = null };
             }
             // A zero status is treated as no response only for URLs containing the 똲뙯 text; for
             // other URLs it falls through and its body is returned.
             if ((int)httpResponseMessage.StatusCode == 0 && url.Contains(a.xt.똲뙯(), StringComparison.InvariantCultureIgnoreCase))
             {
-                return new() { ds기 = default, ds정 = null };
+                return new() { Status = default, Body = null };
             }
             string s = null;
             try
@@ -235,7 +235,7 @@ namespace Models
             {
                 var content = !string.IsNullOrEmpty(json) ? Convert.ToBase64String(Encoding.UTF8.GetBytes(json)) : a.xt.뙰();
                 TELREZO.Managers.LoggingManager.WriteErrorToFile(new Exception(a.xt.똲똃() + url + a.xt.똲똡() + content + a.xt.똲뙈() + a.xt.똲뙎() + httpResponseMessage.StatusCode + a.xt.똲뙈()), true);
-                return new() { ds기 = default, ds정 = null };
+                return new() { Status = default, Body = null };
             }
             // For 401 the body is discarded and replaced by the status name, so callers can
             // compare ds정 against ds.뙇.
@@ -243,14 +243,14 @@ namespace Models
             {
                 return new ()
                 {
-                    ds기 = HttpStatusCode.Unauthorized,
-                    ds정 = WebClientBase.ds.뙇,
+                    Status = HttpStatusCode.Unauthorized,
+                    Body = WebClientBase.ds.뙇,
                 };
             }
             return new ()
             {
-                ds기 = httpResponseMessage.StatusCode,
-                ds정 = s,
+                Status = httpResponseMessage.StatusCode,
+                Body = s,
             };
         }
         private async Task<HttpResult> SendPutAsync(string url, IDictionary<string, string> headers, string contentType, CancellationToken cancellationToken, IDictionary<string, string> body = null, string json = null)
@@ -304,11 +304,11 @@ namespace Models
             }
             if (httpResponseMessage == null)
             {
-                return new () { ds기 = default, ds정 = null };
+                return new () { Status = default, Body = null };
             }
             if ((int)httpResponseMessage.StatusCode == 0 && url.Contains(a.xt.똲뙯(), StringComparison.InvariantCultureIgnoreCase))
             {
-                return new() { ds기 = default, ds정 = null };
+                return new() { Status = default, Body = null };
             }
             string s = null;
             try
@@ -321,20 +321,20 @@ namespace Models
             {
                 var content = !string.IsNullOrEmpty(json) ? Convert.ToBase64String(Encoding.UTF8.GetBytes(json)) : a.xt.뙰();
                 TELREZO.Managers.LoggingManager.WriteErrorToFile(new Exception(a.xt.똲똃() + url + a.xt.똲똡() + content + a.xt.똲뙈() + a.xt.똲뙎() + httpResponseMessage.StatusCode + a.xt.똲뙈()), true);
-                return new() { ds기 = default, ds정 = null };
+                return new() { Status = default, Body = null };
             }
             if (httpResponseMessage.StatusCode == HttpStatusCode.Unauthorized)
             {
                 return new ()
                 {
-                    ds기 = HttpStatusCode.Unauthorized,
-                    ds정 = WebClientBase.ds.뙇,
+                    Status = HttpStatusCode.Unauthorized,
+                    Body = WebClientBase.ds.뙇,
                 };
             }
             return new ()
             {
-                ds기 = httpResponseMessage.StatusCode,
-                ds정 = s,
+                Status = httpResponseMessage.StatusCode,
+                Body = s,
             };
         }
         /// <summary>
@@ -379,11 +379,11 @@ namespace Models
             }
             if (httpResponseMessage == null)
             {
-                return new () { ds기 = default, ds정 = null };
+                return new () { Status = default, Body = null };
             }
             if ((int)httpResponseMessage.StatusCode == 0 && url.Contains(a.xt.똲뙯(), StringComparison.InvariantCultureIgnoreCase))
             {
-                return new () { ds기 = default, ds정 = null };
+                return new () { Status = default, Body = null };
             }
             string s = null;
             try
@@ -395,20 +395,20 @@ namespace Models
             catch
             {
                 TELREZO.Managers.LoggingManager.WriteErrorToFile(new Exception(a.xt.똲똃() + url + a.xt.똲뙈() + a.xt.똲뙎() + httpResponseMessage.StatusCode + a.xt.똲뙈()), true);
-                return new() { ds기 = default, ds정 = null };
+                return new() { Status = default, Body = null };
             }
             if (httpResponseMessage.StatusCode == HttpStatusCode.Unauthorized)
             {
                 return new ()
                 {
-                    ds기 = HttpStatusCode.Unauthorized,
-                    ds정 = WebClientBase.ds.뙇,
+                    Status = HttpStatusCode.Unauthorized,
+                    Body = WebClientBase.ds.뙇,
                 };
             }
             return new ()
             {
-                ds기 = httpResponseMessage.StatusCode,
-                ds정 = s,
+                Status = httpResponseMessage.StatusCode,
+                Body = s,
             };
         }
         public async Task 뙍(string url, string fileName, string directory)

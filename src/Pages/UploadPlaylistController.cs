@@ -53,7 +53,7 @@ namespace Pages
         }
 
         /// <summary>The type of the chosen programme.</summary>
-        public Task<string> GetBorderoName() => Task.FromResult(SelectedProgram?.채 ?? string.Empty);
+        public Task<string> GetBorderoName() => Task.FromResult(SelectedProgram?.Kind ?? string.Empty);
 
         public Task<BorderoSelection?> GetCurrentBordero() =>
             Task.FromResult(CurrentBordero == null || SelectedProgram == null ? null : new BorderoSelection(GeraNomeDoBordero(), SelectedProgram.Id));

@@ -26,9 +26,9 @@ namespace Renrozo.Models
     public partial class ProgramView
     {
         /// <summary>The programme's name and its type.</summary>
-        public string NameAndType() => 곳;
+        public string NameAndType() => Venue;
 
-        public string 똊() => 채;
+        public string 똊() => Kind;
     }
 }
 

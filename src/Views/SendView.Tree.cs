@@ -333,7 +333,7 @@ namespace Views
             programGrid.Columns.Add(new DataGridTextColumn
             {
                 Header = global::Renrozo.Resources.Resources.Status,
-                Binding = new Binding(nameof(global::Renrozo.Models.ProgramView.하)),
+                Binding = new Binding(nameof(global::Renrozo.Models.ProgramView.Status)),
                 MinWidth = 80,
                 IsReadOnly = true,
             });
@@ -341,7 +341,7 @@ namespace Views
             programGrid.Columns.Add(new DataGridTextColumn
             {
                 Header = global::Renrozo.Resources.Resources.Date,
-                Binding = new Binding(nameof(global::Renrozo.Models.ProgramView.날)),
+                Binding = new Binding(nameof(global::Renrozo.Models.ProgramView.Date)),
                 MinWidth = 100,
                 MaxWidth = 100,
                 IsReadOnly = true,
@@ -349,7 +349,7 @@ namespace Views
             programGrid.Columns.Add(new DataGridTextColumn
             {
                 Header = global::Renrozo.Resources.Resources.Beginning,
-                Binding = new Binding(nameof(global::Renrozo.Models.ProgramView.시)),
+                Binding = new Binding(nameof(global::Renrozo.Models.ProgramView.Start)),
                 MinWidth = 45,
                 MaxWidth = 80,
                 IsReadOnly = true,
@@ -357,7 +357,7 @@ namespace Views
             programGrid.Columns.Add(new DataGridTextColumn
             {
                 Header = global::Renrozo.Resources.Resources.End,
-                Binding = new Binding(nameof(global::Renrozo.Models.ProgramView.종)),
+                Binding = new Binding(nameof(global::Renrozo.Models.ProgramView.End)),
                 MinWidth = 45,
                 MaxWidth = 80,
                 IsReadOnly = true,
@@ -365,7 +365,7 @@ namespace Views
             programGrid.Columns.Add(new DataGridTextColumn
             {
                 Header = global::Renrozo.Resources.Resources.Location,
-                Binding = new Binding(nameof(global::Renrozo.Models.ProgramView.곳)),
+                Binding = new Binding(nameof(global::Renrozo.Models.ProgramView.Venue)),
                 MinWidth = 80,
                 Width = (DataGridLength)new DataGridLengthConverter().ConvertFrom(null, CultureInfo.InvariantCulture, PageViewModel.뙇똭),
                 IsReadOnly = true,
@@ -373,7 +373,7 @@ namespace Views
             programGrid.Columns.Add(new DataGridTextColumn
             {
                 Header = global::Renrozo.Resources.Resources.ProgramNumber,
-                Binding = new Binding(nameof(global::Renrozo.Models.ProgramView.프)),
+                Binding = new Binding(nameof(global::Renrozo.Models.ProgramView.Number)),
                 MinWidth = 50,
                 MaxWidth = 150,
                 IsReadOnly = true,
@@ -381,7 +381,7 @@ namespace Views
             programGrid.Columns.Add(new DataGridTextColumn
             {
                 Header = global::Renrozo.Resources.Resources.Type,
-                Binding = new Binding(nameof(global::Renrozo.Models.ProgramView.채)),
+                Binding = new Binding(nameof(global::Renrozo.Models.ProgramView.Kind)),
                 MinWidth = 80,
                 MaxWidth = 150,
                 IsReadOnly = true,

@@ -9,23 +9,23 @@ namespace Renrozo.Models
         public ProgramView(Renrozo.Api.MusicProgram program)
         {
             Id = program.Id;
-            하 = program.State;
-            날 = program.Day;
-            시 = TimeOf(program.DataOraInizio);
-            종 = TimeOf(program.DataOraFine);
-            곳 = program.Name;
-            프 = program.Numero;
-            채 = program.Kind;
+            Status = program.State;
+            Date = program.Day;
+            Start = TimeOf(program.DataOraInizio);
+            End = TimeOf(program.DataOraFine);
+            Venue = program.Name;
+            Number = program.Numero;
+            Kind = program.Kind;
         }
 
         public string Id { get; }
-        public string 하 { get; }
-        public string 날 { get; }
-        public string 시 { get; }
-        public string 종 { get; }
-        public string 곳 { get; }
-        public string 프 { get; }
-        public string 채 { get; }
+        public string Status { get; }
+        public string Date { get; }
+        public string Start { get; }
+        public string End { get; }
+        public string Venue { get; }
+        public string Number { get; }
+        public string Kind { get; }
 
         private static string TimeOf(string? dateTime) =>
             DateTime.TryParseExact(dateTime, Renrozo.Utils.AppConstants.DatabaseDateFormat, null, System.Globalization.DateTimeStyles.None, out var value) ? value.ToString("HH:mm") : string.Empty;
