@@ -31,11 +31,11 @@ public class UpdateDownloader : Models.WebClientBase
     {
     }
 
-    public Task DownloadAsync(string link, DownloadTarget target) => 뙍(link, Path.GetFileName(new Uri(link).LocalPath), Renrozo.PathUtils.DataFolder);
+    public Task DownloadAsync(string link, DownloadTarget target) => DownloadFileAsync(link, Path.GetFileName(new Uri(link).LocalPath), Renrozo.PathUtils.DataFolder);
 
-    public void SubscribeDownloadCompleted(EventHandler<string> handler) => 뙍(handler);
-    public void UnsubscribeDownloadCompleted(EventHandler<string> handler) => 똜(handler);
-    public void SubscribeProgressChanged(EventHandler<int> handler) => 뙍(handler);
-    public void UnsubscribeProgressChanged(EventHandler<int> handler) => 똜(handler);
-    public void CancelDownload() => 똜();
+    public void SubscribeDownloadCompleted(EventHandler<string> handler) => AddDownloadCompletedHandler(handler);
+    public void UnsubscribeDownloadCompleted(EventHandler<string> handler) => RemoveDownloadCompletedHandler(handler);
+    public void SubscribeProgressChanged(EventHandler<int> handler) => AddProgressHandler(handler);
+    public void UnsubscribeProgressChanged(EventHandler<int> handler) => RemoveProgressHandler(handler);
+    public void CancelDownload() => CancelCurrentDownload();
 }

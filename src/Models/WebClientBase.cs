@@ -28,7 +28,7 @@ namespace Models
         /// Lock-free subscribe: retries until no other thread replaced the list between reading it
         /// and swapping in the combined one, so concurrent adds are not lost.
         /// </summary>
-        public void 뙍(EventHandler<int> callback)
+        public void AddProgressHandler(EventHandler<int> callback)
         {
             EventHandler<int> handler = progressChanged;
             EventHandler<int> handler2;
@@ -44,7 +44,7 @@ namespace Models
         /// Same compare-and-swap retry as subscribing; removing a callback that was never added
         /// leaves the list unchanged.
         /// </summary>
-        public void 똜(EventHandler<int> callback)
+        public void RemoveProgressHandler(EventHandler<int> callback)
         {
             EventHandler<int> handler = progressChanged;
             EventHandler<int> handler2;
@@ -56,7 +56,7 @@ namespace Models
             }
             while (handler != handler2);
         }
-        public void 뙍(EventHandler<string> callback)
+        public void AddDownloadCompletedHandler(EventHandler<string> callback)
         {
             EventHandler<string> handler = downloadCompleted;
             EventHandler<string> handler2;
@@ -68,7 +68,7 @@ namespace Models
             }
             while (handler != handler2);
         }
-        public void 똜(EventHandler<string> callback)
+        public void RemoveDownloadCompletedHandler(EventHandler<string> callback)
         {
             EventHandler<string> handler = downloadCompleted;
             EventHandler<string> handler2;
@@ -135,23 +135,23 @@ namespace Models
         /// <summary>
         /// This overload sends PUT; the other string-json overloads send POST.
         /// </summary>
-        protected async Task<HttpResult> 뙍(string url, string json, IDictionary<string, string> headers, string contentType)
+        protected async Task<HttpResult> PutJsonAsync(string url, string json, IDictionary<string, string> headers, string contentType)
         {
             return await SendPutAsync(url, headers, contentType, CancellationToken.None, null, json);
         }
-        protected async Task<HttpResult> 뙍(string url, IDictionary<string, string> body, IDictionary<string, string> headers, string contentType)
+        protected async Task<HttpResult> SendFormAsync(string url, IDictionary<string, string> body, IDictionary<string, string> headers, string contentType)
         {
             return await SendPostAsync(url, headers, contentType, CancellationToken.None, body, null);
         }
-        protected async Task<HttpResult> 똜(string url, string json, IDictionary<string, string> headers, string contentType)
+        protected async Task<HttpResult> SendJsonAsync(string url, string json, IDictionary<string, string> headers, string contentType)
         {
             return await SendPostAsync(url, headers, contentType, CancellationToken.None, null, json);
         }
-        protected async Task<HttpResult> 뙍(string url, IDictionary<string, string> body, IDictionary<string, string> headers, string contentType, CancellationToken cancellationToken)
+        protected async Task<HttpResult> SendFormAsync(string url, IDictionary<string, string> body, IDictionary<string, string> headers, string contentType, CancellationToken cancellationToken)
         {
             return await SendPostAsync(url, headers, contentType, cancellationToken, body, null);
         }
-        protected async Task<HttpResult> 뙍(string url, string json, IDictionary<string, string> headers, string contentType, CancellationToken cancellationToken)
+        protected async Task<HttpResult> SendJsonAsync(string url, string json, IDictionary<string, string> headers, string contentType, CancellationToken cancellationToken)
         {
             return await SendPostAsync(url, headers, contentType, cancellationToken, null, json);
         }
@@ -340,19 +340,19 @@ namespace Models
         /// <summary>
         /// GET without headers or cancellation.
         /// </summary>
-        protected async Task<HttpResult> 뙍(string url)
+        protected async Task<HttpResult> FetchAsync(string url)
         {
-            return await 뙍(url, null, CancellationToken.None);
+            return await FetchAsync(url, null, CancellationToken.None);
         }
-        protected async Task<HttpResult> 뙍(string url, Dictionary<string, string> headers)
+        protected async Task<HttpResult> FetchAsync(string url, Dictionary<string, string> headers)
         {
-            return await 뙍(url, headers, CancellationToken.None);
+            return await FetchAsync(url, headers, CancellationToken.None);
         }
         /// <summary>
         /// GET with optional headers. It follows the same failure and 401 handling as the POST and
         /// PUT paths, but without logging a request body.
         /// </summary>
-        protected async Task<HttpResult> 뙍(string url, Dictionary<string, string> headers, CancellationToken cancellationToken)
+        protected async Task<HttpResult> FetchAsync(string url, Dictionary<string, string> headers, CancellationToken cancellationToken)
         {
             HttpRequestMessage httpRequestMessage = new ();
             httpRequestMessage.RequestUri = new Uri(url);
@@ -411,9 +411,9 @@ namespace Models
                 Body = s,
             };
         }
-        public async Task 뙍(string url, string fileName, string directory)
+        public async Task DownloadFileAsync(string url, string fileName, string directory)
         {
-            // Each download replaces the shared source; 똜() cancels whichever download set it last
+            // Each download replaces the shared source; CancelCurrentDownload() cancels whichever download set it last
             // and throws if none is running, because the field is null between downloads. This
             // download keeps its own source, which another download's end leaves alone.
             var source = cancellationTokenSource = new CancellationTokenSource();
@@ -469,7 +469,7 @@ namespace Models
             Interlocked.CompareExchange(ref cancellationTokenSource, null, source);
             source.Dispose();
         }
-        public void 똜()
+        public void CancelCurrentDownload()
         {
             cancellationTokenSource.Cancel();
         }

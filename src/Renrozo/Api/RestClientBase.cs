@@ -19,13 +19,13 @@ public abstract class RestClientBase : WebClientBase
 
     protected CookieContainer CookieJar => bwc;
 
-    protected Task<HttpResult> PostFormAsync(string url, IDictionary<string, string> form, IDictionary<string, string> headers, string contentType) => 뙍(url, form, headers, contentType);
+    protected Task<HttpResult> PostFormAsync(string url, IDictionary<string, string> form, IDictionary<string, string> headers, string contentType) => SendFormAsync(url, form, headers, contentType);
 
-    protected Task<HttpResult> PostAsync(string url, string body, IDictionary<string, string> headers, string contentType) => 똜(url, body, headers, contentType);
+    protected Task<HttpResult> PostAsync(string url, string body, IDictionary<string, string> headers, string contentType) => SendJsonAsync(url, body, headers, contentType);
 
-    protected Task<HttpResult> GetAsync(string url, Dictionary<string, string> headers) => 뙍(url, headers);
+    protected Task<HttpResult> GetAsync(string url, Dictionary<string, string> headers) => FetchAsync(url, headers);
 
-    protected Task<HttpResult> GetAsync(string url) => 뙍(url);
+    protected Task<HttpResult> GetAsync(string url) => FetchAsync(url);
 
     /// <summary>
     /// The statuses of the backend's answers and the contents WebClientBase gives for an unauthorised or
