@@ -243,8 +243,6 @@ namespace Views
                 DetachController();
         }
 
-        private Task 뙄() => InitializeViewAsync();
-
         /// <summary>The page follows the controller's notices and its own buttons.</summary>
         private void AttachHandlers()
         {

@@ -67,7 +67,7 @@ namespace Views
         private async void AttachController()
         {
             var controller = _accountController = new AccountController();
-            await Dispatcher.UIThread.InvokeAsync(뙄);
+            await Dispatcher.UIThread.InvokeAsync(InitializeViewAsync);
             // The page left before it had loaded: its controller is already released.
             if (_accountController != controller)
                 return;

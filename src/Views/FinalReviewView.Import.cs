@@ -12,7 +12,7 @@ namespace Views {
         }
 
         private async void Refresh() {
-            await Dispatcher.UIThread.InvokeAsync(똚);
+            await Dispatcher.UIThread.InvokeAsync(UpdateSongCounter);
         }
 
         private async void 뙍(List<string> csvFiles) {
@@ -69,7 +69,7 @@ namespace Views {
         }
 
         private async void Initialize() {
-            뗸();
+            UpdateStepIndicators();
             _finalReviewController = new global::Pages.FinalReviewController();
             _finalReviewController.뙍(new EventHandler(뙠));
             _finalReviewController.뙍(new EventHandler<global::Models.RowChangedEventArgs>(뙍));
@@ -86,7 +86,7 @@ namespace Views {
             var clientSize = ((AvaloniaObject)global::Models.MainWindowAccess.GetMainWindow()).GetObservable(TopLevel.ClientSizeProperty);
             _sizeChangedDisposable = clientSize.Subscribe(new Action<Size>(뙍));
             await Dispatcher.UIThread.InvokeAsync(dtf);
-            await Dispatcher.UIThread.InvokeAsync(똯);
+            await Dispatcher.UIThread.InvokeAsync(AddLogoAnimationClass);
 
             if (navigationParameter == global::Views.FinalReviewMode.뙝) {
                 await Dispatcher.UIThread.InvokeAsync(ReopenSentBordero);
@@ -123,8 +123,8 @@ namespace Views {
                 await Dispatcher.UIThread.InvokeAsync(StartManualBordero);
             }
 
-            await Dispatcher.UIThread.InvokeAsync(똄);
-            await Dispatcher.UIThread.InvokeAsync(또);
+            await Dispatcher.UIThread.InvokeAsync(UpdateSongCounter);
+            await Dispatcher.UIThread.InvokeAsync(RemoveLogoAnimationClass);
             // Navigation handlers are attached last, after every setup step has finished.
             _dataContext.NavigatingFrom += 뙍;
             _dataContext.NavigatedFrom += 뙍;
@@ -136,7 +136,7 @@ namespace Views {
         }
 
         private async void OnActionTapped(object? sender, TappedEventArgs e) {
-            await Dispatcher.UIThread.InvokeAsync(뙰);
+            await Dispatcher.UIThread.InvokeAsync(UpdateSongCounter);
             // Marking the tap handled keeps it from bubbling up to parent elements.
             e.Handled = true;
         }

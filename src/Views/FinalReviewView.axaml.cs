@@ -85,7 +85,7 @@ public partial class FinalReviewView : ReactiveUserControl<global::Pages.FinalRe
     private void OnScrollViewerDisabled(object? sender, RoutedEventArgs e)
     {
         _isScrollViewerEnabled = false;
-        Dispatcher.UIThread.InvokeAsync(똸);
+        Dispatcher.UIThread.InvokeAsync(UpdateSongCounter);
     }
 
     /// <summary>

@@ -198,12 +198,6 @@ public partial class FinalReviewView : ReactiveUserControl<global::Pages.FinalRe
         ProseguiButton.IsEnabled = count > 0;
     }
 
-    private void 똚() => UpdateSongCounter();
-
-    private void 똸() => UpdateSongCounter();
-
-    private void 뗸() => UpdateStepIndicators();
-
     private void 뗹()
     {
         ListaCanzoni.ItemsSource = _finalReviewController!.Rows;
@@ -212,8 +206,6 @@ public partial class FinalReviewView : ReactiveUserControl<global::Pages.FinalRe
     }
 
     private void dtf() => EnableFilesDrop();
-
-    private void 똯() => AddLogoAnimationClass();
 
     /// <summary>Back from the sending page: the bordero being sent opens again.</summary>
     private void ReopenSentBordero()
@@ -235,12 +227,6 @@ public partial class FinalReviewView : ReactiveUserControl<global::Pages.FinalRe
 
     /// <summary>A bordero begun by hand: one empty row to fill in.</summary>
     private void StartManualBordero() => InserisciButton_Click(this, new RoutedEventArgs());
-
-    private void 똄() => UpdateSongCounter();
-
-    private void 또() => RemoveLogoAnimationClass();
-
-    private void 뙰() => UpdateSongCounter();
 }
 
 /// <summary>

@@ -18,7 +18,7 @@ namespace Views {
         /// Opens the bordero dialog and wires its button and close handlers.
         /// </summary>
         async Task OpenBorderoDialogAsync() {
-            this.뙄();
+            this.ClearDownloadHighlight();
 
             await this.StopListeningForDialogAsync();
 
@@ -50,7 +50,7 @@ namespace Views {
         /// Prepares the view and switches the application mode.
         /// </summary>
         async Task ChangeAppModeAsync() {
-            this.똲();
+            this.EnableDragDrop();
             await this.똳();
             this._dataContext.뙍(FinalReviewMode.뙇);
         }
@@ -77,15 +77,15 @@ namespace Views {
         async Task ReloadControllerFilesAsync() {
             await this.RecognizeFilesAsync(this._newBorderoController.LastSentFiles());
             this._newBorderoController.SetRecognitionEnabled(true);
-            this.뙝();
+            this.ClearInserisciManualeHighlight();
         }
 
         /// <summary>
         /// Displays the main file opening dialog, filtering for supported audio file formats allowing multiple file queueing.
         /// </summary>
         async Task ChooseFilesAsync() {
-            this.뙑();
-            this.뙜();
+            this.StopHintTextAnimation();
+            this.StartScegliFileAnimation();
 
             try {
                 var files = await TopLevel.GetTopLevel(this)!.StorageProvider.OpenFilePickerAsync(new FilePickerOpenOptions {
@@ -114,17 +114,17 @@ namespace Views {
             // Live subscriptions get their listening controls restored after a file pick. Other
             // subscription types skip this restore.
             if (this._newBorderoController?.CurrentPlan() == global::Renrozo.SubscriptionType.AbbonamentoLive) {
-                this.뙫();
-                this.똁();
-                this.뗾();
-                this.뙬();
+                this.StopRenrozoListeningAnimation();
+                this.ClearRenrozoSecondaryState();
+                this.StopScegliFileAnimation();
+                this.StartHintTextAnimation();
             }
 
-            this.뙣();
+            this.ClearScegliFileHighlight();
             this.뗻();
-            this.똲();
-            this.뙝();
-            this.뙄();
+            this.EnableDragDrop();
+            this.ClearInserisciManualeHighlight();
+            this.ClearDownloadHighlight();
             _ = this.ResetListeningAsync();
         }
 
@@ -158,7 +158,7 @@ namespace Views {
         /// Resets listening and reloads the current state.
         /// </summary>
         async Task ResetListeningAsync() {
-            this.뙫();
+            this.StopRenrozoListeningAnimation();
             await this.똎();
             await this.ShowPromptAsync(true);
         }
@@ -169,14 +169,14 @@ namespace Views {
         async Task StopAndResetAsync() {
             ButtonPulse.Reset(this.AnimazioneRenrozoEllipse);
             await this.ShowPromptAsync(false);
-            this.뙫();
-            this.뗾();
-            this.뙑();
-            this.똲();
-            this.뙬();
+            this.StopRenrozoListeningAnimation();
+            this.StopScegliFileAnimation();
+            this.StopHintTextAnimation();
+            this.EnableDragDrop();
+            this.StartHintTextAnimation();
             this.뗻();
-            this.뙝();
-            this.똁();
+            this.ClearInserisciManualeHighlight();
+            this.ClearRenrozoSecondaryState();
             _ = this.ResetListeningAsync();
             this.CliccaPerAnalizzareText.Text = Renrozo.Resources.Resources.StartListening;
         }
@@ -218,17 +218,17 @@ namespace Views {
                     // The controls are reset only when not recording, so an ongoing recording
                     // keeps its current visual state.
                     if (this._newBorderoController != null && !this._newBorderoController.뗾()) {
-                        this.뙫();
+                        this.StopRenrozoListeningAnimation();
                     }
                     
-                    this.뗾();
-                    this.뙑();
+                    this.StopScegliFileAnimation();
+                    this.StopHintTextAnimation();
 
                     if (this._newBorderoController != null) {
                         if (subscriptionType == global::Renrozo.SubscriptionType.AbbonamentoLive) {
-                            this.뙬();
+                            this.StartHintTextAnimation();
                             this.RenrozoButton.IsEnabled = true;
-                            if (isRecording) { this.똁(); }
+                            if (isRecording) { this.ClearRenrozoSecondaryState(); }
                         } else {
                             // Without a live subscription, listening is unavailable: the prompt
                             // switches to drag-or-select and the listen button is disabled.
@@ -288,10 +288,10 @@ namespace Views {
                         this._wasListeningBeforeAppModeChanged = false;
                     }
 
-                    this.뙫();
-                    this.뗾();
-                    this.뙑();
-                    this.뙄();
+                    this.StopRenrozoListeningAnimation();
+                    this.StopScegliFileAnimation();
+                    this.StopHintTextAnimation();
+                    this.ClearDownloadHighlight();
                     this.CliccaPerAnalizzareText.Text = Renrozo.Resources.Resources.StartSongsInsert;
                     _ = this.RefreshAsync();
                 }

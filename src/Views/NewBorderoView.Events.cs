@@ -69,7 +69,7 @@ public partial class NewBorderoView : ReactiveUserControl<global::Pages.NewBorde
 
 	private async void 뗷()
 	{
-		await Dispatcher.UIThread.InvokeAsync(뙃);
+		await Dispatcher.UIThread.InvokeAsync(StartDownloadAnimation);
 	}
 
 	private async Task 뙕()

@@ -69,7 +69,7 @@ public partial class NewBorderoView : ReactiveUserControl<global::Pages.NewBorde
     private async void OnCaptureFailed(object? sender, EventArgs e) => await Dispatcher.UIThread.InvokeAsync(StopAndResetAsync);
 
     /// <summary>The device-history window was closed.</summary>
-    private void OnDeviceHistoryClosed(object? sender, EventArgs e) => 똲();
+    private void OnDeviceHistoryClosed(object? sender, EventArgs e) => EnableDragDrop();
 
     /// <summary>
     /// A device and a period were chosen in the device-history window: the songs it recognised
@@ -251,33 +251,11 @@ public partial class NewBorderoView : ReactiveUserControl<global::Pages.NewBorde
 
     private Task 똎() => 똈(false);
 
-    private void 뙄() => ClearDownloadHighlight();
-
-    private void 뙑() => StopHintTextAnimation();
-
-    private void 뙜() => StartScegliFileAnimation();
-
-    private void 뙫() => StopRenrozoListeningAnimation();
-
-    private void 똁() => ClearRenrozoSecondaryState();
-
-    private void 뗾() => StopScegliFileAnimation();
-
-    private void 뙬() => StartHintTextAnimation();
-
-    private void 뙣() => ClearScegliFileHighlight();
-
     private void 뗻()
     {
         StopInserisciManualeAnimation();
         StopDownloadAnimation();
     }
-
-    private void 똲() => EnableDragDrop();
-
-    private void 뙝() => ClearInserisciManualeHighlight();
-
-    private void 뙃() => StartDownloadAnimation();
 
     private void 똝()
     {

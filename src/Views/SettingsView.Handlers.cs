@@ -233,11 +233,11 @@ public partial class SettingsView : ReactiveUserControl<global::Pages.SettingsVi
         RegistraEventoCheckBox.IsChecked = isRegistraEventoChecked;
         if (isRegistraEventoChecked)
         {
-            똊();
+            EnableOpenPath();
         }
         else 
         {
-            똻();
+            DisableOpenPath();
         }
         PreferisciTagCheckBox.IsChecked = ((ControllerBase)_settingsController).GetSettings().PrefersTags();
         // The checkbox shows the inverse of the stored flag.
@@ -249,7 +249,7 @@ public partial class SettingsView : ReactiveUserControl<global::Pages.SettingsVi
         // that case.
         if (!((ControllerBase)_settingsController).GetSettings().SavesEventRecordings())
         {
-            똻();
+            DisableOpenPath();
         }
     }
 }

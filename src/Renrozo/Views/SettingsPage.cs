@@ -172,9 +172,9 @@ namespace Views
         {
             SetFlag(Models.UserSettings.RecordEventKey, on);
             if (on)
-                똊();
+                EnableOpenPath();
             else
-                똻();
+                DisableOpenPath();
         }
 
         internal void PreferTagsChanged(bool on)
@@ -287,10 +287,6 @@ namespace Views
         private string 뙠(string? device) => string.IsNullOrEmpty(device) ? NoDevices : device;
 
         private static string 똜(string path) => path;
-
-        private void 똊() => EnableOpenPath();
-
-        private void 똻() => DisableOpenPath();
     }
 }
 
