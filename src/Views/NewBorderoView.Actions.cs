@@ -32,7 +32,7 @@ namespace Views {
         /// Responds to RenrozoButton clicks, branching between stopping and starting listening.
         /// </summary>
         async Task ToggleListeningAsync() {
-            this.RenrozoButton.Click -= new EventHandler<RoutedEventArgs>(this.뙍);
+            this.RenrozoButton.Click -= new EventHandler<RoutedEventArgs>(this.RenrozoButton_Click);
 
             // Swapping the handler out first means a second click during the awaited start or stop
             // is ignored rather than re-entering this method. It is re-attached only after the
@@ -43,7 +43,7 @@ namespace Views {
                 await this.StartListeningAsync();
             }
 
-            this.RenrozoButton.Click += new EventHandler<RoutedEventArgs>(this.뙍);
+            this.RenrozoButton.Click += new EventHandler<RoutedEventArgs>(this.RenrozoButton_Click);
         }
 
         /// <summary>
@@ -51,7 +51,7 @@ namespace Views {
         /// </summary>
         async Task ChangeAppModeAsync() {
             this.EnableDragDrop();
-            await this.똳();
+            await this.StartInserisciManualeAnimationAsync();
             this._dataContext.뙍(FinalReviewMode.뙇);
         }
 
@@ -121,7 +121,7 @@ namespace Views {
             }
 
             this.ClearScegliFileHighlight();
-            this.뗻();
+            this.StopInserisciAndDownloadAnimations();
             this.EnableDragDrop();
             this.ClearInserisciManualeHighlight();
             this.ClearDownloadHighlight();
@@ -159,7 +159,7 @@ namespace Views {
         /// </summary>
         async Task ResetListeningAsync() {
             this.StopRenrozoListeningAnimation();
-            await this.똎();
+            await this.HideRecognitionTextAsync();
             await this.ShowPromptAsync(true);
         }
 
@@ -174,7 +174,7 @@ namespace Views {
             this.StopHintTextAnimation();
             this.EnableDragDrop();
             this.StartHintTextAnimation();
-            this.뗻();
+            this.StopInserisciAndDownloadAnimations();
             this.ClearInserisciManualeHighlight();
             this.ClearRenrozoSecondaryState();
             _ = this.ResetListeningAsync();
@@ -253,7 +253,7 @@ namespace Views {
                     this.AnimazioneRenrozoEllipse.IsVisible = true;
                     this.AnimazioneScegliFileEllipse.IsVisible = true;
 
-                    this.뗻();
+                    this.StopInserisciAndDownloadAnimations();
                     _ = this.ResetListeningAsync();
                     this.CliccaPerAnalizzareText.Text = Renrozo.Resources.Resources.StartListening;
                     this.AttachHandlers();

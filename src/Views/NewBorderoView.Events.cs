@@ -49,12 +49,12 @@ public partial class NewBorderoView : ReactiveUserControl<global::Pages.NewBorde
 		_newBorderoController.RemoveSongRecognisedHandler(new EventHandler<global::Models.AcquiredSong>(OnSongRecognized));
 		_dataContext.NavigatedFrom -= OnPageLeft;
 		ControllerBase.RemoveProfileChangedHandler(new EventHandler(OnProfileChanged));
-		ControllerBase.RemoveListeningTickHandler(new EventHandler<global::Models.ListeningTickEventArgs>(뙍));
-		ControllerBase.RemovePageModeHandler(new EventHandler<global::Models.PageModeEventArgs>(뙍));
+		ControllerBase.RemoveListeningTickHandler(new EventHandler<global::Models.ListeningTickEventArgs>(OnListeningTick));
+		ControllerBase.RemovePageModeHandler(new EventHandler<global::Models.PageModeEventArgs>(OnPageModeChanged));
 		_newBorderoController.fie -= OnCaptureFailed;
 		// Handlers are detached before the final UI cleanup and before the controller is released
 		// and set to null, so no event reaches a half-torn-down view.
-		await Dispatcher.UIThread.InvokeAsync(뗼);
+		await Dispatcher.UIThread.InvokeAsync(ResetAnimationsAndDisableDragDrop);
 
 		_newBorderoController.똜();
 		_newBorderoController = null;
@@ -62,17 +62,17 @@ public partial class NewBorderoView : ReactiveUserControl<global::Pages.NewBorde
 		_recognitionTextSemaphore?.Dispose();
 	}
 
-	private async void 뙰()
+	private async void ShowIdlePrompt()
 	{
 		await ShowPromptAsync(false);
 	}
 
-	private async void 뗷()
+	private async void StartDownloadAnimationOnUiThread()
 	{
 		await Dispatcher.UIThread.InvokeAsync(StartDownloadAnimation);
 	}
 
-	private async Task 뙕()
+	private async Task StopAndResumeListeningAsync()
 	{
 		// When the controller reports 뗾 as true, StopListeningAsync is awaited before the view is refreshed, so the
 		// refresh sees its result.
@@ -81,38 +81,38 @@ public partial class NewBorderoView : ReactiveUserControl<global::Pages.NewBorde
 			await StopListeningAsync();
 		}
 
-		await Dispatcher.UIThread.InvokeAsync(똝);
+		await Dispatcher.UIThread.InvokeAsync(ShowStartListening);
 
 		_newBorderoController?.SetRecognitionEnabled(true);
 
-		// The listening-tick handler is attached only in this branch, and 똄 runs off the UI thread without
+		// The listening-tick handler is attached only in this branch, and CountListeningTimeAsync runs off the UI thread without
 		// being awaited.
 		if (_newBorderoController != null && _newBorderoController.IsListeningLive())
 		{
-			ControllerBase.AddListeningTickHandler(new EventHandler<global::Models.ListeningTickEventArgs>(뙍));
-			_ = Task.Run(똄);
+			ControllerBase.AddListeningTickHandler(new EventHandler<global::Models.ListeningTickEventArgs>(OnListeningTick));
+			_ = Task.Run(CountListeningTimeAsync);
 		}
 	}
 
-	private async void 똦()
+	private async void ResetListenButtonText()
 	{
 		// Detaching the four handlers first keeps clicks that arrive during the UI-thread update
 		// from running; re-adding them afterwards leaves exactly one subscription per button even
 		// if this runs more than once.
-		RenrozoButton.Click -= 뙍;
-		InserisciManualeButton.Click -= 뙠;
-		ScegliFileButton.Click -= 똜;
-		DownloadButton.Click -= 뙇;
+		RenrozoButton.Click -= RenrozoButton_Click;
+		InserisciManualeButton.Click -= InserisciManualeButton_Click;
+		ScegliFileButton.Click -= ScegliFileButton_Click;
+		DownloadButton.Click -= DownloadButton_Click;
 
-		await Dispatcher.UIThread.InvokeAsync(똸);
+		await Dispatcher.UIThread.InvokeAsync(SetStartListeningText);
 
-		ScegliFileButton.Click += 똜;
-		RenrozoButton.Click += 뙍;
-		InserisciManualeButton.Click += 뙠;
-		DownloadButton.Click += 뙇;
+		ScegliFileButton.Click += ScegliFileButton_Click;
+		RenrozoButton.Click += RenrozoButton_Click;
+		InserisciManualeButton.Click += InserisciManualeButton_Click;
+		DownloadButton.Click += DownloadButton_Click;
 	}
 
-	private async Task 똈(bool show)
+	private async Task SetRecognitionTextVisibleAsync(bool show)
 	{
 		// The visibility change waits until the semaphore is held.
 		if (_recognitionTextSemaphore != null)
@@ -130,7 +130,7 @@ public partial class NewBorderoView : ReactiveUserControl<global::Pages.NewBorde
 		_recognitionTextSemaphore?.Release();
 	}
 
-	private async Task 똚(global::Models.AcquisitionMode appMode)
+	private async Task ApplyAppModeAsync(global::Models.AcquisitionMode appMode)
 	{
 		var subscriptionType = _newBorderoController.CurrentPlan();
 		var showDownloadButton = subscriptionType == global::Renrozo.SubscriptionType.AbbonamentoLocale && _newBorderoController.HasDeviceHistory();
@@ -179,16 +179,16 @@ public partial class NewBorderoView : ReactiveUserControl<global::Pages.NewBorde
 		});
 	}
 
-	private async Task 똩()
+	private async Task StopListeningInBackgroundAsync()
 	{
-		// The listening-tick handler is detached before 뙓 runs in the background, so that work raises no
+		// The listening-tick handler is detached before StopListeningAndCapture runs in the background, so that work raises no
 		// updates into this view.
-		ControllerBase.RemoveListeningTickHandler(new EventHandler<global::Models.ListeningTickEventArgs>(뙍));
-		await Task.Run(뙓);
-		await Dispatcher.UIThread.InvokeAsync(뙘);
+		ControllerBase.RemoveListeningTickHandler(new EventHandler<global::Models.ListeningTickEventArgs>(OnListeningTick));
+		await Task.Run(StopListeningAndCapture);
+		await Dispatcher.UIThread.InvokeAsync(ShowStartListening);
 	}
 
-	private async Task 똍(IEnumerable<string> files)
+	private async Task ImportFilesAsync(IEnumerable<string> files)
 	{
 		if (_newBorderoController == null)
 		{

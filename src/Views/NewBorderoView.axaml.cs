@@ -46,7 +46,7 @@ namespace Views
         {
             DragDrop.SetAllowDrop(this, true);
             AddHandler(DragDrop.DropEvent, OnDrop);
-            AddHandler(DragDrop.DragOverEvent, new EventHandler<DragEventArgs>(this.뙍));
+            AddHandler(DragDrop.DragOverEvent, new EventHandler<DragEventArgs>(this.OnDragOver));
         }
 
         private void DisableDragDrop()
@@ -55,7 +55,7 @@ namespace Views
             RemoveHandler(DragDrop.DropEvent, OnDrop);
             // A new delegate is built here, but removal still matches the one added in
             // EnableDragDrop because delegates to the same method and target compare equal.
-            RemoveHandler(DragDrop.DragOverEvent, new EventHandler<DragEventArgs>(this.뙍));
+            RemoveHandler(DragDrop.DragOverEvent, new EventHandler<DragEventArgs>(this.OnDragOver));
         }
 
         private void StartInserisciManualeAnimation()

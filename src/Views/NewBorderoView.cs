@@ -23,7 +23,7 @@ public partial class NewBorderoView : ReactiveUserControl<global::Pages.NewBorde
         _newBorderoController.NewBordero();
         _newBorderoController.AddSongRecognisedHandler(new EventHandler<global::Models.AcquiredSong>(OnSongRecognized));
         _newBorderoController.fie += OnCaptureFailed;
-        ControllerBase.AddPageModeHandler(new EventHandler<global::Models.PageModeEventArgs>(뙍));
+        ControllerBase.AddPageModeHandler(new EventHandler<global::Models.PageModeEventArgs>(OnPageModeChanged));
         ControllerBase.AddProfileChangedHandler(new EventHandler(OnProfileChanged));
         DataContextChanged += (_, _) =>
         {
@@ -36,13 +36,13 @@ public partial class NewBorderoView : ReactiveUserControl<global::Pages.NewBorde
     }
 
     // Click handlers of the page's buttons.
-    private async void 뙍(object? sender, RoutedEventArgs e) => await ToggleListeningAsync();
+    private async void RenrozoButton_Click(object? sender, RoutedEventArgs e) => await ToggleListeningAsync();
 
-    private async void 똜(object? sender, RoutedEventArgs e) => await ChooseFilesAsync();
+    private async void ScegliFileButton_Click(object? sender, RoutedEventArgs e) => await ChooseFilesAsync();
 
-    private async void 뙠(object? sender, RoutedEventArgs e) => await ChangeAppModeAsync();
+    private async void InserisciManualeButton_Click(object? sender, RoutedEventArgs e) => await ChangeAppModeAsync();
 
-    private async void 뙇(object? sender, RoutedEventArgs e) => await OpenBorderoDialogAsync();
+    private async void DownloadButton_Click(object? sender, RoutedEventArgs e) => await OpenBorderoDialogAsync();
 
     /// <summary>The page is left: its handlers go and the controller is released.</summary>
     private void OnPageLeft(object? sender, EventArgs e) => OnClosed(e);
@@ -84,11 +84,11 @@ public partial class NewBorderoView : ReactiveUserControl<global::Pages.NewBorde
             _dataContext?.뙍(songs);
     }
 
-    private void 뙍(object? sender, global::Models.ListeningTickEventArgs tick) => OnUpdateBillingTime(sender, tick);
+    private void OnListeningTick(object? sender, global::Models.ListeningTickEventArgs tick) => OnUpdateBillingTime(sender, tick);
 
-    private async void 뙍(object? sender, global::Models.PageModeEventArgs mode) => await OnAppModeChangedAsync(mode.Mode());
+    private async void OnPageModeChanged(object? sender, global::Models.PageModeEventArgs mode) => await OnAppModeChangedAsync(mode.Mode());
 
-    private void 뙍(object? sender, DragEventArgs e)
+    private void OnDragOver(object? sender, DragEventArgs e)
     {
         e.DragEffects = e.DataTransfer.TryGetFiles() is { Length: > 0 } ? DragDropEffects.Copy : DragDropEffects.None;
     }
@@ -98,7 +98,7 @@ public partial class NewBorderoView : ReactiveUserControl<global::Pages.NewBorde
     {
         if (song == null)
             return;
-        await 똈(true);
+        await SetRecognitionTextVisibleAsync(true);
         await Dispatcher.UIThread.InvokeAsync(() =>
             _recognitionText.Text = $"{Renrozo.Resources.Resources.RecognitionInProgress} {_newBorderoController?.뙉().Count}: {song.TrackTitle} - {song.TrackArtist}");
     }
@@ -148,7 +148,7 @@ public partial class NewBorderoView : ReactiveUserControl<global::Pages.NewBorde
             return;
         StartRenrozoListeningAnimation();
         CliccaPerAnalizzareText.Text = Renrozo.Resources.Resources.StopListening;
-        _ = 뙕Counting();
+        _ = FollowListeningTimeAsync();
     }
 
     /// <summary>Stops listening and goes on to the final review with the songs recognised.</summary>
@@ -157,22 +157,22 @@ public partial class NewBorderoView : ReactiveUserControl<global::Pages.NewBorde
         if (_newBorderoController == null)
             return;
         _newBorderoController.뙠(true);
-        await Dispatcher.UIThread.InvokeAsync(똝);
+        await Dispatcher.UIThread.InvokeAsync(ShowStartListening);
         if (_newBorderoController.뙉().Count > 0)
             _dataContext?.뙍(FinalReviewMode.똜);
     }
 
-    private async Task 뙕Counting()
+    private async Task FollowListeningTimeAsync()
     {
         if (_newBorderoController?.IsListeningLive() != true)
             return;
-        ControllerBase.AddListeningTickHandler(new EventHandler<global::Models.ListeningTickEventArgs>(뙍));
-        await Task.Run(똄);
-        ControllerBase.RemoveListeningTickHandler(new EventHandler<global::Models.ListeningTickEventArgs>(뙍));
+        ControllerBase.AddListeningTickHandler(new EventHandler<global::Models.ListeningTickEventArgs>(OnListeningTick));
+        await Task.Run(CountListeningTimeAsync);
+        ControllerBase.RemoveListeningTickHandler(new EventHandler<global::Models.ListeningTickEventArgs>(OnListeningTick));
     }
 
     /// <summary>Reads the chosen or dropped files and sends them for recognition.</summary>
-    private Task RecognizeFilesAsync(IEnumerable<string> files) => 똍(files.ToList());
+    private Task RecognizeFilesAsync(IEnumerable<string> files) => ImportFilesAsync(files.ToList());
 
     /// <summary>
     /// Playlists (.m3u, .m3u8, .iss, .xspf) become the audio files they name, and a CSV playlist's
@@ -215,7 +215,7 @@ public partial class NewBorderoView : ReactiveUserControl<global::Pages.NewBorde
             GoOnToFinalReview();
         if (recognise && files.Count > 0 && _newBorderoController != null)
         {
-            await 똈(true);
+            await SetRecognitionTextVisibleAsync(true);
             _recognitionText.Text = Renrozo.Resources.Resources.RecognitionInProgress;
             await _newBorderoController.뙍(files);
         }
@@ -234,7 +234,7 @@ public partial class NewBorderoView : ReactiveUserControl<global::Pages.NewBorde
     }
 
     /// <summary>Attaches the buttons' handlers once.</summary>
-    private void AttachHandlers() => 똦();
+    private void AttachHandlers() => ResetListenButtonText();
 
     /// <summary>Stops listening first when a dialog is to open over the page.</summary>
     private async Task StopListeningForDialogAsync()
@@ -243,37 +243,35 @@ public partial class NewBorderoView : ReactiveUserControl<global::Pages.NewBorde
             await StopListeningAsync();
     }
 
-    private Task 똳()
+    private Task StartInserisciManualeAnimationAsync()
     {
         StartInserisciManualeAnimation();
         return Task.CompletedTask;
     }
 
-    private Task 똎() => 똈(false);
+    private Task HideRecognitionTextAsync() => SetRecognitionTextVisibleAsync(false);
 
-    private void 뗻()
+    private void StopInserisciAndDownloadAnimations()
     {
         StopInserisciManualeAnimation();
         StopDownloadAnimation();
     }
 
-    private void 똝()
+    private void ShowStartListening()
     {
         StopRenrozoListeningAnimation();
         CliccaPerAnalizzareText.Text = Renrozo.Resources.Resources.StartListening;
     }
 
-    private void 똸() => CliccaPerAnalizzareText.Text = Renrozo.Resources.Resources.StartListening;
+    private void SetStartListeningText() => CliccaPerAnalizzareText.Text = Renrozo.Resources.Resources.StartListening;
 
-    private void 뗼()
+    private void ResetAnimationsAndDisableDragDrop()
     {
         ResetAnimations();
         DisableDragDrop();
     }
 
-    private Task 똄() => _newBorderoController?.CountListeningTimeAsync() ?? Task.CompletedTask;
+    private Task CountListeningTimeAsync() => _newBorderoController?.CountListeningTimeAsync() ?? Task.CompletedTask;
 
-    private void 뙓() => _newBorderoController?.뙠(true);
-
-    private void 뙘() => 똝();
+    private void StopListeningAndCapture() => _newBorderoController?.뙠(true);
 }
