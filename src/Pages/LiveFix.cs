@@ -27,7 +27,7 @@ namespace Pages
         private void Subscribe()
         {
             if (fiw != null)
-                fiw.뙙(new EventHandler(OnServiceChanged));
+                fiw.AddUnauthorizedHandler(new EventHandler(OnServiceChanged));
         }
 
         /// <summary>
@@ -37,7 +37,7 @@ namespace Pages
         public void Unsubscribe()
         {
             if (fiw != null)
-                fiw.똶(new EventHandler(OnServiceChanged));
+                fiw.RemoveUnauthorizedHandler(new EventHandler(OnServiceChanged));
         }
 
         /// <summary>
@@ -46,7 +46,7 @@ namespace Pages
         /// </summary>
         public async Task<bool> LoginAsync(string email, string password)
         {
-            string check = await fiw.똜(email, password);
+            string check = await fiw.SignInAsync(email, password);
 
             if (string.Equals(check, a.xt.똲똗(), StringComparison.InvariantCultureIgnoreCase))
                 return false;

@@ -25,7 +25,7 @@ namespace Pages
         /// <summary>Starts listening on a new bordero, unless one is being listened to.</summary>
         public async Task<bool> 뙇()
         {
-            if (뗾())
+            if (IsCapturing())
                 return true;
             ClearSongs();
             return await StartListeningAsync();
@@ -34,7 +34,7 @@ namespace Pages
         /// <summary>The acquisition page opens: a new bordero begins, unless listening goes on.</summary>
         public void NewBordero()
         {
-            if (!뗾())
+            if (!IsCapturing())
                 ClearSongs();
         }
 
@@ -93,7 +93,7 @@ namespace Pages
         public bool HasDeviceHistory() => RecordingDevices().Count > 0;
 
         /// <summary>True while listening on a live plan, whose listening time is counted.</summary>
-        public bool IsListeningLive() => 뗾() && CurrentPlan() == SubscriptionType.AbbonamentoLive;
+        public bool IsListeningLive() => IsCapturing() && CurrentPlan() == SubscriptionType.AbbonamentoLive;
 
         /// <summary>Counts the listening time until listening stops.</summary>
         public Task CountListeningTimeAsync() => CountListeningAsync();

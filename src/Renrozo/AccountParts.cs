@@ -253,7 +253,7 @@ namespace Views
             AggiornaButton.Click += OnRefresh;
             LogoutButton.Click += OnLogout;
             var cards = new CompiledAvaloniaXaml.XamlIlContext.Context<AccountView>(null, [], "avares://Renrozo/Views/AccountView.axaml") { RootObject = this };
-            AbbonamentiLiveGridView.ItemTemplate = AbbonamentiNoLiveGridView.ItemTemplate = new FuncDataTemplate<object>((_, _) => (Control)뙫.뙝(cards));
+            AbbonamentiLiveGridView.ItemTemplate = AbbonamentiNoLiveGridView.ItemTemplate = new FuncDataTemplate<object>((_, _) => (Control)PlanCardTemplate.BuildPlanCard(cards));
             AbbonamentiLiveGridView.ItemsSource = _accountController.LivePlans;
             AbbonamentiNoLiveGridView.ItemsSource = _accountController.NoLivePlans;
         }

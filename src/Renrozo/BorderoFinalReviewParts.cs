@@ -84,7 +84,7 @@ namespace Views
 
         private void AnnullaButton_Click(object? sender, RoutedEventArgs e) => AnnullaButton_Click();
         private void StartListening() => _ = _finalReviewController?.ToggleListeningAsync(false);
-        private void LoadSongs() => 뗹();
+        private void LoadSongs() => BindRows();
         private async Task SaveBorderoAsync(bool changed)
         {
             if (changed)
@@ -97,7 +97,7 @@ namespace Views
         private void UpdateButtons() => UpdateSongCounter();
         private void RefreshSongList() => UpdateSongCounter();
         private void UpdateState() => UpdateSongCounter();
-        private void ReloadBordero() => 뗹();
+        private void ReloadBordero() => BindRows();
         private void Controller_NotificationRaised(object? sender, Renrozo.NotificationEventArgs e) => ControllerBase.ShowNotification(e.Message);
         private void ListaCanzoni_CollectionChanged(object? sender, NotifyCollectionChangedEventArgs e) => BindItemsCount();
         private void ImportFromBorderoDialog_Result(object? sender, Renrozo.DialogResultEventArgs e)

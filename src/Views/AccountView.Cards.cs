@@ -12,13 +12,13 @@ namespace Views
 {
     public partial class AccountView : ReactiveUserControl<global::Pages.AccountViewModel>
     {
-        private partial class 뙫
+        private partial class PlanCardTemplate
         {
             /// <summary>
             /// Builds one product card for the templated list; the root control supplies the tap
             /// handler, so this factory must run inside an AccountView tree.
             /// </summary>
-            public static object 뙝(IServiceProvider serviceProvider)
+            public static object BuildPlanCard(IServiceProvider serviceProvider)
             {
                 var rootProvider = (IRootObjectProvider)serviceProvider.GetService(typeof(IRootObjectProvider));
                 var root = (AccountView)rootProvider.RootObject;

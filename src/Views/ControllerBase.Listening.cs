@@ -87,7 +87,7 @@ namespace Views
         public static void SetPageMode(global::Models.AcquisitionMode mode) => pageModeChanged?.Invoke(null, new global::Models.PageModeEventArgs(mode));
 
         /// <summary>True while listening.</summary>
-        public bool 뗾() => engine.GetFFTLevel();
+        public bool IsCapturing() => engine.GetFFTLevel();
 
         /// <summary>The settings the controllers share.</summary>
         public global::Models.UserSettings GetSettings() => fix;

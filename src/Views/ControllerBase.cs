@@ -185,7 +185,7 @@ public static class BackendCalls
     /// <summary>Signs in to the SIAE portal: the user's name, or the portal client's failure reply.</summary>
     public static Task<string> SignInToSiaeAsync(this AppConnector portal, string user, string password) => portal.GetLoggedUser(user, password);
 
-    public static Task<string> 똜(this RenrozoClient client, string email, string password) => client.LoginAsync(email, password);
+    public static Task<string> SignInAsync(this RenrozoClient client, string email, string password) => client.LoginAsync(email, password);
 
     /// <summary>
     /// The profile of the signed-in session.
@@ -197,9 +197,9 @@ public static class BackendCalls
     /// </summary>
     public static Task<string> SendClientInfoAsync(this RenrozoClient client, ClientInfo core, string token) => client.SubmitAsync(JsonSerializer.Serialize(core));
 
-    public static void 뙙(this RenrozoClient client, EventHandler handler) => client.Unauthorized += handler;
+    public static void AddUnauthorizedHandler(this RenrozoClient client, EventHandler handler) => client.Unauthorized += handler;
 
-    public static void 똶(this RenrozoClient client, EventHandler handler) => client.Unauthorized -= handler;
+    public static void RemoveUnauthorizedHandler(this RenrozoClient client, EventHandler handler) => client.Unauthorized -= handler;
 }
 
 /// <summary>

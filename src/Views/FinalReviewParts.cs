@@ -48,7 +48,7 @@ namespace Views
 
         public void OnSecondary(EventHandler handler) => SecondaryButtonClickEvent += handler;
 
-        public Task 뙍() => ShowUntilClosedAsync();
+        public Task ShowAndWaitAsync() => ShowUntilClosedAsync();
     }
 
     /// <summary>
@@ -91,12 +91,12 @@ namespace Views
     /// <summary>
     /// A tap on a row of the final review: the row becomes the selected one.
     /// </summary>
-    internal class mk
+    internal class RowTap
     {
         public FinalReviewView dvm;
         public TappedEventArgs e;
 
-        public void 뙍()
+        public void Select()
         {
             if ((e.Source as global::Avalonia.StyledElement)?.DataContext is global::Models.FinalReviewRow row)
                 dvm.ListaCanzoni.SelectedItem = row;

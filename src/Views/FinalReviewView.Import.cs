@@ -7,15 +7,15 @@ using Avalonia.Threading;
 
 namespace Views {
     public partial class FinalReviewView : ReactiveUI.Avalonia.ReactiveUserControl<global::Pages.FinalReviewViewModel> {
-        private async void 뙍(object? sender, global::Models.PageModeEventArgs appMode) {
-            await 뙍(appMode.Mode());
+        private async void OnPageModeChanged(object? sender, global::Models.PageModeEventArgs appMode) {
+            await ApplyPageModeAsync(appMode.Mode());
         }
 
         private async void Refresh() {
             await Dispatcher.UIThread.InvokeAsync(UpdateSongCounter);
         }
 
-        private async void 뙍(List<string> csvFiles) {
+        private async void ImportCsvFiles(List<string> csvFiles) {
             foreach (var csvFile in csvFiles) {
                 // Files are imported one after another on the UI thread, each with its own
                 // importer, and all share the same cancellation token.
@@ -28,17 +28,17 @@ namespace Views {
             if (_finalReviewController is { }) {
                 // The follow-up step runs only when all three controller checks come back false
                 // after every file has been imported.
-                if (_finalReviewController.IsRecognizingFiles() is false && _finalReviewController.뗾() is false && _finalReviewController.IsSaving() is false) {
+                if (_finalReviewController.IsRecognizingFiles() is false && _finalReviewController.IsCapturing() is false && _finalReviewController.IsSaving() is false) {
                     await Dispatcher.UIThread.InvokeAsync(UpdateSongCounter);
                 }
             }
         }
 
-        private async void 뙍(object? sender, global::Models.PlaylistImportEventArgs args) {
+        private async void OnPlaylistFieldsMapped(object? sender, global::Models.PlaylistImportEventArgs args) {
             // Detach this handler from the importer that raised the event, so a later raise from
             // the same importer does not run a second import.
             if (sender is PlaylistImport importer) {
-                importer.RemoveMappedHandler(new EventHandler<global::Models.PlaylistImportEventArgs>(뙍));
+                importer.RemoveMappedHandler(new EventHandler<global::Models.PlaylistImportEventArgs>(OnPlaylistFieldsMapped));
             }
 
             _finalReviewController?.BeginWork(new ReviewNotice(string.Concat(Renrozo.Resources.Resources.SongsImportFromFile, a.xt.똄(), args.GetTitle()), false));
@@ -72,19 +72,19 @@ namespace Views {
             UpdateStepIndicators();
             _finalReviewController = new global::Pages.FinalReviewController();
             _finalReviewController.뙍(new EventHandler(뙠));
-            _finalReviewController.뙍(new EventHandler<global::Models.RowChangedEventArgs>(뙍));
-            _finalReviewController.뙍(new EventHandler<bool>(뙍));
+            _finalReviewController.뙍(new EventHandler<global::Models.RowChangedEventArgs>(OnRowChanged));
+            _finalReviewController.뙍(new EventHandler<bool>(OnBusyChanged));
             _finalReviewController.fbv += new EventHandler(뙇);
-            global::Views.ControllerBase.AddProfileChangedHandler(new EventHandler(뙝));
-            global::Views.ControllerBase.AddPageModeHandler(new EventHandler<global::Models.PageModeEventArgs>(뙍));
+            global::Views.ControllerBase.AddProfileChangedHandler(new EventHandler(OnProfileChanged));
+            global::Views.ControllerBase.AddPageModeHandler(new EventHandler<global::Models.PageModeEventArgs>(OnPageModeChanged));
             _finalReviewController.NewBordero();
-            await Dispatcher.UIThread.InvokeAsync(뗹);
+            await Dispatcher.UIThread.InvokeAsync(BindRows);
 
             var navigationParameter = _dataContext.NavigationParameter;
             // The subscription is kept in a field so it can be disposed later; each client size
             // change calls the resize handler.
             var clientSize = ((AvaloniaObject)global::Models.MainWindowAccess.GetMainWindow()).GetObservable(TopLevel.ClientSizeProperty);
-            _sizeChangedDisposable = clientSize.Subscribe(new Action<Size>(뙍));
+            _sizeChangedDisposable = clientSize.Subscribe(new Action<Size>(FitListHeight));
             await Dispatcher.UIThread.InvokeAsync(dtf);
             await Dispatcher.UIThread.InvokeAsync(AddLogoAnimationClass);
 
@@ -109,14 +109,14 @@ namespace Views {
                     await Dispatcher.UIThread.InvokeAsync(OnUploadConfirmed);
                 }
 
-                if (_finalReviewController.뗾()) {
-                    _finalReviewController.AddSongRecognisedHandler(new EventHandler<global::Models.AcquiredSong>(뙍));
+                if (_finalReviewController.IsCapturing()) {
+                    _finalReviewController.AddSongRecognisedHandler(new EventHandler<global::Models.AcquiredSong>(OnSongRecognized));
                     await Dispatcher.UIThread.InvokeAsync(ContinueListening);
                 }
 
                 // The last step runs only when all three checks are false and the list returned by
                 // the controller holds at least one entry.
-                if (_finalReviewController.IsRecognizingFiles() is false && _finalReviewController.뗾() is false && _finalReviewController.IsSaving() is false && _finalReviewController.뙉().Count > 0) {
+                if (_finalReviewController.IsRecognizingFiles() is false && _finalReviewController.IsCapturing() is false && _finalReviewController.IsSaving() is false && _finalReviewController.뙉().Count > 0) {
                     await Dispatcher.UIThread.InvokeAsync(ShowRecognizedSongs);
                 }
             } else if (navigationParameter == global::Views.FinalReviewMode.뙇) {
@@ -126,13 +126,13 @@ namespace Views {
             await Dispatcher.UIThread.InvokeAsync(UpdateSongCounter);
             await Dispatcher.UIThread.InvokeAsync(RemoveLogoAnimationClass);
             // Navigation handlers are attached last, after every setup step has finished.
-            _dataContext.NavigatingFrom += 뙍;
-            _dataContext.NavigatedFrom += 뙍;
+            _dataContext.NavigatingFrom += OnPageNavigatingFrom;
+            _dataContext.NavigatedFrom += OnPageNavigatedFrom;
         }
 
         private async void OnElementTapped(object? sender, TappedEventArgs e) {
-            var tapHandler = new mk { dvm = this, e = e };
-            await Dispatcher.UIThread.InvokeAsync(tapHandler.뙍);
+            var tapHandler = new RowTap { dvm = this, e = e };
+            await Dispatcher.UIThread.InvokeAsync(tapHandler.Select);
         }
 
         private async void OnActionTapped(object? sender, TappedEventArgs e) {

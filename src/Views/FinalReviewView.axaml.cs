@@ -116,9 +116,9 @@ public partial class FinalReviewView : ReactiveUserControl<global::Pages.FinalRe
 
         if (_finalReviewController != null)
         {
-            _finalReviewController.똜(new EventHandler<global::Models.RowChangedEventArgs>(뙍));
-            _finalReviewController.RemoveSongRecognisedHandler(new EventHandler<global::Models.AcquiredSong>(뙍));
-            _finalReviewController.똜(new EventHandler<bool>(뙍));
+            _finalReviewController.똜(new EventHandler<global::Models.RowChangedEventArgs>(OnRowChanged));
+            _finalReviewController.RemoveSongRecognisedHandler(new EventHandler<global::Models.AcquiredSong>(OnSongRecognized));
+            _finalReviewController.똜(new EventHandler<bool>(OnBusyChanged));
         }
 
         // The caller receives this task through the event args and can await it before leaving the
@@ -130,16 +130,16 @@ public partial class FinalReviewView : ReactiveUserControl<global::Pages.FinalRe
     {
         _dataContext.NavigatedFrom -= OnNavigatedFrom;
 
-        global::Views.ControllerBase.RemoveProfileChangedHandler(new EventHandler(뙝));
+        global::Views.ControllerBase.RemoveProfileChangedHandler(new EventHandler(OnProfileChanged));
 
         // A failed cast leaves null here and the unsubscribe would throw; the empty catch lets the
         // remaining teardown still run.
-        try { (ListaCanzoni.ItemsSource as global::Models.RowCollection<global::Models.FinalReviewRow>).CollectionChanged -= 뙍; } catch { }
+        try { (ListaCanzoni.ItemsSource as global::Models.RowCollection<global::Models.FinalReviewRow>).CollectionChanged -= OnRowsChanged; } catch { }
 
         _finalReviewController.fbv -= 뙇;
 
-        global::Views.ControllerBase.RemovePageModeHandler(new EventHandler<global::Models.PageModeEventArgs>(뙍));
-        global::Views.ControllerBase.RemoveListeningTickHandler(new EventHandler<global::Models.ListeningTickEventArgs>(뙍));
+        global::Views.ControllerBase.RemovePageModeHandler(new EventHandler<global::Models.PageModeEventArgs>(OnPageModeChanged));
+        global::Views.ControllerBase.RemoveListeningTickHandler(new EventHandler<global::Models.ListeningTickEventArgs>(OnPageNavigatedFrom));
 
         _sizeChangedDisposable.Dispose();
         _finalReviewController.Release();
@@ -185,7 +185,7 @@ public partial class FinalReviewView : ReactiveUserControl<global::Pages.FinalRe
                     else if (dragged.Any(File.Exists))
                     {
                         // Only the first dragged path is handed on, even when several files exist.
-                        await MainWindow.Instance.DroppedFilesRecognizer.RecognizeAsync(FileSiaeHelpers.똜(dragged.First()));
+                        await MainWindow.Instance.DroppedFilesRecognizer.RecognizeAsync(FileSiaeHelpers.ToLocalPaths(dragged.First()));
                         return;
                     }
                 }
@@ -211,7 +211,7 @@ public partial class FinalReviewView : ReactiveUserControl<global::Pages.FinalRe
         AddHandler(Avalonia.Input.DragDrop.DropEvent, OnFilesDropped);
         // Also handles DragOver, so the control can report whether it accepts the drop while the
         // pointer moves over it.
-        AddHandler(Avalonia.Input.DragDrop.DragOverEvent, 뙍);
+        AddHandler(Avalonia.Input.DragDrop.DragOverEvent, OnDragOver);
     }
 
     /// <summary>
@@ -222,7 +222,7 @@ public partial class FinalReviewView : ReactiveUserControl<global::Pages.FinalRe
     {
         Avalonia.Input.DragDrop.SetAllowDrop(this, false);
         RemoveHandler(Avalonia.Input.DragDrop.DropEvent, OnFilesDropped);
-        RemoveHandler(Avalonia.Input.DragDrop.DragOverEvent, 뙍);
+        RemoveHandler(Avalonia.Input.DragDrop.DragOverEvent, OnDragOver);
     }
 
     private bool _isScrollViewerEnabled = true;
@@ -230,7 +230,7 @@ public partial class FinalReviewView : ReactiveUserControl<global::Pages.FinalRe
     private void OnSongsDialogCreated(object? sender, BorderoSongsDialog dialog)
     {
         dialog.ExportSongsRequested += OnSongsImported;
-        dialog.GoBackRequested += 똲;
+        dialog.GoBackRequested += OnGoBackRequested;
     }
 
     private void AddLogoAnimationClass()

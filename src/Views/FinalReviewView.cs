@@ -33,9 +33,9 @@ public partial class FinalReviewView : ReactiveUserControl<global::Pages.FinalRe
     public global::Pages.FinalReviewController? Controller => _finalReviewController;
 
     // Handlers of the controller's events.
-    private void 뙍(object? sender, global::Models.RowChangedEventArgs e) => UpdateSongCounter();
+    private void OnRowChanged(object? sender, global::Models.RowChangedEventArgs e) => UpdateSongCounter();
 
-    private async void 뙍(object? sender, global::Models.AcquiredSong song)
+    private async void OnSongRecognized(object? sender, global::Models.AcquiredSong song)
     {
         if (_finalReviewController != null)
             await Dispatcher.UIThread.InvokeAsync(() => _finalReviewController.AddRowAsync(new global::Models.TrackInfo(song.TrackTitle, song.TrackArtist, song.TrackCompositor)
@@ -44,26 +44,26 @@ public partial class FinalReviewView : ReactiveUserControl<global::Pages.FinalRe
             }));
     }
 
-    private void 뙍(object? sender, bool busy) => Dispatcher.UIThread.Post(() => IsEnabled = !busy);
+    private void OnBusyChanged(object? sender, bool busy) => Dispatcher.UIThread.Post(() => IsEnabled = !busy);
 
-    private void 뙍(object? sender, NotifyCollectionChangedEventArgs e) => UpdateSongCounter();
+    private void OnRowsChanged(object? sender, NotifyCollectionChangedEventArgs e) => UpdateSongCounter();
 
     private void 뙇(object? sender, EventArgs e) => Dispatcher.UIThread.Post(UpdateSongCounter);
 
-    private void 뙝(object? sender, EventArgs e) => Dispatcher.UIThread.Post(UpdateSongCounter);
+    private void OnProfileChanged(object? sender, EventArgs e) => Dispatcher.UIThread.Post(UpdateSongCounter);
 
     private void 뙠(object? sender, EventArgs e) => Dispatcher.UIThread.Post(() => NomeBorderoTextBox.Text = _finalReviewController?.Bordero.Name);
 
     private void 똜(object? sender, EventArgs e) => Dispatcher.UIThread.Post(() => NomeBorderoTextBox.Text = _finalReviewController?.Bordero.Name);
 
-    private void 뙍(object? sender, EventArgs e) => OnNavigatedFrom(sender!, e);
+    private void OnPageNavigatedFrom(object? sender, EventArgs e) => OnNavigatedFrom(sender!, e);
 
-    private void 뙍(object? sender, NavigationEvent e) => OnNavigatingFrom(sender!, e);
+    private void OnPageNavigatingFrom(object? sender, NavigationEvent e) => OnNavigatingFrom(sender!, e);
 
-    private void 뙍(object? sender, DragEventArgs e) =>
+    private void OnDragOver(object? sender, DragEventArgs e) =>
         e.DragEffects = e.DataTransfer.TryGetFiles() is { Length: > 0 } ? DragDropEffects.Copy : DragDropEffects.None;
 
-    private void 뙍(Size size) => ListaCanzoni.MaxHeight = Math.Max(200, size.Height - 320);
+    private void FitListHeight(Size size) => ListaCanzoni.MaxHeight = Math.Max(200, size.Height - 320);
 
     /// <summary>Songs chosen in another bordero join the rows.</summary>
     private async void OnSongsImported(object? sender, List<Song> songs)
@@ -72,7 +72,7 @@ public partial class FinalReviewView : ReactiveUserControl<global::Pages.FinalRe
             await _finalReviewController!.AddRowAsync(song);
     }
 
-    private void 똲(object? sender, EventArgs e) => ImportaDaBorderoButton_Click(this, new RoutedEventArgs());
+    private void OnGoBackRequested(object? sender, EventArgs e) => ImportaDaBorderoButton_Click(this, new RoutedEventArgs());
 
     /// <summary>Whether a drop of playlists goes on; the rows are shown as songs, so it does.</summary>
     private Task<bool> AcceptsPlaylistDropAsync(IEnumerable<string> files) => Task.FromResult(false);
@@ -90,12 +90,12 @@ public partial class FinalReviewView : ReactiveUserControl<global::Pages.FinalRe
         if (audio.Count == 0 || _finalReviewController == null)
             return;
         // The songs recognised in them join the rows as they come.
-        _finalReviewController.RemoveSongRecognisedHandler(new EventHandler<global::Models.AcquiredSong>(뙍));
-        _finalReviewController.AddSongRecognisedHandler(new EventHandler<global::Models.AcquiredSong>(뙍));
+        _finalReviewController.RemoveSongRecognisedHandler(new EventHandler<global::Models.AcquiredSong>(OnSongRecognized));
+        _finalReviewController.AddSongRecognisedHandler(new EventHandler<global::Models.AcquiredSong>(OnSongRecognized));
         await new DroppedFilesRecognizer().RecognizeAsync(audio);
     }
 
-    private async Task 뙍(global::Models.AcquisitionMode mode) => await Dispatcher.UIThread.InvokeAsync(() => IsEnabled = mode != global::Models.AcquisitionMode.뙃);
+    private async Task ApplyPageModeAsync(global::Models.AcquisitionMode mode) => await Dispatcher.UIThread.InvokeAsync(() => IsEnabled = mode != global::Models.AcquisitionMode.뙃);
 
     /// <summary>Saves before the page is left; an incomplete bordero is not saved.</summary>
     private async Task SaveBeforeLeavingAsync()
@@ -198,10 +198,10 @@ public partial class FinalReviewView : ReactiveUserControl<global::Pages.FinalRe
         ProseguiButton.IsEnabled = count > 0;
     }
 
-    private void 뗹()
+    private void BindRows()
     {
         ListaCanzoni.ItemsSource = _finalReviewController!.Rows;
-        _finalReviewController.Rows.CollectionChanged += 뙍;
+        _finalReviewController.Rows.CollectionChanged += OnRowsChanged;
         NomeBorderoTextBox.Text = _finalReviewController.Bordero.Name;
     }
 
@@ -242,7 +242,7 @@ public class DroppedFilesRecognizer : ControllerBase
 /// </summary>
 public static class FileSiaeHelpers
 {
-    public static List<string> 똜(string path) => [Uri.TryCreate(path, UriKind.Absolute, out var uri) && uri.IsFile ? uri.LocalPath : path];
+    public static List<string> ToLocalPaths(string path) => [Uri.TryCreate(path, UriKind.Absolute, out var uri) && uri.IsFile ? uri.LocalPath : path];
 }
 
 /// <summary>

@@ -37,7 +37,7 @@ namespace Views {
             // Swapping the handler out first means a second click during the awaited start or stop
             // is ignored rather than re-entering this method. It is re-attached only after the
             // await, so if StopListeningAsync or StartListeningAsync throws, the button stays without its handler.
-            if (this._newBorderoController.뗾()) {
+            if (this._newBorderoController.IsCapturing()) {
                 await this.StopListeningAsync();
             } else {
                 await this.StartListeningAsync();
@@ -207,7 +207,7 @@ namespace Views {
         /// </summary>
         async Task OnAppModeChangedAsync(global::Models.AcquisitionMode appMode) {
             var subscriptionType = this._newBorderoController?.CurrentPlan();
-            var isRecording = this._newBorderoController?.뗾() == true;
+            var isRecording = this._newBorderoController?.IsCapturing() == true;
             // The recording flag and subscription type are read once, before the UI-thread hop.
             // Both branches below act on these snapshots, even if the controller changes state
             // before the dispatched work runs.
@@ -217,7 +217,7 @@ namespace Views {
                 if (appMode == global::Models.AcquisitionMode.뙠) {
                     // The controls are reset only when not recording, so an ongoing recording
                     // keeps its current visual state.
-                    if (this._newBorderoController != null && !this._newBorderoController.뗾()) {
+                    if (this._newBorderoController != null && !this._newBorderoController.IsCapturing()) {
                         this.StopRenrozoListeningAnimation();
                     }
                     

@@ -76,7 +76,7 @@ public partial class NewBorderoView : ReactiveUserControl<global::Pages.NewBorde
 	{
 		// When the controller reports 뗾 as true, StopListeningAsync is awaited before the view is refreshed, so the
 		// refresh sees its result.
-		if (_newBorderoController != null && _newBorderoController.뗾())
+		if (_newBorderoController != null && _newBorderoController.IsCapturing())
 		{
 			await StopListeningAsync();
 		}
@@ -136,7 +136,7 @@ public partial class NewBorderoView : ReactiveUserControl<global::Pages.NewBorde
 		var showDownloadButton = subscriptionType == global::Renrozo.SubscriptionType.AbbonamentoLocale && _newBorderoController.HasDeviceHistory();
 		// Recording is taken as "controller present and 뗾 false"; the device pickers are enabled
 		// only while not recording.
-		var isRecording = _newBorderoController != null && !_newBorderoController.뗾();
+		var isRecording = _newBorderoController != null && !_newBorderoController.IsCapturing();
 
 		await Dispatcher.UIThread.InvokeAsync(async () =>
 		{

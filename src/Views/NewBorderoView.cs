@@ -105,7 +105,7 @@ public partial class NewBorderoView : ReactiveUserControl<global::Pages.NewBorde
 
     private void OnVolumeWarning(object? sender, double average) => Dispatcher.UIThread.Post(() =>
     {
-        if (_volumeWarning != null || _newBorderoController?.뗾() != true)
+        if (_volumeWarning != null || _newBorderoController?.IsCapturing() != true)
             return;
         _volumeWarning = new VolumeWarningWindow(average);
         _volumeWarning.Closed += (_, _) => _volumeWarning = null;
@@ -137,7 +137,7 @@ public partial class NewBorderoView : ReactiveUserControl<global::Pages.NewBorde
     /// <summary>Songs taken from files go on to the final review, unless listening goes on.</summary>
     private void GoOnToFinalReview()
     {
-        if (_newBorderoController is { } controller && !controller.뗾() && controller.뙉().Count > 0)
+        if (_newBorderoController is { } controller && !controller.IsCapturing() && controller.뙉().Count > 0)
             _dataContext?.뙍(FinalReviewMode.똜);
     }
 
@@ -226,7 +226,7 @@ public partial class NewBorderoView : ReactiveUserControl<global::Pages.NewBorde
     {
         await Dispatcher.UIThread.InvokeAsync(() =>
         {
-            var listening = _newBorderoController?.뗾() == true;
+            var listening = _newBorderoController?.IsCapturing() == true;
             CliccaPerAnalizzareText.Text = listening ? Renrozo.Resources.Resources.StopListening : Renrozo.Resources.Resources.StartListening;
             if (reset)
                 StopHintTextAnimation();
@@ -239,7 +239,7 @@ public partial class NewBorderoView : ReactiveUserControl<global::Pages.NewBorde
     /// <summary>Stops listening first when a dialog is to open over the page.</summary>
     private async Task StopListeningForDialogAsync()
     {
-        if (_newBorderoController?.뗾() == true)
+        if (_newBorderoController?.IsCapturing() == true)
             await StopListeningAsync();
     }
 

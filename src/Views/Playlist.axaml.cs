@@ -135,7 +135,7 @@ namespace Views
             // The success dialog is shown and then awaited, so navigation to the dashboard happens
             // only after it is dismissed.
             DialogOpener.Open(successDialog, false, null, false);
-            await successDialog.뙍();
+            await successDialog.ShowAndWaitAsync();
 
             await Dispatcher.UIThread.InvokeAsync(() =>
             {

@@ -37,7 +37,7 @@ public partial class SendView : ReactiveUserControl<global::Pages.SendViewModel>
         }
 
         DialogOpener.Open(dialogo, false, null, false);
-        await dialogo.뙍();
+        await dialogo.ShowAndWaitAsync();
 
         // Success hands control to the data context. The "already exists" result leaves both
         // buttons disabled, because the dialog's two handlers take over from there. Any other

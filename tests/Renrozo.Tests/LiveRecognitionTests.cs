@@ -144,13 +144,13 @@ public class LiveRecognitionTests
         try
         {
             Assert.True(await controller.뙇());
-            Assert.True(controller.뗾());
+            Assert.True(controller.IsCapturing());
             // Two snippets of the same song give one row, marked as recognised by listening.
             for (var i = 0; i < 300 && controller.뙉().Count == 0; i++)
                 await Task.Delay(100);
             await Task.Delay(TimeSpan.FromSeconds(12));
             controller.뙠(true);
-            Assert.False(controller.뗾());
+            Assert.False(controller.IsCapturing());
             var song = Assert.Single(controller.뙉());
             Assert.Equal(("Onde Lunghe", SongInsertType.Listening), (song.TrackTitle, song.SongInsertType));
             Assert.Equal(0, warnings);
@@ -200,7 +200,7 @@ public class LiveRecognitionTests
             }
             window.OwnedWindows.OfType<Renrozo.Views.VolumeWarningWindow>().Single().Close();
             listen.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
-            await TestApp.UntilAsync(() => !new Pages.NewBorderoController().뗾());
+            await TestApp.UntilAsync(() => !new Pages.NewBorderoController().IsCapturing());
             Assert.IsType<Pages.NewBorderoViewModel>(window.MainView.ViewModel!.Router.GetCurrentViewModel());
             // The engine's snippet loop ends a second after it is stopped.
             await Task.Delay(2000);
