@@ -14,7 +14,7 @@ public class AccountViewModel : Views.PageViewModel
 		HostScreen = screen;
 	}
 
-	public async void 뙍()
+	public async void ReloadAccountPage()
 	{
 		// The prepare step must finish before the startup routine runs.
 		await LeaveForAsync(typeof(global::Models.AcquisitionMode));

@@ -28,17 +28,17 @@ namespace Pages
 
         public global::Pages.BorderoSession Bordero { get; private set; } = new();
 
-        public void 뙍(EventHandler<global::Models.RowChangedEventArgs> handler) => rowChanged += handler;
+        public void AddRowChangedHandler(EventHandler<global::Models.RowChangedEventArgs> handler) => rowChanged += handler;
 
-        public void 똜(EventHandler<global::Models.RowChangedEventArgs> handler) => rowChanged -= handler;
+        public void RemoveRowChangedHandler(EventHandler<global::Models.RowChangedEventArgs> handler) => rowChanged -= handler;
 
-        public void 뙍(EventHandler<bool> handler) => busyChanged += handler;
+        public void AddBusyChangedHandler(EventHandler<bool> handler) => busyChanged += handler;
 
-        public void 똜(EventHandler<bool> handler) => busyChanged -= handler;
+        public void RemoveBusyChangedHandler(EventHandler<bool> handler) => busyChanged -= handler;
 
-        public void 뙍(EventHandler handler) => changed += handler;
+        public void AddChangedHandler(EventHandler handler) => changed += handler;
 
-        public void 뙠(EventHandler handler) => borderoLoaded += handler;
+        public void AddBorderoLoadedHandler(EventHandler handler) => borderoLoaded += handler;
 
         /// <summary>The detailed view (source files shown) is off: the rows show their songs.</summary>
         public bool DetailedViewOff() => false;

@@ -45,13 +45,13 @@ public class FinalReviewViewModel : PageViewModel {
 
     public Views.FinalReviewMode NavigationParameter { get; }
 
-    public async void 뙍() {
+    public async void GoToSettings() {
         await TaskToExecute(typeof(SettingsViewModel));
         // The back stack is cleared, so this screen cannot be returned to.
         await HostScreen.Router.NavigateAndReset.Execute(new SettingsViewModel(HostScreen));
     }
 
-    public async void 똜() {
+    public async void GoToSending() {
         await TaskToExecute(typeof(SendViewModel));
         await HostScreen.Router.NavigateAndReset.Execute(new SendViewModel(HostScreen));
     }

@@ -18,22 +18,22 @@ public class HubViewModel : Views.PageViewModel
 		HostScreen = screen;
 		// The hub has no view of its own: once shown, it opens the song acquisition page (after the
 		// navigation that showed it has ended).
-		screen.Router.CurrentViewModel.Where(page => page == this).Take(1).Subscribe(_ => Avalonia.Threading.Dispatcher.UIThread.Post(뙍));
+		screen.Router.CurrentViewModel.Where(page => page == this).Take(1).Subscribe(_ => Avalonia.Threading.Dispatcher.UIThread.Post(GoToNewBordero));
 	}
 
-	public async void 뙍()
+	public async void GoToNewBordero()
 	{
 		// Each move awaits the prepare step first so the target screen is ready when shown.
 		await LeaveForAsync(typeof(NewBorderoViewModel));
 		await HostScreen.Router.NavigateAndReset.Execute(new NewBorderoViewModel(HostScreen));
 	}
-	public async void 똜()
+	public async void GoToSettings()
 	{
 		await LeaveForAsync(typeof(SettingsViewModel));
 		await HostScreen.Router.NavigateAndReset.Execute(new SettingsViewModel(HostScreen));
 	}
 
-	public async void 뙠()
+	public async void GoToAccount()
 	{
 		await LeaveForAsync(typeof(AccountViewModel));
 		await HostScreen.Router.NavigateAndReset.Execute(new AccountViewModel(HostScreen));

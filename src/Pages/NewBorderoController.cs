@@ -23,7 +23,7 @@ namespace Pages
         }
 
         /// <summary>Starts listening on a new bordero, unless one is being listened to.</summary>
-        public async Task<bool> 뙇()
+        public async Task<bool> StartNewListeningAsync()
         {
             if (IsCapturing())
                 return true;
@@ -39,7 +39,7 @@ namespace Pages
         }
 
         /// <summary>Stops listening; with stopCapture the device is released too.</summary>
-        public void 뙠(bool stopCapture) => StopListening(stopCapture);
+        public void EndListening(bool stopCapture) => StopListening(stopCapture);
 
         /// <summary>Whether the recognition service takes the captured audio.</summary>
         public void SetRecognitionEnabled(bool process) => recognition.SetProcessAudioBuffers(process);
@@ -48,7 +48,7 @@ namespace Pages
         public List<string> LastSentFiles() => files;
 
         /// <summary>Sends the files for recognition.</summary>
-        public Task 뙍(List<string> paths)
+        public Task RecognizeFileListAsync(List<string> paths)
         {
             files = paths;
             return RecognizeFilesAsync(paths);
@@ -98,7 +98,7 @@ namespace Pages
         /// <summary>Counts the listening time until listening stops.</summary>
         public Task CountListeningTimeAsync() => CountListeningAsync();
 
-        public void 똜()
+        public void DetachFromCapture()
         {
             CaptureFailed -= OnCaptureFailed;
         }

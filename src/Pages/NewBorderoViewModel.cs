@@ -18,14 +18,14 @@ public class NewBorderoViewModel : PageViewModel {
     /// </summary>
     public bool isFile(string path) => System.IO.File.Exists(path);
 
-    public async void 뙍(Views.FinalReviewMode navigateParameter) {
+    public async void GoToFinalReview(Views.FinalReviewMode navigateParameter) {
         await TaskToExecute(typeof(FinalReviewViewModel));
         // NavigateAndReset clears the back stack, and the current screen's navigation handlers run
         // first.
         await HostScreen.Router.NavigateAndReset.Execute(new FinalReviewViewModel(HostScreen, navigateParameter));
     }
 
-    public async void 뙍(List<Models.DeviceHistoryTrack> songs) {
+    public async void GoToFinalReview(List<Models.DeviceHistoryTrack> songs) {
         await TaskToExecute(typeof(FinalReviewViewModel));
         // Song lists always open the processing screen in the 뙉 mode.
         await HostScreen.Router.NavigateAndReset.Execute(new FinalReviewViewModel(HostScreen, global::Views.FinalReviewMode.뙉, songs));

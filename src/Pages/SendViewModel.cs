@@ -29,17 +29,17 @@ public partial class SendViewModel : Views.PageViewModel
 		NavigationParameter = parameter;
 	}
 
-	public async void 뙍()
+	public async void GoToSettings()
 	{
 		await LeaveForAsync(typeof(SettingsViewModel));
 		await HostScreen.Router.NavigateAndReset.Execute(new SettingsViewModel(HostScreen));
 	}
-	public async void 똜()
+	public async void GoToHub()
 	{
 		await LeaveForAsync(typeof(HubViewModel));
 		await HostScreen.Router.NavigateAndReset.Execute(new HubViewModel(HostScreen));
 	}
-	public async void 뙠()
+	public async void GoToFinalReview()
 	{
 		// Opens FinalReviewViewModel in mode FinalReviewMode.뙝 without an item, unlike the mapping screen.
 		await LeaveForAsync(typeof(FinalReviewViewModel));

@@ -178,7 +178,7 @@ namespace Pages
         /// <summary>Follows the end of an upload: the bordero marked uploaded.</summary>
         public void FollowUploads(EventHandler handler) => uploadFinished += handler;
 
-        public void 똜(EventHandler handler) => uploadFinished -= handler;
+        public void UnfollowUploads(EventHandler handler) => uploadFinished -= handler;
 
         private Task ChangeBorderoAsync(Action<Renrozo.Common.Utils.DataAccess.Models.BorderoEntity> change) =>
             RpcHelper.WithContextAsync(async context =>

@@ -15,9 +15,9 @@ public class UploaderViewModel : Views.PageViewModel
 		HostScreen = screen;
 	}
 
-	public async void 뙍()
+	public async void GoToHub()
 	{
-		// Preparing first means 뙈 is ready before it is shown.
+		// Preparing first means UploadHubViewModel is ready before it is shown.
 		await LeaveForAsync(typeof(UploadHubViewModel));
 		await HostScreen.Router.NavigateAndReset.Execute(new UploadHubViewModel(HostScreen));
 	}

@@ -65,7 +65,7 @@ namespace Views
 
         private void RefreshViewModel()
         {
-            _dataContext.뙍();
+            _dataContext.ReloadAccountPage();
         }
 
         /// <summary>

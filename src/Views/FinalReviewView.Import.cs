@@ -71,9 +71,9 @@ namespace Views {
         private async void Initialize() {
             UpdateStepIndicators();
             _finalReviewController = new global::Pages.FinalReviewController();
-            _finalReviewController.뙍(new EventHandler(뙠));
-            _finalReviewController.뙍(new EventHandler<global::Models.RowChangedEventArgs>(OnRowChanged));
-            _finalReviewController.뙍(new EventHandler<bool>(OnBusyChanged));
+            _finalReviewController.AddChangedHandler(new EventHandler(OnBorderoChanged));
+            _finalReviewController.AddRowChangedHandler(new EventHandler<global::Models.RowChangedEventArgs>(OnRowChanged));
+            _finalReviewController.AddBusyChangedHandler(new EventHandler<bool>(OnBusyChanged));
             _finalReviewController.fbv += new EventHandler(뙇);
             global::Views.ControllerBase.AddProfileChangedHandler(new EventHandler(OnProfileChanged));
             global::Views.ControllerBase.AddPageModeHandler(new EventHandler<global::Models.PageModeEventArgs>(OnPageModeChanged));
@@ -95,7 +95,7 @@ namespace Views {
                 // When opened with this parameter the scroll viewer is turned off before the item
                 // is loaded.
                 _isScrollViewerEnabled = false;
-                _finalReviewController.뙠(new EventHandler(똜));
+                _finalReviewController.AddBorderoLoadedHandler(new EventHandler(OnBorderoLoaded));
                 _finalReviewController.OpenBordero(borderoItem);
                 await Dispatcher.UIThread.InvokeAsync(UpdateSongCounter);
             } else if (navigationParameter == global::Views.FinalReviewMode.뙉) {

@@ -116,9 +116,9 @@ public partial class FinalReviewView : ReactiveUserControl<global::Pages.FinalRe
 
         if (_finalReviewController != null)
         {
-            _finalReviewController.똜(new EventHandler<global::Models.RowChangedEventArgs>(OnRowChanged));
+            _finalReviewController.RemoveRowChangedHandler(new EventHandler<global::Models.RowChangedEventArgs>(OnRowChanged));
             _finalReviewController.RemoveSongRecognisedHandler(new EventHandler<global::Models.AcquiredSong>(OnSongRecognized));
-            _finalReviewController.똜(new EventHandler<bool>(OnBusyChanged));
+            _finalReviewController.RemoveBusyChangedHandler(new EventHandler<bool>(OnBusyChanged));
         }
 
         // The caller receives this task through the event args and can await it before leaving the

@@ -52,9 +52,9 @@ public partial class FinalReviewView : ReactiveUserControl<global::Pages.FinalRe
 
     private void OnProfileChanged(object? sender, EventArgs e) => Dispatcher.UIThread.Post(UpdateSongCounter);
 
-    private void 뙠(object? sender, EventArgs e) => Dispatcher.UIThread.Post(() => NomeBorderoTextBox.Text = _finalReviewController?.Bordero.Name);
+    private void OnBorderoChanged(object? sender, EventArgs e) => Dispatcher.UIThread.Post(() => NomeBorderoTextBox.Text = _finalReviewController?.Bordero.Name);
 
-    private void 똜(object? sender, EventArgs e) => Dispatcher.UIThread.Post(() => NomeBorderoTextBox.Text = _finalReviewController?.Bordero.Name);
+    private void OnBorderoLoaded(object? sender, EventArgs e) => Dispatcher.UIThread.Post(() => NomeBorderoTextBox.Text = _finalReviewController?.Bordero.Name);
 
     private void OnPageNavigatedFrom(object? sender, EventArgs e) => OnNavigatedFrom(sender!, e);
 
@@ -111,7 +111,7 @@ public partial class FinalReviewView : ReactiveUserControl<global::Pages.FinalRe
         if (_finalReviewController!.IsRecognizingFiles())
             return;
         if (await SaveWithChecksAsync())
-            _dataContext.똜();
+            _dataContext.GoToSending();
     }
 
     private async Task<bool> SaveWithChecksAsync()

@@ -52,7 +52,7 @@ namespace Views {
         async Task ChangeAppModeAsync() {
             this.EnableDragDrop();
             await this.StartInserisciManualeAnimationAsync();
-            this._dataContext.뙍(FinalReviewMode.뙇);
+            this._dataContext.GoToFinalReview(FinalReviewMode.뙇);
         }
 
         /// <summary>
@@ -283,7 +283,7 @@ namespace Views {
                         ControllerBase.RemoveListeningTickHandler(new EventHandler<global::Models.ListeningTickEventArgs>(this.OnUpdateBillingTime));
                         // The controller is non-null here because isRecording can only be true
                         // when it exists.
-                        this._newBorderoController!.뙠(false);
+                        this._newBorderoController!.EndListening(false);
                     } else {
                         this._wasListeningBeforeAppModeChanged = false;
                     }

@@ -56,7 +56,7 @@ public partial class NewBorderoView : ReactiveUserControl<global::Pages.NewBorde
 		// and set to null, so no event reaches a half-torn-down view.
 		await Dispatcher.UIThread.InvokeAsync(ResetAnimationsAndDisableDragDrop);
 
-		_newBorderoController.똜();
+		_newBorderoController.DetachFromCapture();
 		_newBorderoController = null;
 
 		_recognitionTextSemaphore?.Dispose();

@@ -165,7 +165,7 @@ namespace Views
         {
             try
             {
-                _dataContext?.뙍(FinalReviewMode.똜);
+                _dataContext?.GoToFinalReview(FinalReviewMode.똜);
                 if (_newBorderoController != null)
                 {
                     _newBorderoController.RemoveSongRecognisedHandler(new EventHandler<global::Models.AcquiredSong>(this.OnSongRecognized));
@@ -176,12 +176,12 @@ namespace Views
 
         private void CallBorderoControllerFlagged()
         {
-            _newBorderoController?.뙠(true);
+            _newBorderoController?.EndListening(true);
         }
 
         private void CallBorderoController()
         {
-            _newBorderoController?.뙇();
+            _newBorderoController?.StartNewListeningAsync();
         }
 
         /// <summary>

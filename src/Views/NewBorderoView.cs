@@ -81,7 +81,7 @@ public partial class NewBorderoView : ReactiveUserControl<global::Pages.NewBorde
         if (songs.Count == 0)
             DialogOpener.Open(new PageMessageWindow(Renrozo.Resources.Resources.NoTracksForPeriod, Renrozo.Resources.Resources.Ok));
         else
-            _dataContext?.뙍(songs);
+            _dataContext?.GoToFinalReview(songs);
     }
 
     private void OnListeningTick(object? sender, global::Models.ListeningTickEventArgs tick) => OnUpdateBillingTime(sender, tick);
@@ -138,13 +138,13 @@ public partial class NewBorderoView : ReactiveUserControl<global::Pages.NewBorde
     private void GoOnToFinalReview()
     {
         if (_newBorderoController is { } controller && !controller.IsCapturing() && controller.뙉().Count > 0)
-            _dataContext?.뙍(FinalReviewMode.똜);
+            _dataContext?.GoToFinalReview(FinalReviewMode.똜);
     }
 
     /// <summary>Starts listening; the button and its ring show it.</summary>
     private async Task StartListeningAsync()
     {
-        if (_newBorderoController == null || !await _newBorderoController.뙇())
+        if (_newBorderoController == null || !await _newBorderoController.StartNewListeningAsync())
             return;
         StartRenrozoListeningAnimation();
         CliccaPerAnalizzareText.Text = Renrozo.Resources.Resources.StopListening;
@@ -156,10 +156,10 @@ public partial class NewBorderoView : ReactiveUserControl<global::Pages.NewBorde
     {
         if (_newBorderoController == null)
             return;
-        _newBorderoController.뙠(true);
+        _newBorderoController.EndListening(true);
         await Dispatcher.UIThread.InvokeAsync(ShowStartListening);
         if (_newBorderoController.뙉().Count > 0)
-            _dataContext?.뙍(FinalReviewMode.똜);
+            _dataContext?.GoToFinalReview(FinalReviewMode.똜);
     }
 
     private async Task FollowListeningTimeAsync()
@@ -217,7 +217,7 @@ public partial class NewBorderoView : ReactiveUserControl<global::Pages.NewBorde
         {
             await SetRecognitionTextVisibleAsync(true);
             _recognitionText.Text = Renrozo.Resources.Resources.RecognitionInProgress;
-            await _newBorderoController.뙍(files);
+            await _newBorderoController.RecognizeFileListAsync(files);
         }
     }
 
@@ -273,5 +273,5 @@ public partial class NewBorderoView : ReactiveUserControl<global::Pages.NewBorde
 
     private Task CountListeningTimeAsync() => _newBorderoController?.CountListeningTimeAsync() ?? Task.CompletedTask;
 
-    private void StopListeningAndCapture() => _newBorderoController?.뙠(true);
+    private void StopListeningAndCapture() => _newBorderoController?.EndListening(true);
 }

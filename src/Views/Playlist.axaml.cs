@@ -44,7 +44,7 @@ namespace Views
             {
                 // The bordero info is pushed to the controller's UI element before the update flow
                 // starts, so the dialog opens with the current name and dashboard id.
-                _uploadPlaylistController.뙍(new ___(_uploadPlaylistController.UploadName(), _dataContext.Id));
+                _uploadPlaylistController.Select(new ___(_uploadPlaylistController.UploadName(), _dataContext.Id));
 
                 // Start playlist update flow
                 await _uploadPlaylistController.UploadSetlistAsync(_uploadPlaylistController.UploadName(), borderoName, borderoType, pmPlaylistId);
@@ -126,7 +126,7 @@ namespace Views
             _uploadPlaylistController?.EndWork();
             if (_uploadPlaylistController != null)
             {
-                await _uploadPlaylistController.뙇();
+                await _uploadPlaylistController.WaitForExportAsync();
             }
             _uploadPlaylistController?.EndWork();
 
@@ -140,7 +140,7 @@ namespace Views
             await Dispatcher.UIThread.InvokeAsync(() =>
             {
                 // This returns to the dashboard with the current view model's Id.
-                視圖.뜴(this, new(뙂.뗴.뚬, DashboardId: _dataContext.Id));
+                視圖.GoBackToHub(this, new(뙂.뗴.뚬, DashboardId: _dataContext.Id));
             });
         }
 
@@ -151,7 +151,7 @@ namespace Views
         /// </summary>
         protected override async void OnLoaded([NotNull] RoutedEventArgs e)
         {
-            _pointerControllerPMSelector.뙙();
+            _pointerControllerPMSelector.Attach();
             // A new controller is created on every load. It must exist before the content
             // subscription on the next lines.
             _uploadPlaylistController = new();
@@ -193,7 +193,7 @@ namespace Views
             {
                 // The name stays null when the controller has been cleared, and then neither
                 // header branch runs.
-                currentborderoName = await _uploadPlaylistController.뗻();
+                currentborderoName = await _uploadPlaylistController.GetUploadNameAsync();
             }
 
             // Hide progress
@@ -257,10 +257,10 @@ namespace Views
             ControllerBase.RemovePageModeHandler(OnAppModeChanged);
 
             // Unsubscribe from upload playlist events
-            _uploadPlaylistController.뙇(OnUploadPlaylistLoadContent);
+            _uploadPlaylistController.UnfollowProgrammesLoaded(OnUploadPlaylistLoadContent);
             // This detaches the send-upload handler using the controller before the controller is
             // released below.
-            _uploadPlaylistController.똜(OnSendUploadPlaylist);
+            _uploadPlaylistController.UnfollowUploads(OnSendUploadPlaylist);
 
             await Dispatcher.UIThread.InvokeAsync(() =>
             {
@@ -268,7 +268,7 @@ namespace Views
                 ApplyBackgroundColor();
 
                 // Dispose resources
-                _pointerControllerPMSelector.뙗();
+                _pointerControllerPMSelector.Detach();
             });
 
             // ------ Unsubscribe from playlist events
@@ -292,7 +292,7 @@ namespace Views
             await Dispatcher.UIThread.InvokeAsync(async () =>
             {
                 // This runs first on the UI thread, before the upload starts.
-                _pointerControllerDynamicFeatures.뙗();
+                _pointerControllerDynamicFeatures.Detach();
 
                 // Start upload current playlist flow
                 if (_uploadPlaylistController != null)
@@ -334,7 +334,7 @@ namespace Views
                 _controllerPlayer?.HasDeviceHistory();
 
                 // Navigate to dashboard view
-                視圖.뜴(this, new(뙂.뗴.뚬, DashboardId: _dataContext.Id));
+                視圖.GoBackToHub(this, new(뙂.뗴.뚬, DashboardId: _dataContext.Id));
             });
         }
 

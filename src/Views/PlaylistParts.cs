@@ -48,7 +48,7 @@ namespace Pages
         /// <summary>Follows the programmes being loaded.</summary>
         public new void FollowProgrammesLoaded(EventHandler handler) => contentLoaded += handler;
 
-        public new void 뙇(EventHandler handler) => contentLoaded -= handler;
+        public new void UnfollowProgrammesLoaded(EventHandler handler) => contentLoaded -= handler;
 
         /// <summary>The page lets the controller go: no more notices.</summary>
         public void Release()
@@ -60,11 +60,11 @@ namespace Pages
         /// <summary>The name the bordero goes to the portal under.</summary>
         public string UploadName() => GeraNomeDoBordero();
 
-        public Task<string> 뗻() => Task.FromResult(UploadName());
+        public Task<string> GetUploadNameAsync() => Task.FromResult(UploadName());
 
         public BorderoSession? 똊() => CurrentBordero;
 
-        public void 뙍(global::Views.___ selection) => SelectedName = selection.Name;
+        public void Select(global::Views.___ selection) => SelectedName = selection.Name;
 
         public string? SelectedName { get; private set; }
 
@@ -79,7 +79,7 @@ namespace Pages
         /// <summary>The export of the bordero's playlist CSV starts; 뙇() waits for it.</summary>
         public void StartExport(BorderoSession? bordero, string path) => export = ExportAsync(Path.GetDirectoryName(path)!);
 
-        public Task 뙇() => export ?? Task.CompletedTask;
+        public Task WaitForExportAsync() => export ?? Task.CompletedTask;
 
         private void OnContentLoaded() => contentLoaded?.Invoke(this, EventArgs.Empty);
     }
@@ -95,7 +95,7 @@ namespace Views
     public static class 視圖
     {
         /// <summary>Back to the hub from the page the view shows, while it is the one shown.</summary>
-        public static void 뜴(Control view, PageRoute route)
+        public static void GoBackToHub(Control view, PageRoute route)
         {
             if (view.DataContext is PageViewModel page && page.HostScreen.Router.GetCurrentViewModel() == page && route.Page == 뙂.뗴.뚬)
                 page.HostScreen.Router.NavigateAndReset.Execute(new global::Pages.HubViewModel(page.HostScreen)).Subscribe();
@@ -117,9 +117,9 @@ namespace Views
                 grid.SelectedItem = null;
         }
 
-        public void 뙙() => (grid.Parent as Control)?.AddHandler(InputElement.PointerPressedEvent, Clear);
+        public void Attach() => (grid.Parent as Control)?.AddHandler(InputElement.PointerPressedEvent, Clear);
 
-        public void 뙗() => (grid.Parent as Control)?.RemoveHandler(InputElement.PointerPressedEvent, Clear);
+        public void Detach() => (grid.Parent as Control)?.RemoveHandler(InputElement.PointerPressedEvent, Clear);
     }
 
     public partial class PageMessageWindow

@@ -245,7 +245,7 @@ namespace Views
             // 20-point text. The 4-high underline border then sits directly under the text.
             searchBox.MinHeight = 0;
             // The search handler runs on focus loss, not on each keystroke.
-            searchBox.AddHandler(InputElement.LostFocusEvent, view.똲, routing);
+            searchBox.AddHandler(InputElement.LostFocusEvent, view.OnNameLostFocus, routing);
             searchBox.Classes.Add(PageViewModel.뙠똥);
             searchBox.TextAlignment = TextAlignment.Center;
             searchBox.TextWrapping = TextWrapping.NoWrap;
@@ -289,7 +289,7 @@ namespace Views
             var refreshButton = new Button();
             refreshGrid.Children.Add(refreshButton);
             Register(refreshButton, PageViewModel.뙇뙙);
-            refreshButton.AddHandler(Button.ClickEvent, view.뙝, routing);
+            refreshButton.AddHandler(Button.ClickEvent, view.OnRefreshClick, routing);
             refreshButton.Height = 40;
             refreshButton.Width = 40;
             refreshButton.VerticalAlignment = VerticalAlignment.Top;
@@ -301,7 +301,7 @@ namespace Views
             // content resolves its parents correctly. The pop must follow, or later controls would
             // see the template as their parent.
             context.PushParent(refreshTemplate);
-            refreshTemplate.Content = XamlIlRuntimeHelpers.DeferredTransformationFactoryV3<Control>((nint)(delegate*<IServiceProvider, object>)&SendViewTemplates.뙍, context);
+            refreshTemplate.Content = XamlIlRuntimeHelpers.DeferredTransformationFactoryV3<Control>((nint)(delegate*<IServiceProvider, object>)&SendViewTemplates.BuildRefreshIcon, context);
             context.PopParent();
             refreshButton.Template = refreshTemplate;
 
@@ -318,7 +318,7 @@ namespace Views
             Register(programGrid, PageViewModel.뙇똶);
             programGrid.Classes.Add(PageViewModel.뙇똸);
             programGrid.CanUserResizeColumns = true;
-            programGrid.AddHandler(DataGrid.SelectionChangedEvent, view.뙍, routing);
+            programGrid.AddHandler(DataGrid.SelectionChangedEvent, view.OnProgrammeSelected, routing);
             // Presses inside the grid also bubble to the root grid, so with Bubble routing this
             // handler can run twice for one press.
             programGrid.AddHandler(InputElement.PointerPressedEvent, view.OnPointerPressedOutside, routing);
@@ -397,7 +397,7 @@ namespace Views
             context.PushParent(actionColumn);
             actionColumn.CellTemplate = new DataTemplate
             {
-                Content = XamlIlRuntimeHelpers.DeferredTransformationFactoryV3<Control>((nint)(delegate*<IServiceProvider, object>)&SendViewTemplates.뙠, context),
+                Content = XamlIlRuntimeHelpers.DeferredTransformationFactoryV3<Control>((nint)(delegate*<IServiceProvider, object>)&SendViewTemplates.BuildArrowIcon, context),
             };
             context.PopParent();
             programGrid.Columns.Add(actionColumn);
@@ -446,7 +446,7 @@ namespace Views
             bottomGrid.Children.Add(compileButton);
             Register(compileButton, PageViewModel.뙇뙑);
             compileButton.Classes.Add(PageViewModel.똜똵);
-            compileButton.AddHandler(Button.ClickEvent, view.뙠, routing);
+            compileButton.AddHandler(Button.ClickEvent, view.OnCompileClick, routing);
             // Starts disabled. Nothing in this method enables it, so it stays disabled until other
             // code turns it on.
             compileButton.IsEnabled = false;

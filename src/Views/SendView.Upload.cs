@@ -44,7 +44,7 @@ public partial class SendView : ReactiveUserControl<global::Pages.SendViewModel>
         // result re-enables them so the user can retry.
         if (string.Equals(risultatoCaricamento, Stringhe.playlist_ok, StringComparison.InvariantCultureIgnoreCase)) {
             await Dispatcher.UIThread.InvokeAsync(()
-                => _dataContext.똜());
+                => _dataContext.GoToHub());
         }
         else if (!string.Equals(risultatoCaricamento, Stringhe.playlist_esiste,
                      StringComparison.InvariantCultureIgnoreCase)) {

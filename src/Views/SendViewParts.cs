@@ -61,13 +61,13 @@ namespace Views
     /// <summary>The deferred templates of the sending page: the refresh button and a programme's arrow.</summary>
     public static class SendViewTemplates
     {
-        public static object 뙍(IServiceProvider services) => new TextBlock
+        public static object BuildRefreshIcon(IServiceProvider services) => new TextBlock
         {
             Text = "⟳", FontSize = 22, Foreground = Brushes.White, Background = Brushes.Transparent,
             HorizontalAlignment = HorizontalAlignment.Center, VerticalAlignment = VerticalAlignment.Center,
         };
 
-        public static object 뙠(IServiceProvider services) => new TextBlock
+        public static object BuildArrowIcon(IServiceProvider services) => new TextBlock
         {
             Text = "›", FontSize = 18, HorizontalAlignment = HorizontalAlignment.Center, VerticalAlignment = VerticalAlignment.Center,
         };
@@ -186,7 +186,7 @@ namespace Views
                 ListaPM.SelectedItem = null;
         }
 
-        private void 뙍(object? sender, SelectionChangedEventArgs e)
+        private void OnProgrammeSelected(object? sender, SelectionChangedEventArgs e)
         {
             if (_uploadPlaylistController != null)
                 _uploadPlaylistController.SelectedProgram = ListaPM.SelectedItem as Renrozo.Models.ProgramView;
@@ -194,13 +194,13 @@ namespace Views
         }
 
         /// <summary>Back to the final review.</summary>
-        private void Back_Click(object? sender, RoutedEventArgs e) => _dataContext.뙠();
+        private void Back_Click(object? sender, RoutedEventArgs e) => _dataContext.GoToFinalReview();
 
-        private async void 똲(object? sender, RoutedEventArgs e) => await NomeBorderoText_LostFocus(sender, e);
+        private async void OnNameLostFocus(object? sender, RoutedEventArgs e) => await NomeBorderoText_LostFocus(sender, e);
 
-        private async void 뙝(object? sender, RoutedEventArgs e) => await CaricaProgrammiAsync();
+        private async void OnRefreshClick(object? sender, RoutedEventArgs e) => await CaricaProgrammiAsync();
 
-        private void 뙠(object? sender, RoutedEventArgs e) => CompilaBordero_Click(sender, e);
+        private void OnCompileClick(object? sender, RoutedEventArgs e) => CompilaBordero_Click(sender, e);
 
         /// <summary>Upload only: the bordero goes to the portal as a playlist under its name.</summary>
         private async void UploadOnly_Click(object? sender, RoutedEventArgs e)
@@ -260,7 +260,7 @@ namespace Views
 
         private void OnLoginProblem(object? sender, EventArgs e) => Dispatcher.UIThread.Post(ShowLoginProblemPopup);
 
-        private void OnGoToSettingsClick() => _dataContext.뙍();
+        private void OnGoToSettingsClick() => _dataContext.GoToSettings();
 
         private async void OnReloadClick(object? sender, RoutedEventArgs e) => await CaricaProgrammiAsync();
 
@@ -269,7 +269,7 @@ namespace Views
         {
             if (_uploadPlaylistController != null)
                 await _uploadPlaylistController.DeleteBorderoAsync();
-            _dataContext.똜();
+            _dataContext.GoToHub();
         }
 
         private Task SelezionaBordEro()
@@ -288,7 +288,7 @@ namespace Views
             HelperControl.ShowMessageBox(message);
             await message.ShowUntilClosedAsync();
             if (delivered)
-                _dataContext.똜();
+                _dataContext.GoToHub();
             else
                 await CaricaProgrammiAsync();
         }

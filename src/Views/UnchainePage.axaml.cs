@@ -91,7 +91,7 @@ public partial class SendView
         // The list selection is cleared before the model call, so the list no longer shows the
         // excluded song as selected.
         ListaPM.SelectedItem = null;
-        _dataContext.뙠();
+        _dataContext.GoToFinalReview();
     }
 
     /// <summary>
@@ -179,7 +179,7 @@ public partial class SendView
         {
             // The handler unsubscribes itself, so it runs once for each upload that
             // OnUploadStarted subscribed it to.
-            _uploadPlaylistController.똜(OnUploadFinished);
+            _uploadPlaylistController.UnfollowUploads(OnUploadFinished);
         }
         // Posted to the UI thread for the same reason as in OnUploadStarted.
         global::Avalonia.Threading.Dispatcher.UIThread.InvokeAsync(ShowUploadIdle);
@@ -201,7 +201,7 @@ public partial class SendView
 
     private void RefreshDataContext()
     {
-        _dataContext.뙍();
+        _dataContext.GoToSettings();
     }
 
     private async Task ShowSentPopupAsync()

@@ -42,7 +42,7 @@ public class FileRecognitionTests
             await TestApp.UntilAsync(() => !new Pages.FinalReviewController().IsRecognizingFiles());
             var page = await TestApp.AcquisitionPageAsync(window);
             var controller = new Pages.NewBorderoController();
-            await controller.뙍(files);
+            await controller.RecognizeFileListAsync(files);
             for (var i = 0; i < 300 && controller.뙉().Count < 3; i++)
                 await Task.Delay(100);
             Assert.Equal(["Notte Di Luna|Gli Astri Blu|Rossi Marco Antonio|File", "Secondo Brano|Due|Compositore Due|File", "Terzo Tempo|Gli Archi|Rita Corda|File"],

@@ -143,13 +143,13 @@ public class LiveRecognitionTests
         global::Views.ControllerBase.VolumeWarning += warned;
         try
         {
-            Assert.True(await controller.뙇());
+            Assert.True(await controller.StartNewListeningAsync());
             Assert.True(controller.IsCapturing());
             // Two snippets of the same song give one row, marked as recognised by listening.
             for (var i = 0; i < 300 && controller.뙉().Count == 0; i++)
                 await Task.Delay(100);
             await Task.Delay(TimeSpan.FromSeconds(12));
-            controller.뙠(true);
+            controller.EndListening(true);
             Assert.False(controller.IsCapturing());
             var song = Assert.Single(controller.뙉());
             Assert.Equal(("Onde Lunghe", SongInsertType.Listening), (song.TrackTitle, song.SongInsertType));
@@ -158,7 +158,7 @@ public class LiveRecognitionTests
         finally
         {
             global::Views.ControllerBase.VolumeWarning -= warned;
-            controller.뙠(true);
+            controller.EndListening(true);
             Environment.SetEnvironmentVariable("RENROZO_RECORD_WAV", null);
             Environment.SetEnvironmentVariable("RENROZO_STUB_TOKEN_SECONDS", "6");
             window.Close();

@@ -200,7 +200,7 @@ namespace Renrozo.Controls
             ListaCanzoni.LoadingRow += (_, e) => UpdateRowSiaeLoadingClass(e);
             RenrozoButton.Click += async (_, _) => await StartStopListeningButton();
             ImportaFileButton.Click += async (_, _) => await ChooseFilesAsync();
-            ProseguiButton.Click += (_, _) => ViewModel?.똜();
+            ProseguiButton.Click += (_, _) => ViewModel?.GoToSending();
             AddHandler(DragDrop.DropEvent, async (_, e) => await ImportDroppedFilesAsync(e.DataTransfer.TryGetFiles()?.Select(f => f.TryGetLocalPath()).OfType<string>() ?? []));
             AddHandler(DragDrop.DragOverEvent, (_, e) => SetCopyEffect(e));
             SizeChanged += (_, e) => ResizeLayout(e.NewSize);

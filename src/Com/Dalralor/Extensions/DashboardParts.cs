@@ -17,7 +17,7 @@ namespace Renrozo.Core.Objects
     {
         public IStorageFile[] Files
         {
-            init => _ = Renrozo.Core.Services.AudioService.Controller.뙍(value.Select(f => f.TryGetLocalPath()).OfType<string>().ToList());
+            init => _ = Renrozo.Core.Services.AudioService.Controller.RecognizeFileListAsync(value.Select(f => f.TryGetLocalPath()).OfType<string>().ToList());
         }
     }
 
@@ -37,9 +37,9 @@ namespace Renrozo.Core.Services
     {
         internal static readonly Pages.NewBorderoController Controller = new();
 
-        public static void StartContinousRecognition() => _ = Controller.뙇();
+        public static void StartContinousRecognition() => _ = Controller.StartNewListeningAsync();
 
-        public static void StopContinousRecognition() => Controller.뙠(true);
+        public static void StopContinousRecognition() => Controller.EndListening(true);
     }
 
     public static class NewVersionService
