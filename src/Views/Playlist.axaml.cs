@@ -44,7 +44,7 @@ namespace Views
             {
                 // The bordero info is pushed to the controller's UI element before the update flow
                 // starts, so the dialog opens with the current name and dashboard id.
-                _uploadPlaylistController.Select(new ___(_uploadPlaylistController.UploadName(), _dataContext.Id));
+                _uploadPlaylistController.Select(new PlaylistSelection(_uploadPlaylistController.UploadName(), _dataContext.Id));
 
                 // Start playlist update flow
                 await _uploadPlaylistController.UploadSetlistAsync(_uploadPlaylistController.UploadName(), borderoName, borderoType, pmPlaylistId);
@@ -140,7 +140,7 @@ namespace Views
             await Dispatcher.UIThread.InvokeAsync(() =>
             {
                 // This returns to the dashboard with the current view model's Id.
-                視圖.GoBackToHub(this, new(뙂.뗴.뚬, DashboardId: _dataContext.Id));
+                ViewNavigation.GoBackToHub(this, new(뙂.BackTarget.뚬, DashboardId: _dataContext.Id));
             });
         }
 
@@ -334,7 +334,7 @@ namespace Views
                 _controllerPlayer?.HasDeviceHistory();
 
                 // Navigate to dashboard view
-                視圖.GoBackToHub(this, new(뙂.뗴.뚬, DashboardId: _dataContext.Id));
+                ViewNavigation.GoBackToHub(this, new(뙂.BackTarget.뚬, DashboardId: _dataContext.Id));
             });
         }
 

@@ -18,7 +18,7 @@ namespace 뙔 { }
 namespace 뙂
 {
     /// <summary>The pages a view goes back to: 뚬 is the hub.</summary>
-    public enum 뗴 { 뚬 }
+    public enum BackTarget { 뚬 }
 }
 
 namespace Renrozo.Models
@@ -64,7 +64,7 @@ namespace Pages
 
         public BorderoSession? 똊() => CurrentBordero;
 
-        public void Select(global::Views.___ selection) => SelectedName = selection.Name;
+        public void Select(global::Views.PlaylistSelection selection) => SelectedName = selection.Name;
 
         public string? SelectedName { get; private set; }
 
@@ -88,16 +88,16 @@ namespace Pages
 namespace Views
 {
     /// <summary>The bordero chosen for an upload: its name and the page's id.</summary>
-    public record ___(string Name, long DashboardId);
+    public record PlaylistSelection(string Name, long DashboardId);
 
-    public record PageRoute(뙂.뗴 Page, long DashboardId);
+    public record PageRoute(뙂.BackTarget Page, long DashboardId);
 
-    public static class 視圖
+    public static class ViewNavigation
     {
         /// <summary>Back to the hub from the page the view shows, while it is the one shown.</summary>
         public static void GoBackToHub(Control view, PageRoute route)
         {
-            if (view.DataContext is PageViewModel page && page.HostScreen.Router.GetCurrentViewModel() == page && route.Page == 뙂.뗴.뚬)
+            if (view.DataContext is PageViewModel page && page.HostScreen.Router.GetCurrentViewModel() == page && route.Page == 뙂.BackTarget.뚬)
                 page.HostScreen.Router.NavigateAndReset.Execute(new global::Pages.HubViewModel(page.HostScreen)).Subscribe();
         }
     }

@@ -58,7 +58,7 @@ public partial class SettingsView : ReactiveUserControl<global::Pages.SettingsVi
             else
             {
                 // Fire-and-forget: the HideAsioChannelsAsync refresh does not wait for this task to finish.
-                _ = Task.Run(伸.伿);
+                _ = Task.Run(DefaultRecordingDevice.Restore);
                 await HideAsioChannelsAsync();
             }
         }

@@ -73,9 +73,9 @@ namespace Views
     }
 
     /// <summary>Goes back to the default recording device.</summary>
-    public static class 伸
+    public static class DefaultRecordingDevice
     {
-        public static void 伿() => Renrozo.Integration.RealTime.TargetDeviceIndex = 0;
+        public static void Restore() => Renrozo.Integration.RealTime.TargetDeviceIndex = 0;
     }
 
     /// <summary>
