@@ -22,7 +22,7 @@ namespace Pages
         private bool saving;
 
         /// <summary>The rows changed.</summary>
-        public event EventHandler? fbv;
+        public event EventHandler? SongsChanged;
 
         public global::Models.RowCollection<global::Models.FinalReviewRow> Rows { get; } = new();
 
@@ -51,7 +51,7 @@ namespace Pages
         }
 
         /// <summary>The songs acquired so far.</summary>
-        public new List<global::Models.TrackInfo> 뙉() => AcquiredSongs();
+        public List<global::Models.TrackInfo> GetAcquiredSongs() => AcquiredSongs();
 
         /// <summary>Files are being recognised.</summary>
         public bool IsRecognizingFiles() => recognition.IsProcessing;
@@ -79,7 +79,7 @@ namespace Pages
             foreach (var song in bordero.Songs)
                 Rows.Add(new global::Models.FinalReviewRow(song));
             borderoLoaded?.Invoke(this, EventArgs.Empty);
-            fbv?.Invoke(this, EventArgs.Empty);
+            SongsChanged?.Invoke(this, EventArgs.Empty);
         }
 
         /// <summary>Adds songs downloaded from a recording device.</summary>
@@ -126,7 +126,7 @@ namespace Pages
                 twin.TrackCompositor = string.IsNullOrWhiteSpace(twin.TrackCompositor) ? row.TrackCompositor : twin.TrackCompositor;
                 rowChanged?.Invoke(this, new global::Models.RowChangedEventArgs(twin));
             }
-            fbv?.Invoke(this, EventArgs.Empty);
+            SongsChanged?.Invoke(this, EventArgs.Empty);
             return Task.CompletedTask;
         }
 
@@ -135,14 +135,14 @@ namespace Pages
         {
             var row = new global::Models.FinalReviewRow(new global::Models.TrackInfo(string.Empty, string.Empty, string.Empty) { SongInsertType = SongInsertType.Manual });
             Rows.Add(row);
-            fbv?.Invoke(this, EventArgs.Empty);
+            SongsChanged?.Invoke(this, EventArgs.Empty);
             return row;
         }
 
         public void Remove(global::Models.FinalReviewRow row)
         {
             Rows.Remove(row);
-            fbv?.Invoke(this, EventArgs.Empty);
+            SongsChanged?.Invoke(this, EventArgs.Empty);
         }
 
         /// <summary>The rows that lack a title, or both artist and composer.</summary>

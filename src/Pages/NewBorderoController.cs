@@ -10,7 +10,7 @@ namespace Pages
     public class NewBorderoController : Views.ControllerBase
     {
         /// <summary>The songs acquired so far.</summary>
-        public new List<global::Models.TrackInfo> 뙉() => AcquiredSongs();
+        public List<global::Models.TrackInfo> GetAcquiredSongs() => AcquiredSongs();
 
         private List<string> files = new();
 

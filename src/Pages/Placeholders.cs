@@ -92,19 +92,19 @@ namespace Models
         public void RequestSubscriptionCheck(bool pending) => checkPending = pending;
 
         /// <summary>A subscription check is pending.</summary>
-        public new bool SubscriptionCheckPending() => checkPending;
+        public bool SubscriptionCheckPending() => checkPending;
 
         /// <summary>When the plan ends.</summary>
         public DateTime? PlanEnd() => Profile()?.EndSubscription;
 
         /// <summary>The recognition time left: one snippet per recognition left.</summary>
-        public new TimeSpan RecognitionTimeLeft() => TimeSpan.FromSeconds((RecognitionsLeft() ?? 0) * 10);
+        public TimeSpan RecognitionTimeLeft() => TimeSpan.FromSeconds((RecognitionsLeft() ?? 0) * 10);
 
         /// <summary>The recognitions left.</summary>
         public int? RecognitionsLeft() => Profile()?.TotalRemainingRecognitionCount;
 
         /// <summary>The recognitions the plan began with.</summary>
-        public new int? RecognitionsAtStart() => Profile()?.TotalInitialRecognitionCount;
+        public int? RecognitionsAtStart() => Profile()?.TotalInitialRecognitionCount;
     }
 }
 

@@ -216,7 +216,7 @@ namespace Pages
         }
 
         /// <summary>A checkout was opened from the page.</summary>
-        public new bool CheckoutOpened() => checkoutOpened;
+        public bool CheckoutOpened() => checkoutOpened;
     }
 }
 
@@ -261,7 +261,7 @@ namespace Views
         /// <summary>The subscription's notices, as SubscriptionFix decides them.</summary>
         private void ShowSubscriptionNotices() => _accountController?.CheckSubscription();
 
-        private void 뙋()
+        private void DetachHandlers()
         {
             if (_accountController == null)
                 return;
@@ -274,7 +274,7 @@ namespace Views
             LogoutButton.Click -= OnLogout;
         }
 
-        private async Task 뙝()
+        private async Task RefreshAllAsync()
         {
             await RefreshAccountAsync();
             await UpdateViewAsync();
@@ -282,9 +282,9 @@ namespace Views
             await ShowExpirationAsync();
         }
 
-        private void 똻() => _accountController?.ReloadAsync().GetAwaiter().GetResult();
+        private void ReloadAccount() => _accountController?.ReloadAsync().GetAwaiter().GetResult();
 
-        private async void 똊()
+        private async void UpdateAccountView()
         {
             await UpdateViewAsync();
             await UpdateStateAsync();

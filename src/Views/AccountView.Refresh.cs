@@ -58,7 +58,7 @@ namespace Views
             {
                 // Any failure during the first refresh is swallowed, so opening the view never
                 // throws.
-                await 뙝();
+                await RefreshAllAsync();
             }
             catch { }
         }
@@ -81,7 +81,7 @@ namespace Views
             // Unsubscribes before releasing, so a late navigation event cannot reach a controller
             // that has been set to null.
             _dataContext.NavigatedFrom -= OnNavigatedFrom;
-            await Dispatcher.UIThread.InvokeAsync(뙋);
+            await Dispatcher.UIThread.InvokeAsync(DetachHandlers);
             _accountController = null;
         }
 
@@ -91,9 +91,9 @@ namespace Views
             // Gives the cleared selection a short pause before accounts are reloaded; the reload
             // itself runs off the UI thread.
             await Task.Delay(50);
-            await Task.Run(똻);
+            await Task.Run(ReloadAccount);
             _accountController?.EndWork();
-            await Dispatcher.UIThread.InvokeAsync(똊);
+            await Dispatcher.UIThread.InvokeAsync(UpdateAccountView);
         }
 
         private async Task UpdateViewAsync()

@@ -74,7 +74,7 @@ namespace Views {
             _finalReviewController.AddChangedHandler(new EventHandler(OnBorderoChanged));
             _finalReviewController.AddRowChangedHandler(new EventHandler<global::Models.RowChangedEventArgs>(OnRowChanged));
             _finalReviewController.AddBusyChangedHandler(new EventHandler<bool>(OnBusyChanged));
-            _finalReviewController.fbv += new EventHandler(뙇);
+            _finalReviewController.SongsChanged += new EventHandler(OnSongsChanged);
             global::Views.ControllerBase.AddProfileChangedHandler(new EventHandler(OnProfileChanged));
             global::Views.ControllerBase.AddPageModeHandler(new EventHandler<global::Models.PageModeEventArgs>(OnPageModeChanged));
             _finalReviewController.NewBordero();
@@ -116,7 +116,7 @@ namespace Views {
 
                 // The last step runs only when all three checks are false and the list returned by
                 // the controller holds at least one entry.
-                if (_finalReviewController.IsRecognizingFiles() is false && _finalReviewController.IsCapturing() is false && _finalReviewController.IsSaving() is false && _finalReviewController.뙉().Count > 0) {
+                if (_finalReviewController.IsRecognizingFiles() is false && _finalReviewController.IsCapturing() is false && _finalReviewController.IsSaving() is false && _finalReviewController.GetAcquiredSongs().Count > 0) {
                     await Dispatcher.UIThread.InvokeAsync(ShowRecognizedSongs);
                 }
             } else if (navigationParameter == global::Views.FinalReviewMode.뙇) {

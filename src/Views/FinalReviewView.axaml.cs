@@ -136,7 +136,7 @@ public partial class FinalReviewView : ReactiveUserControl<global::Pages.FinalRe
         // remaining teardown still run.
         try { (ListaCanzoni.ItemsSource as global::Models.RowCollection<global::Models.FinalReviewRow>).CollectionChanged -= OnRowsChanged; } catch { }
 
-        _finalReviewController.fbv -= 뙇;
+        _finalReviewController.SongsChanged -= OnSongsChanged;
 
         global::Views.ControllerBase.RemovePageModeHandler(new EventHandler<global::Models.PageModeEventArgs>(OnPageModeChanged));
         global::Views.ControllerBase.RemoveListeningTickHandler(new EventHandler<global::Models.ListeningTickEventArgs>(OnPageNavigatedFrom));

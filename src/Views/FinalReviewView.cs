@@ -48,7 +48,7 @@ public partial class FinalReviewView : ReactiveUserControl<global::Pages.FinalRe
 
     private void OnRowsChanged(object? sender, NotifyCollectionChangedEventArgs e) => UpdateSongCounter();
 
-    private void 뙇(object? sender, EventArgs e) => Dispatcher.UIThread.Post(UpdateSongCounter);
+    private void OnSongsChanged(object? sender, EventArgs e) => Dispatcher.UIThread.Post(UpdateSongCounter);
 
     private void OnProfileChanged(object? sender, EventArgs e) => Dispatcher.UIThread.Post(UpdateSongCounter);
 
@@ -221,7 +221,7 @@ public partial class FinalReviewView : ReactiveUserControl<global::Pages.FinalRe
     /// <summary>The songs recognised by listening become the rows.</summary>
     private async void ShowRecognizedSongs()
     {
-        foreach (var song in _finalReviewController!.뙉())
+        foreach (var song in _finalReviewController!.GetAcquiredSongs())
             await _finalReviewController.AddRowAsync(song);
     }
 

@@ -100,7 +100,7 @@ public partial class NewBorderoView : ReactiveUserControl<global::Pages.NewBorde
             return;
         await SetRecognitionTextVisibleAsync(true);
         await Dispatcher.UIThread.InvokeAsync(() =>
-            _recognitionText.Text = $"{Renrozo.Resources.Resources.RecognitionInProgress} {_newBorderoController?.뙉().Count}: {song.TrackTitle} - {song.TrackArtist}");
+            _recognitionText.Text = $"{Renrozo.Resources.Resources.RecognitionInProgress} {_newBorderoController?.GetAcquiredSongs().Count}: {song.TrackTitle} - {song.TrackArtist}");
     }
 
     private void OnVolumeWarning(object? sender, double average) => Dispatcher.UIThread.Post(() =>
@@ -137,7 +137,7 @@ public partial class NewBorderoView : ReactiveUserControl<global::Pages.NewBorde
     /// <summary>Songs taken from files go on to the final review, unless listening goes on.</summary>
     private void GoOnToFinalReview()
     {
-        if (_newBorderoController is { } controller && !controller.IsCapturing() && controller.뙉().Count > 0)
+        if (_newBorderoController is { } controller && !controller.IsCapturing() && controller.GetAcquiredSongs().Count > 0)
             _dataContext?.GoToFinalReview(FinalReviewMode.똜);
     }
 
@@ -158,7 +158,7 @@ public partial class NewBorderoView : ReactiveUserControl<global::Pages.NewBorde
             return;
         _newBorderoController.EndListening(true);
         await Dispatcher.UIThread.InvokeAsync(ShowStartListening);
-        if (_newBorderoController.뙉().Count > 0)
+        if (_newBorderoController.GetAcquiredSongs().Count > 0)
             _dataContext?.GoToFinalReview(FinalReviewMode.똜);
     }
 

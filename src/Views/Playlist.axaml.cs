@@ -80,7 +80,7 @@ namespace Views
         OnClickSaveAsBtn(object? sender, PointerPressedEventArgs e)
         {
             string destinationPath = null;
-            var borderoItem = _uploadPlaylistController.똊();
+            var borderoItem = _uploadPlaylistController.GetSessionBordero();
 
             // Show directory-only picker when exporting data
             await Dispatcher.UIThread.InvokeAsync(async () =>
@@ -182,7 +182,7 @@ namespace Views
         private async void OnUploadPlaylistLoadContent(object? sender, EventArgs e)
         {
             // Hide confirmation dialog
-            await Dispatcher.UIThread.InvokeAsync(() => _confirmDialog?.뙗());
+            await Dispatcher.UIThread.InvokeAsync(() => _confirmDialog?.Dismiss());
 
             // The progress message covers the await for the current bordero name and is hidden
             // afterwards.
@@ -315,7 +315,7 @@ namespace Views
             // Both values are null when nothing is selected or the item is not a BorderoIdItem,
             // and they are passed on as null.
             string name = (ListaPM.SelectedItem as BorderoIdItem)?.NameAndType();
-            string borderoType = (ListaPM.SelectedItem as BorderoIdItem)?.똊();
+            string borderoType = (ListaPM.SelectedItem as BorderoIdItem)?.GetKind();
 
             // Update PM name and visibility
             await BringPMNameAndVisibility(name, borderoType);

@@ -28,7 +28,7 @@ namespace Renrozo.Models
         /// <summary>The programme's name and its type.</summary>
         public string NameAndType() => Venue;
 
-        public string 똊() => Kind;
+        public string GetKind() => Kind;
     }
 }
 
@@ -46,9 +46,9 @@ namespace Pages
         private Task? export;
 
         /// <summary>Follows the programmes being loaded.</summary>
-        public new void FollowProgrammesLoaded(EventHandler handler) => contentLoaded += handler;
+        public void FollowProgrammesLoaded(EventHandler handler) => contentLoaded += handler;
 
-        public new void UnfollowProgrammesLoaded(EventHandler handler) => contentLoaded -= handler;
+        public void UnfollowProgrammesLoaded(EventHandler handler) => contentLoaded -= handler;
 
         /// <summary>The page lets the controller go: no more notices.</summary>
         public void Release()
@@ -62,7 +62,7 @@ namespace Pages
 
         public Task<string> GetUploadNameAsync() => Task.FromResult(UploadName());
 
-        public BorderoSession? 똊() => CurrentBordero;
+        public BorderoSession? GetSessionBordero() => CurrentBordero;
 
         public void Select(global::Views.PlaylistSelection selection) => SelectedName = selection.Name;
 
@@ -124,7 +124,7 @@ namespace Views
 
     public partial class PageMessageWindow
     {
-        public void 뙗() => Close();
+        public void Dismiss() => Close();
     }
 
     public partial class Playlist

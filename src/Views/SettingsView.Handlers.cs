@@ -63,7 +63,7 @@ public partial class SettingsView : ReactiveUserControl<global::Pages.SettingsVi
             }
         }
 
-        DispositivoDiRegistrazioneComboBox.PlaceholderText = 뙠(global::Models.CurrentRecordingDevice.Name());
+        DispositivoDiRegistrazioneComboBox.PlaceholderText = DeviceLabel(global::Models.CurrentRecordingDevice.Name());
         DispositivoDiRegistrazioneComboBox.SelectedItem = null;
         DispositivoDiRegistrazioneComboBox.InvalidateVisual();
     }
@@ -160,7 +160,7 @@ public partial class SettingsView : ReactiveUserControl<global::Pages.SettingsVi
     {
         // Shows the message dialog before the refresh starts. The refresh itself runs afterwards.
         DialogOpener.Open(new PageMessageWindow(Renrozo.Resources.Resources.CantSetSiaeEmail), false, null, false);
-        await _settingsController!.뙉();
+        await _settingsController!.CheckForUpdatesAsync();
         await ControllerBase.RefreshProfileAsync();
     }
 
@@ -177,7 +177,7 @@ public partial class SettingsView : ReactiveUserControl<global::Pages.SettingsVi
             bool didSetRecordingPath = _settingsController!.SetRecordingFolder(recordingPath);
             if (didSetRecordingPath)
             {
-                var recordingPathText = 똜(recordingPath);
+                var recordingPathText = DisplayPath(recordingPath);
                 // An empty display string leaves the previous field text in place.
                 if (!string.IsNullOrEmpty(recordingPathText))
                 {
@@ -209,10 +209,10 @@ public partial class SettingsView : ReactiveUserControl<global::Pages.SettingsVi
         { 
             EmailField.IsEnabled = true;
         }
-        PercorsoDiRegistrazioneField.Text = 똜(((ControllerBase)_settingsController).GetSettings().RecordingFolder());
+        PercorsoDiRegistrazioneField.Text = DisplayPath(((ControllerBase)_settingsController).GetSettings().RecordingFolder());
         if (!string.IsNullOrEmpty(global::Models.CurrentRecordingDevice.Name()))
         {
-            DispositivoDiRegistrazioneComboBox.PlaceholderText = 뙠(global::Models.CurrentRecordingDevice.Name());
+            DispositivoDiRegistrazioneComboBox.PlaceholderText = DeviceLabel(global::Models.CurrentRecordingDevice.Name());
         } 
         else 
         {

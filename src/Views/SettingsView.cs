@@ -18,7 +18,7 @@ public partial class SettingsView : ReactiveUserControl<global::Pages.SettingsVi
 {
     private void BuildVisualTree()
     {
-        List<string> runnnfDevices = _settingsController.똜();
+        List<string> runnnfDevices = _settingsController.RecordingDeviceNames();
 
         var items = ((ItemsControl)DispositivoDiRegistrazioneComboBox).Items;
         // The placeholder list from the markup is replaced only when devices were found; with
@@ -34,12 +34,12 @@ public partial class SettingsView : ReactiveUserControl<global::Pages.SettingsVi
 
     private void CaricaValoriIniziali()
     {
-        PercorsoDiRegistrazioneField.Text = 똜(((ControllerBase)_settingsController).GetSettings().RecordingFolder());
+        PercorsoDiRegistrazioneField.Text = DisplayPath(((ControllerBase)_settingsController).GetSettings().RecordingFolder());
         // With no stored device name, the placeholder falls back to NoDevices rather than an empty
         // string.
         if (!string.IsNullOrEmpty(global::Models.CurrentRecordingDevice.Name()))
         {
-            DispositivoDiRegistrazioneComboBox.PlaceholderText = 뙠(global::Models.CurrentRecordingDevice.Name());
+            DispositivoDiRegistrazioneComboBox.PlaceholderText = DeviceLabel(global::Models.CurrentRecordingDevice.Name());
         }
         else
         {
@@ -82,32 +82,32 @@ public partial class SettingsView : ReactiveUserControl<global::Pages.SettingsVi
 
     private void CercaMetadataMancantiCheckbox_Unchecked()
     {
-        _settingsController.똜(false);
+        _settingsController.SetSearchMissingTags(false);
     }
 
     private void CercaMetadataMancantiCheckbox_Checked()
     {
-        _settingsController.똜(true);
+        _settingsController.SetSearchMissingTags(true);
     }
 
     private void FiltrPerPercentualeCheckbox_Unchecked()
     {
-        _settingsController.뙍(false);
+        _settingsController.SetPercentageFilter(false);
     }
 
     private void FiltrPerPercentualeCheckbox_Checked()
     {
-        _settingsController.뙍(true);
+        _settingsController.SetPercentageFilter(true);
     }
 
     private void DisabilitaSiaeDataReqCheckBox_Checked()
     {
-        _settingsController.뙠(true);
+        _settingsController.SetSiaeDataRequestDisabled(true);
     }
 
     private void DisabilitaSiaeDataReqCheckBox_Unchecked()
     {
-        _settingsController.뙠(false);
+        _settingsController.SetSiaeDataRequestDisabled(false);
     }
 
     /// <summary>
@@ -163,7 +163,7 @@ public partial class SettingsView : ReactiveUserControl<global::Pages.SettingsVi
 
     private List<global::Models.RecordingDeviceEntry> RicavaDispositivi()
     {
-        return _settingsController.뙠();
+        return _settingsController.RecordingDevices();
     }
 
     /// <summary>

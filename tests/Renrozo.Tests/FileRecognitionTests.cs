@@ -43,10 +43,10 @@ public class FileRecognitionTests
             var page = await TestApp.AcquisitionPageAsync(window);
             var controller = new Pages.NewBorderoController();
             await controller.RecognizeFileListAsync(files);
-            for (var i = 0; i < 300 && controller.뙉().Count < 3; i++)
+            for (var i = 0; i < 300 && controller.GetAcquiredSongs().Count < 3; i++)
                 await Task.Delay(100);
             Assert.Equal(["Notte Di Luna|Gli Astri Blu|Rossi Marco Antonio|File", "Secondo Brano|Due|Compositore Due|File", "Terzo Tempo|Gli Archi|Rita Corda|File"],
-                controller.뙉().Select(s => $"{s.TrackTitle}|{s.TrackArtist}|{s.TrackCompositor}|{s.SongInsertType}").Order());
+                controller.GetAcquiredSongs().Select(s => $"{s.TrackTitle}|{s.TrackArtist}|{s.TrackCompositor}|{s.SongInsertType}").Order());
 
             // Once the files are recognised the page goes on to the final review with the rows.
             await TestApp.UntilAsync(() => window.GetVisualDescendants().OfType<global::Views.FinalReviewView>().Any(p => p.Rows?.Count == 3));
@@ -82,12 +82,12 @@ public class FileRecognitionTests
             missing.FindControl<Button>("ContinueAnywayButton")!.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
 
             var controller = new Pages.NewBorderoController();
-            for (var i = 0; i < 200 && controller.뙉().All(s => s.TrackTitle != "Quarto Brano"); i++)
+            for (var i = 0; i < 200 && controller.GetAcquiredSongs().All(s => s.TrackTitle != "Quarto Brano"); i++)
             {
                 Dispatcher.UIThread.RunJobs();
                 await Task.Delay(100);
             }
-            Assert.Contains(controller.뙉(), s => s.TrackTitle == "Quarto Brano" && s.SongInsertType == SongInsertType.File);
+            Assert.Contains(controller.GetAcquiredSongs(), s => s.TrackTitle == "Quarto Brano" && s.SongInsertType == SongInsertType.File);
         }
         finally
         {
@@ -122,7 +122,7 @@ public class FileRecognitionTests
 
             await TestApp.UntilAsync(() => unrecognised.FindControl<Button>("AddToBorderoButton")!.IsEnabled);
             unrecognised.FindControl<Button>("AddToBorderoButton")!.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
-            await TestApp.UntilAsync(() => new Pages.NewBorderoController().뙉().Any(s => s.TrackTitle == "Notturno" && s.TrackCompositor == "Eva Nota"));
+            await TestApp.UntilAsync(() => new Pages.NewBorderoController().GetAcquiredSongs().Any(s => s.TrackTitle == "Notturno" && s.TrackCompositor == "Eva Nota"));
         }
         finally
         {
@@ -153,9 +153,9 @@ public class FileRecognitionTests
             mapping.FindControl<Button>("PrimaryButton")!.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
 
             var controller = new Pages.NewBorderoController();
-            await TestApp.UntilAsync(() => controller.뙉().Count == 2);
+            await TestApp.UntilAsync(() => controller.GetAcquiredSongs().Count == 2);
             Assert.Equal(["Mattino|Coro Alba|Pia Luce|mattino.mp3", "Sera|Coro Notte; Archi|Leo Buio|sera.mp3"],
-                controller.뙉().Select(s => $"{s.TrackTitle}|{s.TrackArtist}|{s.TrackCompositor}|{s.FileName}"));
+                controller.GetAcquiredSongs().Select(s => $"{s.TrackTitle}|{s.TrackArtist}|{s.TrackCompositor}|{s.FileName}"));
 
             // Without a title column the rows still come, with no title.
             var untitled = new List<string>();

@@ -146,12 +146,12 @@ public class LiveRecognitionTests
             Assert.True(await controller.StartNewListeningAsync());
             Assert.True(controller.IsCapturing());
             // Two snippets of the same song give one row, marked as recognised by listening.
-            for (var i = 0; i < 300 && controller.뙉().Count == 0; i++)
+            for (var i = 0; i < 300 && controller.GetAcquiredSongs().Count == 0; i++)
                 await Task.Delay(100);
             await Task.Delay(TimeSpan.FromSeconds(12));
             controller.EndListening(true);
             Assert.False(controller.IsCapturing());
-            var song = Assert.Single(controller.뙉());
+            var song = Assert.Single(controller.GetAcquiredSongs());
             Assert.Equal(("Onde Lunghe", SongInsertType.Listening), (song.TrackTitle, song.SongInsertType));
             Assert.Equal(0, warnings);
         }
@@ -221,7 +221,7 @@ public class LiveRecognitionTests
             await TestApp.UntilAsync(() => router.GetCurrentViewModel() is Pages.FinalReviewViewModel);
             var review = (Pages.FinalReviewViewModel)router.GetCurrentViewModel()!;
             Assert.Equal(global::Views.FinalReviewMode.똜, review.NavigationParameter);
-            Assert.Equal("Onde Lunghe", Assert.Single(new Pages.NewBorderoController().뙉()).TrackTitle);
+            Assert.Equal("Onde Lunghe", Assert.Single(new Pages.NewBorderoController().GetAcquiredSongs()).TrackTitle);
         }
         finally
         {

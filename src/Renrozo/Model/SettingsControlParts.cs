@@ -71,7 +71,7 @@ namespace Pages
 
         public void HideSettingsMessage() => EndWork();
 
-        public List<string> GetAudioDevices() => 똜();
+        public List<string> GetAudioDevices() => RecordingDeviceNames();
 
         public List<Renrozo.Audio.AsioChannelSelection> GetAsioChannels() => AsioChannels();
 

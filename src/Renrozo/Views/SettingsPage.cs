@@ -259,7 +259,7 @@ namespace Views
         internal async void CheckForUpdatesAsync()
         {
             MostraControlloAggiornamentiInCorso();
-            await _settingsController.뙉();
+            await _settingsController.CheckForUpdatesAsync();
             TerminaControlloAggiornamenti();
             DataUltimoAggiornamentoText.Text = ((ControllerBase)_settingsController).GetSettings().LastUpdateCheck();
         }
@@ -284,9 +284,9 @@ namespace Views
             return Task.CompletedTask;
         }
 
-        private string 뙠(string? device) => string.IsNullOrEmpty(device) ? NoDevices : device;
+        private string DeviceLabel(string? device) => string.IsNullOrEmpty(device) ? NoDevices : device;
 
-        private static string 똜(string path) => path;
+        private static string DisplayPath(string path) => path;
     }
 }
 
@@ -330,25 +330,25 @@ namespace Pages
     /// </summary>
     public partial class SettingsController : Views.ControllerBase
     {
-        public List<string> 똜() => 뙠().Select(d => d.Name).ToList();
+        public List<string> RecordingDeviceNames() => RecordingDevices().Select(d => d.Name).ToList();
 
-        public List<global::Models.RecordingDeviceEntry> 뙠() =>
+        public List<global::Models.RecordingDeviceEntry> RecordingDevices() =>
             Bass.BASS_RecordGetDeviceInfos().Select((d, i) => (d, i)).Where(x => x.d.IsEnabled).Select(x => new global::Models.RecordingDeviceEntry(x.i, x.d.name)).ToList();
 
         /// <summary>Chooses the recording device by its name (empty: the default one).</summary>
         public void ChooseRecordingDevice(string device)
         {
             global::Models.UserSettings.Set(global::Models.UserSettings.RecordingDeviceKey, device);
-            Renrozo.Integration.RealTime.TargetDeviceIndex = 뙠().FirstOrDefault(d => d.Name == device)?.Index ?? 0;
+            Renrozo.Integration.RealTime.TargetDeviceIndex = RecordingDevices().FirstOrDefault(d => d.Name == device)?.Index ?? 0;
         }
 
         public List<Renrozo.Audio.AsioChannelSelection> AsioChannels() => new();
 
-        public void 뙍(bool on) => fix.Set(global::Models.UserSettings.PercentageFilterKey, on);
+        public void SetPercentageFilter(bool on) => fix.Set(global::Models.UserSettings.PercentageFilterKey, on);
 
-        public void 똜(bool searchMissingTags) => fix.Set(global::Models.UserSettings.SkipMissingTagsKey, !searchMissingTags);
+        public void SetSearchMissingTags(bool searchMissingTags) => fix.Set(global::Models.UserSettings.SkipMissingTagsKey, !searchMissingTags);
 
-        public void 뙠(bool on) => fix.Set(global::Models.UserSettings.DisableSiaeDataRequestKey, on);
+        public void SetSiaeDataRequestDisabled(bool on) => fix.Set(global::Models.UserSettings.DisableSiaeDataRequestKey, on);
 
         /// <summary>Keeps the recording folder if it can be written to.</summary>
         public bool SetRecordingFolder(string path)
@@ -413,8 +413,5 @@ namespace Pages
             File.Copy(file, PathUtils.DatabaseFileBackupPath, true);
             return await DatabaseContext.RestoreBackup();
         }
-
-        /// <summary>Asks the backend for a newer version: the page shows its dialog, else "no updates".</summary>
-        public new Task 뙉() => CheckForUpdatesAsync();
     }
 }
