@@ -32,7 +32,7 @@ namespace Views
             // The context carries the service provider and the root object, and the two deferred
             // templates below are built from it. Root and intermediate root must be set before any
             // template factory captures the context.
-            var context = new global::CompiledAvaloniaXaml.XamlIlContext.Context<SendView>(serviceProvider, new object[] { global::CompiledAvaloniaXaml.vp.xf.Singleton }, PageViewModel.뙇똎);
+            var context = new global::CompiledAvaloniaXaml.XamlIlContext.Context<SendView>(serviceProvider, new object[] { global::CompiledAvaloniaXaml.vp.xf.Singleton }, PageViewModel.SendViewDocument);
             context.RootObject = view;
             context.IntermediateRoot = view;
             var nameScope = context.AvaloniaNameScope;
@@ -76,7 +76,7 @@ namespace Views
 
             var rootGrid = new Grid();
             view.Content = rootGrid;
-            Register(rootGrid, PageViewModel.똜똇);
+            Register(rootGrid, PageViewModel.MainGridName);
             // The content is fixed at 620 by 600, while the view's own minimum is 500 by 500.
             // Vertical scrolling is disabled, so if the host is shorter than 600 the content is
             // clipped rather than scrolled.
@@ -96,11 +96,11 @@ namespace Views
             {
                 Duration = TimeSpan.FromTicks(10000000),
                 PlaybackDirection = PlaybackDirection.Alternate,
-                IterationCount = IterationCount.Parse(PageViewModel.뙠뙠),
+                IterationCount = IterationCount.Parse(PageViewModel.InfiniteIterations),
             };
-            pulseAnimation.Children.Add(ScaleKeyFrame(PageViewModel.뙠뙇, 1d));
-            pulseAnimation.Children.Add(ScaleKeyFrame(PageViewModel.뙇똳, 1.25d));
-            pulseAnimation.Children.Add(ScaleKeyFrame(PageViewModel.뙠똻, 1d));
+            pulseAnimation.Children.Add(ScaleKeyFrame(PageViewModel.AnimationStart, 1d));
+            pulseAnimation.Children.Add(ScaleKeyFrame(PageViewModel.AnimationMiddle, 1.25d));
+            pulseAnimation.Children.Add(ScaleKeyFrame(PageViewModel.AnimationEnd, 1d));
             pulseStyle.Animations.Add(pulseAnimation);
             rootGrid.Styles.Add(pulseStyle);
 
@@ -112,9 +112,9 @@ namespace Views
             {
                 Duration = TimeSpan.FromTicks(10000000),
                 PlaybackDirection = PlaybackDirection.Normal,
-                IterationCount = IterationCount.Parse(PageViewModel.뙠뙠),
+                IterationCount = IterationCount.Parse(PageViewModel.InfiniteIterations),
             };
-            var spinKeyFrame = new KeyFrame { Cue = Cue.Parse(PageViewModel.뙠똻, CultureInfo.InvariantCulture) };
+            var spinKeyFrame = new KeyFrame { Cue = Cue.Parse(PageViewModel.AnimationEnd, CultureInfo.InvariantCulture) };
             spinKeyFrame.Setters.Add(new Setter(RotateTransform.AngleProperty, 360d));
             spinAnimation.Children.Add(spinKeyFrame);
             spinStyle.Animations.Add(spinAnimation);
@@ -130,20 +130,20 @@ namespace Views
 
             var stepsBorder = new Border();
             rootGrid.Children.Add(stepsBorder);
-            BindResource(stepsBorder, Border.CornerRadiusProperty, PageViewModel.뙄);
+            BindResource(stepsBorder, Border.CornerRadiusProperty, PageViewModel.DialogCornerRadiusKey);
             stepsBorder.HorizontalAlignment = HorizontalAlignment.Center;
             stepsBorder.Margin = new Thickness(0, 0, 16, 0);
 
             var stepsGrid = new Grid();
             stepsBorder.Child = stepsGrid;
-            Register(stepsGrid, PageViewModel.뙇뙝);
+            Register(stepsGrid, PageViewModel.StepsGridName);
             stepsGrid.Height = 40;
             stepsGrid.VerticalAlignment = VerticalAlignment.Top;
             stepsGrid.HorizontalAlignment = HorizontalAlignment.Center;
 
             var firstStepShape = new Polygon();
             stepsGrid.Children.Add(firstStepShape);
-            Register(firstStepShape, PageViewModel.뙇똲);
+            Register(firstStepShape, PageViewModel.FirstStepShapeName);
             firstStepShape.Stretch = Stretch.Fill;
             firstStepShape.Width = 180;
             firstStepShape.Height = 40;
@@ -159,12 +159,12 @@ namespace Views
 
             var firstStepText = new TextBlock();
             stepsGrid.Children.Add(firstStepText);
-            Register(firstStepText, PageViewModel.뙇뙉);
+            Register(firstStepText, PageViewModel.FirstStepTextName);
             firstStepText.Margin = new Thickness(44, 18, 0, 0);
             firstStepText.VerticalAlignment = VerticalAlignment.Center;
             firstStepText.Text = global::Renrozo.Resources.Resources.SongsAcquisition;
             firstStepText.TextWrapping = TextWrapping.Wrap;
-            BindResource(firstStepText, TextBlock.ForegroundProperty, PageViewModel.뙇뙦);
+            BindResource(firstStepText, TextBlock.ForegroundProperty, PageViewModel.WindowBackgroundBrushKey);
             firstStepText.FontSize = 15;
             firstStepText.FontWeight = FontWeight.Bold;
             firstStepText.FontStyle = FontStyle.Normal;
@@ -172,7 +172,7 @@ namespace Views
 
             var secondStepShape = new Polygon();
             stepsGrid.Children.Add(secondStepShape);
-            Register(secondStepShape, PageViewModel.뙇똻);
+            Register(secondStepShape, PageViewModel.SecondStepShapeName);
             secondStepShape.Stretch = Stretch.Fill;
             secondStepShape.Width = 180;
             secondStepShape.Height = 40;
@@ -185,12 +185,12 @@ namespace Views
 
             var secondStepText = new TextBlock();
             stepsGrid.Children.Add(secondStepText);
-            Register(secondStepText, PageViewModel.뙇똊);
+            Register(secondStepText, PageViewModel.SecondStepTextName);
             secondStepText.Margin = new Thickness(24, 18, 0, 0);
             secondStepText.VerticalAlignment = VerticalAlignment.Center;
             secondStepText.Text = global::Renrozo.Resources.Resources.FinalReview;
             secondStepText.TextWrapping = TextWrapping.Wrap;
-            BindResource(secondStepText, TextBlock.ForegroundProperty, PageViewModel.뙇뙦);
+            BindResource(secondStepText, TextBlock.ForegroundProperty, PageViewModel.WindowBackgroundBrushKey);
             secondStepText.FontSize = 15;
             secondStepText.FontWeight = FontWeight.Bold;
             secondStepText.FontStyle = FontStyle.Normal;
@@ -198,13 +198,13 @@ namespace Views
 
             var thirdStepShape = new Polygon();
             stepsGrid.Children.Add(thirdStepShape);
-            Register(thirdStepShape, PageViewModel.뙇뙄);
+            Register(thirdStepShape, PageViewModel.ThirdStepShapeName);
             thirdStepShape.Stretch = Stretch.Fill;
             thirdStepShape.Width = 180;
             thirdStepShape.Height = 40;
             // This step's fill and text colour differ from the first two steps, which marks it
             // apart on the bar.
-            BindResource(thirdStepShape, Shape.FillProperty, PageViewModel.뙠똶);
+            BindResource(thirdStepShape, Shape.FillProperty, PageViewModel.BlueKey);
             thirdStepShape.Points = new[] { new Point(50, 22.5), new Point(67, 2.5), new Point(50, -17.5), new Point(220, -17.5), new Point(220, 22.5) };
             // A 329 left offset places the third step past the first two, which start at left
             // offsets 18 and 29. Each step is 180 wide, so the three shapes line up as a row
@@ -215,7 +215,7 @@ namespace Views
 
             var thirdStepText = new TextBlock();
             stepsGrid.Children.Add(thirdStepText);
-            Register(thirdStepText, PageViewModel.뙇뙗);
+            Register(thirdStepText, PageViewModel.ThirdStepTextName);
             thirdStepText.Margin = new Thickness(0, 18, 48, 0);
             thirdStepText.VerticalAlignment = VerticalAlignment.Center;
             thirdStepText.Text = global::Renrozo.Resources.Resources.SendToSiae;
@@ -230,7 +230,7 @@ namespace Views
 
             var searchPanel = new StackPanel();
             rootGrid.Children.Add(searchPanel);
-            Register(searchPanel, PageViewModel.뙇뙋);
+            Register(searchPanel, PageViewModel.DataBorderoStackPanelName);
             searchPanel.VerticalAlignment = VerticalAlignment.Top;
             searchPanel.Margin = new Thickness(0, 50, 0, 0);
             searchPanel.HorizontalAlignment = HorizontalAlignment.Center;
@@ -238,7 +238,7 @@ namespace Views
 
             var searchBox = new TextBox();
             searchPanel.Children.Add(searchBox);
-            Register(searchBox, PageViewModel.뙇뙬);
+            Register(searchBox, PageViewModel.NomeBorderoTextName);
             searchBox.Text = PageViewModel.뙰;
             searchBox.Padding = new Thickness(0);
             // Zero padding and zero minimum height let the box take only the height of its
@@ -246,24 +246,24 @@ namespace Views
             searchBox.MinHeight = 0;
             // The search handler runs on focus loss, not on each keystroke.
             searchBox.AddHandler(InputElement.LostFocusEvent, view.OnNameLostFocus, routing);
-            searchBox.Classes.Add(PageViewModel.뙠똥);
+            searchBox.Classes.Add(PageViewModel.NomeBorderoTextBoxName);
             searchBox.TextAlignment = TextAlignment.Center;
             searchBox.TextWrapping = TextWrapping.NoWrap;
-            BindResource(searchBox, TemplatedControl.ForegroundProperty, PageViewModel.똜똨);
+            BindResource(searchBox, TemplatedControl.ForegroundProperty, PageViewModel.PrimaryTextBrushKey);
             searchBox.FontWeight = FontWeight.Bold;
             searchBox.FontSize = 20;
             searchBox.VerticalAlignment = VerticalAlignment.Top;
 
             var searchUnderline = new Border();
             searchPanel.Children.Add(searchUnderline);
-            Register(searchUnderline, PageViewModel.뙇뗾);
+            Register(searchUnderline, PageViewModel.NomeBorderoUnderlineName);
             searchUnderline.Height = 4;
             searchUnderline.BorderThickness = new Thickness(0, 0, 0, 2);
-            BindResource(searchUnderline, Border.BorderBrushProperty, PageViewModel.똜똨);
+            BindResource(searchUnderline, Border.BorderBrushProperty, PageViewModel.PrimaryTextBrushKey);
 
             var refreshGrid = new Grid();
             rootGrid.Children.Add(refreshGrid);
-            Register(refreshGrid, PageViewModel.뙇뙫);
+            Register(refreshGrid, PageViewModel.RicaricaGridName);
             refreshGrid.Width = 50;
             refreshGrid.Height = 50;
             // A top offset of 88 places the 50 by 50 refresh area below the search panel, which
@@ -275,11 +275,11 @@ namespace Views
 
             var refreshEllipse = new Ellipse();
             refreshGrid.Children.Add(refreshEllipse);
-            Register(refreshEllipse, PageViewModel.뙇똁);
+            Register(refreshEllipse, PageViewModel.AnimazioneLogoEllipseName);
             refreshEllipse.Height = 40;
             refreshEllipse.Width = 40;
-            BindResource(refreshEllipse, Shape.FillProperty, PageViewModel.뙠똶);
-            BindResource(refreshEllipse, Shape.StrokeProperty, PageViewModel.뙠똶);
+            BindResource(refreshEllipse, Shape.FillProperty, PageViewModel.BlueKey);
+            BindResource(refreshEllipse, Shape.StrokeProperty, PageViewModel.BlueKey);
             refreshEllipse.VerticalAlignment = VerticalAlignment.Top;
             refreshEllipse.HorizontalAlignment = HorizontalAlignment.Center;
             // An identity ScaleTransform gives the pulse keyframes a ScaleX and ScaleY to animate.
@@ -288,7 +288,7 @@ namespace Views
 
             var refreshButton = new Button();
             refreshGrid.Children.Add(refreshButton);
-            Register(refreshButton, PageViewModel.뙇뙙);
+            Register(refreshButton, PageViewModel.RicaricaButtonName);
             refreshButton.AddHandler(Button.ClickEvent, view.OnRefreshClick, routing);
             refreshButton.Height = 40;
             refreshButton.Width = 40;
@@ -309,21 +309,21 @@ namespace Views
             rootGrid.Children.Add(gridBorder);
             gridBorder.Margin = new Thickness(20, 136, 20, 0);
             gridBorder.VerticalAlignment = VerticalAlignment.Top;
-            gridBorder.BoxShadow = BoxShadows.Parse(PageViewModel.뙇똰);
+            gridBorder.BoxShadow = BoxShadows.Parse(PageViewModel.TableShadow);
 
             // Single selection only. The selection handler is the same one wired to pointer
             // presses on the root grid and the canvas.
             var programGrid = new DataGrid();
             gridBorder.Child = programGrid;
-            Register(programGrid, PageViewModel.뙇똶);
-            programGrid.Classes.Add(PageViewModel.뙇똸);
+            Register(programGrid, PageViewModel.ListaPMName);
+            programGrid.Classes.Add(PageViewModel.CustomDataGridClass);
             programGrid.CanUserResizeColumns = true;
             programGrid.AddHandler(DataGrid.SelectionChangedEvent, view.OnProgrammeSelected, routing);
             // Presses inside the grid also bubble to the root grid, so with Bubble routing this
             // handler can run twice for one press.
             programGrid.AddHandler(InputElement.PointerPressedEvent, view.OnPointerPressedOutside, routing);
             programGrid.ColumnHeaderHeight = 30;
-            BindResource(programGrid, TemplatedControl.ForegroundProperty, PageViewModel.뙇뙦);
+            BindResource(programGrid, TemplatedControl.ForegroundProperty, PageViewModel.WindowBackgroundBrushKey);
             programGrid.SelectionMode = DataGridSelectionMode.Single;
             programGrid.VerticalAlignment = VerticalAlignment.Top;
             programGrid.Background = new ImmutableSolidColorBrush(0xFFFFFFFFu);
@@ -367,7 +367,7 @@ namespace Views
                 Header = global::Renrozo.Resources.Resources.Location,
                 Binding = new Binding(nameof(global::Renrozo.Models.ProgramView.Venue)),
                 MinWidth = 80,
-                Width = (DataGridLength)new DataGridLengthConverter().ConvertFrom(null, CultureInfo.InvariantCulture, PageViewModel.뙇똭),
+                Width = (DataGridLength)new DataGridLengthConverter().ConvertFrom(null, CultureInfo.InvariantCulture, PageViewModel.StarColumnWidth),
                 IsReadOnly = true,
             });
             programGrid.Columns.Add(new DataGridTextColumn
@@ -390,7 +390,7 @@ namespace Views
             // this column as parent.
             var actionColumn = new DataGridTemplateColumn
             {
-                Width = (DataGridLength)new DataGridLengthConverter().ConvertFrom(null, CultureInfo.InvariantCulture, PageViewModel.뙇뗺),
+                Width = (DataGridLength)new DataGridLengthConverter().ConvertFrom(null, CultureInfo.InvariantCulture, PageViewModel.ActionColumnWidth),
                 IsReadOnly = true,
                 CanUserResize = false,
             };
@@ -415,7 +415,7 @@ namespace Views
 
             var backButton = new Button();
             leftButtons.Children.Add(backButton);
-            Register(backButton, PageViewModel.뙇뗻);
+            Register(backButton, PageViewModel.IndietroButtonName);
             backButton.Content = global::Renrozo.Resources.Resources.Back;
             backButton.Classes.Add(PageViewModel.똜똵);
             backButton.AddHandler(Button.ClickEvent, view.Back_Click, routing);
@@ -424,7 +424,7 @@ namespace Views
 
             var uploadButton = new Button();
             leftButtons.Children.Add(uploadButton);
-            Register(uploadButton, PageViewModel.뙇뙣);
+            Register(uploadButton, PageViewModel.CaricaPlaylistButtonName);
             uploadButton.Classes.Add(PageViewModel.똜똵);
             uploadButton.AddHandler(Button.ClickEvent, view.UploadOnly_Click, routing);
             uploadButton.Content = global::Renrozo.Resources.Resources.PlaylistOnlyUpload;
@@ -434,7 +434,7 @@ namespace Views
 
             var exportButton = new Button();
             leftButtons.Children.Add(exportButton);
-            Register(exportButton, PageViewModel.뙇뙜);
+            Register(exportButton, PageViewModel.EsportaPlaylistButtonName);
             exportButton.Classes.Add(PageViewModel.똜똵);
             exportButton.AddHandler(Button.ClickEvent, view.Export_Click, routing);
             exportButton.Content = global::Renrozo.Resources.Resources.ExportPlaylist;
@@ -444,7 +444,7 @@ namespace Views
 
             var compileButton = new Button();
             bottomGrid.Children.Add(compileButton);
-            Register(compileButton, PageViewModel.뙇뙑);
+            Register(compileButton, PageViewModel.CompilaBorderoButtonName);
             compileButton.Classes.Add(PageViewModel.똜똵);
             compileButton.AddHandler(Button.ClickEvent, view.OnCompileClick, routing);
             // Starts disabled. Nothing in this method enables it, so it stays disabled until other
