@@ -12,7 +12,7 @@ using Path = Avalonia.Controls.Shapes.Path;
 
 namespace CompiledAvaloniaXaml
 {
-    public partial class vp
+    public partial class CompiledStyles
     {
         /// <summary>
         /// ARGB colour values: alpha 0x00 makes this fully transparent whatever the RGB part is.
@@ -24,7 +24,7 @@ namespace CompiledAvaloniaXaml
         private const uint CheckBoxHoverShade = 0x54000000;
         private const uint CheckBoxWhite = 0xFFFFFFFF;
 
-        public static void fyb(IServiceProvider serviceProvider, Styles styles)
+        public static void PopulateCheckBoxStyles(IServiceProvider serviceProvider, Styles styles)
         {
             // Registration order matters: for equal selector specificity, a style added later
             // wins, so state styles come after the base styles they override.

@@ -284,7 +284,7 @@ namespace CompiledAvaloniaXaml {
             context.PushParent(setter);
             setter.Property = property;
             var resource = new DynamicResourceExtension(resourceKey);
-            context.ProvideTargetProperty = XamlIlHelpers.ftc();
+            context.ProvideTargetProperty = XamlIlHelpers.SetterValueProperty();
             var value = resource.ProvideValue(context);
             context.ProvideTargetProperty = null;
             setter.Value = value;

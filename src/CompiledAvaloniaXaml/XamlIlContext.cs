@@ -58,14 +58,14 @@ public static class XamlIlContext
 /// <summary>The services shared by the compiled styles (vp.xf).</summary>
 public static class SharedServices
 {
-    public static readonly vp.xf Singleton = vp.xf.Singleton;
+    public static readonly CompiledStyles.NamespaceInfoProvider Singleton = CompiledStyles.NamespaceInfoProvider.Singleton;
 }
 
 /// <summary>The properties the compiled styles set through markup extensions.</summary>
 public static class XamlIlHelpers
 {
     /// <summary>A setter's value.</summary>
-    public static object ftc() => typeof(Avalonia.Styling.Setter).GetProperty(nameof(Avalonia.Styling.Setter.Value))!;
+    public static object SetterValueProperty() => typeof(Avalonia.Styling.Setter).GetProperty(nameof(Avalonia.Styling.Setter.Value))!;
 }
 
 public partial class DataGridStyles
@@ -81,12 +81,12 @@ public partial class DataGridStyles
     }
 }
 
-public partial class vp
+public partial class CompiledStyles
 {
     /// <summary>The services shared by the hand-built views: no XML namespaces of their own.</summary>
-    public class xf : IAvaloniaXamlIlXmlNamespaceInfoProvider
+    public class NamespaceInfoProvider : IAvaloniaXamlIlXmlNamespaceInfoProvider
     {
-        public static readonly xf Singleton = new();
+        public static readonly NamespaceInfoProvider Singleton = new();
 
         public IReadOnlyDictionary<string, IReadOnlyList<AvaloniaXamlIlXmlNamespaceInfo>> XmlNamespaces { get; } = new Dictionary<string, IReadOnlyList<AvaloniaXamlIlXmlNamespaceInfo>>();
     }

@@ -10,8 +10,8 @@ namespace Models
     /// </summary>
     public class CompilationStatistics
     {
-        private readonly string os = RuntimeInformation.OSDescription;
-        public string OS => os;
+        private readonly string osDescription = RuntimeInformation.OSDescription;
+        public string OS => osDescription;
 
         private readonly string osArchitecture = RuntimeInformation.OSArchitecture.ToString();
         public string OSArchitecture => osArchitecture;

@@ -3,7 +3,7 @@ using System.Net;
 namespace Models;
 
 /// <summary>
-/// The status and body of one HTTP call (HttpResult).
+/// The status and body of one HTTP call.
 /// </summary>
 public class HttpResult
 {

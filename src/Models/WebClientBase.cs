@@ -21,7 +21,7 @@ namespace Models
         private EventHandler<string> downloadCompleted;
         private CancellationTokenSource cancellationTokenSource;
         private HttpMessageHandler messageHandler;
-        protected CookieContainer bwc;
+        protected CookieContainer cookieContainer;
 
         #region Delegates
         /// <summary>
@@ -91,7 +91,7 @@ namespace Models
             // Registering code-page encodings lets response bodies in non-Unicode charsets be
             // decoded; calling it again on reinitialisation has no further effect.
             Encoding.RegisterProvider( CodePagesEncodingProvider.Instance );
-            bwc = new ();
+            cookieContainer = new ();
             // Connections are recycled after one minute so DNS changes are picked up on a
             // long-running handler. The cookie container is shared with the handler, so cookies
             // set by responses are sent back on later requests.
@@ -99,7 +99,7 @@ namespace Models
             {
                 UseCookies = true,
                 PooledConnectionLifetime = TimeSpan.FromMinutes(1),
-                CookieContainer = bwc,
+                CookieContainer = cookieContainer,
             };
         }
         /// <summary>
@@ -111,7 +111,7 @@ namespace Models
             cancellationTokenSource?.Dispose();
             cancellationTokenSource = null;
             messageHandler?.Dispose();
-            bwc = null;
+            cookieContainer = null;
         }
         private HttpClient CreateClient()
         {
@@ -173,24 +173,24 @@ namespace Models
                     }
                 }
             }
-            // A body dictionary wins over json. With a content type matching neither bvx nor bvw,
-            // or json with a type other than bvx, the request is sent with no content at all.
+            // A body dictionary wins over json. With a content type matching neither JsonContentType nor FormContentType,
+            // or json with a type other than JsonContentType, the request is sent with no content at all.
             // Passing neither body nor json always throws.
             if (body != null)
             {
-                if (contentType.Equals(bvx))
+                if (contentType.Equals(JsonContentType))
                 {
                     json = JsonSerializer.Serialize(body, new JsonSerializerOptions { WriteIndented = true });
                     httpRequestMessage.Content = new StringContent(json, Encoding.UTF8, a.xt.똜똪());
                 }
-                else if (contentType.Equals(bvw))
+                else if (contentType.Equals(FormContentType))
                 {
                     httpRequestMessage.Content = new FormUrlEncodedContent(body);
                 }
             }
             else if (json != null)
             {
-                if (contentType.Equals(bvx))
+                if (contentType.Equals(JsonContentType))
                 {
                     httpRequestMessage.Content = new StringContent(json, Encoding.UTF8, a.xt.똜똪());
                 }
@@ -238,13 +238,13 @@ namespace Models
                 return new() { Status = default, Body = null };
             }
             // For 401 the body is discarded and replaced by the status name, so callers can
-            // compare ds정 against ds.뙇.
+            // compare Body against StatusTexts.Unauthorized.
             if (httpResponseMessage.StatusCode == HttpStatusCode.Unauthorized)
             {
                 return new ()
                 {
                     Status = HttpStatusCode.Unauthorized,
-                    Body = WebClientBase.ds.뙇,
+                    Body = WebClientBase.StatusTexts.Unauthorized,
                 };
             }
             return new ()
@@ -270,19 +270,19 @@ namespace Models
             }
             if (body != null)
             {
-                if (contentType.Equals(bvx))
+                if (contentType.Equals(JsonContentType))
                 {
                     json = JsonSerializer.Serialize(body, new JsonSerializerOptions { WriteIndented = true });
                     httpRequestMessage.Content = new StringContent(json, Encoding.UTF8, a.xt.똜똪());
                 }
-                else if (contentType.Equals(bvw))
+                else if (contentType.Equals(FormContentType))
                 {
                     httpRequestMessage.Content = new FormUrlEncodedContent(body);
                 }
             }
             else if (json != null)
             {
-                if (contentType.Equals(bvx))
+                if (contentType.Equals(JsonContentType))
                 {
                     httpRequestMessage.Content = new StringContent(json, Encoding.UTF8, a.xt.똜똪());
                 }
@@ -328,7 +328,7 @@ namespace Models
                 return new ()
                 {
                     Status = HttpStatusCode.Unauthorized,
-                    Body = WebClientBase.ds.뙇,
+                    Body = WebClientBase.StatusTexts.Unauthorized,
                 };
             }
             return new ()
@@ -402,7 +402,7 @@ namespace Models
                 return new ()
                 {
                     Status = HttpStatusCode.Unauthorized,
-                    Body = WebClientBase.ds.뙇,
+                    Body = WebClientBase.StatusTexts.Unauthorized,
                 };
             }
             return new ()
@@ -478,19 +478,19 @@ namespace Models
         /// Content-type values that the send methods compare against with exact, case-sensitive
         /// Equals.
         /// </summary>
-        protected static string bvw = a.xt.똜똑();
-        protected static string bvx = a.xt.똜똪();
+        protected static string FormContentType = a.xt.똜똑();
+        protected static string JsonContentType = a.xt.똜똪();
         #endregion Defines
-        protected class ds
+        protected class StatusTexts
         {
-            public ds()
+            public StatusTexts()
             {
             }
-            public static string 뙍 = HttpStatusCode.BadRequest.ToString();
-            public static string 똜 = HttpStatusCode.OK.ToString();
-            public static string 뙠 = HttpStatusCode.BadRequest.ToString();
-            public static string 뙇 = HttpStatusCode.Unauthorized.ToString();
-            public static string 뙝 = a.xt.뙇뗺();
+            public static string Error = HttpStatusCode.BadRequest.ToString();
+            public static string Success = HttpStatusCode.OK.ToString();
+            public static string BadRequest = HttpStatusCode.BadRequest.ToString();
+            public static string Unauthorized = HttpStatusCode.Unauthorized.ToString();
+            public static string Unreachable = a.xt.뙇뗺();
         }
     }
 }

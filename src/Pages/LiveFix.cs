@@ -26,8 +26,8 @@ namespace Pages
 
         private void Subscribe()
         {
-            if (fiw != null)
-                fiw.AddUnauthorizedHandler(new EventHandler(OnServiceChanged));
+            if (backendClient != null)
+                backendClient.AddUnauthorizedHandler(new EventHandler(OnServiceChanged));
         }
 
         /// <summary>
@@ -36,8 +36,8 @@ namespace Pages
         /// </summary>
         public void Unsubscribe()
         {
-            if (fiw != null)
-                fiw.RemoveUnauthorizedHandler(new EventHandler(OnServiceChanged));
+            if (backendClient != null)
+                backendClient.RemoveUnauthorizedHandler(new EventHandler(OnServiceChanged));
         }
 
         /// <summary>
@@ -46,19 +46,19 @@ namespace Pages
         /// </summary>
         public async Task<bool> LoginAsync(string email, string password)
         {
-            string check = await fiw.SignInAsync(email, password);
+            string check = await backendClient.SignInAsync(email, password);
 
             if (string.Equals(check, a.xt.똲똗(), StringComparison.InvariantCultureIgnoreCase))
                 return false;
 
-            fix.KeepPassword(password);
+            settings.KeepPassword(password);
 
             // A reply that does not pass this check stops the login even though the password is
             // already stored.
             if (!global::Views.ControllerBase.CheckSignInReply(check))
                 return false;
 
-            check = await fiw.GetProfileAsync(((FixSettings)fix).SessionToken());
+            check = await backendClient.GetProfileAsync(((FixSettings)settings).SessionToken());
 
             if (string.Equals(check, a.xt.똲똗(), StringComparison.InvariantCultureIgnoreCase))
                 return false;
@@ -75,14 +75,14 @@ namespace Pages
         {
             global::Views.ClientInfo core = new()
             {
-                AppVersion = fix.ProgramVersion(),
+                AppVersion = settings.ProgramVersion(),
             };
 
             // Registration runs in the background without being awaited, so its result and any
             // failure never reach LoginAsync.
             Task.Run(async () =>
             {
-                return await fiw.SendClientInfoAsync(core, ((FixSettings)fix).SessionToken());
+                return await backendClient.SendClientInfoAsync(core, ((FixSettings)settings).SessionToken());
             });
         }
 

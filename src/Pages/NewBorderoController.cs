@@ -15,7 +15,7 @@ namespace Pages
         private List<string> files = new();
 
         /// <summary>The capture device failed while listening.</summary>
-        public event EventHandler? fie;
+        public event EventHandler? ListeningFailed;
 
         public NewBorderoController()
         {
@@ -103,6 +103,6 @@ namespace Pages
             CaptureFailed -= OnCaptureFailed;
         }
 
-        private void OnCaptureFailed(object? sender, EventArgs e) => fie?.Invoke(this, e);
+        private void OnCaptureFailed(object? sender, EventArgs e) => ListeningFailed?.Invoke(this, e);
     }
 }

@@ -55,13 +55,13 @@ namespace Models
 namespace Models
 {
     /// <summary>
-    /// The signed-in user's session values as the controllers use them (FixSettings), over the
+    /// The signed-in user's session values as the controllers use them, over the
     /// settings they share.
     /// </summary>
     public class FixSettings : UserSettings
     {
         /// <summary>The audio files and playlists that can be chosen for recognition.</summary>
-        public static readonly List<string> agu = ["*.mp3", "*.wav", "*.flac", "*.m4a", "*.aac", "*.ogg", "*.m3u", "*.m3u8", "*.csv", "*.xml"];
+        public static readonly List<string> AudioFilePatterns = ["*.mp3", "*.wav", "*.flac", "*.m4a", "*.aac", "*.ogg", "*.m3u", "*.m3u8", "*.csv", "*.xml"];
 
         /// <summary>The session token.</summary>
         public string? SessionToken() => Renrozo.Common.Utils.Lib.API.BaseController.CurrentLoginRequest.Token;

@@ -36,9 +36,9 @@ namespace Pages
         }
 
 
-        public string AccountInfo => ((FixSettings)fix).SignedInUser();
+        public string AccountInfo => ((FixSettings)settings).SignedInUser();
 
-        public bool IsAccountActive => ((FixSettings)fix).PlanActive();
+        public bool IsAccountActive => ((FixSettings)settings).PlanActive();
 
         public SubscriptionFix()
         {
@@ -51,8 +51,8 @@ namespace Pages
         /// </summary>
         public async void UpdateSubscription()
         {
-            ((FixSettings)fix).RequestSubscriptionCheck(true);
-            await fiw.ReloadProfileAsync(((FixSettings)fix).SessionToken());
+            ((FixSettings)settings).RequestSubscriptionCheck(true);
+            await backendClient.ReloadProfileAsync(((FixSettings)settings).SessionToken());
         }
 
         /// <summary>
@@ -62,26 +62,26 @@ namespace Pages
         public async Task<bool> LoginSiaeAsync()
         {
             // Returns false without raising an error when this check holds.
-            if (fiy.SiaeSignInPending())
+            if (siaeClient.SiaeSignInPending())
             {
                 return await Task.FromResult(false);
             }
 
-            if (string.IsNullOrEmpty(fix.SiaePassword()))
+            if (string.IsNullOrEmpty(settings.SiaePassword()))
             {
                 string msg = Renrozo.Resources.Resources.NotLoggedInSiae;
                 loginError?.Invoke(a.xt.똲뙀(), msg);
                 return await Task.FromResult(false);
             }
 
-            string check = await fiy.SignInToSiaeAsync(fix.SiaeEmail(), fix.SiaePassword());
+            string check = await siaeClient.SignInToSiaeAsync(settings.SiaeEmail(), settings.SiaePassword());
 
             // Any reply other than the two known failure strings counts as a successful login and
             // is stored.
             if (!string.Equals(check, a.xt.똲똗(), StringComparison.InvariantCultureIgnoreCase)
                 && !string.Equals(check, a.xt.똲똟(), StringComparison.InvariantCultureIgnoreCase))
             {
-                fix.KeepSiaeUserName(check);
+                settings.KeepSiaeUserName(check);
 
                 return await Task.FromResult(true);
             }
@@ -89,7 +89,7 @@ namespace Pages
             // Only the second failure reply clears the stored value, so the next attempt starts
             // without it.
             if (string.Equals(check, a.xt.똲똟(), StringComparison.InvariantCultureIgnoreCase))
-                fix.SetSiaePassword(string.Empty);
+                settings.SetSiaePassword(string.Empty);
 
             string msg2 = Renrozo.Resources.Resources.SiaeLoginProblem;
             loginError?.Invoke(a.xt.똲뙀(), msg2);
@@ -104,7 +104,7 @@ namespace Pages
 
         public bool RunCheck()
         {
-            return ((FixSettings)fix).SubscriptionCheckPending();
+            return ((FixSettings)settings).SubscriptionCheckPending();
         }
 
         /// <summary>
@@ -113,7 +113,7 @@ namespace Pages
         public void CheckSubscription()
         {
             SubscriptionStatus status = CurrentPlan();
-            DateTime? subAt = ((FixSettings)fix).PlanEnd();
+            DateTime? subAt = ((FixSettings)settings).PlanEnd();
             // With no date, or with the default status, only the "no active subscription" notice
             // is raised and every other check is skipped.
             if (!subAt.HasValue || status == default(SubscriptionStatus))
@@ -122,11 +122,11 @@ namespace Pages
                 return;
             }
 
-            if (!fix.RenewsAutomatically())
+            if (!settings.RenewsAutomatically())
             {
                 if (status == SubscriptionStatus.ProvaGratuita)
                 {
-                    subAt = ((FixSettings)fix).PlanEnd();
+                    subAt = ((FixSettings)settings).PlanEnd();
 
                     // Days left counts from today's date at midnight, so an expiry later today
                     // still gives 0 and falls into the "ended" branch.
@@ -141,7 +141,7 @@ namespace Pages
                 }
                 else if (status == SubscriptionStatus.Plus || status == SubscriptionStatus.Advanced)
                 {
-                    subAt = ((FixSettings)fix).PlanEnd();
+                    subAt = ((FixSettings)settings).PlanEnd();
 
                     int dayLeft = (subAt.Value - DateTime.Now.Date).Days;
 
@@ -157,9 +157,9 @@ namespace Pages
 
             // The low-time warning fires at 15 minutes or less of remaining recognition time, and
             // only for trial and Plus plans.
-            if ((status == SubscriptionStatus.ProvaGratuita || status == SubscriptionStatus.Plus) && ((FixSettings)fix).RecognitionTimeLeft() <= TimeSpan.FromMinutes(15))
+            if ((status == SubscriptionStatus.ProvaGratuita || status == SubscriptionStatus.Plus) && ((FixSettings)settings).RecognitionTimeLeft() <= TimeSpan.FromMinutes(15))
             {
-                subAt = ((FixSettings)fix).PlanEnd();
+                subAt = ((FixSettings)settings).PlanEnd();
                 // Skipped when the plan ends within a day, so the expiry notice above is not
                 // doubled by this one.
                 if ((subAt.Value - DateTime.Now.Date).Days > 1)
@@ -169,8 +169,8 @@ namespace Pages
             {
                 // Warns once the first value drops below a twentieth of the second. For example,
                 // with 100 the notice appears below 5. Both values must be non-null.
-                if (((FixSettings)fix).RecognitionsLeft() != null && ((FixSettings)fix).RecognitionsAtStart() != null && ((FixSettings)fix).RecognitionsLeft() < (((FixSettings)fix).RecognitionsAtStart() / 20))
-                    subscriptionNotice?.Invoke(null, string.Format(Renrozo.Resources.Resources.SubscriptionExpiringInDays, ((FixSettings)fix).RecognitionsLeft().Value));
+                if (((FixSettings)settings).RecognitionsLeft() != null && ((FixSettings)settings).RecognitionsAtStart() != null && ((FixSettings)settings).RecognitionsLeft() < (((FixSettings)settings).RecognitionsAtStart() / 20))
+                    subscriptionNotice?.Invoke(null, string.Format(Renrozo.Resources.Resources.SubscriptionExpiringInDays, ((FixSettings)settings).RecognitionsLeft().Value));
             }
         }
 
@@ -181,9 +181,9 @@ namespace Pages
             // one.
             ResetCore();
 
-            fja.TakeSongs(datas);
+            recognitionSession.TakeSongs(datas);
 
-            return fja;
+            return recognitionSession;
         }
 
         /// <summary>
@@ -192,21 +192,21 @@ namespace Pages
         /// </summary>
         public void ResetCore()
         {
-            if (fja.bkf != null)
+            if (recognitionSession.SongsReady != null)
             {
-                fja.bkf -= new global::Models.SessionNotices.cm(global::Views.ControllerBase.SetPageMode);
-                fja.End();
+                recognitionSession.SongsReady -= new global::Models.SessionNotices.ModeHandler(global::Views.ControllerBase.SetPageMode);
+                recognitionSession.End();
             }
 
-            if (fja != null)
-                fja.Dispose();
+            if (recognitionSession != null)
+                recognitionSession.Dispose();
 
             // The new session name is a prefix followed by the current time, formatted with a
             // fixed culture so names match across machine locales.
-            fja = new BorderoSession(a.xt.뙉뙚() + DateTime.Now.ToString(a.xt.뙝뙢(), new CultureInfo(a.xt.똶())), ((FixSettings)fix).SessionToken());
+            recognitionSession = new BorderoSession(a.xt.뙉뙚() + DateTime.Now.ToString(a.xt.뙝뙢(), new CultureInfo(a.xt.똶())), ((FixSettings)settings).SessionToken());
 
-            if (!fix.SkipsSiaeCatalogue())
-                fja.bkf += new global::Models.SessionNotices.cm(global::Views.ControllerBase.SetPageMode);
+            if (!settings.SkipsSiaeCatalogue())
+                recognitionSession.SongsReady += new global::Models.SessionNotices.ModeHandler(global::Views.ControllerBase.SetPageMode);
         }
 
         public void Save(BorderoSession mb)

@@ -80,13 +80,13 @@ namespace Pages
                 LoginProblem?.Invoke(this, EventArgs.Empty);
                 return string.Empty;
             }
-            fix.KeepSiaeUserName(user);
+            settings.KeepSiaeUserName(user);
             return user;
         }
 
         /// <summary>The portal's user signed in with the settings' credentials, or null when refused.</summary>
         private static async Task<string?> PortalUserAsync() =>
-            await fiy.GetLoggedUser(fix.SiaeEmail(), fix.SiaePassword()) is var user && user is AppConstants.ConnectionError or AppConstants.NoLoggedUser ? null : user;
+            await siaeClient.GetLoggedUser(settings.SiaeEmail(), settings.SiaePassword()) is var user && user is AppConstants.ConnectionError or AppConstants.NoLoggedUser ? null : user;
 
         /// <summary>Lists the programmes still to fill in; false when the portal refuses the sign-in.</summary>
         public async Task<bool> LoadProgramsAsync()
@@ -95,7 +95,7 @@ namespace Pages
             programs.Clear();
             if (string.IsNullOrEmpty(await GetDestinationPathAsync()))
                 return false;
-            await foreach (var program in fiy.GetMusicPrograms())
+            await foreach (var program in siaeClient.GetMusicPrograms())
                 programs.Add(new ProgramView(program));
             OnContentLoaded();
             return true;
@@ -104,7 +104,7 @@ namespace Pages
         /// <summary>Creates the bordero's setlist with its songs: whether all went, and its id.</summary>
         public async Task<(bool, long)> UploadFilesPersonal(string name)
         {
-            var result = await fiy.SaveCanzoniBrani(name, GetCanzoneNelBordero());
+            var result = await siaeClient.SaveCanzoniBrani(name, GetCanzoneNelBordero());
             if (result.Item1)
                 await MarkUploadedAsync(name);
             return result;
@@ -112,7 +112,7 @@ namespace Pages
 
         /// <summary>Assigns the setlist to the chosen programme.</summary>
         public async Task<bool> AssignAsync(long setlistId) =>
-            SelectedProgram != null && await fiy.AssignActPerformance(setlistId.ToString(), SelectedProgram.Id);
+            SelectedProgram != null && await siaeClient.AssignActPerformance(setlistId.ToString(), SelectedProgram.Id);
 
         /// <summary>
         /// Uploads the bordero as a playlist only: a new one under the name, or its songs added to
@@ -122,15 +122,15 @@ namespace Pages
         {
             if (string.IsNullOrEmpty(await GetDestinationPathAsync()))
                 return Renrozo.Services.Stringhe.playlist_errore;
-            var existing = await fiy.GetPlaylistIdByName(name);
+            var existing = await siaeClient.GetPlaylistIdByName(name);
             var exists = long.TryParse(existing, out _);
             if (createPlaylist && exists)
                 return Renrozo.Services.Stringhe.playlist_esiste;
             bool done;
             if (createPlaylist)
-                done = (await fiy.SaveCanzoniBrani(name, GetCanzoneNelBordero())).Item1;
+                done = (await siaeClient.SaveCanzoniBrani(name, GetCanzoneNelBordero())).Item1;
             else
-                done = exists && await fiy.AddSongs(GetCanzoneNelBordero(), existing) == AppConstants.OperationSucceeded;
+                done = exists && await siaeClient.AddSongs(GetCanzoneNelBordero(), existing) == AppConstants.OperationSucceeded;
             if (!done)
                 return Renrozo.Services.Stringhe.playlist_errore;
             await MarkUploadedAsync(name);
@@ -154,8 +154,8 @@ namespace Pages
         {
             if (await PortalUserAsync() is null)
                 return false;
-            var id = await fiy.GetPlaylistIdByName(name);
-            return long.TryParse(id, out _) && await fiy.DeleteShow(id);
+            var id = await siaeClient.GetPlaylistIdByName(name);
+            return long.TryParse(id, out _) && await siaeClient.DeleteShow(id);
         }
 
         /// <summary>The bordero is kept as uploaded, under the name its setlist has on the portal.</summary>

@@ -56,7 +56,7 @@ namespace Models
     /// <summary>The recognition session's notices to the acquisition page.</summary>
     public static class SessionNotices
     {
-        public delegate void cm(AcquisitionMode mode);
+        public delegate void ModeHandler(AcquisitionMode mode);
     }
 
     /// <summary>A plan as its card shows it: price with VAT, name, features, hours or songs, discount.</summary>
@@ -116,19 +116,19 @@ namespace Pages
         public string? Token { get; }
 
         /// <summary>Tells the acquisition page when the session's songs can be worked on.</summary>
-        public global::Models.SessionNotices.cm? bkf;
+        public global::Models.SessionNotices.ModeHandler? SongsReady;
 
         /// <summary>The session takes these songs.</summary>
         public void TakeSongs(List<global::Models.FinalReviewRow> songs)
         {
             Songs = songs.Cast<global::Models.TrackInfo>().ToList();
-            bkf?.Invoke(global::Models.AcquisitionMode.뙠);
+            SongsReady?.Invoke(global::Models.AcquisitionMode.뙠);
         }
 
         /// <summary>The session ends: its songs are dropped.</summary>
         public void End() => Songs.Clear();
 
-        public void Dispose() => bkf = null;
+        public void Dispose() => SongsReady = null;
     }
 
     /// <summary>
@@ -172,7 +172,7 @@ namespace Pages
         /// <summary>The plans on offer, as the backend lists them.</summary>
         public static async Task<List<Renrozo.Models.Api.Plan>> PlansAsync()
         {
-            var reply = await fiw.GetPlansAsync();
+            var reply = await backendClient.GetPlansAsync();
             try
             {
                 return JsonSerializer.Deserialize<Renrozo.Models.Api.PlansResponse>(reply, new JsonSerializerOptions { PropertyNameCaseInsensitive = true })?.Plans ?? new();
@@ -195,9 +195,9 @@ namespace Pages
 
         public string Email() => global::Models.FixSettings.Field("email");
 
-        public int? RemainingRecognitions() => ((global::Models.FixSettings)fix).RecognitionsLeft();
+        public int? RemainingRecognitions() => ((global::Models.FixSettings)settings).RecognitionsLeft();
 
-        public TimeSpan RemainingTime() => ((global::Models.FixSettings)fix).RecognitionTimeLeft();
+        public TimeSpan RemainingTime() => ((global::Models.FixSettings)settings).RecognitionTimeLeft();
 
         /// <summary>Opens the customer page ("manage account").</summary>
         public bool OpenCustomerPage()

@@ -40,7 +40,7 @@ namespace Renrozo
     /// </summary>
     public static class Globals
     {
-        public static List<string> AudioFilePatterns => global::Models.FixSettings.agu.Where(p => AudioExtensions.Contains(System.IO.Path.GetExtension(p))).ToList();
+        public static List<string> AudioFilePatterns => global::Models.FixSettings.AudioFilePatterns.Where(p => AudioExtensions.Contains(System.IO.Path.GetExtension(p))).ToList();
 
         /// <summary>The extensions of the audio files a playlist may name.</summary>
         public static readonly string[] AudioExtensions = [".mp3", ".wav", ".flac", ".m4a", ".aac", ".ogg"];

@@ -90,7 +90,7 @@ namespace Views
         public bool IsCapturing() => engine.GetFFTLevel();
 
         /// <summary>The settings the controllers share.</summary>
-        public global::Models.UserSettings GetSettings() => fix;
+        public global::Models.UserSettings GetSettings() => settings;
 
         /// <summary>The bordero's rows so far.</summary>
         protected static List<global::Models.TrackInfo> AcquiredSongs()

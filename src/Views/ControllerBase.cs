@@ -9,22 +9,22 @@ using Renrozo.Core;
 namespace Views;
 
 /// <summary>
-/// The base of the controllers and view models (also named ControllerBase, AppController and
-/// ViewModelBase): the backend client (fiw) and the signed-in user's settings (fix) they share,
+/// The base of the controllers and view models (also named AppController and
+/// ViewModelBase): the backend client (backendClient) and the signed-in user's settings (settings) they share,
 /// the checks of the backend's replies, the account and plan they show, the engine settings, and
 /// the settings store.
 /// </summary>
 public partial class ControllerBase
 {
-    protected static readonly RenrozoClient fiw = new();
-    protected static readonly Models.UserSettings fix = new Models.FixSettings();
+    protected static readonly RenrozoClient backendClient = new();
+    protected static readonly Models.UserSettings settings = new Models.FixSettings();
     /// <summary>The bordero last saved by the final review: the one the sending page sends.</summary>
     public static global::Pages.BorderoSession? CurrentBordero { get; protected set; }
 
     /// <summary>The recognition session of the controllers that save one (SubscriptionFix).</summary>
-    protected static global::Pages.BorderoSession fja = new();
+    protected static global::Pages.BorderoSession recognitionSession = new();
 
-    protected static AppConnector fiy => Renrozo.UI.ViewModels.MainWindowViewModel.Soldaro ??= new AppConnector();
+    protected static AppConnector siaeClient => Renrozo.UI.ViewModels.MainWindowViewModel.Soldaro ??= new AppConnector();
 
     /// <summary>
     /// The last sign-in reply that was not a token: the server's reason.
@@ -89,7 +89,7 @@ public partial class ControllerBase
         var token = BaseController.CurrentLoginRequest.Token;
         if (!force && IsToken(token))
             return;
-        var reply = await fiw.RefreshSessionAsync();
+        var reply = await backendClient.RefreshSessionAsync();
         if (!IsToken(reply))
             return;
         BaseController.CurrentLoginRequest.Token = reply;
@@ -97,13 +97,13 @@ public partial class ControllerBase
     }
 
     /// <summary>A sign-in to the SIAE portal can start: none is under way.</summary>
-    public bool CanSignInToSiae() => !fiy.IsLoggingIn;
+    public bool CanSignInToSiae() => !siaeClient.IsLoggingIn;
 
     /// <summary>Renews the session and reloads the user's profile from the backend.</summary>
     public static async Task RefreshProfileAsync()
     {
         await RenewTokenAsync(true);
-        CheckProfile(await fiw.GetProfileAsync());
+        CheckProfile(await backendClient.GetProfileAsync());
     }
 
     protected static bool IsToken(string? reply)

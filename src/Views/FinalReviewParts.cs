@@ -93,13 +93,13 @@ namespace Views
     /// </summary>
     internal class RowTap
     {
-        public FinalReviewView dvm;
+        public FinalReviewView view;
         public TappedEventArgs e;
 
         public void Select()
         {
             if ((e.Source as global::Avalonia.StyledElement)?.DataContext is global::Models.FinalReviewRow row)
-                dvm.ListaCanzoni.SelectedItem = row;
+                view.ListaCanzoni.SelectedItem = row;
         }
     }
 

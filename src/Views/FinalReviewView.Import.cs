@@ -85,7 +85,7 @@ namespace Views {
             // change calls the resize handler.
             var clientSize = ((AvaloniaObject)global::Models.MainWindowAccess.GetMainWindow()).GetObservable(TopLevel.ClientSizeProperty);
             _sizeChangedDisposable = clientSize.Subscribe(new Action<Size>(FitListHeight));
-            await Dispatcher.UIThread.InvokeAsync(dtf);
+            await Dispatcher.UIThread.InvokeAsync(EnableFilesDrop);
             await Dispatcher.UIThread.InvokeAsync(AddLogoAnimationClass);
 
             if (navigationParameter == global::Views.FinalReviewMode.뙝) {
@@ -131,7 +131,7 @@ namespace Views {
         }
 
         private async void OnElementTapped(object? sender, TappedEventArgs e) {
-            var tapHandler = new RowTap { dvm = this, e = e };
+            var tapHandler = new RowTap { view = this, e = e };
             await Dispatcher.UIThread.InvokeAsync(tapHandler.Select);
         }
 

@@ -205,8 +205,6 @@ public partial class FinalReviewView : ReactiveUserControl<global::Pages.FinalRe
         NomeBorderoTextBox.Text = _finalReviewController.Bordero.Name;
     }
 
-    private void dtf() => EnableFilesDrop();
-
     /// <summary>Back from the sending page: the bordero being sent opens again.</summary>
     private void ReopenSentBordero()
     {

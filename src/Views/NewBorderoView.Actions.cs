@@ -94,7 +94,7 @@ namespace Views {
                     FileTypeFilter = new FilePickerFileType[]
                     {
                         new(Renrozo.Resources.Resources.AudioFile) {
-                            Patterns = global::Models.FixSettings.agu
+                            Patterns = global::Models.FixSettings.AudioFilePatterns
                         }
                     }
                 });

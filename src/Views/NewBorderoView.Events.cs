@@ -51,7 +51,7 @@ public partial class NewBorderoView : ReactiveUserControl<global::Pages.NewBorde
 		ControllerBase.RemoveProfileChangedHandler(new EventHandler(OnProfileChanged));
 		ControllerBase.RemoveListeningTickHandler(new EventHandler<global::Models.ListeningTickEventArgs>(OnListeningTick));
 		ControllerBase.RemovePageModeHandler(new EventHandler<global::Models.PageModeEventArgs>(OnPageModeChanged));
-		_newBorderoController.fie -= OnCaptureFailed;
+		_newBorderoController.ListeningFailed -= OnCaptureFailed;
 		// Handlers are detached before the final UI cleanup and before the controller is released
 		// and set to null, so no event reaches a half-torn-down view.
 		await Dispatcher.UIThread.InvokeAsync(ResetAnimationsAndDisableDragDrop);

@@ -22,7 +22,7 @@ public partial class NewBorderoView : ReactiveUserControl<global::Pages.NewBorde
         _newBorderoController = new global::Pages.NewBorderoController();
         _newBorderoController.NewBordero();
         _newBorderoController.AddSongRecognisedHandler(new EventHandler<global::Models.AcquiredSong>(OnSongRecognized));
-        _newBorderoController.fie += OnCaptureFailed;
+        _newBorderoController.ListeningFailed += OnCaptureFailed;
         ControllerBase.AddPageModeHandler(new EventHandler<global::Models.PageModeEventArgs>(OnPageModeChanged));
         ControllerBase.AddProfileChangedHandler(new EventHandler(OnProfileChanged));
         DataContextChanged += (_, _) =>

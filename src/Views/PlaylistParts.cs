@@ -73,7 +73,7 @@ namespace Pages
         {
             var (done, setlist) = await UploadFilesPersonal(name);
             if (done && programId != null)
-                await fiy.AssignActPerformance(setlist.ToString(), programId);
+                await siaeClient.AssignActPerformance(setlist.ToString(), programId);
         }
 
         /// <summary>The export of the bordero's playlist CSV starts; 뙇() waits for it.</summary>

@@ -32,7 +32,7 @@ namespace Views
             // The context carries the service provider and the root object, and the two deferred
             // templates below are built from it. Root and intermediate root must be set before any
             // template factory captures the context.
-            var context = new global::CompiledAvaloniaXaml.XamlIlContext.Context<SendView>(serviceProvider, new object[] { global::CompiledAvaloniaXaml.vp.xf.Singleton }, PageViewModel.SendViewDocument);
+            var context = new global::CompiledAvaloniaXaml.XamlIlContext.Context<SendView>(serviceProvider, new object[] { global::CompiledAvaloniaXaml.CompiledStyles.NamespaceInfoProvider.Singleton }, PageViewModel.SendViewDocument);
             context.RootObject = view;
             context.IntermediateRoot = view;
             var nameScope = context.AvaloniaNameScope;

@@ -15,9 +15,9 @@ public abstract class RestClientBase : WebClientBase
     /// <summary>
     /// The content type for which WebClientBase posts JSON: a JSON body as it is, a form as a JSON object.
     /// </summary>
-    protected static string DefaultRequestOptions => bvx;
+    protected static string DefaultRequestOptions => JsonContentType;
 
-    protected CookieContainer CookieJar => bwc;
+    protected CookieContainer CookieJar => cookieContainer;
 
     protected Task<HttpResult> PostFormAsync(string url, IDictionary<string, string> form, IDictionary<string, string> headers, string contentType) => SendFormAsync(url, form, headers, contentType);
 
@@ -33,9 +33,9 @@ public abstract class RestClientBase : WebClientBase
     /// </summary>
     public static class Markers
     {
-        public static string Error => ds.뙍;
-        public static string Success => ds.똜;
-        public static string Unauthorized => ds.뙇;
-        public static string Unreachable => ds.뙝;
+        public static string Error => StatusTexts.Error;
+        public static string Success => StatusTexts.Success;
+        public static string Unauthorized => StatusTexts.Unauthorized;
+        public static string Unreachable => StatusTexts.Unreachable;
     }
 }

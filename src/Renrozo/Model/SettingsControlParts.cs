@@ -54,13 +54,13 @@ namespace Pages
 
         public Modalità SelectedMode { get; set; } = Modalità.RecordEvents;
 
-        public bool RecordFullEvent => fix.SavesEventRecordings();
+        public bool RecordFullEvent => settings.SavesEventRecordings();
 
-        public bool IsLoggedIn() => fiy.IsLoggedIn;
+        public bool IsLoggedIn() => siaeClient.IsLoggedIn;
 
-        public bool AreCredentialsSaved() => fix.SiaeEmail().Length > 0 && fix.SiaePassword().Length > 0;
+        public bool AreCredentialsSaved() => settings.SiaeEmail().Length > 0 && settings.SiaePassword().Length > 0;
 
-        public SiaeCredential? SiaeMailCredential => fix.SiaeEmail() is { Length: > 0 } email ? new(email) : null;
+        public SiaeCredential? SiaeMailCredential => settings.SiaeEmail() is { Length: > 0 } email ? new(email) : null;
 
         /// <summary>A password to sign in with was given.</summary>
         public bool CredentialsSaved(string? password) => !string.IsNullOrEmpty(password);

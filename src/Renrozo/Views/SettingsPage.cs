@@ -344,11 +344,11 @@ namespace Pages
 
         public List<Renrozo.Audio.AsioChannelSelection> AsioChannels() => new();
 
-        public void SetPercentageFilter(bool on) => fix.Set(global::Models.UserSettings.PercentageFilterKey, on);
+        public void SetPercentageFilter(bool on) => settings.Set(global::Models.UserSettings.PercentageFilterKey, on);
 
-        public void SetSearchMissingTags(bool searchMissingTags) => fix.Set(global::Models.UserSettings.SkipMissingTagsKey, !searchMissingTags);
+        public void SetSearchMissingTags(bool searchMissingTags) => settings.Set(global::Models.UserSettings.SkipMissingTagsKey, !searchMissingTags);
 
-        public void SetSiaeDataRequestDisabled(bool on) => fix.Set(global::Models.UserSettings.DisableSiaeDataRequestKey, on);
+        public void SetSiaeDataRequestDisabled(bool on) => settings.Set(global::Models.UserSettings.DisableSiaeDataRequestKey, on);
 
         /// <summary>Keeps the recording folder if it can be written to.</summary>
         public bool SetRecordingFolder(string path)
@@ -364,35 +364,35 @@ namespace Pages
             {
                 return false;
             }
-            fix.SetRecordingPath(path);
+            settings.SetRecordingPath(path);
             return true;
         }
 
         /// <summary>Signs in to the SIAE portal; the user's name, or null when refused.</summary>
         public async Task<string?> LoginSiaeAsync(string email, string password)
         {
-            await fiy.LogoutAsync();
-            var user = await fiy.Login(email, password);
+            await siaeClient.LogoutAsync();
+            var user = await siaeClient.Login(email, password);
             if (user is AppConstants.ConnectionError or AppConstants.NoLoggedUser || string.IsNullOrWhiteSpace(user))
                 return null;
-            fix.SetSiaeEmail(email);
-            fix.SetSiaePassword(password);
-            fix.KeepSiaeUserName(user);
-            fiy.IsLoggedIn = true;
+            settings.SetSiaeEmail(email);
+            settings.SetSiaePassword(password);
+            settings.KeepSiaeUserName(user);
+            siaeClient.IsLoggedIn = true;
             return user;
         }
 
         public async Task LogoutSiaeAsync()
         {
-            await fiy.LogoutAsync();
-            fix.SetSiaeEmail(string.Empty);
-            fix.SetSiaePassword(string.Empty);
-            fix.KeepSiaeUserName(string.Empty);
+            await siaeClient.LogoutAsync();
+            settings.SetSiaeEmail(string.Empty);
+            settings.SetSiaePassword(string.Empty);
+            settings.KeepSiaeUserName(string.Empty);
         }
 
         public async Task RestoreAsync()
         {
-            await fiy.LogoutAsync();
+            await siaeClient.LogoutAsync();
             global::Models.UserSettings.Restore();
             Renrozo.Integration.RealTime.TargetDeviceIndex = 0;
         }

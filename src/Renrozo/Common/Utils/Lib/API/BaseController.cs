@@ -16,7 +16,7 @@ public class BaseController : global::Views.ControllerBase
         NetworkChange.NetworkAvailabilityChanged += (_, e) => NetworkStatusChanged?.Invoke(null, e.IsAvailable);
     }
 
-    protected static RenrozoClient Client => fiw;
+    protected static RenrozoClient Client => backendClient;
 
     public static LoginRequest CurrentLoginRequest { get; protected set; } = new();
 
