@@ -1,7 +1,7 @@
 using a;
 using Views;
 using Models;
-using 뙭;
+using Sessions;
 
 namespace Pages
 {

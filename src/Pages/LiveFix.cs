@@ -1,7 +1,7 @@
 using a;
 using Views;
 using Models;
-using 뙭;
+using Sessions;
 using System;
 using System.Threading.Tasks;
 using FixSettings = Models.FixSettings;

@@ -109,34 +109,5 @@ namespace Models
 }
 
 // Namespaces that files of the program import and that hold nothing of their own.
-namespace 뙭 { }
-namespace ekk0KC1HY0GtmRZDb1pu0g { }
-namespace Mi9NdRZuGYkmZIpyKU8_pw { }
-namespace WkA0CYCPgkCtXJErCn9cZw { }
-namespace sPzFfmXCH0iV_XRh8Ic4Hg { }
-namespace 똙 { }
-namespace 똝 { }
-namespace 똚 { }
-namespace 똦 { }
-namespace 뙊 { }
-namespace 뙋 { }
-namespace 뙌 { }
-namespace 뙎 { }
-namespace 뙰 { }
-namespace 뙱 { }
-namespace 똣 { }
-namespace 뙳 { }
-namespace 뙪 { }
-namespace 똥 { }
-namespace 뙆 { }
-namespace 뙛 { }
-namespace 뙝 { }
-namespace 뙞 { }
-namespace 똛 { }
-namespace 뙈 { }
-namespace 뙙 { }
-namespace 뙚 { }
-namespace 똞 { }
-namespace Views.똝.뗼.뙛 { }
 namespace Renrozo.Common.Logging { }
 namespace Services { }

@@ -2,7 +2,7 @@ using a;
 using Views;
 using Models;
 using Models;
-using 뙭;
+using Sessions;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

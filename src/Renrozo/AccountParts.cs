@@ -72,7 +72,7 @@ namespace Models
     }
 }
 
-namespace 뙭
+namespace Sessions
 {
     /// <summary>Keeps recognition sessions: in the local database, or as a CSV file.</summary>
     public static class SessionStore

@@ -3,13 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.IO;
 using System.Threading.Tasks;
-using Views.뛭;
-using Views.뜽.뛙;
-using Views.뜽.뜲;
-using Views.뜽.뤲;
-using Views.뜽.뤳;
-using 뙂;
-using 뙔;
+using Navigation;
 using Models;
 using Pages;
 using Avalonia.Controls;
@@ -140,7 +134,7 @@ namespace Views
             await Dispatcher.UIThread.InvokeAsync(() =>
             {
                 // This returns to the dashboard with the current view model's Id.
-                ViewNavigation.GoBackToHub(this, new(뙂.BackTarget.뚬, DashboardId: _dataContext.Id));
+                ViewNavigation.GoBackToHub(this, new(Navigation.BackTarget.뚬, DashboardId: _dataContext.Id));
             });
         }
 
@@ -334,7 +328,7 @@ namespace Views
                 _controllerPlayer?.HasDeviceHistory();
 
                 // Navigate to dashboard view
-                ViewNavigation.GoBackToHub(this, new(뙂.BackTarget.뚬, DashboardId: _dataContext.Id));
+                ViewNavigation.GoBackToHub(this, new(Navigation.BackTarget.뚬, DashboardId: _dataContext.Id));
             });
         }
 

@@ -8,14 +8,8 @@ using Avalonia.Controls;
 using Avalonia.Input;
 using ReactiveUI;
 
-namespace Views.뛭 { }
-namespace Views.뜽.뛙 { }
-namespace Views.뜽.뜲 { }
-namespace Views.뜽.뤲 { }
-namespace Views.뜽.뤳 { }
-namespace 뙔 { }
 
-namespace 뙂
+namespace Navigation
 {
     /// <summary>The pages a view goes back to: 뚬 is the hub.</summary>
     public enum BackTarget { 뚬 }
@@ -90,14 +84,14 @@ namespace Views
     /// <summary>The bordero chosen for an upload: its name and the page's id.</summary>
     public record PlaylistSelection(string Name, long DashboardId);
 
-    public record PageRoute(뙂.BackTarget Page, long DashboardId);
+    public record PageRoute(Navigation.BackTarget Page, long DashboardId);
 
     public static class ViewNavigation
     {
         /// <summary>Back to the hub from the page the view shows, while it is the one shown.</summary>
         public static void GoBackToHub(Control view, PageRoute route)
         {
-            if (view.DataContext is PageViewModel page && page.HostScreen.Router.GetCurrentViewModel() == page && route.Page == 뙂.BackTarget.뚬)
+            if (view.DataContext is PageViewModel page && page.HostScreen.Router.GetCurrentViewModel() == page && route.Page == Navigation.BackTarget.뚬)
                 page.HostScreen.Router.NavigateAndReset.Execute(new global::Pages.HubViewModel(page.HostScreen)).Subscribe();
         }
     }

@@ -6,8 +6,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using global::Pages;
 using Models;
-using 뙌;
-using 뙎;
 using Models;
 using a.똝;
 using a.뗺;
