@@ -220,7 +220,7 @@ namespace Models
             }
             // A zero status is treated as no response only for URLs containing the 똲뙯 text; for
             // other URLs it falls through and its body is returned.
-            if ((int)httpResponseMessage.StatusCode == 0 && url.Contains(a.xt.똲뙯(), StringComparison.InvariantCultureIgnoreCase))
+            if (httpResponseMessage.StatusCode == 0 && url.Contains(a.xt.똲뙯(), StringComparison.InvariantCultureIgnoreCase))
             {
                 return new() { Status = default, Body = null };
             }
@@ -306,7 +306,7 @@ namespace Models
             {
                 return new () { Status = default, Body = null };
             }
-            if ((int)httpResponseMessage.StatusCode == 0 && url.Contains(a.xt.똲뙯(), StringComparison.InvariantCultureIgnoreCase))
+            if (httpResponseMessage.StatusCode == 0 && url.Contains(a.xt.똲뙯(), StringComparison.InvariantCultureIgnoreCase))
             {
                 return new() { Status = default, Body = null };
             }
@@ -381,7 +381,7 @@ namespace Models
             {
                 return new () { Status = default, Body = null };
             }
-            if ((int)httpResponseMessage.StatusCode == 0 && url.Contains(a.xt.똲뙯(), StringComparison.InvariantCultureIgnoreCase))
+            if (httpResponseMessage.StatusCode == 0 && url.Contains(a.xt.똲뙯(), StringComparison.InvariantCultureIgnoreCase))
             {
                 return new () { Status = default, Body = null };
             }

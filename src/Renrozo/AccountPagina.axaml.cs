@@ -61,7 +61,7 @@ public partial class AccountPagina : ReactiveUserControl<AccountVista>
     {
         // The form is read once and reused. The controller is cast to ComUtente, so it must be
         // that type.
-        AccountUtente regForm = ((ComUtente)_accountController).getForm();
+        AccountUtente regForm = _accountController.getForm();
         // The history is loaded before any field is filled, so the page shows its data only after
         // this await finishes.
         await CaricaStorico();
@@ -265,7 +265,7 @@ public partial class AccountPagina : ReactiveUserControl<AccountVista>
     /// </summary>
     private async void InizializzaSuThreadUI()
     {
-        await Dispatcher.UIThread.InvokeAsync((Action)Inizializza);
+        await Dispatcher.UIThread.InvokeAsync(Inizializza);
     }
 
     private async void RicaricaAccount()

@@ -298,7 +298,7 @@ namespace Views
                 return;
             NomeText.Text = _accountController.Name();
             EmailText.Text = _accountController.Email();
-            var plan = ((ControllerBase)_accountController).CurrentPlan();
+            var plan = _accountController.CurrentPlan();
             PianoText.Text = plan == Renrozo.SubscriptionType.None ? Renrozo.Resources.Resources.NoActiveSubscription : plan.ToString();
             var time = _accountController.RemainingTime();
             OreLiveText.Text = OreRimanentiText.Text = $"{(int)time.TotalHours}:{time.Minutes:00}";

@@ -369,7 +369,7 @@ public class RenrozoViewModel : global::Views.ControllerBase
     {
         // Options are cleared before the engine reset so that the reset starts from no stored
         // options.
-        SetEngineOptions((EngineOptions)null);
+        SetEngineOptions(null);
 
         TextEngine.Reset();
 

@@ -87,7 +87,7 @@ namespace Views
 
         private async void ReloadAccounts()
         {
-            ((ControllerBase)_accountController)?.BeginWork((ReviewNotice)null);
+            ((ControllerBase)_accountController)?.BeginWork(null);
             // Gives the cleared selection a short pause before accounts are reloaded; the reload
             // itself runs off the UI thread.
             await Task.Delay(50);

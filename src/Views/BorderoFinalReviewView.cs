@@ -225,7 +225,7 @@ namespace Views
 
         private void StopController()
         {
-            ((ControllerBase)_finalReviewController).Stop();
+            _finalReviewController.Stop();
         }
 
         private void ShowAnnullaButton()
@@ -268,7 +268,7 @@ namespace Views
             SetProseguiEnabled(false);
         }
 
-        private bool IsControllerBusy() => ((ControllerBase)_finalReviewController).IsBusy;
+        private bool IsControllerBusy() => _finalReviewController.IsBusy;
 
         private void TryProcessSongs()
         {

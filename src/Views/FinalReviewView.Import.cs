@@ -83,7 +83,7 @@ namespace Views {
             var navigationParameter = _dataContext.NavigationParameter;
             // The subscription is kept in a field so it can be disposed later; each client size
             // change calls the resize handler.
-            var clientSize = ((AvaloniaObject)global::Models.MainWindowAccess.GetMainWindow()).GetObservable(TopLevel.ClientSizeProperty);
+            var clientSize = global::Models.MainWindowAccess.GetMainWindow().GetObservable(TopLevel.ClientSizeProperty);
             _sizeChangedDisposable = clientSize.Subscribe(new Action<Size>(FitListHeight));
             await Dispatcher.UIThread.InvokeAsync(EnableFilesDrop);
             await Dispatcher.UIThread.InvokeAsync(AddLogoAnimationClass);
@@ -99,11 +99,11 @@ namespace Views {
                 _finalReviewController.OpenBordero(borderoItem);
                 await Dispatcher.UIThread.InvokeAsync(UpdateSongCounter);
             } else if (navigationParameter == global::Views.FinalReviewMode.뙉) {
-                ((global::Views.ControllerBase)_finalReviewController).BeginWork((ReviewNotice?)null);
+                _finalReviewController.BeginWork(null);
                 var songs = _dataContext.Songs;
                 await _finalReviewController.AddDeviceSongsAsync(songs, global::Views.SongSource.DownloadedFromDevice);
                 await Dispatcher.UIThread.InvokeAsync(UpdateSongCounter);
-                ((global::Views.ControllerBase)_finalReviewController).EndWork();
+                _finalReviewController.EndWork();
             } else if (navigationParameter == global::Views.FinalReviewMode.똜) {
                 if (_finalReviewController.IsRecognizingFiles()) {
                     await Dispatcher.UIThread.InvokeAsync(OnUploadConfirmed);

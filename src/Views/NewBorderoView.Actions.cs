@@ -240,7 +240,7 @@ namespace Views {
 
                         // The cast cannot fail because showDownloadButton is built with ||, so it
                         // is a plain bool even when the controller is null.
-                        if ((bool)showDownloadButton) {
+                        if (showDownloadButton) {
                             this.DownloadButtonGrid.IsVisible = true;
                             this.DownloadButton.IsEnabled = true;
                         } else {

@@ -189,7 +189,7 @@ namespace Views
         /// </summary>
         private void SimulateBorderoEvent()
         {
-            this.OnSongRecognized(null, (global::Models.AcquiredSong?)null);
+            this.OnSongRecognized(null, null);
         }
     }
 }

@@ -89,8 +89,8 @@ public partial class SettingsView
             await InitializeWhenSettingsAreInitialized_InvokeSaveDefaultMiddlewareServiceConfigurationRequest();
 
         // An empty or missing default colour leaves the current accent unchanged.
-        if (!string.IsNullOrEmpty(((ControllerBase)_settingsController).Appearance().ButtonDefaultColor()))
-            await InitializeWhenSettingsAreInitialized_SetAccent(((ControllerBase)_settingsController).Appearance().ButtonDefaultColor());
+        if (!string.IsNullOrEmpty(_settingsController.Appearance().ButtonDefaultColor()))
+            await InitializeWhenSettingsAreInitialized_SetAccent(_settingsController.Appearance().ButtonDefaultColor());
 
         // Release(int.MaxValue) frees every waiter blocked on the semaphore at once, not one per
         // call; it runs only after the controller is refreshed and the accent applied, so waiters

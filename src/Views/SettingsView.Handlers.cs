@@ -198,7 +198,7 @@ public partial class SettingsView : ReactiveUserControl<global::Pages.SettingsVi
             // Adds 8 to the top margin on macOS only.
             MainGrid.Margin += new Thickness(0, 8, 0, 0);
         }
-        var email = ((ControllerBase)_settingsController!).GetSettings().SiaeEmail();
+        var email = _settingsController!.GetSettings().SiaeEmail();
         // A stored email locks the field, so it cannot be edited from here. With no stored email
         // the field stays editable.
         if (!string.IsNullOrWhiteSpace(email))
@@ -209,7 +209,7 @@ public partial class SettingsView : ReactiveUserControl<global::Pages.SettingsVi
         { 
             EmailField.IsEnabled = true;
         }
-        PercorsoDiRegistrazioneField.Text = DisplayPath(((ControllerBase)_settingsController).GetSettings().RecordingFolder());
+        PercorsoDiRegistrazioneField.Text = DisplayPath(_settingsController.GetSettings().RecordingFolder());
         if (!string.IsNullOrEmpty(global::Models.CurrentRecordingDevice.Name()))
         {
             DispositivoDiRegistrazioneComboBox.PlaceholderText = DeviceLabel(global::Models.CurrentRecordingDevice.Name());
@@ -227,9 +227,9 @@ public partial class SettingsView : ReactiveUserControl<global::Pages.SettingsVi
         {
             await HideAsioChannelsAsync();
         }
-        DataUltimoAggiornamentoText.Text = ((ControllerBase)_settingsController).GetSettings().LastUpdateCheck();
-        VersioneText.Text = ((ControllerBase)_settingsController).GetSettings().ProgramVersion();
-        var isRegistraEventoChecked = ((ControllerBase)_settingsController).GetSettings().SavesEventRecordings();
+        DataUltimoAggiornamentoText.Text = _settingsController.GetSettings().LastUpdateCheck();
+        VersioneText.Text = _settingsController.GetSettings().ProgramVersion();
+        var isRegistraEventoChecked = _settingsController.GetSettings().SavesEventRecordings();
         RegistraEventoCheckBox.IsChecked = isRegistraEventoChecked;
         if (isRegistraEventoChecked)
         {
@@ -239,15 +239,15 @@ public partial class SettingsView : ReactiveUserControl<global::Pages.SettingsVi
         {
             DisableOpenPath();
         }
-        PreferisciTagCheckBox.IsChecked = ((ControllerBase)_settingsController).GetSettings().PrefersTags();
+        PreferisciTagCheckBox.IsChecked = _settingsController.GetSettings().PrefersTags();
         // The checkbox shows the inverse of the stored flag.
-        CercaMetadataMancantiCheckBox.IsChecked = !((ControllerBase)_settingsController).GetSettings().SkipsMissingTags();
-        AbilitaVisualizzazioneDettagliataInRevisioneFinaleCheckBox.IsChecked = ((ControllerBase)_settingsController).GetSettings().ShowsDetailedView();
-        EscludiBraniCortiDaRiconoscimentoLiveCheckBox.IsChecked = ((ControllerBase)_settingsController).GetSettings().SkipsShortSongs();
-        DisabilitaSiaeDataRequestCheckBox.IsChecked = ((ControllerBase)_settingsController).GetSettings().SkipsSiaeCatalogue();
+        CercaMetadataMancantiCheckBox.IsChecked = !_settingsController.GetSettings().SkipsMissingTags();
+        AbilitaVisualizzazioneDettagliataInRevisioneFinaleCheckBox.IsChecked = _settingsController.GetSettings().ShowsDetailedView();
+        EscludiBraniCortiDaRiconoscimentoLiveCheckBox.IsChecked = _settingsController.GetSettings().SkipsShortSongs();
+        DisabilitaSiaeDataRequestCheckBox.IsChecked = _settingsController.GetSettings().SkipsSiaeCatalogue();
         // 똻 runs again when 똊() is false, even though the branch at 208 has already called it in
         // that case.
-        if (!((ControllerBase)_settingsController).GetSettings().SavesEventRecordings())
+        if (!_settingsController.GetSettings().SavesEventRecordings())
         {
             DisableOpenPath();
         }

@@ -20,7 +20,7 @@ public partial class SettingsView : ReactiveUserControl<global::Pages.SettingsVi
     {
         List<string> runnnfDevices = _settingsController.RecordingDeviceNames();
 
-        var items = ((ItemsControl)DispositivoDiRegistrazioneComboBox).Items;
+        var items = DispositivoDiRegistrazioneComboBox.Items;
         // The placeholder list from the markup is replaced only when devices were found; with
         // none, NoDevices is appended to whatever items already exist.
         if (runnnfDevices.Count > 0)
@@ -34,7 +34,7 @@ public partial class SettingsView : ReactiveUserControl<global::Pages.SettingsVi
 
     private void CaricaValoriIniziali()
     {
-        PercorsoDiRegistrazioneField.Text = DisplayPath(((ControllerBase)_settingsController).GetSettings().RecordingFolder());
+        PercorsoDiRegistrazioneField.Text = DisplayPath(_settingsController.GetSettings().RecordingFolder());
         // With no stored device name, the placeholder falls back to NoDevices rather than an empty
         // string.
         if (!string.IsNullOrEmpty(global::Models.CurrentRecordingDevice.Name()))
@@ -63,7 +63,7 @@ public partial class SettingsView : ReactiveUserControl<global::Pages.SettingsVi
     {
         // Assumes a selected item; SelectedItem is null when the selection is cleared, and the
         // null-forgiving operator only silences the warning.
-        _settingsController.ChooseRecordingDevice(((SelectingItemsControl)DispositivoDiRegistrazioneComboBox).SelectedItem!.ToString());
+        _settingsController.ChooseRecordingDevice(DispositivoDiRegistrazioneComboBox.SelectedItem!.ToString());
     }
 
     /// <summary>
@@ -72,12 +72,12 @@ public partial class SettingsView : ReactiveUserControl<global::Pages.SettingsVi
     /// </summary>
     private void PreferisciTag_Checked()
     {
-        ((InputElement)CercaMetadataMancantiCheckBox).IsEnabled = true;
+        CercaMetadataMancantiCheckBox.IsEnabled = true;
     }
 
     private void PreferisciTag_Unchecked()
     {
-        ((InputElement)CercaMetadataMancantiCheckBox).IsEnabled = false;
+        CercaMetadataMancantiCheckBox.IsEnabled = false;
     }
 
     private void CercaMetadataMancantiCheckbox_Unchecked()
@@ -115,8 +115,8 @@ public partial class SettingsView : ReactiveUserControl<global::Pages.SettingsVi
     /// </summary>
     private void NascondiCanaliAsio()
     {
-        ((Visual)CanaliAsioStackPanel).IsVisible = false;
-        ((ItemsControl)CanaliAsioComboBox).Items.Clear();
+        CanaliAsioStackPanel.IsVisible = false;
+        CanaliAsioComboBox.Items.Clear();
     }
 
     /// <summary>
@@ -125,15 +125,15 @@ public partial class SettingsView : ReactiveUserControl<global::Pages.SettingsVi
     /// </summary>
     private void MostraLoginInCorso()
     {
-        ((Visual)EmailField).IsVisible = false;
-        ((InputElement)EmailField).IsEnabled = false;
-        ((Visual)PasswordField).IsVisible = false;
-        ((Visual)EmailBorder).IsVisible = false;
-        ((Visual)PasswordBorder).IsVisible = false;
-        ((InputElement)AccediButton).IsEnabled = false;
-        ((Visual)AccediButton).IsVisible = false;
-        ((Visual)SiaeProgressRing).IsVisible = true;
-        ((Visual)LoginInCorsoText).IsVisible = true;
+        EmailField.IsVisible = false;
+        EmailField.IsEnabled = false;
+        PasswordField.IsVisible = false;
+        EmailBorder.IsVisible = false;
+        PasswordBorder.IsVisible = false;
+        AccediButton.IsEnabled = false;
+        AccediButton.IsVisible = false;
+        SiaeProgressRing.IsVisible = true;
+        LoginInCorsoText.IsVisible = true;
     }
 
     /// <summary>
@@ -143,22 +143,22 @@ public partial class SettingsView : ReactiveUserControl<global::Pages.SettingsVi
     /// </summary>
     private void MostraFormDiAccesso()
     {
-        if (((ControllerBase)_settingsController).CanSignInToSiae())
+        if (_settingsController.CanSignInToSiae())
         {
-            ((InputElement)AccediButton).IsEnabled = true;
+            AccediButton.IsEnabled = true;
         }
-        ((Visual)AccediButton).IsVisible = true;
-        ((Visual)LogoutButton).IsVisible = false;
-        ((Visual)AccessoEseguitoText).IsVisible = false;
-        ((Visual)UsernameText).IsVisible = false;
-        ((Visual)LoginInCorsoText).IsVisible = false;
-        ((Visual)SiaeProgressRing).IsVisible = false;
-        ((Visual)EmailField).IsVisible = true;
-        ((InputElement)EmailField).IsEnabled = string.IsNullOrEmpty(((ControllerBase)_settingsController).GetSettings().SiaeEmail());
-        ((Visual)PasswordField).IsVisible = true;
-        ((Visual)AccediButton).IsVisible = true;
-        ((Visual)EmailBorder).IsVisible = true;
-        ((Visual)PasswordBorder).IsVisible = true;
+        AccediButton.IsVisible = true;
+        LogoutButton.IsVisible = false;
+        AccessoEseguitoText.IsVisible = false;
+        UsernameText.IsVisible = false;
+        LoginInCorsoText.IsVisible = false;
+        SiaeProgressRing.IsVisible = false;
+        EmailField.IsVisible = true;
+        EmailField.IsEnabled = string.IsNullOrEmpty(_settingsController.GetSettings().SiaeEmail());
+        PasswordField.IsVisible = true;
+        AccediButton.IsVisible = true;
+        EmailBorder.IsVisible = true;
+        PasswordBorder.IsVisible = true;
     }
 
     private List<global::Models.RecordingDeviceEntry> RicavaDispositivi()
@@ -171,21 +171,21 @@ public partial class SettingsView : ReactiveUserControl<global::Pages.SettingsVi
     /// </summary>
     private void ClearTextFieldStatus()
     {
-        ((StyledElement)EmailField).Classes.Remove("error");
-        ((StyledElement)PasswordField).Classes.Remove("error");
-        ((StyledElement)EmailBorder).Classes.Remove("error");
-        ((StyledElement)PasswordBorder).Classes.Remove("error");
+        EmailField.Classes.Remove("error");
+        PasswordField.Classes.Remove("error");
+        EmailBorder.Classes.Remove("error");
+        PasswordBorder.Classes.Remove("error");
     }
 
     private void DisableOpenPath()
     {
-        ((InputElement)PercorsoDiRegistrazioneButton).IsEnabled = false;
-        ((InputElement)PercorsoDiRegistrazioneField).IsEnabled = false;
+        PercorsoDiRegistrazioneButton.IsEnabled = false;
+        PercorsoDiRegistrazioneField.IsEnabled = false;
     }
 
     private void EnableOpenPath()
     {
-        ((InputElement)PercorsoDiRegistrazioneButton).IsEnabled = true;
-        ((InputElement)PercorsoDiRegistrazioneField).IsEnabled = true;
+        PercorsoDiRegistrazioneButton.IsEnabled = true;
+        PercorsoDiRegistrazioneField.IsEnabled = true;
     }
 }

@@ -48,37 +48,37 @@ public partial class SendView
 
     private void RemoveLogoInitialClass()
     {
-        ((AvaloniaList<string>) AnimazioneLogoEllipse.Classes).Remove(a.xt.뙇뙍());
+        AnimazioneLogoEllipse.Classes.Remove(a.xt.뙇뙍());
     }
 
     private void AddLogoCompletedClass()
     {
-        ((AvaloniaList<string>) AnimazioneLogoEllipse.Classes).Add(a.xt.뙇똜());
+        AnimazioneLogoEllipse.Classes.Add(a.xt.뙇똜());
     }
 
     private void RemoveLogoCompletedClass()
     {
-        ((AvaloniaList<string>) AnimazioneLogoEllipse.Classes).Remove(a.xt.뙇똜());
+        AnimazioneLogoEllipse.Classes.Remove(a.xt.뙇똜());
     }
 
     private void AddLogoLoadingClass()
     {
-        ((AvaloniaList<string>) AnimazioneLogoEllipse.Classes).Add(a.xt.뙇뙠());
+        AnimazioneLogoEllipse.Classes.Add(a.xt.뙇뙠());
     }
 
     private void RemoveLogoLoadingClass()
     {
-        ((AvaloniaList<string>) AnimazioneLogoEllipse.Classes).Remove(a.xt.뙇뙠());
+        AnimazioneLogoEllipse.Classes.Remove(a.xt.뙇뙠());
     }
 
     private void AddReloadButtonLoadingClass()
     {
-        ((AvaloniaList<string>) RicaricaButton.Classes).Add(a.xt.뙇뙇());
+        RicaricaButton.Classes.Add(a.xt.뙇뙇());
     }
 
     private void RemoveReloadButtonLoadingClass()
     {
-        ((AvaloniaList<string>) RicaricaButton.Classes).Remove(a.xt.뙇뙇());
+        RicaricaButton.Classes.Remove(a.xt.뙇뙇());
     }
 
     /// <summary>

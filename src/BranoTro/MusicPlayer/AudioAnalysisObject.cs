@@ -380,7 +380,7 @@ namespace BranoTro.MusicPlayer
                 // Every library work that counts as the same track as the incoming one is
                 // gathered. The incoming work is itself among them only when it is already in
                 // AllAudioFiles, and only then can it end up kept below.
-                var duplicates = AllAudioFiles.Where(e => e.IsSameTrack((object)work)).ToList();
+                var duplicates = AllAudioFiles.Where(e => e.IsSameTrack(work)).ToList();
                 if (duplicates.Count > 0)
                 {
                     // The first duplicate starts as the survivor. Each later duplicate either is
@@ -393,7 +393,7 @@ namespace BranoTro.MusicPlayer
                         // For two works that are the same track, the one without a compositor is
                         // dropped. If the challenger has a compositor, the current survivor is
                         // dropped, even when that survivor also has one.
-                        if (!ReferenceEquals(duplicate, kept) && duplicate.IsSameTrack((object)kept))
+                        if (!ReferenceEquals(duplicate, kept) && duplicate.IsSameTrack(kept))
                         {
                             if (string.IsNullOrEmpty(duplicate.TrackCompositor))
                             {
@@ -453,7 +453,7 @@ namespace BranoTro.MusicPlayer
                             var stored = CachedSimilarObjects.FirstOrDefault(e => e.Id == kept.Id);
                             if (stored != null)
                             {
-                                if (!kept.IsSameTrack((object)stored) || kept.DiffersFrom(stored))
+                                if (!kept.IsSameTrack(stored) || kept.DiffersFrom(stored))
                                 {
                                     // When the content differs, the old rights data no longer
                                     // matches, so it is cleared and looked up again before the

@@ -139,7 +139,7 @@ namespace Renrozo.Controls
         public bool IsExporting => review.IsSaving();
         public bool IsListening => review.IsListening();
         public bool IsImporting => review.IsRecognizingFiles();
-        public SubscriptionType SubscriptionType => ((global::Views.ControllerBase)review).CurrentPlan();
+        public SubscriptionType SubscriptionType => review.CurrentPlan();
         public bool IsServiceAvailable => new Common.Utils.Lib.API.BaseController().NetworkIsAvailable();
 
         public Task RemoveSongAsync(SongItem? song)

@@ -209,7 +209,7 @@ public partial class NotRecognizedSongsWindow : Window
             // and composer but no title is dropped, and so is a title with neither.
             foreach (BorderoTableRowModel notFoundMediaFilesCollection in NotFoundSongsCollection.Where(e => !string.IsNullOrEmpty(e.TrackTitle) && (!string.IsNullOrEmpty(e.TrackArtist) || !string.IsNullOrEmpty(e.TrackCompositor))))
             {
-                openedSongsCollection.Add((BorderoSong)notFoundMediaFilesCollection);
+                openedSongsCollection.Add(notFoundMediaFilesCollection);
             }
         }
         catch

@@ -160,7 +160,7 @@ namespace Views
         {
             BuildVisualTree();
             await UserControl_Loaded(sender!, e);
-            if (((ControllerBase)_settingsController).GetSettings().SiaeUser() is { Length: > 0 } user)
+            if (_settingsController.GetSettings().SiaeUser() is { Length: > 0 } user)
                 ShowSignedIn(user);
             else
                 MostraFormDiAccesso();
@@ -202,7 +202,7 @@ namespace Views
                 DisabilitaSiaeDataReqCheckBox_Unchecked();
         }
 
-        internal void SetFlag(string key, bool on) => ((ControllerBase)_settingsController).GetSettings().Set(key, on);
+        internal void SetFlag(string key, bool on) => _settingsController.GetSettings().Set(key, on);
 
         internal Task ChooseRecordingPathAsync(object? sender, RoutedEventArgs e) => PercorsoDiRegistrazioneButton_Click(sender, e);
 
@@ -261,7 +261,7 @@ namespace Views
             MostraControlloAggiornamentiInCorso();
             await _settingsController.CheckForUpdatesAsync();
             TerminaControlloAggiornamenti();
-            DataUltimoAggiornamentoText.Text = ((ControllerBase)_settingsController).GetSettings().LastUpdateCheck();
+            DataUltimoAggiornamentoText.Text = _settingsController.GetSettings().LastUpdateCheck();
         }
 
         /// <summary>Stops the capture before the recording device changes.</summary>

@@ -263,7 +263,7 @@ public static int GetDuration(string path) {
                     }
                     // The start was chosen in seconds and must be turned into a byte offset before
                     // seeking.
-                    startPos = Bass.BASS_ChannelSeconds2Bytes(stream, (double)startPos);
+                    startPos = Bass.BASS_ChannelSeconds2Bytes(stream, startPos);
                     Bass.BASS_ChannelSetPosition(stream, startPos);
                     long bytesRead = 0;
                     while (bytesRead < sample) {
