@@ -98,7 +98,7 @@ namespace Models
         public DateTime? PlanEnd() => Profile()?.EndSubscription;
 
         /// <summary>The recognition time left: one snippet per recognition left.</summary>
-        public TimeSpan RecognitionTimeLeft() => TimeSpan.FromSeconds((RecognitionsLeft() ?? 0) * global::Views.ControllerBase.SnippetSeconds);
+        public TimeSpan RecognitionTimeLeft() => TimeSpan.FromSeconds((RecognitionsLeft() ?? 0) * 10);
 
         /// <summary>The recognitions left.</summary>
         public int? RecognitionsLeft() => Profile()?.TotalRemainingRecognitionCount;
